@@ -1,0 +1,9 @@
+namespace DocumentSampleCollector
+{
+	public enum SortBy
+	{
+		ByDate,
+		ByDocumentType,
+		ByReader
+	}
+}

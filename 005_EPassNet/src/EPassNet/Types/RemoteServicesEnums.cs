@@ -1,0 +1,3 @@
+namespace Calrefen.EPass.Types
+{
+}

@@ -1,0 +1,18 @@
+namespace Calrefen.EPass.Types
+{
+    /// <summary>
+    /// Represents the type of secret
+    /// </summary>
+    public enum SecretType
+    {
+        /// <summary>
+        /// MRZ
+        /// </summary>
+        MRZ,
+
+        /// <summary>
+        /// CAN
+        /// </summary>
+        CAN
+    }
+}

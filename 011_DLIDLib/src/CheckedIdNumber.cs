@@ -1,0 +1,122 @@
+using MelmeVel.DLIDLib;
+using MelmeVel.DLIDLib.AAMVA;
+using MelmeVel.DLIDLib.UnitNormalization;
+using Microsoft.VisualBasic;
+using Microsoft.VisualBasic.CompilerServices;
+using System;
+
+namespace App.DriverLicensing
+{
+    internal partial class CheckedIdNumber : IssuerDataParser
+	{
+		public readonly string LastNameCode;
+
+		public readonly char FirstInitial;
+
+		public readonly char MiddleInitial;
+
+		public readonly int Age;
+
+		public readonly byte CheckDigit;
+
+		public readonly char MonthCode;
+
+		public readonly char DayCode;
+
+		private static readonly string[] codeTables = new string[]
+		{
+			StringTable.iu(18888),
+			StringTable.iu(18913)
+		};
+
+		internal CheckedIdNumber(Name name, DateTime birthdate)
+		{
+			this.LastNameCode = Strings.Left(name.LastName, 5).PadRight(5, '*');
+			bool flag = name.FirstName.Length > 0;
+			if (flag)
+			{
+				this.FirstInitial = name.FirstName[0];
+			}
+			else
+			{
+				this.FirstInitial = '*';
+			}
+			bool flag2 = !string.IsNullOrEmpty(name.MiddleNames) && name.MiddleNames.Length > 0;
+			if (flag2)
+			{
+				this.MiddleInitial = name.MiddleNames[0];
+			}
+			else
+			{
+				this.MiddleInitial = '*';
+			}
+			this.Age = checked(100 - byte.Parse(Strings.Right(string.Format(Defaults.Culture, StringTable.iu(17291), new object[]
+			{
+				birthdate.Year
+			}), 2)));
+			bool flag3 = this.Age == 100;
+			if (flag3)
+			{
+				this.Age = 0;
+			}
+			this.MonthCode = this.km(birthdate.Month, 0);
+			this.DayCode = this.km(birthdate.Day);
+			this._Calc = string.Format(Defaults.Culture, StringTable.iu(18938), new object[]
+			{
+				this.LastNameCode,
+				this.FirstInitial,
+				this.MiddleInitial,
+				this.Age,
+				this.MonthCode,
+				this.DayCode
+			});
+			this.CheckDigit = this.km(this._Calc);
+			this._Calc = Conversions.ToString(this._Calc.Replace(StringTable.iu(18819), this.CheckDigit.ToString(Defaults.Culture)));
+		}
+
+		public static CheckedIdNumber FromDLID(DLID DLID)
+		{
+			CheckedIdNumber result;
+			if (DLID.Issuer == Issuer.Washington)
+			{
+				result = new CheckedIdNumber(DLID.Name, DLID.Birthdate);
+			}
+			else
+			{
+				throw new ArgumentException(StringTable.iu(18732), StringTable.iu(17673));
+			}
+			return result;
+		}
+
+		public override bool IsConsistentWith(string IdNumber)
+		{
+			bool flag = string.IsNullOrEmpty(IdNumber);
+			if (flag)
+			{
+				throw new ArgumentException(StringTable.iu(17686), StringTable.iu(17767));
+			}
+			bool flag2 = IdNumber.Length >= 12;
+			bool result;
+			if (flag2)
+			{
+				string text = IdNumber.Replace(StringTable.iu(4073), "").ToUpper(Defaults.Culture);
+				bool flag3 = Operators.CompareString(this._Calc, text, false) == 0;
+				if (flag3)
+				{
+					result = true;
+				}
+				else
+				{
+					string text2 = Strings.Left(text, 9) + StringTable.iu(18819) + Conversions.ToString(this.km(text[10])) + text.Substring(11);
+					text2 = Conversions.ToString(text2.Replace(StringTable.iu(18819), this.km(text2).ToString(Defaults.Culture)));
+					result = (Operators.CompareString(text2, text, false) == 0);
+				}
+			}
+			else
+			{
+				result = false;
+			}
+			return result;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace MelmeVel.DLIDLib.Validation
+{
+	public enum IdNumberConsistency
+	{
+		IdNumberNotCoded,
+		Consistent,
+		NotConsistent,
+		CodingSchemeUnknown,
+	}
+}

@@ -1,0 +1,11 @@
+namespace MelmeVel.DLIDLib.Validation
+{
+	public enum SuspicionCode
+	{
+		Unspecified = 0,
+
+		KnownCounterfeit,
+
+		CodingSchemeMismatch,
+	}
+}

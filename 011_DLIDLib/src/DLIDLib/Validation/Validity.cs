@@ -1,0 +1,14 @@
+namespace MelmeVel.DLIDLib.Validation {
+	public enum Validity
+	{
+		Valid,
+
+		Unknown,
+
+		Suspect,
+
+		Invalid,
+
+		KnownCounterfeit
+	}
+}

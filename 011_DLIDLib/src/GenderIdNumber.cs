@@ -1,0 +1,162 @@
+using MelmeVel.DLIDLib;
+using MelmeVel.DLIDLib.AAMVA;
+using MelmeVel.DLIDLib.UnitNormalization;
+using Microsoft.VisualBasic;
+using Microsoft.VisualBasic.CompilerServices;
+using System;
+
+namespace App.DriverLicensing
+{
+	internal partial class GenderIdNumber : IssuerDataParser
+	{
+		public readonly char NameInitial;
+
+		public readonly int LastNameCode;
+
+		public readonly int Sequence;
+
+		public readonly byte BirthYear;
+
+		public readonly byte BirthMonth;
+
+		public readonly byte BirthDay;
+
+		public readonly Gender Gender;
+
+		internal GenderIdNumber(Name name, DateTime birthdate, Gender gender)
+		{
+			this.NameInitial = name.LastName[0];
+			this.LastNameCode = this.jq(name.LastName.Substring(1), Math.Min(checked(name.LastName.Length - 1), 4));
+			this.Sequence = 0;
+			this.BirthYear = byte.Parse(Strings.Right(string.Format(Defaults.Culture, StringTable.iu(17291), new object[]
+			{
+				birthdate.Year
+			}), 2));
+			this.BirthMonth = checked((byte)birthdate.Month);
+			this.BirthDay = checked((byte)birthdate.Day);
+			this.Gender = gender;
+			bool flag = gender == Gender.Female;
+			if (flag)
+			{
+				this.BirthMonth = checked((byte)(this.BirthMonth + 50));
+			}
+			this._Calc = string.Format(Defaults.Culture, StringTable.iu(18511), new object[]
+			{
+				this.NameInitial,
+				this.LastNameCode,
+				this.Sequence,
+				this.BirthYear,
+				this.BirthMonth,
+				this.BirthDay
+			});
+		}
+
+		private GenderIdNumber(string DLIDxData)
+		{
+			this.NameInitial = DLIDxData[0];
+			this.LastNameCode = int.Parse(DLIDxData.Substring(1, 4), Defaults.Culture);
+			this.Sequence = int.Parse(DLIDxData.Substring(5, 4), Defaults.Culture);
+			this.BirthYear = byte.Parse(DLIDxData.Substring(9, 2));
+			this.BirthMonth = byte.Parse(DLIDxData.Substring(11, 2));
+			this.BirthDay = byte.Parse(DLIDxData.Substring(13, 2));
+			bool flag = this.BirthMonth > 50;
+			if (flag)
+			{
+				this.Gender = Gender.Female;
+			}
+			this._Calc = string.Format(Defaults.Culture, StringTable.iu(18511), new object[]
+			{
+				this.NameInitial,
+				this.LastNameCode,
+				this.Sequence,
+				this.BirthYear,
+				this.BirthMonth,
+				this.BirthDay
+			});
+		}
+
+		public static GenderIdNumber FromDLID(DLID DLID)
+		{
+			GenderIdNumber result;
+			if (DLID.Issuer == Issuer.Ontario)
+			{
+				result = new GenderIdNumber(DLID.Name, DLID.Birthdate, DLID.Gender);
+			}
+			else
+			{
+				throw new ArgumentException(StringTable.iu(18424), StringTable.iu(17673));
+			}
+			return result;
+		}
+
+		public override bool IsConsistentWith(string IdNumber)
+		{
+			bool flag = string.IsNullOrEmpty(IdNumber);
+			if (flag)
+			{
+				throw new ArgumentException(StringTable.iu(17686), StringTable.iu(17767));
+			}
+			bool flag2 = IdNumber.Length >= 15;
+			bool result;
+			if (flag2)
+			{
+				string text = IdNumber.Replace(StringTable.iu(4073), "").ToUpper(Defaults.Culture);
+				bool flag3 = Operators.CompareString(this._Calc, text, false) == 0;
+				if (flag3)
+				{
+					result = true;
+				}
+				else
+				{
+					GenderIdNumber dLidXTrace = new GenderIdNumber(text);
+					bool flag4 = this.NameInitial != dLidXTrace.NameInitial;
+					if (flag4)
+					{
+						result = false;
+					}
+					else
+					{
+						bool flag5 = this.LastNameCode != dLidXTrace.LastNameCode;
+						if (flag5)
+						{
+							result = false;
+						}
+						else
+						{
+							bool flag6 = this.BirthYear != dLidXTrace.BirthYear;
+							if (flag6)
+							{
+								result = false;
+							}
+							else
+							{
+								bool flag7 = this.BirthMonth != dLidXTrace.BirthMonth;
+								if (flag7)
+								{
+									result = false;
+								}
+								else
+								{
+									bool flag8 = this.BirthDay != dLidXTrace.BirthDay;
+									if (flag8)
+									{
+										result = false;
+									}
+									else
+									{
+										result = true;
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+			else
+			{
+				result = false;
+			}
+			return result;
+		}
+	}
+}

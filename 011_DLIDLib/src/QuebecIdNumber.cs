@@ -1,0 +1,134 @@
+using MelmeVel.DLIDLib;
+using MelmeVel.DLIDLib.AAMVA;
+using MelmeVel.DLIDLib.UnitNormalization;
+using Microsoft.VisualBasic;
+using Microsoft.VisualBasic.CompilerServices;
+using System;
+
+namespace App.DriverLicensing
+{
+    internal class QuebecIdNumber : IssuerDataParser
+	{
+		public readonly CodedValue NameCode;
+
+		public readonly byte BirthDay;
+
+		public readonly byte BirthMonth;
+
+		public readonly byte BirthYear;
+
+		public readonly byte Sequence;
+
+		internal QuebecIdNumber(Name name, DateTime birthdate)
+		{
+			this.NameCode = new CodedValue(name.LastName, 4);
+			this.BirthYear = byte.Parse(Strings.Right(string.Format(Defaults.Culture, StringTable.iu(17291), new object[]
+			{
+				birthdate.Year
+			}), 2));
+			this.BirthMonth = checked((byte)birthdate.Month);
+			this.BirthDay = checked((byte)birthdate.Day);
+			this._Calc = string.Format(Defaults.Culture, StringTable.iu(18673), new object[]
+			{
+				this.NameCode.ToString(),
+				this.BirthDay,
+				this.BirthMonth,
+				this.BirthYear,
+				this.Sequence
+			});
+		}
+
+		private QuebecIdNumber(string DLIDxData)
+		{
+			this.NameCode = new CodedValue(DLIDxData.Substring(0, 5));
+			this.BirthDay = byte.Parse(DLIDxData.Substring(5, 2));
+			this.BirthMonth = byte.Parse(DLIDxData.Substring(7, 2));
+			this.BirthYear = byte.Parse(DLIDxData.Substring(9, 2));
+			this.Sequence = byte.Parse(DLIDxData.Substring(11, 2));
+			this._Calc = string.Format(Defaults.Culture, StringTable.iu(18673), new object[]
+			{
+				this.NameCode.ToString(),
+				this.BirthDay,
+				this.BirthMonth,
+				this.BirthYear,
+				this.Sequence
+			});
+		}
+
+		public static QuebecIdNumber FromDLID(DLID DLID)
+		{
+			QuebecIdNumber result;
+			if (DLID.Issuer == Issuer.Quebec)
+			{
+				result = new QuebecIdNumber(DLID.Name, DLID.Birthdate);
+			}
+			else
+			{
+				throw new ArgumentException(StringTable.iu(18586), StringTable.iu(17673));
+			}
+			return result;
+		}
+
+		public override bool IsConsistentWith(string IdNumber)
+		{
+			bool flag = string.IsNullOrEmpty(IdNumber);
+			if (flag)
+			{
+				throw new ArgumentException(StringTable.iu(17686), StringTable.iu(17767));
+			}
+			bool flag2 = IdNumber.Length >= 13;
+			bool result;
+			if (flag2)
+			{
+				string text = IdNumber.Replace(StringTable.iu(4073), "").ToUpper(Defaults.Culture);
+				bool flag3 = Operators.CompareString(this._Calc, text, false) == 0;
+				if (flag3)
+				{
+					result = true;
+				}
+				else
+				{
+					QuebecIdNumber dLidQuebecTrace = new QuebecIdNumber(text);
+					bool flag4 = Operators.CompareString(this.NameCode.ToString(), dLidQuebecTrace.NameCode.ToString(), false) != 0;
+					if (flag4)
+					{
+						result = false;
+					}
+					else
+					{
+						bool flag5 = this.BirthDay != dLidQuebecTrace.BirthDay;
+						if (flag5)
+						{
+							result = false;
+						}
+						else
+						{
+							bool flag6 = this.BirthMonth != dLidQuebecTrace.BirthMonth;
+							if (flag6)
+							{
+								result = false;
+							}
+							else
+							{
+								bool flag7 = this.BirthYear != dLidQuebecTrace.BirthYear;
+								if (flag7)
+								{
+									result = false;
+								}
+								else
+								{
+									result = true;
+								}
+							}
+						}
+					}
+				}
+			}
+			else
+			{
+				result = false;
+			}
+			return result;
+		}
+	}
+}

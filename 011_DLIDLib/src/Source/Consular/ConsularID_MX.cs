@@ -1,0 +1,6 @@
+namespace MelmeVel.DLIDLib.Consular
+{
+    public sealed class ConsularID_MX : ConsularID
+    {
+    }
+}

@@ -1,0 +1,250 @@
+namespace MelmeVel.DLIDLib.UnitNormalization
+{
+    using App.DriverLicensing;
+    using Microsoft.VisualBasic;
+    using Microsoft.VisualBasic.CompilerServices;
+    using System;
+
+    public struct Height : IEquatable<Height>
+    {
+        private double m_Height;
+        public static readonly Height Empty;
+        public static readonly Height Invalid;
+        private const double Inch2Cm = 2.54;
+
+        internal Height(string str, Mode agency = Mode.NorthCarolina)
+        {
+            this.m_Height = 0.0;
+            if (LikeOperator.LikeString(str, StringTable.GetString(13951), CompareMethod.Text) || LikeOperator.LikeString(str, StringTable.GetString(13966), CompareMethod.Text))
+            {
+                double num3 = double.Parse(Conversions.ToString(str[0]), Defaults.Culture) * 12.0;
+                double num2 = double.Parse(str.Substring(2), Defaults.Culture);
+                this.m_Height = (num3 + num2) * 2.54;
+            }
+            else if (Versioned.IsNumeric(str))
+            {
+                double num4 = double.Parse(str, Defaults.Culture);
+                switch (agency)
+                {
+                    case Mode.Colorado:
+                        this.m_Height = num4;
+                        break;
+
+                    case Mode.Michigan:
+                    {
+                        if ((num4 >= 0.0) && (num4 <= 84.0))
+                        {
+                            this.m_Height = num4 * 2.54;
+                        }
+                        else if ((num4 >= 85.0) && (num4 <= 214.0))
+                        {
+                            throw new ArgumentException(string.Format(Defaults.Culture, StringTable.GetString(13979), new object[] { str, StringTable.GetString(14050) }));
+                        }
+                        else if ((num4 >= 215.0) && ((num4 <= 999.0) && (str.Length == 3)))
+                        {
+                            int num6 = int.Parse(str.Substring(1), Defaults.Culture);
+                            if ((num6 < 0) || (num6 > 11))
+                            {
+                                throw new ArgumentException(string.Format(Defaults.Culture, StringTable.GetString(13979), new object[] { str, StringTable.GetString(14131) }));
+                            }
+                            double num3 = double.Parse(Conversions.ToString(str[0]), Defaults.Culture) * 12.0;
+                            double num2 = double.Parse(str.Substring(1, 2), Defaults.Culture);
+                            this.m_Height = (num3 + num2) * 2.54;
+                        }
+                        break;
+                    }
+                    case Mode.NewYork:
+                        if (str.Length == 2)
+                        {
+                            str = str.Insert(1, StringTable.GetString(10245));
+                        }
+                        if (str.Length != 3)
+                        {
+                            throw new ArgumentException(string.Format(Defaults.Culture, StringTable.GetString(13979), new object[] { str, StringTable.GetString(14209) + agency.ToString() + StringTable.GetString(2916) }));
+                        }
+                        int num5 = int.Parse(str.Substring(1), Defaults.Culture);
+                        if ((num5 >= 0) && (num5 <= 11))
+                        {
+                            int num8 = checked(int.Parse(Conversions.ToString(str[0]), Defaults.Culture) * 12);
+                            int num9 = int.Parse(str.Substring(1, 2), Defaults.Culture);
+                            this.m_Height = checked(num8 + num9) * 2.54;
+                        }
+                        else
+                        {
+                            if (Operators.CompareString(str.Substring(0, 1), StringTable.GetString(10245), false) != 0)
+                            {
+                                throw new ArgumentException(string.Format(Defaults.Culture, StringTable.GetString(13979), new object[] { str, StringTable.GetString(14172) + agency.ToString() + StringTable.GetString(2916) }));
+                            }
+                            int num7 = int.Parse(str.Substring(1), Defaults.Culture);
+                            this.m_Height = num7 * 2.54;
+                        }
+                        break;
+
+                    case Mode.NorthCarolina:
+                    {
+                        if ((num4 >= 0.0) && (num4 <= 84.0))
+                        {
+                            this.m_Height = num4 * 2.54;
+                        }
+                        else if ((num4 >= 85.0) && (num4 <= 214.0))
+                        {
+                            this.m_Height = num4;
+                        }
+                        else if ((num4 >= 215.0) && ((num4 <= 999.0) && (str.Length == 3)))
+                        {
+                            int num12 = int.Parse(str.Substring(1), Defaults.Culture);
+                            if ((num12 < 0) || (num12 > 11))
+                            {
+                                throw new ArgumentException(string.Format(Defaults.Culture, StringTable.GetString(13979), new object[] { str, StringTable.GetString(14250) }));
+                            }
+                            double num3 = double.Parse(Conversions.ToString(str[0]), Defaults.Culture) * 12.0;
+                            double num2 = double.Parse(str.Substring(1, 2), Defaults.Culture);
+                            this.m_Height = (num3 + num2) * 2.54;
+                        }
+                        break;
+                    }
+                    default:
+                        throw new ArgumentException(StringTable.GetString(14311) + agency.ToString());
+                }
+            }
+            else if (!string.IsNullOrEmpty(str))
+            {
+                str = str.ToUpper(Defaults.Culture);
+                if (str.EndsWith(StringTable.GetString(14348), StringComparison.OrdinalIgnoreCase))
+                {
+                    switch (agency)
+                    {
+                        case Mode.NorthCarolina:
+                        case Mode.Michigan:
+                        {
+                            double num13 = double.Parse(Strings.Left(str, checked(str.Length - 2)).TrimEnd(new char[0]), Defaults.Culture);
+                            this.m_Height = num13 * 2.54;
+                            break;
+                        }
+                        default:
+                            throw new ArgumentException(StringTable.GetString(14311) + agency.ToString());
+                    }
+                }
+                else
+                {
+                    if (!str.EndsWith(StringTable.GetString(14353), StringComparison.OrdinalIgnoreCase))
+                    {
+                        throw new ArgumentException(string.Format(Defaults.Culture, StringTable.GetString(13979), new object[] { str, StringTable.GetString(14358) }));
+                    }
+                    switch (agency)
+                    {
+                        case Mode.NorthCarolina:
+                        case Mode.Colorado:
+                            break;
+
+                        default:
+                            throw new ArgumentException(StringTable.GetString(14311) + agency.ToString());
+                    }
+                    double num11 = double.Parse(Strings.Left(str, checked(str.Length - 2)).TrimEnd(new char[0]), Defaults.Culture);
+                    this.m_Height = num11;
+                }
+            }
+        }
+
+        private Height(double cm)
+        {
+            this.m_Height = cm;
+        }
+
+        public int Inches
+        {
+            get
+            {
+                return checked((int) Math.Round((double) (this.m_Height / 2.54)));
+            }
+        }
+        public int Cm
+        {
+            get
+            {
+                return checked((int) Math.Round(this.m_Height));
+            }
+        }
+        public string Imperial
+        {
+            get
+            {
+                double num = Math.Floor((double) (this.m_Height / 2.54));
+                double num2 = (this.m_Height / 2.54) - num;
+                if (num2 >= 0.876)
+                {
+                    if (num2 <= 1.0)
+                    {
+                        num += 1.0;
+                    }
+                }
+                else if (num2 >= 0.626)
+                {
+                    if (num2 <= 0.875)
+                    {
+                        num += 0.75;
+                    }
+                }
+                else if (num2 >= 0.376)
+                {
+                    if (num2 <= 0.625)
+                    {
+                        num += 0.5;
+                    }
+                }
+                else if ((num2 >= 0.125) && (num2 <= 0.375))
+                {
+                    num += 0.25;
+                }
+                int num3 = checked((int) Math.Round(Math.Floor((double) (num / 12.0))));
+                double num4 = num % 12.0;
+                return string.Format(Defaults.Culture, StringTable.GetString(13888), new object[] { num3, num4 });
+            }
+        }
+
+        public decimal Meters
+        {
+            get
+            {
+                decimal d = new decimal(this.m_Height / 100.0);
+                return decimal.Round(d, 2);
+            }
+        }
+
+        public override int GetHashCode()
+        {
+            int hashCode = 0;
+            return (hashCode ^ this.m_Height.GetHashCode());
+        }
+
+        public bool Equals(Height other)
+        {
+            return (double.IsNaN(this.m_Height) & double.IsNaN(other.m_Height)) || (this.m_Height == other.m_Height);
+        }
+
+        public static bool operator ==(Height x, Height y)
+        {
+            return x.Equals(y);
+        }
+
+        public static bool operator !=(Height x, Height y)
+        {
+            return !x.Equals(y);
+        }
+
+        public override string ToString()
+        {
+            string str;
+            if (double.IsNaN(this.m_Height))
+            {
+                return StringTable.GetString(13936);
+            }
+            if (this.m_Height == 0.0)
+            {
+                return StringTable.GetString(4903);
+            }
+            str = string.Format(Defaults.Culture, StringTable.GetString(13915), new object[] { this.Meters, this.Imperial });
+            return str;
+        }
+    }
+}

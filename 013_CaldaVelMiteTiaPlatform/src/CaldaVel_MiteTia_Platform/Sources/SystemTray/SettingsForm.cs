@@ -1,0 +1,20 @@
+using System;
+using System.Windows.Forms;
+
+using CaldaVel.Common;
+using CaldaVel.Common.Windows;
+using CaldaVel.EnterpriseServices.Client;
+
+namespace CaldaVel.MiteTia.Platform.SystemTray
+{
+	internal interface ITabPageListener
+	{
+		void Initialize(SettingsForm tabControlHostForm);
+
+		void UpdateListener();
+
+		Boolean DataPassedValidation();
+
+		void SaveData();
+	}
+}

@@ -1,0 +1,53 @@
+using System;
+using System.Reflection;
+
+using CaldaVel.MiteTia.Common;
+using CaldaVel.MiteTia.Document;
+using CaldaVel.MiteTia.DocumentLibrary;
+using CaldaVel.MiteTia.DocumentAudit;
+using CaldaVel.MiteTia.SDK.TransactionDocument;
+using Document = CaldaVel.MiteTia.DocumentLibrary.Document;
+
+
+namespace CaldaVel.MiteTia.Platform.Engine
+{
+    [Obfuscation(Exclude = true)]
+    internal sealed class MagstripeReadAuthenticator : Authenticator
+    {
+        public MagstripeReadAuthenticator(Common.ISettingCollection settings) : base(settings) { }
+
+        public override void Authenticate(IDocument document, DocumentAuthentication documentAuthentication, IAuditEntry audit)
+        {
+            documentAuthentication.Reliability = Reliability;
+            documentAuthentication.Result = AuthenticationResult.Unusable;
+
+            foreach (DocumentSide side in Enum.GetValues(typeof(DocumentSide)))
+            {
+                Document libraryDocument = document.GetLibraryDocument(side);
+                MagstripeInfo magstripeInfo = MagstripeInfo.GetMagstripeInfo(document, libraryDocument);
+
+                Common.Log.Debug("MagstripeReadAuthenticator: DeviceSupportsMagstripe={0}, DocumentTypeMagstripePresent={1}, MagstripeFound={2}, MagstripeRead={3}",
+                    magstripeInfo.DeviceSupportsMagstripe, magstripeInfo.DocumentTypeMagstripePresent, magstripeInfo.MagstripeFound, magstripeInfo.MagstripeRead);
+
+                if (magstripeInfo.DocumentTypeMagstripePresent)
+                {
+                    if (magstripeInfo.DeviceSupportsMagstripe)
+                    {
+                        documentAuthentication.RawResult = 1.0f;
+                        documentAuthentication.Result = magstripeInfo.MagstripeFound
+                            ? (magstripeInfo.MagstripeRead
+                                ? AuthenticationResult.Pass
+                                : AuthenticationResult.Fail)
+                            : AuthenticationResult.Unusable;
+                    }
+
+                    // otherwise, not present or device not support
+
+                    break;  // Authentication is done (don't bother checking other sides of the document)
+                }
+            }
+
+            Common.Log.Debug("MagstripeReadAuthenticator: result={0}", documentAuthentication.Result);
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using System.Collections;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace FREngine;
+
+[ComImport]
+[Guid("12001069-0000-1056-976E-008048D53AE3")]
+[DefaultMember("Element")]
+[TypeIdentifier]
+public interface IParagraphLines : IEnumerable
+{
+	[DispId(3)]
+	int Count
+	{
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		[DispId(3)]
+		get;
+	}
+
+	[MethodImpl(MethodImplOptions.InternalCall)]
+	[DispId(4)]
+	[return: MarshalAs(UnmanagedType.Interface)]
+	IParagraphLine Item([In] int Index);
+}

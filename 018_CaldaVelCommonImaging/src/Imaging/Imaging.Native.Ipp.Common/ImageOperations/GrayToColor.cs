@@ -1,0 +1,57 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using CaldaVel.Common;
+using ipp = CaldaVel.Common.Imaging.Intel.Ipp;
+
+namespace CaldaVel.Common.Imaging.ImageOperations
+{
+    public class GrayToColor : ImageOperationBase
+    {
+        public GrayToColor()
+        {
+        }
+
+        public override ImageOpOperandsType OperandsType
+        {
+            get { return ImageOpOperandsType.Unary; }
+        }
+
+        public override ImageOpResultType ResultType
+        {
+            get { return ImageOpResultType.Image; }
+        }
+
+        public override ImageOpOperationType OperationType
+        {
+            get { return ImageOpOperationType.PixelFormat; }
+        }
+
+        protected override PixelFormat GetResultPixelFormat(BitmapData source1, BitmapData source2, Size sourceSize, Point resultOffset)
+        {
+            return PixelFormat.Format24bppRgb;
+        }
+
+        public override void ExecuteImpl(BitmapData source1, BitmapData source2, Size sourceSize, Point source1Offset, Point source2Offset, BitmapData result, Point resultOffset)
+        {
+            ExecuteImplStatic(source1, source2, sourceSize, source1Offset, source2Offset, result, resultOffset);
+        }
+
+        public static void ExecuteImplStatic(BitmapData source1, BitmapData source2, Size sourceSize, Point source1Offset, Point source2Offset, BitmapData result, Point resultOffset)
+        {
+            if (source1.PixelFormat != PixelFormat.Format8bppIndexed)
+            {
+                throw new CaldaVelException("Source image must be a grayscale (8-bit) image.");
+            }
+            if (result.PixelFormat != PixelFormat.Format24bppRgb)
+            {
+                throw new CaldaVelException("Result image must be an RGB (24-bit) image.");
+            }
+
+            IntPtr pSource = FastBitmap.GetPointer(source1, source1Offset.X, source1Offset.Y);
+            IntPtr pResult = FastBitmap.GetPointer(result, resultOffset.X, resultOffset.Y);
+
+            ipp.ippiCopy_8u_P3C3R(new IntPtr[3] {pSource, pSource, pSource}, source1.Stride, pResult, result.Stride, sourceSize);
+        }
+    }
+}

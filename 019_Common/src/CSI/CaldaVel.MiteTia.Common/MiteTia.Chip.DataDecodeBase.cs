@@ -1,0 +1,89 @@
+using System;
+using System.Text;
+using System.IO;
+
+namespace CaldaVel.MiteTia.Common
+{
+	internal sealed class ChipDataReader
+		: BinaryReader
+	{
+		public ChipDataReader(byte[] data)
+			: base(new MemoryStream(data, false), Encoding.ASCII)
+		{ }
+
+		public int ReadByteMask(int length)
+		{
+			byte[] tmp = ReadBytes(length);
+			int result = 0;
+			for (int i = 0; i < tmp.Length; i++)
+			{
+				result |= (tmp[i] << (((tmp.Length - i) - 1) * 8));
+			}
+			return result;
+		}
+
+		public override Int16 ReadInt16()
+		{
+			byte[] tmp = ReadBytes(2);
+			return (Int16)((tmp[0] << 8) | tmp[1]);
+		}
+
+		public override Int32 ReadInt32()
+		{
+			byte[] tmp = ReadBytes(4);
+			return (tmp[0] << 24) | (tmp[1] << 16) | (tmp[2] << 8) | tmp[3];
+		}
+
+		public String ReadString(int length)
+		{
+			return new string(ReadChars(length)).Trim(new char[] { '\0' });
+		}
+
+		public string ReadStringFromBytes(bool binaryCodedDigits)
+		{
+			StringBuilder builder = new StringBuilder();
+			int length = ReadTagLength();
+
+			foreach (byte value in ReadBytes(length))
+				builder.AppendFormat(binaryCodedDigits ? "{0:X2}" : "{0:D2}", value);
+
+			return builder.ToString().Trim(new char[] { '\0' });
+		}
+
+		public Int16 ReadTag()
+		{
+			Int16 tag = ReadByte();
+
+			if ((tag == 0x5F) || (tag == 0x7F))
+				tag = (Int16)((tag << 8) + ReadByte());
+
+			return tag;
+		}
+
+		public Int16 ReadTagLength()
+		{
+			int tag = ReadByte();
+
+			switch (tag)
+			{
+				case 0x81:
+					tag = ReadByte();
+					break;
+
+				case 0x82:
+					tag = (ReadByte() << 8) | ReadByte();
+					break;
+			}
+
+			if (tag > Int16.MaxValue || tag > RemainingLength)
+				throw new InvalidDataException(String.Format("Invalid tag length (length={0}, remaining={1})", tag, RemainingLength));
+
+			return (Int16)tag;
+		}
+
+		public int RemainingLength
+		{
+			get { return Convert.ToInt32(BaseStream.Length - BaseStream.Position); }
+		}
+	};
+}

@@ -1,0 +1,5 @@
+using CaldaVel.MiteTia.SDK.Events;
+
+namespace CaldaVel.MiteTia.SDK.Events {
+	public delegate void PlatformErrorEventHandler(PlatformErrorEventArgs e);
+}

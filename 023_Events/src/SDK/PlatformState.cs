@@ -1,0 +1,55 @@
+namespace CaldaVel.MiteTia.SDK {
+	/// <summary>
+	/// Describes the general state of the MiteTia platform.
+	/// </summary>
+	public enum PlatformState {
+
+		/// <summary>
+		/// The client is diconnected from the MiteTia platform.
+		/// </summary>
+		Disconnected,
+
+		/// <summary>
+		/// The platform services are stopped.
+		/// </summary>
+		Stopped,
+
+		/// <summary>
+		/// The platform services are starting.
+		/// </summary>
+		Starting,
+
+		/// <summary>
+		/// The platform services are stopping.
+		/// </summary>
+		Stopping,
+
+		/// <summary>
+		/// The platform services are running and ready to work.
+		/// </summary>
+		Ready,
+
+		/// <summary>
+		/// The platform services are running, but are busy.
+		/// </summary>
+		Busy,
+
+		/// <summary>
+		/// The platform services encountered a error condition.
+		/// </summary>
+		Error,
+
+		/// <summary>
+		/// Any of the above states.
+		/// </summary>
+		/// <remarks>
+		/// This is a conditional flag that can only be used in conjunction with <see cref="MiteTiaSession.WaitForPlatformState(PlatformState, int)">WaitForPlatformState(PlatformState, int)</see>.
+		/// </remarks>
+		Any,
+
+		/// <summary>
+		/// The platform requires activation to work.
+		/// </summary>
+		ActivationRequired,
+	}
+}

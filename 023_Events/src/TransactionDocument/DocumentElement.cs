@@ -1,0 +1,37 @@
+namespace CaldaVel.MiteTia.SDK.TransactionDocument {
+	/// <summary>
+	/// Specifies a document element.
+	/// </summary>
+	public enum DocumentElement {
+
+		/// <summary>
+		/// Unknown document element.
+		/// </summary>
+		Unknown = 0,
+
+		/// <summary>
+		/// No document element.
+		/// </summary>
+		None = 1,
+
+		/// <summary>
+		/// Photo document element.
+		/// </summary>
+		Photo = 2,
+
+		/// <summary>
+		/// Data document element.
+		/// </summary>
+		Data = 3,
+
+		/// <summary>
+		/// Substrate document element.
+		/// </summary>
+		Substrate = 4,
+
+		/// <summary>
+		/// Overlay document element.
+		/// </summary>
+		Overlay = 5,
+	}
+}

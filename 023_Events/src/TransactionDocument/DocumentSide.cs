@@ -1,0 +1,17 @@
+namespace CaldaVel.MiteTia.SDK.TransactionDocument {
+	/// <summary>
+	/// Specifies the document side represented by a document image.
+	/// </summary>
+	public enum DocumentSide {
+
+		/// <summary>
+		/// The front document side.
+		/// </summary>
+		Front = 0,
+
+		/// <summary>
+		/// The back document side.
+		/// </summary>
+		Back = 1,
+	}
+}

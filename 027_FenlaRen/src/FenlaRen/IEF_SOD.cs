@@ -1,0 +1,54 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+namespace FenlaRen;
+
+[ComImport]
+[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+[Guid("C262EB2A-CBBE-4992-9F78-94BD634F9259")]
+[TypeLibType(TypeLibTypeFlags.FOleAutomation | TypeLibTypeFlags.FNonExtensible)]
+public interface IEF_SOD : ILDSObject
+{
+	new void getData(out int pSize, [Out]nint ppDataBuffer);
+
+	[DispId(2)]
+	new bool isActive
+	{
+		get;
+	}
+
+	[DispId(3)]
+	new bool isDataValid
+	{
+		get;
+	}
+
+	[DispId(4)]
+	new string ObjectName
+	{
+		[return: MarshalAs(UnmanagedType.BStr)]
+		get;
+	}
+
+	[DispId(5)]
+	new int DataSize
+	{
+		get;
+	}
+
+	[DispId(6)]
+	new int BytesRead
+	{
+		get;
+	}
+
+	[DispId(7)]
+	new int ReadTime
+	{
+		get;
+	}
+
+	new void findDataByTag([In]short tagID, out int pSize, [Out]nint ppDataBuffer);
+
+	new void releaseDataBuffer([In]nint ppDataBuffer);
+}

@@ -1,0 +1,4 @@
+namespace CaldaVel.MiteTia.Devices2.SnapShell
+{
+    internal delegate void UpdateDocumentStateHandler(DocumentReaderState eState);
+}

@@ -1,0 +1,9 @@
+namespace CaldaVel.MiteTia.SDK.Events
+{
+	internal sealed class DocumentFieldEventProxy
+	{
+		private DocumentFieldEventProxy()
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace CaldaVel.MiteTia.SDK.Text
+{
+	internal sealed class DocumentRegionTextProxy
+	{
+		private DocumentRegionTextProxy()
+		{
+		}
+	}
+}

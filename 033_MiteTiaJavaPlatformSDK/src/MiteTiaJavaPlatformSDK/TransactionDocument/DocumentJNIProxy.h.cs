@@ -1,0 +1,31 @@
+using System;
+using CaldaVel.MiteTia.Platform.SDK;
+
+namespace CaldaVel.MiteTia.SDK.TransactionDocument
+{
+	internal sealed partial class DocumentProxy
+	{
+		private DocumentProxy()
+		{
+		}
+
+		public unsafe static _jobjectArray* NewArray(JNIEnv_* env, DocumentCollection collection)
+		{
+			_jclass* @class = CaldaVel.MiteTia.SDK.Utility.GetClass(env, "CaldaVel/MiteTia/SDK/TransactionDocument/Document");
+			_jobjectArray* ptr = JNIEnvFunctions.NewObjectArray(env, collection.Count, @class, (_jobject*)null);
+			int num = 0;
+			if (0 < collection.Count)
+			{
+				do
+				{
+					_jobject* ptr2 = DocumentProxy.NewObject(env, collection[num]);
+					JNIEnvFunctions.SetObjectArrayElement(env, ptr, num, ptr2);
+					JNIEnvFunctions.DeleteLocalRef(env, ptr2);
+					num++;
+				}
+				while (num < collection.Count);
+			}
+			return ptr;
+		}
+	}
+}

@@ -1,0 +1,32 @@
+using System;
+using CaldaVel.MiteTia.Platform.SDK;
+using CaldaVel.MiteTia.SDK.TransactionDocument;
+
+namespace CaldaVel.MiteTia.SDK.TransactionDocument
+{
+	internal sealed partial class DocumentRegionProxy
+	{
+		private DocumentRegionProxy()
+		{
+		}
+
+		public unsafe static _jobjectArray* NewArray(JNIEnv_* env, DocumentRegionCollection collection)
+		{
+			_jclass* @class = CaldaVel.MiteTia.SDK.Utility.GetClass(env, "CaldaVel/MiteTia/SDK/TransactionDocument/DocumentRegion");
+			_jobjectArray* ptr = JNIEnvFunctions.NewObjectArray(env, collection.Count, @class, (_jobject*)null);
+			int num = 0;
+			if (0 < collection.Count)
+			{
+				do
+				{
+					_jobject* ptr2 = DocumentRegionProxy.NewObject(env, collection[num]);
+					JNIEnvFunctions.SetObjectArrayElement(env, ptr, num, ptr2);
+					JNIEnvFunctions.DeleteLocalRef(env, ptr2);
+					num++;
+				}
+				while (num < collection.Count);
+			}
+			return ptr;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace CaldaVel.MiteTia.SDK.TransactionDocument
+{
+	internal sealed class DocumentSideProxy
+	{
+		private DocumentSideProxy()
+		{
+		}
+	}
+}

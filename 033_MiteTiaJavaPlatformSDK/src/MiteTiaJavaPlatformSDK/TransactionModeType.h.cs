@@ -1,0 +1,9 @@
+namespace CaldaVel.MiteTia.SDK
+{
+	internal sealed class TransactionModeTypeProxy
+	{
+		private TransactionModeTypeProxy()
+		{
+		}
+	}
+}
