@@ -14,7 +14,7 @@ using MelmeVel.DLIDLib.Validation;
 namespace App.DriverLicensing
 {
 	[StandardModule]
-	internal sealed class Defaults
+	internal sealed partial class Defaults
 	{
 		internal static LicenseInfo License = new LicenseInfo();
 
@@ -58,9 +58,9 @@ namespace App.DriverLicensing
 				{
 					throw new InvalidFormatException("Input data is too short.");
 				}
-				if (Conversions.ToString(s[0]) != StringTable.iu(2418))
+				if (Conversions.ToString(s[0]) != StringTable.GetString(2418))
 				{
-					throw new InvalidFormatException(StringTable.iu(9936));
+					throw new InvalidFormatException(StringTable.GetString(9936));
 				}
 				Marker = s[1];
 				Revision = s[2];
@@ -68,23 +68,23 @@ namespace App.DriverLicensing
 				Subtype = c;
 				Cursor = 19;
 				Version = s.Substring(4, 5);
-				if (Version == StringTable.iu(10025))
+				if (Version == StringTable.GetString(10025))
 				{
-					Version = StringTable.iu(10036);
-					s = s.Insert(8, StringTable.iu(2549));
+					Version = StringTable.GetString(10036);
+					s = s.Insert(8, StringTable.GetString(2549));
 					num = -1;
 				}
-				else if (Version == StringTable.iu(10047))
+				else if (Version == StringTable.GetString(10047))
 				{
 					s = s.Insert(2, "6");
 					char c2 = s[2];
 					Revision = c2;
 					Subtype = s[3];
-					string text = StringTable.iu(10036);
+					string text = StringTable.GetString(10036);
 					Version = text;
 					num = -1;
 				}
-				if (Version != StringTable.iu(10061) && Version != StringTable.iu(10036))
+				if (Version != StringTable.GetString(10061) && Version != StringTable.GetString(10036))
 				{
 					throw new InvalidFormatException("Seems to be an unknown file type (" + Version);
 				}
@@ -114,7 +114,7 @@ namespace App.DriverLicensing
 						}
 						else
 						{
-							if (!(s2 == StringTable.iu(10160)))
+							if (!(s2 == StringTable.GetString(10160)))
 							{
 								throw new ParseException("Error parsing issuing authority from data: " + s2);
 							}
@@ -176,7 +176,7 @@ namespace App.DriverLicensing
 					}
 					if (IssuerCode == Issuer.Arizona)
 					{
-						if (s.IndexOf(StringTable.iu(4573)) == 18 || s.IndexOf(StringTable.iu(4319)) == 18)
+						if (s.IndexOf(StringTable.GetString(4573)) == 18 || s.IndexOf(StringTable.GetString(4319)) == 18)
 						{
 							s = s.Insert(15, "7");
 							num--;
@@ -184,7 +184,7 @@ namespace App.DriverLicensing
 					}
 					if (IssuerCode == Issuer.Iowa)
 					{
-						if (s.IndexOf(StringTable.iu(4573)) == 18 || s.IndexOf(StringTable.iu(4319)) == 18)
+						if (s.IndexOf(StringTable.GetString(4573)) == 18 || s.IndexOf(StringTable.GetString(4319)) == 18)
 						{
 							s = s.Insert(16, "0");
 							num--;
@@ -211,7 +211,7 @@ namespace App.DriverLicensing
 					case 8:
 					case 9:
 					case 10:
-						if (s.IndexOf(StringTable.iu(4573)) == 17 || s.IndexOf(StringTable.iu(4319)) == 17)
+						if (s.IndexOf(StringTable.GetString(4573)) == 17 || s.IndexOf(StringTable.GetString(4319)) == 17)
 						{
 							ExtraCount = 0;
 						}
@@ -226,7 +226,7 @@ namespace App.DriverLicensing
 					}
 					if (s.Length >= Cursor)
 					{
-						if (s.Substring(Cursor - 2, 2) == StringTable.iu(4573) || s.Substring(Cursor - 2, 2) == StringTable.iu(4319))
+						if (s.Substring(Cursor - 2, 2) == StringTable.GetString(4573) || s.Substring(Cursor - 2, 2) == StringTable.GetString(4319))
 						{
 							Cursor -= 2;
 						}
@@ -247,7 +247,7 @@ namespace App.DriverLicensing
 
 		public override string ToString()
 		{
-			return string.Format(Defaults.Culture, StringTable.iu(9691), Version, IssuerCode, VersionNumber, ExtraCount);
+			return string.Format(Defaults.Culture, StringTable.GetString(9691), Version, IssuerCode, VersionNumber, ExtraCount);
 		}
 	}
 
@@ -336,7 +336,7 @@ namespace App.DriverLicensing
 				throw new InvalidFormatException("AAMVA Subfile record must be at least 9 characters; unable to continue.");
 			}
 			Marker = EatChars(4);
-			if (!Marker.StartsWith(StringTable.iu(4319)))
+			if (!Marker.StartsWith(StringTable.GetString(4319)))
 			{
 				throw new InvalidFormatException("Currently the Last Name truncation (ZC) subfile type is the only one supported.");
 			}
@@ -356,7 +356,7 @@ namespace App.DriverLicensing
 	{
 	}
 
-	internal struct PersonName
+	internal partial struct PersonName
 	{
 		private string prefix;
 		private string lastName;
@@ -639,7 +639,7 @@ namespace App.DriverLicensing
 		}
 	}
 
-	internal class DlidIdentity : IssuerDataParser
+	internal partial class DlidIdentity : IssuerDataParser
 	{
 		public readonly Issuer IssuingState;
 		public readonly DLIDType DlidKind;
@@ -665,7 +665,7 @@ namespace App.DriverLicensing
 			GivenNameCode = he(name.FirstName, name.MiddleNames);
 			if (DateTime.Compare(birthdate, DateTime.MinValue) > 0)
 			{
-				BirthYear = byte.Parse(Strings.Right(string.Format(Defaults.Culture, StringTable.iu(17291), birthdate.Year), 2));
+				BirthYear = byte.Parse(Strings.Right(string.Format(Defaults.Culture, StringTable.GetString(17291), birthdate.Year), 2));
 				BirthDateCode = he(birthdate, gender, issuer);
 			}
 			if (issuer == Issuer.Florida || issuer == Issuer.Wisconsin)
@@ -689,7 +689,7 @@ namespace App.DriverLicensing
 			}
 			else
 			{
-				throw new ArgumentException(StringTable.iu(17570), "issuerloc");
+				throw new ArgumentException(StringTable.GetString(17570), "issuerloc");
 			}
 		}
 

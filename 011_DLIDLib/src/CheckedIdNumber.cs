@@ -25,8 +25,8 @@ namespace App.DriverLicensing
 
 		private static readonly string[] codeTables = new string[]
 		{
-			StringTable.iu(18888),
-			StringTable.iu(18913)
+			StringTable.GetString(18888),
+			StringTable.GetString(18913)
 		};
 
 		internal CheckedIdNumber(Name name, DateTime birthdate)
@@ -50,7 +50,7 @@ namespace App.DriverLicensing
 			{
 				this.MiddleInitial = '*';
 			}
-			this.Age = checked(100 - byte.Parse(Strings.Right(string.Format(Defaults.Culture, StringTable.iu(17291), new object[]
+			this.Age = checked(100 - byte.Parse(Strings.Right(string.Format(Defaults.Culture, StringTable.GetString(17291), new object[]
 			{
 				birthdate.Year
 			}), 2)));
@@ -61,7 +61,7 @@ namespace App.DriverLicensing
 			}
 			this.MonthCode = this.km(birthdate.Month, 0);
 			this.DayCode = this.km(birthdate.Day);
-			this._Calc = string.Format(Defaults.Culture, StringTable.iu(18938), new object[]
+			this._Calc = string.Format(Defaults.Culture, StringTable.GetString(18938), new object[]
 			{
 				this.LastNameCode,
 				this.FirstInitial,
@@ -71,7 +71,7 @@ namespace App.DriverLicensing
 				this.DayCode
 			});
 			this.CheckDigit = this.km(this._Calc);
-			this._Calc = Conversions.ToString(this._Calc.Replace(StringTable.iu(18819), this.CheckDigit.ToString(Defaults.Culture)));
+			this._Calc = Conversions.ToString(this._Calc.Replace(StringTable.GetString(18819), this.CheckDigit.ToString(Defaults.Culture)));
 		}
 
 		public static CheckedIdNumber FromDLID(DLID DLID)
@@ -83,7 +83,7 @@ namespace App.DriverLicensing
 			}
 			else
 			{
-				throw new ArgumentException(StringTable.iu(18732), StringTable.iu(17673));
+				throw new ArgumentException(StringTable.GetString(18732), StringTable.GetString(17673));
 			}
 			return result;
 		}
@@ -93,13 +93,13 @@ namespace App.DriverLicensing
 			bool flag = string.IsNullOrEmpty(IdNumber);
 			if (flag)
 			{
-				throw new ArgumentException(StringTable.iu(17686), StringTable.iu(17767));
+				throw new ArgumentException(StringTable.GetString(17686), StringTable.GetString(17767));
 			}
 			bool flag2 = IdNumber.Length >= 12;
 			bool result;
 			if (flag2)
 			{
-				string text = IdNumber.Replace(StringTable.iu(4073), "").ToUpper(Defaults.Culture);
+				string text = IdNumber.Replace(StringTable.GetString(4073), "").ToUpper(Defaults.Culture);
 				bool flag3 = Operators.CompareString(this._Calc, text, false) == 0;
 				if (flag3)
 				{
@@ -107,8 +107,8 @@ namespace App.DriverLicensing
 				}
 				else
 				{
-					string text2 = Strings.Left(text, 9) + StringTable.iu(18819) + Conversions.ToString(this.km(text[10])) + text.Substring(11);
-					text2 = Conversions.ToString(text2.Replace(StringTable.iu(18819), this.km(text2).ToString(Defaults.Culture)));
+					string text2 = Strings.Left(text, 9) + StringTable.GetString(18819) + Conversions.ToString(this.km(text[10])) + text.Substring(11);
+					text2 = Conversions.ToString(text2.Replace(StringTable.GetString(18819), this.km(text2).ToString(Defaults.Culture)));
 					result = (Operators.CompareString(text2, text, false) == 0);
 				}
 			}

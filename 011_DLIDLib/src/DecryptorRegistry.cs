@@ -3,7 +3,7 @@ using System.Text;
 
 namespace App.DriverLicensing
 {
-    internal class DecryptorRegistry
+    internal partial class DecryptorRegistry
 	{
 		private static DecryptLicenseDelegate decryptDelegate;
 

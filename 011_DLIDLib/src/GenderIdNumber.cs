@@ -28,7 +28,7 @@ namespace App.DriverLicensing
 			this.NameInitial = name.LastName[0];
 			this.LastNameCode = this.jq(name.LastName.Substring(1), Math.Min(checked(name.LastName.Length - 1), 4));
 			this.Sequence = 0;
-			this.BirthYear = byte.Parse(Strings.Right(string.Format(Defaults.Culture, StringTable.iu(17291), new object[]
+			this.BirthYear = byte.Parse(Strings.Right(string.Format(Defaults.Culture, StringTable.GetString(17291), new object[]
 			{
 				birthdate.Year
 			}), 2));
@@ -40,7 +40,7 @@ namespace App.DriverLicensing
 			{
 				this.BirthMonth = checked((byte)(this.BirthMonth + 50));
 			}
-			this._Calc = string.Format(Defaults.Culture, StringTable.iu(18511), new object[]
+			this._Calc = string.Format(Defaults.Culture, StringTable.GetString(18511), new object[]
 			{
 				this.NameInitial,
 				this.LastNameCode,
@@ -64,7 +64,7 @@ namespace App.DriverLicensing
 			{
 				this.Gender = Gender.Female;
 			}
-			this._Calc = string.Format(Defaults.Culture, StringTable.iu(18511), new object[]
+			this._Calc = string.Format(Defaults.Culture, StringTable.GetString(18511), new object[]
 			{
 				this.NameInitial,
 				this.LastNameCode,
@@ -84,7 +84,7 @@ namespace App.DriverLicensing
 			}
 			else
 			{
-				throw new ArgumentException(StringTable.iu(18424), StringTable.iu(17673));
+				throw new ArgumentException(StringTable.GetString(18424), StringTable.GetString(17673));
 			}
 			return result;
 		}
@@ -94,13 +94,13 @@ namespace App.DriverLicensing
 			bool flag = string.IsNullOrEmpty(IdNumber);
 			if (flag)
 			{
-				throw new ArgumentException(StringTable.iu(17686), StringTable.iu(17767));
+				throw new ArgumentException(StringTable.GetString(17686), StringTable.GetString(17767));
 			}
 			bool flag2 = IdNumber.Length >= 15;
 			bool result;
 			if (flag2)
 			{
-				string text = IdNumber.Replace(StringTable.iu(4073), "").ToUpper(Defaults.Culture);
+				string text = IdNumber.Replace(StringTable.GetString(4073), "").ToUpper(Defaults.Culture);
 				bool flag3 = Operators.CompareString(this._Calc, text, false) == 0;
 				if (flag3)
 				{

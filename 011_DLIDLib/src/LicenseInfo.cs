@@ -108,7 +108,7 @@ public ApplicationInfo HostApp
 			get {
 			ApplicationInfo HostApp = default(ApplicationInfo);
 			if (g_HostApp == null) {
-				throw (new InvalidOperationException(StringTable.Get(21448)));
+				throw (new InvalidOperationException(StringTable.GetString(21448)));
 			}
 			HostApp = g_HostApp;
 			return HostApp;
@@ -219,14 +219,14 @@ public void Init(byte[] LicenseData)
 public bool IsFeatureEnabled(char Feature)
 {
 			bool IsFeatureEnabled = false;
-			IsFeatureEnabled = g_ProgramfeatureCodes.Contains(Microsoft.VisualBasic.CompilerServices.Conversions.ToString(Feature));
+			IsFeatureEnabled = g_ProgramfeatureCodes != null && g_ProgramfeatureCodes.Contains(Microsoft.VisualBasic.CompilerServices.Conversions.ToString(Feature));
 			return IsFeatureEnabled;
 }
 
 internal void VerifyLicense(params string[] RequestedFeatureCodes)
 {
 			if (!(LicenseManager.IsUnlocked)) {
-				throw (new LicensingException((StringTable.Get(21640))));
+				throw (new LicensingException((StringTable.GetString(21640))));
 			}
 
 			OperatingSystem oSVersion =Environment.OSVersion;
@@ -241,45 +241,45 @@ internal void VerifyLicense(params string[] RequestedFeatureCodes)
 
 
 			if (DateTime.Compare(IssueDate, DateTime.MinValue) == 0) {
-				throw (new LicensingException(string.Format(StringTable.Get(21767), Defaults.GetProductName())));
+				throw (new LicensingException(string.Format(StringTable.GetString(21767), Defaults.GetProductName())));
 			}
 
 			if (DateTime.Compare(IssueDate, DateTime.Now.AddDays(1)) > 0) {
 				// ' more than 1 day ahead
-				throw (new LicensingException(string.Format(StringTable.Get(21927), Defaults.GetProductName())));
+				throw (new LicensingException(string.Format(StringTable.GetString(21927), Defaults.GetProductName())));
 			}
 
 			if (DateTime.Compare(g_Builddate, issueDate.AddYears(1)) > 0) {
-				throw (new LicensingException(string.Format(StringTable.Get(22087), Defaults.GetProductName(), IssueDate.ToString(), g_Builddate.ToString())));
+				throw (new LicensingException(string.Format(StringTable.GetString(22087), Defaults.GetProductName(), IssueDate.ToString(), g_Builddate.ToString())));
 			}
 
 			if (DateTime.Compare(ExpirationDate, DateAndTime.Now) < 0) {
 				// ' Has already passed
-				throw (new LicensingException(string.Format(StringTable.Get(22685) + ExpirationDate.ToString() + StringTable.Get(22746), Defaults.GetProductName())));
+				throw (new LicensingException(string.Format(StringTable.GetString(22685) + ExpirationDate.ToString() + StringTable.GetString(22746), Defaults.GetProductName())));
 			}
 
 			
 
-			if (cl.ContainsCustomData(StringTable.Get(22878))) {
-				g_ProgramfeatureCodes = cl.GetCustomData(StringTable.Get(22878));
-				g_isEvaluation = g_ProgramfeatureCodes.Contains(StringTable.Get(9520));
+			if (cl.ContainsCustomData(StringTable.GetString(22878))) {
+				g_ProgramfeatureCodes = cl.GetCustomData(StringTable.GetString(22878));
+				g_isEvaluation = g_ProgramfeatureCodes.Contains(StringTable.GetString(9520));
 			}
 
 			PlatformID os = oSVersion.Platform;
 
-			if (os == PlatformID.WinCE && !g_ProgramfeatureCodes.Contains(StringTable.Get(15335))) {
-                throw (new LicensingException(string.Format(StringTable.Get(22903), Defaults.GetProductName())));
+			if (os == PlatformID.WinCE && !g_ProgramfeatureCodes.Contains(StringTable.GetString(15335))) {
+                throw (new LicensingException(string.Format(StringTable.GetString(22903), Defaults.GetProductName())));
 			}
 
 
 			if (__IsRunningAsService()) {
 
-				if (!g_isEvaluation && !g_ProgramfeatureCodes.Contains(StringTable.Get(23091))) {
-					throw (new LicensingException(string.Format(StringTable.Get(23094), Defaults.GetProductName())));
+				if (!g_isEvaluation && !g_ProgramfeatureCodes.Contains(StringTable.GetString(23091))) {
+					throw (new LicensingException(string.Format(StringTable.GetString(23094), Defaults.GetProductName())));
 				}
 			} else {
-				if (g_ProgramfeatureCodes.Contains(StringTable.Get(23091)) && !g_isEvaluation && !g_ProgramfeatureCodes.Contains(StringTable.Get(2577)) && !g_ProgramfeatureCodes.Contains(StringTable.Get(13005))) {
-					throw (new LicensingException(string.Format(StringTable.Get(23276), Defaults.GetProductName())));
+				if (g_ProgramfeatureCodes.Contains(StringTable.GetString(23091)) && !g_isEvaluation && !g_ProgramfeatureCodes.Contains(StringTable.GetString(2577)) && !g_ProgramfeatureCodes.Contains(StringTable.GetString(13005))) {
+					throw (new LicensingException(string.Format(StringTable.GetString(23276), Defaults.GetProductName())));
 				}
 			}
 
@@ -289,16 +289,16 @@ internal void VerifyLicense(params string[] RequestedFeatureCodes)
 			// '//
 			// '// Validate HWID
 			// '//
-			if (cl.ContainsCustomData(StringTable.Get(23452))) {
-				LicensedHID = cl.GetCustomData(StringTable.Get(23452));
+			if (cl.ContainsCustomData(StringTable.GetString(23452))) {
+				LicensedHID = cl.GetCustomData(StringTable.GetString(23452));
 				hid = __getHardwareID();
 
 				if (string.IsNullOrEmpty(LicensedHID)) {
-					throw (new LicensingException(string.Format(StringTable.Get(23469), (Defaults.IsAlternateText() ? StringTable.Get(23760) : StringTable.Get(23755)), Defaults.GetProductName(), hid)));
+					throw (new LicensingException(string.Format(StringTable.GetString(23469), (Defaults.IsAlternateText() ? StringTable.GetString(23760) : StringTable.GetString(23755)), Defaults.GetProductName(), hid)));
 				}
 
 				if (!__DoesHIDMatch(LicensedHID, hid)) {
-					throw (new LicensingException(string.Format(StringTable.Get(23773), (Defaults.IsAlternateText() ? StringTable.Get(23760) : StringTable.Get(23755)))));
+					throw (new LicensingException(string.Format(StringTable.GetString(23773), (Defaults.IsAlternateText() ? StringTable.GetString(23760) : StringTable.GetString(23755)))));
 				}
 			}
 
@@ -307,7 +307,7 @@ internal void VerifyLicense(params string[] RequestedFeatureCodes)
 					if (!g_isEvaluation) {
 						// ' Evaluation licenses skip the feature check
 						if (!g_ProgramfeatureCodes.Contains(ss)) {
-							throw (new LicensingException(string.Format(StringTable.Get(23882) + ss + StringTable.Get(23961), Defaults.GetProductName())));
+							throw (new LicensingException(string.Format(StringTable.GetString(23882) + ss + StringTable.GetString(23961), Defaults.GetProductName())));
 						}
 					}
 				}
@@ -378,7 +378,7 @@ private bool __IsRunningAsService()
 public override string ToString()
 {
 			var _with6 = Defaults.Culture;
-			return string.Format(_with6, StringTable.Get(24320), Licensee, IssueDate.ToShortDateString(), LicenseFeatureCodes, IsEvaluation.ToString(), ExpirationDate, DaysRemaining, HostApp.ToString());
+			return string.Format(_with6, StringTable.GetString(24320), Licensee, IssueDate.ToShortDateString(), LicenseFeatureCodes, IsEvaluation.ToString(), ExpirationDate, DaysRemaining, HostApp.ToString());
 }
 }
 
@@ -436,7 +436,7 @@ protected void SetOnce<T>(ref T Var, T Value) where T : class
 	if (Var == null) {
 		Var = Value;
 	} else {
-		throw (new InvalidOperationException(StringTable.Get(146)));
+		throw (new InvalidOperationException(StringTable.GetString(146)));
 	}
 }
 
@@ -456,7 +456,7 @@ protected void SetOnce<T>(ref System.Nullable<T> Var, System.Nullable<T> Value) 
 			Var = null;
 		}
 	} else {
-		throw (new InvalidOperationException(StringTable.Get(146)));
+		throw (new InvalidOperationException(StringTable.GetString(146)));
 	}
 }
 
@@ -469,7 +469,7 @@ protected void SetOnce<T>(ref bool IsSet, ref T Var, T Value)
 		IsSet = true;
 	} else {
 
-		throw (new InvalidOperationException(StringTable.Get(146)));
+		throw (new InvalidOperationException(StringTable.GetString(146)));
 	}
 }
 
@@ -520,11 +520,11 @@ internal Subfile(string Data, DlidHeader parseChars, string SubfileType, bool Ma
 		}
 
 		// Subfile type
-		if (SubfileType == StringTable.Get(4573) || SubfileType == StringTable.Get(4319) || SubfileType == StringTable.Get(4324)) {
+		if (SubfileType == StringTable.GetString(4573) || SubfileType == StringTable.GetString(4319) || SubfileType == StringTable.GetString(4324)) {
 			if (string.CompareOrdinal(Data.Substring(n, 2), SubfileType) == 0) {
 				n += 2;
 			}
-		} else if (string.CompareOrdinal(Microsoft.VisualBasic.CompilerServices.Conversions.ToString(SubfileType[0]), StringTable.Get(4493)) == 0 && Data.Length >= n + 4 && string.CompareOrdinal(Data.Substring(n + 2, 2), SubfileType) == 0) {
+		} else if (string.CompareOrdinal(Microsoft.VisualBasic.CompilerServices.Conversions.ToString(SubfileType[0]), StringTable.GetString(4493)) == 0 && Data.Length >= n + 4 && string.CompareOrdinal(Data.Substring(n + 2, 2), SubfileType) == 0) {
 			n += 2;
 		}
 
@@ -552,17 +552,17 @@ internal Subfile(string Data, DlidHeader parseChars, string SubfileType, bool Ma
 					td--;
 
 				if (parseChars.IssuerCode == Issuer.Colorado) {
-					if (Data.Contains(parseChars.Subtype + StringTable.Get(5581))) {
-						Data = Data.Replace(parseChars.Subtype + StringTable.Get(5581), parseChars.Marker + StringTable.Get(5581));
+					if (Data.Contains(parseChars.Subtype + StringTable.GetString(5581))) {
+						Data = Data.Replace(parseChars.Subtype + StringTable.GetString(5581), parseChars.Marker + StringTable.GetString(5581));
 					}
 				}
 
-				if (m_SubfileType == StringTable.Get(4573) || m_SubfileType == StringTable.Get(4319) || m_SubfileType == StringTable.Get(4324)) {
+				if (m_SubfileType == StringTable.GetString(4573) || m_SubfileType == StringTable.GetString(4319) || m_SubfileType == StringTable.GetString(4324)) {
 					if (parseChars.IssuerCode == Issuer.Illinois) {
 						//Get the rest data first.
 						string restData = Data.Substring(n, td);
 
-						int rtIndex = restData.IndexOf(parseChars.Marker + StringTable.Get(2387));
+						int rtIndex = restData.IndexOf(parseChars.Marker + StringTable.GetString(2387));
 
 						if (rtIndex > -1 && rtIndex < restData.Length - 4) {
 							//Get the basic list data
@@ -588,7 +588,7 @@ internal Subfile(string Data, DlidHeader parseChars, string SubfileType, bool Ma
 					}
 				} else {
 					//If the data is just the subfile type again, skip it
-					bool skipField = td == 2 && string.CompareOrdinal(Microsoft.VisualBasic.CompilerServices.Conversions.ToString(SubfileType[0]), StringTable.Get(4493)) == 0 && string.CompareOrdinal(Data.Substring(n, 2), SubfileType) == 0;
+					bool skipField = td == 2 && string.CompareOrdinal(Microsoft.VisualBasic.CompilerServices.Conversions.ToString(SubfileType[0]), StringTable.GetString(4493)) == 0 && string.CompareOrdinal(Data.Substring(n, 2), SubfileType) == 0;
 
 					if (!skipField && td > 0) {
 						datums = Data.Substring(n, td).Split(new string[] { parseChars.Marker + m_SubfileType
@@ -607,11 +607,11 @@ internal Subfile(string Data, DlidHeader parseChars, string SubfileType, bool Ma
 					try {
 						m_Elements[Strings.Left(elements, 3)] = elements.Substring(3);
 					} catch (ArgumentException) {
-						throw (new FormatException(StringTable.Get(10464) + BitConverter.ToString(Encoding.Default.GetBytes(elements))));
+						throw (new FormatException(StringTable.GetString(10464) + BitConverter.ToString(Encoding.Default.GetBytes(elements))));
 					}
 				} else {
 					//The length of substring is less than or equal to 2: throw an exception
-					throw (new FormatException(StringTable.Get(10545) + elements + StringTable.Get(10628) + BitConverter.ToString(Encoding.Default.GetBytes(elements))));
+					throw (new FormatException(StringTable.GetString(10545) + elements + StringTable.GetString(10628) + BitConverter.ToString(Encoding.Default.GetBytes(elements))));
 				}
 			}
 		}
@@ -694,7 +694,7 @@ public bool ContainsElement(string ElementId)
 // ''' <returns>The decoded raw data of this element Id</returns>
 public string GetElement(string ElementId)
 {
-	string[] specialIds = new string[] { StringTable.Get(4312)
+	string[] specialIds = new string[] { StringTable.GetString(4312)
 	};
 
 	if (m_Elements.ContainsKey(ElementId)) {
@@ -731,7 +731,7 @@ System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
 
 public override string ToString()
 {
-			return string.Format(Defaults.Culture, StringTable.Get(10365), m_SubfileType, m_RawData.Length, m_Elements.Count);
+			return string.Format(Defaults.Culture, StringTable.GetString(10365), m_SubfileType, m_RawData.Length, m_Elements.Count);
 }
 
 }
@@ -826,7 +826,7 @@ public override string ToString()
 				subfiletypes.Add(subfile);
 			}
 
-			return string.Format(Defaults.Culture, StringTable.Get(10857), m_SubfilesByType.Count, Strings.Join(subfiletypes.ToArray(), StringTable.Get(2557)));
+			return string.Format(Defaults.Culture, StringTable.GetString(10857), m_SubfilesByType.Count, Strings.Join(subfiletypes.ToArray(), StringTable.GetString(2557)));
 }
 }
 

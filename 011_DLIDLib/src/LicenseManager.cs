@@ -86,7 +86,7 @@ namespace App.DriverLicensing
 			{
 				StackFrame frame = stackTrace.GetFrame(num);
 				MethodBase method = frame.GetMethod();
-				bool flag = method.ReflectedType.FullName.StartsWith(StringTable.iu(191)) | method.ReflectedType.FullName.StartsWith(StringTable.iu(206));
+				bool flag = method.ReflectedType.FullName.StartsWith(StringTable.GetString(191)) | method.ReflectedType.FullName.StartsWith(StringTable.GetString(206));
 				if (!flag)
 				{
 					LicenseManager.Initialize(Assembly.GetAssembly(method.ReflectedType));
@@ -101,7 +101,7 @@ namespace App.DriverLicensing
 			bool flag = HostAssembly == null;
 			if (flag)
 			{
-				throw new ArgumentNullException(StringTable.iu(281));
+				throw new ArgumentNullException(StringTable.GetString(281));
 			}
 			LicenseManager.applicationInfo = new ApplicationInfo(HostAssembly);
 		}
@@ -114,7 +114,7 @@ namespace App.DriverLicensing
 
 		public static bool Unlock(Assembly ResourceAssembly)
 		{
-			bool result = LicenseManager.Unlock(ResourceAssembly, StringTable.iu(306));
+			bool result = LicenseManager.Unlock(ResourceAssembly, StringTable.GetString(306));
 			return result;
 		}
 
@@ -127,12 +127,12 @@ namespace App.DriverLicensing
 				bool flag = manifestResourceStream == null;
 				if (flag)
 				{
-					throw new ArgumentException(StringTable.iu(384));
+					throw new ArgumentException(StringTable.GetString(384));
 				}
 				bool flag2 = manifestResourceStream.Length <= 0L;
 				if (flag2)
 				{
-					throw new ArgumentException(StringTable.iu(327));
+					throw new ArgumentException(StringTable.GetString(327));
 				}
 				byte[] array = new byte[checked((int)manifestResourceStream.Length)];
 				int num = manifestResourceStream.Read(array, 0, checked((int)manifestResourceStream.Length));
@@ -148,7 +148,7 @@ namespace App.DriverLicensing
 			bool result;
 			if (flag)
 			{
-				throw new ArgumentException(StringTable.iu(453));
+				throw new ArgumentException(StringTable.GetString(453));
 			}
 			byte[] licenseData = File.ReadAllBytes(LicenseFilename);
 			result = LicenseManager.Unlock(licenseData);
@@ -161,12 +161,12 @@ namespace App.DriverLicensing
 			bool flag = LicenseManager.applicationInfo == null;
 			if (flag)
 			{
-				throw new InvalidOperationException(StringTable.iu(514));
+				throw new InvalidOperationException(StringTable.GetString(514));
 			}
 			bool flag2 = LicenseData == null || LicenseData.Length == 0;
 			if (flag2)
 			{
-				throw new ArgumentNullException(StringTable.iu(633));
+				throw new ArgumentNullException(StringTable.GetString(633));
 			}
 			byte[] array;
 			try
@@ -201,13 +201,13 @@ namespace App.DriverLicensing
 						{
 							ProjectData.SetProjectError(ex);
 							ArgumentNullException ex2 = ex;
-							throw new LicensingException(StringTable.iu(656));
+							throw new LicensingException(StringTable.GetString(656));
 						}
 						catch (Exception ex3)
 						{
 							ProjectData.SetProjectError(ex3);
 							Exception ex4 = ex3;
-							throw new LicensingException(StringTable.iu(757));
+							throw new LicensingException(StringTable.GetString(757));
 						}
 						bool flag3 = !rsaCryptoServiceProvider.VerifyData(array, new SHA1CryptoServiceProvider(), array3);
 						if (flag3)
@@ -221,7 +221,7 @@ namespace App.DriverLicensing
 			{
 				ProjectData.SetProjectError(ex5);
 				CryptographicException ex6 = ex5;
-				throw new LicensingException(StringTable.iu(842), ex6);
+				throw new LicensingException(StringTable.GetString(842), ex6);
 			}
 			License license;
 			try
@@ -264,7 +264,7 @@ namespace App.DriverLicensing
 			{
 				ProjectData.SetProjectError(ex7);
 				Exception ex8 = ex7;
-				throw new LicensingException(StringTable.iu(974));
+				throw new LicensingException(StringTable.GetString(974));
 			}
 			bool flag7 = license.AppInfo != null;
 			if (flag7)
@@ -272,7 +272,7 @@ namespace App.DriverLicensing
 				bool flag8 = !LicenseManager.jh(license, LicenseManager.applicationInfo);
 				if (flag8)
 				{
-					throw new LicensingException(StringTable.iu(1091) + license.AppInfo.ToString() + StringTable.iu(1208) + LicenseManager.applicationInfo.ToString());
+					throw new LicensingException(StringTable.GetString(1091) + license.AppInfo.ToString() + StringTable.GetString(1208) + LicenseManager.applicationInfo.ToString());
 				}
 			}
 			bool flag9 = license.LicensedAppVersion != null;
@@ -281,7 +281,7 @@ namespace App.DriverLicensing
 				bool flag10 = !LicenseManager.jh(license.LicensedAppVersion, LicenseManager.version, license.LicensedAppVersionDepth);
 				if (flag10)
 				{
-					throw new LicensingException(string.Format(StringTable.iu(1247), license.LicensedAppVersion.ToString(), LicenseManager.version));
+					throw new LicensingException(string.Format(StringTable.GetString(1247), license.LicensedAppVersion.ToString(), LicenseManager.version));
 				}
 			}
 			bool flag11 = license.LicensedAppBuildDate != null;
@@ -290,14 +290,14 @@ namespace App.DriverLicensing
 				bool flag12 = DateTime.Compare(LicenseManager.buildDate, license.LicensedAppBuildDate.Value) > 0;
 				if (flag12)
 				{
-					throw new LicensingException(string.Format(StringTable.iu(1395), license.LicensedAppBuildDate.Value.ToShortDateString(), LicenseManager.buildDate.ToShortDateString()));
+					throw new LicensingException(string.Format(StringTable.GetString(1395), license.LicensedAppBuildDate.Value.ToShortDateString(), LicenseManager.buildDate.ToShortDateString()));
 				}
 			}
 			LicenseManager.expirationDate = license.ExpirationDate;
 			bool flag13 = DateTime.Compare(license.IssueDate, DateTime.Now) > 0;
 			if (flag13)
 			{
-				throw new LicensingException(StringTable.iu(1595));
+				throw new LicensingException(StringTable.GetString(1595));
 			}
 			LicenseManager.license = license;
 			LicenseManager.isUnlocked = true;

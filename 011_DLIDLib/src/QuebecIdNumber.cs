@@ -22,13 +22,13 @@ namespace App.DriverLicensing
 		internal QuebecIdNumber(Name name, DateTime birthdate)
 		{
 			this.NameCode = new CodedValue(name.LastName, 4);
-			this.BirthYear = byte.Parse(Strings.Right(string.Format(Defaults.Culture, StringTable.iu(17291), new object[]
+			this.BirthYear = byte.Parse(Strings.Right(string.Format(Defaults.Culture, StringTable.GetString(17291), new object[]
 			{
 				birthdate.Year
 			}), 2));
 			this.BirthMonth = checked((byte)birthdate.Month);
 			this.BirthDay = checked((byte)birthdate.Day);
-			this._Calc = string.Format(Defaults.Culture, StringTable.iu(18673), new object[]
+			this._Calc = string.Format(Defaults.Culture, StringTable.GetString(18673), new object[]
 			{
 				this.NameCode.ToString(),
 				this.BirthDay,
@@ -45,7 +45,7 @@ namespace App.DriverLicensing
 			this.BirthMonth = byte.Parse(DLIDxData.Substring(7, 2));
 			this.BirthYear = byte.Parse(DLIDxData.Substring(9, 2));
 			this.Sequence = byte.Parse(DLIDxData.Substring(11, 2));
-			this._Calc = string.Format(Defaults.Culture, StringTable.iu(18673), new object[]
+			this._Calc = string.Format(Defaults.Culture, StringTable.GetString(18673), new object[]
 			{
 				this.NameCode.ToString(),
 				this.BirthDay,
@@ -64,7 +64,7 @@ namespace App.DriverLicensing
 			}
 			else
 			{
-				throw new ArgumentException(StringTable.iu(18586), StringTable.iu(17673));
+				throw new ArgumentException(StringTable.GetString(18586), StringTable.GetString(17673));
 			}
 			return result;
 		}
@@ -74,13 +74,13 @@ namespace App.DriverLicensing
 			bool flag = string.IsNullOrEmpty(IdNumber);
 			if (flag)
 			{
-				throw new ArgumentException(StringTable.iu(17686), StringTable.iu(17767));
+				throw new ArgumentException(StringTable.GetString(17686), StringTable.GetString(17767));
 			}
 			bool flag2 = IdNumber.Length >= 13;
 			bool result;
 			if (flag2)
 			{
-				string text = IdNumber.Replace(StringTable.iu(4073), "").ToUpper(Defaults.Culture);
+				string text = IdNumber.Replace(StringTable.GetString(4073), "").ToUpper(Defaults.Culture);
 				bool flag3 = Operators.CompareString(this._Calc, text, false) == 0;
 				if (flag3)
 				{

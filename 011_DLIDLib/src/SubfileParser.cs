@@ -23,7 +23,7 @@ namespace App.DriverLicensing
 				int version = compiledStructure.Version;
 				if (version == 636051)
 				{
-					if (this.ParseData.StartsWith(StringTable.iu(3645)))
+					if (this.ParseData.StartsWith(StringTable.GetString(3645)))
 					{
 						this.header = this.EatNextValue(2, TrackDataParser.TrimStyles.TrimBoth);
 						bool flag = compiledStructure.Version == 636012 | compiledStructure.Version == 636023;
@@ -32,30 +32,30 @@ namespace App.DriverLicensing
 							bool flag2 = this.ParseData.IndexOf('^') == 13;
 							if (flag2)
 							{
-								this.lastName = this.EatNextValue(14, StringTable.iu(3650), TrackDataParser.TrimStyles.TrimBoth);
+								this.lastName = this.EatNextValue(14, StringTable.GetString(3650), TrackDataParser.TrimStyles.TrimBoth);
 							}
 							else
 							{
-								this.lastName = this.EatNextValue(13, StringTable.iu(3650), TrackDataParser.TrimStyles.TrimBoth);
+								this.lastName = this.EatNextValue(13, StringTable.GetString(3650), TrackDataParser.TrimStyles.TrimBoth);
 							}
 						}
 						else
 						{
-							this.lastName = this.EatNextValue(13, StringTable.iu(3650), TrackDataParser.TrimStyles.TrimBoth);
+							this.lastName = this.EatNextValue(13, StringTable.GetString(3650), TrackDataParser.TrimStyles.TrimBoth);
 						}
-						this.firstName = this.EatNextValue(35, StringTable.iu(3650), TrackDataParser.TrimStyles.TrimBoth);
+						this.firstName = this.EatNextValue(35, StringTable.GetString(3650), TrackDataParser.TrimStyles.TrimBoth);
 						bool flag3 = compiledStructure.Version == 636012 && this.ParseData[0] == '^';
 						if (flag3)
 						{
 							this.ParseData = this.ParseData.Substring(1);
 						}
-						this.remainder = this.EatNextValue(this.ParseData.Length, StringTable.iu(3650), TrackDataParser.TrimStyles.TrimBoth);
+						this.remainder = this.EatNextValue(this.ParseData.Length, StringTable.GetString(3650), TrackDataParser.TrimStyles.TrimBoth);
 					}
 					else
 					{
 						this.header = string.Empty;
 						this.lastName = string.Empty;
-						this.firstName = this.EatNextValue(35, StringTable.iu(3650), TrackDataParser.TrimStyles.TrimBoth);
+						this.firstName = this.EatNextValue(35, StringTable.GetString(3650), TrackDataParser.TrimStyles.TrimBoth);
 						this.remainder = string.Empty;
 					}
 				}
@@ -68,18 +68,18 @@ namespace App.DriverLicensing
 						bool flag5 = this.ParseData.IndexOf('^') == 13;
 						if (flag5)
 						{
-							this.lastName = this.EatNextValue(14, StringTable.iu(3650), TrackDataParser.TrimStyles.TrimBoth);
+							this.lastName = this.EatNextValue(14, StringTable.GetString(3650), TrackDataParser.TrimStyles.TrimBoth);
 						}
 						else
 						{
-							this.lastName = this.EatNextValue(13, StringTable.iu(3650), TrackDataParser.TrimStyles.TrimBoth);
+							this.lastName = this.EatNextValue(13, StringTable.GetString(3650), TrackDataParser.TrimStyles.TrimBoth);
 						}
 					}
 					else
 					{
-						this.lastName = this.EatNextValue(13, StringTable.iu(3650), TrackDataParser.TrimStyles.TrimBoth);
+						this.lastName = this.EatNextValue(13, StringTable.GetString(3650), TrackDataParser.TrimStyles.TrimBoth);
 					}
-					this.firstName = this.EatNextValue(35, StringTable.iu(3650), TrackDataParser.TrimStyles.TrimBoth);
+					this.firstName = this.EatNextValue(35, StringTable.GetString(3650), TrackDataParser.TrimStyles.TrimBoth);
 					bool flag6 = compiledStructure.Version == 636012;
 					if (flag6)
 					{
@@ -89,12 +89,12 @@ namespace App.DriverLicensing
 							this.ParseData = this.ParseData.Substring(1);
 						}
 					}
-					this.remainder = this.EatNextValue(this.ParseData.Length, StringTable.iu(3650), TrackDataParser.TrimStyles.TrimBoth);
+					this.remainder = this.EatNextValue(this.ParseData.Length, StringTable.GetString(3650), TrackDataParser.TrimStyles.TrimBoth);
 				}
 				bool flag8 = this.ParseData.TrimStart(new char[0]).Length > 0;
 				if (flag8)
 				{
-					throw new ArgumentException(StringTable.iu(3653) + Conversions.ToString(this.ParseData));
+					throw new ArgumentException(StringTable.GetString(3653) + Conversions.ToString(this.ParseData));
 				}
 			}
 		}

@@ -10,7 +10,12 @@ namespace App.DriverLicensing
         Second = 2,
         Third = 3,
         Fourth = 4,
-        Fifth = 5
+        Fifth = 5,
+        FirstLast = First,
+        FirstLastWithAffixes = Second,
+        LastFirst = Third,
+        LastFirstWithAffixes = Fourth,
+        LastMiddle = Fifth
     }
 
     internal enum Mode
@@ -18,6 +23,13 @@ namespace App.DriverLicensing
         Off = 0,
         On = 1,
         Auto = 2,
-        Manual = 3
+        Manual = 3,
+        Unspecified = Off,
+        kg = On,
+        lb = Auto,
+        NorthCarolina = On,
+        Colorado = Auto,
+        Michigan = Manual,
+        NewYork = 4
     }
 }

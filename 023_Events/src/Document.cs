@@ -161,7 +161,7 @@ namespace CaldaVel.MiteTia.SDK.TransactionDocument
                 throw new MiteTiaException("The document sample is not available");
             }
             try {
-                NetNamedPipeBinding binding = new NetNamedPipeBinding();
+                NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
                 binding.MaxReceivedMessageSize = 64 * 1024 * 1024;	
                 binding.TransferMode = TransferMode.Streamed;	
                 EndpointAddress address = new EndpointAddress(m_SampleAddress);

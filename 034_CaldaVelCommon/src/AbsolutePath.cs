@@ -142,7 +142,7 @@ namespace CaldaVel.Common
 						case specialFolderStartDelimiter:
 							try
 							{
-								int registrySlash = key.LastIndexOf(Path.DirectorySeparatorChar);
+								int registrySlash = key.LastIndexOf('\\');	// registry paths use '\' on every system
 								if (registrySlash >= 0)
 								{
 									string registryKeyPath = key.Substring(0, registrySlash);

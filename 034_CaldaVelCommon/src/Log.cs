@@ -53,7 +53,9 @@ namespace CaldaVel.Common
 			Warning		= 2,
 			Info		= 4,
 			Debug		= 8,
+			Device		= 16,
 			Internal	= 32,
+			Critical	= Error,
             All         = -1,
 		}
 

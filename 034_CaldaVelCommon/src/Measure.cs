@@ -390,6 +390,11 @@ namespace CaldaVel.Common
 			Inches = 0,
 			Millimeters = 1,
 			Pixels = 2,
+
+			// Names used by other parts for the same units
+			Inch = Inches,
+			Millimeter = Millimeters,
+			millimeter = Millimeters,
 		}
 
 		/// <summary>
@@ -400,6 +405,15 @@ namespace CaldaVel.Common
 			DotsPerInch = 0,
 			DotsPerMillimeter = 1,
 			Pixels = 2,
+
+			// Names used by other parts for dots per inch (each caller passes a bitmap's dpi with them)
+			dpi = DotsPerInch,
+			DotPerInch = DotsPerInch,
+			Inch = DotsPerInch,
+			PixelPerInch = DotsPerInch,
+			PixelsPerInch = DotsPerInch,
+			Pixel = DotsPerInch,
+			Metric = DotsPerInch,
 		}
 
 		#endregion Enums

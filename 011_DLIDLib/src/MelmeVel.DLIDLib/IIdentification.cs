@@ -14,6 +14,31 @@ namespace MelmeVel.DLIDLib
         IdType IdType { get; }
 
         /// <summary>
+        /// The jurisdiction that issued this identification document.
+        /// </summary>
+        Issuer Issuer { get; }
+
+        /// <summary>
+        /// The holder's name.
+        /// </summary>
+        Name Name { get; }
+
+        /// <summary>
+        /// The document's identification number.
+        /// </summary>
+        string IdNumber { get; }
+
+        /// <summary>
+        /// The holder's date of birth.
+        /// </summary>
+        DateTime Birthdate { get; }
+
+        /// <summary>
+        /// The date the document expires.
+        /// </summary>
+        DateTime ExpirationDate { get; }
+
+        /// <summary>
         /// The holder's physical address as it currently appears on the ID.
         /// </summary>
         Address Address { get; }

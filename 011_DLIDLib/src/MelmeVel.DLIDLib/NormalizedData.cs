@@ -95,6 +95,10 @@ namespace MelmeVel.DLIDLib.UnitNormalization
 		Maroon = 8,
 		Pink = 9,
 		Dichromatic = 10,
+		Empty = Unspecified,
+		NotSpecified = Unspecified,
+		Other = Unknown,
+		None = Invalid,
 		Invalid = int.MinValue
 	}
 
@@ -128,6 +132,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
 		NonCompliant = 1,
 		MateriallyCompliant = 2,
 		FullyCompliant = 3,
+		NotSpecified = Invalid,
 		Invalid = int.MinValue
 	}
 
@@ -159,6 +164,10 @@ namespace MelmeVel.DLIDLib.UnitNormalization
 		Red_Auburn = 7,
 		Sandy = 8,
 		White = 9,
+		None = Unspecified,
+		Other = Unknown,
+		Gray = Grey,
+		Red = Red_Auburn,
 		Invalid = int.MinValue
 	}
 
@@ -187,6 +196,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
 	{
 		Unspecified = 0,
 		Truncated = 1,
+		None = Unspecified,
 		NotTruncated = 2,
 		Unknown = 3,
 		Invalid = int.MinValue
@@ -202,6 +212,9 @@ namespace MelmeVel.DLIDLib.UnitNormalization
 		Unspecified = 0,
 		Yes = 1,
 		No = 2,
+		Empty = Unspecified,
+		None = Unspecified,
+		NotSpecified = Unspecified,
 		Invalid = int.MinValue
 	}
 

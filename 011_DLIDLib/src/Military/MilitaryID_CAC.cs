@@ -4,7 +4,7 @@ using App.DriverLicensing;
 
 namespace MelmeVel.DLIDLib.Military
 {
-    public sealed class MilitaryID_CAC : IIdentification, IMilitaryID
+    public sealed partial class MilitaryID_CAC : IIdentification, IMilitaryID
     {
         private Char m_cVersion;
         private String m_szPDI;

@@ -177,13 +177,13 @@ namespace MelmeVel.DLIDLib.Military
 
         internal static MilitaryID_Teslin Parse( String data )
         {
-            if (data.Length <= 9 || !data.StartsWith( StringTable.iu( 4319 ) ))
-                throw new InvalidFormatException( StringTable.iu( 11408 ) );
+            if (data.Length <= 9 || !data.StartsWith( StringTable.GetString( 4319 ) ))
+                throw new InvalidFormatException( StringTable.GetString( 11408 ) );
 
             JurisdictionSubfile header = new JurisdictionSubfile( data.Substring( 0, 9 ) );    //  Header
             MilitaryID_Teslin result;
 
-            if (String.CompareOrdinal( header.Marker, StringTable.iu( 11228 ) ) == 0)
+            if (String.CompareOrdinal( header.Marker, StringTable.GetString( 11228 ) ) == 0)
             {
                 switch( header.Version )
                 {
@@ -197,19 +197,19 @@ namespace MelmeVel.DLIDLib.Military
                         result = new MilitaryID_TeslinUS3( header, data );
                         break;
                     default:
-                        throw new InvalidFormatException( StringTable.iu( 11319 ) + header.Version.ToString() );
+                        throw new InvalidFormatException( StringTable.GetString( 11319 ) + header.Version.ToString() );
                 }
             }
-            else if (String.CompareOrdinal( header.Marker, StringTable.iu( 11237 ) ) == 0)
+            else if (String.CompareOrdinal( header.Marker, StringTable.GetString( 11237 ) ) == 0)
             {
                 if (header.Version != 3)
-                    throw new InvalidFormatException( StringTable.iu( 11319 ) + header.Version.ToString() );
+                    throw new InvalidFormatException( StringTable.GetString( 11319 ) + header.Version.ToString() );
 
                 result = new MilitaryID_TeslinCV3( header, data );
             }
             else
             {
-                throw new InvalidFormatException( StringTable.iu( 11246 ) + header.Marker );
+                throw new InvalidFormatException( StringTable.GetString( 11246 ) + header.Marker );
             }
 
             return( result );

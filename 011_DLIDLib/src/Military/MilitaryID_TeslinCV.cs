@@ -13,8 +13,8 @@ namespace MelmeVel.DLIDLib.Military
 
         internal MilitaryID_TeslinCV( JurisdictionSubfile header, String data ) : base( header, data )
         {
-            if (!header.Marker.StartsWith( StringTable.iu( 11237 ) ))
-                throw new InvalidFormatException( String.Format( Defaults.Culture, StringTable.iu( 11727 ), header.Marker ) );
+            if (!header.Marker.StartsWith( StringTable.GetString( 11237 ) ))
+                throw new InvalidFormatException( String.Format( Defaults.Culture, StringTable.GetString( 11727 ), header.Marker ) );
         }
 
         public String PayGrade
@@ -34,8 +34,8 @@ namespace MelmeVel.DLIDLib.Military
 
         internal static MilitaryID_TeslinCV ParseCV( String data )
         {
-            if (data.Length <= 9 || !data.StartsWith( StringTable.iu( 11237 ) ))
-                throw new InvalidFormatException( StringTable.iu( 11408 ) );
+            if (data.Length <= 9 || !data.StartsWith( StringTable.GetString( 11237 ) ))
+                throw new InvalidFormatException( StringTable.GetString( 11408 ) );
 
             JurisdictionSubfile header = new JurisdictionSubfile( data );
             MilitaryID_TeslinCV result;
@@ -46,7 +46,7 @@ namespace MelmeVel.DLIDLib.Military
                     result = new MilitaryID_TeslinCV3( header, data );
                     break;
                 default:
-                    throw new InvalidFormatException( StringTable.iu( 11628 ) + header.Version.ToString() );
+                    throw new InvalidFormatException( StringTable.GetString( 11628 ) + header.Version.ToString() );
             }
             return( result );
         }

@@ -18,8 +18,8 @@ namespace MelmeVel.DLIDLib.Military
 
         internal MilitaryID_TeslinUS( JurisdictionSubfile header, String data ) : base( header, data )
         {
-            if (!this.cardHeader.Marker.StartsWith( StringTable.iu( 11228 ) ))
-                throw new InvalidFormatException( String.Format( Defaults.Culture, StringTable.iu( 12059 ), this.cardHeader.Marker ) );
+            if (!this.cardHeader.Marker.StartsWith( StringTable.GetString( 11228 ) ))
+                throw new InvalidFormatException( String.Format( Defaults.Culture, StringTable.GetString( 12059 ), this.cardHeader.Marker ) );
         }
 
         public String DirectCareFlag
@@ -74,8 +74,8 @@ namespace MelmeVel.DLIDLib.Military
 
         internal static MilitaryID_TeslinUS ParseUS( String data )
         {
-            if (data.Length <= 9 || !data.StartsWith( StringTable.iu( 11228 ) ))
-                throw new InvalidFormatException( StringTable.iu( 11408 ) );
+            if (data.Length <= 9 || !data.StartsWith( StringTable.GetString( 11228 ) ))
+                throw new InvalidFormatException( StringTable.GetString( 11408 ) );
 
             JurisdictionSubfile header = new JurisdictionSubfile( data );
             MilitaryID_TeslinUS result;
@@ -92,7 +92,7 @@ namespace MelmeVel.DLIDLib.Military
                     result = new MilitaryID_TeslinUS3( header, data );
                     break;
                 default:
-                    throw new InvalidFormatException( StringTable.iu( 11951 ) + header.Version.ToString() );
+                    throw new InvalidFormatException( StringTable.GetString( 11951 ) + header.Version.ToString() );
             }
             return( result );
         }
@@ -107,13 +107,13 @@ namespace MelmeVel.DLIDLib.Military
 
             String dateText = parser.EatChars(9);
 
-            if (String.CompareOrdinal( dateText.TrimEnd(), StringTable.iu( 12050 ) ) != 0)
-                this.champusEffectiveDate = DateTime.ParseExact( dateText, StringTable.iu( 11476 ), null );
+            if (String.CompareOrdinal( dateText.TrimEnd(), StringTable.GetString( 12050 ) ) != 0)
+                this.champusEffectiveDate = DateTime.ParseExact( dateText, StringTable.GetString( 11476 ), null );
 
             dateText = parser.EatChars( 9 );
 
-            if (String.CompareOrdinal( dateText.TrimEnd(), StringTable.iu( 12050 ) ) != 0)
-                this.champusExpirationDate = DateTime.ParseExact( dateText, StringTable.iu( 11476 ), null );
+            if (String.CompareOrdinal( dateText.TrimEnd(), StringTable.GetString( 12050 ) ) != 0)
+                this.champusExpirationDate = DateTime.ParseExact( dateText, StringTable.GetString( 11476 ), null );
         }
     }
 }

@@ -4,7 +4,7 @@ using App.DriverLicensing;
 
 namespace MelmeVel.DLIDLib.Military
 {
-    public sealed class NextGenCAC : IIdentification, IMilitaryID
+    public sealed partial class NextGenCAC : IIdentification, IMilitaryID
     {
         private Char m_cVersion;
         private String m_szPDI;

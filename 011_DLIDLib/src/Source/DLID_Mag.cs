@@ -6,7 +6,7 @@ using Microsoft.VisualBasic.CompilerServices;
 
 namespace MelmeVel.DLIDLib.AAMVA
 {
-    public sealed class DLID_Mag : DLID
+    public sealed partial class DLID_Mag : DLID
     {
         internal SubfileParser Track1;
         internal AamvaSubfileParser Track2;

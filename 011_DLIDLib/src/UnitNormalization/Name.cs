@@ -89,9 +89,9 @@ namespace MelmeVel.DLIDLib.UnitNormalization
               : this()
     {
       this.title = nameStruct.Prefix;
-      var n = nameStruct.LastName; this.firstname = n;
+      var n = nameStruct.FirstName; this.firstname = n;
       var m = nameStruct.MiddleName; this.middlename = m;
-      var l = nameStruct.FirstName; this.lastname = l;
+      var l = nameStruct.LastName; this.lastname = l;
       this.suffix = nameStruct.Suffix;
       var name = nameStruct.RawName; this.rawName = name;
       if (!String.IsNullOrEmpty(rawName)) this.rawName = rawName;

@@ -142,6 +142,11 @@ namespace MelmeVel.DLIDLib.UnitNormalization
       this.weight = weight;
     }
 
+    static Weight()
+    {
+      Invalid = new Weight(double.NaN);
+    }
+
     #endregion
 
 

@@ -151,6 +151,11 @@ namespace MelmeVel.DLIDLib.UnitNormalization
             this.m_Height = cm;
         }
 
+        static Height()
+        {
+            Invalid = new Height(double.NaN);
+        }
+
         public int Inches
         {
             get

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using CaldaVel.Common;
-using StringExtensions = CaldaVel.Common.StringExtensions;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.Common;
-using StringExtensions = CaldaVel.Common.StringExtensions;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {

@@ -3,7 +3,7 @@ using System.Drawing.Imaging;
 
 using CaldaVel.Common;
 using CaldaVel.MiteTia.Common;
-using CaldaVel.MiteTia.Common.Imaging;
+using CaldaVel.Common.Imaging;
 using CaldaVel.MiteTia.DocumentAudit;
 using CaldaVel.MiteTia.DocumentLibrary;
 

@@ -1,6 +1,6 @@
 using CaldaVel.Common;
 using CaldaVel.MiteTia.Common;
-using CaldaVel.MiteTia.Common.Imaging;
+using CaldaVel.Common.Imaging;
 using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.MiteTia.DocumentAudit;
 

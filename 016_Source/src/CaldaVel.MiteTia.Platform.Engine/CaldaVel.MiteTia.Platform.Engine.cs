@@ -20,6 +20,7 @@ using CaldaVel.Common;
 using CaldaVel.MiteTia.Common;
 using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.MiteTia.DocumentAudit;
+using Document = CaldaVel.MiteTia.Platform.Engine.Data.Document;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {
@@ -191,7 +192,8 @@ namespace CaldaVel.MiteTia.Platform.Engine
 		None,
 		Predefined,
 		UserDefined,
-		TextFormat
+		TextFormat,
+		Autodetect
 	}
 	[System.Reflection.Obfuscation(Exclude=true)]
 	internal enum PCRTextType

@@ -16,6 +16,8 @@ using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using CaldaVel.Common;
 using CaldaVel.Common.Imaging;
+using Document = CaldaVel.MiteTia.Platform.Engine.Data.Document;
+using DocumentSide = CaldaVel.MiteTia.Common.DocumentSide;
 
 namespace CaldaVel.MiteTia.Platform.Engine {
     public class DocumentContext : IDocument {
@@ -337,7 +339,7 @@ namespace CaldaVel.MiteTia.Platform.Engine {
             }
             return result;
         }
-        public DocumentCaptureProfile WaitForFirstAvailableImage(DocumentCaptureProfile[] captureProfiles) {
+        public DocumentCaptureProfile WaitForFirstAvailableImage(params DocumentCaptureProfile[] captureProfiles) {
             Log.Debug("DocumentContext:  Entered WaitForFirstAvailableImage(profiles={0})", captureProfiles.Length);
             Stopwatch sw = Stopwatch.StartNew();
             DocumentCaptureProfile firstAvailableProfileResult = null;

@@ -1,6 +1,4 @@
 using CaldaVel.MiteTia.Common;
-using CaldaVel.MiteTia.Common.DocumentReference;
-using CaldaVel.MiteTia.Platform.SDK;
 using CaldaVel.MiteTia.SDK.Text;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using CaldaVel.Common;
@@ -18,6 +16,7 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using Xml = CaldaVel.MiteTia.SDK.TransactionDocument;
+using Document = CaldaVel.MiteTia.Platform.Engine.Data.Document;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {
@@ -572,7 +571,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             }
         }
 
-        private static void XmlDocumentRegionText(XElement xElement, DocumentRegionText drt)
+        private static void XmlDocumentRegionText(XElement xElement, SDK.Text.DocumentRegionText drt)
         {
             XElement xText = new XElement("Text");
             xElement.Add(xText);
@@ -583,21 +582,21 @@ namespace CaldaVel.MiteTia.Platform.Engine
                 xText.SetAttributeValue("Rectangle", drt.Rectangle);
                 xText.SetAttributeValue("Text", drt.Text ?? String.Empty);
 
-                foreach (TextParagraph paragraph in drt.Paragraphs)
+                foreach (SDK.Text.TextParagraph paragraph in drt.Paragraphs)
                 {
                     XElement xParagraph = new XElement("Paragraph",
                         new XAttribute("Confidence", paragraph.Confidence),
                         new XAttribute("Rectangle", paragraph.Rectangle),
                         new XAttribute("Text", paragraph.Text));
 
-                    foreach (TextLine line in paragraph.Lines)
+                    foreach (SDK.Text.TextLine line in paragraph.Lines)
                     {
                         XElement xLine = new XElement("Line",
                             new XAttribute("Confidence", line.Confidence),
                             new XAttribute("Rectangle", line.Rectangle),
                             new XAttribute("Text", line.Text ?? String.Empty));
 
-                        foreach (TextCharacter character in line.Characters)
+                        foreach (SDK.Text.TextCharacter character in line.Characters)
                         {
                             String base64Encoded = character.Text == null ? String.Empty : Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(character.Text));
 
@@ -616,7 +615,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             }
         }
 
-        private static void XmlFields(XElement xFields, DocumentFieldCollection fields)
+        private static void XmlFields(XElement xFields, SDK.TransactionDocument.DocumentFieldCollection fields)
         {
             foreach (Xml.DocumentField documentField in fields)
             {
@@ -665,7 +664,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             }
         }
 
-        private static void XmlImages(XElement xImages, DocumentImageCollection images)
+        private static void XmlImages(XElement xImages, SDK.TransactionDocument.DocumentImageCollection images)
         {
             foreach (Xml.DocumentImage documentImage in images)
             {
@@ -696,7 +695,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             }
         }
 
-        private static void XmlRegions(XElement xRegions, DocumentRegionCollection regions)
+        private static void XmlRegions(XElement xRegions, SDK.TransactionDocument.DocumentRegionCollection regions)
         {
             foreach (Xml.DocumentRegion documentRegion in regions)
             {

@@ -1,6 +1,7 @@
 using System.Drawing;
 using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.Common;
+using Region = CaldaVel.MiteTia.DocumentLibrary.Region;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {

@@ -9,6 +9,7 @@ using CaldaVel.MiteTia.DocumentAudit;
 using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using CaldaVel.Common;
+using Document = CaldaVel.MiteTia.DocumentLibrary.Document;
 
 #endregion
 

@@ -9,6 +9,8 @@ using CaldaVel.MiteTia.DocumentAudit;
 using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using CaldaVel.Common;
+using DocumentSide = CaldaVel.MiteTia.Common.DocumentSide;
+using Document = CaldaVel.MiteTia.DocumentLibrary.Document;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {

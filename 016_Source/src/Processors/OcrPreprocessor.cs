@@ -3,10 +3,10 @@ using System.Drawing;
 using System.Reflection;
 using CaldaVel.Common;
 using CaldaVel.Common.Imaging;
-using CaldaVel.MiteTia.CommonInterface;
 using CaldaVel.MiteTia.DocumentAudit;
 using Imaging = CaldaVel.Common.Imaging;
 using Intel = CaldaVel.Common.Imaging.Intel;
+using ImageOp = CaldaVel.Common.Imaging.ImageOp;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {
@@ -119,7 +119,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             {
                 Bitmap bitmapGamma = null;
 
-                ImageOp.Gamma.Execute(bitmapClone, Rectangle.Empty, out bitmapGamma, Rectangle.Empty, info.Gamma);
+                ImageOp.Gamma.Execute(bitmapClone, Rectangle.Empty, ref bitmapGamma, Rectangle.Empty, info.Gamma);
 
                 if (bitmapClone != bitmap)
                 {
@@ -134,7 +134,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                 Bitmap bitmapDoubleResolution = null;
                 double doubleResZoomPercent = 2;
 
-                ImageOp.Resize.Execute(bitmapClone, Rectangle.Empty, out bitmapDoubleResolution, Rectangle.Empty,
+                ImageOp.Resize.Execute(bitmapClone, Rectangle.Empty, ref bitmapDoubleResolution, Rectangle.Empty,
                     doubleResZoomPercent, Intel.Ipp.InterpolationType.Linear);
 
                 bitmapDoubleResolution.SetResolution(
@@ -157,7 +157,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                     Bitmap usmBitmap = null;
 
                     ImageOp.UnsharpMask.Execute(
-                        bitmapClone, Rectangle.Empty, out usmBitmap, Rectangle.Empty);
+                        bitmapClone, Rectangle.Empty, ref usmBitmap, Rectangle.Empty);
 
                     if (bitmapClone != bitmap)
                     {
@@ -174,7 +174,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                 Bitmap medianFilterBitmap = null;
 
                 ImageOp.FilterMedian.Execute(
-                    bitmapClone, Rectangle.Empty, out medianFilterBitmap, Rectangle.Empty);
+                    bitmapClone, Rectangle.Empty, ref medianFilterBitmap, Rectangle.Empty);
 
                 if (bitmapClone != bitmap)
                 {

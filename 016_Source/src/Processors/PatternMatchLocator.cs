@@ -2,14 +2,12 @@ using System;
 using System.Drawing;
 using System.Reflection;
 using CaldaVel.Common;
-using CaldaVel.Common.Measure;
+using static CaldaVel.Common.Measure;
 using CaldaVel.MiteTia.Common;
 using CaldaVel.MiteTia.SDK;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
-using CaldaVel.MiteTia.CommonInterface;
 using CaldaVel.MiteTia.DocumentAudit;
 using CaldaVel.MiteTia.DocumentLibrary;
-using CaldaVel.MiteTia.Services;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {

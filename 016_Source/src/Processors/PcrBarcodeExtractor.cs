@@ -8,7 +8,7 @@ using CaldaVel.Common.Imaging;
 using CaldaVel.Common.Imaging.Ocr.Pcr;
 using CaldaVel.MiteTia.Common;
 using CaldaVel.MiteTia.DocumentAudit;
-using CaldaVel.Common.Measure;
+using static CaldaVel.Common.Measure;
 using TransactionDocument = CaldaVel.MiteTia.SDK.TransactionDocument;
 
 namespace CaldaVel.MiteTia.Platform.Engine

@@ -52,6 +52,7 @@ namespace CaldaVel.Common.Imaging.Intel
             Linear = 2,
             Cubic = 4,
             Super = 8,
+            SuperSampling = Super,
             Lanczos = 0x10,
             Smooth = -2147483648
         }

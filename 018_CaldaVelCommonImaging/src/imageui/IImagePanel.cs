@@ -21,7 +21,9 @@ namespace CaldaVel.Common.Imaging
 	{
 		AutoSize,
 		Normal,
-		BestFit
+		BestFit,
+		ZoomToFit = BestFit,
+		AspectFitAndCenter = BestFit
 	}
 
 	public enum ImagePanelAlignment

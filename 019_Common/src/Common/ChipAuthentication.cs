@@ -5,10 +5,26 @@ namespace CaldaVel.MiteTia.Common
     /// </summary>
     public enum ChipAuthentication
     {
+        // Alias members are placed so that ToString() keeps printing the original member names.
+        /// <summary>
+        /// Same as <see cref="ActiveAuthentication"/>.
+        /// </summary>
+        AA = ActiveAuthentication,
+
         /// <summary>
         /// Active authentication.
         /// </summary>
-        ActiveAuthentication,
+        ActiveAuthentication = 0,
+
+        /// <summary>
+        /// Same as <see cref="ActiveAuthentication"/>.
+        /// </summary>
+        DosAa = ActiveAuthentication,
+
+        /// <summary>
+        /// Same as <see cref="ActiveAuthentication"/>.
+        /// </summary>
+        Data_DG15 = ActiveAuthentication,
 
         /// <summary>
         /// Basic access control.
@@ -16,9 +32,39 @@ namespace CaldaVel.MiteTia.Common
         BasicAccessControl,
 
         /// <summary>
+        /// Same as <see cref="BasicAccessControl"/>.
+        /// </summary>
+        BAC = BasicAccessControl,
+
+        /// <summary>
+        /// Same as <see cref="BasicAccessControl"/>.
+        /// </summary>
+        DosBac = BasicAccessControl,
+
+        /// <summary>
+        /// Same as <see cref="ChipAuthentication"/>.
+        /// </summary>
+        CA = ChipAuthentication,
+
+        /// <summary>
+        /// Same as <see cref="ChipAuthentication"/>.
+        /// </summary>
+        EAC = ChipAuthentication,
+
+        /// <summary>
+        /// Same as <see cref="ChipAuthentication"/>.
+        /// </summary>
+        DosEac = ChipAuthentication,
+
+        /// <summary>
         /// Chip authentication.
         /// </summary>
-        ChipAuthentication,
+        ChipAuthentication = 2,
+
+        /// <summary>
+        /// Same as <see cref="ChipAuthentication"/>.
+        /// </summary>
+        ChipAccessControl = ChipAuthentication,
 
         /// <summary>
         /// Passive authentication.
@@ -26,13 +72,43 @@ namespace CaldaVel.MiteTia.Common
         PassiveAuthentication,
 
         /// <summary>
+        /// Same as <see cref="PassiveAuthentication"/>.
+        /// </summary>
+        PA = PassiveAuthentication,
+
+        /// <summary>
+        /// Same as <see cref="PassiveAuthentication"/>.
+        /// </summary>
+        DosPassive = PassiveAuthentication,
+
+        /// <summary>
         /// Supplemental access control.
         /// </summary>
         SupplementalAccessControl,
 
         /// <summary>
+        /// Same as <see cref="SupplementalAccessControl"/>.
+        /// </summary>
+        SAC = SupplementalAccessControl,
+
+        /// <summary>
+        /// Same as <see cref="SupplementalAccessControl"/>.
+        /// </summary>
+        PACE = SupplementalAccessControl,
+
+        /// <summary>
+        /// Same as <see cref="SupplementalAccessControl"/>.
+        /// </summary>
+        DosPace = SupplementalAccessControl,
+
+        /// <summary>
         /// Terminal authentication.
         /// </summary>
-        TerminalAuthentication
+        TerminalAuthentication,
+
+        /// <summary>
+        /// Same as <see cref="TerminalAuthentication"/>.
+        /// </summary>
+        TA = TerminalAuthentication
     }
 }

@@ -5,6 +5,7 @@ namespace CaldaVel.MiteTia.Common
     /// </summary>
     public enum ChipField
     {
+        // Alias members are placed so that ToString() keeps printing the original member names.
         /// <summary>
         /// Active authentication public key information.
         /// </summary>
@@ -64,6 +65,11 @@ namespace CaldaVel.MiteTia.Common
         /// Data version.
         /// </summary>
         DataVersion,
+
+        /// <summary>
+        /// Same as <see cref="DataVersion"/>.
+        /// </summary>
+        Image_szStructureVersion = DataVersion,
 
         /// <summary>
         /// Date of birth.
@@ -156,9 +162,14 @@ namespace CaldaVel.MiteTia.Common
         FeaturePoint,
 
         /// <summary>
+        /// Same as <see cref="FingerPosition"/>.
+        /// </summary>
+        Finger = FingerPosition,
+
+        /// <summary>
         /// Finger position.
         /// </summary>
-        FingerPosition,
+        FingerPosition = 30,
 
         /// <summary>
         /// Format owner.
@@ -271,9 +282,24 @@ namespace CaldaVel.MiteTia.Common
         MachineReadableZone,
 
         /// <summary>
+        /// Same as <see cref="MachineReadableZone"/>.
+        /// </summary>
+        doc_element_group1_szStructureVersion = MachineReadableZone,
+
+        /// <summary>
+        /// Same as <see cref="Manifest"/>.
+        /// </summary>
+        DataGroupPresenceList = Manifest,
+
+        /// <summary>
         /// Manifest.
         /// </summary>
-        Manifest,
+        Manifest = 53,
+
+        /// <summary>
+        /// Same as <see cref="Manifest"/>.
+        /// </summary>
+        DataGroupCapacity = Manifest,
 
         /// <summary>
         /// Constructed matching parameters.
@@ -389,6 +415,11 @@ namespace CaldaVel.MiteTia.Common
         /// Structure version.
         /// </summary>
         StructureVersion,
+
+        /// <summary>
+        /// Same as <see cref="StructureVersion"/>.
+        /// </summary>
+        StandardVersion = StructureVersion,
 
         /// <summary>
         /// Surname.

@@ -33,6 +33,8 @@ namespace CaldaVel.MiteTia.Common
         /// <summary>
         /// PNG encoding.
         /// </summary>
-        Png
+        Png,
+
+        JPEG2000 = Jpeg2000
     }
 }

@@ -16,10 +16,31 @@ namespace CaldaVel.MiteTia.Common
         [Flags]
         public enum LightSpectrum
         {
+            // Alias members are placed so that ToString() keeps printing the original member names.
             /// <summary>
             /// No lighting.
             /// </summary>
             None = 0x00,
+
+            /// <summary>
+            /// Same as <see cref="NearInfrared"/>.
+            /// </summary>
+            IR = NearInfrared,
+
+            /// <summary>
+            /// Same as <see cref="NearInfrared"/>.
+            /// </summary>
+            Infrared = NearInfrared,
+
+            /// <summary>
+            /// Same as <see cref="NearInfrared"/>.
+            /// </summary>
+            InfraRed = NearInfrared,
+
+            /// <summary>
+            /// Same as <see cref="NearInfrared"/>.
+            /// </summary>
+            InfraredLow = NearInfrared,
 
             /// <summary>
             /// Near Infra-red.
@@ -27,9 +48,39 @@ namespace CaldaVel.MiteTia.Common
             NearInfrared = 0x01,
 
             /// <summary>
+            /// Same as <see cref="White"/>.
+            /// </summary>
+            Visible = White,
+
+            /// <summary>
+            /// Same as <see cref="White"/>.
+            /// </summary>
+            WhiteDual = White,
+
+            /// <summary>
+            /// Same as <see cref="White"/>.
+            /// </summary>
+            WhiteMono = White,
+
+            /// <summary>
             /// White light.
             /// </summary>
             White = 0x02,
+
+            /// <summary>
+            /// Same as <see cref="UltravioletA"/>.
+            /// </summary>
+            UV = UltravioletA,
+
+            /// <summary>
+            /// Same as <see cref="UltravioletA"/>.
+            /// </summary>
+            Ultraviolet = UltravioletA,
+
+            /// <summary>
+            /// Same as <see cref="UltravioletA"/>.
+            /// </summary>
+            UVA = UltravioletA,
 
             /// <summary>
             /// Ultra-Violet A.
@@ -44,19 +95,55 @@ namespace CaldaVel.MiteTia.Common
             /// <summary>
             /// Ultra-Violet C.
             /// </summary>
-            UltravioletC = 0x10
+            UltravioletC = 0x10,
+
+            /// <summary>
+            /// The full ultra-violet range.
+            /// </summary>
+            UVFull = UltravioletA | UltravioletB | UltravioletC
         }
 
         /// <summary>
         /// Defines the options for axis's the lighting can be aligned with.
         /// </summary>
-        [Flags]
         public enum LightAxis
         {
+            // Alias members are placed so that ToString() keeps printing the original member names.
+            // Not [Flags]: Mono prints every zero-valued alias when it formats a flags value.
+            /// <summary>
+            /// Same as <see cref="Default"/>.
+            /// </summary>
+            None = Default,
+
+            /// <summary>
+            /// Same as <see cref="Default"/>.
+            /// </summary>
+            Normal = Default,
+
+            /// <summary>
+            /// Same as <see cref="Default"/>.
+            /// </summary>
+            FrontLighting = Default,
+
             /// <summary>
             /// Use the default axis for the device.
             /// </summary>
             Default = 0x00,
+
+            /// <summary>
+            /// Same as <see cref="Default"/>.
+            /// </summary>
+            Reflected = Default,
+
+            /// <summary>
+            /// Same as <see cref="Default"/>.
+            /// </summary>
+            Reflective = Default,
+
+            /// <summary>
+            /// Same as <see cref="Default"/>.
+            /// </summary>
+            Diffuse = Default,
 
             /// <summary>
             /// X axis.
@@ -69,6 +156,16 @@ namespace CaldaVel.MiteTia.Common
             Y = 0x02,
 
             /// <summary>
+            /// Both X and Y axis.
+            /// </summary>
+            Both = X | Y,
+
+            /// <summary>
+            /// Same as <see cref="Coaxial"/>.
+            /// </summary>
+            Vertical = Coaxial,
+
+            /// <summary>
             /// Coaxial.
             /// </summary>
             Coaxial = 0x04,
@@ -76,7 +173,17 @@ namespace CaldaVel.MiteTia.Common
             /// <summary>
             /// Custom Angle.
             /// </summary>
-            CustomAngle = 0x08
+            CustomAngle = 0x08,
+
+            /// <summary>
+            /// Light transmitted through the document.
+            /// </summary>
+            Transmitted = 0x10,
+
+            /// <summary>
+            /// Contoured (form) lighting.
+            /// </summary>
+            Form = 0x20
         }
 
         private const string spectrumTag = "spectrum";

@@ -28,7 +28,6 @@ namespace CaldaVel.Common.Devices2
         #region Static members
 
         private static readonly NameValueSectionHandler nameValueHandler = new NameValueSectionHandler();
-        private static readonly XmlSerializerSectionHandler xmlHandler = new XmlSerializerSectionHandler();
 
         #endregion
 
@@ -828,16 +827,6 @@ namespace CaldaVel.Common.Devices2
             doc.LoadXml(xml);
 
             return nameValueHandler.Create(null, null, doc.DocumentElement) as NameValueCollection;
-        }
-
-        private object GetXmlConfig(System.Configuration.Configuration c, string name)
-        {
-            string xml = c.Sections[name].SectionInformation.GetRawXml();
-
-            XmlDocument doc = new XmlDocument();
-            doc.LoadXml(xml);
-
-            return xmlHandler.Create(null, null, doc.DocumentElement);
         }
 
         #endregion

@@ -126,5 +126,110 @@ namespace CaldaVel.MiteTia.SDK.Events {
 		/// All event types.
 		/// </summary>
 		All = -1,
+
+		/// <summary>
+		/// Same as <see cref="All"/>.
+		/// </summary>
+		MiteTiaAll = All,
+
+		/// <summary>
+		/// Same as <see cref="PlatformStatusChanged"/>.
+		/// </summary>
+		PlatformStatus = PlatformStatusChanged,
+
+		/// <summary>
+		/// Same as <see cref="DocumentAlertAdded"/>.
+		/// </summary>
+		DocumentAlert = DocumentAlertAdded,
+
+		/// <summary>
+		/// Same as <see cref="DocumentImageAdded"/>.
+		/// </summary>
+		DocumentImage = DocumentImageAdded,
+
+		/// <summary>
+		/// Same as <see cref="DocumentFieldChanged"/>.
+		/// </summary>
+		DocumentField = DocumentFieldChanged,
+
+		/// <summary>
+		/// Same as <see cref="DocumentRegionAdded"/>.
+		/// </summary>
+		DocumentRegion = DocumentRegionAdded,
+
+		/// <summary>
+		/// Same as <see cref="DocumentComplete"/>.
+		/// </summary>
+		DocumentReady = DocumentComplete,
+
+		/// <summary>
+		/// Same as <see cref="TransactionNew"/>.
+		/// </summary>
+		TransactionStarted = TransactionNew,
+
+		/// <summary>
+		/// Same as <see cref="ReaderDocumentInserted"/>.
+		/// </summary>
+		ReaderInserted = ReaderDocumentInserted,
+
+		/// <summary>
+		/// Same as <see cref="ReaderDocumentRemoved"/>.
+		/// </summary>
+		ReaderRemoved = ReaderDocumentRemoved,
+
+		/// <summary>
+		/// Same as <see cref="ReaderStatusChanged"/>.
+		/// </summary>
+		ReaderStatus = ReaderStatusChanged,
+
+		/// <summary>
+		/// Same as <see cref="ReaderKeyRequest"/>.
+		/// </summary>
+		ReaderKeyAction = ReaderKeyRequest,
+
+		/// <summary>
+		/// Indicates notification that the document may be accepted.
+		/// </summary>
+		DocumentAughtToBeAccepted = 0x00000002,
+
+		/// <summary>
+		/// Indicates notification of the result of a digital signature check of a document.
+		/// </summary>
+		DocumentDigitalSignatureResult = 0x00100000,
+
+		/// <summary>
+		/// Indicates a request to present the document again.
+		/// </summary>
+		DocumentPresentationRequest = 0x00200000,
+
+		/// <summary>
+		/// Indicates a request to review the document.
+		/// </summary>
+		DocumentReviewRequest = 0x00400000,
+
+		/// <summary>
+		/// Indicates notification that a document sample is available.
+		/// </summary>
+		DocumentSample = 0x00800000,
+
+		/// <summary>
+		/// Indicates notification that a document shows signs of tampering.
+		/// </summary>
+		DocumentTampered = 0x01000000,
+
+		/// <summary>
+		/// Indicates a request to calibrate a document reader.
+		/// </summary>
+		ReaderCalibrationRequest = 0x02000000,
+
+		/// <summary>
+		/// Indicates notification that a document reader was reset.
+		/// </summary>
+		ReaderReset = 0x04000000,
+
+		/// <summary>
+		/// Indicates notification of an aborted transaction.
+		/// </summary>
+		TransactionAborted = 0x08000000,
 	}
 }

@@ -51,5 +51,70 @@ namespace CaldaVel.MiteTia.SDK {
 		/// The platform requires activation to work.
 		/// </summary>
 		ActivationRequired,
+
+		/// <summary>
+		/// Same as <see cref="Disconnected"/>.
+		/// </summary>
+		Created = Disconnected,
+
+		/// <summary>
+		/// Same as <see cref="Starting"/>.
+		/// </summary>
+		Initializing = Starting,
+
+		/// <summary>
+		/// Same as <see cref="Starting"/>.
+		/// </summary>
+		GoingRunning = Starting,
+
+		/// <summary>
+		/// Same as <see cref="Ready"/>.
+		/// </summary>
+		Online = Ready,
+
+		/// <summary>
+		/// Same as <see cref="Ready"/>.
+		/// </summary>
+		Idle = Ready,
+
+		/// <summary>
+		/// Same as <see cref="Ready"/>.
+		/// </summary>
+		Running = Ready,
+
+		/// <summary>
+		/// Same as <see cref="Ready"/>.
+		/// </summary>
+		Started = Ready,
+
+		/// <summary>
+		/// Same as <see cref="Ready"/>.
+		/// </summary>
+		Stand_By = Ready,
+
+		/// <summary>
+		/// Same as <see cref="Ready"/>.
+		/// </summary>
+		STANDBY = Ready,
+
+		/// <summary>
+		/// Same as <see cref="Ready"/>.
+		/// </summary>
+		DETECT_STANDBY = Ready,
+
+		/// <summary>
+		/// Same as <see cref="Busy"/>.
+		/// </summary>
+		Processing = Busy,
+
+		/// <summary>
+		/// Same as <see cref="Busy"/>.
+		/// </summary>
+		WaitForRemove = Busy,
+
+		/// <summary>
+		/// Same as <see cref="ActivationRequired"/>.
+		/// </summary>
+		HaltedPendingLicenseActivation = ActivationRequired,
 	}
 }

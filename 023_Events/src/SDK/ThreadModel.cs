@@ -13,5 +13,25 @@ namespace CaldaVel.MiteTia.SDK {
 		/// Indicates that all operations are run using a single thread.
 		/// </summary>
 		SingleThreaded,
+
+		/// <summary>
+		/// Same as <see cref="MultiThreaded"/>.
+		/// </summary>
+		Any = MultiThreaded,
+
+		/// <summary>
+		/// Same as <see cref="MultiThreaded"/>.
+		/// </summary>
+		Free = MultiThreaded,
+
+		/// <summary>
+		/// Same as <see cref="MultiThreaded"/>.
+		/// </summary>
+		FreeThreaded = MultiThreaded,
+
+		/// <summary>
+		/// Same as <see cref="SingleThreaded"/>.
+		/// </summary>
+		Sta = SingleThreaded,
 	}
 }

@@ -43,5 +43,90 @@ namespace CaldaVel.MiteTia.SDK.TransactionDocument {
 		/// Other data source.
 		/// </summary>
 		Other = 7,
+
+		/// <summary>
+		/// Same as <see cref="Unknown"/>.
+		/// </summary>
+		Unspecified = Unknown,
+
+		/// <summary>
+		/// Same as <see cref="Unknown"/>.
+		/// </summary>
+		First = Unknown,
+
+		/// <summary>
+		/// Same as <see cref="MachineReadableZone"/>.
+		/// </summary>
+		MRZ = MachineReadableZone,
+
+		/// <summary>
+		/// Same as <see cref="MachineReadableZone"/>.
+		/// </summary>
+		Mrz = MachineReadableZone,
+
+		/// <summary>
+		/// Same as <see cref="Barcode2D"/>.
+		/// </summary>
+		PDF = Barcode2D,
+
+		/// <summary>
+		/// Same as <see cref="Barcode2D"/>.
+		/// </summary>
+		PDF417 = Barcode2D,
+
+		/// <summary>
+		/// Same as <see cref="Barcode2D"/>.
+		/// </summary>
+		BarcodeData = Barcode2D,
+
+		/// <summary>
+		/// Same as <see cref="MagneticStripe"/>.
+		/// </summary>
+		Magstripe = MagneticStripe,
+
+		/// <summary>
+		/// Same as <see cref="VisualInspectionZone"/>.
+		/// </summary>
+		OCR = VisualInspectionZone,
+
+		/// <summary>
+		/// Same as <see cref="VisualInspectionZone"/>.
+		/// </summary>
+		Ocr = VisualInspectionZone,
+
+		/// <summary>
+		/// Same as <see cref="VisualInspectionZone"/>.
+		/// </summary>
+		Image = VisualInspectionZone,
+
+		/// <summary>
+		/// Same as <see cref="VisualInspectionZone"/>.
+		/// </summary>
+		CroppedImage = VisualInspectionZone,
+
+		/// <summary>
+		/// Same as <see cref="Other"/>.
+		/// </summary>
+		Computed = Other,
+
+		/// <summary>
+		/// Same as <see cref="Other"/>.
+		/// </summary>
+		Calculated = Other,
+
+		/// <summary>
+		/// Same as <see cref="Other"/>.
+		/// </summary>
+		Calculation = Other,
+
+		/// <summary>
+		/// Same as <see cref="Other"/>.
+		/// </summary>
+		Predefined = Other,
+
+		/// <summary>
+		/// Same as <see cref="Other"/>.
+		/// </summary>
+		Report = Other,
 	}
 }

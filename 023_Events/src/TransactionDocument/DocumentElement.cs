@@ -33,5 +33,30 @@ namespace CaldaVel.MiteTia.SDK.TransactionDocument {
 		/// Overlay document element.
 		/// </summary>
 		Overlay = 5,
+
+		/// <summary>
+		/// The front side of the document.
+		/// </summary>
+		Front = 6,
+
+		/// <summary>
+		/// The back side of the document.
+		/// </summary>
+		Back = 7,
+
+		/// <summary>
+		/// Signature document element.
+		/// </summary>
+		Signature = 8,
+
+		/// <summary>
+		/// Same as <see cref="Photo"/>.
+		/// </summary>
+		Portrait = Photo,
+
+		/// <summary>
+		/// Same as <see cref="Overlay"/>.
+		/// </summary>
+		Watermark = Overlay,
 	}
 }

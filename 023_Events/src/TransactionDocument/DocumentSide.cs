@@ -13,5 +13,25 @@ namespace CaldaVel.MiteTia.SDK.TransactionDocument {
 		/// The back document side.
 		/// </summary>
 		Back = 1,
+
+		/// <summary>
+		/// Same as <see cref="Front"/>.
+		/// </summary>
+		FRONT = Front,
+
+		/// <summary>
+		/// Same as <see cref="Front"/>.
+		/// </summary>
+		None = Front,
+
+		/// <summary>
+		/// Same as <see cref="Back"/>.
+		/// </summary>
+		BACK = Back,
+
+		/// <summary>
+		/// Same as <see cref="Back"/>.
+		/// </summary>
+		Rear = Back,
 	}
 }

@@ -40,5 +40,15 @@ namespace CaldaVel.MiteTia.SDK.TransactionDocument {
 		/// </summary>
 		[EnumMember]
 		Other = 6,
+
+		/// <summary>
+		/// Same as <see cref="Country"/>.
+		/// </summary>
+		ICAO = Country,
+
+		/// <summary>
+		/// Same as <see cref="StateProvince"/>.
+		/// </summary>
+		AAMVA = StateProvince,
 	}
 }

@@ -387,50 +387,58 @@ namespace CaldaVel.MiteTia.DocumentLibrary
 
                     _databaseFile = Path.GetFileName(Path.ChangeExtension(filename, ".sdf"));
                     _distributionPath = Path.ChangeExtension(filename, ".ats");
-                    _installPath = Path.Combine(CaldaVel.Common.AbsolutePath.GetAbsolutePath("[CommonApplicationData]\\CaldaVel\\MiteTia"), _databaseFile);
-                    CaldaVel.Common.Security.PathValidity.Validate(_installPath);
-                    _loadResult = new CaldaVel.Common.Threading.AsyncNoResult(null, null);
-                    InternalLoad(SupportedLanguages.Instance.ToEnumFromCultureInfoName(configLang));
-
-                    ProductInfo productInfo = GetProductInfo();
-
-                    DateTime expirationDate = (CaldaVel.Common.SoftwareLicense.Type == CaldaVel.Common.LicenseType.Evaluation ? CaldaVel.Common.SoftwareLicense.ExpirationDate : CaldaVel.Common.SoftwareLicense.MaintenanceExpirationDate);
-
-                    if (productInfo.BuildDate > expirationDate)
-                    {
-                        Unload();
-                        throw new CaldaVel.Common.CaldaVelException(string.Format("Attempted to load MiteTia Document Library dated after maintenance expiration date. Library={0:d}, Maintenance={1:d}", productInfo.BuildDate, CaldaVel.Common.SoftwareLicense.MaintenanceExpirationDate));
-                    }
-
-                    if (engineVersion != null)
-                    {
-                        Version miteTiaEngineVersion = new Version(engineVersion.Major == -1 ? 0 : engineVersion.Major, engineVersion.Minor == -1 ? 0 : engineVersion.Minor, engineVersion.Build == -1 ? 0 : engineVersion.Build, engineVersion.Revision == -1 ? 0 : engineVersion.Revision);
-                        Version libraryssureIDEngineVersion = new Version(productInfo.EngineVersion.Major == -1 ? 0 : productInfo.EngineVersion.Major, productInfo.EngineVersion.Minor == -1 ? 0 : productInfo.EngineVersion.Minor, productInfo.EngineVersion.Build == -1 ? 0 : productInfo.EngineVersion.Build, productInfo.EngineVersion.Revision == -1 ? 0 : productInfo.EngineVersion.Revision);
-                        if (miteTiaEngineVersion < libraryssureIDEngineVersion)
-                        {
-                            Unload();
-                            throw new CaldaVel.Common.CaldaVelException(string.Format("Attempted to load MiteTia Document Library not supported by this version of MiteTia. Library={0}, MiteTia={1}", libraryssureIDEngineVersion, miteTiaEngineVersion));
-                        }
-                    }
-
-                    PatternImageManager.LoadPatternImageCache();
-
-                    foreach (ProcessorType processorType in ProcessorTypeManager.GetAllProcessorTypes())
-                    {
-                        CaldaVel.Common.Log.Debug("Loading processor {0}", processorType.Name);
-                        try
-                        {
-                            _ = processorType.Instance;
-                        }
-                        catch (Exception ex)
-                        {
-                            CaldaVel.Common.Log.Warning(ex, "Failed to load processor {0}", processorType.Name);
-                        }
-                    }
+                    _installPath = Path.Combine(CaldaVel.Common.AbsolutePath.GetAbsolutePath("[CommonApplicationData]"), "CaldaVel", "MiteTia", _databaseFile);
+                    LoadValidated(configLang, engineVersion);
                 }
                 else
                 {
                     _loadResult.EndInvoke();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Installs and opens the library named by the distribution and install paths, once access is validated.
+        /// </summary>
+        private static void LoadValidated(string configLang, Version engineVersion)
+        {
+            CaldaVel.Common.Security.PathValidity.Validate(_installPath);
+            _loadResult = new CaldaVel.Common.Threading.AsyncNoResult(null, null);
+            InternalLoad(SupportedLanguages.Instance.ToEnumFromCultureInfoName(configLang));
+
+            ProductInfo productInfo = GetProductInfo();
+
+            DateTime expirationDate = (CaldaVel.Common.SoftwareLicense.Type == CaldaVel.Common.LicenseType.Evaluation ? CaldaVel.Common.SoftwareLicense.ExpirationDate : CaldaVel.Common.SoftwareLicense.MaintenanceExpirationDate);
+
+            if (productInfo.BuildDate > expirationDate)
+            {
+                Unload();
+                throw new CaldaVel.Common.CaldaVelException(string.Format("Attempted to load MiteTia Document Library dated after maintenance expiration date. Library={0:d}, Maintenance={1:d}", productInfo.BuildDate, CaldaVel.Common.SoftwareLicense.MaintenanceExpirationDate));
+            }
+
+            if (engineVersion != null)
+            {
+                Version miteTiaEngineVersion = new Version(engineVersion.Major == -1 ? 0 : engineVersion.Major, engineVersion.Minor == -1 ? 0 : engineVersion.Minor, engineVersion.Build == -1 ? 0 : engineVersion.Build, engineVersion.Revision == -1 ? 0 : engineVersion.Revision);
+                Version libraryssureIDEngineVersion = new Version(productInfo.EngineVersion.Major == -1 ? 0 : productInfo.EngineVersion.Major, productInfo.EngineVersion.Minor == -1 ? 0 : productInfo.EngineVersion.Minor, productInfo.EngineVersion.Build == -1 ? 0 : productInfo.EngineVersion.Build, productInfo.EngineVersion.Revision == -1 ? 0 : productInfo.EngineVersion.Revision);
+                if (miteTiaEngineVersion < libraryssureIDEngineVersion)
+                {
+                    Unload();
+                    throw new CaldaVel.Common.CaldaVelException(string.Format("Attempted to load MiteTia Document Library not supported by this version of MiteTia. Library={0}, MiteTia={1}", libraryssureIDEngineVersion, miteTiaEngineVersion));
+                }
+            }
+
+            PatternImageManager.LoadPatternImageCache();
+
+            foreach (ProcessorType processorType in ProcessorTypeManager.GetAllProcessorTypes())
+            {
+                CaldaVel.Common.Log.Debug("Loading processor {0}", processorType.Name);
+                try
+                {
+                    _ = processorType.Instance;
+                }
+                catch (Exception ex)
+                {
+                    CaldaVel.Common.Log.Warning(ex, "Failed to load processor {0}", processorType.Name);
                 }
             }
         }
@@ -684,6 +692,7 @@ namespace CaldaVel.MiteTia.DocumentLibrary
 
                 CaldaVel.Common.Security.PathValidity.Validate(_installPath);
                 string tmpFilePath = Path.ChangeExtension(_installPath, ".tmp");
+                Directory.CreateDirectory(Path.GetDirectoryName(_installPath));
 
                 try
                 {

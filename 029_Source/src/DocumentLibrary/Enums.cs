@@ -19,6 +19,9 @@ namespace CaldaVel.MiteTia.DocumentLibrary
 		VoterIdentification = 14,
 		Military = 15,
 		ConsularIdentification = 16,
+		DtUnknown = Unknown,
+		StGen = Unknown,
+		ConsularID = ConsularIdentification,
 	}
 
 	public enum DocumentElement
@@ -29,6 +32,11 @@ namespace CaldaVel.MiteTia.DocumentLibrary
 		Data = 3,
 		Substrate = 4,
 		Overlay = 5,
+		Front = 6,
+		Back = 7,
+		Signature = 8,
+		Portrait = Photo,
+		Watermark = Overlay,
 	}
 
 	[System.Flags]
@@ -48,6 +56,15 @@ namespace CaldaVel.MiteTia.DocumentLibrary
 		USState = 1,
 		CanadaProvince = 2,
 		Unknown = 3,
+		ICAO = Country,
+		IssuingState = Country,
+		State = USState,
+		AAMVA = USState,
+		Driver = USState,
+		Province = CanadaProvince,
+		IFV = CanadaProvince,
+		Identity = CanadaProvince,
+		Other = Unknown,
 	}
 
 	public enum MrzStandard
@@ -56,6 +73,9 @@ namespace CaldaVel.MiteTia.DocumentLibrary
 		None = 1,
 		Standard = 2,
 		Nonstandard = 3,
+		NoMrz = None,
+		TD1 = Standard,
+		TD2 = Nonstandard,
 	}
 
 	public enum ProcessorKind

@@ -1,6 +1,5 @@
 using System;
 
-using CaldaVel.Common.Core;
 using CaldaVel.Common.Imaging;
 
 namespace CaldaVel.MiteTia.Devices2.SnapShell

@@ -101,7 +101,7 @@ namespace CaldaVel.MiteTia.Devices2
                 if (deviceName != emulatorDeviceName)
                     throw new CaldaVelException("i-DentifyEmulator [{0}] not found", deviceName);
 
-                this.m_CommandFilename = AbsolutePath.GetAbsolutePath(@"[CommonApplicationData]\AssureTec\MiteTia\devices\i-DentifyEmulator");
+                this.m_CommandFilename = AbsolutePath.GetAbsolutePath(@"[CommonApplicationData]\CaldaVel\MiteTia\devices\i-DentifyEmulator");
                 this.m_CommandFilename = Path.Combine(m_CommandFilename, "command.ats");
 
                 this.DeviceStatus = DeviceStatus.Arrival;

@@ -7,7 +7,6 @@ using System.Xml;
 
 using CaldaVel.MiteTia.Common;
 using CaldaVel.Common;
-using CaldaVel.Common.Devices;
 using CaldaVel.Common.Devices2;
 using CaldaVel.Common.Imaging;
 using CaldaVel.Common.Threading;

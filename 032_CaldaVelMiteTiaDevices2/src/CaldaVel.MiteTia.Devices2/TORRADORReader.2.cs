@@ -2,7 +2,6 @@ using CaldaVel.MiteTia.Common;
 using CaldaVel.MiteTia.Devices2.TORRADORReaderLowLevel;
 using CaldaVel.Common;
 using CaldaVel.Common.Imaging;
-using CaldaVel.Common.Imaging.ImageProcessing;
 using CaldaVel.Common.Threading;
 using System;
 using System.Drawing;

@@ -20,8 +20,6 @@ using System.Xml.Serialization;
 using CaldaVel.Common.Imaging;
 using static CaldaVel.Common.Imaging.GDIPlusImport;
 using CaldaVel.Common.Threading;
-using CaldaVel.MiteTia.Common.XmlSerialization;
-using CaldaVel.MiteTia.Devices.Properties;
 using CaldaVel.MiteTia.Devices;
 using CaldaVel.MiteTia.Devices2.TORRADORReaderLowLevel;
 using Font = System.Drawing.Font;

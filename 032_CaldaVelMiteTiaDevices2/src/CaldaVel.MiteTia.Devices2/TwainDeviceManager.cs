@@ -1,5 +1,3 @@
-using CaldaVel.Common.Devices;
-using CaldaVel.Common.Guards;
 using CaldaVel.Common.Threading;
 using System;
 using System.Windows.Forms;

@@ -84,7 +84,6 @@ namespace CaldaVel.Common
 			try
 			{
 				absoluteFilename = AbsolutePath.GetAbsolutePath(fileName);
-				absoluteFilename = absoluteFilename.ToLower(CultureInfo.InvariantCulture);
 				XmlTextReader r = null;
 
 				if (EnDeCoder.IsEncodedFile(absoluteFilename))

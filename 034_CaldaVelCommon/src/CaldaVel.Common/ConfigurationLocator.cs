@@ -76,7 +76,7 @@ namespace CaldaVel.Common
 				configNode.AppendChild(settingsNode);
 			}
 
-			string uri = Path.GetDirectoryName(entryAssembly.Location) + "\\" + configurationName + ".xml";
+			string uri = Path.Combine(Path.GetDirectoryName(entryAssembly.Location), configurationName + ".xml");
 
 			// locate the key/value and update
 			bool configExist = false;

@@ -10,6 +10,7 @@ namespace ZentaTia
     [ComImport]
     public class ImageManagerClass : IImageManager, ImageManager, _IImageManagerEvents_Event
     {
+        public virtual extern event _IImageManagerEvents_DocumentOnReaderEventHandler DocumentOnReader;
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         public virtual extern void init([In] [MarshalAs(UnmanagedType.BStr)] string ipAddress, [In] [MarshalAs(UnmanagedType.BStr)] string deviceID);
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]

@@ -108,9 +108,14 @@ namespace ZentaTia
             this.m_ConnectionPointContainer = (IConnectionPointContainer)pConnectionPointContainer;
         }
 
+        event _IImageManagerEvents_DocumentOnReaderEventHandler _IImageManagerEvents_Event.DocumentOnReader
+        {
+            add { add_DocumentOnReader(value); }
+            remove { remove_DocumentOnReader(value); }
+        }
+
         public void Dispose()
         {
-            this.Finalize();
             GC.SuppressFinalize(this);
         }
     }

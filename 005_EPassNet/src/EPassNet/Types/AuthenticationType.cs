@@ -9,6 +9,7 @@ namespace Calrefen.EPass.Types
         /// No authentication performed
         /// </summary>
         Plain,
+        None = Plain,
 
         /// <summary>
         /// Basic Access Control

@@ -13,6 +13,7 @@ namespace Calrefen.EPass.Types
         /// Reset Card
         /// </summary>
         ResetCard,
+        Reset = ResetCard,
         /// <summary>
         /// Power Off Card
         /// </summary>

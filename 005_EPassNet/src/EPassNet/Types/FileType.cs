@@ -13,10 +13,12 @@ namespace Calrefen.EPass.Types
         /// security object file (.sod)
         /// </summary>
         SOD,
+        DefSOD = SOD,
         /// <summary>
         /// common data file (.com)
         /// </summary>
         COM,
+        EF_01 = COM,
         /// <summary>
         /// CVCA file
         /// </summary>

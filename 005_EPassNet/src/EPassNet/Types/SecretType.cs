@@ -9,6 +9,7 @@ namespace Calrefen.EPass.Types
         /// MRZ
         /// </summary>
         MRZ,
+        BcIdentifier = MRZ,
 
         /// <summary>
         /// CAN

@@ -168,6 +168,7 @@ namespace CaldaVel.MiteTia.DocumentAudit
         public static readonly string Name = "Name";
         public static readonly string NormalizedZScore = "NormalizedZScore";
         public static readonly string NormalResult = "NormalResult";
+        public static readonly string Outcome = "Outcome";
         public static readonly string Orientation = "Orientation";
         public static readonly string Percent = "Percent";
         public static readonly string Present = "Present";
@@ -227,6 +228,18 @@ namespace CaldaVel.MiteTia.DocumentAudit
         {
             IAuditEntry entry = new AuditEntry(description, version);
             this.Entries.Add(entry);
+            return entry;
+        }
+        // Add a new entry (with no values, version 1) to the audit trail.
+        public IAuditEntry Add(string description)
+        {
+            return Add(description, 1);
+        }
+        // Add a new entry (version 1) to the audit trail, recording its outcome.
+        public IAuditEntry Add(string description, AuditEntryOutcome outcome)
+        {
+            IAuditEntry entry = Add(description, 1);
+            entry.SetPropertyValue(Outcome, outcome.ToString());
             return entry;
         }
         // Add an existing entry to the audit trail.
@@ -409,14 +422,14 @@ namespace CaldaVel.MiteTia.DocumentAudit
                 audit = new Audit(version, id, timestamp);
 
                 // parse out the audit entries
-                foreach (XElement auditEntryElement in xDocument.Root.Elements("AuditEntry"))
+                foreach (XElement auditEntryElement in xDocument.Root.Elements("Entry"))
                 {
                     string description = auditEntryElement.Attribute("Description").Value;
                     version = Convert.ToInt32(auditEntryElement.Attribute("Version").Value);
                     IAuditEntry auditEntry = new AuditEntry(description, version);
 
                     // parse out the properties
-                    foreach (XElement propertyElement in auditEntryElement.Element("Properties").Elements("Property"))
+                    foreach (XElement propertyElement in auditEntryElement.Elements("Property"))
                     {
                         string name = propertyElement.Attribute("Name").Value;
                         string type = propertyElement.Attribute("Type").Value;

@@ -2,8 +2,6 @@ using CaldaVel.Common;
 using CaldaVel.MiteTia.DocumentAudit.Properties;
 using System;
 using System.Collections.Generic;
-using CaldaVel.MiteTia.Platform;
-using CaldaVel.MiteTia.SDK.TransactionDocument;
 
 namespace CaldaVel.MiteTia.DocumentAudit
 {
@@ -15,5 +13,13 @@ namespace CaldaVel.MiteTia.DocumentAudit
         IDictionary<string, object> Properties { get; }
 
         void SetPropertyValue(string property, object value);
+    }
+
+    /// <summary>
+    /// Outcome of the step an audit entry records.
+    /// </summary>
+    public enum AuditEntryOutcome
+    {
+        Success
     }
 }

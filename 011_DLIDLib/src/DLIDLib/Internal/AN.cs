@@ -14,11 +14,11 @@ namespace App.DriverLicensing
 			Int32 count = default(Int32);
 			if (String.IsNullOrEmpty(o))
 			{
-				throw new ArgumentException(StringTable.iu(18996), StringTable.iu(19234));
+				throw new ArgumentException(StringTable.GetString(18996), StringTable.GetString(19234));
 			}
 			if (x < 1)
 			{
-				throw new ArgumentException(StringTable.iu(19243), StringTable.iu(19443));
+				throw new ArgumentException(StringTable.GetString(19243), StringTable.GetString(19443));
 			}
 			this.Length = x;
 			Prefix = o[0];
@@ -37,7 +37,7 @@ namespace App.DriverLicensing
 						continue;
 					}
 					if (index > 1
-						&& StringTable.iu(19456).Contains(Microsoft.VisualBasic.CompilerServices.Conversions.ToString(Char.ToUpper(o[index - 1], Defaults.Culture)))
+						&& StringTable.GetString(19456).Contains(Microsoft.VisualBasic.CompilerServices.Conversions.ToString(Char.ToUpper(o[index - 1], Defaults.Culture)))
 						&& lu(o[index]) == lu(o[index - 2]))
 					{
 						continue;
@@ -80,7 +80,7 @@ namespace App.DriverLicensing
 			}
 			else
 			{
-				o = string.Format(Defaults.Culture, StringTable.iu(18983), new object[] { Prefix, Number.ToString(Defaults.Culture).PadRight(Length - 1, '0') });
+				o = string.Format(Defaults.Culture, StringTable.GetString(18983), new object[] { Prefix, Number.ToString(Defaults.Culture).PadRight(Length - 1, '0') });
 			}
 			return o;
 		}

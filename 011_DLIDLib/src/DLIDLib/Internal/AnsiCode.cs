@@ -11,24 +11,24 @@ namespace App.DriverLicensing
 		internal AamvaSubfileParser(String o)
 			: base(2, o)
 		{
-			if (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Microsoft.VisualBasic.CompilerServices.Conversions.ToString(ParseData[0]), StringTable.iu(3754), false) == 0
-				&& Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Microsoft.VisualBasic.CompilerServices.Conversions.ToString(ParseData[1]), StringTable.iu(2714), false) == 0)
+			if (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Microsoft.VisualBasic.CompilerServices.Conversions.ToString(ParseData[0]), StringTable.GetString(3754), false) == 0
+				&& Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Microsoft.VisualBasic.CompilerServices.Conversions.ToString(ParseData[1]), StringTable.GetString(2714), false) == 0)
 			{
 				issuerIdentificationNumber = (636009).ToString(Defaults.Culture);
 				this.ParseData = this.ParseData.Substring(2);
 			}
-			else if (this.ParseData.StartsWith(StringTable.iu(3757)))
+			else if (this.ParseData.StartsWith(StringTable.GetString(3757)))
 			{
-				issuerIdentificationNumber = StringTable.iu(3754) + this.EatNextValue(5, TrackDataParser.TrimStyles.TrimBoth);
+				issuerIdentificationNumber = StringTable.GetString(3754) + this.EatNextValue(5, TrackDataParser.TrimStyles.TrimBoth);
 			}
-			else if (this.ParseData.StartsWith(StringTable.iu(3764)))
+			else if (this.ParseData.StartsWith(StringTable.GetString(3764)))
 			{
 				this.EatNextValue(1, TrackDataParser.TrimStyles.TrimBoth);
 				issuerIdentificationNumber = this.EatNextValue(6, TrackDataParser.TrimStyles.TrimBoth);
 			}
 			else
 			{
-				if (this.ParseData.StartsWith(StringTable.iu(3773)))
+				if (this.ParseData.StartsWith(StringTable.GetString(3773)))
 				{
 					this.ParseData = this.ParseData.Substring(1);
 				}
@@ -40,8 +40,8 @@ namespace App.DriverLicensing
 			}
 
 			Int32.TryParse(issuerIdentificationNumber, out this.Version);
-			subfileType = EatNextValue(14, StringTable.iu(2714), TrackDataParser.TrimStyles.TrimBoth);
-			if (this.Version == 636023 && this.ParseData.StartsWith(StringTable.iu(3782)))
+			subfileType = EatNextValue(14, StringTable.GetString(2714), TrackDataParser.TrimStyles.TrimBoth);
+			if (this.Version == 636023 && this.ParseData.StartsWith(StringTable.GetString(3782)))
 			{
 				ParseData = this.ParseData.Substring(3);
 			}
@@ -73,10 +73,10 @@ namespace App.DriverLicensing
 			{
 				this.ParseData = this.ParseData.Substring(1);
 			}
-			remainder = this.EatNextValue(this.ParseData.Length, StringTable.iu(2714), TrackDataParser.TrimStyles.TrimBoth);
+			remainder = this.EatNextValue(this.ParseData.Length, StringTable.GetString(2714), TrackDataParser.TrimStyles.TrimBoth);
 			if (ParseData.TrimStart(new Char[] { }).Length > 0)
 			{
-				throw new ArgumentException(StringTable.iu(3789) + ParseData.ToString());
+				throw new ArgumentException(StringTable.GetString(3789) + ParseData.ToString());
 			}
 		}
 

@@ -13,6 +13,8 @@ namespace MelmeVel.DLIDLib.UnitNormalization
 		From101to113kg_221to250lbs = 6,
 		From114to127kg_251to280lbs = 7,
 		From128to145kg_281to320lbs = 8,
-		From146kgandup_321lbsandup = 9
+		From146kgandup_321lbsandup = 9,
+		_0 = From0to31kg_0to70lbs,
+		_9 = From146kgandup_321lbsandup
 	}
 }

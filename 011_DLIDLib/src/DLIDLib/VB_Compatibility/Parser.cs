@@ -166,7 +166,7 @@ namespace MelmeVel.DLIDLib
                             {
                                 parsed = DLID_PDF.Parse(RawData);
                             }
-                            else if (RawData.StartsWith("61"))
+                            else if (RawData.StartsWith(StringTable.GetString(4319)))
                             {
                                 parsed = MilitaryID_Teslin.Parse(RawData);
                             }
@@ -237,7 +237,7 @@ namespace MelmeVel.DLIDLib
                             {
                                 parsed = DLID_PDF.Parse(RawData);
                             }
-                            else if (RawData.StartsWith("61"))
+                            else if (RawData.StartsWith(StringTable.GetString(4319)))
                             {
                                 if (RawData.Length == 92)
                                 {

@@ -7,5 +7,7 @@ namespace MelmeVel.DLIDLib.Validation
 		KnownCounterfeit,
 
 		CodingSchemeMismatch,
+
+		IdNumberInconsistent,
 	}
 }

@@ -9,5 +9,7 @@ namespace MelmeVel.DLIDLib.Validation
 		BreaksJurisdictionalRules = 1 << 1 << 24,
 
 		KnownCounterfeit = (1 << 0 << 24) | (1 << 1 << 24),
+
+		UnreasonableData = 1 << 2 << 24,
 	}
 }

@@ -295,15 +295,15 @@ namespace App.DriverLicensing
                     this.series = this.EatNextValue(3, TrackDataParser.TrimStyles.TrimBoth);
                     this.suffix = this.EatNextValue(3, TrackDataParser.TrimStyles.TrimBoth);
                     this.code = this.EatNextValue(3, TrackDataParser.TrimStyles.TrimBoth);
-                    this.description = this.EatNextValue(10, "3650", TrackDataParser.TrimStyles.TrimEnd);
+                    this.description = this.EatNextValue(10, StringTable.GetString(3650), TrackDataParser.TrimStyles.TrimEnd);
                 }
                 else
                 {
-                    if (subfile.Version == 636010 && base.ParseData.Length == 68 && base.ParseData.StartsWith("3890"))
+                    if (subfile.Version == 636010 && base.ParseData.Length == 68 && base.ParseData.StartsWith(StringTable.GetString(3890)))
                     {
                         this.EatNextValue(2, TrackDataParser.TrimStyles.TrimBoth);
                     }
-                    else if (subfile.Version == 636023 && base.ParseData.Length == 72 && base.ParseData.StartsWith("3890"))
+                    else if (subfile.Version == 636023 && base.ParseData.Length == 72 && base.ParseData.StartsWith(StringTable.GetString(3890)))
                     {
                         this.EatNextValue(2, TrackDataParser.TrimStyles.TrimBoth);
                     }
@@ -337,8 +337,8 @@ namespace App.DriverLicensing
                             this.suffix = this.EatNextValue(3, TrackDataParser.TrimStyles.TrimBoth);
                         }
                         this.code = this.EatNextValue(3, TrackDataParser.TrimStyles.TrimBoth);
-                        this.description = this.EatNextValue(10, "3650", TrackDataParser.TrimStyles.TrimEnd);
-                        this.reference = this.EatNextValue(16, "3650", TrackDataParser.TrimStyles.TrimEnd);
+                        this.description = this.EatNextValue(10, StringTable.GetString(3650), TrackDataParser.TrimStyles.TrimEnd);
+                        this.reference = this.EatNextValue(16, StringTable.GetString(3650), TrackDataParser.TrimStyles.TrimEnd);
                         this.extension = this.EatNextValue(6, TrackDataParser.TrimStyles.TrimEnd);
                         this.remark = this.EatNextValue(5, TrackDataParser.TrimStyles.TrimEnd);
                     }
@@ -346,7 +346,7 @@ namespace App.DriverLicensing
                     {
                         this.note = this.EatNextValue(8, TrackDataParser.TrimStyles.TrimBoth);
                         this.description = this.EatNextValue(11, TrackDataParser.TrimStyles.TrimEnd);
-                        this.reference = this.EatNextValue(17, "2549", TrackDataParser.TrimStyles.TrimEnd);
+                        this.reference = this.EatNextValue(17, StringTable.GetString(2549), TrackDataParser.TrimStyles.TrimEnd);
                         this.extension = this.EatNextValue(6, TrackDataParser.TrimStyles.TrimEnd);
                     }
                 }

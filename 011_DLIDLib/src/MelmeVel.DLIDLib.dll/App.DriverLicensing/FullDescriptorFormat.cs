@@ -93,7 +93,7 @@ namespace App.DriverLicensing
 		{
 			if (DLID.Issuer != Issuer.NewJersey)
 			{
-				throw new ArgumentException(StringTable.iu(18258), StringTable.iu(17673));
+				throw new ArgumentException(StringTable.GetString(18258), StringTable.GetString(17673));
 			}
 			return new FullDescriptorFormat(DLID.Name, DLID.Birthdate, DLID.Gender, DLID.EyeColor);
 		}
@@ -102,7 +102,7 @@ namespace App.DriverLicensing
 		{
 			if (string.IsNullOrEmpty(IdNumber))
 			{
-				throw new ArgumentException("IdNumber is a required parameter.", StringTable.iu(17767));
+				throw new ArgumentException("IdNumber is a required parameter.", StringTable.GetString(17767));
 			}
 			if (IdNumber.Length >= 15)
 			{

@@ -29,14 +29,14 @@ namespace App.DriverLicensing
 			FirstNameInitial = name.FirstName[0];
 			BirthYearTwoDigit = byte.Parse(Strings.Right(string.Format(Defaults.Culture, "{0:D4}", new object[1] { birthdate.Year }), 2));
 			BirthDay = checked((byte)birthdate.Day);
-			base._Calc = string.Format(Defaults.Culture, StringTable.iu(18203), BirthMonth, LastNameFirstLetter, LastNameLastLetter, FirstNameInitial, BirthYearTwoDigit, BirthDay);
+			base._Calc = string.Format(Defaults.Culture, StringTable.GetString(18203), BirthMonth, LastNameFirstLetter, LastNameLastLetter, FirstNameInitial, BirthYearTwoDigit, BirthDay);
 		}
 
 		public static InitialsBirthFormat FromDLID(DLID DLID)
 		{
 			if (DLID.Issuer != Issuer.NewHampshire)
 			{
-				throw new ArgumentException(StringTable.iu(18116), StringTable.iu(17673));
+				throw new ArgumentException(StringTable.GetString(18116), StringTable.GetString(17673));
 			}
 			return new InitialsBirthFormat(DLID.Name, DLID.Birthdate);
 		}
@@ -45,7 +45,7 @@ namespace App.DriverLicensing
 		{
 			if (string.IsNullOrEmpty(IdNumber))
 			{
-				throw new ArgumentException("IdNumber is a required parameter.", StringTable.iu(17767));
+				throw new ArgumentException("IdNumber is a required parameter.", StringTable.GetString(17767));
 			}
 			if (IdNumber.Length >= 9)
 			{

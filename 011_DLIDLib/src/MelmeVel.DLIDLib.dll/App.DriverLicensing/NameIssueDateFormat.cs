@@ -49,7 +49,7 @@ namespace App.DriverLicensing
 				base._Calc = string.Format(Defaults.Culture, "{0}{1:D3}{2:D2}{3:D3}", NameCode.ToString(), NameCodeFirst, NameCodeSecond, DayOfYear);
 				break;
 			default:
-				throw new ArgumentException(StringTable.iu(18019), StringTable.iu(17673));
+				throw new ArgumentException(StringTable.GetString(18019), StringTable.GetString(17673));
 			}
 		}
 
@@ -82,7 +82,7 @@ namespace App.DriverLicensing
 		{
 			if (string.IsNullOrEmpty(IdNumber))
 			{
-				throw new ArgumentException("IdNumber is a required parameter.", StringTable.iu(17767));
+				throw new ArgumentException("IdNumber is a required parameter.", StringTable.GetString(17767));
 			}
 			if (IdNumber.Length >= 13)
 			{

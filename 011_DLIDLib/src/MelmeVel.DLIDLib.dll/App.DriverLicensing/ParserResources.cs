@@ -14,7 +14,7 @@ namespace App.DriverLicensing
 
 		internal const int BitFlag20 = 1048576;
 
-		internal static ResourceManager Resources = new ResourceManager(StringTable.iu(19753), Assembly.GetExecutingAssembly());
+		internal static ResourceManager Resources = new ResourceManager(StringTable.GetString(19753), Assembly.GetExecutingAssembly());
 
 		private static List<string> entries = ii();
 	}

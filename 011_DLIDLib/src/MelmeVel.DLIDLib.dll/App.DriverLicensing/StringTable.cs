@@ -2,7 +2,7 @@ using System.Reflection;
 
 namespace App.DriverLicensing
 {
-	internal class StringTable
+	internal partial class StringTable
 	{
 		internal static readonly byte[] encodedBytes;
 

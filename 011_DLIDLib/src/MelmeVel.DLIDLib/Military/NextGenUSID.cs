@@ -5,7 +5,7 @@ using MelmeVel.DLIDLib.UnitNormalization;
 
 namespace MelmeVel.DLIDLib.Military
 {
-    public sealed class NextGenUSID : IIdentification, IMilitaryID
+    public sealed partial class NextGenUSID : IIdentification, IMilitaryID
     {
         internal JurisdictionSubfile RawRecord;
         internal bool SponsorFlag;

@@ -8,7 +8,7 @@ using MelmeVel.DLIDLib.UnitNormalization;
 
 namespace MelmeVel.DLIDLib.Other
 {
-    public sealed class PuertoRico : IIdentification
+    public sealed partial class PuertoRico : IIdentification
     {
         private List<string> fields;
         private string ssid;
@@ -185,7 +185,7 @@ namespace MelmeVel.DLIDLib.Other
         public override string ToString()
         {
             CultureInfo culture = Defaults.Culture;
-            string format = string.Concat(Versioned.TypeName(this), StringTable.iu(12615));
+            string format = string.Concat(Versioned.TypeName(this), StringTable.GetString(12615));
             object[] args = new object[5];
             args[0] = this.IdType.ToString();
             args[1] = this.Issuer;

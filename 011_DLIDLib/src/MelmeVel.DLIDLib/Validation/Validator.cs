@@ -48,56 +48,56 @@ namespace MelmeVel.DLIDLib.Validation
             // Not empty required elements
             if (!global::System.Enum.IsDefined(typeof(Issuer), DLID.Issuer))
             {
-                suspicions.Add(new SuspectData(StringTable.Get(0x4DEB)));
+                suspicions.Add(new SuspectData(StringTable.GetString(0x4DEB)));
                 UpdateValidity(ref overallValidity, Validity.Invalid);
             }
 
             if (string.IsNullOrEmpty(DLID.IdNumber))
             {
-                suspicions.Add(new SuspectData(StringTable.Get(0x4E18)));
+                suspicions.Add(new SuspectData(StringTable.GetString(0x4E18)));
                 UpdateValidity(ref overallValidity, Validity.Invalid);
             }
 
             if (DLID.Name == Name.Empty)
             {
-                suspicions.Add(new SuspectData(StringTable.Get(0x4E4F)));
+                suspicions.Add(new SuspectData(StringTable.GetString(0x4E4F)));
                 UpdateValidity(ref overallValidity, Validity.Invalid);
             }
 
             // Not empty recommended elements
             if (DLID.Address == Address.Empty & DLID.Issuer != Issuer.Illinois)
             {
-                suspicions.Add(new SuspectData(StringTable.Get(0x4E6E)));
+                suspicions.Add(new SuspectData(StringTable.GetString(0x4E6E)));
                 UpdateValidity(ref overallValidity, Validity.Suspect);
             }
 
             // Check birth and expiration dates for sanity
             if (global::System.DateTime.Compare(DLID.Birthdate, Microsoft.VisualBasic.DateAndTime.Now) > 0)
             {
-                suspicions.Add(new SuspectData(StringTable.Get(0x4E93)));
+                suspicions.Add(new SuspectData(StringTable.GetString(0x4E93)));
                 UpdateValidity(ref overallValidity, Validity.Invalid);
             }
 
             if (global::System.DateTime.Compare(DLID.Birthdate, DLID.ExpirationDate) > 0)
             {
-                suspicions.Add(new SuspectData(StringTable.Get(0x4EC8)));
+                suspicions.Add(new SuspectData(StringTable.GetString(0x4EC8)));
                 UpdateValidity(ref overallValidity, Validity.Invalid);
             }
 
             if (global::System.DateTime.Compare(DLID.Birthdate, Microsoft.VisualBasic.DateAndTime.Now.AddYears(-16)) > 0)
             {
-                suspicions.Add(new SuspectData(StringTable.Get(0x4EFF)));
+                suspicions.Add(new SuspectData(StringTable.GetString(0x4EFF)));
                 UpdateValidity(ref overallValidity, Validity.Suspect);
             }
 
             if (global::System.DateTime.Compare(DLID.Birthdate, Microsoft.VisualBasic.DateAndTime.Now.AddYears(-100).Date) < 0)
-                suspicions.Add(new SuspectData(StringTable.Get(0x4F2E)));
+                suspicions.Add(new SuspectData(StringTable.GetString(0x4F2E)));
             if (global::System.DateTime.Compare(DLID.ExpirationDate, new DateTime(2000, 1, 1)) < 0)
-                suspicions.Add(new SuspectData(StringTable.Get(0x4F67)));
+                suspicions.Add(new SuspectData(StringTable.GetString(0x4F67)));
             if (global::System.DateTime.Compare(DLID.ExpirationDate, Microsoft.VisualBasic.DateAndTime.Now.AddYears(35).Date) > 0)
             {
                 if (global::System.DateTime.Compare(DLID.ExpirationDate, DateTime.MaxValue) != 0)
-                    suspicions.Add(new SuspectData(StringTable.Get(0x4F94)));
+                    suspicions.Add(new SuspectData(StringTable.GetString(0x4F94)));
             }
 
             if (DLID is DLID_Mag)
@@ -110,35 +110,35 @@ namespace MelmeVel.DLIDLib.Validation
                     {
                         var vehicleClass = ((global::MelmeVel.DLIDLib.AAMVA.DLID)DLID).JurisdictionVehicleClass;
                         if (string.IsNullOrEmpty(vehicleClass.Codes))
-                            suspicions.Add(new SuspectData(StringTable.Get(0x4FD7)));
+                            suspicions.Add(new SuspectData(StringTable.GetString(0x4FD7)));
                     }
 
                     // Check physical traits for sanity
                     if (DLID.Gender == Gender.Invalid)
-                        suspicions.Add(new SuspectData(StringTable.Get(0x4FF6)));
+                        suspicions.Add(new SuspectData(StringTable.GetString(0x4FF6)));
                     if (DLID.Height != Height.Empty)
                     {
                         if (DLID.Height == Height.Invalid)
-                            suspicions.Add(new SuspectData(StringTable.Get(0x501B)));
+                            suspicions.Add(new SuspectData(StringTable.GetString(0x501B)));
                         else
                         {
                             if (DLID.Height.Cm < 140)
-                                suspicions.Add(new SuspectData(StringTable.Get(0x5040) + DLID.Height.ToString()));
+                                suspicions.Add(new SuspectData(StringTable.GetString(0x5040) + DLID.Height.ToString()));
                             if (DLID.Height.Cm > 214)
-                                suspicions.Add(new SuspectData(StringTable.Get(0x506F) + DLID.Height.ToString()));
+                                suspicions.Add(new SuspectData(StringTable.GetString(0x506F) + DLID.Height.ToString()));
                         }
                     }
 
                     if (DLID.Weight != Weight.Empty)
                     {
                         if (DLID.Weight == Weight.Invalid)
-                            suspicions.Add(new SuspectData(StringTable.Get(0x509E)));
+                            suspicions.Add(new SuspectData(StringTable.GetString(0x509E)));
                         else
                         {
                             if (DLID.Weight.Range < WeightRange._0)
-                                suspicions.Add(new SuspectData(StringTable.Get(0x50C3)));
+                                suspicions.Add(new SuspectData(StringTable.GetString(0x50C3)));
                             if (DLID.Weight.Range > WeightRange._9)
-                                suspicions.Add(new SuspectData(StringTable.Get(0x50E8)));
+                                suspicions.Add(new SuspectData(StringTable.GetString(0x50E8)));
                         }
                     }
                 }
@@ -232,7 +232,7 @@ namespace MelmeVel.DLIDLib.Validation
             Validity overallValidity = default;
             if (DLID.Address == Address.Empty)
             {
-                suspicions.Add(new SuspectData(StringTable.Get(0x4E6E)));
+                suspicions.Add(new SuspectData(StringTable.GetString(0x4E6E)));
                 UpdateValidity(ref overallValidity, Validity.Suspect);
             }
 
@@ -245,25 +245,25 @@ namespace MelmeVel.DLIDLib.Validation
             CounterfeitReasons counterfeitReasons = IsCounterfeit(DLID);
             if (counterfeitReasons != CounterfeitReasons.None)
             {
-                suspicions.Add(new SuspectData(StringTable.Get(0x3364), SuspicionLevel.High, SuspicionType.KnownCounterfeit, RecommendedActions.Confiscate));
+                suspicions.Add(new SuspectData(StringTable.GetString(0x3364), SuspicionLevel.High, SuspicionType.KnownCounterfeit, RecommendedActions.Confiscate));
                 UpdateValidity(ref overallValidity, Validity.KnownCounterfeit);
             }
 
             if (DLID.IssueDate.HasValue && global::System.DateTime.Compare(DLID.IssueDate.Value, Microsoft.VisualBasic.DateAndTime.Now.Date) > 0)
             {
-                suspicions.Add(new SuspectData(StringTable.Get(0x510F), SuspicionLevel.High, SuspicionType.NonsenseData, RecommendedActions.VisuallyInspectAndCompare));
+                suspicions.Add(new SuspectData(StringTable.GetString(0x510F), SuspicionLevel.High, SuspicionType.NonsenseData, RecommendedActions.VisuallyInspectAndCompare));
                 UpdateValidity(ref overallValidity, Validity.Invalid);
             }
 
             if (DLID.IssueDate.HasValue && global::System.DateTime.Compare(DLID.IssueDate.Value, new DateTime(1996, 1, 1)) < 0)
             {
-                suspicions.Add(new SuspectData(StringTable.Get(0x5138), SuspicionLevel.Medium, SuspicionType.UnreasonableData, RecommendedActions.VisuallyInspectAndCompare, DLID.IssueDate.Value.ToShortDateString()));
+                suspicions.Add(new SuspectData(StringTable.GetString(0x5138), SuspicionLevel.Medium, SuspicionType.UnreasonableData, RecommendedActions.VisuallyInspectAndCompare, DLID.IssueDate.Value.ToShortDateString()));
                 UpdateValidity(ref overallValidity, Validity.Suspect);
             }
 
             if (DLID.IssueDate.HasValue && global::System.DateTime.Compare(DLID.IssueDate.Value, DLID.ExpirationDate) > 0)
             {
-                suspicions.Add(new SuspectData(StringTable.Get(0x5169), SuspicionLevel.High, SuspicionType.NonsenseData, RecommendedActions.VisuallyInspectAndCompare));
+                suspicions.Add(new SuspectData(StringTable.GetString(0x5169), SuspicionLevel.High, SuspicionType.NonsenseData, RecommendedActions.VisuallyInspectAndCompare));
                 UpdateValidity(ref overallValidity, Validity.Invalid);
             }
 
@@ -286,19 +286,19 @@ namespace MelmeVel.DLIDLib.Validation
             Validity overallValidity = default;
             if ((DLID.StandardVehicleClass & VehicleClasses.Invalid) != 0)
             {
-                suspicions.Add(new SuspectData(StringTable.Get(0x51A4), SuspicionLevel.Low, SuspicionType.UnreasonableData, RecommendedActions.VisuallyInspectAndCompare, DLID.StandardVehicleClass.ToString()));
+                suspicions.Add(new SuspectData(StringTable.GetString(0x51A4), SuspicionLevel.Low, SuspicionType.UnreasonableData, RecommendedActions.VisuallyInspectAndCompare, DLID.StandardVehicleClass.ToString()));
                 UpdateValidity(ref overallValidity, Validity.Suspect);
             }
 
             if ((DLID.StandardEndorsements & Endorsements.Invalid) != 0)
             {
-                suspicions.Add(new SuspectData(StringTable.Get(0x51F3), SuspicionLevel.Low, SuspicionType.UnreasonableData, RecommendedActions.VisuallyInspectAndCompare, DLID.StandardEndorsements.ToString()));
+                suspicions.Add(new SuspectData(StringTable.GetString(0x51F3), SuspicionLevel.Low, SuspicionType.UnreasonableData, RecommendedActions.VisuallyInspectAndCompare, DLID.StandardEndorsements.ToString()));
                 UpdateValidity(ref overallValidity, Validity.Suspect);
             }
 
             if ((DLID.StandardRestrictions & Restrictions.Invalid) != 0)
             {
-                suspicions.Add(new SuspectData(StringTable.Get(0x523E), SuspicionLevel.Low, SuspicionType.UnreasonableData, RecommendedActions.VisuallyInspectAndCompare, DLID.StandardRestrictions.ToString()));
+                suspicions.Add(new SuspectData(StringTable.GetString(0x523E), SuspicionLevel.Low, SuspicionType.UnreasonableData, RecommendedActions.VisuallyInspectAndCompare, DLID.StandardRestrictions.ToString()));
                 UpdateValidity(ref overallValidity, Validity.Suspect);
             }
 
@@ -341,7 +341,7 @@ namespace MelmeVel.DLIDLib.Validation
                 {
                     if (global::System.DateTime.Compare(DLID.Birthdate.AddYears(i), qu.Value) != 0)
                     {
-                        suspicions.Add(new SuspectData(StringTable.Get(0x5289), SuspicionLevel.Medium, SuspicionType.KnownCounterfeit, RecommendedActions.VisuallyInspectAndCompare, i, qu.Value.ToShortDateString()));
+                        suspicions.Add(new SuspectData(StringTable.GetString(0x5289), SuspicionLevel.Medium, SuspicionType.KnownCounterfeit, RecommendedActions.VisuallyInspectAndCompare, i, qu.Value.ToShortDateString()));
                         UpdateValidity(ref overallValidity, Validity.Suspect);
                     }
                 }
@@ -360,7 +360,7 @@ namespace MelmeVel.DLIDLib.Validation
         internal static void EnsureLicensed()
         {
             if (!LicenseValidated)
-                throw new global::MelmeVel.DLIDLib.Licensing.LicensingException(string.Format(StringTable.Get(0x52F2), Defaults.NewLine()));
+                throw new global::MelmeVel.DLIDLib.Licensing.LicensingException(string.Format(StringTable.GetString(0x52F2), Defaults.NewLine()));
         }
     }
 }

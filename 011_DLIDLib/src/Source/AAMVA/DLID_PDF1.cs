@@ -45,7 +45,7 @@ namespace MelmeVel.DLIDLib.AAMVA
             get
             {
                 return this.FindElement(new string[] { 
-                    StringTable.iu(0x14c4), ""
+                    StringTable.GetString(0x14c4), ""
                  });
             }
         }
@@ -54,7 +54,7 @@ namespace MelmeVel.DLIDLib.AAMVA
         {
             get
             {
-                return this.FindElement(new string[] { StringTable.iu(0xf9c) });
+                return this.FindElement(new string[] { StringTable.GetString(0xf9c) });
             }
         }
 
@@ -62,7 +62,7 @@ namespace MelmeVel.DLIDLib.AAMVA
         {
             get
             {
-                return this.FindDate(StringTable.iu(0xfcd));
+                return this.FindDate(StringTable.GetString(0xfcd));
             }
         }
 
@@ -70,7 +70,7 @@ namespace MelmeVel.DLIDLib.AAMVA
         {
             get
             {
-                DateTime? nullable = this.FindDate(StringTable.iu(0xfd4));
+                DateTime? nullable = this.FindDate(StringTable.GetString(0xfd4));
                 if (!nullable.HasValue)
                 {
                     return DateTime.MinValue;
@@ -83,7 +83,7 @@ namespace MelmeVel.DLIDLib.AAMVA
         {
             get
             {
-                return this.FindElement(new string[] { StringTable.iu(0x14f8) });
+                return this.FindElement(new string[] { StringTable.GetString(0x14f8) });
             }
         }
 
@@ -91,7 +91,7 @@ namespace MelmeVel.DLIDLib.AAMVA
         {
             get
             {
-                return this.FindDate(StringTable.iu(0x14ff));
+                return this.FindDate(StringTable.GetString(0x14ff));
             }
         }
 
@@ -99,7 +99,7 @@ namespace MelmeVel.DLIDLib.AAMVA
         {
             get
             {
-                return this.FindDate(StringTable.iu(0x1506));
+                return this.FindDate(StringTable.GetString(0x1506));
             }
         }
 

@@ -7,7 +7,7 @@ namespace MelmeVel.DLIDLib.AAMVA
     using System;
     using System.Runtime.CompilerServices;
 
-    public class DLID_PDF2 : DLID_PDF
+    public partial class DLID_PDF2 : DLID_PDF
     {
         [SpecialName]
         private Height cachedHeight;
@@ -65,22 +65,22 @@ namespace MelmeVel.DLIDLib.AAMVA
         {
             get
             {
-                if (this.DataSubfile.ContainsElement(StringTable.iu(0x1522)))
+                if (this.DataSubfile.ContainsElement(StringTable.GetString(0x1522)))
                 {
-                    string str = Defaults.gp(this.DataSubfile.GetElement(StringTable.iu(0x1522))).ToUpper(Defaults.Culture);
+                    string str = Defaults.gp(this.DataSubfile.GetElement(StringTable.GetString(0x1522))).ToUpper(Defaults.Culture);
                     if (Operators.CompareString(str, "", false) == 0)
                     {
                         return AgeCalculator.gj(this.Issuer);
                     }
-                    if (Operators.CompareString(str, StringTable.iu(0x1576), false) == 0)
+                    if (Operators.CompareString(str, StringTable.GetString(0x1576), false) == 0)
                     {
                         return Country.USA;
                     }
-                    if (Operators.CompareString(str, StringTable.iu(0x157d), false) == 0)
+                    if (Operators.CompareString(str, StringTable.GetString(0x157d), false) == 0)
                     {
                         return Country.Canada;
                     }
-                    if (Operators.CompareString(str, StringTable.iu(0x1584), false) == 0)
+                    if (Operators.CompareString(str, StringTable.GetString(0x1584), false) == 0)
                     {
                         return Country.Mexico;
                     }
@@ -94,7 +94,7 @@ namespace MelmeVel.DLIDLib.AAMVA
         {
             get
             {
-                return this.FindElement(new string[] { StringTable.iu(0x158b) });
+                return this.FindElement(new string[] { StringTable.GetString(0x158b) });
             }
         }
 
@@ -102,7 +102,7 @@ namespace MelmeVel.DLIDLib.AAMVA
         {
             get
             {
-                return AgeCalculator.aaq(Defaults.gp(this.FindElement(new string[] { StringTable.iu(0x1592) })));
+                return AgeCalculator.aaq(Defaults.gp(this.FindElement(new string[] { StringTable.GetString(0x1592) })));
             }
         }
 
@@ -110,7 +110,7 @@ namespace MelmeVel.DLIDLib.AAMVA
         {
             get
             {
-                return this.FindElement(new string[] { StringTable.iu(0x1599) });
+                return this.FindElement(new string[] { StringTable.GetString(0x1599) });
             }
         }
 
@@ -118,7 +118,7 @@ namespace MelmeVel.DLIDLib.AAMVA
         {
             get
             {
-                return this.FindElement(new string[] { StringTable.iu(0x15a0) });
+                return this.FindElement(new string[] { StringTable.GetString(0x15a0) });
             }
         }
 
@@ -126,7 +126,7 @@ namespace MelmeVel.DLIDLib.AAMVA
         {
             get
             {
-                return this.FindElement(new string[] { StringTable.iu(0x15a7) });
+                return this.FindElement(new string[] { StringTable.GetString(0x15a7) });
             }
         }
 
@@ -141,7 +141,7 @@ namespace MelmeVel.DLIDLib.AAMVA
                         if (this.vehicleClassInitFlag.State == 0)
                         {
                             this.vehicleClassInitFlag.State = 2;
-                            this.standardVehicleClass = AgeCalculator.aan(this.FindElement(new string[] { StringTable.iu(0x15b5) }));
+                            this.standardVehicleClass = AgeCalculator.aan(this.FindElement(new string[] { StringTable.GetString(0x15b5) }));
                         }
                         else if (this.vehicleClassInitFlag.State == 2)
                         {
@@ -168,7 +168,7 @@ namespace MelmeVel.DLIDLib.AAMVA
                         if (this.endorsementsInitFlag.State == 0)
                         {
                             this.endorsementsInitFlag.State = 2;
-                            this.standardEndorsements = AgeCalculator.aao(this.FindElement(new string[] { StringTable.iu(0x15bc) }));
+                            this.standardEndorsements = AgeCalculator.aao(this.FindElement(new string[] { StringTable.GetString(0x15bc) }));
                         }
                         else if (this.endorsementsInitFlag.State == 2)
                         {
@@ -195,7 +195,7 @@ namespace MelmeVel.DLIDLib.AAMVA
                         if (this.restrictionsInitFlag.State == 0)
                         {
                             this.restrictionsInitFlag.State = 2;
-                            this.standardRestrictions = AgeCalculator.aap(this.FindElement(new string[] { StringTable.iu(0x15c3) }));
+                            this.standardRestrictions = AgeCalculator.aap(this.FindElement(new string[] { StringTable.GetString(0x15c3) }));
                         }
                         else if (this.restrictionsInitFlag.State == 2)
                         {

@@ -27,7 +27,7 @@ namespace MelmeVel.DLIDLib.AAMVA
         {
             get
             {
-                return AgeCalculator.aal(this.FindElement(new string[] { StringTable.iu(0x15cd) }));
+                return AgeCalculator.aal(this.FindElement(new string[] { StringTable.GetString(0x15cd) }));
             }
         }
 
@@ -35,7 +35,7 @@ namespace MelmeVel.DLIDLib.AAMVA
         {
             get
             {
-                return this.FindDate(StringTable.iu(0x15d4));
+                return this.FindDate(StringTable.GetString(0x15d4));
             }
         }
 
@@ -43,17 +43,17 @@ namespace MelmeVel.DLIDLib.AAMVA
         {
             get
             {
-                string str = StringTable.iu(0x15db);
+                string str = StringTable.GetString(0x15db);
                 DateTime? nullable = this.FindDate(str);
                 if (nullable.HasValue)
                 {
                     return nullable;
                 }
                 Issuer issuer = this.Issuer;
-                if ((issuer == Issuer.Michigan) && !string.IsNullOrEmpty(str = this.FindSubfileElement(StringTable.iu(0x15e2), new string[] { StringTable.iu(0x15e7) })))
+                if ((issuer == Issuer.Michigan) && !string.IsNullOrEmpty(str = this.FindSubfileElement(StringTable.GetString(0x15e2), new string[] { StringTable.GetString(0x15e7) })))
                 {
                     DateTime time;
-                    if (str.StartsWith(StringTable.iu(0x15ee)))
+                    if (str.StartsWith(StringTable.GetString(0x15ee)))
                     {
                         str = str.Substring(4);
                     }
@@ -70,7 +70,7 @@ namespace MelmeVel.DLIDLib.AAMVA
         {
             get
             {
-                return AgeCalculator.gj(this.FindElement(new string[] { StringTable.iu(0x15f7) }), new string[0]);
+                return AgeCalculator.gj(this.FindElement(new string[] { StringTable.GetString(0x15f7) }), new string[0]);
             }
         }
 
@@ -82,15 +82,15 @@ namespace MelmeVel.DLIDLib.AAMVA
                 NameTruncation none = NameTruncation.None;
                 if ((NamePart & NameParts.LastName) != 0)
                 {
-                    none |= AgeCalculator.aam(this.FindElement(new string[] { StringTable.iu(0x15fe) }));
+                    none |= AgeCalculator.aam(this.FindElement(new string[] { StringTable.GetString(0x15fe) }));
                 }
                 if ((NamePart & NameParts.FirstName) != 0)
                 {
-                    none |= AgeCalculator.aam(this.FindElement(new string[] { StringTable.iu(0x1605) }));
+                    none |= AgeCalculator.aam(this.FindElement(new string[] { StringTable.GetString(0x1605) }));
                 }
                 if ((NamePart & NameParts.MiddleName) != 0)
                 {
-                    none |= AgeCalculator.aam(this.FindElement(new string[] { StringTable.iu(0x160c) }));
+                    none |= AgeCalculator.aam(this.FindElement(new string[] { StringTable.GetString(0x160c) }));
                 }
                 return none;
             }

@@ -33,11 +33,11 @@ namespace MelmeVel.DLIDLib.AAMVA
                     int num2 = Age;
                     if (num2 != 0x15)
                     {
-                        throw new ArgumentException(StringTable.iu(0x1628));
+                        throw new ArgumentException(StringTable.GetString(0x1628));
                     }
                 }
                 return this.FindDate(Conversions.ToString(Interaction.Switch(new object[] { 
-                    (Age == 0x12), StringTable.iu(0x1613), (Age == 0x13), StringTable.iu(0x161a), (Age == 0x15), StringTable.iu(0x1621)
+                    (Age == 0x12), StringTable.GetString(0x1613), (Age == 0x13), StringTable.GetString(0x161a), (Age == 0x15), StringTable.GetString(0x1621)
                  })));
             }
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Security.AccessControl;
 using System.Security.Principal;
+using CaldaVel.Common.Security;
 using Microsoft.Deployment.WindowsInstaller;
 
 namespace CaldaVel.MiteTia.Install.CustomActions

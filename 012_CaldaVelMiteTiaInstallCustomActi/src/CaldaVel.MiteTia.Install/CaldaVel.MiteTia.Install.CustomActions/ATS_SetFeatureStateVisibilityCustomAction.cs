@@ -87,7 +87,7 @@ namespace CaldaVel.MiteTia.Install.CustomActions
                 using (View featureView = database.OpenView(query))
                 {
                     // Execute the query
-                    featureView.Execute(featureName);
+                    featureView.Execute(new Record(featureName));
 
                     Record featureRecord = featureView.Fetch();
                     if (featureRecord == null)
@@ -132,7 +132,7 @@ namespace CaldaVel.MiteTia.Install.CustomActions
             parentFeature.SubFeaturesView = database.OpenView(query);
 
             // Execute the query
-            parentFeature.SubFeaturesView.Execute(parentFeature.FeatureName);
+            parentFeature.SubFeaturesView.Execute(new Record(parentFeature.FeatureName));
             Log.Message(session, "GetFeatures:  Executed query: {0}", query);
 
             // Walk the results

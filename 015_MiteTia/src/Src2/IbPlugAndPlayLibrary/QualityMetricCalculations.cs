@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using CaldaVel.Common.Imaging.ImageOperations;
-using CaldaVel.Common.Imaging.Intel.Ipp;
+using static CaldaVel.Common.Imaging.Intel.Ipp;
 using CaldaVel.Common;
 
 namespace CaldaVel.MiteTia.Devices

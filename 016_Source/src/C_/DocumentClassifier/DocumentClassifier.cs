@@ -10,6 +10,8 @@ using CaldaVel.Common;
 using CaldaVel.Common.Imaging;
 using CaldaVel.MiteTia.SDK;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
+using Document = CaldaVel.MiteTia.DocumentLibrary.Document;
+using DocumentSide = CaldaVel.MiteTia.Common.DocumentSide;
 
 
 namespace CaldaVel.MiteTia.Platform.Engine
@@ -48,17 +50,17 @@ namespace CaldaVel.MiteTia.Platform.Engine
 
                 Guid docTypeGuid = this.m_ManualDocumentType != null ? new Guid(this.m_ManualDocumentType.Guid) : DocumentLibraryManager.GetRootDocument().DocumentId;
 
-                Document	doc = DocumentLibraryManager.GetDocumentById(docTypeGuid);
+                Document	manualDoc = DocumentLibraryManager.GetDocumentById(docTypeGuid);
 
-                Log.Info("DocumentClassifier: Using manually-preset type {0}", doc.FullName);
-                document.SetLibraryDocument(side, doc);
+                Log.Info("DocumentClassifier: Using manually-preset type {0}", manualDoc.FullName);
+                document.SetLibraryDocument(side, manualDoc);
 
                 IAuditEntry	cl = document.Audit.Add(Audit.Classification, outcome: AuditEntryOutcome.Success);
                 cl.SetPropertyValue(Audit.Guid, docTypeGuid);
-                cl.SetPropertyValue(Audit.DocumentId, doc.DocumentId);
-                cl.SetPropertyValue(Audit.Document, doc.Name);
+                cl.SetPropertyValue(Audit.DocumentId, manualDoc.DocumentId);
+                cl.SetPropertyValue(Audit.Document, manualDoc.Name);
 
-                return doc;
+                return manualDoc;
             }
 
 

@@ -3,7 +3,6 @@ using CaldaVel.MiteTia.Common;
 using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.MiteTia.SDK;
 using CaldaVel.Common;
-using CaldaVel.Common.Native;
 using CaldaVel.Common.Imaging;
 
 namespace CaldaVel.MiteTia.Platform.Engine

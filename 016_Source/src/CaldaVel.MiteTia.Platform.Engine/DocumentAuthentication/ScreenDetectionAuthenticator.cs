@@ -4,7 +4,6 @@ using CaldaVel.MiteTia.SDK;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using CaldaVel.Common;
 using CaldaVel.Common.Imaging;
-using CaldaVel.Common.Native;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {

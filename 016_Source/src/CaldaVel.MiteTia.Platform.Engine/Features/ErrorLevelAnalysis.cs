@@ -1,7 +1,7 @@
 namespace CaldaVel.MiteTia.Platform.Engine
 {
 	using CaldaVel.Common.Imaging.ImageOperations;
-	using CaldaVel.Common.Imaging.Intel.Ipp;
+	using static CaldaVel.Common.Imaging.Intel.Ipp;
 	using System.Drawing;
 	using System.Drawing.Imaging;
 	using System.IO;

@@ -10,6 +10,7 @@ using CaldaVel.MiteTia.DocumentAudit;
 using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using CaldaVel.Common;
+using DocumentSide = CaldaVel.MiteTia.Common.DocumentSide;
 #endregion
 
 namespace CaldaVel.MiteTia.Platform.Engine

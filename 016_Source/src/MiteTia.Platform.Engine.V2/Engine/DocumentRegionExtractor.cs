@@ -1,16 +1,16 @@
 using CaldaVel.MiteTia.Common;
 using CaldaVel.MiteTia.DocumentAudit;
 using CaldaVel.MiteTia.SDK;
-using CaldaVel.MiteTia.SDK.Messaging;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using CaldaVel.Common;
 using CaldaVel.Common.Imaging;
 using CaldaVel.Common.Imaging.ImageOperations;
-using CaldaVel.Common.Measure;
+using static CaldaVel.Common.Measure;
 using System;
 using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
+using DocumentSide = CaldaVel.MiteTia.Common.DocumentSide;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {

@@ -1,9 +1,8 @@
 using System;
 
-using SDK = CaldaVel.MiteTia.SDK.TransactionDocument;
-
 namespace CaldaVel.MiteTia.Platform.Engine
 {
+    using SDK = CaldaVel.MiteTia.SDK.TransactionDocument;
 
     #region ClassificationDetails class
     /// <summary>

@@ -11,7 +11,6 @@ namespace CaldaVel.MiteTia.Platform.Engine
     using CaldaVel.MiteTia.Common;
     using CaldaVel.MiteTia.DocumentAudit;
     using CaldaVel.MiteTia.DocumentLibrary;
-    using CaldaVel.MiteTia.Platform.SDK;
     using CaldaVel.MiteTia.SDK;
 
     [System.Reflection.Obfuscation(Exclude = true)]

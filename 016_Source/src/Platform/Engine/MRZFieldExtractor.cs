@@ -11,7 +11,6 @@ namespace CaldaVel.MiteTia.Platform.Engine
     using CaldaVel.MiteTia.DocumentAudit;
     using CaldaVel.MiteTia.DocumentLibrary;
     using CaldaVel.MiteTia.SDK;
-    using CaldaVel.MiteTia.Platform.SDK;
 
     [System.Reflection.Obfuscation(Exclude = true)]
     internal sealed class MRZFieldExtractor : IDisposable, IFieldExtractor, IAnchorable

@@ -5,7 +5,6 @@ namespace CaldaVel.MiteTia.Platform.Engine
     using CaldaVel.MiteTia.Common;
     using CaldaVel.MiteTia.DocumentAudit;
     using CaldaVel.MiteTia.DocumentLibrary;
-    using CaldaVel.MiteTia.Platform.SDK;
 
     /// <summary>
     /// MRZ region locator

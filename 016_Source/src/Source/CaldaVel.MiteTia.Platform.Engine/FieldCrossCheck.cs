@@ -6,13 +6,13 @@ using System.Globalization;
 using CaldaVel.MiteTia.Common;
 using CaldaVel.Common;
 using CaldaVel.Common.Imaging.ImageOperations;
-using CaldaVel.MiteTia.Document;
 using CaldaVel.MiteTia.DocumentAudit;
 using CaldaVel.MiteTia.DocumentLibrary;
 
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {
+    using Common = global::CaldaVel.Common;
     /// <summary>
     /// Field Cross Check.
     /// </summary>

@@ -1,5 +1,4 @@
 using CaldaVel.MiteTia.Common;
-using CaldaVel.MiteTia.Document;
 using CaldaVel.MiteTia.DocumentAudit;
 using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
@@ -11,6 +10,7 @@ using System.Reflection;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {
+    using Common = global::CaldaVel.Common;
     [Obfuscation(Exclude = true)]
     internal sealed class GradientFeatureAuthenticator: Authenticator
     {

@@ -1,11 +1,11 @@
 using CaldaVel.MiteTia.DocumentAudit;
-using Microsoft.VisualBasic.FileIO;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {
+    using Common = global::CaldaVel.Common;
     [Obfuscation(Exclude = true)]
     internal sealed class ImageTamperingAuthenticator: Authenticator
     {

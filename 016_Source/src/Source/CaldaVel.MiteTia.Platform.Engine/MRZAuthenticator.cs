@@ -5,6 +5,7 @@ using System.Reflection;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {
+    using Common = global::CaldaVel.Common;
     [Obfuscation(Exclude = true)]
     internal sealed class MRZAuthenticator: Authenticator
     {

@@ -3,6 +3,7 @@ using System.Reflection;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {
+    using Common = global::CaldaVel.Common;
     [Obfuscation(Exclude = true)]
     internal sealed class MachineLearningContainerAuthenticator: Authenticator
     {

@@ -2,15 +2,16 @@ using System;
 using System.Reflection;
 
 using CaldaVel.MiteTia.Common;
-using CaldaVel.MiteTia.Document;
 using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.MiteTia.DocumentAudit;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using Document = CaldaVel.MiteTia.DocumentLibrary.Document;
+using DocumentSide = CaldaVel.MiteTia.Common.DocumentSide;
 
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {
+    using Common = global::CaldaVel.Common;
     [Obfuscation(Exclude = true)]
     internal sealed class MagstripeReadAuthenticator : Authenticator
     {

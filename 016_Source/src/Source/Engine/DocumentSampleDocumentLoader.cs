@@ -12,13 +12,13 @@ using System.Text.RegularExpressions;
 using System.Web;
 using System.Xml.Linq;
 using CaldaVel.MiteTia.Common;
-using CaldaVel.MiteTia.Common.Imaging;
+using CaldaVel.Common.Imaging;
 using CaldaVel.MiteTia.SDK;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
-using CaldaVel.MiteTia.SDK.Image;
 using CaldaVel.MiteTia.SDK.Text;
 using CaldaVel.Common;
 using CaldaVel.Common.Xml;
+using Document = CaldaVel.MiteTia.Platform.Engine.Data.Document;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {
@@ -47,7 +47,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                             {
                                 XElement root = XElement.Load(gz);
 
-                                DocumentInfo documentInfo = LoadDocumentInfo(root.Element("DocumentInfo"));
+                                SDK.TransactionDocument.DocumentInfo documentInfo = LoadDocumentInfo(root.Element("DocumentInfo"));
 
                                 document = new CaldaVel.MiteTia.SDK.TransactionDocument.Document
                                 {
@@ -113,7 +113,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                 double reliability = Convert.ToDouble(xField.Attribute("Reliability").Value);
                 string displayName = xField.Attribute("DisplayName").Value;
                 string description = xField.Attribute("Description").Value;
-                DocumentRegionText text = LoadDocumentRegionText(xField.Element("Text"));
+                SDK.Text.DocumentRegionText text = LoadDocumentRegionText(xField.Element("Text"));
                 XAttribute xDS = xField.Attribute("DataSource");
                 string sDS = xDS == null ? string.Empty : xDS.Value;
                 DocumentDataSource dataSource = 0;
@@ -125,14 +125,14 @@ namespace CaldaVel.MiteTia.Platform.Engine
                     SharedMemory imageSharedMem = Document.CopyBitmapToSharedMemory(bitmap);
                     currentSharedMemory.Add(imageSharedMem);
 
-                    DocumentField field = new DocumentField(id, name, displayName, description, value, valueType, regionOfInterest, reliability, dataSource, references, text, imageSharedMem.Name, imageSharedMem.Bytes);
+                    SDK.TransactionDocument.DocumentField field = new SDK.TransactionDocument.DocumentField(id, name, displayName, description, value, valueType, regionOfInterest, reliability, dataSource, references, text, imageSharedMem.Name, imageSharedMem.Bytes);
 
                     field.Document = document;
                     document.Fields.Add(field);
                 }
                 else
                 {
-                    DocumentField field = new DocumentField(id, name, displayName, description, value, valueType, regionOfInterest, reliability, dataSource, references, text);
+                    SDK.TransactionDocument.DocumentField field = new SDK.TransactionDocument.DocumentField(id, name, displayName, description, value, valueType, regionOfInterest, reliability, dataSource, references, text);
 
                     field.Document = document;
                     document.Fields.Add(field);
@@ -158,14 +158,14 @@ namespace CaldaVel.MiteTia.Platform.Engine
                     SharedMemory imageSharedMem = Document.CopyBitmapToSharedMemory(b);
                     currentSharedMemory.Add(imageSharedMem);
 
-                    DocumentImage image = new DocumentImage(id, side, lighting, captureSettings, references, imageSharedMem.Name, imageSharedMem.Bytes, rotationCorrection);
+                    SDK.TransactionDocument.DocumentImage image = new SDK.TransactionDocument.DocumentImage(id, side, lighting, captureSettings, references, imageSharedMem.Name, imageSharedMem.Bytes, rotationCorrection);
                     image.Document = document;
                     document.Images.Add(image);
                 }
             }
         }
 
-        private static DocumentInfo LoadDocumentInfo(XElement xDocumentInfo)
+        private static SDK.TransactionDocument.DocumentInfo LoadDocumentInfo(XElement xDocumentInfo)
         {
             DocumentType documentType = LoadDocumentType(xDocumentInfo.Element("DocumentType"));
             ReaderInfo readerInfo = LoadReaderInfo(xDocumentInfo.Element("ReaderInfo"));
@@ -196,7 +196,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             var orientationChanged = xor != null && Convert.ToBoolean(xor.Value);
             var presentationChanged = xmc != null && Convert.ToBoolean(xmc.Value);
 
-            return new DocumentInfo(id, timestamp, elapsedTime, completionStatus, error, score, result == AuthenticationResult.Genuine, documentType, source, size, sizeName, result, readerInfo,
+            return new SDK.TransactionDocument.DocumentInfo(id, timestamp, elapsedTime, completionStatus, error, score, result == AuthenticationResult.Genuine, documentType, source, size, sizeName, result, readerInfo,
                 engineRotationCorrection, engineRotationCorrectionBack, libraryReferenceOrientationCorrection, libraryReferenceOrientationCorrectionBack, orientationChanged, presentationChanged);
         }
 
@@ -225,7 +225,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                 ArrayList references = LoadReferences(xRegion.Element("References"));
                 Rectangle rectangle = LoadRectangle(xRegion.Attribute("Rectangle").Value);
                 DocumentElement element = (DocumentElement)Enum.Parse(typeof(DocumentElement), xRegion.Attribute("DocumentElement").Value);
-                DocumentRegionText text = LoadDocumentRegionText(xRegion.Element("Text"));
+                SDK.Text.DocumentRegionText text = LoadDocumentRegionText(xRegion.Element("Text"));
 
                 if (references.Count > 0)
                 {
@@ -243,7 +243,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                                 currentSharedMemory.Add(newRegionImageMem);
 
 
-                                DocumentRegion region = new DocumentRegion(id, name, rectangle, element, text,
+                                SDK.TransactionDocument.DocumentRegion region = new SDK.TransactionDocument.DocumentRegion(id, name, rectangle, element, text,
                                     references.Count == 0 ? null : references, newRegionImageMem.Name, newRegionImageMem.Bytes);
 
                                 region.Document = document;
@@ -255,12 +255,12 @@ namespace CaldaVel.MiteTia.Platform.Engine
             }
         }
 
-        private static DocumentRegionText LoadDocumentRegionText(XElement xText)
+        private static SDK.Text.DocumentRegionText LoadDocumentRegionText(XElement xText)
         {
             double confidence = 0;
             Rectangle rectangle = new Rectangle();
             string text = null;
-            DocumentRegionText tregtex = new DocumentRegionText();
+            SDK.Text.DocumentRegionText tregtex = new SDK.Text.DocumentRegionText();
 
             if (xText != null)
             {
@@ -275,12 +275,12 @@ namespace CaldaVel.MiteTia.Platform.Engine
                     rectangle = LoadRectangle(xParagraph.Attribute("Rectangle").Value);
                     text = xParagraph.Attribute("Text").Value;
 
-                    TextParagraph treg = new TextParagraph();
+                    SDK.Text.TextParagraph treg = new SDK.Text.TextParagraph();
                     treg.Confidence = confidence;
                     treg.Rectangle = rectangle;
                     treg.Text = string.IsNullOrEmpty(text) ? null : text;
 
-                    TextParagraph para = treg;
+                    SDK.Text.TextParagraph para = treg;
 
                     foreach (XElement xLine in xParagraph.Elements("Line"))
                     {
@@ -288,12 +288,12 @@ namespace CaldaVel.MiteTia.Platform.Engine
                         rectangle = LoadRectangle(xLine.Attribute("Rectangle").Value);
                         text = xLine.Attribute("Text").Value;
 
-                        TextLine treg1 = new TextLine();
+                        SDK.Text.TextLine treg1 = new SDK.Text.TextLine();
                         treg1.Confidence = confidence;
                         treg1.Rectangle = rectangle;
                         treg1.Text = string.IsNullOrEmpty(text) ? null : text;
 
-                        TextLine line = treg1;
+                        SDK.Text.TextLine line = treg1;
 
                         foreach (XElement xCharacter in xLine.Elements("Character"))
                         {
@@ -302,13 +302,13 @@ namespace CaldaVel.MiteTia.Platform.Engine
                             rectangle = LoadRectangle(xCharacter.Attribute("Rectangle").Value);
                             char ch = char.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(xCharacter.Attribute("Char").Value)));
 
-                            TextCharacter treg2 = new TextCharacter();
+                            SDK.Text.TextCharacter treg2 = new SDK.Text.TextCharacter();
                             treg2.Confidence = confidence;
                             treg2.Rectangle = rectangle;
                             treg2.Text = string.IsNullOrEmpty(text) ? null : text;
                             treg2.Char = ch;
 
-                            TextCharacter character = treg2;
+                            SDK.Text.TextCharacter character = treg2;
 
                             line.Characters.Add(character);
                         }

@@ -12,6 +12,8 @@ using MelmeVel.DLIDLib.AAMVA;
 using MelmeVel.DLIDLib.Military;
 using MelmeVel.DLIDLib.TravelDocuments;
 using MelmeVel.DLIDLib.UnitNormalization;
+using ResidenceAddressItem = MelmeVel.DLIDLib.UnitNormalization.Address;
+using MailingAddressItem = MelmeVel.DLIDLib.UnitNormalization.Address;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {
@@ -659,7 +661,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                                 break;
 
                             case "WeightInKgs":
-                                data = dlid.Weight.Kg == 0 ? null : dlid.Weight.Kg.ToString();
+                                data = dlid.Weight.KilogramsRounded == 0 ? null : dlid.Weight.KilogramsRounded.ToString();
                                 break;
 
                             case "HeightInFeetAndInches":
@@ -711,7 +713,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                                     if (dlid is DLID_PDF)
                                         ssn = (dlid as DLID_PDF).SSN;
                                     else if (dlid is IMilitaryID)
-                                        ssn = (dlid as IMilitaryID).PDI;
+                                        ssn = dlid.IdNumber;
                                     if (!string.IsNullOrEmpty(ssn))
                                     {
                                         ssn = ssn.Replace("-", string.Empty);

@@ -4,8 +4,7 @@ using CaldaVel.MiteTia.DocumentAudit;
 using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.MiteTia.SDK;
 using CaldaVel.Common;
-using CaldaVel.Common.Imaging.Utilities;
-using CaldaVel.MiteTia.EngineWCFClient.ESS;
+using TransactionDocument = CaldaVel.MiteTia.SDK.TransactionDocument;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {

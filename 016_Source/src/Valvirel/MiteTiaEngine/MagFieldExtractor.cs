@@ -2,8 +2,8 @@ using CaldaVel.MiteTia.DocumentAudit;
 using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.MiteTia.SDK;
 using CaldaVel.Common;
-using CaldaVel.MiteTia.SDK.Utilities;
 using System.Reflection;
+using TransactionDocument = CaldaVel.MiteTia.SDK.TransactionDocument;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {

@@ -3,6 +3,7 @@ using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.MiteTia.SDK;
 using CaldaVel.Common;
 using System.Reflection;
+using TransactionDocument = CaldaVel.MiteTia.SDK.TransactionDocument;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {

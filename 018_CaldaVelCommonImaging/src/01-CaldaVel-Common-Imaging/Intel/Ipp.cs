@@ -1,5 +1,4 @@
 using System;
-using CaldaVel.Common.Imaging.Native;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Security;
@@ -94,7 +93,9 @@ namespace CaldaVel.Common.Imaging.Intel
             Mul = 2,
             Div = 3,
             MulScale = 4,
-            AbsDiff = 5
+            AbsDiff = 5,
+            Absolute = AbsDiff,
+            Avg = Add       // the average when executed with scale factor 1
         }
 
         public enum CompareType
@@ -103,7 +104,8 @@ namespace CaldaVel.Common.Imaging.Intel
             LE,
             EQ,
             GE,
-            GT
+            GT,
+            Greater = GT
         }
 
         public enum DitherType
@@ -120,6 +122,10 @@ namespace CaldaVel.Common.Imaging.Intel
             R,      //BGR -> R
             G,      //BGR -> G
             B,      //BGR - >B
+            CToGray = Gray,
+            CToRed = R,
+            CToGreen = G,
+            CToBlue = B,
             H,      //HLS -> H
             L,      //HLS -> L
             S,      //HLS -> S

@@ -3,7 +3,8 @@ using System.Drawing.Imaging;
 using System.Drawing;
 
 using CaldaVel.Common.Imaging.ImageOp;
-using CaldaVel.Common.Imaging.Intel.Ipp;
+using static CaldaVel.Common.Imaging.Intel.Ipp;
+using Ippi = CaldaVel.Common.Imaging.Intel.Ipp;
 
 namespace CaldaVel.Common.Imaging.ImageOperations
 {

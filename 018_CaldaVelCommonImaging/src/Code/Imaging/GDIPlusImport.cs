@@ -19,6 +19,7 @@ namespace CaldaVel.Common.Imaging
         public enum Status
         {
             Ok = 0,
+            Status_Ok = Ok,
             GenericError = 1,
             InvalidParameter = 2,
             OutOfMemory = 3,

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 
-using CaldaVel.Common.Imaging.FourierTransformations;
 using CaldaVel.Common.Imaging.ImageOp;
 using CaldaVel.Common.Imaging.Intel;
 

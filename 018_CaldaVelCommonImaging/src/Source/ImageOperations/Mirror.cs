@@ -75,7 +75,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
         public unsafe override void ExecuteImpl(BitmapData source1, BitmapData source2, Size sourceSize, Point source1Offset,
             Point source2Offset, BitmapData result, Point resultOffset)
         {
-            ExecuteImpls(source1, source2, sourceSize, source1Offset, source2Offset, result, resultOffset, m_Axis);
+            ExecuteImpls(source1, source2, sourceSize, source1Offset, source2Offset, result, resultOffset, (Ipp.Axis)m_Axis);
         }
 
         #endregion
@@ -84,7 +84,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
         #region Global
 
 		public unsafe static void ExecuteImpls(BitmapData source1, BitmapData source2, Size sourceSize, Point source1Offset, Point source2Offset,
-			BitmapData result, Point resultOffset, Axis axis)
+			BitmapData result, Point resultOffset, Ipp.Axis axis)
 		{
 			IntPtr source1ptr;
 			IntPtr dstPtr;

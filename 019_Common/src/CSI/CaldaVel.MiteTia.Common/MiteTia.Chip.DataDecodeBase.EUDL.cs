@@ -86,8 +86,9 @@ namespace CaldaVel.MiteTia.Common
 					// optional complementary fields (e.g. Nationality, ContentQualificationCertificate, ComponentQualificationCertificate, etc)
 					case 24322:
 						var dgLength = reader.ReadTagLength();
+						long dgEnd = reader.BaseStream.Position + dgLength;
 
-						while (dgLength > 0)
+						while (reader.BaseStream.Position < dgEnd)
 						{
 							Int16 fieldTag = reader.ReadTag();
 							Int16 length = 0;

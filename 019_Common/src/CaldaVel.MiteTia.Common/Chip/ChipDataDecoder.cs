@@ -11,6 +11,16 @@ namespace CaldaVel.MiteTia.Common
 {
 	internal class ChipDataDecoderBase : IChipDataDecoder
 	{
+		public virtual void DecodeCOM(ChipDataReader reader, ref List<ChipFieldInfo> fields)
+		{
+		}
+		public virtual void DecodeDG1(ChipDataReader reader, ref List<ChipFieldInfo> fields)
+		{
+		}
+		public virtual ChipDataGroup GetDataGroupFromIdentifier(byte identifier)
+		{
+			throw new InvalidDataException(string.Format("Unsupported data group identifier [{0:X2}]", identifier));
+		}
 		public virtual void DecodeDG14(ChipDataReader reader, ref List<ChipFieldInfo> fields)
 		{
 			string value = Asn1Decoder.Decode(reader.ReadBytes(reader.RemainingLength)).Format();

@@ -462,6 +462,17 @@ namespace CaldaVel.MiteTia.Common
                 }
                 else
                 {
+                    bmp = LoadImageFrame(mem);
+                }
+            }
+
+            return bmp;
+        }
+
+        // Decodes the other formats with WPF, kept apart so that JPEG 2000 images load where WPF is absent.
+        private static FastBitmap LoadImageFrame(MemoryStream mem)
+        {
+                    FastBitmap bmp;
                     var frame = BitmapFrame.Create(mem, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.None);
 
                     var rect = System.Windows.Int32Rect.Empty;
@@ -472,10 +483,7 @@ namespace CaldaVel.MiteTia.Common
                     bmp = new FastBitmap(frame.PixelWidth, frame.PixelHeight, fmt);
                     bmp.SetResolution((float)frame.DpiX, (float)frame.DpiY);
                     frame.CopyPixels(rect, bmp.Bits.Scan0, frame.PixelHeight * bmp.Bits.Stride, bmp.Bits.Stride);
-                }
-            }
-
-            return bmp;
+                    return bmp;
         }
 
         public virtual void Dispose()

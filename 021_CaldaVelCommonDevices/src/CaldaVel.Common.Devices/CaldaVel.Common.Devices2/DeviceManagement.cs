@@ -6,9 +6,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Xml;
 
-using CaldaVel.Common.Xml;
 using CaldaVel.Common.Resources;
-using CaldaVel.Common.Device;
 using CaldaVel.Common.Threading;
 using CaldaVel.Common.Security;
 
@@ -23,6 +21,16 @@ namespace CaldaVel.Common.Devices2
         public static extern int MsiEnumProducts(int iProductIndex, StringBuilder lpProductBuf);
         [DllImport("msi.dll", CharSet=CharSet.Unicode)]
         public static extern int MsiGetProductInfo(string szProduct, string szProperty, [Out] StringBuilder lpValueBuf, ref int pcchValueBuf);
+        [DllImport("user32.dll", SetLastError=true)]
+        public static extern bool PostMessage(IntPtr hWnd, WindowMessageType msg, IntPtr wParam, IntPtr lParam);
+    }
+
+    //
+    // enum WindowMessageType
+    //
+    internal enum WindowMessageType
+    {
+        WM_NCDESTROY = 0x0082
     }
 
     //

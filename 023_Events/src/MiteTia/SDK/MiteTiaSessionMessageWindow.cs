@@ -29,7 +29,15 @@ namespace CaldaVel.MiteTia.SDK
          : base()
       {
          CreateParams cp = new CreateParams();
-         cp.Parent = (IntPtr)HWND_MESSAGE;
+         // A message-only window where Windows has them; elsewhere a window that is never shown.
+         if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+         {
+            cp.Parent = (IntPtr)HWND_MESSAGE;
+         }
+         else
+         {
+            cp.Caption = string.Empty;
+         }
 
          CreateHandle(cp);
 

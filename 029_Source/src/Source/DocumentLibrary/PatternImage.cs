@@ -6,7 +6,7 @@ using System.Drawing;
 using System.Xml.Linq;
 using CaldaVel.Common.Imaging;
 using CaldaVel.Common;
-using CaldaVel.Common.Imaging.Native;
+using CaldaVel.Common.Imaging;
 namespace CaldaVel.MiteTia.DocumentLibrary
 {
     /// <summary>

@@ -313,7 +313,7 @@ namespace CaldaVel.MiteTia.Devices2 {
           BitmapData calBmpData = null;
           try {
             calBmpData = calImage.LockBits( calRectangle, ImageLockMode.ReadOnly, calImage.PixelFormat );
-            ImageOp.BackNorm.Execute( calBmpData, calRectangle, calRectangle, cppBitmapData, rectangle, rectangle );
+            CaldaVel.Common.Imaging.ImageOp.BackNorm.Execute( calBmpData, calRectangle, calRectangle, cppBitmapData, rectangle, rectangle );
           }
           finally {
             if ( calBmpData != null ) {

@@ -813,6 +813,10 @@ namespace CaldaVel.MiteTia.Devices2.TORRADORReaderLowLevel
         LIGHT_BARCODE = 256,
         LIGHT_WHITE = (LIGHT_RED | LIGHT_GREEN | LIGHT_BLUE),
         LIGHT_IR = (LIGHT_IRFULL | LIGHT_IRPART),
+        // The names of the coaxial and UV lights in another SDK version.
+        COAX_IR_LIGHT = LIGHT_COAX_IR,
+        UV_LIGHT = LIGHT_UV,
+        COAX_LIGHT = LIGHT_COAX_VIS,
 
         // These values declare a postgain ambient removal by methods that take more light data by post gain, main lighting is not important
         // This postgain subtraction is the only method whose impact is bounded for every source of light.

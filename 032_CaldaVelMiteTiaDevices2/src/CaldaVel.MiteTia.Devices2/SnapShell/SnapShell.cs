@@ -8,7 +8,6 @@ using System.Xml;
 using Cam = CaldaVel.MiteTia.Devices2.SnapShell.ISnapShellFxCam;
 using CaldaVel.Common;
 using CaldaVel.Common.Imaging;
-using CaldaVel.MiteTia.DocumentReader.Reader;
 using System.Management;
 using CaldaVel.Common.Threading;
 

@@ -394,6 +394,7 @@ namespace CaldaVel.MiteTia.Devices2.TORRADORReaderLowLevel
         TS_FAILURE = -1,
         TS_NOT_PERFORMED = 0,
         TS_SUCCESS = 1,
+        TS_UNKNOWN = TS_NOT_PERFORMED,
     }
 
     [StructLayout(LayoutKind.Sequential, Pack = 1)]

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using CaldaVel.Common;
+using CaldaVel.MiteTia.Common;
 using CaldaVel.MiteTia.Devices2.TORRADORReaderLowLevel;
 
 namespace CaldaVel.MiteTia.Devices2

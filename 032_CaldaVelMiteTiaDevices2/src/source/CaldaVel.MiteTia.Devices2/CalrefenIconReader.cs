@@ -389,6 +389,16 @@ namespace CaldaVel.MiteTia.Devices2
             Log.Debug("CalrefenIconReader: Exiting OnCancelDocument, elapsed = {0} ms", sw.ElapsedMilliseconds);
         }
 
+        protected override object OnCaptureData(ReaderDataType dataType, String dataIdentifier)
+        {
+            throw new NotSupportedException("CalrefenIconReader captures data asynchronously only");
+        }
+
+        protected override FastBitmap OnCaptureImage(CaldaVel.MiteTia.Common.DocumentSide side, CaldaVel.MiteTia.Common.DocumentLighting lighting, CaldaVel.MiteTia.Common.DocumentCaptureSettings settings)
+        {
+            throw new NotSupportedException("CalrefenIconReader captures images asynchronously only");
+        }
+
         protected override void OnCaptureDataAsync(ReaderDataType dataType, String dataIdentifier)
         {
             Log.Debug("CalrefenIconReader: Entering OnCaptureDataAsync, dataType = {0}, dataIdentifier = {1}", dataType, dataIdentifier);

@@ -93,7 +93,7 @@ namespace CaldaVel.Common.Resources
 			m_Id = sourceNode.GetString("@id");
 
 			// load each culture value pair
-			ConfigurationNodeCollection cultureNodes = sourceNode.GetNodes("culture");
+			ConfigurationNodeList cultureNodes = sourceNode.GetNodes("culture");
 			foreach (ConfigurationNode cultureNode in cultureNodes)
 			{
 				string key = cultureNode.GetString("@name");

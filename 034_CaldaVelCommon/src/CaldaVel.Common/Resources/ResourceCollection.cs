@@ -77,7 +77,7 @@ namespace CaldaVel.Common.Resources
 			}
 
 			// Update each resource node
-			ConfigurationNodeCollection resourceNodes = sourceNode.GetNodes("resource");
+			ConfigurationNodeList resourceNodes = sourceNode.GetNodes("resource");
 			foreach (ConfigurationNode resourceNode in resourceNodes)
 			{
 				Resource rs = new Resource(null);

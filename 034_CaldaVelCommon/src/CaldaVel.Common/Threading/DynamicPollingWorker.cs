@@ -14,7 +14,8 @@ namespace CaldaVel.Common.Threading
         {
             Accelerated,
             Normal,
-            Passive
+            Passive,
+            None = Normal
         }
 
         #endregion

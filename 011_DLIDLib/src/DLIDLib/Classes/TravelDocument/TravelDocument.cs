@@ -85,7 +85,7 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 		{
 			get
 			{
-				return DateTime.ParseExact(this.RawBirthdate, StringTable.iu(5751), null);
+				return DateTime.ParseExact(this.RawBirthdate, StringTable.GetString(5751), null);
 			}
 		}
 
@@ -101,7 +101,7 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 		{
 			get
 			{
-				return DateTime.ParseExact(this.RawExpirationDate, StringTable.iu(5751), null);
+				return DateTime.ParseExact(this.RawExpirationDate, StringTable.GetString(5751), null);
 			}
 		}
 
@@ -200,12 +200,12 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 			TravelDocument result;
 			if (length == 89)
 			{
-				if (ID.StartsWith(StringTable.iu(5764)))
+				if (ID.StartsWith(StringTable.GetString(5764)))
 				{
 					result = new TravelDocument_MRP(ID);
 					return result;
 				}
-				if (ID.StartsWith(StringTable.iu(5767)))
+				if (ID.StartsWith(StringTable.GetString(5767)))
 				{
 					result = new TravelDocument_MRVA(ID);
 					return result;
@@ -220,7 +220,7 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 				}
 				if (ID.Length == 92)
 				{
-					if (ID.StartsWith(StringTable.iu(4319)))
+					if (ID.StartsWith(StringTable.GetString(4319)))
 					{
 						result = new TravelDocument_EDL(ID);
 						return result;
@@ -237,7 +237,7 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 					}
 				}
 			}
-			throw new InvalidFormatException(StringTable.iu(5770));
+			throw new InvalidFormatException(StringTable.GetString(5770));
 		}
 
 		protected static bool ValidateCheckDigit(string Data, byte Expected)
@@ -251,11 +251,11 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 					result = true;
 					return result;
 				}
-				throw new ParseException(StringTable.iu(5829));
+				throw new ParseException(StringTable.GetString(5829));
 			}
 			catch (ArgumentException ex)
 			{
-				throw new ParseException(StringTable.iu(5946) + ex.Message);
+				throw new ParseException(StringTable.GetString(5946) + ex.Message);
 			}
 		}
 
@@ -298,7 +298,7 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 					}
 					else
 					{
-						throw new ArgumentException(StringTable.iu(6086) + A .ToString() + StringTable.iu(6161), StringTable.iu(2577));
+						throw new ArgumentException(StringTable.GetString(6086) + A .ToString() + StringTable.GetString(6161), StringTable.GetString(2577));
 					}
 				}
 			}

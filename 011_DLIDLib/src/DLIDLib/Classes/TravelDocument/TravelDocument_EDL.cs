@@ -17,27 +17,27 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 			string[] array = Data.Split(new char[] { '\r' });
 			if (array.Length != 3)
 			{
-				throw new InvalidFormatException(string.Format(StringTable.iu(6166), array.Length));
+				throw new InvalidFormatException(string.Format(StringTable.GetString(6166), array.Length));
 			}
 			try
 			{
 				if (array[0].Length != 30)
 				{
-					throw new InvalidFormatException(string.Format(StringTable.iu(6257), array[0].Length));
+					throw new InvalidFormatException(string.Format(StringTable.GetString(6257), array[0].Length));
 				}
 				TrackDataParser parser;
 				parser = new TrackDataParser(array[0]);
 				this.RawClass = parser.EatNextValue(2, TrackDataParser.TrimStyles.TrimBoth);
-				if (string.Compare(this.RawClass, StringTable.iu(4319), false) != 0)
+				if (string.Compare(this.RawClass, StringTable.GetString(4319), false) != 0)
 				{
-					throw new InvalidFormatException(StringTable.iu(6348));
+					throw new InvalidFormatException(StringTable.GetString(6348));
 				}
 				this.RawIssuer = parser.EatNextValue(3, TrackDataParser.TrimStyles.TrimBoth);
 				this.RawIdNumber = parser.EatNextValue(9, TrackDataParser.TrimStyles.TrimBoth);
 				this.IdNumberCheckDigit = byte.Parse(parser.EatNextValue(1, TrackDataParser.TrimStyles.TrimBoth));
 				if (array[1].Length != 30)
 				{
-					throw new InvalidFormatException(string.Format(StringTable.iu(6419), array[1].Length));
+					throw new InvalidFormatException(string.Format(StringTable.GetString(6419), array[1].Length));
 				}
 				parser = new TrackDataParser(array[1]);
 				this.RawBirthdate = parser.EatNextValue(6, TrackDataParser.TrimStyles.TrimBoth);
@@ -52,7 +52,7 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 				this.CompositeCheckDigit = byte.Parse(parser.EatNextValue(1, TrackDataParser.TrimStyles.TrimBoth));
 				if (array[2].Length != 30)
 				{
-					throw new InvalidFormatException(string.Format(StringTable.iu(6510), array[2].Length));
+					throw new InvalidFormatException(string.Format(StringTable.GetString(6510), array[2].Length));
 				}
 				this.RawName = array[2].TrimEnd(new char[] { '<' });
 			}
@@ -62,7 +62,7 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 			}
 			catch (Exception ex)
 			{
-				throw new ParseException(StringTable.iu(6601) + ex.Message, ex);
+				throw new ParseException(StringTable.GetString(6601) + ex.Message, ex);
 			}
 		}
 

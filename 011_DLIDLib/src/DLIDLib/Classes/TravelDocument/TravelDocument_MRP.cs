@@ -17,27 +17,27 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 			string[] array = Data.Split(new char[] { '\r' });
 			if (array.Length != 2)
 			{
-				throw new InvalidFormatException(string.Format(StringTable.iu(6650), array.Length));
+				throw new InvalidFormatException(string.Format(StringTable.GetString(6650), array.Length));
 			}
 			try
 			{
 				if (array[0].Length != 44)
 				{
-					throw new InvalidFormatException(string.Format(StringTable.iu(6741), array[0].Length));
+					throw new InvalidFormatException(string.Format(StringTable.GetString(6741), array[0].Length));
 				}
 				TrackDataParser parser;
 				parser = new TrackDataParser(array[0]);
 				this.DocumentCode = parser.EatNextValue(1, TrackDataParser.TrimStyles.TrimBoth);
-				if (string.Compare(this.DocumentCode, StringTable.iu(5764), false) != 0)
+				if (string.Compare(this.DocumentCode, StringTable.GetString(5764), false) != 0)
 				{
-					throw new InvalidFormatException(StringTable.iu(6832));
+					throw new InvalidFormatException(StringTable.GetString(6832));
 				}
 				this.RawClass = parser.EatNextValue(1, TrackDataParser.TrimStyles.TrimBoth);
 				this.RawIssuer = parser.EatNextValue(3, TrackDataParser.TrimStyles.TrimBoth);
 				this.RawName = parser.ParseData.TrimEnd(new char[] { '<' });
 				if (array[1].Length != 44)
 				{
-					throw new InvalidFormatException(string.Format(StringTable.iu(6903), array[1].Length));
+					throw new InvalidFormatException(string.Format(StringTable.GetString(6903), array[1].Length));
 				}
 				parser = new TrackDataParser(array[1]);
 				this.RawIdNumber = parser.EatNextValue(9, TrackDataParser.TrimStyles.TrimBoth);
@@ -58,7 +58,7 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 			}
 			catch (Exception ex)
 			{
-				throw new ParseException(StringTable.iu(6994) + ex.Message, ex);
+				throw new ParseException(StringTable.GetString(6994) + ex.Message, ex);
 			}
 		}
 		

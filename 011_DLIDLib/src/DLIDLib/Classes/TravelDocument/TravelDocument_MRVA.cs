@@ -12,27 +12,27 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 			string[] array = Data.Split(new char[] { '\r' });
 			if (array.Length != 2)
 			{
-				throw new InvalidFormatException(string.Format(StringTable.iu(7043), array.Length));
+				throw new InvalidFormatException(string.Format(StringTable.GetString(7043), array.Length));
 			}
 			try
 			{
 				if (array[0].Length != 44)
 				{
-					throw new InvalidFormatException(string.Format(StringTable.iu(7136), array[0].Length));
+					throw new InvalidFormatException(string.Format(StringTable.GetString(7136), array[0].Length));
 				}
 				TrackDataParser parser;
 				parser = new TrackDataParser(array[0]);
 				this.DocumentCode = parser.EatNextValue(1, TrackDataParser.TrimStyles.TrimBoth);
-				if (string.Compare(this.DocumentCode, StringTable.iu(5767), false) != 0)
+				if (string.Compare(this.DocumentCode, StringTable.GetString(5767), false) != 0)
 				{
-					throw new InvalidFormatException(StringTable.iu(7229));
+					throw new InvalidFormatException(StringTable.GetString(7229));
 				}
 				this.RawClass = parser.EatNextValue(1, TrackDataParser.TrimStyles.TrimBoth);
 				this.RawIssuer = parser.EatNextValue(3, TrackDataParser.TrimStyles.TrimBoth);
 				this.RawName = parser.ParseData.TrimEnd(new char[] { '<' });
 				if (array[1].Length != 44)
 				{
-					throw new InvalidFormatException(string.Format(StringTable.iu(7302), array[1].Length));
+					throw new InvalidFormatException(string.Format(StringTable.GetString(7302), array[1].Length));
 				}
 				parser = new TrackDataParser(array[1]);
 				this.RawIdNumber = parser.EatNextValue(9, TrackDataParser.TrimStyles.TrimBoth);
@@ -51,7 +51,7 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 			}
 			catch (Exception ex)
 			{
-				throw new ParseException(StringTable.iu(7395) + ex.Message, ex);
+				throw new ParseException(StringTable.GetString(7395) + ex.Message, ex);
 			}
 		}
 

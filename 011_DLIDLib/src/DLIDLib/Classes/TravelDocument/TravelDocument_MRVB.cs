@@ -13,27 +13,27 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 			string[] array = Data.Split(new char[] { '\r' });
 			if (array.Length != 2)
 			{
-				throw new InvalidFormatException(string.Format(StringTable.iu(7446), array.Length));
+				throw new InvalidFormatException(string.Format(StringTable.GetString(7446), array.Length));
 			}
 			try
 			{
 				if (array[0].Length != 36)
 				{
-					throw new InvalidFormatException(string.Format(StringTable.iu(7539), array[0].Length));
+					throw new InvalidFormatException(string.Format(StringTable.GetString(7539), array[0].Length));
 				}
 				TrackDataParser parser;
 				parser = new TrackDataParser(array[0]);
 				this.DocumentCode = parser.EatNextValue(1, TrackDataParser.TrimStyles.TrimBoth);
-				if (string.Compare(this.DocumentCode, StringTable.iu(5767), false) != 0)
+				if (string.Compare(this.DocumentCode, StringTable.GetString(5767), false) != 0)
 				{
-					throw new InvalidFormatException(StringTable.iu(7632));
+					throw new InvalidFormatException(StringTable.GetString(7632));
 				}
 				this.RawClass = parser.EatNextValue(1, TrackDataParser.TrimStyles.TrimBoth);
 				this.RawIssuer = parser.EatNextValue(3, TrackDataParser.TrimStyles.TrimBoth);
 				this.RawName = parser.ParseData.TrimEnd(new char[] { '<' });
 				if (array[1].Length != 36)
 				{
-					throw new InvalidFormatException(string.Format(StringTable.iu(7729), array[1].Length));
+					throw new InvalidFormatException(string.Format(StringTable.GetString(7729), array[1].Length));
 				}
 				parser = new TrackDataParser(array[1]);
 				this.RawIdNumber = parser.EatNextValue(9, TrackDataParser.TrimStyles.TrimBoth);
@@ -52,7 +52,7 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 			}
 			catch (Exception ex)
 			{
-				throw new ParseException(StringTable.iu(7822) + ex.Message, ex);
+				throw new ParseException(StringTable.GetString(7822) + ex.Message, ex);
 			}
 		}
 

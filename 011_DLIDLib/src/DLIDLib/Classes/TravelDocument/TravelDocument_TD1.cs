@@ -15,20 +15,20 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 			string[] array = Data.Split(new char[] { '\r' });
 			if (array.Length != 3)
 			{
-				throw new InvalidFormatException(string.Format(StringTable.iu(7876), array.Length));
+				throw new InvalidFormatException(string.Format(StringTable.GetString(7876), array.Length));
 			}
 			try
 			{
 				if (array[0].Length != 30)
 				{
-					throw new InvalidFormatException(string.Format(StringTable.iu(7967), array[0].Length));
+					throw new InvalidFormatException(string.Format(StringTable.GetString(7967), array[0].Length));
 				}
 				TrackDataParser parser;
 				parser = new TrackDataParser(array[0]);
 				this.DocumentCode = parser.EatNextValue(1, TrackDataParser.TrimStyles.TrimBoth);
-				if (StringTable.iu(8058).IndexOf(this.DocumentCode) <= -1)
+				if (StringTable.GetString(8058).IndexOf(this.DocumentCode) <= -1)
 				{
-					throw new InvalidFormatException(StringTable.iu(8065));
+					throw new InvalidFormatException(StringTable.GetString(8065));
 				}
 				this.RawClass = parser.EatNextValue(1, TrackDataParser.TrimStyles.TrimBoth);
 				this.RawIssuer = parser.EatNextValue(3, TrackDataParser.TrimStyles.TrimBoth);
@@ -37,7 +37,7 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 				this.OptionalData[0] = parser.ParseData;
 				if (array[1].Length != 30)
 				{
-					throw new InvalidFormatException(string.Format(StringTable.iu(8136), array[1].Length));
+					throw new InvalidFormatException(string.Format(StringTable.GetString(8136), array[1].Length));
 				}
 				parser = new TrackDataParser(array[1]);
 				this.RawBirthdate = parser.EatNextValue(6, TrackDataParser.TrimStyles.TrimBoth);
@@ -50,7 +50,7 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 				this.CompositeCheckDigit = byte.Parse(parser.EatNextValue(1, TrackDataParser.TrimStyles.TrimBoth));
 				if (array[2].Length != 30)
 				{
-					throw new InvalidFormatException(string.Format(StringTable.iu(8227), array[2].Length));
+					throw new InvalidFormatException(string.Format(StringTable.GetString(8227), array[2].Length));
 				}
 				this.RawName = array[2].TrimEnd(new char[] { '<' });
 			}
@@ -60,7 +60,7 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 			}
 			catch (Exception ex)
 			{
-				throw new ParseException(StringTable.iu(8318) + ex.Message, ex);
+				throw new ParseException(StringTable.GetString(8318) + ex.Message, ex);
 			}
 		}
 
@@ -68,28 +68,28 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 		{
 			get
 			{
-				if (string.Compare(this.RawClass, StringTable.iu(5767), false) == 0)
+				if (string.Compare(this.RawClass, StringTable.GetString(5767), false) == 0)
 				{
 					return TravelDocumentType.Invalid;
 				}
 				string text = this.DocumentCode;
-				if (string.Compare(text, StringTable.iu(7873), false) != 0)
+				if (string.Compare(text, StringTable.GetString(7873), false) != 0)
 				{
-					if (string.Compare(text, StringTable.iu(2577), false) != 0 && string.Compare(text, StringTable.iu(2543), false) == 0)
+					if (string.Compare(text, StringTable.GetString(2577), false) != 0 && string.Compare(text, StringTable.GetString(2543), false) == 0)
 					{
 						string text2 = this.RawClass;
-						if (string.Compare(text2, StringTable.iu(5764), false) == 0)
+						if (string.Compare(text2, StringTable.GetString(5764), false) == 0)
 						{
 							return TravelDocumentType.PassportCard;
 						}
-						if (string.Compare(text2, StringTable.iu(5767), false) == 0 || string.Compare(text2, StringTable.iu(2577), false) == 0)
+						if (string.Compare(text2, StringTable.GetString(5767), false) == 0 || string.Compare(text2, StringTable.GetString(2577), false) == 0)
 						{
 							return TravelDocumentType.Invalid;
 						}
 					}
 					return TravelDocumentType.Unknown;
 				}
-				if (string.Compare(this.RawClass, StringTable.iu(2577), false) == 0)
+				if (string.Compare(this.RawClass, StringTable.GetString(2577), false) == 0)
 				{
 					return TravelDocumentType.CrewMemberCertificate;
 				}

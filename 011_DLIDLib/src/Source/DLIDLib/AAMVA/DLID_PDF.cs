@@ -12,7 +12,7 @@ namespace MelmeVel.DLIDLib.AAMVA {
     using MelmeVel.DLIDLib.MediaFormats.PDF417;
     using MelmeVel.DLIDLib.UnitNormalization;
     
-    public abstract class DLID_PDF : DLID {
+    public abstract partial class DLID_PDF : DLID {
         internal string TrailingText;
         internal DlidHeader Header;
         internal Subfiles SubfileSet;
@@ -318,7 +318,7 @@ namespace MelmeVel.DLIDLib.AAMVA {
                     }
                 }
                 input = this.DataSubfile.SubfileType;
-                if ((0 == Operators.CompareString(input, "IC", false))) {
+                if ((0 == Operators.CompareString(input, "ID", false))) {
                     return DLIDType.StateID;
                 }
                 if ((this.Issuer == MelmeVel.DLIDLib.Issuer.Maine)) {
@@ -564,11 +564,11 @@ namespace MelmeVel.DLIDLib.AAMVA {
                 try {
                     bool isDataSubfile;
                     string sType = entry.Prefix;
-                    if ((0 == Operators.CompareString(sType, "ZV", false))) {
+                    if ((0 == Operators.CompareString(sType, "DL", false))) {
                         isDataSubfile = true;
                     }
                     else {
-                        if ((0 == Operators.CompareString(sType, "IC", false))) {
+                        if ((0 == Operators.CompareString(sType, "ID", false))) {
                             isDataSubfile = true;
                         }
                         else {
@@ -601,14 +601,14 @@ namespace MelmeVel.DLIDLib.AAMVA {
                     }
                 }
             }
-            if (dictionary.ContainsKey("ZV")) {
+            if (dictionary.ContainsKey("DL")) {
                 this.SubfileSet = new Subfiles(dictionary);
-                this.DataSubfile = dictionary["ZV"];
+                this.DataSubfile = dictionary["DL"];
             }
             else {
-                if (dictionary.ContainsKey("IC")) {
+                if (dictionary.ContainsKey("ID")) {
                     this.SubfileSet = new Subfiles(dictionary);
-                    this.DataSubfile = dictionary["IC"];
+                    this.DataSubfile = dictionary["ID"];
                 }
                 else {
                     if (((this.Header.IssuerCode == Issuer.Maine) && dictionary.ContainsKey("ID"))) {

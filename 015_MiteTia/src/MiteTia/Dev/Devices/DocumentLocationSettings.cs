@@ -1,6 +1,6 @@
 using CaldaVel.Common;
-using CaldaVel.Common.Imaging.Processing.GetROILocation;
-using CaldaVel.Common.Measure;
+using static CaldaVel.Common.Imaging.Processing.GetROILocation;
+using static CaldaVel.Common.Measure;
 
 namespace CaldaVel.MiteTia.Devices
 {

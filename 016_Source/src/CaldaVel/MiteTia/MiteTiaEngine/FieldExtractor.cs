@@ -3,8 +3,8 @@ using System.Linq;
 using CaldaVel.MiteTia.DocumentAudit;
 using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.MiteTia.SDK;
+using TransactionDocument = CaldaVel.MiteTia.SDK.TransactionDocument;
 using CaldaVel.Common;
-using CaldaVel.MiteTia.SDK.Utilities;
 using System.Text.RegularExpressions;
 using System.Text;
 using System.Collections.Generic;
@@ -55,8 +55,8 @@ namespace CaldaVel.MiteTia.Platform.Engine
 
 		bool usOrCanada(IDocument document, bool includeConsularIds)
 		{
-			var leftDocument = document.GetLibraryDocument(CaldaVel.MiteTia.Common.DocumentSide.Left);
-			var rightDocument = document.GetLibraryDocument(CaldaVel.MiteTia.Common.DocumentSide.Left);
+			var leftDocument = document.GetLibraryDocument(CaldaVel.MiteTia.Common.DocumentSide.Front);
+			var rightDocument = document.GetLibraryDocument(CaldaVel.MiteTia.Common.DocumentSide.Back);
 
 			if (includeConsularIds)
 			{

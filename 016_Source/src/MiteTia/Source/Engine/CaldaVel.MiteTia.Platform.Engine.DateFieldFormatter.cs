@@ -7,7 +7,6 @@ using CaldaVel.MiteTia.DocumentAudit;
 using System.Reflection;
 using System.Collections.Generic;
 using System.Globalization;
-using CaldaVel.MiteTia.Common.Threading;
 using CaldaVel.Common.Interop;
 
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Drawing;
 using CaldaVel.MiteTia.DocumentAudit;
-using CaldaVel.MiteTia.DocumentDependency;
 using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.Common;
 

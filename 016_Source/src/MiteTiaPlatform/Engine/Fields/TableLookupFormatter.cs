@@ -1,6 +1,5 @@
 using System;
 using CaldaVel.MiteTia.DocumentAudit;
-using CaldaVel.MiteTia.DocumentDependency;
 using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.Common;
 

@@ -5,7 +5,7 @@ using CaldaVel.MiteTia.SDK;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using CaldaVel.Common;
 using CaldaVel.Common.Imaging;
-using CaldaVel.Common.Imaging.Intel.Ipp;
+using static CaldaVel.Common.Imaging.Intel.Ipp;
 using CaldaVel.Common.Threading;
 using System;
 using System.Collections.Generic;
@@ -16,10 +16,13 @@ using System.Linq;
 using System.Threading;
 using System.Xml;
 using System.Globalization;
-using CaldaVel.Common.Measure;
+using static CaldaVel.Common.Measure;
 using System.IO;
 using System.Text;
 using Document = CaldaVel.MiteTia.DocumentLibrary.Document;
+using DocumentSide = CaldaVel.MiteTia.Common.DocumentSide;
+using Region = CaldaVel.MiteTia.DocumentLibrary.Region;
+using ImageOp = CaldaVel.Common.Imaging.ImageOp;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {

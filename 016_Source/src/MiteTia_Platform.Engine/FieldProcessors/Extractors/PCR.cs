@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Collections;
 using System.Timers;
 
-using CaldaVel.Collections;
 using CaldaVel.Common;
 using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.MiteTia.DocumentAudit;
@@ -599,7 +598,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 			float ratio = fontResolution / bitmap.HorizontalResolution;
 
 			Bitmap scaledBitmap = null;
-			CaldaVel.Common.Imaging.ImageOp.Resize.Execute(bitmap, Rectangle.Empty, out scaledBitmap, Rectangle.Empty, ratio, CaldaVel.Common.Imaging.Intel.Ipp.InterpolationType.Cubic);
+			CaldaVel.Common.Imaging.ImageOp.Resize.Execute(bitmap, Rectangle.Empty, ref scaledBitmap, Rectangle.Empty, ratio, CaldaVel.Common.Imaging.Intel.Ipp.InterpolationType.Cubic);
 			scaledBitmap.SetResolution(fontResolution, fontResolution);
 
 			return scaledBitmap;

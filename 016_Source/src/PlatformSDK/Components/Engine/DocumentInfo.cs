@@ -11,13 +11,11 @@ using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using System.Drawing;
 using CaldaVel.MiteTia.Common;
-using CaldaVel.MiteTia.SDK.Media;
 using CaldaVel.Common.Imaging;
 using CaldaVel.MiteTia.SDK;
 using CaldaVel.MiteTia.SDK.Text;
 using System.ServiceModel;
-using static CaldaVel.Common.SerialNumber;
-using CaldaVel.MiteTia.SDK.Media;
+using Document = CaldaVel.MiteTia.Platform.Engine.Data.Document;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {

@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 
 using CaldaVel.MiteTia.Common;
-using CaldaVel.MiteTia.Document;
 using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.MiteTia.DocumentAudit;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
@@ -15,6 +14,7 @@ using CaldaVel.Common;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {
+    using Common = global::CaldaVel.Common;
     [Obfuscation(Exclude = true)]
     internal sealed class OVDAuthenticator : Authenticator
     {

@@ -6,6 +6,7 @@ using System.Linq;
 using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.MiteTia.Common;
 using CaldaVel.Common;
+using Document = CaldaVel.MiteTia.Platform.Engine.Data.Document;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {

@@ -6,12 +6,13 @@ using System.Drawing;
 using System.Threading;
 using CaldaVel.Common;
 using CaldaVel.MiteTia.Common;
-using CaldaVel.Common.Imaging.Intel.Ipp;
+using static CaldaVel.Common.Imaging.Intel.Ipp;
 using CaldaVel.Common.Imaging.ImageOperations;
 using CaldaVel.Common.Imaging;
-using PixelFormat = CaldaVel.MiteTia.DocumentLibrary.PixelFormat;
 using CaldaVel.MiteTia.DocumentLibrary;
 using System.Drawing.Imaging;
+using ImageOp = CaldaVel.Common.Imaging.ImageOp;
+using Document = CaldaVel.MiteTia.Platform.Engine.Data.Document;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {

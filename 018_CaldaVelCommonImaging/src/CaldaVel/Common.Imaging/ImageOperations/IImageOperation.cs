@@ -9,6 +9,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
         Unary,          // image operations of this type has only one source image operand as an input
         Binary,         // image operations of this type has two source image operands as an input and one source may be empty
         Other,
+        Any,            // image operations of this type take one source image operand and optionally a second one
     }
 
     public enum ImageOpResultType
@@ -32,6 +33,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
         PixelData = 0x0001,
         Spatial = 0x0002,
         PixelFormat = 0x0004,
+        Any = PixelData | Spatial | PixelFormat,
     };
 
     internal interface IImageOperation

@@ -19,7 +19,9 @@ namespace CaldaVel.Common.Imaging.Processing
 
         ID3 = 3,
 
-        IDNonICAO = 4
+        IDNonICAO = 4,
+
+        Unknown = 0
 
     }
 

@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Xml.Linq;
 using CaldaVel.Common;
-using CaldaVel.Common.Measure;
+using static CaldaVel.Common.Measure;
 
 namespace CaldaVel.MiteTia.DocumentLibrary
 {

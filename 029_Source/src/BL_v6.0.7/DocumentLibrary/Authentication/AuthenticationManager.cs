@@ -6,7 +6,7 @@ using CaldaVel.Common;
 
 namespace CaldaVel.MiteTia.DocumentLibrary
 {
-	sealed internal class AuthenticationManager : CaldaVel.Common.EntityManager<CaldaVel.MiteTia.DocumentLibrary.Authentication>
+	sealed internal class AuthenticationManager : EntityManager<CaldaVel.MiteTia.DocumentLibrary.Authentication>
 	{
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private static CaldaVel.MiteTia.DocumentLibrary.AuthenticationManager _this;

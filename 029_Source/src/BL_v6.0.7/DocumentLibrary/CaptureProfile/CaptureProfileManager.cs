@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace CaldaVel.MiteTia.DocumentLibrary
 {
-	sealed internal class CaptureProfileManager : CaldaVel.Common.EntityManager<CaldaVel.MiteTia.DocumentLibrary.CaptureProfile>
+	sealed internal class CaptureProfileManager : EntityManager<CaldaVel.MiteTia.DocumentLibrary.CaptureProfile>
 	{
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private static CaldaVel.MiteTia.DocumentLibrary.CaptureProfileManager _this;

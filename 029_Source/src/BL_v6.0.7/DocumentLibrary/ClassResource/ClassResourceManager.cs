@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace CaldaVel.MiteTia.DocumentLibrary
 {
-	sealed internal class ClassResourceManager : CaldaVel.Common.EntityManager<CaldaVel.MiteTia.DocumentLibrary.ClassResource>
+	sealed internal class ClassResourceManager : EntityManager<CaldaVel.MiteTia.DocumentLibrary.ClassResource>
 	{
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private static CaldaVel.MiteTia.DocumentLibrary.ClassResourceManager _this;

@@ -69,11 +69,11 @@ namespace CaldaVel.MiteTia.DocumentLibrary
 			}
 		}
 
-		public CaldaVel.MiteTia.Common.DocumentClass DocumentClass
+		public DocumentClass DocumentClass
 		{
 			get
 			{
-				return (CaldaVel.MiteTia.Common.DocumentClass)_data[_columns.IndexOf("document_class")];
+				return (DocumentClass)_data[_columns.IndexOf("document_class")];
 			}
 		}
 

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace CaldaVel.MiteTia.DocumentLibrary
 {
-	sealed internal class ClassTypeManager : CaldaVel.Common.EntityManager<CaldaVel.MiteTia.DocumentLibrary.ClassType>
+	sealed internal class ClassTypeManager : EntityManager<CaldaVel.MiteTia.DocumentLibrary.ClassType>
 	{
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private static CaldaVel.MiteTia.DocumentLibrary.ClassTypeManager _this;
@@ -24,7 +24,7 @@ namespace CaldaVel.MiteTia.DocumentLibrary
 
 		#region Business methods
 
-		public static CaldaVel.MiteTia.DocumentLibrary.ClassType AddClassType(CaldaVel.MiteTia.Common.DocumentClass documentClass)
+		public static CaldaVel.MiteTia.DocumentLibrary.ClassType AddClassType(DocumentClass documentClass)
 		{
 			Dictionary<string, object> dictionary = new Dictionary<string, object>();
 			dictionary.Add("document_class", documentClass);

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace CaldaVel.MiteTia.DocumentLibrary
 {
-	sealed internal class ClassificationManager : CaldaVel.Common.EntityManager<CaldaVel.MiteTia.DocumentLibrary.Classification>
+	sealed internal class ClassificationManager : EntityManager<CaldaVel.MiteTia.DocumentLibrary.Classification>
 	{
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private static CaldaVel.MiteTia.DocumentLibrary.ClassificationManager _this;

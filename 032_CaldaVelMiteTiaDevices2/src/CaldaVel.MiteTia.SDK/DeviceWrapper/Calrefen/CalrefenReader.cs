@@ -257,6 +257,16 @@ namespace CaldaVel.MiteTia.Devices2
             Log.Debug("CalrefenReader: Exiting OnCancelDocument, elapsed = {0} ms", sw.ElapsedMilliseconds);
         }
 
+        protected override object OnCaptureData(ReaderDataType dataType, string dataIdentifier)
+        {
+            throw new NotSupportedException("CalrefenReader captures data asynchronously only");
+        }
+
+        protected override FastBitmap OnCaptureImage(DocumentSide side, DocumentLighting lighting, DocumentCaptureSettings settings)
+        {
+            throw new NotSupportedException("CalrefenReader captures images asynchronously only");
+        }
+
         protected override void OnCaptureDataAsync(ReaderDataType dataType, string dataIdentifier)
         {
             Log.Debug("CalrefenReader: Entering OnCaptureDataAsync, dataType = {0}, dataIdentifier = {1}", dataType, dataIdentifier);
@@ -266,7 +276,7 @@ namespace CaldaVel.MiteTia.Devices2
             {
                 lock (m_DeviceTasks)
                 {
-                    m_DeviceTasks.Add(m_DeviceWorker.QueueTaskWithCallback((_dataType, _dataIdentifier) => CaptureDataAsyncImpl(_dataType, _dataIdentifier),
+                    m_DeviceTasks.Add(m_DeviceWorker.QueueTaskWithCallback((ReaderDataType _dataType, string _dataIdentifier) => CaptureDataAsyncImpl(_dataType, _dataIdentifier),
                         new object[] { dataType, dataIdentifier }, CheckTaskError, "CalrefenReader.CaptureDataAsyncImpl"));
                 }
             }
@@ -300,7 +310,7 @@ namespace CaldaVel.MiteTia.Devices2
 
             lock (m_DeviceTasks)
             {
-                m_DeviceTasks.Add(m_DeviceWorker.QueueTaskWithCallback((_side, _lighting, _settings) => CaptureImageAsyncImpl(_side, _lighting, _settings),
+                m_DeviceTasks.Add(m_DeviceWorker.QueueTaskWithCallback((DocumentSide _side, DocumentLighting _lighting, DocumentCaptureSettings _settings) => CaptureImageAsyncImpl(_side, _lighting, _settings),
                     new object[] { side, lighting, settings }, CheckTaskError, "CalrefenReader.CaptureImageAsyncImpl"));
             }
 
@@ -965,7 +975,7 @@ namespace CaldaVel.MiteTia.Devices2
             {
                 lock (m_ChipTasks)
                 {
-                    m_ChipTasks.Add(m_ChipWorker.QueueTaskWithCallback((_dataType, _dataIdentifier) =>
+                    m_ChipTasks.Add(m_ChipWorker.QueueTaskWithCallback((ReaderDataType _dataType, string _dataIdentifier) =>
                     {
                         Log.Debug("CalrefenReaderChip: Entering CaptureDataAsync, dataType = {0}, dataIdentifier = {1}",
                             _dataType, _dataIdentifier);
@@ -991,7 +1001,7 @@ namespace CaldaVel.MiteTia.Devices2
                         Log.Debug("CalrefenReaderChip: Exiting CaptureDataAsync, dataType = {0}, dataIdentifier = {1}, data = {2}", _dataType, _dataIdentifier, data == null ? "<null>" : "<data>");
                         lock (m_EventTasks)
                         {
-                            m_EventTasks.Add(m_EventWorker.QueueTaskWithCallback((__dataType, __dataIdentifier, __data) =>
+                            m_EventTasks.Add(m_EventWorker.QueueTaskWithCallback((ReaderDataType __dataType, string __dataIdentifier, ChipData __data) =>
                             {
                                 if (data.RawData == null)
                                 {
@@ -1119,7 +1129,7 @@ namespace CaldaVel.MiteTia.Devices2
             lock (m_EventTasks)
             {
                 // Now queue the capture (from event worker)
-                m_EventTasks.Add(m_EventWorker.QueueTaskWithCallback((_side, _lighting, _settings, _bitmap) =>
+                m_EventTasks.Add(m_EventWorker.QueueTaskWithCallback((DocumentSide _side, DocumentLighting _lighting, DocumentCaptureSettings _settings, Bitmap _bitmap) =>
                 {
                     FastBitmap image_ = null;
                     if (_bitmap != null)
@@ -1140,7 +1150,7 @@ namespace CaldaVel.MiteTia.Devices2
                         {
                             Rectangle roi = new Rectangle(Point.Empty, image_.Size);
 
-                            ImageOp.Gamma.Execute(image_.Bits, roi, roi, image_.Bits, roi, roi, m_Settings.ImageAdjustments[_lighting.Spectrum].Gamma);
+                            CaldaVel.Common.Imaging.ImageOp.Gamma.Execute(image_.Bits, roi, roi, image_.Bits, roi, roi, m_Settings.ImageAdjustments[_lighting.Spectrum].Gamma);
                         }
                     }
 

@@ -3,7 +3,6 @@ using CaldaVel.MiteTia.Devices2.TORRADORReaderLowLevel;
 using CaldaVel.Common;
 using CaldaVel.Common.Devices2;
 using CaldaVel.Common.Imaging;
-using CaldaVel.Common.Imaging.Native;
 using CaldaVel.Common.Threading;
 using System;
 using System.Diagnostics;

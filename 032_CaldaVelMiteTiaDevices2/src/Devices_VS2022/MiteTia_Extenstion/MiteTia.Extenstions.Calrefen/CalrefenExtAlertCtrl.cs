@@ -22,6 +22,11 @@ namespace CaldaVel.MiteTia.Devices2
         Blink
     };
 
+    /// <summary>
+    /// Receives the LED and buzzer commands an external program writes to the alert control file.
+    /// </summary>
+    public delegate void CalrefenExtCtrlDelegate(ExtAlertCommand extAlertCommand);
+
     public struct ExtAlertCommand
     {
         public ExtAlertType alertType;

@@ -17,7 +17,7 @@ using CaldaVel.Common.Devices2;
 using CaldaVel.Common.Imaging;
 using CaldaVel.Common.Imaging.ImageOp;
 using CaldaVel.Common.Imaging.ImageOperations;
-using CaldaVel.Common.Imaging.Intel.Ipp;
+using static CaldaVel.Common.Imaging.Intel.Ipp;
 using CaldaVel.Common.Threading;
 using Pr22;
 
@@ -273,7 +273,7 @@ namespace CaldaVel.MiteTia.Devices2
 						calibImage = CaptureCalibrationImage(lighting);
 						if (!m_HardwareConfig.puCalibratedByAutoCal && (m_Settings.ReaderType != TORRADORReaderType.RTE8450HS))
 						{
-							new Mirror(Axis.Vertical).Execute(calibImage, ref calibImage);
+							new Mirror(CaldaVel.Common.Imaging.ImageOperations.Axis.Vertical).Execute(calibImage, ref calibImage);
 						}
 
 						Rectangle imageBounds = new Rectangle(0, 0, calibImage.Width, calibImage.Height);
@@ -287,12 +287,12 @@ namespace CaldaVel.MiteTia.Devices2
 								CaldaVel.Common.Imaging.ImageOperations.BayerSplit.ExecuteImpl(calibImage.Bits, Point.Empty, calibImage.Size, RedImage.Bits, Point.Empty, GreenImage.Bits, Point.Empty, BlueImage.Bits, Point.Empty, single.Bits, Point.Empty);
 
 								Rectangle singleimageBounds = new Rectangle(0, 0, single.Width, single.Height);
-								MeanStdDev.Execute(single.Bits, singleimageBounds, singleimageBounds, ref dmean, ref dstddev);
+								CaldaVel.Common.Imaging.ImageOp.MeanStdDev.Execute(single.Bits, singleimageBounds, singleimageBounds, ref dmean, ref dstddev);
 							}
 						}
 						else
 						{
-							MeanStdDev.Execute(calibImage.Bits, imageBounds, imageBounds, ref dmean, ref dstddev);
+							CaldaVel.Common.Imaging.ImageOp.MeanStdDev.Execute(calibImage.Bits, imageBounds, imageBounds, ref dmean, ref dstddev);
 						}
 						if (dmean[0] > target)
 						{
@@ -378,7 +378,7 @@ namespace CaldaVel.MiteTia.Devices2
 						calibImage = CaptureCalibrationImage(lighting);
 						if (!m_HardwareConfig.puCalibratedByAutoCal && (m_Settings.ReaderType != TORRADORReaderType.RTE8450HS))
 						{
-							new Mirror(Axis.Vertical).Execute(calibImage, ref calibImage);
+							new Mirror(CaldaVel.Common.Imaging.ImageOperations.Axis.Vertical).Execute(calibImage, ref calibImage);
 						}
 
 						Rectangle imageBounds = new Rectangle(0, 0, calibImage.Width, calibImage.Height);

@@ -14,6 +14,7 @@ using CaldaVel.Common;
 using CaldaVel.Common.Devices2;
 using CaldaVel.Common.Devices2.Twain;
 using CaldaVel.Common.Imaging;
+using ImageOperations = CaldaVel.Common.Imaging.ImageOperations;
 using CaldaVel.Common.Threading;
 using CaldaVel.Common.Windows;
 

@@ -50,6 +50,15 @@ namespace CaldaVel.Common
     /// <summary>
     /// Soundex algorithm
     /// </summary>
-    Soundex
+    Soundex,
+
+    /// <summary>Exact (ordinal) comparison</summary>
+    Exact,
+
+    /// <summary>Alias of <see cref="Proximity"/></summary>
+    Simple = Proximity,
+
+    /// <summary>Alias of <see cref="LevenshteinOrdered"/></summary>
+    Levenshtein = LevenshteinOrdered
   }
 }

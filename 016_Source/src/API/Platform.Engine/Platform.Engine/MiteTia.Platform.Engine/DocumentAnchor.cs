@@ -1,7 +1,7 @@
 using CaldaVel.MiteTia.Common;
 using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.Common;
-using CaldaVel.Common.Measure;
+using static CaldaVel.Common.Measure;
 using System;
 using System.Drawing;
 

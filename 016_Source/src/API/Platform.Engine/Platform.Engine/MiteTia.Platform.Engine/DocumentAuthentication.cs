@@ -3,6 +3,7 @@ using CaldaVel.MiteTia.SDK.TransactionDocument;
 using CaldaVel.Common;
 using System;
 using System.Collections;
+using Document = CaldaVel.MiteTia.Platform.Engine.Data.Document;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {

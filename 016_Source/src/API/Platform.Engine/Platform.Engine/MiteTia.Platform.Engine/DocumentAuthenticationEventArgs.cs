@@ -1,4 +1,5 @@
 using System;
+using Document = CaldaVel.MiteTia.Platform.Engine.Data.Document;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {

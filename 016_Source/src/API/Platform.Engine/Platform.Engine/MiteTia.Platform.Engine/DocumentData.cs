@@ -12,8 +12,9 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.ServiceModel.Description;
+using DocumentSide = CaldaVel.MiteTia.Common.DocumentSide;
 
-namespace CaldaVel.MiteTia.Platform.Engine
+namespace CaldaVel.MiteTia.Platform.Engine.Data
 {
     /// <summary>
     /// Class that creates MiteTiaEngine Document entity.
@@ -280,7 +281,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
         /// <returns>Returns shared memory data type</returns>
         internal static SharedMemory CopyBitmapToSharedMemory(
           System.Drawing.Bitmap bitmap,
-          int rotationCorrectionApplied)
+          int rotationCorrectionApplied = 0)
         {
             BitmapData bitmapData = bitmap.LockBits(
               new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height),

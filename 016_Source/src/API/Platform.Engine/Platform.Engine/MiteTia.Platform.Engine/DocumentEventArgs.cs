@@ -1,5 +1,6 @@
 using System;
 using CaldaVel.MiteTia.Common;
+using Document = CaldaVel.MiteTia.Platform.Engine.Data.Document;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {

@@ -1,11 +1,12 @@
 using System;
+using Document = CaldaVel.MiteTia.Platform.Engine.Data.Document;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {
     public class DocumentImageEventArgs : EventArgs
     {
         private DocumentImage m_Image;
-        private CaldaVel.MiteTia.Platform.Engine.Document m_Document;
+        private CaldaVel.MiteTia.Platform.Engine.Data.Document m_Document;
         private TransactionInfo m_TransactionInfo;
 
         public DocumentImageEventArgs(DocumentImage image, Document document, TransactionInfo transactionInfo)

@@ -1,6 +1,6 @@
 using CaldaVel.Common;
 using CaldaVel.Common.Imaging;
-using CaldaVel.Common.Imaging.Intel.Ipp;
+using static CaldaVel.Common.Imaging.Intel.Ipp;
 using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.MiteTia.DocumentAudit;
 using CaldaVel.Common.Imaging.Ocr.Pcr;
@@ -248,7 +248,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                 default:
                     throw new CaldaVelException("Invalid print case ({0}) specified for PCR", extractorInfo.Case);
             }
-            textRegion.LanguageType = extractorInfo.LanguageType;
+            textRegion.LanguageType = (CaldaVel.Common.Imaging.Ocr.Pcr.TextRegion.LanguageTypeEnum)extractorInfo.LanguageType;
             if (extractorInfo.LanguageType == PCRLanguageTypeEnum.TextFormat)
             {
                 textRegion.TextFormat = extractorInfo.TextFormat;
@@ -913,11 +913,11 @@ namespace CaldaVel.MiteTia.Platform.Engine
             // when downscaling and cubic interpolation otherwise.
             if (customFont)
             {
-                CaldaVel.Common.Imaging.ImageOp.Resize.Execute(bitmap, Rectangle.Empty, out scaledBitmap, Rectangle.Empty, scalingFactor, InterpolationType.Cubic);
+                CaldaVel.Common.Imaging.ImageOp.Resize.Execute(bitmap, Rectangle.Empty, ref scaledBitmap, Rectangle.Empty, scalingFactor, InterpolationType.Cubic);
             }
             else
             {
-                CaldaVel.Common.Imaging.ImageOp.Resize.Execute(bitmap, Rectangle.Empty, out scaledBitmap, Rectangle.Empty, scalingFactor, scalingFactor < 1.0f ? InterpolationType.SuperSampling : InterpolationType.Cubic);
+                CaldaVel.Common.Imaging.ImageOp.Resize.Execute(bitmap, Rectangle.Empty, ref scaledBitmap, Rectangle.Empty, scalingFactor, scalingFactor < 1.0f ? InterpolationType.SuperSampling : InterpolationType.Cubic);
             }
 
             // Assign the new resolution to the bitmap.

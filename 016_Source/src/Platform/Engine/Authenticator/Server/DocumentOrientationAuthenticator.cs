@@ -4,6 +4,7 @@ using CaldaVel.MiteTia.Common;
 using CaldaVel.MiteTia.DocumentAudit;
 using System.Reflection;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
+using DocumentSide = CaldaVel.MiteTia.Common.DocumentSide;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {

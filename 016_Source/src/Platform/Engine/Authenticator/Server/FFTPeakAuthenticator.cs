@@ -11,9 +11,10 @@ using CaldaVel.Common;
 using CaldaVel.Common.Devices2;
 using CaldaVel.Common.Imaging;
 using CaldaVel.Common.Imaging.ImageOperations;
-using CaldaVel.Common.Imaging.Intel.Ipp;
+using static CaldaVel.Common.Imaging.Intel.Ipp;
 
 using Audit = CaldaVel.MiteTia.DocumentAudit.Audit;
+using ImageOp = CaldaVel.Common.Imaging.ImageOp;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {

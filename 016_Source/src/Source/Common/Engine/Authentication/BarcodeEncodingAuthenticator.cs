@@ -1,5 +1,6 @@
 namespace CaldaVel.MiteTia.Platform.Engine
 {
+    using System;
     using System.Collections.Generic;
     using System.Reflection;
 

@@ -2,7 +2,6 @@ using System;
 using System.Xml.Linq;
 
 using CaldaVel.Common;
-using CaldaVel.Common.Imaging.Native;
 
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -305,14 +304,14 @@ namespace CaldaVel.Common.Imaging.Processing
                     nBitain = 3;
                     nBPP = 1;
 
-                    CaldaVel.Common.Imaging.Native.IppWrapper.GetResultantImageSize(ref NumPixels, ref NumLines, Convert.ToDouble(OutAngle));
+                    IppWrapper.GetResultantImageSize(ref NumPixels, ref NumLines, Convert.ToDouble(OutAngle));
                     nStride = IppWrapper.GetStride(NumPixels, NumLines, nBitain);
                 }
                 else
                 {
                     nBPP = 0;
 
-                    CaldaVel.Common.Imaging.Native.IppWrapper.GetResultantImageSize(ref NumPixels, ref NumLines, Convert.ToDouble(OutAngle));
+                    IppWrapper.GetResultantImageSize(ref NumPixels, ref NumLines, Convert.ToDouble(OutAngle));
                     nStride = IppWrapper.GetStride(NumPixels, NumLines, nBitain);
                 }
 
@@ -323,13 +322,13 @@ namespace CaldaVel.Common.Imaging.Processing
 
                 if (bitmap.PixelFormat == PixelFormat.Format24bppRgb)
                 {
-                    CaldaVel.Common.Imaging.Native.IppWrapper.IRotate24BitByPtr(
+                    IppWrapper.IRotate24BitByPtr(
                         dataBitmap.Scan0, ref NumPixels0, ref NumLines0, srcROI, 
                         Convert.ToDouble(OutAngle), dataBitmapOld.Scan0, ref NumPixels, ref NumLines);
                 }
                 else
                 {                    
-                    CaldaVel.Common.Imaging.Native.IppWrapper.IRotateByPtr(
+                    IppWrapper.IRotateByPtr(
                         dataBitmap.Scan0, ref NumPixels0, ref NumLines0, srcROI, 
                         Convert.ToDouble(OutAngle), dataBitmapOld.Scan0, ref NumPixels, ref NumLines);
                     bmpRotated.Palette = bitmap.Palette;

@@ -39,6 +39,11 @@ namespace CaldaVel.Common.Imaging.Ocr.Pcr
 		/// previously seen when processing rotated barcodes (e.g. barcode can be shifted by 1 character in the wrong orientation).
 		/// Although this can be fixed by configuration correctly, the recommendation is to use barcode orientation autodetection only when required with "|" operator.
 		/// </summary>		
-		Autodetect = Left_To_Right | Down_To_Top | Right_To_Left | Top_To_Down
+		Autodetect = Left_To_Right | Down_To_Top | Right_To_Left | Top_To_Down,
+
+		/// <summary>
+		/// The orientations searched by default (all of them).
+		/// </summary>
+		Default = Autodetect
 	};
 }

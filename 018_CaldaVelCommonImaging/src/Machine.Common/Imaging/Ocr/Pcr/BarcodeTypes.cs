@@ -131,6 +131,24 @@ namespace CaldaVel.Common.Imaging.Ocr.Pcr
 		/// <summary>
 		/// The autodetect mode (the recognition may slower when autdetect enabled).
 		/// </summary>
-		Autodetect = Code39 | Interleaved25 | EAN13 | Code128 | EAN8 | PDF417 | Codabar | UPCE | Industrial25 | IATA25 | Matrix25 | Code93 | PostNet | UCC128 | Patch | Aztec | DataMatrix | QRCode | UPCA | MaxiCode | Code32 | FullAscii | IntelligentMail
+		Autodetect = Code39 | Interleaved25 | EAN13 | Code128 | EAN8 | PDF417 | Codabar | UPCE | Industrial25 | IATA25 | Matrix25 | Code93 | PostNet | UCC128 | Patch | Aztec | DataMatrix | QRCode | UPCA | MaxiCode | Code32 | FullAscii | IntelligentMail,
+
+		/// <summary>
+		/// Barcode types of newer engines, which this one does not report.
+		/// </summary>
+		MicroPdf417 = 0x0800000,
+		MicroQr = 0x1000000,
+		HanXin = 0x2000000,
+		DotCode = 0x4000000,
+		Code128Strict = 0x8000000,
+		IsbtCode128 = 0x10000000,
+
+		/// <summary>
+		/// Names used by the extractors.
+		/// </summary>
+		None = Unknown,
+		Pdf417 = PDF417,
+		Qr = QRCode,
+		DefaultSearch = Autodetect
 	}	
 }

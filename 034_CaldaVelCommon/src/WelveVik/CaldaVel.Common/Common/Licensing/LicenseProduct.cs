@@ -16,6 +16,11 @@ namespace CaldaVel.Common
     MiteTia = 1,
 
     /// <summary>
+    /// MiteTia platform (same as <see cref="MiteTia"/>).
+    /// </summary>
+    MiteTiaPlatform = MiteTia,
+
+    /// <summary>
     /// RevealID
     /// </summary>
     RevealID = 2

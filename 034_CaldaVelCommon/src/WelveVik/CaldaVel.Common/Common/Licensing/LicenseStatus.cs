@@ -16,6 +16,11 @@ namespace CaldaVel.Common
     Active = 1,
 
     /// <summary>
+    /// License is activated (same as <see cref="Active"/>).
+    /// </summary>
+    Activated = Active,
+
+    /// <summary>
     /// License has expired.
     /// </summary>
     Expired = 2,

@@ -16,6 +16,16 @@ namespace CaldaVel.Common
     Permanent = 1,
 
     /// <summary>
+    /// Perpetual (same as <see cref="Permanent"/>).
+    /// </summary>
+    Perpetual = Permanent,
+
+    /// <summary>
+    /// Purchased license with maintenance (same as <see cref="Permanent"/>).
+    /// </summary>
+    License = Permanent,
+
+    /// <summary>
     /// Annual
     /// </summary>
     Annual = 2,
@@ -28,6 +38,11 @@ namespace CaldaVel.Common
     /// <summary>
     /// Temporary
     /// </summary>
-    Temporary = 4
+    Temporary = 4,
+
+    /// <summary>
+    /// Producer (expires like an evaluation license)
+    /// </summary>
+    Producer = 5
   }
 }

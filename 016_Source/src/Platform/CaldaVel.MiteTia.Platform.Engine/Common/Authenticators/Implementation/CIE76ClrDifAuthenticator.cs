@@ -12,7 +12,8 @@ using CaptureProfile = CaldaVel.MiteTia.DocumentLibrary.CaptureProfile;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {
-    [Reflection.Obfuscation( Exclude = true )]
+    using Common = global::CaldaVel.Common;
+    [System.Reflection.Obfuscation( Exclude = true )]
     internal sealed class CIE76ClrDifAuthenticator : Authenticator
     {
         public CIE76ClrDifAuthenticator( ISettingCollection settings ) : base( settings )

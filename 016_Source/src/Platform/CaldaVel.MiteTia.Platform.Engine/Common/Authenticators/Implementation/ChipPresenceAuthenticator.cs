@@ -1,17 +1,17 @@
 using System.Reflection;
 using CaldaVel.MiteTia.Common;
 using CaldaVel.MiteTia.DocumentAudit;
-using CaldaVel.MiteTia.Platform.SDK;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using CaldaVel.Common;
 
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {
+    using Common = global::CaldaVel.Common;
     /// <summary>
     /// Contactless chip presence authentication.
     /// </summary>
-    [Reflection.Obfuscation( Exclude = true )]
+    [System.Reflection.Obfuscation( Exclude = true )]
     internal sealed class ChipPresenceAuthenticator : Authenticator
     {
         public ChipPresenceAuthenticator( ISettingCollection settings )

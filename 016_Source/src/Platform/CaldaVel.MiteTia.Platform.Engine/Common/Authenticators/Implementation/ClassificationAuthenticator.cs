@@ -5,11 +5,12 @@ using CaldaVel.MiteTia.Common;
 using CaldaVel.MiteTia.DocumentAudit;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using CaldaVel.Common;
+using DocumentSide = CaldaVel.MiteTia.Common.DocumentSide;
 
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {
-    [Reflection.Obfuscation( Exclude = true )]
+    [System.Reflection.Obfuscation( Exclude = true )]
     internal sealed class ClassificationAuthenticator : Authenticator
     {
         public ClassificationAuthenticator( ISettingCollection settings )

@@ -17,10 +17,11 @@ using Region = CaldaVel.MiteTia.DocumentLibrary.Region;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {
+    using Common = global::CaldaVel.Common;
     /// <summary>
     /// Color presence authentication. The raw result is the average of the color feature results.
     /// </summary>
-    [Reflection.Obfuscation( Exclude = true )]
+    [System.Reflection.Obfuscation( Exclude = true )]
     internal sealed class ColorPresenceCheck : Authenticator
     {
         public ColorPresenceCheck( ISettingCollection settings )

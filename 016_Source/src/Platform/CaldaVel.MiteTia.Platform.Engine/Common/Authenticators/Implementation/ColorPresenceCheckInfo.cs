@@ -5,6 +5,7 @@ using CaldaVel.Common;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {
+    using Common = global::CaldaVel.Common;
     internal sealed class ColorPresenceCheckInfo
     {
         #region Data Members

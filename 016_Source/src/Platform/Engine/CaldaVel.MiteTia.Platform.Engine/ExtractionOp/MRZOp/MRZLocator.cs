@@ -4,6 +4,8 @@ using CaldaVel.Common;
 using CaldaVel.MiteTia.Common;
 using CaldaVel.Common.Imaging;
 using System.Drawing.Imaging;
+using ImageOp = CaldaVel.Common.Imaging.ImageOp;
+using Intel = CaldaVel.Common.Imaging.Intel;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {
@@ -531,7 +533,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 				int xTemp = roi.X;
 				for (int index = 0; index < checkCount; index++)
 				{
-					Intel.Ipp.ippiMean_StdDev_8u_C1R(FastBitmap.GetPointer(bitmapData, xTemp, yTemp), bitmapData.Stride, size, ref mean, ref stdDeviation);             
+					Intel.Ipp.ippiMean_StdDev_8u_C1R(FastBitmap.GetPointer(bitmapData, xTemp, yTemp), bitmapData.Stride, size, out mean, out stdDeviation);             
 					total += (int)(stdDeviation+0.5);
 					xTemp += cellWidth;
 				}
@@ -557,7 +559,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 			double stdDeviation = 0;
             while (offset < roi.Width)
 			{
-				Intel.Ipp.ippiMean_StdDev_8u_C1R(FastBitmap.GetPointer(bitmapData, xTemp, roi.Y), bitmapData.Stride, size, ref mean, ref stdDeviation);             
+				Intel.Ipp.ippiMean_StdDev_8u_C1R(FastBitmap.GetPointer(bitmapData, xTemp, roi.Y), bitmapData.Stride, size, out mean, out stdDeviation);             
 				stdDev[offset] = (int)(stdDeviation+0.5);
 				offset++;
 				xTemp++;

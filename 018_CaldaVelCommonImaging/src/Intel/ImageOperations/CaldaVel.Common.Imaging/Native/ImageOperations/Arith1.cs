@@ -125,56 +125,56 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                         switch (oper)
                         {
                             case Arith1Oper.AddC:
-                                IppStatus sAddC = Ipp.ippiAddC_8u_C1IRSfs(bValue, ptr, source1.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiAddC_8u_C1IRSfs(bValue, ptr, source1.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.SubC:
-                                IppStatus sSubC = Ipp.ippiSubC_8u_C1IRSfs(bValue, ptr, source1.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiSubC_8u_C1IRSfs(bValue, ptr, source1.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.MulC:
-                                IppStatus sMulC = Ipp.ippiMulC_8u_C1IRSfs(bValue, ptr, source1.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiMulC_8u_C1IRSfs(bValue, ptr, source1.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.DivC:
-                                IppStatus sDivC = Ipp.ippiDivC_8u_C1IRSfs(bValue, ptr, source1.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiDivC_8u_C1IRSfs(bValue, ptr, source1.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.AbsDiffC:
                                 throw new CaldaVelException("Inplace not unsupported for AbsDiffC in Arith1 image operation");
                             case Arith1Oper.MulCScale:
-                                IppStatus sMulCScale = Ipp.ippiMulCScale_8u_C1IR(bValue, ptr, source1.Stride, sourceSize);
+                                Ipp.ippiMulCScale_8u_C1IR(bValue, ptr, source1.Stride, sourceSize);
                                 break;
                             case Arith1Oper.SetC:
-                                IppStatus sSetC = Ipp.ippiSet_8u_C1R(bValue, ptr, source1.Stride, sourceSize);
+                                Ipp.ippiSet_8u_C1R(bValue, ptr, source1.Stride, sourceSize);
                                 break;
                             case Arith1Oper.Exp:
-                                IppStatus sExp = Ipp.ippiExp_8u_C1IRSfs(ptr, source1.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiExp_8u_C1IRSfs(ptr, source1.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.Ln:
-                                IppStatus sLn = Ipp.ippiLn_8u_C1IRSfs(ptr, source1.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiLn_8u_C1IRSfs(ptr, source1.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.Sqr:
-                                IppStatus sSqr = Ipp.ippiSqr_8u_C1IRSfs(ptr, source1.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiSqr_8u_C1IRSfs(ptr, source1.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.Sqrt:
-                                IppStatus sSqrt = Ipp.ippiSqrt_8u_C1IRSfs(ptr, source1.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiSqrt_8u_C1IRSfs(ptr, source1.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.Neg:
                                 {
                                     FastBitmap tmpBmp = ImageOperationBase.CreateTemporaryBitmap(source1.Width, source1.Height, PixelFormat.Format8bppIndexed);
                                     IntPtr tmpPtr = FastBitmap.GetPointer(tmpBmp.Bits, 0, 0);
                                     bValue = 255;
-                                    IppStatus sSetC_1 = Ipp.ippiSet_8u_C1R(bValue, tmpPtr, tmpBmp.Bits.Stride, sourceSize);
+                                    Ipp.ippiSet_8u_C1R(bValue, tmpPtr, tmpBmp.Bits.Stride, sourceSize);
                                     scaleFactor = 0;
-                                    IppStatus sSub = Ipp.ippiSub_8u_C1IRSfs(ptr, source1.Stride, tmpPtr, tmpBmp.Bits.Stride, sourceSize, scaleFactor);
-                                    IppStatus sCopy = Ipp.ippiCopy_8u_C1R(tmpPtr, tmpBmp.Bits.Stride, ptr, source1.Stride, sourceSize);
+                                    Ipp.ippiSub_8u_C1IRSfs(ptr, source1.Stride, tmpPtr, tmpBmp.Bits.Stride, sourceSize, scaleFactor);
+                                    Ipp.ippiCopy_8u_C1R(tmpPtr, tmpBmp.Bits.Stride, ptr, source1.Stride, sourceSize);
                                     tmpBmp.Dispose();
                                 }
                                 break;
                             case Arith1Oper.AddRU:
                                 int seedRU_1 = 123456;
-                                IppStatus sAddRU_1 = Ipp.ippiAddRandUniform_Direct_8u_C1IR(ptr, source1.Stride, sourceSize, (byte)iValue2, (byte)iValue, ref seedRU_1);
+                                Ipp.ippiAddRandUniform_Direct_8u_C1IR(ptr, source1.Stride, sourceSize, (byte)iValue2, (byte)iValue, ref seedRU_1);
                                 break;
                             case Arith1Oper.AddRG:
                                 int seedRU_2 = 123456;
-                                IppStatus sAddRG = Ipp.ippiAddRandGauss_Direct_8u_C1IR(ptr, source1.Stride, sourceSize, (byte)iValue2, (byte)iValue, ref seedRU_2);
+                                Ipp.ippiAddRandGauss_Direct_8u_C1IR(ptr, source1.Stride, sourceSize, (byte)iValue2, (byte)iValue, ref seedRU_2);
                                 break;
                             default:
                                 throw new CaldaVelException("Unsupported operation type {0} in Arith1 inplace image operation", oper);
@@ -184,56 +184,56 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                         switch (oper)
                         {
                             case Arith1Oper.AddC:
-                                IppStatus sAddC_C3 = Ipp.ippiAddC_8u_C3IRSfs(bValues, ptr, source1.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiAddC_8u_C3IRSfs(bValues, ptr, source1.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.SubC:
-                                IppStatus sSubC_C3 = Ipp.ippiSubC_8u_C3IRSfs(bValues, ptr, source1.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiSubC_8u_C3IRSfs(bValues, ptr, source1.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.MulC:
-                                IppStatus sMulC_C3 = Ipp.ippiMulC_8u_C3IRSfs(bValues, ptr, source1.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiMulC_8u_C3IRSfs(bValues, ptr, source1.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.DivC:
-                                IppStatus sDivC_C3 = Ipp.ippiDivC_8u_C3IRSfs(bValues, ptr, source1.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiDivC_8u_C3IRSfs(bValues, ptr, source1.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.AbsDiffC:
                                 throw new CaldaVelException("Inplace not unsupported for AbsDiffC in Arith1 image operation");
                             case Arith1Oper.MulCScale:
-                                IppStatus sMulCScale_C3 = Ipp.ippiMulCScale_8u_C3IR(bValues, ptr, source1.Stride, sourceSize);
+                                Ipp.ippiMulCScale_8u_C3IR(bValues, ptr, source1.Stride, sourceSize);
                                 break;
                             case Arith1Oper.SetC:
-                                IppStatus sSetC_C3 = Ipp.ippiSet_8u_C3R(bValues, ptr, source1.Stride, sourceSize);
+                                Ipp.ippiSet_8u_C3R(bValues, ptr, source1.Stride, sourceSize);
                                 break;
                             case Arith1Oper.Exp:
-                                IppStatus sExp_C3 = Ipp.ippiExp_8u_C3IRSfs(ptr, source1.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiExp_8u_C3IRSfs(ptr, source1.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.Ln:
-                                IppStatus sLn_C3 = Ipp.ippiLn_8u_C3IRSfs(ptr, source1.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiLn_8u_C3IRSfs(ptr, source1.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.Sqr:
-                                IppStatus sSqr_C3 = Ipp.ippiSqr_8u_C3IRSfs(ptr, source1.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiSqr_8u_C3IRSfs(ptr, source1.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.Sqrt:
-                                IppStatus sSqrt_C3 = Ipp.ippiSqrt_8u_C3IRSfs(ptr, source1.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiSqrt_8u_C3IRSfs(ptr, source1.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.Neg:
                                 {
                                     FastBitmap tmpImgBmp_C3 = ImageOperationBase.CreateTemporaryBitmap(source1.Width, source1.Height, PixelFormat.Format24bppRgb);
                                     IntPtr tmpImgPtr_C3 = FastBitmap.GetPointer(tmpImgBmp_C3.Bits, 0, 0);
                                     bValues[0] = bValues[1] = bValues[2] = 255;
-                                    IppStatus sSetC_C3_1 = Ipp.ippiSet_8u_C3R(bValues, tmpImgPtr_C3, tmpImgBmp_C3.Bits.Stride, sourceSize);
+                                    Ipp.ippiSet_8u_C3R(bValues, tmpImgPtr_C3, tmpImgBmp_C3.Bits.Stride, sourceSize);
                                     scaleFactor = 0;
-                                    IppStatus sSub_C3 = Ipp.ippiSub_8u_C3IRSfs(ptr, source1.Stride, tmpImgPtr_C3, tmpImgBmp_C3.Bits.Stride, sourceSize, scaleFactor);
-                                    IppStatus sCopy_C3 = Ipp.ippiCopy_8u_C3R(tmpImgPtr_C3, tmpImgBmp_C3.Bits.Stride, ptr, source1.Stride, sourceSize);
+                                    Ipp.ippiSub_8u_C3IRSfs(ptr, source1.Stride, tmpImgPtr_C3, tmpImgBmp_C3.Bits.Stride, sourceSize, scaleFactor);
+                                    Ipp.ippiCopy_8u_C3R(tmpImgPtr_C3, tmpImgBmp_C3.Bits.Stride, ptr, source1.Stride, sourceSize);
                                     tmpImgBmp_C3.Dispose();
                                 }
                                 break;
                             case Arith1Oper.AddRU:
                                 int seedRU_C3 = 123456;
-                                IppStatus sAddRU_C3 = Ipp.ippiAddRandUniform_Direct_8u_C3IR(ptr, source1.Stride, sourceSize, (byte)iValue2, (byte)iValue, ref seedRU_C3);
+                                Ipp.ippiAddRandUniform_Direct_8u_C3IR(ptr, source1.Stride, sourceSize, (byte)iValue2, (byte)iValue, ref seedRU_C3);
                                 break;
                             case Arith1Oper.AddRG:
                                 int seedRG_C3 = 123456;
-                                IppStatus sAddRG_C3 = Ipp.ippiAddRandGauss_Direct_8u_C3IR(ptr, source1.Stride, sourceSize, (byte)iValue2, (byte)iValue, ref seedRG_C3);
+                                Ipp.ippiAddRandGauss_Direct_8u_C3IR(ptr, source1.Stride, sourceSize, (byte)iValue2, (byte)iValue, ref seedRG_C3);
                                 break;
                             default:
                                 throw new CaldaVelException("Unsupported operation type {0} in Arith1 inplace image operation", oper);
@@ -252,7 +252,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                     case PixelFormat.Format32bppRgb:
                         if (oper == Arith1Oper.Ln)
                         {
-                            IppStatus sLn = Ipp.ippiLn_32f_C1R(ptr, source1.Stride, ptrDst, result.Stride, sourceSize);
+                            Ipp.ippiLn_32f_C1R(ptr, source1.Stride, ptrDst, result.Stride, sourceSize);
                         }
                         else
                         {
@@ -263,59 +263,59 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                         switch (oper)
                         {
                             case Arith1Oper.AddC:
-                                IppStatus sAddC = Ipp.ippiAddC_8u_C1RSfs(ptr, source1.Stride, bValue, ptrDst, result.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiAddC_8u_C1RSfs(ptr, source1.Stride, bValue, ptrDst, result.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.SubC:
-                                IppStatus sSubC = Ipp.ippiSubC_8u_C1RSfs(ptr, source1.Stride, bValue, ptrDst, result.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiSubC_8u_C1RSfs(ptr, source1.Stride, bValue, ptrDst, result.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.MulC:
-                                IppStatus sMulC = Ipp.ippiMulC_8u_C1RSfs(ptr, source1.Stride, bValue, ptrDst, result.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiMulC_8u_C1RSfs(ptr, source1.Stride, bValue, ptrDst, result.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.DivC:
-                                IppStatus sDivC = Ipp.ippiDivC_8u_C1RSfs(ptr, source1.Stride, bValue, ptrDst, result.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiDivC_8u_C1RSfs(ptr, source1.Stride, bValue, ptrDst, result.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.AbsDiffC:
-                                IppStatus sAbsDiffC = Ipp.ippiAbsDiffC_8u_C1R(ptr, source1.Stride, ptrDst, result.Stride, sourceSize, iValue);
+                                Ipp.ippiAbsDiffC_8u_C1R(ptr, source1.Stride, ptrDst, result.Stride, sourceSize, iValue);
                                 break;
                             case Arith1Oper.MulCScale:
-                                IppStatus sMulCScale = Ipp.ippiMulCScale_8u_C1R(ptr, source1.Stride, bValue, ptrDst, result.Stride, sourceSize);
+                                Ipp.ippiMulCScale_8u_C1R(ptr, source1.Stride, bValue, ptrDst, result.Stride, sourceSize);
                                 break;
                             case Arith1Oper.SetC:
-                                IppStatus sSetC = Ipp.ippiSet_8u_C1R(bValue, ptrDst, result.Stride, sourceSize);
+                                Ipp.ippiSet_8u_C1R(bValue, ptrDst, result.Stride, sourceSize);
                                 break;
                             case Arith1Oper.Exp:
-                                IppStatus sExp = Ipp.ippiExp_8u_C1RSfs(ptr, source1.Stride, ptrDst, result.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiExp_8u_C1RSfs(ptr, source1.Stride, ptrDst, result.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.Ln:
-                                IppStatus sLn = Ipp.ippiLn_8u_C1RSfs(ptr, source1.Stride, ptrDst, result.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiLn_8u_C1RSfs(ptr, source1.Stride, ptrDst, result.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.Sqr:
-                                IppStatus sSqr = Ipp.ippiSqr_8u_C1RSfs(ptr, source1.Stride, ptrDst, result.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiSqr_8u_C1RSfs(ptr, source1.Stride, ptrDst, result.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.Sqrt:
-                                IppStatus sSqrt = Ipp.ippiSqrt_8u_C1RSfs(ptr, source1.Stride, ptrDst, result.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiSqrt_8u_C1RSfs(ptr, source1.Stride, ptrDst, result.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.Neg:
                                 {
                                     FastBitmap tmpBmp = ImageOperationBase.CreateTemporaryBitmap(source1.Width, source1.Height, PixelFormat.Format8bppIndexed);
                                     IntPtr tmpPtr = FastBitmap.GetPointer(tmpBmp.Bits, 0, 0);
                                     bValue = 255;
-                                    IppStatus sSetC_2 = Ipp.ippiSet_8u_C1R(bValue, tmpPtr, tmpBmp.Bits.Stride, sourceSize);
+                                    Ipp.ippiSet_8u_C1R(bValue, tmpPtr, tmpBmp.Bits.Stride, sourceSize);
                                     scaleFactor = 0;
-                                    IppStatus sSub = Ipp.ippiSub_8u_C1RSfs(ptr, source1.Stride, tmpPtr, tmpBmp.Bits.Stride, ptrDst, result.Stride, sourceSize, scaleFactor);
+                                    Ipp.ippiSub_8u_C1RSfs(ptr, source1.Stride, tmpPtr, tmpBmp.Bits.Stride, ptrDst, result.Stride, sourceSize, scaleFactor);
 
                                     tmpBmp.Dispose();
                                 }
                                 break;
                             case Arith1Oper.AddRU:
                                 int seedRU_1 = 123456;
-                                IppStatus sCopy = Ipp.ippiCopy_8u_C1R(ptr, source1.Stride, ptrDst, result.Stride, sourceSize);
-                                IppStatus sAddRU_1 = Ipp.ippiAddRandUniform_Direct_8u_C1IR(ptrDst, result.Stride, sourceSize, (byte)iValue2, (byte)iValue, ref seedRU_1);
+                                Ipp.ippiCopy_8u_C1R(ptr, source1.Stride, ptrDst, result.Stride, sourceSize);
+                                Ipp.ippiAddRandUniform_Direct_8u_C1IR(ptrDst, result.Stride, sourceSize, (byte)iValue2, (byte)iValue, ref seedRU_1);
                                 break;
                             case Arith1Oper.AddRG:
                                 int seedRU_2 = 123456;
-                                IppStatus sCopy1 = Ipp.ippiCopy_8u_C1R(ptr, source1.Stride, ptrDst, result.Stride, sourceSize);
-                                IppStatus sAddRG = Ipp.ippiAddRandGauss_Direct_8u_C1IR(ptrDst, result.Stride, sourceSize, (byte)iValue2, (byte)iValue, ref seedRU_2);
+                                Ipp.ippiCopy_8u_C1R(ptr, source1.Stride, ptrDst, result.Stride, sourceSize);
+                                Ipp.ippiAddRandGauss_Direct_8u_C1IR(ptrDst, result.Stride, sourceSize, (byte)iValue2, (byte)iValue, ref seedRU_2);
                                 break;
                             default:
                                 throw new CaldaVelException("Unsupported operation type {0} in Arith1 not inplace image operation", oper);
@@ -325,57 +325,57 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                         switch (oper)
                         {
                             case Arith1Oper.AddC:
-                                IppStatus sAddC = Ipp.ippiAddC_8u_C3RSfs(ptr, source1.Stride, bValues, ptrDst, result.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiAddC_8u_C3RSfs(ptr, source1.Stride, bValues, ptrDst, result.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.SubC:
-                                IppStatus sSubC = Ipp.ippiSubC_8u_C3RSfs(ptr, source1.Stride, bValues, ptrDst, result.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiSubC_8u_C3RSfs(ptr, source1.Stride, bValues, ptrDst, result.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.MulC:
-                                IppStatus sMulC = Ipp.ippiMulC_8u_C3RSfs(ptr, source1.Stride, bValues, ptrDst, result.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiMulC_8u_C3RSfs(ptr, source1.Stride, bValues, ptrDst, result.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.DivC:
-                                IppStatus sDivC = Ipp.ippiDivC_8u_C3RSfs(ptr, source1.Stride, bValues, ptrDst, result.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiDivC_8u_C3RSfs(ptr, source1.Stride, bValues, ptrDst, result.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.AbsDiffC:
                                 throw new CaldaVelException("Color not in place not unsupported for AbsDiffC in Arith1 image operation");
                             case Arith1Oper.MulCScale:
-                                IppStatus sMulCScale = Ipp.ippiMulCScale_8u_C3R(ptr, source1.Stride, bValues, ptrDst, result.Stride, sourceSize);
+                                Ipp.ippiMulCScale_8u_C3R(ptr, source1.Stride, bValues, ptrDst, result.Stride, sourceSize);
                                 break;
                             case Arith1Oper.SetC:
-                                IppStatus sSetC = Ipp.ippiSet_8u_C3R(bValues, ptrDst, result.Stride, sourceSize);
+                                Ipp.ippiSet_8u_C3R(bValues, ptrDst, result.Stride, sourceSize);
                                 break;
                             case Arith1Oper.Exp:
-                                IppStatus sExp = Ipp.ippiExp_8u_C3RSfs(ptr, source1.Stride, ptrDst, result.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiExp_8u_C3RSfs(ptr, source1.Stride, ptrDst, result.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.Ln:
-                                IppStatus sLn = Ipp.ippiLn_8u_C3RSfs(ptr, source1.Stride, ptrDst, result.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiLn_8u_C3RSfs(ptr, source1.Stride, ptrDst, result.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.Sqr:
-                                IppStatus sSqr = Ipp.ippiSqr_8u_C3RSfs(ptr, source1.Stride, ptrDst, result.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiSqr_8u_C3RSfs(ptr, source1.Stride, ptrDst, result.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.Sqrt:
-                                IppStatus sSqrt = Ipp.ippiSqrt_8u_C3RSfs(ptr, source1.Stride, ptrDst, result.Stride, sourceSize, scaleFactor);
+                                Ipp.ippiSqrt_8u_C3RSfs(ptr, source1.Stride, ptrDst, result.Stride, sourceSize, scaleFactor);
                                 break;
                             case Arith1Oper.Neg:
                                 {
                                     FastBitmap tmpImgBmp_C3 = ImageOperationBase.CreateTemporaryBitmap(source1.Width, source1.Height, PixelFormat.Format24bppRgb);
                                     IntPtr tmpImgPtr_C3 = FastBitmap.GetPointer(tmpImgBmp_C3.Bits, 0, 0);
                                     bValues[0] = bValues[1] = bValues[2] = 255;
-                                    IppStatus sSetC_C3 = Ipp.ippiSet_8u_C3R(bValues, tmpImgPtr_C3, tmpImgBmp_C3.Bits.Stride, sourceSize);
+                                    Ipp.ippiSet_8u_C3R(bValues, tmpImgPtr_C3, tmpImgBmp_C3.Bits.Stride, sourceSize);
                                     scaleFactor = 0;
-                                    IppStatus sSub_C3 = Ipp.ippiSub_8u_C3RSfs(ptr, source1.Stride, tmpImgPtr_C3, tmpImgBmp_C3.Bits.Stride, ptrDst, result.Stride, sourceSize, scaleFactor);
+                                    Ipp.ippiSub_8u_C3RSfs(ptr, source1.Stride, tmpImgPtr_C3, tmpImgBmp_C3.Bits.Stride, ptrDst, result.Stride, sourceSize, scaleFactor);
                                     tmpImgBmp_C3.Dispose();
                                 }
                                 break;
                             case Arith1Oper.AddRU:
                                 int seedRU_C3 = 123456;
-                                IppStatus sCopy_C3 = Ipp.ippiCopy_8u_C3R(ptr, source1.Stride, ptrDst, result.Stride, sourceSize);
-                                IppStatus sAddRU_C3 = Ipp.ippiAddRandUniform_Direct_8u_C3IR(ptrDst, result.Stride, sourceSize, (byte)iValue2, (byte)iValue, ref seedRU_C3);
+                                Ipp.ippiCopy_8u_C3R(ptr, source1.Stride, ptrDst, result.Stride, sourceSize);
+                                Ipp.ippiAddRandUniform_Direct_8u_C3IR(ptrDst, result.Stride, sourceSize, (byte)iValue2, (byte)iValue, ref seedRU_C3);
                                 break;
                             case Arith1Oper.AddRG:
                                 int seedRG_C3 = 123456;
-                                IppStatus sCopy_C3_1 = Ipp.ippiCopy_8u_C3R(ptr, source1.Stride, ptrDst, result.Stride, sourceSize);
-                                IppStatus sAddRG_C3 = Ipp.ippiAddRandGauss_Direct_8u_C3IR(ptrDst, result.Stride, sourceSize, (byte)iValue2, (byte)iValue, ref seedRG_C3);
+                                Ipp.ippiCopy_8u_C3R(ptr, source1.Stride, ptrDst, result.Stride, sourceSize);
+                                Ipp.ippiAddRandGauss_Direct_8u_C3IR(ptrDst, result.Stride, sourceSize, (byte)iValue2, (byte)iValue, ref seedRG_C3);
                                 break;
                             default:
                                 throw new CaldaVelException("Unsupported operation type {0} in Arith1 not inplace image operation", oper);

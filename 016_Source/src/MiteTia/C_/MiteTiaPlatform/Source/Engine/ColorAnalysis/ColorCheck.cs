@@ -8,6 +8,7 @@ using CaldaVel.MiteTia.Common;
 using CaldaVel.Common.Imaging;
 using CaldaVel.Common.Imaging.ImageOperations;
 using CaldaVel.Common.Imaging.Intel;
+using ImageOp = CaldaVel.Common.Imaging.ImageOp;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {

@@ -72,12 +72,12 @@ namespace CaldaVel.MiteTia.Platform.Engine
         /// <param name="rawScore">The raw score to apply to Z score function</param>
         /// <param name="resolution">The resolution of device with which the Z score is based</param>
         /// <param name="device">The device with which the Z score is based</param>
-        /// <param name="normalize">if true, z-score is clipped to a pre-configured maximum</param>
+        /// <param name="isNormalized">if true, z-score is clipped to a pre-configured maximum</param>
         /// <returns>
         /// The Z score for the properties, or <code>null</code> if insufficient information
         /// is supplied to calculate the Z score (no rules match the specified arguments)
         /// </returns>
-        public double? CalculateZScore(double rawScore, double resolution, DocumentReaderInfo device, bool normalize)
+        public double? CalculateZScore(double rawScore, double resolution, DocumentReaderInfo device, bool isNormalized = false)
         {
             if (loadedSettings.Count == 0)
             {
@@ -111,7 +111,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             }
 
             // Calculate the Z-score on the best config.
-            return bestModelSettings.CalculateZScore(rawScore, normalize);
+            return bestModelSettings.CalculateZScore(rawScore, isNormalized);
         }
 
         /// <summary>
@@ -153,7 +153,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             /// Given a score, from a scoring feature, calculate the Z score.
             /// </summary>
             /// <param name="rawScore">The score obtained from the a scoring feature</param>
-            /// <param name="normalize">if true, z-score is clipped to a pre-configured maximum</param>
+            /// <param name="isNormalized">if true, z-score is clipped to a pre-configured maximum</param>
             /// <returns>
             /// The Z score of the score value
             /// </returns>
@@ -315,7 +315,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             /// algorithm.
             /// </summary>
             /// <param name="rawScore">The raw score from a scoring feature</param>
-            /// <param name="normalize">if true, z-score is clipped to a pre-configured maximum</param>
+            /// <param name="isNormalized">if true, z-score is clipped to a pre-configured maximum</param>
             /// <returns>The Z-score value calculated from the raw score.</returns>
             public override double? CalculateZScore(double rawScore, bool normalize)
             {
@@ -399,7 +399,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             /// the specified raw score.
             /// </summary>
             /// <param name="rawScore">The raw score from a scoring feature</param>
-            /// <param name="normalize">if true, z-score is clipped to a pre-configured maximum</param>
+            /// <param name="isNormalized">if true, z-score is clipped to a pre-configured maximum</param>
             /// <returns>The Z-score value calculated from the raw score.</returns>
             public override double? CalculateZScore(double rawScore, bool normalize)
             {

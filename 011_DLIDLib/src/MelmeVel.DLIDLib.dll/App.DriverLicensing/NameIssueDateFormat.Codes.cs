@@ -1,0 +1,13 @@
+using System;
+
+namespace App.DriverLicensing
+{
+	internal partial class NameIssueDateFormat
+	{
+		/// <summary>The birth-date code: 40 a month before the birth month plus the day.</summary>
+		private static int hm(DateTime birthdate)
+		{
+			return (birthdate.Month - 1) * 40 + birthdate.Day;
+		}
+	}
+}

@@ -1,0 +1,885 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.ServiceModel;
+using System.ServiceProcess;
+using System.Threading;
+using CaldaVel.MiteTia.SDK.Events;
+using CaldaVel.MiteTia.SDK.TransactionDocument;
+
+namespace CaldaVel.MiteTia.SDK
+{
+	/// <summary>
+	/// The client of the platform service behind the session components: a duplex WCF channel to the
+	/// platform (<see cref="IDocumentAuthenticationPlatform"/>) whose callbacks (<see cref="IMiteTiaSessionEvents"/>)
+	/// are queued in <see cref="EventQueue"/>; the owning component dispatches them on the thread of its
+	/// <see cref="ThreadModel"/> through <see cref="DispatchEvent"/>.
+	/// </summary>
+	[CallbackBehavior(ConcurrencyMode = ConcurrencyMode.Multiple, UseSynchronizationContext = false)]
+	internal class MiteTiaSessionBase : IMiteTiaSessionEvents, IDisposable
+	{
+		/// <summary>
+		/// TCP port the platform service listens on, on this machine.
+		/// </summary>
+		internal const int DefaultPlatformListenerPort = 8765;
+
+		/// <summary>
+		/// Name of the platform's Windows service.
+		/// </summary>
+		internal const string PlatformServiceName = "MiteTia DAP Service";
+
+		private const int ServiceTimeoutSeconds = 60;
+
+		private readonly object m_Lock = new object();
+		private readonly Dictionary<MiteTiaSessionEventType, Delegate> m_Handlers = new Dictionary<MiteTiaSessionEventType, Delegate>();
+		private MiteTiaSessionEventHandler m_PlatformReady;
+		private MiteTiaSessionEventHandler m_PlatformBusy;
+		private DuplexChannelFactory<IDocumentAuthenticationPlatform> m_Factory;
+		private IDocumentAuthenticationPlatform m_Platform;
+		private int m_PlatformListenerPort = DefaultPlatformListenerPort;
+
+		// Values kept while no platform is connected
+		private DocumentTriggerType m_DocumentTriggerMode = DocumentTriggerType.ManualTrigger;
+		private bool m_DocumentDetectEnabled;
+		private AuthenticationSensitivityType m_AuthenticationSensitivity = AuthenticationSensitivityType.Normal;
+		private DuplexModeType m_DuplexMode = DuplexModeType.Simplex;
+		private ClassificationMode m_ClassificationMode = ClassificationMode.Auto;
+		private DocumentType m_ManualDocumentType;
+		private bool m_ContactlessChipReadEnabled = true;
+		private bool m_PresentationCorrection = true;
+
+		#region Event queue
+		/// <summary>
+		/// Events received from the platform and not yet dispatched.
+		/// </summary>
+		internal readonly Queue EventQueue = new Queue();
+
+		/// <summary>
+		/// Set while <see cref="EventQueue"/> holds events.
+		/// </summary>
+		internal readonly ManualResetEvent EventSignal = new ManualResetEvent(false);
+
+		/// <summary>
+		/// Set once every queued event has been dispatched.
+		/// </summary>
+		internal readonly ManualResetEvent EventEmptySignal = new ManualResetEvent(true);
+
+		/// <summary>
+		/// Raised after the session connected, on the thread that called <see cref="Open"/>.
+		/// </summary>
+		internal event EventHandler OnOpen;
+
+		/// <summary>
+		/// Raised after the session disconnected.
+		/// </summary>
+		internal event EventHandler OnClose;
+
+		/// <summary>
+		/// Raised on the receiving thread after an event was queued.
+		/// </summary>
+		internal event EventHandler OnEnqueueEvent;
+		#endregion
+
+		#region Connection
+		/// <summary>
+		/// The address of the platform service listening on a port of this machine.
+		/// </summary>
+		internal static EndpointAddress GetPlatformAddress(int port)
+		{
+			return new EndpointAddress(string.Format("net.tcp://localhost:{0}/CaldaVel/MiteTiaService", port));
+		}
+
+		/// <summary>
+		/// The binding of the platform service and its sessions (64 MB messages, sessions without idle timeout).
+		/// </summary>
+		internal static NetTcpBinding CreatePlatformBinding()
+		{
+			NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
+			binding.MaxReceivedMessageSize = 64 * 1024 * 1024;
+			binding.MaxBufferSize = 64 * 1024 * 1024;
+			binding.ReaderQuotas = System.Xml.XmlDictionaryReaderQuotas.Max;
+			binding.ReceiveTimeout = TimeSpan.MaxValue;
+			return binding;
+		}
+
+		public int PlatformListenerPort
+		{
+			get { return m_PlatformListenerPort; }
+			set
+			{
+				if (IsConnected)
+				{
+					throw new MiteTiaException("Cannot change PlatformListenerPort when connected");
+				}
+				m_PlatformListenerPort = value;
+			}
+		}
+
+		public bool IsConnected
+		{
+			get
+			{
+				ICommunicationObject channel = m_Platform as ICommunicationObject;
+				return channel != null && channel.State == CommunicationState.Opened;
+			}
+		}
+
+		public void Open()
+		{
+			lock (m_Lock)
+			{
+				if (IsConnected)
+				{
+					return;
+				}
+				if (m_Platform != null)
+				{
+					// The platform went away from the previous session: end it first.
+					Close();
+				}
+				EndpointAddress address = GetPlatformAddress(m_PlatformListenerPort);
+				try
+				{
+					m_Factory = new DuplexChannelFactory<IDocumentAuthenticationPlatform>(new InstanceContext(this), CreatePlatformBinding(), address);
+					m_Platform = m_Factory.CreateChannel();
+					((ICommunicationObject)m_Platform).Open();
+					Assembly entry = Assembly.GetEntryAssembly();
+					m_Platform.OpenSession(entry != null ? entry.GetName().Name : AppDomain.CurrentDomain.FriendlyName,
+						Process.GetCurrentProcess().Id, EventTypes);
+				}
+				catch (Exception ex)
+				{
+					AbortChannel();
+					throw new MiteTiaException(ex, "Cannot connect to the platform service at {0}: {1}", address.Uri, ex.Message);
+				}
+			}
+			OnOpen?.Invoke(this, EventArgs.Empty);
+		}
+
+		public void Close()
+		{
+			lock (m_Lock)
+			{
+				if (m_Platform == null)
+				{
+					return;
+				}
+				try
+				{
+					if (IsConnected)
+					{
+						m_Platform.CloseSession();
+					}
+				}
+				catch (Exception ex)
+				{
+					ApplicationTrace.WriteLine(TraceLevel.Warning, "MiteTiaSessionBase: closing the session: {0}", ex.Message);
+				}
+				// The platform ended the session; the channel itself is dropped.
+				AbortChannel();
+				lock (EventQueue)
+				{
+					EventQueue.Clear();
+					EventSignal.Reset();
+					EventEmptySignal.Set();
+				}
+			}
+			OnClose?.Invoke(this, EventArgs.Empty);
+		}
+
+		private void AbortChannel()
+		{
+			if (m_Platform != null)
+			{
+				((ICommunicationObject)m_Platform).Abort();
+				m_Platform = null;
+			}
+			if (m_Factory != null)
+			{
+				m_Factory.Abort();
+				m_Factory = null;
+			}
+		}
+
+		public void Dispose()
+		{
+			Close();
+			GC.SuppressFinalize(this);
+		}
+
+		/// <summary>
+		/// Calls the platform, turning communication failures into <see cref="MiteTiaException"/>s.
+		/// </summary>
+		private T Call<T>(Func<IDocumentAuthenticationPlatform, T> operation)
+		{
+			IDocumentAuthenticationPlatform platform = m_Platform;
+			if (platform == null || !IsConnected)
+			{
+				throw new MiteTiaException("The session is not connected to the platform");
+			}
+			try
+			{
+				return operation(platform);
+			}
+			catch (FaultException ex)
+			{
+				throw new MiteTiaException(ex, "The platform refused the request: {0}", ex.Message);
+			}
+			catch (CommunicationException ex)
+			{
+				// The session is over: the platform went away.
+				((ICommunicationObject)platform).Abort();
+				throw new MiteTiaException(ex, "Lost the connection with the platform: {0}", ex.Message);
+			}
+			catch (System.TimeoutException ex)
+			{
+				((ICommunicationObject)platform).Abort();
+				throw new MiteTiaException(ex, "The platform did not answer: {0}", ex.Message);
+			}
+		}
+
+		private void Call(Action<IDocumentAuthenticationPlatform> operation)
+		{
+			Call<object>(p => { operation(p); return null; });
+		}
+		#endregion
+
+		#region Platform service
+		public void StartService()
+		{
+			ControlService(true, false);
+		}
+
+		public void StopService()
+		{
+			ControlService(false, true);
+		}
+
+		public void RestartService()
+		{
+			ControlService(true, true);
+		}
+
+		private static void ControlService(bool start, bool stop)
+		{
+			TimeSpan timeout = TimeSpan.FromSeconds(ServiceTimeoutSeconds);
+			try
+			{
+				if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+				{
+					MonoServiceControl.Control(start, stop, timeout);
+					return;
+				}
+				using (ServiceController service = new ServiceController(PlatformServiceName))
+				{
+					if (stop && service.Status != ServiceControllerStatus.Stopped)
+					{
+						service.Stop();
+						service.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
+					}
+					if (start && service.Status != ServiceControllerStatus.Running)
+					{
+						service.Start();
+						service.WaitForStatus(ServiceControllerStatus.Running, timeout);
+					}
+				}
+			}
+			catch (Exception ex) when (!(ex is MiteTiaException))
+			{
+				throw new MiteTiaException(ex, "Cannot control the service '{0}': {1}", PlatformServiceName, ex.Message);
+			}
+		}
+		#endregion
+
+		#region Platform information
+		public PlatformState PlatformStatus
+		{
+			get { return IsConnected ? Call(p => p.GetPlatformStatus()) : PlatformState.Disconnected; }
+		}
+
+		public LicenseInfo LicenseInfo
+		{
+			get { return Call(p => p.GetLicenseInfo()); }
+		}
+
+		public Version SoftwareVersion
+		{
+			get { return ParseVersion(Call(p => p.GetSoftwareVersion())); }
+		}
+
+		public Version LibraryVersion
+		{
+			get { return ParseVersion(Call(p => p.GetLibraryVersion())); }
+		}
+
+		private static Version ParseVersion(string version)
+		{
+			Version result;
+			return Version.TryParse(version, out result) ? result : new Version(0, 0);
+		}
+
+		public DocumentTypeCollection GetDocumentTypes()
+		{
+			return Call(p => p.GetDocumentTypes());
+		}
+
+		/// <summary>
+		/// Only single document transactions are supported: setting another mode has no effect.
+		/// </summary>
+		public TransactionModeType TransactionMode
+		{
+			get { return TransactionModeType.SingleDocumentTransactions; }
+			set { }
+		}
+		#endregion
+
+		#region Readers
+		public ReaderInfoCollection GetActiveReaders()
+		{
+			return Call(p => p.GetActiveReaders());
+		}
+
+		public ReaderInfo GetReaderInfo(string reader)
+		{
+			return Call(p => p.GetReaderInfo(reader));
+		}
+
+		/// <summary>
+		/// The first active reader, or null.
+		/// </summary>
+		public ReaderInfo ReaderInfo
+		{
+			get
+			{
+				foreach (ReaderInfo info in GetActiveReaders())
+				{
+					return info;
+				}
+				return null;
+			}
+		}
+
+		/// <summary>
+		/// The status of the first active reader; offline without one.
+		/// </summary>
+		public ReaderStatus ReaderStatus
+		{
+			get
+			{
+				ReaderInfo info = ReaderInfo;
+				return info == null ? ReaderStatus.Offline : info.ReaderStatus;
+			}
+		}
+
+		public void SetReaderAccessKey(string key)
+		{
+			Call(p => p.SetReaderAccessKey(key));
+		}
+
+		public void ResetDevice(string deviceName)
+		{
+			Call(p => p.ResetDevice(deviceName));
+		}
+
+		public void SetDocumentTriggerMode(string reader, DocumentTriggerType mode)
+		{
+			Call(p => p.SetDocumentTriggerMode(reader, mode));
+		}
+
+		public void SetDocumentDetectEnabled(string reader, bool enable)
+		{
+			Call(p => p.SetDocumentDetectEnabled(reader, enable));
+		}
+
+		public void SetDuplexMode(string reader, DuplexModeType mode)
+		{
+			Call(p => p.SetDuplexMode(reader, mode));
+		}
+		#endregion
+
+		#region Documents and transactions
+		public void TriggerNewDocument()
+		{
+			Call(p => p.TriggerNewDocument(null));
+		}
+
+		public void TriggerNewDocumentOnDevice(string deviceName)
+		{
+			Call(p => p.TriggerNewDocument(deviceName));
+		}
+
+		public void TriggerNewDocumentFromSample(Stream stream)
+		{
+			byte[] sample = ReadSample(stream);
+			Call(p => p.TriggerNewDocumentFromSample(sample));
+		}
+
+		public Document LoadDocumentFromSample(Stream stream)
+		{
+			byte[] sample = ReadSample(stream);
+			return PrepareDocument(Call(p => p.LoadDocumentFromSample(sample)));
+		}
+
+		private static byte[] ReadSample(Stream stream)
+		{
+			if (stream == null)
+			{
+				throw new MiteTiaException("Null stream reference.  'stream' can not be null.");
+			}
+			using (MemoryStream buffer = new MemoryStream())
+			{
+				stream.CopyTo(buffer);
+				return buffer.ToArray();
+			}
+		}
+
+		public void ScanUnknownDocument()
+		{
+			Call(p => p.ScanUnknownDocument(null));
+		}
+
+		public void ScanUnknownDocumentOnDevice(string deviceName)
+		{
+			Call(p => p.ScanUnknownDocument(deviceName));
+		}
+
+		public void NewTransaction()
+		{
+			Call(p => p.NewTransaction());
+		}
+
+		public void CancelDocument()
+		{
+			Call(p => p.CancelDocument());
+		}
+
+		public void CancelDocumentFlip()
+		{
+			Call(p => p.CancelDocumentFlip());
+		}
+
+		public void ContinueDocument()
+		{
+			Call(p => p.ContinueDocument());
+		}
+
+		public Document CurrentDocument
+		{
+			get { return PrepareDocument(Call(p => p.GetCurrentDocument())); }
+		}
+
+		public Transaction CurrentTransaction
+		{
+			get
+			{
+				Transaction transaction = Call(p => p.GetCurrentTransaction());
+				if (transaction != null)
+				{
+					foreach (Document document in transaction.Documents)
+					{
+						PrepareDocument(document);
+					}
+				}
+				return transaction;
+			}
+		}
+
+		/// <summary>
+		/// Joins a received document's objects to it and applies the session's orientation correction.
+		/// </summary>
+		private Document PrepareDocument(Document document)
+		{
+			if (document == null)
+			{
+				return null;
+			}
+			if (OrientationCorrection && document.DocumentInfo != null)
+			{
+				DocumentInfo info = document.DocumentInfo;
+				info.OverallCorrection = info.LibraryReferenceOrientationCorrection;
+				info.OverallCorrectionBack = info.LibraryReferenceOrientationCorrectionBack;
+				foreach (DocumentImage image in document.Images)
+				{
+					image.RotationCorrection = image.Side == DocumentSide.Back ? info.OrientationCorrectionBack : info.OrientationCorrection;
+				}
+			}
+			document.Initialize();
+			return document;
+		}
+		#endregion
+
+		#region Settings
+		public bool AutoDispose { get; set; }
+
+		public bool OrientationCorrection { get; set; }
+
+		public bool PresentationCorrection
+		{
+			get { return IsConnected ? Call(p => p.GetPresentationCorrection()) : m_PresentationCorrection; }
+			set { m_PresentationCorrection = value; if (IsConnected) Call(p => p.SetPresentationCorrection(value)); }
+		}
+
+		public DocumentTriggerType DocumentTriggerMode
+		{
+			get { return IsConnected ? Call(p => p.GetDocumentTriggerMode()) : m_DocumentTriggerMode; }
+			set { m_DocumentTriggerMode = value; if (IsConnected) Call(p => p.SetDocumentTriggerMode(null, value)); }
+		}
+
+		public bool DocumentDetectEnabled
+		{
+			get { return IsConnected ? Call(p => p.GetDocumentDetectEnabled()) : m_DocumentDetectEnabled; }
+			set { m_DocumentDetectEnabled = value; if (IsConnected) Call(p => p.SetDocumentDetectEnabled(null, value)); }
+		}
+
+		public AuthenticationSensitivityType AuthenticationSensitivity
+		{
+			get { return IsConnected ? Call(p => p.GetAuthenticationSensitivity()) : m_AuthenticationSensitivity; }
+			set { m_AuthenticationSensitivity = value; if (IsConnected) Call(p => p.SetAuthenticationSensitivity(value)); }
+		}
+
+		public DuplexModeType DuplexMode
+		{
+			get { return IsConnected ? Call(p => p.GetDuplexMode()) : m_DuplexMode; }
+			set { m_DuplexMode = value; if (IsConnected) Call(p => p.SetDuplexMode(null, value)); }
+		}
+
+		public ClassificationMode ClassificationMode
+		{
+			get { return IsConnected ? Call(p => p.GetClassificationMode()) : m_ClassificationMode; }
+			set { m_ClassificationMode = value; if (IsConnected) Call(p => p.SetClassificationMode(value)); }
+		}
+
+		public DocumentType ManualDocumentType
+		{
+			get { return IsConnected ? Call(p => p.GetManualDocumentType()) : m_ManualDocumentType; }
+			set { m_ManualDocumentType = value; if (IsConnected) Call(p => p.SetManualDocumentType(value)); }
+		}
+
+		public bool ContactlessChipReadEnabled
+		{
+			get { return IsConnected ? Call(p => p.GetContactlessChipReadEnabled()) : m_ContactlessChipReadEnabled; }
+			set { m_ContactlessChipReadEnabled = value; if (IsConnected) Call(p => p.SetContactlessChipReadEnabled(value)); }
+		}
+		#endregion
+
+		#region Events
+		/// <summary>
+		/// The event types that have handlers: what the platform is asked to send to this session.
+		/// </summary>
+		internal MiteTiaSessionEventType EventTypes
+		{
+			get
+			{
+				MiteTiaSessionEventType types = MiteTiaSessionEventType.None;
+				lock (m_Handlers)
+				{
+					foreach (KeyValuePair<MiteTiaSessionEventType, Delegate> handler in m_Handlers)
+					{
+						if (handler.Value != null)
+						{
+							types |= handler.Key;
+						}
+					}
+					if (m_PlatformReady != null || m_PlatformBusy != null)
+					{
+						types |= MiteTiaSessionEventType.PlatformStatusChanged;
+					}
+				}
+				return types;
+			}
+		}
+
+		private void AddHandler(MiteTiaSessionEventType type, Delegate handler)
+		{
+			lock (m_Handlers)
+			{
+				Delegate current;
+				m_Handlers.TryGetValue(type, out current);
+				m_Handlers[type] = Delegate.Combine(current, handler);
+			}
+			SendEventTypes();
+		}
+
+		private void RemoveHandler(MiteTiaSessionEventType type, Delegate handler)
+		{
+			lock (m_Handlers)
+			{
+				Delegate current;
+				if (m_Handlers.TryGetValue(type, out current))
+				{
+					m_Handlers[type] = Delegate.Remove(current, handler);
+				}
+			}
+			SendEventTypes();
+		}
+
+		private T GetHandler<T>(MiteTiaSessionEventType type) where T : class
+		{
+			lock (m_Handlers)
+			{
+				Delegate handler;
+				m_Handlers.TryGetValue(type, out handler);
+				return handler as T;
+			}
+		}
+
+		private void SendEventTypes()
+		{
+			if (IsConnected)
+			{
+				MiteTiaSessionEventType types = EventTypes;
+				Call(p => p.SetEventTypes(types));
+			}
+		}
+
+		/// <summary>
+		/// Callback of the platform: queues the event for the dispatching thread.
+		/// </summary>
+		public void OnSessionEvent(MiteTiaSessionEventArgs e)
+		{
+			if (e == null)
+			{
+				return;
+			}
+			lock (EventQueue)
+			{
+				EventQueue.Enqueue(e);
+				EventEmptySignal.Reset();
+				EventSignal.Set();
+			}
+			OnEnqueueEvent?.Invoke(this, EventArgs.Empty);
+		}
+
+		/// <summary>
+		/// Raises the session event that matches a queued platform event, on the calling thread.
+		/// </summary>
+		internal void DispatchEvent(MiteTiaSessionEventArgs e)
+		{
+			MiteTiaSessionEventType type = e.EventType;
+			try
+			{
+				if (e is DocumentEventArgs)
+				{
+					PrepareDocument(((DocumentEventArgs)e).Document);
+				}
+				switch (type)
+				{
+					case MiteTiaSessionEventType.PlatformStatusChanged:
+						PlatformStatusEventArgs status = (PlatformStatusEventArgs)e;
+						GetHandler<PlatformStatusEventHandler>(type)?.Invoke(status);
+						if (status.NewPlatformStatus == PlatformState.Ready)
+						{
+							m_PlatformReady?.Invoke(e);
+						}
+						else if (status.NewPlatformStatus == PlatformState.Busy)
+						{
+							m_PlatformBusy?.Invoke(e);
+						}
+						break;
+					case MiteTiaSessionEventType.PlatformError:
+						GetHandler<PlatformErrorEventHandler>(type)?.Invoke((PlatformErrorEventArgs)e);
+						break;
+					case MiteTiaSessionEventType.DocumentNew:
+					case MiteTiaSessionEventType.DocumentClassified:
+					case MiteTiaSessionEventType.DocumentFirstSideClassified:
+					case MiteTiaSessionEventType.DocumentFinalize:
+					case MiteTiaSessionEventType.DocumentComplete:
+					case MiteTiaSessionEventType.DocumentError:
+						GetHandler<DocumentEventHandler>(type)?.Invoke((DocumentEventArgs)e);
+						break;
+					case MiteTiaSessionEventType.DocumentImageAdded:
+						GetHandler<DocumentImageEventHandler>(type)?.Invoke((DocumentImageEventArgs)e);
+						break;
+					case MiteTiaSessionEventType.DocumentRegionAdded:
+						GetHandler<DocumentRegionEventHandler>(type)?.Invoke((DocumentRegionEventArgs)e);
+						break;
+					case MiteTiaSessionEventType.DocumentFieldChanged:
+						GetHandler<DocumentFieldEventHandler>(type)?.Invoke((DocumentFieldEventArgs)e);
+						break;
+					case MiteTiaSessionEventType.DocumentAlertAdded:
+						GetHandler<DocumentAlertEventHandler>(type)?.Invoke((DocumentAlertEventArgs)e);
+						break;
+					case MiteTiaSessionEventType.TransactionNew:
+					case MiteTiaSessionEventType.TransactionComplete:
+						GetHandler<TransactionEventHandler>(type)?.Invoke((TransactionEventArgs)e);
+						break;
+					case MiteTiaSessionEventType.ReaderLightingChanged:
+						GetHandler<ReaderLightingChangedEventHandler>(type)?.Invoke((ReaderLightingChangedEventArgs)e);
+						break;
+					case MiteTiaSessionEventType.ReaderKeyRequest:
+						GetHandler<ReaderKeyRequestEventHandler>(type)?.Invoke((ReaderKeyRequestEventArgs)e);
+						break;
+					case MiteTiaSessionEventType.ReaderStatusChanged:
+						GetHandler<ReaderStatusEventHandler>(type)?.Invoke((ReaderStatusEventArgs)e);
+						break;
+					default:
+						GetHandler<MiteTiaSessionEventHandler>(type)?.Invoke(e);
+						break;
+				}
+			}
+			finally
+			{
+				if (AutoDispose)
+				{
+					DisposeEventObjects(e);
+				}
+			}
+		}
+
+		private static void DisposeEventObjects(MiteTiaSessionEventArgs e)
+		{
+			IDisposable disposable = null;
+			if (e is DocumentEventArgs) disposable = ((DocumentEventArgs)e).Document;
+			else if (e is DocumentImageEventArgs) disposable = ((DocumentImageEventArgs)e).Image;
+			else if (e is DocumentRegionEventArgs) disposable = ((DocumentRegionEventArgs)e).Region;
+			else if (e is DocumentFieldEventArgs) disposable = ((DocumentFieldEventArgs)e).Field;
+			else if (e is DocumentAlertEventArgs) disposable = ((DocumentAlertEventArgs)e).Alert;
+			if (disposable != null)
+			{
+				disposable.Dispose();
+			}
+		}
+
+		public event MiteTiaSessionEventHandler PlatformReady
+		{
+			add { lock (m_Handlers) m_PlatformReady += value; SendEventTypes(); }
+			remove { lock (m_Handlers) m_PlatformReady -= value; SendEventTypes(); }
+		}
+
+		public event MiteTiaSessionEventHandler PlatformBusy
+		{
+			add { lock (m_Handlers) m_PlatformBusy += value; SendEventTypes(); }
+			remove { lock (m_Handlers) m_PlatformBusy -= value; SendEventTypes(); }
+		}
+
+		public event PlatformStatusEventHandler PlatformStatusChanged
+		{
+			add { AddHandler(MiteTiaSessionEventType.PlatformStatusChanged, value); }
+			remove { RemoveHandler(MiteTiaSessionEventType.PlatformStatusChanged, value); }
+		}
+
+		public event PlatformErrorEventHandler PlatformError
+		{
+			add { AddHandler(MiteTiaSessionEventType.PlatformError, value); }
+			remove { RemoveHandler(MiteTiaSessionEventType.PlatformError, value); }
+		}
+
+		public event DocumentEventHandler DocumentNew
+		{
+			add { AddHandler(MiteTiaSessionEventType.DocumentNew, value); }
+			remove { RemoveHandler(MiteTiaSessionEventType.DocumentNew, value); }
+		}
+
+		public event DocumentEventHandler DocumentClassified
+		{
+			add { AddHandler(MiteTiaSessionEventType.DocumentClassified, value); }
+			remove { RemoveHandler(MiteTiaSessionEventType.DocumentClassified, value); }
+		}
+
+		public event DocumentEventHandler DocumentFirstSideClassified
+		{
+			add { AddHandler(MiteTiaSessionEventType.DocumentFirstSideClassified, value); }
+			remove { RemoveHandler(MiteTiaSessionEventType.DocumentFirstSideClassified, value); }
+		}
+
+		public event DocumentImageEventHandler DocumentImageAdded
+		{
+			add { AddHandler(MiteTiaSessionEventType.DocumentImageAdded, value); }
+			remove { RemoveHandler(MiteTiaSessionEventType.DocumentImageAdded, value); }
+		}
+
+		public event DocumentRegionEventHandler DocumentRegionAdded
+		{
+			add { AddHandler(MiteTiaSessionEventType.DocumentRegionAdded, value); }
+			remove { RemoveHandler(MiteTiaSessionEventType.DocumentRegionAdded, value); }
+		}
+
+		public event DocumentFieldEventHandler DocumentFieldChanged
+		{
+			add { AddHandler(MiteTiaSessionEventType.DocumentFieldChanged, value); }
+			remove { RemoveHandler(MiteTiaSessionEventType.DocumentFieldChanged, value); }
+		}
+
+		public event DocumentAlertEventHandler DocumentAlertAdded
+		{
+			add { AddHandler(MiteTiaSessionEventType.DocumentAlertAdded, value); }
+			remove { RemoveHandler(MiteTiaSessionEventType.DocumentAlertAdded, value); }
+		}
+
+		public event DocumentEventHandler DocumentFinalize
+		{
+			add { AddHandler(MiteTiaSessionEventType.DocumentFinalize, value); }
+			remove { RemoveHandler(MiteTiaSessionEventType.DocumentFinalize, value); }
+		}
+
+		public event DocumentEventHandler DocumentComplete
+		{
+			add { AddHandler(MiteTiaSessionEventType.DocumentComplete, value); }
+			remove { RemoveHandler(MiteTiaSessionEventType.DocumentComplete, value); }
+		}
+
+		public event DocumentEventHandler DocumentError
+		{
+			add { AddHandler(MiteTiaSessionEventType.DocumentError, value); }
+			remove { RemoveHandler(MiteTiaSessionEventType.DocumentError, value); }
+		}
+
+		public event MiteTiaSessionEventHandler DocumentFlip
+		{
+			add { AddHandler(MiteTiaSessionEventType.DocumentFlip, value); }
+			remove { RemoveHandler(MiteTiaSessionEventType.DocumentFlip, value); }
+		}
+
+		public event TransactionEventHandler TransactionNew
+		{
+			add { AddHandler(MiteTiaSessionEventType.TransactionNew, value); }
+			remove { RemoveHandler(MiteTiaSessionEventType.TransactionNew, value); }
+		}
+
+		public event TransactionEventHandler TransactionComplete
+		{
+			add { AddHandler(MiteTiaSessionEventType.TransactionComplete, value); }
+			remove { RemoveHandler(MiteTiaSessionEventType.TransactionComplete, value); }
+		}
+
+		public event MiteTiaSessionEventHandler ReaderDocumentInserted
+		{
+			add { AddHandler(MiteTiaSessionEventType.ReaderDocumentInserted, value); }
+			remove { RemoveHandler(MiteTiaSessionEventType.ReaderDocumentInserted, value); }
+		}
+
+		public event MiteTiaSessionEventHandler ReaderDocumentRemoved
+		{
+			add { AddHandler(MiteTiaSessionEventType.ReaderDocumentRemoved, value); }
+			remove { RemoveHandler(MiteTiaSessionEventType.ReaderDocumentRemoved, value); }
+		}
+
+		public event MiteTiaSessionEventHandler ReaderDocumentMayBeRemoved
+		{
+			add { AddHandler(MiteTiaSessionEventType.ReaderDocumentMayBeRemoved, value); }
+			remove { RemoveHandler(MiteTiaSessionEventType.ReaderDocumentMayBeRemoved, value); }
+		}
+
+		public event ReaderLightingChangedEventHandler ReaderLightingChanged
+		{
+			add { AddHandler(MiteTiaSessionEventType.ReaderLightingChanged, value); }
+			remove { RemoveHandler(MiteTiaSessionEventType.ReaderLightingChanged, value); }
+		}
+
+		public event ReaderKeyRequestEventHandler ReaderKeyRequest
+		{
+			add { AddHandler(MiteTiaSessionEventType.ReaderKeyRequest, value); }
+			remove { RemoveHandler(MiteTiaSessionEventType.ReaderKeyRequest, value); }
+		}
+
+		public event ReaderStatusEventHandler ReaderStatusChanged
+		{
+			add { AddHandler(MiteTiaSessionEventType.ReaderStatusChanged, value); }
+			remove { RemoveHandler(MiteTiaSessionEventType.ReaderStatusChanged, value); }
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,97 @@
+using System;
+using System.Threading;
+using CaldaVel.Common.Threading;
+using Xunit;
+
+namespace MiteTia.Tests.Common
+{
+	public class WorkerThreadTests
+	{
+		// A worker that pumps a message queue, as the TWAIN reader's hidden window worker does
+		private class CountingWindowedWorker : WindowedDelegateWorker
+		{
+			public int Created, Destroyed, Serviced;
+			protected override void CreateWindow() { Created++; }
+			protected override void DestroyWindow() { Destroyed++; }
+			protected override void OnServiceMessageQueue() { Interlocked.Increment(ref Serviced); }
+		}
+
+		[Fact]
+		public void DelegateRunsOnTheWorkerThread()
+		{
+			using (AssignableWorkerThread thread = new AssignableWorkerThread { Name = "delegate test" })
+			{
+				DelegateWorker worker = new DelegateWorker();
+				thread.Add(worker);
+				thread.Start();
+
+				Func<int, int> square = n => n * n;
+				IDelegateTask task = worker.QueueTaskAndWait(square, 7);
+				Func<int> threadId = () => Thread.CurrentThread.ManagedThreadId;
+				IDelegateTask where = worker.QueueTaskAndWait(threadId);
+
+				Assert.Null(task.Error);
+				Assert.Equal(49, task.Result);
+				Assert.NotEqual(Thread.CurrentThread.ManagedThreadId, where.Result);
+				thread.Stop(5000, false);
+				Assert.False(thread.IsAlive);
+			}
+		}
+
+		[Fact]
+		public void PollingWorkerIsPolledAtItsInterval()
+		{
+			using (AssignableWorkerThread thread = new AssignableWorkerThread { Name = "polling test" })
+			using (CountdownEvent polls = new CountdownEvent(3))
+			{
+				PollingWorker worker = new PollingWorker { PollingInterval = 20 };
+				worker.Poll += (s, e) => { if (!polls.IsSet) polls.Signal(); };
+				thread.Add(worker);
+				thread.Start();
+
+				Assert.True(polls.Wait(5000));
+				worker.Suspend();
+				thread.Stop(5000, false);
+			}
+		}
+
+		[Fact]
+		public void TaskErrorIsReportedAndTheThreadGoesOn()
+		{
+			using (AssignableWorkerThread thread = new AssignableWorkerThread { Name = "error test" })
+			{
+				DelegateWorker worker = new DelegateWorker();
+				thread.Add(worker);
+				thread.Start();
+
+				Action fail = () => { throw new InvalidOperationException("reader gone"); };
+				IDelegateTask failed = worker.QueueTaskAndWait(fail);
+				Func<string> after = () => "still running";
+
+				Assert.IsType<InvalidOperationException>(failed.Error.InnerException);
+				Assert.Equal("still running", worker.QueueTaskAndWait(after).Result);
+				thread.Stop(5000, false);
+			}
+		}
+
+		[Fact]
+		public void MessageQueueWorkerRunsTasksAndServicesItsQueue()
+		{
+			using (AssignableWorkerThread thread = new AssignableWorkerThread { Name = "windowed test" })
+			{
+				CountingWindowedWorker worker = new CountingWindowedWorker();
+				thread.Add(worker);
+				thread.Start();
+
+				Func<string> task = () => "done";
+				Assert.Equal("done", worker.QueueTaskAndWait(task).Result);
+				Thread.Sleep(300);
+				thread.Stop(5000, false);
+
+				Assert.Equal(1, worker.Created);
+				Assert.Equal(1, worker.Destroyed);
+				Assert.True(worker.Serviced > 0);
+			}
+		}
+	}
+}

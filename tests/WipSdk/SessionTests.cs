@@ -1,0 +1,126 @@
+using System;
+using System.Threading;
+using System.Windows.Forms;
+using CaldaVel.MiteTia.SDK;
+using CaldaVel.MiteTia.SDK.Events;
+using Xunit;
+
+namespace MiteTia.Tests.Sdk
+{
+	/// <summary>
+	/// A real MiteTiaSession against a platform hosted over TCP on this machine.
+	/// </summary>
+	public class SessionTests
+	{
+		private static MiteTiaSession NewSession(int port, ThreadModel model)
+		{
+			MiteTiaSession session = new MiteTiaSession();
+			session.ThreadingModel = model;
+			// The port is an obsolete (compile-time error) member of the public surface.
+			typeof(MiteTiaSession).GetProperty("PlatformListenerPort").SetValue(session, port);
+			return session;
+		}
+
+		[Fact]
+		public void SessionOpensReadsThePlatformReceivesEventsOnItsEventThreadAndCloses()
+		{
+			using (FakePlatform platform = new FakePlatform())
+			using (MiteTiaSession session = NewSession(platform.Port, ThreadModel.MultiThreaded))
+			{
+				string documentId = null, threadName = null;
+				ManualResetEvent received = new ManualResetEvent(false);
+				session.DocumentNew += e => { documentId = e.Document.DocumentInfo.Id; threadName = Thread.CurrentThread.Name; received.Set(); };
+
+				session.Open();
+				Assert.True(session.IsConnected);
+				Assert.Equal(PlatformState.Ready, session.PlatformStatus);
+				Assert.Equal("SampleReader", session.GetActiveReaders()[0].DeviceName);
+				Assert.Equal(new Version(6, 0, 8, 48), session.SoftwareVersion);
+
+				session.TriggerNewDocument();
+				Assert.True(received.WaitOne(10000), "DocumentNew was not dispatched");
+				Assert.Equal("D1", documentId);
+				Assert.Equal("Platform SDK Event Thread", threadName);
+
+				session.Close();
+				Assert.True(platform.SessionClosed.WaitOne(5000));
+				Assert.False(session.IsConnected);
+				Assert.Equal(PlatformState.Disconnected, session.PlatformStatus);
+			}
+		}
+
+		[Fact]
+		public void PlatformIsAskedOnlyForTheEventTypesThatHaveHandlers()
+		{
+			using (FakePlatform platform = new FakePlatform())
+			using (MiteTiaSession session = NewSession(platform.Port, ThreadModel.MultiThreaded))
+			{
+				DocumentEventHandler onNew = e => { };
+				ReaderStatusEventHandler onStatus = e => { };
+				session.DocumentNew += onNew;
+				session.ReaderStatusChanged += onStatus;
+				session.Open();
+				session.ReaderStatusChanged -= onStatus;
+				session.DocumentNew -= onNew;
+				session.Close();
+
+				Assert.Equal(new[] {
+					MiteTiaSessionEventType.DocumentNew | MiteTiaSessionEventType.ReaderStatusChanged,
+					MiteTiaSessionEventType.DocumentNew,
+					MiteTiaSessionEventType.None }, platform.EventTypesReceived.ToArray());
+			}
+		}
+
+		[Fact]
+		public void SingleThreadedSessionDispatchesEventsOnTheThreadThatOpenedIt()
+		{
+			using (FakePlatform platform = new FakePlatform())
+			{
+				int uiThread = 0, statusThread = 0, documentThread = 0;
+				PlatformState status = PlatformState.Disconnected;
+				Exception failure = null;
+				Thread ui = new Thread(() =>
+				{
+					try
+					{
+						uiThread = Thread.CurrentThread.ManagedThreadId;
+						MiteTiaSession session = NewSession(platform.Port, ThreadModel.SingleThreaded);
+						session.PlatformStatusChanged += e => { status = e.NewPlatformStatus; statusThread = Thread.CurrentThread.ManagedThreadId; };
+						session.DocumentNew += e => { documentThread = Thread.CurrentThread.ManagedThreadId; session.Close(); Application.ExitThread(); };
+						session.Open();
+						session.TriggerNewDocument();
+						using (System.Windows.Forms.Timer timeout = new System.Windows.Forms.Timer { Interval = 10000 })
+						{
+							timeout.Tick += (s, e) => Application.ExitThread();
+							timeout.Start();
+							Application.Run();
+						}
+						session.Dispose();
+					}
+					catch (Exception ex)
+					{
+						failure = ex;
+					}
+				});
+				ui.SetApartmentState(ApartmentState.STA);
+				ui.Start();
+				Assert.True(ui.Join(20000));
+				Assert.Null(failure);
+				Assert.Equal(PlatformState.Busy, status);
+				Assert.Equal(uiThread, statusThread);
+				Assert.Equal(uiThread, documentThread);
+			}
+		}
+
+		[Fact]
+		public void OpenWithoutARunningPlatformFailsWithAMiteTiaException()
+		{
+			using (MiteTiaSession session = NewSession(FakePlatform.FreePort(), ThreadModel.MultiThreaded))
+			{
+				Assert.Throws<MiteTiaException>(() => session.Open());
+				Assert.False(session.IsConnected);
+				Assert.Throws<MiteTiaException>(() => session.GetActiveReaders());
+			}
+		}
+	}
+}
