@@ -15,7 +15,7 @@ namespace CaldaVel.EnterpriseServices.Data
     /// <summary>
     /// Provides status information about an individual file being transferred as part of a background copy job.
     /// </summary>
-    public struct FileProgress
+    public partial struct FileProgress
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private long _bytesTotal;
@@ -239,7 +239,7 @@ namespace CaldaVel.EnterpriseServices.Data
     /// <summary>
     /// Provides information about the progress of a background copy job.
     /// </summary>
-    public struct JobProgress
+    public partial struct JobProgress
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private long _bytesTotal;
@@ -372,7 +372,7 @@ namespace CaldaVel.EnterpriseServices.Data
     /// <summary>
     /// Provides information about the times of the events that have taken place with the job.
     /// </summary>
-    public struct JobTimes
+    public partial struct JobTimes
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private DateTime _creationTime;

@@ -52,10 +52,16 @@ namespace CaldaVel.Common
 			Error		= 1,
 			Warning		= 2,
 			Info		= 4,
+			Information	= Info,
 			Debug		= 8,
 			Device		= 16,
 			Internal	= 32,
 			Critical	= Error,
+			CallError	= Error,
+			CallWarning	= Warning,
+			CallInfo	= Info,
+			CallDebug	= Debug,
+			CallInternal	= Internal,
             All         = -1,
 		}
 

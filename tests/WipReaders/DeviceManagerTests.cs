@@ -68,13 +68,15 @@ namespace MiteTia.Tests.Readers
 		{
 			var errors = new ConcurrentQueue<Exception>();
 			var offline = new ConcurrentQueue<string>();
-			using (var emulator = new Mutex(true, "Global\\i-DentifyEmulator"))
+			var opened = new ConcurrentQueue<string>();
+			var emulator = new Mutex(true, "Global\\i-DentifyEmulator");
 			using (var manager = new DeviceManager())
 			{
 				manager.DeviceError += (s, e) => errors.Enqueue(e.Error);
 				manager.DeviceOffline += (s, e) => offline.Enqueue(e.Device.DeviceName);
+				manager.DeviceOpened += (s, e) => opened.Enqueue(e.Device.DeviceName);
 				manager.Open(ReadersConfiguration("CaldaVel.MiteTia.Devices2.IdentifyEmulator"));
-				Assert.True(ReaderTestSupport.WaitFor(() => manager.GetDeviceCount() == 1), "emulator not opened");
+				Assert.True(ReaderTestSupport.WaitFor(() => opened.Count == 1), "emulator not opened");
 
 				// A sample that cannot be loaded puts the emulator in error; the manager reports and closes it.
 				IdentifyEmulatorTests.SendCommand("insert", Path.Combine(Path.GetTempPath(), "no-such-sample-" + Guid.NewGuid().ToString("N")));
@@ -82,8 +84,9 @@ namespace MiteTia.Tests.Readers
 				Assert.NotNull(errors.First());
 
 				// Reopened by discovery; then the emulator program quits and the device goes off-line.
-				Assert.True(ReaderTestSupport.WaitFor(() => manager.GetDeviceCount() == 1), "emulator not reopened");
+				Assert.True(ReaderTestSupport.WaitFor(() => opened.Count == 2), "emulator not reopened");
 				emulator.ReleaseMutex();
+				emulator.Dispose();
 				Assert.True(ReaderTestSupport.WaitFor(() => offline.Count > 0), "offline not reported");
 				Assert.Equal(IdentifyEmulatorTests.DeviceName, offline.First());
 			}

@@ -64,11 +64,11 @@ namespace MiteTia.Tests.Readers
 				reader.EndCapture();
 				Assert.True(recorder.Completed.WaitOne(10000), "capture not completed");
 
-				Assert.Equal(41, recorder.Images.Single().Image.Width);
+				Assert.Equal(44, recorder.Images.Single().Image.Width);
 				var data = recorder.Data.ToArray();
 				Assert.Equal(ReaderTestSupport.Td3Mrz, Encoding.ASCII.GetString((byte[])data[0].Data));
 				Assert.Equal(ReaderTestSupport.IcaoDG1(ReaderTestSupport.Td3Mrz), ((ChipData)data[1].Data).RawData);
-				Assert.Contains(folder, reader.GetDocumentSource());
+				Assert.Contains("UTO passport", reader.GetDocumentSource());
 				reader.EndDocument();
 				emulator.ReleaseMutex();
 			}

@@ -1,5 +1,5 @@
 using System;
-using CaldaVel.Common.Log;
+using static CaldaVel.Common.Log;
 using CaldaVel.MiteTia.Platform.SystemTray.Properties;
 
 namespace CaldaVel.MiteTia.Platform.SystemTray

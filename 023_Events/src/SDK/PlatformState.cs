@@ -58,9 +58,9 @@ namespace CaldaVel.MiteTia.SDK {
 		Created = Disconnected,
 
 		/// <summary>
-		/// Same as <see cref="Starting"/>.
+		/// Same as <see cref="Any"/>: the engine names the state a change may start from "Initializing".
 		/// </summary>
-		Initializing = Starting,
+		Initializing = Any,
 
 		/// <summary>
 		/// Same as <see cref="Starting"/>.
@@ -73,9 +73,9 @@ namespace CaldaVel.MiteTia.SDK {
 		Online = Ready,
 
 		/// <summary>
-		/// Same as <see cref="Ready"/>.
+		/// Same as <see cref="Stopped"/>: the engine is "Idle" before it starts and after it stops.
 		/// </summary>
-		Idle = Ready,
+		Idle = Stopped,
 
 		/// <summary>
 		/// Same as <see cref="Ready"/>.

@@ -61,7 +61,7 @@ namespace CaldaVel.EnterpriseServices {
         public CustomerExperienceClient(string assemblyFile) {
             var type = Assembly.LoadFrom(assemblyFile)
                 .GetTypes()
-                .Single(it => it.GetInterfaces().Contains(typeof(ICustomerExperienceClient), TypeComparer.Default));
+                .Single(it => it.FullName != typeof(CustomerExperienceClient).FullName && it.GetInterfaces().Contains(typeof(ICustomerExperienceClient), TypeComparer.Default));
             _instance = Activator.CreateInstance(type);
         }
         

@@ -1,5 +1,5 @@
 namespace CaldaVel.MiteTia.LibraryCustomization {
-    using CaldaVel.MiteTia.Common.DocumentLighting;
+    using static CaldaVel.MiteTia.Common.DocumentLighting;
     using CaldaVel.MiteTia.DocumentLibrary;
     using CaldaVel.Common;
     using CaldaVel.Common.Threading;

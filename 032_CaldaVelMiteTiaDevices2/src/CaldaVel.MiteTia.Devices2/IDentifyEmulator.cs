@@ -704,8 +704,12 @@ namespace CaldaVel.MiteTia.Devices2
                 try
                 {
                     bool created = false;
-                    using (new Mutex(true, EmulatorEventName, out created))
+                    using (var mutex = new Mutex(true, EmulatorEventName, out created))
+                    {
                         active = !created;
+                        if (created)
+                            mutex.ReleaseMutex();
+                    }
                 }
                 catch
                 {

@@ -49,7 +49,7 @@ namespace CaldaVel.MiteTia.Install.CustomActions
                     return ActionResult.Failure;
                 }
 
-                int index = registryKeyValue.LastIndexOf(Path.DirectorySeparatorChar);
+                int index = registryKeyValue.LastIndexOf('\\'); // registry paths are separated by backslashes on every platform
                 if (index < 0)
                 {
                     Log.Error(session, "ATS_GetRegistryValue: Cannot parse registry path: {0}.", registryKeyValue);

@@ -146,6 +146,47 @@ namespace CaldaVel.MiteTia.Platform.SystemTray
                 btnApply.Enabled = true;
             }
         }
+
+        /// <summary>
+        /// Validates every tab and takes its values; when all pass, stores them, and restarts the service when a
+        /// changed setting needs it and the user agrees.
+        /// </summary>
+        /// <returns>True when the settings were stored.</returns>
+        public bool ApplySettings()
+        {
+            foreach (ITabPageListener _Listener in m_ObserverList)
+            {
+                if (!_Listener.DataPassedValidation())
+                {
+                    return false;
+                }
+            }
+
+            foreach (ITabPageListener _Listener in m_ObserverList)
+            {
+                _Listener.SaveData();
+            }
+
+            SystemSettings.Default.Save();
+
+            if (m_RestartRequired && m_Session != null)
+            {
+                m_RestartRequired = false;
+                if (MessageBox.Show(this, Properties.Resources.RestartService, this.Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                {
+                    try
+                    {
+                        m_Session.RestartService();
+                    }
+                    catch (Exception)
+                    {
+                        MessageBox.Show(this, Properties.Resources.RestartServiceFailed, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    }
+                }
+            }
+
+            return true;
+        }
         #endregion
 
         #region Event Handlers

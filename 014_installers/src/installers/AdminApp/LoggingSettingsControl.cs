@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace CaldaVel.EnterpriseServices
@@ -23,6 +24,9 @@ namespace CaldaVel.EnterpriseServices
         {
           case Common.Log.Category.Debug:
             return Properties.Resources.LogCategory_Debug;
+
+          case Common.Log.Category.Device:
+            return Properties.Resources.LogCategory_Device;
 
           case Common.Log.Category.Error:
             return Properties.Resources.LogCategory_Error;
@@ -57,7 +61,8 @@ namespace CaldaVel.EnterpriseServices
 
       foreach (Common.Log.Category category in Enum.GetValues(typeof(Common.Log.Category)))
       {
-        if (category != (Common.Log.Category)0 && ((int)category != -1))
+        // the enum holds alias members with the same values: list each category once
+        if (category != (Common.Log.Category)0 && ((int)category != -1) && !_filterListBox.Items.Cast<FilterListItem>().Any(item => item.Category == category))
         {
           if (!Common.Log.IsProductionBuild || (category != Common.Log.Category.Internal))
           {

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 
 using CaldaVel.Common;
 using CaldaVel.Common.Windows;
-using CaldaVel.EnterpriseServices.Client;
 
 namespace CaldaVel.MiteTia.Platform.SystemTray
 {

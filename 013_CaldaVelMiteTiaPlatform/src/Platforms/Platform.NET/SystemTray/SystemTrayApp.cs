@@ -17,6 +17,7 @@ using Timer = System.Windows.Forms.Timer;
 using CaldaVel.MiteTia.Platform.SystemTray.Properties;
 using CaldaVel.MiteTia.SDK;
 using CaldaVel.MiteTia.SDK.Events;
+using TransactionDocument = CaldaVel.MiteTia.SDK.TransactionDocument;
 using CaldaVel.Common;
 using CaldaVel.EnterpriseServices;
 

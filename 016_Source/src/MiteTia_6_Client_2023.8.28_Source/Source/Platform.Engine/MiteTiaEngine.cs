@@ -708,7 +708,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             {
                 if (info.DocumentSize.Size.IsEmpty)
                 {
-                    info.DocumentSize.Size = new SizeM(bitmap.Size, bitmap.HorizontalResolution, ResolutionUnit.Pixels);
+                    info.DocumentSize.Size = new SizeM(bitmap.Size, bitmap.HorizontalResolution, ResolutionUnit.PixelsPerInch);
                     Log.Debug("MiteTiaEngine: Bitmap size={0}, Document size={1}", bitmap.Size, info.DocumentSize.Size);
                 }
 
@@ -1911,7 +1911,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                     {
                         if (inputImage.Bitmap != null)
                         {
-                            documentSize = new SizeM(inputImage.Bitmap.Size, inputImage.Bitmap.HorizontalResolution, ResolutionUnit.Pixels);
+                            documentSize = new SizeM(inputImage.Bitmap.Size, inputImage.Bitmap.HorizontalResolution, ResolutionUnit.PixelsPerInch);
                         }
                     }
                 }

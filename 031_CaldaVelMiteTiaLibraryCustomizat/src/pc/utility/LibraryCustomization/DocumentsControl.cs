@@ -6,9 +6,7 @@ using System.Windows.Forms;
 using CaldaVel.Common.Threading;
 using CaldaVel.MiteTia.Common;
 using CaldaVel.MiteTia.DocumentLibrary;
-using CaldaVel.MiteTia.Platform.SDK;
 using CaldaVel.Common;
-using CaldaVel.Common.WinForms;
 
 namespace CaldaVel.MiteTia.LibraryCustomization
 {

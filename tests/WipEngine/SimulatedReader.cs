@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Text;
+using System.Threading;
+using CaldaVel.MiteTia.Common;
+using CaldaVel.MiteTia.Platform.Engine;
+using Document = CaldaVel.MiteTia.Platform.Engine.Data.Document;
+
+namespace CaldaVel.Tests.Engine
+{
+	/// <summary>
+	/// Answers the engine's capture requests as a reader does, with the images and data a test made, and waits
+	/// for the document to complete.
+	/// </summary>
+	internal sealed class SimulatedReader
+	{
+		private readonly MiteTiaEngine m_Engine;
+		private readonly ManualResetEvent m_Complete = new ManualResetEvent(false);
+
+		public SimulatedReader(MiteTiaEngine engine)
+		{
+			m_Engine = engine;
+			engine.RequestCaptures += OnRequestCaptures;
+			engine.CaptureCompleteRequest += (sender, e) => engine.CaptureCompleted();
+			engine.DocumentComplete += (sender, e) => { Completed = e.Document; m_Complete.Set(); };
+			engine.DocumentError += (sender, e) => { Completed = e.Document; m_Complete.Set(); };
+		}
+
+		/// <summary>The images the reader holds, by light (front side).</summary>
+		public Dictionary<DocumentLighting.LightSpectrum, Bitmap> Images { get; } = new Dictionary<DocumentLighting.LightSpectrum, Bitmap>();
+
+		/// <summary>The e-data the reader holds, by identifier (MRZ, BARCODE, ContactlessChip_...).</summary>
+		public Dictionary<string, object> Data { get; } = new Dictionary<string, object>();
+
+		/// <summary>The document the engine completed.</summary>
+		public Document Completed { get; private set; }
+
+		/// <summary>Presents a document to the engine and waits until it completes.</summary>
+		public Document Read()
+		{
+			m_Complete.Reset();
+			DocumentReaderInfo readerInfo = new DocumentReaderInfo { DeviceClass = "Simulated", DeviceName = "Simulated reader", SerialNumber = "0001" };
+			m_Engine.BeginDocument(readerInfo);
+			m_Engine.BeginCapture();
+			if (!m_Complete.WaitOne(TimeSpan.FromSeconds(120)))
+			{
+				throw new TimeoutException("The engine did not complete the document");
+			}
+			return Completed;
+		}
+
+		/// <summary>MRZ e-data as a reader delivers it: the lines separated by carriage returns.</summary>
+		public static byte[] MrzData(params string[] lines)
+		{
+			return Encoding.ASCII.GetBytes(string.Join("\r", lines));
+		}
+
+		private void OnRequestCaptures(object sender, RequestCapturesEventArgs e)
+		{
+			foreach (DocumentCaptureProfile profile in e.ImageCaptures)
+			{
+				Bitmap bitmap;
+				if (profile.Side == DocumentSide.Front && Images.TryGetValue(profile.Lighting.Spectrum, out bitmap))
+				{
+					m_Engine.AddImage(profile.Side, profile.Lighting, profile.Settings, (Bitmap)bitmap.Clone(), "simulated", false);
+				}
+			}
+			foreach (DataCaptureProfile profile in e.DataCaptures)
+			{
+				object data;
+				Data.TryGetValue(profile.Name, out data);
+				m_Engine.AddData(profile.Name, data, "simulated");
+			}
+		}
+	}
+}

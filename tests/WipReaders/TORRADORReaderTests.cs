@@ -1,0 +1,79 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Xml;
+using CaldaVel.Common.Devices2;
+using CaldaVel.MiteTia.Common;
+using CaldaVel.MiteTia.Devices2;
+using Xunit;
+
+namespace MiteTia.Tests.Readers
+{
+	[Collection("Readers")]
+	public class TORRADORReaderTests
+	{
+		private const string Serial = "AB1234567";
+
+		/// <summary>The reader's folder for the native stand-in: serial number and what the camera sees in white light.</summary>
+		private static string AttachReader(int whiteLevel)
+		{
+			string folder = ReaderTestSupport.NewFolder("torrador");
+			File.WriteAllText(Path.Combine(folder, "serial.txt"), Serial);
+			ReaderTestSupport.WriteImage(Path.Combine(folder, "front-white.png"), 32, 24, Color.FromArgb(whiteLevel, whiteLevel, whiteLevel));
+			Environment.SetEnvironmentVariable("TORRADOR_READER_DIR", folder);
+			return folder;
+		}
+
+		private static XmlElement ReaderSettings()
+		{
+			var doc = new XmlDocument();
+			doc.LoadXml("<settings><devices><device readerType=\"AT10K\"><cropping><useDevice>true</useDevice></cropping></device></devices></settings>");
+			return doc.DocumentElement;
+		}
+
+		private static DocumentReaderImpl CreateReader()
+		{
+			Type type = typeof(SampleReader).Assembly.GetType("CaldaVel.MiteTia.Devices2.TORRADORReader");
+			return (DocumentReaderImpl)Activator.CreateInstance(type);
+		}
+
+		[Fact]
+		public void CalibratesExposureToTheTargetMeanAndSavesIt()
+		{
+			AttachReader(100);
+			ReaderTestSupport.ActivateLicence("Device_Gemalto_AT10K");
+			try
+			{
+				using (DocumentReaderImpl reader = CreateReader())
+				{
+					string[] devices = reader.EnumerateDevices(null);
+					Assert.Equal(new[] { "3M/AT10K/" + Serial }, devices);
+					reader.Open(devices[0], ReaderSettings());
+					Assert.Equal(DeviceStatus.Online, reader.DeviceStatus);
+					Assert.True(reader.CalibrationRequired);
+
+					var visible = new DocumentLighting(DocumentLighting.LightSpectrum.Visible);
+					dynamic calibration = reader;
+					calibration.CalculateExposureMean(visible);
+					calibration.SaveCalibrationSettings();
+
+					string file = Path.Combine("/ATS", Serial + "-V7-CalibrationSettings.xml");
+					var saved = new XmlDocument();
+					saved.Load(file);
+					var entry = (XmlElement)saved.SelectSingleNode("/settings/calibration[@light='LIGHT_WHITE']");
+					// Grey level 100 at exposure 100: the target mean 150 is reached near exposure 150.
+					Assert.InRange(double.Parse(entry.GetAttribute("exposure"), System.Globalization.CultureInfo.InvariantCulture), 145.0, 155.0);
+					Assert.False(reader.CalibrationRequired);
+					Assert.Equal(Path.Combine("/ATS", Serial + "-V7-" + new DocumentLighting(DocumentLighting.LightSpectrum.Visible, DocumentLighting.LightAxis.Both) + ".dat"),
+						(string)calibration.GetCalibrationFileName(visible));
+					File.Delete(file);
+				}
+			}
+			finally
+			{
+				ReaderTestSupport.DeactivateLicence();
+				Environment.SetEnvironmentVariable("TORRADOR_READER_DIR", null);
+			}
+		}
+	}
+}
