@@ -42,7 +42,7 @@ namespace CaldaVel.Tests.Engine
 		/// <summary>The shipped document library.</summary>
 		public static string ShippedLibrary
 		{
-			get { return Path.Combine(RepositoryRoot(), "029_Source", "Data", "DocumentLibrary.ats"); }
+			get { return Environment.GetEnvironmentVariable("ENGINE_LIBRARY") ?? Path.Combine(RepositoryRoot(), "029_Source", "Data", "DocumentLibrary.ats"); } //DEBUG
 		}
 
 		/// <summary>

@@ -21,6 +21,29 @@ namespace CaldaVel.Tests.Engine
 			return new[] { "P<UTOERIKSSON<<ANNA<MARIA<<<<<<<<<<<<<<<<<<<", line2 };
 		}
 
+		/// <summary>
+		/// The library's passport drawing with the MRZ printed in its zone (monospace characters at the 2.54 mm
+		/// pitch of OCR-B, lines 4.5 mm apart) instead of the drawing's plain bars.
+		/// </summary>
+		internal static System.Drawing.Bitmap PassportImage(string[] mrz)
+		{
+			System.Drawing.Bitmap bitmap = DocumentImages.Passport();
+			using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bitmap))
+			using (System.Drawing.Font font = new System.Drawing.Font("DejaVu Sans Mono", 30, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Pixel))
+			{
+				g.FillRectangle(new System.Drawing.SolidBrush(bitmap.GetPixel(5, 5)), 20, 640, 1210, 220);
+				g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
+				for (int line = 0; line < mrz.Length; line++)
+				{
+					for (int i = 0; i < mrz[line].Length; i++)
+					{
+						g.DrawString(mrz[line][i].ToString(), font, System.Drawing.Brushes.Black, 60 + i * 25.4f, 700 + line * 45);
+					}
+				}
+			}
+			return bitmap;
+		}
+
 		internal static char CheckDigit(string text)
 		{
 			int[] weights = { 7, 3, 1 };
@@ -45,10 +68,11 @@ namespace CaldaVel.Tests.Engine
 				{
 					Assert.True(engine.Start(EngineTestSupport.Settings()));
 					SimulatedReader reader = new SimulatedReader(engine);
-					reader.Images[DocumentLighting.LightSpectrum.White] = DocumentImages.Passport();
-					reader.Images[DocumentLighting.LightSpectrum.NearInfrared] = DocumentImages.Passport();
-					reader.Images[DocumentLighting.LightSpectrum.UltravioletA] = DocumentImages.Passport();
-					reader.Data["MRZ"] = SimulatedReader.MrzData(Td3Mrz("L898902C3", "740812", "341231"));
+					string[] mrz = Td3Mrz("L898902C3", "740812", "341231");
+					reader.Images[DocumentLighting.LightSpectrum.White] = PassportImage(mrz);
+					reader.Images[DocumentLighting.LightSpectrum.NearInfrared] = PassportImage(mrz);
+					reader.Images[DocumentLighting.LightSpectrum.UltravioletA] = PassportImage(mrz);
+					reader.Data["MRZ"] = SimulatedReader.MrzData(mrz);
 
 					var document = reader.Read();
 

@@ -11,6 +11,8 @@ namespace MiteTia.Tests.Readers
 	internal sealed class CaptureRecorder
 	{
 		public readonly ConcurrentQueue<ImageCapturedEventArgs> Images = new ConcurrentQueue<ImageCapturedEventArgs>();
+		/// <summary>The image widths, read when the image is handed over (some readers dispose it afterwards).</summary>
+		public readonly ConcurrentQueue<int> Widths = new ConcurrentQueue<int>();
 		public readonly ConcurrentQueue<DataCapturedEventArgs> Data = new ConcurrentQueue<DataCapturedEventArgs>();
 		public readonly ManualResetEvent Detected = new ManualResetEvent(false);
 		public readonly ManualResetEvent Completed = new ManualResetEvent(false);
@@ -21,7 +23,11 @@ namespace MiteTia.Tests.Readers
 			reader.DeviceSignal += (s, e) => Detected.Set();
 			reader.DocumentInserted += (s, e) => Detected.Set();
 			reader.DocumentRemoved += (s, e) => Removed.Set();
-			reader.ImageCaptured += (s, e) => Images.Enqueue(e);
+			reader.ImageCaptured += (s, e) =>
+			{
+				Widths.Enqueue(e.Image == null ? -1 : e.Image.Width);
+				Images.Enqueue(e);
+			};
 			reader.DataCaptured += (s, e) => Data.Enqueue(e);
 			reader.CaptureCompleted += (s, e) => Completed.Set();
 		}

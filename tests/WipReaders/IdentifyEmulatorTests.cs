@@ -20,7 +20,7 @@ namespace MiteTia.Tests.Readers
 		public const string DeviceName = "CaldaVel/i-Dentify Emulator/0";
 
 		/// <summary>Writes the emulator's command file where and as the emulator program (022) writes it.</summary>
-		public static void SendCommand(string command, string selection)
+		internal static void SendCommand(string command, string selection)
 		{
 			var xdoc = new XDocument(
 				new XDeclaration("1.0", "UTF-8", "yes"),

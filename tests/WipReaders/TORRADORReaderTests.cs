@@ -37,6 +37,18 @@ namespace MiteTia.Tests.Readers
 			return (DocumentReaderImpl)Activator.CreateInstance(type);
 		}
 
+		private static object Call(object target, string method, params object[] args)
+		{
+			try
+			{
+				return target.GetType().GetMethod(method).Invoke(target, args);
+			}
+			catch (System.Reflection.TargetInvocationException e)
+			{
+				throw e.InnerException;
+			}
+		}
+
 		[Fact]
 		public void CalibratesExposureToTheTargetMeanAndSavesIt()
 		{
@@ -53,9 +65,9 @@ namespace MiteTia.Tests.Readers
 					Assert.True(reader.CalibrationRequired);
 
 					var visible = new DocumentLighting(DocumentLighting.LightSpectrum.Visible);
-					dynamic calibration = reader;
-					calibration.CalculateExposureMean(visible);
-					calibration.SaveCalibrationSettings();
+					// The calibration members are public on the internal driver class; the calibration tool reaches them by reflection.
+					Call(reader, "CalculateExposureMean", visible);
+					Call(reader, "SaveCalibrationSettings");
 
 					string file = Path.Combine("/ATS", Serial + "-V7-CalibrationSettings.xml");
 					var saved = new XmlDocument();
@@ -65,7 +77,7 @@ namespace MiteTia.Tests.Readers
 					Assert.InRange(double.Parse(entry.GetAttribute("exposure"), System.Globalization.CultureInfo.InvariantCulture), 145.0, 155.0);
 					Assert.False(reader.CalibrationRequired);
 					Assert.Equal(Path.Combine("/ATS", Serial + "-V7-" + new DocumentLighting(DocumentLighting.LightSpectrum.Visible, DocumentLighting.LightAxis.Both) + ".dat"),
-						(string)calibration.GetCalibrationFileName(visible));
+						(string)Call(reader, "GetCalibrationFileName", visible));
 					File.Delete(file);
 				}
 			}

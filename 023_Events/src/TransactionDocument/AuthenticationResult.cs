@@ -196,5 +196,9 @@ namespace CaldaVel.MiteTia.SDK.TransactionDocument {
 		AuthResultPartiallyValidated = Caution,
 		AuthResultValidated = Passed,
 		AuthResultAboveThreshold = 7,
+
+		// The names the Calrefen Icon reader's alert (LED) mapping uses.
+		NotSupported = Unknown,
+		NotVerified = MissingSignatures,
 	}
 }

@@ -338,8 +338,11 @@ namespace CaldaVel.EnterpriseServices {
             } // lock
             var method = this.Endpoint.Contract.Operations.Single(it => it.Name == name).SyncMethod;
             var result = default(TResult);
+            var context = SynchronizationContext.Current;
             try {
                 this._faultLock.WaitOne();
+                // Mono's WCF client posts the reply to the caller's context: a UI thread would wait on itself
+                SynchronizationContext.SetSynchronizationContext(null);
                 result = (TResult)method.Invoke(this._channel, parameters);
             }
             catch(System.Reflection.TargetInvocationException tex) {
@@ -350,6 +353,9 @@ namespace CaldaVel.EnterpriseServices {
                     throw ce.InnerException;
                 else
                     throw ce;
+            }
+            finally {
+                SynchronizationContext.SetSynchronizationContext(context);
             } // try
             return result;
         }
@@ -370,8 +376,11 @@ namespace CaldaVel.EnterpriseServices {
                 } // if
             } // lock
             var method = this.Endpoint.Contract.Operations.Single(it => it.Name == name).SyncMethod;
+            var context = SynchronizationContext.Current;
             try {
                 this._faultLock.WaitOne();
+                // Mono's WCF client posts the reply to the caller's context: a UI thread would wait on itself
+                SynchronizationContext.SetSynchronizationContext(null);
                 method.Invoke(this._channel, parameters);
             }
             catch(System.Reflection.TargetInvocationException tex) {
@@ -382,6 +391,9 @@ namespace CaldaVel.EnterpriseServices {
                     throw ce.InnerException;
                 else
                     throw ce;
+            }
+            finally {
+                SynchronizationContext.SetSynchronizationContext(context);
             } // try
         }
 

@@ -3,7 +3,6 @@ using System.Xml;
 
 using CaldaVel.Common;
 using CaldaVel.Common.Imaging;
-using CaldaVel.Common.Windows.Hardware;
 using CaldaVel.Common.Threading;
 
 namespace CaldaVel.MiteTia.Devices2.SnapShell

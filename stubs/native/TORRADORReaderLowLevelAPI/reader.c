@@ -290,3 +290,8 @@ int TORRADORReader_DestroyCachedObject(void *object)
 	free(bitmap);
 	return NO_ERROR_OCCURRED;
 }
+
+int TORRADORReader_EnableUV(unsigned char blocking, unsigned char enabled, void *event) { return s_CameraInitialised ? NO_ERROR_OCCURRED : ERROR_NOT_INITIALISED; }
+int TORRADORReader_InsertDocument(void) { return NO_ERROR_OCCURRED; }
+int TORRADORReader_EjectDocument(void) { return NO_ERROR_OCCURRED; }
+int TORRADORReader_DocumentProcessingComplete(void) { return NO_ERROR_OCCURRED; }

@@ -237,7 +237,7 @@ namespace CaldaVel.MiteTia.Platform.Engine.Data
         /// <summary>
         /// When the document is complete and has images, and the reader is neither
         /// an emulator nor a sample reader, method hosts a DocumentSampleBuilder service
-        /// over a named pipe and stores the endpoint address on the SDK document.
+        /// over TCP on this machine and stores the endpoint address on the SDK document.
         /// </summary>
         /// <param name="document">TransactionDocument document instance</param>
         public void InitializeDocumentSample(CaldaVel.MiteTia.SDK.TransactionDocument.Document document)
@@ -252,9 +252,9 @@ namespace CaldaVel.MiteTia.Platform.Engine.Data
                 {
                     m_ServiceHost = new ServiceHost(
                         new DocumentSampleBuilder(this),
-                        new Uri("net.pipe://localhost/CaldaVel/MiteTiaService/DocumentSampleBuilder"));
+                        new Uri(string.Format("net.tcp://localhost:{0}/CaldaVel/MiteTiaService/DocumentSampleBuilder", FreeTcpPort())));
 
-                    NetNamedPipeBinding binding = new NetNamedPipeBinding();
+                    NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
                     binding.ReceiveTimeout = TimeSpan.MaxValue;
                     binding.TransferMode = TransferMode.StreamedResponse;
 
@@ -266,6 +266,18 @@ namespace CaldaVel.MiteTia.Platform.Engine.Data
                     m_ServiceHost.Open();
                 }
             }
+        }
+
+        /// <summary>
+        /// A TCP port of this machine that no listener holds, for the document's sample builder endpoint.
+        /// </summary>
+        private static int FreeTcpPort()
+        {
+            System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         /// <summary>

@@ -1,0 +1,71 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Xml;
+using CaldaVel.Common.Devices2;
+using CaldaVel.MiteTia.Common;
+using CaldaVel.MiteTia.Devices2;
+using Xunit;
+
+namespace MiteTia.Tests.Readers
+{
+	[Collection("Readers")]
+	public class CalrefenReaderTests
+	{
+		[Fact]
+		public void CapturesImagesPerLightMrzAndBarcode()
+		{
+			string folder = ReaderTestSupport.NewFolder("calrefen");
+			File.WriteAllText(Path.Combine(folder, "mrz.txt"), ReaderTestSupport.Td3Mrz);
+			byte[] barcode = Encoding.ASCII.GetBytes("@\nANSI 636000080002DL00410278ZV03190008DLDAQT64235789\n");
+			File.WriteAllBytes(Path.Combine(folder, "barcode.bin"), barcode);
+			var settings = new XmlDocument();
+			settings.LoadXml("<settings><readMrz>true</readMrz><readBarcode>true</readBarcode><useDeviceCropping>true</useDeviceCropping>" +
+				"<imageAdjustments><imageAdjustment lighting=\"Visible\" /><imageAdjustment lighting=\"Infrared\" /></imageAdjustments></settings>");
+			Environment.SetEnvironmentVariable("CALREFEN_FULLPAGE_DIR", folder);
+			ReaderTestSupport.ActivateLicence("Device_Calrefen_PentaScanner");
+			try
+			{
+				using (var reader = new CalrefenReader())
+				{
+					Assert.True(reader.IsLicensed);
+					string[] devices = reader.EnumerateDevices(null);
+					Assert.Equal(new[] { "Calrefen/Penta/1" }, devices);
+					var recorder = new CaptureRecorder(reader);
+					reader.Open(devices[0], settings.DocumentElement);
+					Assert.Equal(DeviceStatus.Online, reader.DeviceStatus);
+					reader.AutoDocumentDetect = true;
+
+					// The document is put on the scanner.
+					ReaderTestSupport.WriteImage(Path.Combine(folder, "front-ir.png"), 36, 24, Color.FromArgb(90, 90, 90));
+					ReaderTestSupport.WriteImage(Path.Combine(folder, "front-white.png"), 40, 24, Color.FromArgb(200, 200, 200));
+					Assert.True(recorder.Detected.WaitOne(10000), "document not detected");
+
+					Assert.True(reader.SupportedDataTypes.HasFlag(ReaderDataType.Barcode));
+					reader.BeginDocument();
+					reader.BeginCapture();
+					reader.CaptureImageAsync(DocumentSide.Front, new DocumentLighting(DocumentLighting.LightSpectrum.Visible, DocumentLighting.LightAxis.Vertical), new DocumentCaptureSettings());
+					reader.CaptureImageAsync(DocumentSide.Front, new DocumentLighting(DocumentLighting.LightSpectrum.Infrared, DocumentLighting.LightAxis.Vertical), new DocumentCaptureSettings());
+					reader.CaptureDataAsync(ReaderDataType.Barcode, "BARCODE");
+					reader.EndCapture();
+					Assert.True(recorder.Completed.WaitOne(10000), "capture not completed");
+
+					Assert.Equal(new[] { 36, 40 }, recorder.Widths.OrderBy(it => it));
+					var mrz = recorder.Data.Single(it => it.DataType == ReaderDataType.MRZ);
+					Assert.Equal(ReaderTestSupport.Td3Mrz, ((string)mrz.Data).Replace("\r\n", "\n"));
+					var barcodes = (BarcodeData[])recorder.Data.Single(it => it.DataType == ReaderDataType.Barcode).Data;
+					Assert.Equal(DocumentBarcodeType.PDF417, barcodes.Single().Type);
+					Assert.Equal(barcode, barcodes.Single().RawData);
+					reader.EndDocument();
+				}
+			}
+			finally
+			{
+				ReaderTestSupport.DeactivateLicence();
+				Environment.SetEnvironmentVariable("CALREFEN_FULLPAGE_DIR", null);
+			}
+		}
+	}
+}
