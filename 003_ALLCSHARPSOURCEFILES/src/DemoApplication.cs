@@ -8,11 +8,7 @@ using System.Globalization;
 using CaldaVel.MiteTia.SDK;
 using CaldaVel.MiteTia.SDK.Events;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
-using CaldaVel.MiteTia.SDK.TransactionDocument.DataFormat.TypeDefinition;
-using ArrayUtil = CaldaVel.Common.Collection.ArrayUtil;
-using LanguageUtil = CaldaVel.Common.Globalization.LanguageUtil;
 using CaldaVel.Common;
-using CaldaVel.Common.Winforms;
 using System.Windows.Forms.VisualStyles;
 
 
@@ -411,14 +407,6 @@ namespace CaldaVel.MiteTia.DemoApplication
 			get
 			{
 				return TestPanel;
-			}
-		}
-
-		public ResourceBundle Resources
-		{
-			get
-			{
-				return m_Bundle;
 			}
 		}
 

@@ -31,6 +31,8 @@ namespace CaldaVel.MiteTia.Platform.Service
 		private const string serviceNodeName = "service";
 		private const string dapNodeName = "documentAuthenticationPlatform";
 		private const string logFilenameTag = "logFilename";
+		private const string listenerPortTag = "listenerPort";
+		private const int defaultListenerPort = 8765;
 		private const string balloonMessagesTag = "balloonMessages";
 		private const string balloonErrorsTag = "balloonErrors";
 		private const Boolean defaultBalloonMessages = true;
@@ -106,11 +108,14 @@ namespace CaldaVel.MiteTia.Platform.Service
 				Log.Debug("DAPService: Creating DAP instance");
 				m_Platform = new MiteTiaService(dapNode);
 
-				//Create our service host
-				m_ServiceHost = new ServiceHost(m_Platform, new Uri[] { new Uri("net.pipe://localhost/CaldaVel") });
+				//Create our service host (TCP on this machine: named pipes do not work under Mono)
+				int listenerPort = appConfig.RootNode[serviceNodeName, false].GetInt32(listenerPortTag, defaultListenerPort);
+				m_ServiceHost = new ServiceHost(m_Platform, new Uri[] { new Uri(String.Format("net.tcp://localhost:{0}/CaldaVel", listenerPort)) });
 
-				NetNamedPipeBinding namedPipes = new NetNamedPipeBinding();
+				NetTcpBinding namedPipes = new NetTcpBinding(SecurityMode.None);
 				namedPipes.MaxReceivedMessageSize = 4 * 1024 * 1024 * 16; // 64MB
+				namedPipes.MaxBufferSize = 4 * 1024 * 1024 * 16;
+				namedPipes.ReaderQuotas = System.Xml.XmlDictionaryReaderQuotas.Max;
 				namedPipes.ReceiveTimeout = TimeSpan.MaxValue; // 10675199.02:48:05.4775807 ~= about 29243 years
 
 				//Allow us to connect to the pipe

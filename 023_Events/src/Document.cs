@@ -164,6 +164,7 @@ namespace CaldaVel.MiteTia.SDK.TransactionDocument
                 NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
                 binding.MaxReceivedMessageSize = 64 * 1024 * 1024;	
                 binding.TransferMode = TransferMode.Streamed;	
+                binding.ReaderQuotas = System.Xml.XmlDictionaryReaderQuotas.Max;
                 EndpointAddress address = new EndpointAddress(m_SampleAddress);
                 using (ChannelFactory<IDocumentSampleBuilder> factory = new ChannelFactory<IDocumentSampleBuilder>(binding,address)) {
                     using (Stream inputStream = factory.CreateChannel().Save(compressed)) {

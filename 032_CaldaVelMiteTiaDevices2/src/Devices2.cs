@@ -251,8 +251,6 @@ namespace CaldaVel.MiteTia.Devices2.TORRADORReaderLowLevel
     internal enum TORRADORReaderErrorCode : uint
     {
         NO_ERROR_OCCURRED, UNKNOWN_ERROR_OCCURRED,
-        // The names of the OK code and of the device errors in the other versions of this enumeration.
-        ERROR_OK = NO_ERROR_OCCURRED, SUCCESS = NO_ERROR_OCCURRED, NONE = NO_ERROR_OCCURRED, TORRADOR_READER_OK = NO_ERROR_OCCURRED,
         ERROR_FEATURE_NOT_ENABLED,
         ERROR_FEATURE_NOT_SUPPORTED,
         ERROR_NOT_INITIALISED,
@@ -454,12 +452,14 @@ namespace CaldaVel.MiteTia.Devices2.TORRADORReaderLowLevel
         ERROR_FACE_MATCH_PRODUCT_KEY_EXPIRED,
         ERROR_FACE_MATCH_GENERAL_FAILURE,
         NUM_ERROR_CODES,
-        // Device errors of a later SDK version.
-        ERROR_USB_DEVICE_ERROR,
-        ERROR_SCANNER_DEVICE_ERROR,
         CUSTOM_ERROR_CODE_MIN = 1 << 16,
         CUSTOM_ERROR_CODE_MAX = (1 << 17) - 1,
-        ERROR_EXCEPTION_OCCURRED = 0xC0000000
+        // Device errors of a later SDK version, after the custom codes.
+        ERROR_USB_DEVICE_ERROR,
+        ERROR_SCANNER_DEVICE_ERROR,
+        ERROR_EXCEPTION_OCCURRED = 0xC0000000,
+        // The names of the OK code in the other versions of this enumeration.
+        ERROR_OK = NO_ERROR_OCCURRED, SUCCESS = NO_ERROR_OCCURRED, NONE = NO_ERROR_OCCURRED, TORRADOR_READER_OK = NO_ERROR_OCCURRED
     };
 
     internal enum TORRADORReaderWarningCode

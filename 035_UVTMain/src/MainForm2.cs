@@ -6,7 +6,6 @@ using System.IO;
 using System.Windows.Forms;
 using System.Threading;
 using UVTMain.Presenters;
-using UVTMain.BusinessLogic;
 using UVTMain.Enums;
 using UVTMain.Forms;
 using Telerik.WinControls.UI;
@@ -170,7 +169,7 @@ namespace UVTMain
             setupMiteTiaSession();
 
             showStatusBarMessage("Searching for a Connected MiteTia Reader...");
-            CaldaVel.MiteTia.SDK.ReaderInfoCollection readers = AssureSession.GetActiveReaders();
+            CaldaVel.MiteTia.SDK.ReaderInfoCollection readers = AssureSession.IsConnected ? AssureSession.GetActiveReaders() : null;
 
             if (readers == null || readers.Count == 0)
             {
@@ -302,6 +301,10 @@ namespace UVTMain
             AssureSession.ReaderDocumentMayBeRemoved += new MiteTiaSessionEventHandler(Session_ReaderDocumentMayBeRemoved);
             AssureSession.PlatformStatusChanged += new PlatformStatusEventHandler(Session_PlatformStatusChanged);
             AssureSession.ReaderStatusChanged += new ReaderStatusEventHandler(Session_ReaderStatusChanged);
+
+            // Connects to the platform service; without it the readers are looked for again below.
+            try { AssureSession.Open(); }
+            catch (MiteTiaException ex) { logger.Warn(ex.Message); }
         }
 
         private void Session_PlatformStatusChanged(PlatformStatusEventArgs e)
@@ -646,6 +649,28 @@ namespace UVTMain
         {
             if (rpvTop.SelectedPage.Name != "pvpResultsParent")
                 _resetAllResults();
+        }
+
+        private void rpvResults_SelectedPageChanged(object sender, EventArgs e)
+        {
+            // The detail pages are filled when first shown after a scan (_resetAllResults empties them).
+            RadPageViewPage page = rpvResults.SelectedPage;
+            if (D == null || page == null || page.Controls.Count > 0)
+                return;
+
+            UserControl panel = null;
+            if (page == pvpResultsImages) panel = ImagesResultsPanel = new Panels._resultsImages2();
+            else if (page == pvpResultsBiographic) panel = BioResultsPanel = new Panels._resultsBiographicDynamic();
+            else if (page == pvpResultsAuthentication) panel = AuthResultsPanel = new Panels._resultsAuthentication();
+            else if (page == pvpResultsReport) panel = TransReportViewerPanel = new Panels._resultsTransactionReport();
+            else if (page == pvpResultsChip) panel = ChipDataPanel = new Panels._resultsChipData();
+            if (panel == null)
+                return;
+
+            panel.Dock = DockStyle.Fill;
+            page.Controls.Add(panel);
+            panel.UVPanelSetResults(D, ValridexExtensions.OverriddenResult(D));
+            Telerik.WinControls.ThemeResolutionService.ApplyThemeToControlTree(panel, Program.themeName);
         }
 
         #endregion

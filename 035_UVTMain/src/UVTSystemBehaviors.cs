@@ -3,15 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Telerik.WinControls.UI;
-using TelerikStuff;
 using System.ComponentModel;
-using CaldaVel.MiteTia.SDK.Base.Logging;
 using Newtonsoft.Json;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using Vintasoft.Imaging;
-using Telerik.WinControls.UI.Export;
 using Telerik.WinControls;
-using CaldaVel.MiteTia.SDK.Mitetia;
 
 namespace UVTMain
 {

@@ -149,6 +149,7 @@ namespace Calrefen.Scan
 	public class Device : IDisposable
 	{
 		public const string DirectoryVariable = "CALREFEN_SCAN_DIR";
+		private const int SnapshotMilliseconds = 300;
 		private bool m_DocumentPresent;
 		private bool m_Closed;
 
@@ -231,9 +232,9 @@ namespace Calrefen.Scan
 				using (var loaded = new Bitmap(file))
 					image = new Bitmap(loaded);
 				Light which = light.Key;
-				Runtime.Queue(() => RaiseSnapshotEvent?.Invoke(this, new SnapshotEventArgs(which, image)));
+				Runtime.Queue(() => RaiseSnapshotEvent?.Invoke(this, new SnapshotEventArgs(which, image)), SnapshotMilliseconds);
 			}
-			Runtime.Queue(() => RaiseSnapshotCompletedEvent?.Invoke(this, new SnapshotCompletedEventArgs()));
+			Runtime.Queue(() => RaiseSnapshotCompletedEvent?.Invoke(this, new SnapshotCompletedEventArgs()), SnapshotMilliseconds);
 		}
 
 		/// <summary>Connects to the scanner; the state event follows.</summary>
@@ -241,6 +242,7 @@ namespace Calrefen.Scan
 		{
 			if (!Plugged) throw new InvalidOperationException("The scanner is not plugged");
 			m_Closed = false;
+			Runtime.Register(this);
 			Runtime.Queue(() => RaiseStateEvent?.Invoke(this, new StateEventArgs(State)));
 		}
 
@@ -258,14 +260,20 @@ namespace Calrefen.Scan
 	/// <summary>The SDK's event pump.</summary>
 	public static class Runtime
 	{
-		private static readonly Queue<Action> s_Events = new Queue<Action>();
+		private static readonly List<KeyValuePair<DateTime, Action>> s_Events = new List<KeyValuePair<DateTime, Action>>();
 		private static readonly List<Device> s_Devices = new List<Device>();
 
-		internal static void Register(Device device) { lock (s_Devices) s_Devices.Add(device); }
+		internal static void Register(Device device) { lock (s_Devices) if (!s_Devices.Contains(device)) s_Devices.Add(device); }
 
 		internal static void Unregister(Device device) { lock (s_Devices) s_Devices.Remove(device); }
 
-		internal static void Queue(Action raise) { lock (s_Events) s_Events.Enqueue(raise); }
+		internal static void Queue(Action raise) { Queue(raise, 0); }
+
+		/// <summary>Queues an event, due after the delay (a snapshot takes the exposure time).</summary>
+		internal static void Queue(Action raise, int delayMilliseconds)
+		{
+			lock (s_Events) s_Events.Add(new KeyValuePair<DateTime, Action>(DateTime.UtcNow.AddMilliseconds(delayMilliseconds), raise));
+		}
 
 		/// <summary>Delivers the pending events (and the document presence changes), waiting up to the timeout for one.</summary>
 		public static void HandleNextEvent(int timeoutMilliseconds)
@@ -280,8 +288,14 @@ namespace Calrefen.Scan
 			{
 				Action raise = null;
 				lock (s_Events)
-					if (s_Events.Count > 0)
-						raise = s_Events.Dequeue();
+				{
+					int due = s_Events.FindIndex(it => it.Key <= DateTime.UtcNow);
+					if (due >= 0)
+					{
+						raise = s_Events[due].Value;
+						s_Events.RemoveAt(due);
+					}
+				}
 				if (raise != null)
 				{
 					raise();

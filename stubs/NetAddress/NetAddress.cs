@@ -15,8 +15,8 @@ namespace NetAddress
 	public class NetAddress
 	{
 		static readonly Regex CszPattern = new Regex(
-			@"^(?<city>.*?)[\s,]+(?<state>[A-Z]{2})[\s,]+(?<zip>\d{5})(?:[\s-]?(?<zip4>\d{4}))?$|" +
-			@"^(?<city>.*?)[\s,]+(?<state>[A-Z]{2})[\s,]+(?<zip>[A-Z]\d[A-Z])\s?(?<zip4>\d[A-Z]\d)$",
+			@"^(?:(?<city>.*?)[\s,]+)?(?<state>[A-Z]{2})[\s,]+(?<zip>\d{5})(?:[\s-]?(?<zip4>\d{4}))?$|" +
+			@"^(?:(?<city>.*?)[\s,]+)?(?<state>[A-Z]{2})[\s,]+(?<zip>[A-Z]\d[A-Z])\s?(?<zip4>\d[A-Z]\d)$",
 			RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
 		static readonly HashSet<string> StreetSuffixes = new HashSet<string>(StringComparer.OrdinalIgnoreCase)

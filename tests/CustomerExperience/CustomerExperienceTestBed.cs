@@ -41,7 +41,6 @@ namespace MiteTia.Tests.CustomerExperience
 		{
 			// The products are installed in a registry of the tests' own (Mono keeps LocalMachine under this path).
 			Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(s_Root, "registry"));
-			AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(s_Root, true);
 			SampleDirectory = Path.Combine(s_Root, "samples");
 			Directory.CreateDirectory(SampleDirectory);
 			string plugins = Path.Combine(s_Root, "sample-collection");
@@ -57,8 +56,30 @@ namespace MiteTia.Tests.CustomerExperience
 					static void Main() { }
 				}");
 			Assert.False(results.Errors.HasErrors, string.Join(Environment.NewLine, results.Output.Cast<string>()));
-			SetValue(MiteTiaKey, Path.GetDirectoryName(typeof(Audit).Assembly.Location));
-			SetValue(SampleCollectionKey, plugins);
+			s_InstallDirs = new[] { Path.GetDirectoryName(typeof(Audit).Assembly.Location), plugins };
+			Install(true);
+		}
+
+		private static readonly string[] s_InstallDirs;
+
+		/// <summary>Installs or removes the products with plug-ins (MiteTia and the sample collection).</summary>
+		public static void Install(bool installed)
+		{
+			string[] keys = { MiteTiaKey, SampleCollectionKey };
+			for (int index = 0; index < keys.Length; index++)
+			{
+				using (RegistryKey registryKey = Registry.LocalMachine.CreateSubKey(keys[index]))
+				{
+					if (installed)
+					{
+						registryKey.SetValue("InstallDir", s_InstallDirs[index]);
+					}
+					else
+					{
+						registryKey.DeleteValue("InstallDir", false);
+					}
+				}
+			}
 		}
 
 		public CustomerExperienceTestBed()
@@ -75,8 +96,7 @@ namespace MiteTia.Tests.CustomerExperience
 			Server = new CustomerExperienceServer(FreePort(), Received);
 
 			// the audit plug-in (010) uploads when customer experience is on
-			object systemSettings = typeof(Audit).Assembly.GetType("CaldaVel.MiteTia.Platform.SystemSettings").GetProperty("Default").GetValue(null);
-			systemSettings.GetType().GetProperty("CustomerExperienceEnabled").SetValue(systemSettings, true);
+			EnableCustomerExperience(true);
 			using (var client = new CustomerExperienceClient(typeof(Audit).Assembly.Location))
 			{
 				AuditDirectory = client.WorkingDirectory;	// read the way the service reads it
@@ -84,15 +104,21 @@ namespace MiteTia.Tests.CustomerExperience
 			Directory.CreateDirectory(AuditDirectory);
 
 			Store = "CustomerExperience.Tests." + Guid.NewGuid().ToString("N");
-			string store = Store;
-			Settings = Isolate(Service, "CustomerExperience.Settings", store);
-			Transfers = Isolate(Service, "CustomerExperience.TransientSettings", store);
+			Settings = Isolate(Service, "CustomerExperience.Settings", Store);
+			Transfers = Isolate(Service, "CustomerExperience.TransientSettings", Store);
 			Transfers["FileTransfers"] = new FileTransferInfo[0];
 			Settings["UseIntermediaryServer"] = true;
 			Settings["IntermediaryAddress"] = Server.Address;
 		}
 
 		public static string SampleDirectory { get; private set; }
+
+		/// <summary>Removes the products from the registry and the tests' folders once the tests have run.</summary>
+		public static void CleanUp()
+		{
+			Install(false);
+			Directory.Delete(s_Root, true);
+		}
 
 		public string AuditDirectory { get; private set; }
 
@@ -113,6 +139,7 @@ namespace MiteTia.Tests.CustomerExperience
 		public void Dispose()
 		{
 			Server.Dispose();
+			EnableCustomerExperience(false);
 			string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "CaldaVel", Store);
 			if (Directory.Exists(folder))
 			{
@@ -132,7 +159,7 @@ namespace MiteTia.Tests.CustomerExperience
 			{
 				provider.ApplicationName = store;
 			}
-			settings.Reset();
+			settings.Reload();	// (Reset would first save the values in memory into the new store)
 			return settings;
 		}
 
@@ -177,15 +204,14 @@ namespace MiteTia.Tests.CustomerExperience
 			return (T)(property != null ? property.GetValue(target) : target.GetType().GetField(name, flags).GetValue(target));
 		}
 
-		private static void SetValue(string key, string installDir)
+		/// <summary>Turns the platform's customer experience setting (read by the audit plug-in) on or off.</summary>
+		private static void EnableCustomerExperience(bool enabled)
 		{
-			using (RegistryKey registryKey = Registry.LocalMachine.CreateSubKey(key))
-			{
-				registryKey.SetValue("InstallDir", installDir);
-			}
+			object systemSettings = typeof(Audit).Assembly.GetType("CaldaVel.MiteTia.Platform.SystemSettings").GetProperty("Default").GetValue(null);
+			systemSettings.GetType().GetProperty("CustomerExperienceEnabled").SetValue(systemSettings, enabled);
 		}
 
-		private static int FreePort()
+		public static int FreePort()
 		{
 			var listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
@@ -193,6 +219,18 @@ namespace MiteTia.Tests.CustomerExperience
 			listener.Stop();
 			return port;
 		}
+	}
 
+	/// <summary>The tests of the customer experience programs, one at a time, cleaned up after the last.</summary>
+	[CollectionDefinition(CustomerExperienceTestBed.Collection)]
+	public sealed class CustomerExperienceCollection : ICollectionFixture<CustomerExperienceCollection.CleanUpAtEnd>
+	{
+		public sealed class CleanUpAtEnd : IDisposable
+		{
+			public void Dispose()
+			{
+				CustomerExperienceTestBed.CleanUp();
+			}
+		}
 	}
 }

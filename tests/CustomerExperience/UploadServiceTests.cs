@@ -5,7 +5,9 @@ using System.Reflection;
 using System.Threading;
 using CaldaVel.EnterpriseServices;
 using CaldaVel.EnterpriseServices.Data;
+using CaldaVel.EnterpriseServices.StandIn;
 using CaldaVel.MiteTia.DocumentAudit;
+using Microsoft.Win32;
 using Xunit;
 using static MiteTia.Tests.CustomerExperience.CustomerExperienceTestBed;
 
@@ -145,6 +147,63 @@ namespace MiteTia.Tests.CustomerExperience
 				Assert.Contains(new BackgroundCopyManager().GetJobs(true), job => job.GetFiles().Single().LocalName == newSample);
 			}
 			Assert.Null(ReceivedFile("cx-test-old-sample.dat"));
+		}
+
+		[Fact]
+		public void WithoutPlugins_TheLocalServersWorkingDirectoriesAreUploaded()
+		{
+			// an intermediary server on this machine keeps what it receives in its working directories
+			string folder = Path.Combine(Path.GetTempPath(), "cx-local-" + Guid.NewGuid().ToString("N"));
+			CustomerExperienceTestBed.Install(false);
+			try
+			{
+				using (var local = new CustomerExperienceServer(FreePort(), folder))
+				using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\CaldaVel\Enterprise Services"))
+				{
+					key.SetValue("InstallAddress", local.Address);
+					Directory.CreateDirectory(local.GetWorkingDirectory(true));
+					string production = WriteFile(local.GetWorkingDirectory(false), "cx-test-production.dat", SampleMagic, 300);
+					string sandbox = WriteFile(local.GetWorkingDirectory(true), "cx-test-sandbox.dat", AuditMagic, 300);
+
+					using (IDisposable manager = CreateManager())
+					{
+						RunPass(manager);
+						WaitFor(() => new BackgroundCopyManager().GetJobs(true).Count(job => job.State == JobState.Transferred) == 2, TimeSpan.FromSeconds(20), "the transfers");
+						RunPass(manager);
+					}
+					key.DeleteValue("InstallAddress");
+					Assert.False(File.Exists(production) || File.Exists(sandbox));
+				}
+				Assert.Equal(m_Bed.Server.GetWorkingDirectory(false), Path.GetDirectoryName(ReceivedFile("cx-test-production.dat")));
+				Assert.Equal(m_Bed.Server.GetWorkingDirectory(true), Path.GetDirectoryName(ReceivedFile("cx-test-sandbox.dat")));
+			}
+			finally
+			{
+				CustomerExperienceTestBed.Install(true);
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void RefusedUpload_IsRetried_ThenCancelledAndDeleted()
+		{
+			// the server takes plain file names only: it refuses this one for good (HTTP 400)
+			string refused = WriteFile(m_Bed.AuditDirectory, "cx-test-refused\\name.dat", AuditMagic, 300);
+			Func<BackgroundCopyJob> job = () => new BackgroundCopyManager().GetJobs(true).SingleOrDefault();
+
+			using (IDisposable manager = CreateManager())
+			{
+				RunPass(manager);
+				for (int errors = 1; errors <= 11; errors++)
+				{
+					WaitFor(() => job().State == JobState.Error && job().ErrorCount == errors, TimeSpan.FromSeconds(20), "error " + errors);
+					Assert.True(File.Exists(refused));
+					RunPass(manager);
+				}
+				Assert.Null(job());
+			}
+			Assert.False(File.Exists(refused));
+			Assert.Equal(0, Transferred(CustomerExperienceType.DocumentAudit));
 		}
 	}
 }

@@ -188,24 +188,15 @@ namespace MiteTia.Tests.Tray
 			foreach (object file in (Array)R.Get<object>(sounds, "Files"))
 			{
 				string name = R.Get<string>(file, "Name");
-				byte[] data = File.ReadAllBytes(Path.Combine(SoundFolder, name));
-				streams[name] = new ReadCountingStream(data);
+				MemoryStream data = new MemoryStream();
+				using (Stream resource = R.Tray("SoundSettings").Assembly.GetManifestResourceStream("CaldaVel.MiteTia.Platform.SystemTray.Sounds." + name))
+				{
+					resource.CopyTo(data);
+				}
+				streams[name] = new ReadCountingStream(data.ToArray());
 				R.Set(file, "_soundPlayer", new SoundPlayer(streams[name]));
 			}
 			return streams;
-		}
-
-		internal static string SoundFolder
-		{
-			get
-			{
-				string folder = AppDomain.CurrentDomain.BaseDirectory;
-				while (!Directory.Exists(Path.Combine(folder, "013_CaldaVelMiteTiaPlatform")))
-				{
-					folder = Path.GetDirectoryName(folder.TrimEnd('/'));
-				}
-				return Path.Combine(folder, "013_CaldaVelMiteTiaPlatform/src/MiteTia.SystemTray/Sounds");
-			}
 		}
 
 		[Fact]
@@ -295,23 +286,26 @@ namespace MiteTia.Tests.Tray
 				}
 			}
 
-			// No service program there: mono-service fails, and the tray says so.
+			// No service program named: the start fails, and the tray says so.
+			Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", null);
 			R.Call(m_App, "OnStart_Click", null, EventArgs.Empty);
-			Assert.True(Dialogs.WaitFor(() => R.Get<Thread>(m_App, "m_StartupServiceThread") == null, 30000));
+			Assert.True(Dialogs.WaitFor(() => R.Get<Thread>(m_App, "m_StartupServiceThread") == null));
 			Assert.Equal(new[] { "The MiteTia service did not start" }, Balloons());
 		}
 
 		[Fact]
-		public void CheckForUpdateReportsTheUnreachableLicenseService()
+		public void CheckForUpdateFindsNoUpdateWithoutTheLicenseService()
 		{
 			Platform();
 			StartTray();
 			Environment.SetEnvironmentVariable("LicenseServiceAddress", "http://localhost:1/LicenseService/");
+			TraySettingsFor.Set("CheckForUpdateDate", DateTime.Today.AddDays(-1));
 			try
 			{
 				List<string> seen = Dialogs.Answer(() => R.Call(m_App, "OnCheckForUpdate_Click", null, EventArgs.Empty), (form, text) => DialogResult.OK);
 
-				Assert.Equal(new[] { "Could not check for updates: the license service is not reachable." }, seen);
+				Assert.Equal(new[] { "No software or document library update is available." }, seen);
+				Assert.Equal(DateTime.Today, TraySettingsFor.Get<DateTime>("CheckForUpdateDate"));
 			}
 			finally
 			{

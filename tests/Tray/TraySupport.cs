@@ -40,7 +40,8 @@ namespace MiteTia.Tests.Tray
 			string activator = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CaldaVel.MiteTia.LicenseActivator.exe");
 			string settings = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CaldaVel.MiteTia.Platform.SystemTray.xml"))
 				.Replace("[CommonApplicationData]/CaldaVel/MiteTia", "%TRAY_TESTS_DIR%")
-				.Replace("<fileName>CaldaVel.MiteTia.LicenseActivator.exe</fileName>", "<fileName>" + activator + "</fileName>");
+				.Replace("<fileName>CaldaVel.MiteTia.LicenseActivator.exe</fileName>", "<fileName>%TRAY_TESTS_ACTIVATOR%</fileName>");
+			Environment.SetEnvironmentVariable("TRAY_TESTS_ACTIVATOR", activator);
 			File.WriteAllText(Path.Combine(Folder, "SystemTray.xml"), settings);
 		}
 
@@ -74,7 +75,8 @@ namespace MiteTia.Tests.Tray
 			}
 			catch (TargetInvocationException ex)
 			{
-				throw ex.InnerException;
+				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
+				throw;
 			}
 		}
 
@@ -123,7 +125,8 @@ namespace MiteTia.Tests.Tray
 			}
 			catch (TargetInvocationException ex)
 			{
-				throw ex.InnerException;
+				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
+				throw;
 			}
 		}
 
@@ -140,32 +143,41 @@ namespace MiteTia.Tests.Tray
 	internal static class Dialogs
 	{
 		/// <summary>
-		/// Runs the action; each form it opens is handed once to the answer, which returns the result that closes
-		/// it, or null to leave it open. Returns the text of every form seen (a message box's message).
+		/// Runs the action; the form it opened last is handed to the answer, which returns the result that closes
+		/// it, or null to be asked again on the next tick (and again after a refused close). Returns the text of
+		/// every form seen (a message box's message).
 		/// </summary>
 		public static List<string> Answer(Action action, Func<Form, string, DialogResult?> answer)
 		{
 			List<string> seen = new List<string>();
 			HashSet<Form> before = new HashSet<Form>(Application.OpenForms.Cast<Form>());
-			HashSet<Form> handled = new HashSet<Form>();
+			HashSet<Form> met = new HashSet<Form>();
+			HashSet<Form> pending = new HashSet<Form>();
 			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
 			timer.Tick += (sender, e) =>
 			{
-				foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+				Form form = Application.OpenForms.Cast<Form>().LastOrDefault(it => it.Visible);
+				if (form == null || before.Contains(form) || pending.Contains(form))
 				{
-					if (before.Contains(form) || handled.Contains(form) || !form.Visible)
-					{
-						continue;
-					}
-					handled.Add(form);
-					FieldInfo message = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
-					string text = message != null ? (string)message.GetValue(form) : form.Text;
+					return;
+				}
+				FieldInfo message = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+				string text = message != null ? (string)message.GetValue(form) : form.Text;
+				if (met.Add(form))
+				{
 					seen.Add(text);
-					DialogResult? result = answer(form, text);
-					if (result.HasValue)
+				}
+				DialogResult? result = answer(form, text);
+				if (result.HasValue)
+				{
+					// Closed from the form's own loop, not from inside the timer.
+					pending.Add(form);
+					form.BeginInvoke((Action)(() =>
 					{
+						form.DialogResult = DialogResult.None;
 						form.DialogResult = result.Value;
-					}
+						pending.Remove(form);
+					}));
 				}
 			};
 			timer.Start();

@@ -5,7 +5,7 @@ using DocumentLighting = CaldaVel.MiteTia.Common.DocumentLighting;
 
 namespace CaldaVel.Tests.Engine
 {
-	[Collection("Engine")]
+	[Collection("CaldaVel.Common.SoftwareLicense")]
 	public class DocumentSampleTests
 	{
 		[Fact]
@@ -18,6 +18,7 @@ namespace CaldaVel.Tests.Engine
 				using (MiteTiaEngine engine = new MiteTiaEngine())
 				{
 					Assert.True(engine.Start(EngineTestSupport.Settings()));
+					engine.ClassificationMode = CaldaVel.MiteTia.SDK.ClassificationMode.Manual;
 					SimulatedReader reader = new SimulatedReader(engine);
 					string[] mrz = PassportTests.Td3Mrz("L898902C3", "740812", "341231");
 					reader.Images[DocumentLighting.LightSpectrum.White] = PassportTests.PassportImage(mrz);
@@ -29,13 +30,7 @@ namespace CaldaVel.Tests.Engine
 					var sdkDocument = document.CloneForSDK();
 					document.InitializeDocumentSample(sdkDocument);
 					MemoryStream sample = new MemoryStream();
-					try { sdkDocument.SaveSample(sample, false); } catch (System.Exception ex) { //DEBUG
-						var addr = (string)typeof(CaldaVel.MiteTia.SDK.TransactionDocument.Document).GetProperty("SampleAddress", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(sdkDocument);
-						var binding = new System.ServiceModel.NetTcpBinding(System.ServiceModel.SecurityMode.None); binding.TransferMode = System.ServiceModel.TransferMode.Streamed;
-						var t = typeof(CaldaVel.MiteTia.SDK.MiteTiaException).Assembly.GetType("CaldaVel.MiteTia.SDK.TransactionDocument.IDocumentSampleBuilder");
-						var ft = typeof(System.ServiceModel.ChannelFactory<>).MakeGenericType(t);
-						var f = System.Activator.CreateInstance(ft, binding, new System.ServiceModel.EndpointAddress(addr));
-						try { var ch = ft.GetMethod("CreateChannel", new System.Type[0]).Invoke(f, null); t.GetMethod("Save").Invoke(ch, new object[]{false}); } catch (System.Exception e2) { throw new System.Exception(addr + " " + e2.ToString(), ex); } }
+					sdkDocument.SaveSample(sample, false);
 					sample.Position = 0;
 
 					var loaded = engine.LoadDocumentFromSample(sample);

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace CaldaVel.Tests.Engine
 {
-	[Collection("Engine")]
+	[Collection("CaldaVel.Common.SoftwareLicense")]
 	public class EngineStartTests
 	{
 		[Fact]

@@ -14,10 +14,7 @@ namespace CaldaVel.Tests.Engine
 	/// </summary>
 	internal static class EngineTestSupport
 	{
-		static EngineTestSupport() { if (Environment.GetEnvironmentVariable("ENGINE_LOG") != null) { Log.Filter = Log.Category.All; Log.Open(Environment.GetEnvironmentVariable("ENGINE_LOG"), true); } } //DEBUG
-
 		public static readonly Guid PassportId = new Guid("{6D1C0000-29A0-4B0E-9C10-000000000004}");
-		public static readonly Guid DriverLicenseId = new Guid("{6D1C0000-29A0-4B0E-9C10-000000000007}");
 
 		private static readonly object s_LibraryLock = new object();
 
@@ -42,7 +39,7 @@ namespace CaldaVel.Tests.Engine
 		/// <summary>The shipped document library.</summary>
 		public static string ShippedLibrary
 		{
-			get { return Environment.GetEnvironmentVariable("ENGINE_LIBRARY") ?? Path.Combine(RepositoryRoot(), "029_Source", "Data", "DocumentLibrary.ats"); } //DEBUG
+			get { return Path.Combine(RepositoryRoot(), "029_Source", "Data", "DocumentLibrary.ats"); }
 		}
 
 		/// <summary>

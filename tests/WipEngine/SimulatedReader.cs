@@ -23,7 +23,7 @@ namespace CaldaVel.Tests.Engine
 			m_Engine = engine;
 			engine.RequestCaptures += OnRequestCaptures;
 			engine.CaptureCompleteRequest += (sender, e) => engine.CaptureCompleted();
-			engine.DocumentComplete += (sender, e) => { Completed = e.Document; m_Complete.Set(); };
+			engine.DocumentComplete += (sender, e) => { Completed = e.Document; Context = engine.CurrentDocument; m_Complete.Set(); };
 			engine.DocumentError += (sender, e) => { Completed = e.Document; m_Complete.Set(); };
 		}
 
@@ -35,6 +35,9 @@ namespace CaldaVel.Tests.Engine
 
 		/// <summary>The document the engine completed.</summary>
 		public Document Completed { get; private set; }
+
+		/// <summary>The engine's processing context of the completed document (its audit among others).</summary>
+		public DocumentContext Context { get; private set; }
 
 		/// <summary>Presents a document to the engine and waits until it completes.</summary>
 		public Document Read()

@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
+using System.Text;
 using System.Xml;
 using CaldaVel.Common.Devices2;
 using CaldaVel.MiteTia.Common;
@@ -79,6 +81,49 @@ namespace MiteTia.Tests.Readers
 					Assert.Equal(Path.Combine("/ATS", Serial + "-V7-" + new DocumentLighting(DocumentLighting.LightSpectrum.Visible, DocumentLighting.LightAxis.Both) + ".dat"),
 						(string)Call(reader, "GetCalibrationFileName", visible));
 					File.Delete(file);
+				}
+			}
+			finally
+			{
+				ReaderTestSupport.DeactivateLicence();
+				Environment.SetEnvironmentVariable("TORRADOR_READER_DIR", null);
+			}
+		}
+	
+		[Fact]
+		public void DetectsTheDocumentAndCapturesItsImageAndMrz()
+		{
+			string folder = AttachReader(100);
+			File.Delete(Path.Combine(folder, "front-white.png"));
+			File.WriteAllText(Path.Combine(folder, "mrz.txt"), ReaderTestSupport.Td3Mrz);
+			ReaderTestSupport.ActivateLicence("Device_Gemalto_AT10K");
+			try
+			{
+				using (DocumentReaderImpl reader = CreateReader())
+				{
+					string[] devices = reader.EnumerateDevices(null);
+					var recorder = new CaptureRecorder(reader);
+					reader.Open(devices[0], ReaderSettings());
+					reader.AutoDocumentDetect = true;
+
+					// The document is put on the window.
+					ReaderTestSupport.WriteImage(Path.Combine(folder, "front-ir.png"), 36, 24, Color.FromArgb(80, 80, 80));
+					ReaderTestSupport.WriteImage(Path.Combine(folder, "front-white.png"), 40, 24, Color.FromArgb(120, 120, 120));
+					Assert.True(recorder.Detected.WaitOne(10000), "document not detected");
+
+					reader.BeginDocument();
+					reader.BeginCapture();
+					reader.CaptureImageAsync(DocumentSide.Front, new DocumentLighting(DocumentLighting.LightSpectrum.White), new DocumentCaptureSettings());
+					reader.CaptureImageAsync(DocumentSide.Front, new DocumentLighting(DocumentLighting.LightSpectrum.Infrared), new DocumentCaptureSettings());
+					reader.CaptureDataAsync(ReaderDataType.MRZ, "MRZ");
+					reader.EndCapture();
+					Assert.True(recorder.Completed.WaitOne(10000), "capture not completed");
+
+					Assert.Equal(new[] { 36, 40 }, recorder.Widths.OrderBy(it => it));
+					// The MRZ is read from the infrared image.
+					var mrz = recorder.Data.Single(it => it.DataType == ReaderDataType.MRZ);
+					Assert.Equal(ReaderTestSupport.Td3Mrz, Encoding.ASCII.GetString((byte[])mrz.Data).Replace(Environment.NewLine, "\n"));
+					reader.EndDocument();
 				}
 			}
 			finally

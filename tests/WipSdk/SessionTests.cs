@@ -84,16 +84,19 @@ namespace MiteTia.Tests.Sdk
 					try
 					{
 						uiThread = Thread.CurrentThread.ManagedThreadId;
+						// Mono's Application.ExitThread quits the loop of the thread that first used Windows Forms only,
+						// so this loop runs for a form and ends when the form closes.
+						using Form form = new Form { ShowInTaskbar = false };
 						MiteTiaSession session = NewSession(platform.Port, ThreadModel.SingleThreaded);
 						session.PlatformStatusChanged += e => { status = e.NewPlatformStatus; statusThread = Thread.CurrentThread.ManagedThreadId; };
-						session.DocumentNew += e => { documentThread = Thread.CurrentThread.ManagedThreadId; session.Close(); Application.ExitThread(); };
+						session.DocumentNew += e => { documentThread = Thread.CurrentThread.ManagedThreadId; session.Close(); form.Close(); };
 						session.Open();
 						session.TriggerNewDocument();
 						using (System.Windows.Forms.Timer timeout = new System.Windows.Forms.Timer { Interval = 10000 })
 						{
-							timeout.Tick += (s, e) => Application.ExitThread();
+							timeout.Tick += (s, e) => form.Close();
 							timeout.Start();
-							Application.Run();
+							Application.Run(form);
 						}
 						session.Dispose();
 					}

@@ -39,7 +39,7 @@ namespace CaldaVel.MiteTia.DemoApplication
 		private string			m_HelpFile			= "";
 
 		private const string	m_ConnStrBase		= "Provider=Microsoft.Jet.OLEDB.4.0;Jet OLEDB:Engine Type=5;Data Source=";
-		private OleDbConnection	m_Conn				= new OleDbConnection();
+		private OleDbConnection	m_Conn				= null;	// never opened; Mono has no OleDb provider to construct
 		private PlatformState m_CurrentState = PlatformState.Idle;
 		private string m_DocumentError = "";
 		private IList<KeyValuePair<ListViewItem,string>> m_RiskDefinitionList = new List<KeyValuePair<ListViewItem,string>>();

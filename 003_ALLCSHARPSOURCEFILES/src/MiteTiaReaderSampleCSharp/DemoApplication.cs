@@ -4,12 +4,10 @@ using System.Linq;
 using System.Windows.Forms;
 using CaldaVel.MiteTia.SDK;
 using CaldaVel.MiteTia.SDK.Events;
-using CaldaVel.MiteTia.SDK.IO.BIR;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using CaldaVel.Common;
 using CaldaVel.Common.Imaging;
 using CaldaVel.Common.Windows;
-using CaldaVel.Common.Extensions;
 
 namespace CaldaVel.MiteTia.DemoApplication
 {

@@ -398,8 +398,8 @@ namespace CaldaVel.MiteTia.Platform.SystemTray
             this._eventTreeView.HideSelection = false;
             this._eventTreeView.Name = "_eventTreeView";
             this._eventTreeView.Nodes.AddRange(new System.Windows.Forms.TreeNode[] {
-            ((System.Windows.Forms.TreeNode)(resources.GetObject("_eventTreeView.Nodes"))),
-            ((System.Windows.Forms.TreeNode)(resources.GetObject("_eventTreeView.Nodes1")))});
+            CreateEventNode(resources, "Document", "Passed", "Failed", "Caution", "Attention", "Unknown", "FlipDocument", "DocumentInserted", "RemoveDocument"),
+            CreateEventNode(resources, "Reader", "ReaderOnline", "ReaderOffline", "SystemError")});
             this._eventTreeView.ShowPlusMinus = false;
             this._eventTreeView.ShowRootLines = false;
             this._eventTreeView.StateImageList = this._imageList;
@@ -476,6 +476,22 @@ namespace CaldaVel.MiteTia.Platform.SystemTray
             this.ResumeLayout(false);
             this.PerformLayout();
 
+        }
+
+        /// <summary>
+        /// Builds an event group node and its event nodes, named by the events, with the texts of the resources
+        /// (Mono cannot read tree nodes serialized in resources).
+        /// </summary>
+        private static System.Windows.Forms.TreeNode CreateEventNode(System.ComponentModel.ComponentResourceManager resources, string name, params string[] events)
+        {
+            var node = new System.Windows.Forms.TreeNode(resources.GetString("_eventTreeView." + name + ".Text") ?? name);
+            node.Name = name;
+            foreach (var soundEvent in events)
+            {
+                var child = node.Nodes.Add(soundEvent, resources.GetString("_eventTreeView." + soundEvent + ".Text") ?? soundEvent);
+                child.ImageIndex = child.SelectedImageIndex = 0;
+            }
+            return node;
         }
 
         #endregion

@@ -150,8 +150,6 @@ namespace CaldaVel.MiteTia.Platform.Engine
                                         {
                                             imageStream.Position = 0;
 
-                                            WmpBitmapEncoder encoder = new System.Windows.Media.Imaging.WmpBitmapEncoder();
-
                                             // Modify image quality for IR images, we need to preserve white
                                             float imageQuality = 0.7f;
 
@@ -161,12 +159,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                                                 imageQuality = 0.9f;
                                             }
 
-                                            encoder.ImageQualityLevel = imageQuality;
-                                            encoder.Frames.Add(BitmapFrame.Create(imageStream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad));
-
-                                            imageStream.SetLength(0);
-
-                                            encoder.Save(imageStream);
+                                            EncodeWmp(imageStream, imageQuality);
                                             contentType = "image/vnd.ms-photo";
                                         }
                                         else
@@ -215,13 +208,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                                             {
                                                 imageStream.Position = 0;
 
-                                                WmpBitmapEncoder encoder = new System.Windows.Media.Imaging.WmpBitmapEncoder();
-                                                encoder.ImageQualityLevel = 0.7f;
-                                                encoder.Frames.Add(BitmapFrame.Create(imageStream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad));
-
-                                                imageStream.SetLength(0);
-
-                                                encoder.Save(imageStream);
+                                                EncodeWmp(imageStream, 0.7f);
                                                 contentType = "image/vnd.ms-photo";
                                             }
                                             else
@@ -265,13 +252,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                                         {
                                             imageStream.Position = 0;
 
-                                            WmpBitmapEncoder encoder = new System.Windows.Media.Imaging.WmpBitmapEncoder();
-                                            encoder.ImageQualityLevel = 0.7f;
-                                            encoder.Frames.Add(BitmapFrame.Create(imageStream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad));
-
-                                            imageStream.SetLength(0);
-
-                                            encoder.Save(imageStream);
+                                            EncodeWmp(imageStream, 0.7f);
                                             contentType = "image/vnd.ms-photo";
                                         }
                                         else
@@ -444,6 +425,22 @@ namespace CaldaVel.MiteTia.Platform.Engine
             // any Unicode character, excluding the surrogate blocks, FFFE, and FFFF. 
             string re = @"[\uD800-\uDBFF](?![\uDC00-\uDFFF])|(?<![\uD800-\uDBFF])[\uDC00-\uDFFF]|[^\x09\x0A\x0D\x20-\uFFFD]";
             return System.Text.RegularExpressions.Regex.Replace(text, re, "");
+        }
+
+        /// <summary>
+        /// Re-encodes the bitmap in the stream as an HD Photo (WPF imaging, which is loaded only when a compressed
+        /// sample is asked for).
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void EncodeWmp(MemoryStream imageStream, float imageQuality)
+        {
+            WmpBitmapEncoder encoder = new System.Windows.Media.Imaging.WmpBitmapEncoder();
+            encoder.ImageQualityLevel = imageQuality;
+            encoder.Frames.Add(BitmapFrame.Create(imageStream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad));
+
+            imageStream.SetLength(0);
+
+            encoder.Save(imageStream);
         }
 
         private static XElement XmlSdkDocument(Document document, Boolean compressed)

@@ -141,9 +141,9 @@ namespace CaldaVel.MiteTia.Common
             Reflective = Default,
 
             /// <summary>
-            /// Same as <see cref="Default"/>.
+            /// Diffuse lighting (not the default axis: the TWAIN reader refuses it).
             /// </summary>
-            Diffuse = Default,
+            Diffuse = 0x40,
 
             /// <summary>
             /// X axis.

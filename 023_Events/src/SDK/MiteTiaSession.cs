@@ -500,6 +500,38 @@ namespace CaldaVel.MiteTia.SDK
 		}
 
 		/// <summary>
+		/// <p>Ends the connection with the platform, which releases the readers that this session holds.</p>
+		/// </summary>
+		public void CloseReaders()
+		{
+			m_Base.Close();
+		}
+
+		/// <summary>
+		/// <p>Connects with the platform again so that it reports the readers it finds. This call is blocking;
+		/// when the platform cannot be reached, the session stays closed.</p>
+		/// </summary>
+		public void ScanForReaders()
+		{
+			try
+			{
+				m_Base.Open();
+			}
+			catch (MiteTiaException ex)
+			{
+				ApplicationTrace.WriteLine(System.Diagnostics.TraceLevel.Warning, "MiteTiaSession: no platform to scan for readers: {0}", ex.Message);
+			}
+		}
+
+		/// <summary>
+		/// <p>Returns the version of the platform software when connected, else the version of this SDK.</p>
+		/// </summary>
+		public string GetVersion()
+		{
+			return IsConnected ? SoftwareVersion.ToString() : typeof(MiteTiaSession).Assembly.GetName().Version.ToString();
+		}
+
+		/// <summary>
 		/// The current status of the platform.
 		/// </summary>
 		[Browsable(false)]

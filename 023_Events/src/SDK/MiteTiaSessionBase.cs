@@ -468,7 +468,7 @@ namespace CaldaVel.MiteTia.SDK
 
 		public Document CurrentDocument
 		{
-			get { return PrepareDocument(Call(p => p.GetCurrentDocument())); }
+			get { return IsConnected ? PrepareDocument(Call(p => p.GetCurrentDocument())) : null; }
 		}
 
 		public Transaction CurrentTransaction

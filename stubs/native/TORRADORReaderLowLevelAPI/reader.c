@@ -5,7 +5,9 @@
  *   serial.txt                    the serial number (default AB1234567)
  *   firmware.txt                  the LCB part number, "<firmware id>-<rev>" (default FW00272-01, an AT10K)
  *   front-white.png, front-ir.png, front-uv.png   what the camera sees under each light at exposure 100;
- *                                 a snapshot scales the pixels by exposure / 100, as a camera does
+ *                                 a snapshot scales the pixels by exposure / 100, as a camera does; a document
+ *                                 lies on the window while front-white.png exists
+ *   mrz.txt                       the codeline the OCR reads from an image
  * Snapshots are handed over as the SDK does: a C++ Gdiplus::Bitmap-like object (vtable slot, GpBitmap*,
  * two status words) built with libgdiplus. Only the entry points on the open, snapshot and close paths
  * of the TORRADOR driver do work; the others answer "not supported".
@@ -16,8 +18,12 @@
 #include <stdlib.h>
 #include <string.h>
 #include <sys/stat.h>
+#include <time.h>
+#include <pthread.h>
 
-enum { NO_ERROR_OCCURRED = 0, UNKNOWN_ERROR_OCCURRED = 1, ERROR_FEATURE_NOT_SUPPORTED = 3, ERROR_NOT_INITIALISED = 4 };
+enum { NO_ERROR_OCCURRED = 0, UNKNOWN_ERROR_OCCURRED = 1, ERROR_FEATURE_NOT_SUPPORTED = 3, ERROR_NOT_INITIALISED = 4, ERROR_OPERATION_CANCELLED = 32 };
+enum { DOC_ON_WINDOW = 0, DOC_REMOVED = 1 };
+enum { DF_STRING = 0 };
 enum { LIGHT_RED = 1, LIGHT_GREEN = 2, LIGHT_BLUE = 4, LIGHT_IRFULL = 8, LIGHT_IRPART = 16, LIGHT_UV = 32 };
 enum { DF_IMAGE = 3 };
 
@@ -56,10 +62,12 @@ typedef struct {   /* what the SDK hands over for an image (a Gdiplus::Bitmap ob
 } CppBitmap;
 
 typedef void (*DataDelegate)(void *param, int sequenceNum, int dataType, int dataLen, void *data);
+typedef void (*EventDelegate)(void *param, int eventType);
 
 static char s_ReaderDir[4096];
 static char s_Selected[256];
 static int s_CameraInitialised, s_ImageProcessingInitialised, s_SignalInitialised;
+static volatile int s_Cancelled;
 static HardwareConfig s_HardwareConfig;
 
 /* libgdiplus, loaded on first use */
@@ -185,7 +193,7 @@ int TORRADORReader_CameraInitialise(void *settings, const char *readerDir, unsig
 
 unsigned char TORRADORReader_IsCameraInitialised(void) { return (unsigned char)s_CameraInitialised; }
 int TORRADORReader_CameraShutdown(void) { s_CameraInitialised = 0; return NO_ERROR_OCCURRED; }
-int TORRADORReader_CameraCancelQueue(void) { return NO_ERROR_OCCURRED; }
+int TORRADORReader_CameraCancelQueue(void) { s_Cancelled = 1; return NO_ERROR_OCCURRED; }
 int TORRADORReader_CameraUpdateSettings(void *settings) { return NO_ERROR_OCCURRED; }
 
 int TORRADORReader_ImageProcessingInitialise(void *cameraSettings, const char *readerDir, void *dirtDetect, void *imageSettings)
@@ -295,3 +303,108 @@ int TORRADORReader_EnableUV(unsigned char blocking, unsigned char enabled, void 
 int TORRADORReader_InsertDocument(void) { return NO_ERROR_OCCURRED; }
 int TORRADORReader_EjectDocument(void) { return NO_ERROR_OCCURRED; }
 int TORRADORReader_DocumentProcessingComplete(void) { return NO_ERROR_OCCURRED; }
+
+static int DocumentOnWindow(void)
+{
+	char path[4352];
+	struct stat st;
+	const char *folder = Folder();
+	if (!folder) return 0;
+	snprintf(path, sizeof path, "%s/front-white.png", folder);
+	return stat(path, &st) == 0;
+}
+
+/* Is a document on the window? (the position is left to the host's cropping) */
+int TORRADORReader_LocateDocumentEx(unsigned char useUV, unsigned char qa, void *docPosition, unsigned char *docFound, void *cameraSettings,
+	void *ocrUserSettings, void *docDetectSettings, unsigned char blocking, void *event, void *docPositionSettings, void *imageSettings,
+	void *image, unsigned char locateDocPos, unsigned char *darkObjectFound)
+{
+	if (!s_CameraInitialised) return ERROR_NOT_INITIALISED;
+	*docFound = (unsigned char)DocumentOnWindow();
+	if (darkObjectFound) *darkObjectFound = 0;
+	return NO_ERROR_OCCURRED;
+}
+
+typedef struct { EventDelegate callback; void *param; } RemovalWatch;
+
+/* The camera's removal monitor: reports DOC_REMOVED when the document leaves the window, unless cancelled. */
+static void *WatchRemoval(void *arg)
+{
+	RemovalWatch watch = *(RemovalWatch *)arg;
+	free(arg);
+	while (!s_Cancelled && s_CameraInitialised && DocumentOnWindow())
+	{
+		struct timespec pause = { 0, 50 * 1000000L };
+		nanosleep(&pause, NULL);
+	}
+	if (!s_Cancelled && s_CameraInitialised && watch.callback) watch.callback(watch.param, DOC_REMOVED);
+	return NULL;
+}
+
+/*
+ * Document detection. With no document on the window it waits until one is put there (DOC_ON_WINDOW) or the
+ * queue is cancelled; with a document on the window it returns at once and the camera watches for the removal
+ * (DOC_REMOVED), so the host can take snapshots meanwhile.
+ */
+int TORRADORReader_CameraDetectDocumentEx(unsigned char blocking, unsigned char useUV, unsigned char qa, void *docPosition, void *cameraSettings,
+	void *ocrUserSettings, void *docDetectSettings, EventDelegate docFound, EventDelegate docRemoved, void *validatePosition, void *detectionStatus,
+	unsigned char detectImage, void *param, void *event, void *docPositionSettings, void *imageSettings, int flashIllum, void *image,
+	unsigned char locateDocPos, unsigned char *darkObjectFound)
+{
+	if (!s_CameraInitialised) return ERROR_NOT_INITIALISED;
+	s_Cancelled = 0;
+	if (DocumentOnWindow())
+	{
+		pthread_t thread;
+		RemovalWatch *watch = malloc(sizeof *watch);
+		watch->callback = docRemoved;
+		watch->param = param;
+		if (pthread_create(&thread, NULL, WatchRemoval, watch) != 0) { free(watch); return UNKNOWN_ERROR_OCCURRED; }
+		pthread_detach(thread);
+		return NO_ERROR_OCCURRED;
+	}
+	while (!s_Cancelled && !DocumentOnWindow())
+	{
+		struct timespec pause = { 0, 50 * 1000000L };
+		nanosleep(&pause, NULL);
+	}
+	if (s_Cancelled) return ERROR_OPERATION_CANCELLED;
+	if (docFound) docFound(param, DOC_ON_WINDOW);
+	return NO_ERROR_OCCURRED;
+}
+
+/* Post-processing hands over the snapshot's image (the stand-in's images are already processed). */
+int TORRADORReader_ImagePostProcessImage(unsigned char blocking, void *inputImage, int light, int lightingBanks, unsigned char colour, int operations,
+	int quality, int correctionMatrix, float gamma, void *cameraSettings, void *docDetectSettings, void *docPosition, DataDelegate callback,
+	void *param, int sequenceNum, void *event, void *docPositionSettings)
+{
+	static int (*pGdipCloneImage)(void *, void **);
+	CppBitmap *input = inputImage;
+	if (!input || !input->nativeImage || !LoadGdiplus()) return UNKNOWN_ERROR_OCCURRED;
+	if (!pGdipCloneImage) pGdipCloneImage = dlsym(dlopen("libgdiplus.so.0", RTLD_NOW), "GdipCloneImage");
+	CppBitmap *output = calloc(1, sizeof *output);
+	if (!pGdipCloneImage || pGdipCloneImage(input->nativeImage, &output->nativeImage) != 0) { free(output); return UNKNOWN_ERROR_OCCURRED; }
+	if (callback) callback(param, sequenceNum, DF_IMAGE, (int)sizeof *output, output);
+	return NO_ERROR_OCCURRED;
+}
+
+/* Reads the codeline: the lines of mrz.txt, separated by CR, as a NUL-terminated string. */
+int TORRADORReader_ImageReadCodeline(unsigned char blocking, void *inputImage, unsigned char visibleLight, void *ocrSettings, void *ocrUserSettings,
+	void *docPosition, unsigned char *tooLight, unsigned char *upsideDown, int *thresholdUsed, DataDelegate callback, void *param, int sequenceNum,
+	void *event, void *imageSettings, void *docPositionSettings, int *dirtPosition)
+{
+	char path[4352], codeline[1024];
+	const char *folder = Folder();
+	if (!folder) return ERROR_NOT_INITIALISED;
+	snprintf(path, sizeof path, "%s/mrz.txt", folder);
+	FILE *f = fopen(path, "r");
+	if (!f) return NO_ERROR_OCCURRED;
+	size_t n = fread(codeline, 1, sizeof codeline - 1, f);
+	fclose(f);
+	codeline[n] = 0;
+	for (size_t i = 0; i < n; i++) if (codeline[i] == '\n') codeline[i] = '\r';
+	if (tooLight) *tooLight = 0;
+	if (upsideDown) *upsideDown = 0;
+	if (callback) callback(param, sequenceNum, DF_STRING, (int)n + 1, codeline);
+	return NO_ERROR_OCCURRED;
+}

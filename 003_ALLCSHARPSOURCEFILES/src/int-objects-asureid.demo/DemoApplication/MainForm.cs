@@ -6,12 +6,9 @@ using System.Windows.Forms;
 using System.Threading;
 
 using CaldaVel.Common;
-using CaldaVel.MiteTia.Platform.SDK;
 using CaldaVel.MiteTia.SDK;
 using CaldaVel.MiteTia.SDK.Events;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
-using CaldaVel.MiteTia.SDK.TransactionDocument.Exceptions;
-using CaldaVel.MiteTia.DemoApplication.Forms;
 using CaldaVel.MiteTia.DemoApplication.Properties;
 
 namespace CaldaVel.MiteTia.DemoApplication
@@ -195,7 +192,7 @@ namespace CaldaVel.MiteTia.DemoApplication
                                 TabPage newPage = new TabPage(img.Side != DocumentSide.None ? string.Format("{0} ({1})", img.Lighting, img.Side) : img.Lighting);
 
                                 newPage.Tag = img.Id;
-                                Common.Imaging.ImagePanel imagePanel = new Common.Imaging.ImagePanel();
+                                CaldaVel.Common.Imaging.ImagePanel imagePanel = new CaldaVel.Common.Imaging.ImagePanel();
 
                                 imagePanel.SizeMode = CaldaVel.Common.Imaging.ImagePanelSizeMode.AspectFitAndCenter;
                                 imagePanel.Anchor = AnchorStyles.Bottom | AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;

@@ -460,6 +460,19 @@ namespace CaldaVel.MiteTia.Common
                 {
                     bmp = Jpeg2000Image.Load(mem);
                 }
+                else if (imageBytes.Length > 2 && imageBytes[0] == 'B' && imageBytes[1] == 'M')
+                {
+                    // Windows bitmaps (uncompressed samples) are read with GDI+, present where WPF is absent.
+                    using (var bitmap = new System.Drawing.Bitmap(mem))
+                    {
+                        if (bitmap.HorizontalResolution <= 0 || bitmap.VerticalResolution <= 0)
+                        {
+                            // A header without resolution reads as 96 dpi in GDI+ on Windows.
+                            bitmap.SetResolution(96, 96);
+                        }
+                        bmp = new FastBitmap(bitmap);
+                    }
+                }
                 else
                 {
                     bmp = LoadImageFrame(mem);

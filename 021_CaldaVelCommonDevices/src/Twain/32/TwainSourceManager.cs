@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace CaldaVel.Common.Devices2.Twain {
     /// <summary>
-    /// The application's session with the TWAIN data source manager (twaindsm): opens the manager,
+    /// The application's connection to the TWAIN data source manager (twaindsm): opens the manager,
     /// lists the installed sources and hands out <see cref="TwainSource"/> objects.
     /// </summary>
     public class TwainSourceManager : IDisposable {

@@ -1,4 +1,3 @@
-using CaldaVel.MiteTia.Platform.SDK;
 using NLog;
 using System;
 using System.Collections.Generic;
@@ -163,6 +162,11 @@ namespace UVTMain
 
         
         public Boolean useEncryptedPDF { get; set; }
+
+        public Boolean CheckForUpdatesOnStartup { get; set; }
+        public string UpdateCheckFrequency { get; set; } = "manual";
+        public string UpdateLocation { get; set; } = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\PALIDIN\Updates";
+        public Boolean UpdateSecurityMode { get; set; }
     }
     #endregion
 

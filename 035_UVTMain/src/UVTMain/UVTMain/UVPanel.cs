@@ -1,5 +1,5 @@
 using CaldaVel.MiteTia.SDK.TransactionDocument;
-using System.Windows.Controls;
+using System.Windows.Forms;
 
 namespace UVTMain
 {

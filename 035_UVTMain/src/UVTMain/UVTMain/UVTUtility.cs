@@ -1,5 +1,4 @@
 using CaldaVel.MiteTia.SDK.TransactionDocument;
-using CaldaVel.MiteTia.SDK.TransactionDocument.Data.VisualInspectionZone;
 using NLog.Targets;
 using System;
 using System.DirectoryServices.AccountManagement;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 
-using CaldaVel.MiteTia.Platform.SDK;
 using CaldaVel.MiteTia.DemoApplication.Properties;
 
 namespace CaldaVel.MiteTia.DemoApplication

@@ -146,7 +146,7 @@ namespace UVTMain
             using (var db = new LiteDatabase(dbName))
             {
                 delCt = db.GetCollection<HistoryDocument>("history_documents")
-                    .Delete(hd => hd.TransactionDate < oldestDay);
+                    .DeleteMany(hd => hd.TransactionDate < oldestDay);
             }
             return delCt;
         }

@@ -1,9 +1,6 @@
 using System;
 using CaldaVel.MiteTia.SDK;
-using CaldaVel.MiteTia.SDK.Dispatcher;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
-using CaldaVel.MiteTia.SDK.TransactionService;
-using CaldaVel.MiteTia.SDK.UI;
 
 using System.IO;
 
@@ -30,6 +27,21 @@ namespace UVTMain.Presenters
             BWDataMgmt.DoWork += BWDataMgmt_DoWork;
             BWDataMgmt.RunWorkerCompleted += BWDataMgmt_RunWorkerCompleted;
         }
+
+        /// <summary>
+        /// The presenter of the main window: starts with the current document, the session and the settings,
+        /// and purges the history that is older than the settings keep.
+        /// </summary>
+        public MainPresenter(Document D, MiteTiaSession session, UVSettings settings) : this()
+        {
+            DOCUMENT = D;
+            SESSION = session;
+            SETTINGS = settings;
+            PurgeHistoryData();
+        }
+
+        protected MiteTiaSession SESSION;
+        protected UVSettings SETTINGS;
 
 
         public void SetCompletedDocument(Document D, TransactionInfo T)

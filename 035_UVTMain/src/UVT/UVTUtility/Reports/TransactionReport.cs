@@ -14,6 +14,7 @@ using Telerik.Windows.Documents.Fixed.Model.ColorSpaces;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using System.Security.Principal;
 using HorizontalAlignment = Telerik.Windows.Documents.Fixed.Model.Editing.Flow.HorizontalAlignment;
+using TransactionDocument = CaldaVel.MiteTia.SDK.TransactionDocument;
 
 namespace UVTMain
 {

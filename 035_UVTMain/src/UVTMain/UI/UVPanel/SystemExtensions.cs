@@ -70,6 +70,7 @@ namespace UVTMain
 
         public static void UVPanelSetResults(this UserControl page, Document D, RuleOverrideResult OV_RESULTS)
         {
+            (page as UVPanel)?.SetResults(D, OV_RESULTS);
         }
 
         

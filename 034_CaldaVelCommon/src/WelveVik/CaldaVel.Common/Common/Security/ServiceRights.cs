@@ -39,6 +39,16 @@ namespace CaldaVel.Common.Security
     Stop = 0x00020,
 
     /// <summary>
+    /// Same as <see cref="Start"/>
+    /// </summary>
+    StartService = Start,
+
+    /// <summary>
+    /// Same as <see cref="Stop"/>
+    /// </summary>
+    StopService = Stop,
+
+    /// <summary>
     /// Pause service
     /// </summary>
     PauseContinue = 0x00040,

@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using CaldaVel.MiteTia.Devices2;
+using CaldaVel.MiteTia.DocumentLibrary;
+using CaldaVel.MiteTia.SDK;
+using CaldaVel.MiteTia.SDK.Events;
+using CaldaVel.MiteTia.SDK.TransactionDocument;
+using Xunit;
+
+namespace MiteTia.Tests.Platform
+{
+	/// <summary>
+	/// The platform service started as the service controller starts it (DAPService.OnStart), behind the access check, and
+	/// sessions of the SDK talking to it over TCP on this machine.
+	/// </summary>
+	[Collection("Platform")]
+	public class PlatformServiceTests
+	{
+		private static readonly string[] Mrz = { "P<UTOERIKSSON<<ANNA<MARIA<<<<<<<<<<<<<<<<<<<", "L898902C36UTO7408122F3412314ZE184226B<<<<<10" };
+
+		/// <summary>Starts the service in this process and waits until its platform settled; stopping it is the caller's.</summary>
+		private static IDisposable StartService(bool licensed, int port)
+		{
+			PlatformTestSupport.PassAccessCheck();
+			if (licensed)
+			{
+				PlatformTestSupport.ActivateLicence();
+				PlatformTestSupport.LoadLibraryBehindAccessCheck();
+			}
+			else
+			{
+				PlatformTestSupport.DeactivateLicence();
+			}
+			PlatformTestSupport.WriteServiceConfiguration(port, typeof(SampleReader).Assembly.Location);
+
+			Type serviceType = Assembly.Load("CaldaVel.MiteTia.Platform.Service").GetType("CaldaVel.MiteTia.Platform.Service.DAPService");
+			System.ServiceProcess.ServiceBase service = (System.ServiceProcess.ServiceBase)Activator.CreateInstance(serviceType, true);
+			Invoke(service, "OnStart", new object[] { new string[0] });
+			Thread startUp = (Thread)serviceType.GetField("m_StartUpThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
+			Assert.True(startUp.Join(TimeSpan.FromSeconds(120)), "platform not started");
+			return new Stopper(() =>
+			{
+				Invoke(service, "OnStop", new object[0]);
+				// One service start per process, as the service controller does it: the log is the next start's.
+				CaldaVel.Common.Log.Close();
+			});
+		}
+
+		private static void Invoke(object target, string method, object[] arguments)
+		{
+			try
+			{
+				target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, arguments);
+			}
+			catch (TargetInvocationException ex)
+			{
+				throw ex.InnerException;
+			}
+		}
+
+		private static MiteTiaSession OpenSession(int port)
+		{
+			MiteTiaSession session = PlatformTestSupport.NewSession(port);
+			session.Open();
+			return session;
+		}
+
+		[Fact]
+		public void SessionReadsThePlatformStatusReadersAndVersions()
+		{
+			int port = PlatformTestSupport.FreePort();
+			using (StartService(true, port))
+			using (MiteTiaSession session = OpenSession(port))
+			{
+				Assert.True(session.IsConnected);
+				Assert.Equal(PlatformState.Ready, session.PlatformStatus);
+				Assert.True(PlatformTestSupport.WaitFor(() => session.GetActiveReaders().Count == 1), "sample reader not opened");
+				ReaderInfo reader = session.GetActiveReaders()[0];
+				Assert.Equal("SampleReader", reader.DeviceName);
+				Assert.Equal(ReaderStatus.Online, reader.ReaderStatus);
+				Assert.Equal(DocumentLibraryManager.GetProductInfo().Version, session.LibraryVersion);
+				Assert.NotNull(session.SoftwareVersion);
+
+				session.Close();
+				Assert.False(session.IsConnected);
+				Assert.Equal(PlatformState.Disconnected, session.PlatformStatus);
+			}
+		}
+
+		[Fact]
+		public void DocumentFromSampleIsProcessedAndPublishedToTheSession()
+		{
+			int port = PlatformTestSupport.FreePort();
+			using (StartService(true, port))
+			using (MiteTiaSession session = OpenSession(port))
+			{
+				ConcurrentQueue<MiteTiaSessionEventType> events = new ConcurrentQueue<MiteTiaSessionEventType>();
+				ManualResetEvent complete = new ManualResetEvent(false);
+				session.DocumentNew += e => events.Enqueue(e.EventType);
+				session.DocumentClassified += e => events.Enqueue(e.EventType);
+				session.DocumentImageAdded += e => events.Enqueue(e.EventType);
+				session.DocumentFieldChanged += e => events.Enqueue(e.EventType);
+				session.DocumentAlertAdded += e => events.Enqueue(e.EventType);
+				session.DocumentComplete += e => { events.Enqueue(e.EventType); complete.Set(); };
+				session.DocumentError += e => { events.Enqueue(e.EventType); complete.Set(); };
+				Assert.True(PlatformTestSupport.WaitFor(() => session.GetActiveReaders().Count == 1), "sample reader not opened");
+
+				byte[] sample = PlatformTestSupport.PassportSample(new[] { "White", "NearInfrared", "UltravioletA" }, Mrz);
+				session.TriggerNewDocumentFromSample(new MemoryStream(sample));
+
+				Assert.True(complete.WaitOne(TimeSpan.FromSeconds(120)), "document not completed");
+				Assert.Equal(MiteTiaSessionEventType.DocumentNew, events.First());
+				Assert.Equal(MiteTiaSessionEventType.DocumentComplete, events.Last());
+				Assert.Equal(3, events.Count(e => e == MiteTiaSessionEventType.DocumentImageAdded));
+				Assert.Contains(MiteTiaSessionEventType.DocumentClassified, events);
+				Assert.Contains(MiteTiaSessionEventType.DocumentFieldChanged, events);
+
+				// The document the platform completed, as the session reads it back.
+				CaldaVel.MiteTia.SDK.TransactionDocument.Document document = session.CurrentDocument;
+				Assert.Contains(DocumentLibraryManager.GetDocuments(), d => d.DocumentId.ToString("B") == document.DocumentInfo.DocumentType.Id);
+				Assert.Equal(3, document.Images.Count);
+				Assert.All(document.Images.Cast<DocumentImage>(), i => Assert.Equal(DocumentSide.Front, i.Side));
+				Assert.NotEmpty(document.Fields);
+				Assert.Equal(events.Count(e => e == MiteTiaSessionEventType.DocumentAlertAdded), document.Alerts.Count);
+			}
+		}
+
+		[Fact]
+		public void WithoutLicenceThePlatformRequiresActivationAndProcessesNothing()
+		{
+			int port = PlatformTestSupport.FreePort();
+			using (StartService(false, port))
+			using (MiteTiaSession session = OpenSession(port))
+			{
+				int documents = 0;
+				session.DocumentNew += e => Interlocked.Increment(ref documents);
+				Assert.Equal(PlatformState.ActivationRequired, session.PlatformStatus);
+				Assert.False(session.LicenseInfo.Activated);
+
+				byte[] sample = PlatformTestSupport.PassportSample(new[] { "White" }, Mrz);
+				MiteTiaException refused = Assert.Throws<MiteTiaException>(() => session.TriggerNewDocumentFromSample(new MemoryStream(sample)));
+				Assert.Contains("ActivationRequired", refused.Message);
+				Thread.Sleep(1000);
+				Assert.Equal(0, documents);
+			}
+		}
+
+		/// <summary>
+		/// The service runs under mono-service in its own process (the test host passes the checks there); a session in this
+		/// process starts, restarts and stops it and talks to it over TCP.
+		/// </summary>
+		[Fact]
+		public void SessionStartsRestartsAndStopsTheServiceRunningUnderMonoService()
+		{
+			int port = PlatformTestSupport.FreePort();
+			PlatformTestSupport.WriteServiceConfiguration(port, typeof(SampleReader).Assembly.Location);
+			string host = Path.Combine(Path.GetDirectoryName(typeof(PlatformServiceTests).Assembly.Location), "PlatformServiceHost.exe");
+			Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", host);
+			using (MiteTiaSession session = PlatformTestSupport.NewSession(port))
+			{
+				try
+				{
+					session.StartService();
+					Assert.True(PlatformTestSupport.WaitFor(() => TryOpen(session) && session.PlatformStatus == PlatformState.Ready, 120000), "service not started");
+					int serviceProcess = int.Parse(File.ReadAllText(Path.Combine(Path.GetTempPath(), "PlatformServiceHost.exe.lock")).Trim());
+					Assert.NotEqual(System.Diagnostics.Process.GetCurrentProcess().Id, serviceProcess);
+
+					session.RestartService();
+					Assert.True(PlatformTestSupport.WaitFor(() => TryOpen(session) && session.PlatformStatus == PlatformState.Ready, 120000), "service not restarted");
+					Assert.NotEqual(serviceProcess, int.Parse(File.ReadAllText(Path.Combine(Path.GetTempPath(), "PlatformServiceHost.exe.lock")).Trim()));
+				}
+				finally
+				{
+					session.StopService();
+				}
+				Assert.False(TryOpen(session));
+			}
+		}
+
+		/// <summary>Opens the session unless it is connected; false when no platform listens.</summary>
+		private static bool TryOpen(MiteTiaSession session)
+		{
+			try
+			{
+				session.Open();
+				return session.IsConnected;
+			}
+			catch (MiteTiaException)
+			{
+				return false;
+			}
+		}
+
+		private sealed class Stopper : IDisposable
+		{
+			private readonly Action m_Stop;
+
+			public Stopper(Action stop)
+			{
+				m_Stop = stop;
+			}
+
+			public void Dispose()
+			{
+				m_Stop();
+			}
+		}
+	}
+}
