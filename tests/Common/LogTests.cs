@@ -17,6 +17,7 @@ namespace MiteTia.Tests.Common
 
 		public LogTests()
 		{
+			Log.Close();
 			Log.Filter = Log.Category.Error | Log.Category.Warning | Log.Category.Info;
 			Log.RetentionDays = 0;
 			Log.Encrypted = false;

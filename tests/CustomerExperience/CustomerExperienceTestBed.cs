@@ -138,6 +138,8 @@ namespace MiteTia.Tests.CustomerExperience
 
 		public void Dispose()
 		{
+			// the service opens the process's log when it is created
+			CaldaVel.Common.Log.Close();
 			Server.Dispose();
 			EnableCustomerExperience(false);
 			string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "CaldaVel", Store);

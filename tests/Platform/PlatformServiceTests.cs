@@ -23,6 +23,7 @@ namespace MiteTia.Tests.Platform
 		private static readonly string[] Mrz = { "P<UTOERIKSSON<<ANNA<MARIA<<<<<<<<<<<<<<<<<<<", "L898902C36UTO7408122F3412314ZE184226B<<<<<10" };
 
 		/// <summary>Starts the service in this process and waits until its platform settled; stopping it is the caller's.</summary>
+		private static object s_Service;
 		private static IDisposable StartService(bool licensed, int port)
 		{
 			PlatformTestSupport.PassAccessCheck();
@@ -40,6 +41,7 @@ namespace MiteTia.Tests.Platform
 			Type serviceType = Assembly.Load("CaldaVel.MiteTia.Platform.Service").GetType("CaldaVel.MiteTia.Platform.Service.DAPService");
 			System.ServiceProcess.ServiceBase service = (System.ServiceProcess.ServiceBase)Activator.CreateInstance(serviceType, true);
 			Invoke(service, "OnStart", new object[] { new string[0] });
+			s_Service = service;
 			Thread startUp = (Thread)serviceType.GetField("m_StartUpThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
 			Assert.True(startUp.Join(TimeSpan.FromSeconds(120)), "platform not started");
 			return new Stopper(() =>
@@ -119,6 +121,18 @@ namespace MiteTia.Tests.Platform
 				Assert.Contains(MiteTiaSessionEventType.DocumentClassified, events);
 				Assert.Contains(MiteTiaSessionEventType.DocumentFieldChanged, events);
 
+				try {
+					var platform = s_Service.GetType().GetField("m_Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s_Service);
+					var doc = platform.GetType().GetMethod("GetCurrentDocument").Invoke(platform, null);
+					var ser = new System.Runtime.Serialization.DataContractSerializer(typeof(CaldaVel.MiteTia.SDK.TransactionDocument.Document));
+					var d = (CaldaVel.MiteTia.SDK.TransactionDocument.Document)doc;
+					foreach (object o in ((System.Collections.IEnumerable)d.Properties).Cast<object>().Concat(d.Fields.Cast<object>()).Concat(d.Regions.Cast<object>()).Concat(d.Images.Cast<object>()).Concat(new object[]{d.DocumentInfo, d.ClassificationDetails}))
+					{
+						try { new System.Runtime.Serialization.DataContractSerializer(o.GetType()).WriteObject(new MemoryStream(), o); }
+						catch (Exception e2) { Console.Error.WriteLine("SCRATCH " + o.GetType() + " " + o + " " + e2.Message); }
+					}
+					ser.WriteObject(new MemoryStream(), doc);
+				} catch (Exception ex) { Console.Error.WriteLine("SCRATCH " + ex); throw; }
 				// The document the platform completed, as the session reads it back.
 				CaldaVel.MiteTia.SDK.TransactionDocument.Document document = session.CurrentDocument;
 				Assert.Contains(DocumentLibraryManager.GetDocuments(), d => d.DocumentId.ToString("B") == document.DocumentInfo.DocumentType.Id);

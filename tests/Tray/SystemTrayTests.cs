@@ -90,6 +90,7 @@ namespace MiteTia.Tests.Tray
 			}
 
 			StartTray();
+			Dialogs.DrainExit();
 
 			Assert.Contains(m_StartDialogs, it => it.Contains("Cannot connect to the platform service"));
 			Assert.Equal("MiteTia Platform", Icon.Text);
@@ -334,6 +335,7 @@ namespace MiteTia.Tests.Tray
 			});
 			Assert.Single(seen);
 			Assert.True(closed);
+			Dialogs.DrainExit();
 			Assert.False(TraySettingsFor.Get<bool>("DisplayExitPrompt"));
 		}
 	}

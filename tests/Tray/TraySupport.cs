@@ -213,6 +213,18 @@ namespace MiteTia.Tests.Tray
 			}
 		}
 
+		/// <summary>
+		/// Runs a message loop to its end: the tray calls Application.Exit when it ends, which ends the next
+		/// message loop of this thread.
+		/// </summary>
+		public static void DrainExit()
+		{
+			using (Form form = new Form())
+			{
+				Answer(() => form.ShowDialog(), (f, text) => DialogResult.OK);
+			}
+		}
+
 		/// <summary>Waits for a condition while the thread's messages run.</summary>
 		public static bool WaitFor(Func<bool> condition, int milliseconds = 10000)
 		{

@@ -12,6 +12,7 @@ namespace CaldaVel.MiteTia.SDK.Text
     [KnownType(typeof(TextParagraph))]
     [KnownType(typeof(TextLine))]
     [KnownType(typeof(TextCharacter))]
+    [KnownType(typeof(Rectangle))]
     public abstract class TextItem
     {
         [DataMember(Name = "a")]

@@ -388,7 +388,7 @@ int TORRADORReader_ImagePostProcessImage(unsigned char blocking, void *inputImag
 	return NO_ERROR_OCCURRED;
 }
 
-/* Reads the codeline: the lines of mrz.txt, separated by CR, as a NUL-terminated string. */
+/* Reads the codeline: the lines of mrz.txt, each ended by CR, as a NUL-terminated string. */
 int TORRADORReader_ImageReadCodeline(unsigned char blocking, void *inputImage, unsigned char visibleLight, void *ocrSettings, void *ocrUserSettings,
 	void *docPosition, unsigned char *tooLight, unsigned char *upsideDown, int *thresholdUsed, DataDelegate callback, void *param, int sequenceNum,
 	void *event, void *imageSettings, void *docPositionSettings, int *dirtPosition)
@@ -399,10 +399,12 @@ int TORRADORReader_ImageReadCodeline(unsigned char blocking, void *inputImage, u
 	snprintf(path, sizeof path, "%s/mrz.txt", folder);
 	FILE *f = fopen(path, "r");
 	if (!f) return NO_ERROR_OCCURRED;
-	size_t n = fread(codeline, 1, sizeof codeline - 1, f);
+	size_t n = fread(codeline, 1, sizeof codeline - 2, f);
 	fclose(f);
-	codeline[n] = 0;
+	while (n > 0 && (codeline[n - 1] == '\n' || codeline[n - 1] == '\r')) n--;
 	for (size_t i = 0; i < n; i++) if (codeline[i] == '\n') codeline[i] = '\r';
+	codeline[n++] = '\r';
+	codeline[n] = 0;
 	if (tooLight) *tooLight = 0;
 	if (upsideDown) *upsideDown = 0;
 	if (callback) callback(param, sequenceNum, DF_STRING, (int)n + 1, codeline);

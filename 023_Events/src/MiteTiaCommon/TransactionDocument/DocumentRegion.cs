@@ -12,6 +12,7 @@ namespace CaldaVel.MiteTia.SDK.TransactionDocument
     [DataContract(Name = "w", Namespace = "http://schemas.vendor.example/2011/03/MiteTia/SDK")]
     [KnownType(typeof(DocumentElement))]
     [KnownType(typeof(DocumentRegionText))]
+    [KnownType(typeof(Rectangle))]
     public class DocumentRegion : DocumentObject, IDisposable
     {
         [DataMember(Name = "a")]
