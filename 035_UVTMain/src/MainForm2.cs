@@ -286,7 +286,7 @@ namespace UVTMain
 
         private void setupMiteTiaSession()
         {
-            AssureSession.AutoDispose = true;
+            AssureSession.AutoDispose = false; // the document is still used after its event: background workers, result pages
             AssureSession.OrientationCorrection = true;
 
 

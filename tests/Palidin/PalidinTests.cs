@@ -28,7 +28,7 @@ namespace MiteTia.Tests.Palidin
 				Assert.Equal(7, Program.SETTINGS.autoClearTransactionResult);
 
 				Assert.True(platform.SessionOpened.WaitOne(10000));
-				Assert.True(app.WaitUntil(() => app.Field<RadLabel>("lblScannerStatus").Text == "Scanner Status : Online"), app.Ui(() => app.Field<RadLabel>("lblScannerStatus").Text));
+				Assert.True(app.WaitUntil(() => app.Field<RadLabel>("lblScannerStatus").Text == "Scanner Status : " + CaldaVel.MiteTia.SDK.ReaderStatus.Online), app.Ui(() => app.Field<RadLabel>("lblScannerStatus").Text));
 				Assert.Equal("Insert a document to begin scanning.", app.Ui(() => app.Field<RadLabel>("lblEventMessages").Text));
 
 				Assert.Equal(new[] { "Home", "Results", "Settings", "Exports" }, app.Ui(() => app.Field<RadPageView>("rpvTop").TabPages.Cast<TabPage>().Select(p => p.Text).ToArray()));
@@ -117,11 +117,10 @@ namespace MiteTia.Tests.Palidin
 				typeof(Document).GetField("m_SampleAddress", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(document, builder.Address);
 				platform.Complete(document);
 
-				Assert.True(app.WaitUntil(() => Directory.GetFiles(reports).Length == 1 && Directory.GetFiles(samples).Length == 1),
-					string.Join(" | ", app.MessagesSeen()) + app.Ui(() => app.Field<RadLabelElement>("lblExceptionMessage").Text));
-				Assert.Equal("Passed_JEFFERSON_Utopia.pdf", Path.GetFileName(Directory.GetFiles(reports)[0]));
-				Assert.Equal(sample, File.ReadAllBytes(Directory.GetFiles(samples)[0]));
-				Assert.True(app.WaitUntil(() => app.Field<RadLabelElement>("lblExceptionMessage").Text.Contains("Transaction Report saved to")));
+				Func<string> status = () => app.Ui(() => app.Field<RadLabelElement>("lblExceptionMessage").Text);
+				Assert.True(app.WaitUntil(() => status().Contains("Transaction Report saved to") && status().Contains("Sample saved")), status());
+				Assert.Equal(AuthenticationResult.Passed + "_JEFFERSON_Utopia.pdf", Path.GetFileName(Directory.GetFiles(reports).Single()));
+				Assert.Equal(sample, File.ReadAllBytes(Directory.GetFiles(samples).Single()));
 				string pdf = Encoding.ASCII.GetString(File.ReadAllBytes(Directory.GetFiles(reports)[0]));
 				Assert.StartsWith("%PDF", pdf);
 				Assert.Contains("/Encrypt", pdf);

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.ServiceModel;
 using System.Threading;
 using CaldaVel.MiteTia.Devices2;
 using CaldaVel.MiteTia.DocumentLibrary;
@@ -23,7 +24,6 @@ namespace MiteTia.Tests.Platform
 		private static readonly string[] Mrz = { "P<UTOERIKSSON<<ANNA<MARIA<<<<<<<<<<<<<<<<<<<", "L898902C36UTO7408122F3412314ZE184226B<<<<<10" };
 
 		/// <summary>Starts the service in this process and waits until its platform settled; stopping it is the caller's.</summary>
-		private static object s_Service;
 		private static IDisposable StartService(bool licensed, int port)
 		{
 			PlatformTestSupport.PassAccessCheck();
@@ -41,7 +41,6 @@ namespace MiteTia.Tests.Platform
 			Type serviceType = Assembly.Load("CaldaVel.MiteTia.Platform.Service").GetType("CaldaVel.MiteTia.Platform.Service.DAPService");
 			System.ServiceProcess.ServiceBase service = (System.ServiceProcess.ServiceBase)Activator.CreateInstance(serviceType, true);
 			Invoke(service, "OnStart", new object[] { new string[0] });
-			s_Service = service;
 			Thread startUp = (Thread)serviceType.GetField("m_StartUpThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
 			Assert.True(startUp.Join(TimeSpan.FromSeconds(120)), "platform not started");
 			return new Stopper(() =>
@@ -111,6 +110,14 @@ namespace MiteTia.Tests.Platform
 				session.DocumentError += e => { events.Enqueue(e.EventType); complete.Set(); };
 				Assert.True(PlatformTestSupport.WaitFor(() => session.GetActiveReaders().Count == 1), "sample reader not opened");
 
+				// A second session that asked only for the completion of documents.
+				EventRecorder recorder = new EventRecorder();
+				NetTcpBinding binding = new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = 64 * 1024 * 1024 };
+				DuplexChannelFactory<IDocumentAuthenticationPlatform> factory = new DuplexChannelFactory<IDocumentAuthenticationPlatform>(new InstanceContext(recorder), binding,
+					new EndpointAddress(string.Format("net.tcp://localhost:{0}/CaldaVel/MiteTiaService", port)));
+				IDocumentAuthenticationPlatform completionSession = factory.CreateChannel();
+				completionSession.OpenSession("completion", System.Diagnostics.Process.GetCurrentProcess().Id, MiteTiaSessionEventType.DocumentComplete);
+
 				byte[] sample = PlatformTestSupport.PassportSample(new[] { "White", "NearInfrared", "UltravioletA" }, Mrz);
 				session.TriggerNewDocumentFromSample(new MemoryStream(sample));
 
@@ -120,19 +127,10 @@ namespace MiteTia.Tests.Platform
 				Assert.Equal(3, events.Count(e => e == MiteTiaSessionEventType.DocumentImageAdded));
 				Assert.Contains(MiteTiaSessionEventType.DocumentClassified, events);
 				Assert.Contains(MiteTiaSessionEventType.DocumentFieldChanged, events);
+				Assert.True(PlatformTestSupport.WaitFor(() => recorder.Events.Count == 1));
+				Assert.Equal(new[] { MiteTiaSessionEventType.DocumentComplete }, recorder.Events.ToArray());
+				factory.Abort();
 
-				try {
-					var platform = s_Service.GetType().GetField("m_Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s_Service);
-					var doc = platform.GetType().GetMethod("GetCurrentDocument").Invoke(platform, null);
-					var ser = new System.Runtime.Serialization.DataContractSerializer(typeof(CaldaVel.MiteTia.SDK.TransactionDocument.Document));
-					var d = (CaldaVel.MiteTia.SDK.TransactionDocument.Document)doc;
-					foreach (object o in ((System.Collections.IEnumerable)d.Properties).Cast<object>().Concat(d.Fields.Cast<object>()).Concat(d.Regions.Cast<object>()).Concat(d.Images.Cast<object>()).Concat(new object[]{d.DocumentInfo, d.ClassificationDetails}))
-					{
-						try { new System.Runtime.Serialization.DataContractSerializer(o.GetType()).WriteObject(new MemoryStream(), o); }
-						catch (Exception e2) { Console.Error.WriteLine("SCRATCH " + o.GetType() + " " + o + " " + e2.Message); }
-					}
-					ser.WriteObject(new MemoryStream(), doc);
-				} catch (Exception ex) { Console.Error.WriteLine("SCRATCH " + ex); throw; }
 				// The document the platform completed, as the session reads it back.
 				CaldaVel.MiteTia.SDK.TransactionDocument.Document document = session.CurrentDocument;
 				Assert.Contains(DocumentLibraryManager.GetDocuments(), d => d.DocumentId.ToString("B") == document.DocumentInfo.DocumentType.Id);
@@ -182,10 +180,12 @@ namespace MiteTia.Tests.Platform
 					Assert.True(PlatformTestSupport.WaitFor(() => TryOpen(session) && session.PlatformStatus == PlatformState.Ready, 120000), "service not started");
 					int serviceProcess = int.Parse(File.ReadAllText(Path.Combine(Path.GetTempPath(), "PlatformServiceHost.exe.lock")).Trim());
 					Assert.NotEqual(System.Diagnostics.Process.GetCurrentProcess().Id, serviceProcess);
+					session.Close();
 
 					session.RestartService();
 					Assert.True(PlatformTestSupport.WaitFor(() => TryOpen(session) && session.PlatformStatus == PlatformState.Ready, 120000), "service not restarted");
 					Assert.NotEqual(serviceProcess, int.Parse(File.ReadAllText(Path.Combine(Path.GetTempPath(), "PlatformServiceHost.exe.lock")).Trim()));
+					session.Close();
 				}
 				finally
 				{
@@ -206,6 +206,17 @@ namespace MiteTia.Tests.Platform
 			catch (MiteTiaException)
 			{
 				return false;
+			}
+		}
+
+		[CallbackBehavior(ConcurrencyMode = ConcurrencyMode.Multiple)]
+		private sealed class EventRecorder : IMiteTiaSessionEvents
+		{
+			public readonly ConcurrentQueue<MiteTiaSessionEventType> Events = new ConcurrentQueue<MiteTiaSessionEventType>();
+
+			public void OnSessionEvent(MiteTiaSessionEventArgs e)
+			{
+				Events.Enqueue(e.EventType);
 			}
 		}
 

@@ -43,7 +43,7 @@ namespace MiteTia.Tests.Tray
 				s_Platform = new TrayPlatform();
 			}
 			s_Platform.State = PlatformState.Ready;
-			s_Platform.License = new LicenseInfo { Activated = true, MaintenanceExpirationDate = DateTime.Today.AddYears(1) };
+			s_Platform.License = new LicenseInfo { Activated = true, ActivationDate = DateTime.Today, MaintenanceExpirationDate = DateTime.Today.AddYears(1), AnnualExpirationDate = DateTime.Today, EvalExpirationDate = DateTime.Today };
 			s_Platform.Readers = new ReaderInfoCollection();
 			return s_Platform;
 		}
@@ -66,18 +66,28 @@ namespace MiteTia.Tests.Tray
 			R.Call(m_App, "OnTimerTick", null, EventArgs.Empty);
 		}
 
-		/// <summary>Shows the queued balloons one after another and returns their titles.</summary>
-		private List<string> Balloons()
+		/// <summary>Polls the platform as the timer does, showing the balloons due one after another; returns their titles.</summary>
+		private List<string> TickBalloons()
 		{
 			List<string> titles = new List<string>();
-			while (R.Get<System.Collections.Queue>(m_App, "m_BalloonTips").Count > 0)
+			do
 			{
 				R.Set(m_App, "m_BalloonActive", false);
+				string before = Balloon();
 				Tick();
-				object info = R.Get<object>(m_App, "m_BalloonInfo");
-				titles.Add(R.Get<string>(info, "Title"));
+				if (Balloon() != before)
+				{
+					titles.Add(R.Get<string>(R.Get<object>(m_App, "m_BalloonInfo"), "Title"));
+				}
 			}
+			while (R.Get<System.Collections.Queue>(m_App, "m_BalloonTips").Count > 0);
 			return titles;
+		}
+
+		private string Balloon()
+		{
+			object info = R.Get<object>(m_App, "m_BalloonInfo");
+			return R.Get<string>(info, "Title") + "|" + R.Get<string>(info, "Text");
 		}
 
 		[Fact]
@@ -129,26 +139,24 @@ namespace MiteTia.Tests.Tray
 		{
 			TrayPlatform platform = Platform();
 			platform.State = PlatformState.ActivationRequired;
-			platform.License = new LicenseInfo { Activated = false };
+			platform.License = new LicenseInfo { Activated = false, ActivationDate = DateTime.Today, MaintenanceExpirationDate = DateTime.Today, AnnualExpirationDate = DateTime.Today, EvalExpirationDate = DateTime.Today };
 			platform.Readers.Add(new ReaderInfo { DeviceName = "Reader A", SerialNumber = "0001", Calibrated = false, ReaderStatus = ReaderStatus.Online });
 			StartTray();
 
-			Tick();
-			Assert.Equal(new[] { "License activation" }, Balloons());
+			Assert.Equal(new[] { "License activation" }, TickBalloons());
 
 			// An evaluation licence close to its end, and the readers, are checked once the platform is ready.
 			R.Set(m_App, "m_LicenseChecked", false);
-			platform.License = new LicenseInfo { Activated = true, EvalLicense = true, EvalExpirationDate = DateTime.Today.AddDays(3) };
+			platform.License = new LicenseInfo { Activated = true, EvalLicense = true, EvalExpirationDate = DateTime.Today.AddDays(3), ActivationDate = DateTime.Today, MaintenanceExpirationDate = DateTime.Today, AnnualExpirationDate = DateTime.Today };
 			platform.State = PlatformState.Ready;
 			SystemSettingsFor.Set("ProductNotificationsEnabled", false);
 			SystemSettingsFor.Set("LibraryNotificationsEnabled", false);
-			Tick();
-			Assert.Equal(new[] { "Evaluation license expires in 3 days", "Calibrate Reader A" }, Balloons());
+			Assert.Equal(new[] { "Evaluation license expires in 3 days", "Calibrate Reader A" }, TickBalloons());
 
 			ReaderInfo reader = new ReaderInfo { DeviceName = "Reader B", SerialNumber = string.Empty, Calibrated = true, CalibrationDate = DateTime.Now.AddYears(-2), ReaderStatus = ReaderStatus.Online };
 			platform.Raise(new ReaderStatusEventArgs(MiteTiaSessionEventType.ReaderStatusChanged, ReaderStatus.Online, reader));
 			Assert.True(Dialogs.WaitFor(() => R.Get<System.Collections.Queue>(m_App, "m_BalloonTips").Count > 0));
-			Assert.Equal(new[] { "Calibrate Reader B" }, Balloons());
+			Assert.Equal(new[] { "Calibrate Reader B" }, TickBalloons());
 		}
 
 		[Fact]
@@ -279,7 +287,7 @@ namespace MiteTia.Tests.Tray
 					Assert.False(Menu("Shutdown Service").Enabled);
 					Assert.True(service.WaitForExit(10000));
 					Assert.True(Dialogs.WaitFor(() => R.Get<Thread>(m_App, "m_ShutdownServiceThread") == null));
-					Assert.Empty(Balloons());
+					Assert.Empty(TickBalloons());
 				}
 				finally
 				{
@@ -291,7 +299,7 @@ namespace MiteTia.Tests.Tray
 			Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", null);
 			R.Call(m_App, "OnStart_Click", null, EventArgs.Empty);
 			Assert.True(Dialogs.WaitFor(() => R.Get<Thread>(m_App, "m_StartupServiceThread") == null));
-			Assert.Equal(new[] { "The MiteTia service did not start" }, Balloons());
+			Assert.Equal(new[] { "The MiteTia service did not start" }, TickBalloons());
 		}
 
 		[Fact]

@@ -35,6 +35,7 @@ namespace CaldaVel.Tests.Engine
 
 					var loaded = engine.LoadDocumentFromSample(sample);
 					Assert.Equal(document.DocumentInfo.Id, loaded.DocumentInfo.Id);
+					Assert.Equal(3, sdkDocument.Images.Count);
 					Assert.Equal(sdkDocument.Images.Count, loaded.Images.Count);
 					Assert.Equal(sdkDocument.DocumentInfo.Name, loaded.DocumentInfo.Name);
 					engine.ReleaseDocumentSharedMemory(loaded.DocumentInfo.Id);

@@ -177,13 +177,15 @@ namespace CaldaVel.MiteTia.Platform.Service
 			m_Events.CompleteAdding();
 			m_EventThread.Join(TimeSpan.FromSeconds(10));
 
+			SessionInfo[] sessions;
 			lock (m_Sessions)
 			{
-				foreach (SessionInfo session in m_Sessions.Values)
-				{
-					((ICommunicationObject)session.CallbackChannel).Abort();
-				}
+				sessions = m_Sessions.Values.ToArray();
 				m_Sessions.Clear();
+			}
+			foreach (SessionInfo session in sessions)
+			{
+				((ICommunicationObject)session.CallbackChannel).Abort();
 			}
 			GC.SuppressFinalize(this);
 		}

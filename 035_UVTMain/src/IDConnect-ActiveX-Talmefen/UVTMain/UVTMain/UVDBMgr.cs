@@ -127,7 +127,7 @@ namespace UVTMain
             using (var db = new LiteDatabase(dbName))
             {
                 return db.GetCollection<HistoryDocument>("history_documents")
-                    .Find(d => DocumentSettingBehaviors.PassesFilters(
+                    .FindAll().Where(d => DocumentSettingBehaviors.PassesFilters(
                     d.TransactionDate, d.Result, d.IsGenericType,
                     template.Filters, start, end)
                     ).ToList();

@@ -70,7 +70,7 @@ namespace UVTMain.Panels
                 object value = null;
                 if (b.Key is RadCheckBox) value = ((RadCheckBox)b.Key).Checked;
                 else if (b.Key is RadSpinEditor) value = (int)((RadSpinEditor)b.Key).Value;
-                else if (b.Key is RadDropDownList) value = ((RadDropDownList)b.Key).Text;
+                else if (b.Key is RadDropDownList) value = ((RadDropDownList)b.Key).SelectedItem?.Text;
                 else if (b.Key is RadBrowseEditor) value = ((RadBrowseEditor)b.Key).Value;
                 else if (b.Key is RadTextBox) value = ((RadTextBox)b.Key).Text;
                 else if (b.Key is FlowLayoutPanel)
