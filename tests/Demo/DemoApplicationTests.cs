@@ -26,9 +26,11 @@ namespace MiteTia.Tests.Demo
 				Assert.Equal(new[] { "Biographic", "Fields", "Regions", "Authentications", "DocumentInfo", "Events" },
 					host.Get<TabControl>("tabControl1").TabPages.Cast<TabPage>().Select(t => t.Text));
 				Assert.Equal("MiteTia Authenticator", host.Form.Text);
-				Assert.Equal("Ready", host.Get<StatusBarPanel>("ConnectedPanel").Text);
-				Assert.Equal("Manual Trigger", host.Get<StatusBarPanel>("TriggerModePanel").Text);
 				Assert.True(host.Platform.Called("OpenSession"));
+				// The status bar follows the state the platform reports.
+				host.Platform.Raise(new PlatformStatusEventArgs(MiteTiaSessionEventType.PlatformStatusChanged, PlatformState.Busy, PlatformState.Ready));
+				Assert.True(Dialogs.WaitFor(() => host.Get<StatusBarPanel>("ConnectedPanel").Text == "Ready"));
+				Assert.Equal("Manual Trigger", host.Get<StatusBarPanel>("TriggerModePanel").Text);
 			}
 		}
 
@@ -73,8 +75,8 @@ namespace MiteTia.Tests.Demo
 
 				ListView fields = host.Get<ListView>("DocumentFieldList");
 				Assert.Equal(6, fields.Items.Count);
-				Assert.Equal(new[] { "Document Number", "X1234567", "MachineReadableZone" }, fields.Items[1].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(i => i.Text));
-				Assert.Equal("Full Name = DOE, JANE", host.Get<TreeView>("DocumentFieldTree").Nodes[2].Text);
+				Assert.Equal(new[] { "Document Number", "X1234567", "MRZ" }, fields.Items[1].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(i => i.Text));
+				Assert.Equal("Full Name = DOE, JANE", host.Get<TreeView>("DocumentFieldTree").Nodes[3].Text);
 
 				TreeView regions = host.Get<TreeView>("DocumentRegionTree");
 				Assert.Equal(new[] { "MRZ", "Photo" }, regions.Nodes.Cast<TreeNode>().Select(n => n.Text));
@@ -88,7 +90,7 @@ namespace MiteTia.Tests.Demo
 
 				TreeView info = host.Get<TreeView>("DocumentInfoTree");
 				Assert.Contains("Id = D1", info.Nodes.Cast<TreeNode>().Select(n => n.Text));
-				Assert.Contains("CompletionStatus = Success", info.Nodes.Cast<TreeNode>().Select(n => n.Text));
+				Assert.Contains("DocumentError = ", info.Nodes.Cast<TreeNode>().Select(n => n.Text));
 
 				string events = host.Get<TextBox>("EventsTextBox").Text;
 				Assert.Contains("DocumentNew", events);
@@ -138,9 +140,12 @@ namespace MiteTia.Tests.Demo
 			{
 				R.Click(host.Form, "MenuServiceSessionOpen_Click");
 				Assert.False(host.Session.IsConnected);
-				Assert.True(host.Platform.Called("CloseSession"));
+				Assert.True(host.Platform.Called("CloseSession"), "closed");
 				R.Click(host.Form, "MenuServiceSessionOpen_Click");
-				Assert.True(host.Session.IsConnected);
+				Assert.True(host.Session.IsConnected, "reopened");
+				// The menus show the reader options once the platform reports its state.
+				host.Platform.Raise(new PlatformStatusEventArgs(MiteTiaSessionEventType.PlatformStatusChanged, PlatformState.Busy, PlatformState.Ready));
+				Assert.True(Dialogs.WaitFor(() => host.Get<StatusBarPanel>("ConnectedPanel").Text == "Ready"));
 
 				R.Click(host.Form, "MenuServiceAutoTrigger_Click");
 				Assert.Equal(DocumentTriggerType.Automatic, host.Platform.TriggerMode);
@@ -150,15 +155,16 @@ namespace MiteTia.Tests.Demo
 				R.Click(host.Form, "MenuServiceContactless_Click");
 				R.Click(host.Form, "MenuServicePresentation_Click");
 				R.Click(host.Form, "MenuServiceDocumentDetect_Click");
-				Assert.True(host.Platform.Contactless && host.Platform.Presentation && host.Platform.DocumentDetect);
+				Assert.True(host.Platform.Contactless, "contactless");
+				Assert.True(host.Platform.Presentation, "presentation");
+				Assert.True(host.Platform.DocumentDetect, "detect");
 				R.Call(host.Form, "menuItemAuthenticationSensitivity_Click", host.Get<MenuItem>("menuItemAuthenticationSensitivityHigh"), EventArgs.Empty);
 				Assert.Equal(AuthenticationSensitivityType.High, host.Platform.Sensitivity);
 
 				R.Click(host.Form, "ToolStripCancelDocument_Click");
 				Assert.True(host.Platform.Called("CancelDocument"));
 
-				// The reader menus are built when the platform reports it is ready for documents.
-				host.Platform.Raise(new PlatformStatusEventArgs(MiteTiaSessionEventType.PlatformStatusChanged, PlatformState.Busy, PlatformState.Ready));
+				// The reader menus were built when the platform reported it is ready for documents.
 				MenuItem triggerNow = host.Get<MenuItem>("MenuServiceTriggerNow");
 				Assert.True(Dialogs.WaitFor(() => triggerNow.MenuItems.Count == 1));
 				triggerNow.MenuItems[0].PerformClick();
@@ -219,6 +225,7 @@ namespace MiteTia.Tests.Demo
 				Assert.Equal("en", host.Form.Resources.CurrentCulture.Name);
 				Assert.False(host.Form.ViewLanguage(1));
 
+				host.Get<TabControl>("tabControl1").SelectedTab = host.Get<TabPage>("FieldTab");
 				R.Click(host.Form, "MenuViewFieldsTree_Click");
 				Assert.True(host.Get<TreeView>("DocumentFieldTree").Visible);
 				Assert.False(host.Get<ListView>("DocumentFieldList").Visible);

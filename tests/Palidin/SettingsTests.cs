@@ -43,6 +43,7 @@ namespace MiteTia.Tests.Palidin
 				{
 					Find<RadCheckBox>(general, "promptRetryOnScanFail").Checked = true;
 					Find<RadButton>(general, "btnSave").PerformClick();
+					app.Field<RadPageView>("rpvSettings").SelectedPage = app.Field<RadPageViewPage>("pvpDataManagement");
 					RadDropDownList range = Find<RadDropDownList>(data, "transactionHistoryRangeType");
 					range.SelectedIndex = range.FindStringExact("Months");
 					Find<RadSpinEditor>(data, "transactionHistoryRange").Value = 6;
@@ -108,28 +109,22 @@ namespace MiteTia.Tests.Palidin
 						preview.Show();
 						Assert.False(Find<Control>(preview, "radGroupBoxSettings").Visible);
 						Assert.Equal(DockStyle.Fill, Find<Control>(preview, "printPreviewControl").Dock);
-						BitmapPrintController controller = new BitmapPrintController();
-						preview.Document.PrintController = controller;
-						preview.Document.Print();
-						return controller.Pages.Count(p => p.GetPixel(300, 60).ToArgb() != System.Drawing.Color.White.ToArgb());
+						// No printer is installed where the tests run: the document's pages are drawn into a bitmap.
+						IPrintable printable = preview.Document.AssociatedObject;
+						using (System.Drawing.Bitmap page = new System.Drawing.Bitmap(850, 1100))
+						using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(page))
+						{
+							g.Clear(System.Drawing.Color.White);
+							int count = printable.BeginPrint(preview.Document, new PrintEventArgs());
+							bool more = printable.PrintPage(1, preview.Document, new PrintPageEventArgs(g, new System.Drawing.Rectangle(50, 50, 750, 1000), new System.Drawing.Rectangle(0, 0, 850, 1100), null));
+							Assert.False(more);
+							Assert.NotEqual(System.Drawing.Color.White.ToArgb(), page.GetPixel(425, 70).ToArgb());
+							return count;
+						}
 					}
 				});
 				Assert.Equal(1, pages);
 			}
-		}
-	
-	/// <summary>Prints pages into bitmaps (no printer is installed where the tests run).</summary>
-	internal sealed class BitmapPrintController : PrintController
-	{
-		public readonly List<System.Drawing.Bitmap> Pages = new List<System.Drawing.Bitmap>();
-
-		public override System.Drawing.Graphics OnStartPage(PrintDocument document, PrintPageEventArgs e)
-		{
-			System.Drawing.Bitmap page = new System.Drawing.Bitmap(850, 1100);
-			Pages.Add(page);
-			System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(page);
-			g.Clear(System.Drawing.Color.White);
-			return g;
 		}
 	}
 }

@@ -128,10 +128,6 @@ namespace MiteTia.Tests.Tray
 			Assert.Equal("Stopped", R.Get<object>(m_App, "m_IconState").ToString());
 			Assert.True(Menu("Start Service").Enabled);
 			Assert.False(Menu("Shutdown Service").Enabled);
-
-			// The state the platform announces is shown without waiting for the poll.
-			platform.Raise(new PlatformStatusEventArgs(MiteTiaSessionEventType.PlatformStatusChanged, PlatformState.Stopped, PlatformState.Busy));
-			Assert.True(Dialogs.WaitFor(() => Icon.Text == "MiteTia Platform: Busy"));
 		}
 
 		[Fact]

@@ -71,7 +71,7 @@ namespace MiteTia.Tests.Tray
 		{
 			try
 			{
-				return System.Activator.CreateInstance(type, All, null, args, null);
+				return System.Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, args, null);
 			}
 			catch (TargetInvocationException ex)
 			{

@@ -213,6 +213,8 @@ namespace CaldaVel.MiteTia.SDK
 		/// <summary>
 		/// Calls the platform, turning communication failures into <see cref="MiteTiaException"/>s.
 		/// </summary>
+		private readonly object m_CallLock = new object();
+
 		private T Call<T>(Func<IDocumentAuthenticationPlatform, T> operation)
 		{
 			IDocumentAuthenticationPlatform platform = m_Platform;
@@ -222,7 +224,11 @@ namespace CaldaVel.MiteTia.SDK
 			}
 			try
 			{
-				return operation(platform);
+				// One request at a time on the channel: Mono's net.tcp duplex channel mixes up concurrent replies.
+				lock (m_CallLock)
+				{
+					return operation(platform);
+				}
 			}
 			catch (FaultException ex)
 			{

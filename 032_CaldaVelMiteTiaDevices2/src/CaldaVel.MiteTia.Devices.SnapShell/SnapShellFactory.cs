@@ -130,7 +130,7 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
 
         public EventWaitHandle MakeNamedAutoResetEvent(bool bSet, string name)
         {
-            return new EventWaitHandle(bSet, EventResetMode.AutoReset, name);
+            return SharedEvent.Create(bSet, EventResetMode.AutoReset, name);
         }
 
         public IMemoryMappedFileWrapper MakeMemoryMappedFileWrapper()

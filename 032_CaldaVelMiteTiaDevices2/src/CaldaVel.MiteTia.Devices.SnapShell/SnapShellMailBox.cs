@@ -57,17 +57,17 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
 
         public bool TxMsgToClient()
         {
-            return m_ToClntAutoSignal.Set();
+            return SharedEvent.Set(m_ToClntAutoSignal);
         }
 
         public bool TxMsgToServer()
         {
-            return m_ToSrvrAutoSignal.Set();
+            return SharedEvent.Set(m_ToSrvrAutoSignal);
         }
 
         public bool ClearClientEvent()
         {
-            return m_ToClntAutoSignal.Reset();
+            return SharedEvent.Reset(m_ToClntAutoSignal);
         }
 
         // --- implements Isystem.IDisposable
@@ -102,8 +102,8 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
             m_MemFile = memFileWrapper ?? new MemoryMappedFileWrapper();
             m_MemFile.OpenOrCreate(m_Name, m_Len);
 
-            m_ToClntAutoSignal = signalToClient ?? new EventWaitHandle(false, EventResetMode.AutoReset, string.Format("{0}ToClient", Name));
-            m_ToSrvrAutoSignal = signalToServer ?? new EventWaitHandle(false, EventResetMode.AutoReset, string.Format("{0}ToServer", Name));
+            m_ToClntAutoSignal = signalToClient ?? SharedEvent.Create(false, EventResetMode.AutoReset, string.Format("{0}ToClient", Name));
+            m_ToSrvrAutoSignal = signalToServer ?? SharedEvent.Create(false, EventResetMode.AutoReset, string.Format("{0}ToServer", Name));
         }
 
         protected int WriteToMemFile(byte[] msg)

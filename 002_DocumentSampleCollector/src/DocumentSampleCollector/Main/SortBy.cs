@@ -4,6 +4,8 @@ namespace DocumentSampleCollector
 	{
 		ByDate,
 		ByDocumentType,
-		ByReader
+		ByReader,
+		/// <summary>The reader that captured the sample (SampleGroup's name for ByReader).</summary>
+		ByCaptureLocation = ByReader
 	}
 }

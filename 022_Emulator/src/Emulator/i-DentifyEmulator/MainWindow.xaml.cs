@@ -7,7 +7,6 @@ using System.Xml.Linq;
 using CaldaVel.MiteTia.SDK;
 using CaldaVel.MiteTia.SDK.Events;
 using CaldaVel.Common;
-using CaldaVel.Common.IO;
 using CaldaVel.MiteTia.Common;
 using System.Windows.Controls;
 using System.Windows.Media;

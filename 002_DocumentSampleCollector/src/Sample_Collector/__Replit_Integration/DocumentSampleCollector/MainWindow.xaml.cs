@@ -1,9 +1,6 @@
 using CaldaVel.MiteTia.Common;
-using CaldaVel.MiteTia.Platform.SDK;
 using CaldaVel.Common;
 using CaldaVel.Common.Imaging;
-using CaldaVel.Common.Imaging.Native;
-using CaldaVel.EnterpriseServices.Client;
 using System;
 using System.Configuration;
 using System.Drawing;

@@ -1,7 +1,6 @@
 using CaldaVel.MiteTia.Common;
 using CaldaVel.Common;
 using CaldaVel.Common.Imaging;
-using CaldaVel.Common.Imaging.Native;
 using System;
 using System.Drawing;
 using System.IO;
