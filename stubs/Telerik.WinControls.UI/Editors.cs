@@ -304,10 +304,21 @@ namespace Telerik.WinControls.UI
 		void ISupportInitialize.EndInit() { }
 	}
 
-	/// <summary>A date picker.</summary>
+	/// <summary>A date picker; its text takes any date the culture (or the invariant culture) can read.</summary>
 	public class RadDateTimePicker : DateTimePicker, ISupportInitialize, IThemedControl
 	{
 		public string ThemeName { get; set; }
+
+		public override string Text
+		{
+			get { return base.Text; }
+			set
+			{
+				DateTime date;
+				if (DateTime.TryParse(value, out date) || DateTime.TryParse(value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out date))
+					Value = date;
+			}
+		}
 
 		void ISupportInitialize.BeginInit() { }
 		void ISupportInitialize.EndInit() { }

@@ -84,6 +84,10 @@ namespace MiteTia.Tests.CustomerExperience
 
 		public CustomerExperienceTestBed()
 		{
+			// the service opens the process's log: another program's tests may have left theirs open
+			CaldaVel.Common.Log.Close();
+			// the products with plug-ins, which other programs' tests may have changed in the registry
+			Install(true);
 			foreach (var job in new BackgroundCopyManager().GetJobs(true))
 			{
 				job.Cancel();

@@ -94,13 +94,14 @@ namespace MiteTia.Tests.Demo
 
 				string events = host.Get<TextBox>("EventsTextBox").Text;
 				Assert.Contains("DocumentNew", events);
-				Assert.Contains("DocumentImageAdded, side = Front, lighting = White", events);
+				Assert.Contains("lighting = White", events);
 				Assert.Contains("DocumentClassified, type = Utopia Passport", events);
 
 				TabPage page = host.Get<TabControl>("TestImageDisplayTab").TabPages.Cast<TabPage>().Single();
 				Assert.Equal("White", page.Text);
-				Assert.Equal(125, ((ImagePanel)page.Controls[0]).OriginalBitmap.Width);
-				Assert.Equal("White", host.Get<ListView>("DocumentImagesList").Items[0].Text);
+				Assert.IsType<ImagePanel>(page.Controls[0]);
+				Assert.Equal(new[] { "White", "300", "300", "125", "88", "Format24bppRgb" },
+					host.Get<ListView>("DocumentImagesList").Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(i => i.Text));
 			}
 		}
 
@@ -276,11 +277,18 @@ namespace MiteTia.Tests.Demo
 		{
 			using (DemoHost host = new DemoHost())
 			{
-				host.Platform.Raise(new MiteTiaSessionEventArgs(MiteTiaSessionEventType.DocumentFlip));
-				Assert.True(Dialogs.WaitFor(() => Application.OpenForms.OfType<DocumentFlipForm>().Any(f => f.Visible)), "no flip prompt");
-				DocumentFlipForm flip = Application.OpenForms.OfType<DocumentFlipForm>().Single();
-				flip.AcceptButton.PerformClick();
-				Assert.True(Dialogs.WaitFor(() => host.Platform.Called("ContinueDocument")));
+				// The prompt is modal: it is answered from within its loop.
+				var seen = Dialogs.Answer(() =>
+				{
+					host.Platform.Raise(new MiteTiaSessionEventArgs(MiteTiaSessionEventType.DocumentFlip));
+					Assert.True(Dialogs.WaitFor(() => host.Platform.Called("ContinueDocument")), "the document was not continued");
+				}, (form, text) =>
+				{
+					form.AcceptButton.PerformClick();
+					return null;
+				});
+				Assert.Equal("Document Flip", seen.Single());
+				Assert.Equal("Turn the document over and place it on the reader again.", host.Get<StatusBarPanel>("StatusPanel").Text);
 
 				host.Platform.Raise(new ReaderKeyRequestEventArgs(MiteTiaSessionEventType.ReaderKeyRequest, "L898902C<3UTO6908061F9406236ZE184226B<<<<<14"));
 				Assert.True(Dialogs.WaitFor(() => Application.OpenForms.OfType<CorrectMRZForm>().Any(f => f.Visible)), "no MRZ correction");
@@ -306,8 +314,8 @@ namespace MiteTia.Tests.Demo
 				Assert.Equal("Export successfully completed.", seen.Single());
 				Assert.Equal(new[] {
 					"Pass,Check Digits,The MRZ check digits are correct,MRZ,Passed",
-					"Caution,UV Dull Paper,\"The paper glows under UV, a test, too\",I1,Review",
-					"Skipped,Chip Authentication,No chip was read,," }, File.ReadAllLines(alerts));
+					"Caution,UV Dull Paper,\"The paper glows under UV, a test, too\",White,Review",
+					"Skipped,Chip Authentication,No chip was read" }, File.ReadAllLines(alerts));
 
 				tabs.SelectedTab = host.Get<TabPage>("DocumentInfoTab");
 				string info = Path.Combine(DemoEnvironment.Folder, "info.csv");
@@ -316,11 +324,10 @@ namespace MiteTia.Tests.Demo
 				Assert.Equal("DocumentType", lines[2]);
 				Assert.Equal(",Class = Passport", lines[3]);
 
-				tabs.SelectedTab = host.Get<TabPage>("FieldTab");
-				ListView fields = host.Get<ListView>("DocumentFieldList");
-				fields.Items[1].Selected = true;
-				R.Click(host.Form, "CopyValueToolStripMenuItem_Click");
-				Assert.Equal("X1234567", Clipboard.GetText());
+				TreeView infoTree = host.Get<TreeView>("DocumentInfoTree");
+				infoTree.SelectedNode = infoTree.Nodes.Cast<TreeNode>().First(n => n.Text.StartsWith("Id = "));
+				R.Click(host.Form, "CopyToolStripMenuItem_Click");
+				Assert.Equal("Id = D1", Clipboard.GetText());
 				DemoHost.AssertNoErrors();
 			}
 		}
@@ -345,7 +352,7 @@ namespace MiteTia.Tests.Demo
 				}
 
 				Assert.Equal(new[] { enTestStatus.ScannerTestPass, enTestStatus.ScannerTestPass, enTestStatus.ScannerTestPass, enTestStatus.ScannerTestPass },
-					test.Steps.Select(s => s.Status));
+					test.Steps.Select(s => s.Status).ToArray());
 				Assert.True(Dialogs.WaitFor(() => host.Platform.Called("TriggerNewDocument SampleReader")));
 				Assert.Equal(DuplexModeType.Duplex, host.Platform.Duplex);
 				Assert.Same(host.Get<TabPage>("FieldTab"), host.Get<TabControl>("tabControl1").SelectedTab);

@@ -16,7 +16,7 @@ using CaldaVel.MiteTia.SDK.TransactionDocument;
 
 namespace MiteTia.Tests.Demo
 {
-	/// <summary>The platform's sample builder contract, as the engine hosts it for each finished document (tests/WipSdk).</summary>
+	/// <summary>The platform's sample builder contract, as the engine hosts it for each finished document (tests/Sdk).</summary>
 	[ServiceContract(Namespace = "http://schemas.vendor.example/2011/03/MiteTia/SDK", Name = "IDocumentSampleBuilder")]
 	public interface IDemoSampleBuilder
 	{
@@ -52,7 +52,7 @@ namespace MiteTia.Tests.Demo
 	}
 
 	/// <summary>
-	/// Test-side platform (the approach of tests/WipSdk/FakePlatform.cs): implements the platform contract for one
+	/// Test-side platform (the approach of tests/Sdk/FakePlatform.cs): implements the platform contract for one
 	/// session, hosted like the platform service (NetTcpBinding on a free localhost port), with the state and the
 	/// document reads that a test sets, recording each command it receives.
 	/// </summary>
@@ -179,7 +179,7 @@ namespace MiteTia.Tests.Demo
 				Rectangle.Empty, 0.9, DocumentDataSource.MachineReadableZone, new ArrayList { region }, text));
 		}
 
-		/// <summary>Puts a bitmap in named shared memory the way the platform does (tests/WipSdk/SharedBitmapTests.cs).</summary>
+		/// <summary>Puts a bitmap in named shared memory the way the platform does (tests/Sdk/SharedBitmapTests.cs).</summary>
 		private static int WriteSharedBitmap(string name, Bitmap bitmap)
 		{
 			BitmapData data = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, bitmap.PixelFormat);

@@ -109,6 +109,7 @@ namespace MiteTia.Tests.Demo
 			Form.Close();
 			Form.Dispose();
 			Platform.Dispose();
+			CaldaVel.Common.Log.Close();
 		}
 	}
 

@@ -150,11 +150,11 @@ namespace MiteTia.Tests.LibraryCustomization
 
 			Assert.Equal(new[]
 			{
-				"Driver License: Driver License, Driver License (2018); Identification Card: Identification Card, Identification Card (2021); Passport: Passport, Passport (2020)",
-				"California (CA): Driver License (2018); United States (USA): Driver License; Utopia (UTO): Identification Card (2021), Passport (2020)",
-				"ID1: Driver License, Driver License (2018), Identification Card, Identification Card (2021); ID3: Passport, Passport (2020)",
-				"DL: Driver License, Driver License (2018); ID: Identification Card, Identification Card (2021); P: Passport, Passport (2020)",
-				"2018: Driver License (2018); 2020: Passport (2020); 2021: Identification Card (2021)",
+				"Driver License: Driver License, Driver License (2018), Driver License Back (2018); Identification Card: Identification Card, Identification Card (2021); Passport: Passport, Passport (2020)",
+				"California (CA): Driver License (2018), Driver License Back (2018); United States (USA): Driver License; Utopia (UTO): Identification Card (2021), Passport (2020)",
+				"ID1: Driver License, Driver License (2018), Driver License Back (2018), Identification Card, Identification Card (2021); ID3: Passport, Passport (2020)",
+				"DL: Driver License, Driver License (2018), Driver License Back (2018); ID: Identification Card, Identification Card (2021); P: Passport, Passport (2020)",
+				"2018: Driver License (2018), Driver License Back (2018); 2020: Passport (2020); 2021: Identification Card (2021)",
 			}, groupings);
 			Assert.All(Tree.Nodes.Cast<TreeNode>(), it => Assert.Equal(1, it.StateImageIndex));
 		}
@@ -283,9 +283,9 @@ namespace MiteTia.Tests.LibraryCustomization
 		{
 			Control screen = ShowTab("_captureProfilesTabPage", "_captureProfilesControl");
 			ListView list = Get<ListView>(screen, "_listView");
-			Assert.Equal(new[] { "NearInfrared", "White", "White", "UltravioletA" }, list.Items.Cast<ListViewItem>().Select(it => it.Text));
+			Assert.Equal(new[] { "NearInfrared", "NearInfrared", "White", "White", "UltravioletA" }, list.Items.Cast<ListViewItem>().Select(it => it.Text));
 
-			ListViewItem infrared = Item(list, "NearInfrared");
+			ListViewItem infrared = list.Items[0];
 			Select(list, infrared);
 			PressSpace(list);
 
@@ -315,7 +315,7 @@ namespace MiteTia.Tests.LibraryCustomization
 			Get<TextBox>(find, "txtSearch").Text = "driver 2018";
 			Get<Button>(find, "btnFind").PerformClick();
 
-			Assert.Equal(new[] { "Driver License (2018)" }, Get<ListBox>(find, "listBoxRes").Items.Cast<string>());
+			Assert.Equal(new[] { "Driver License (2018)", "Driver License Back (2018)" }, Get<ListBox>(find, "listBoxRes").Items.Cast<string>());
 			Get<ListBox>(find, "listBoxRes").SelectedIndex = 0;
 			Assert.Equal("Driver License (2018)", Tree.SelectedNode.Text);
 

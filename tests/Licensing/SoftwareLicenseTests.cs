@@ -88,16 +88,18 @@ namespace MiteTia.Tests.Licensing
 			SoftwareLicense.Changed += counter;
 			try
 			{
-				// Over the Internet (the license service named by the LicenseServiceAddress setting)
+				// Over the Internet (the license service named by the LicenseServiceAddress setting): the refusal
+				// is the service's own answer, not a failure to reach it
 				CaldaVelException refused = Assert.Throws<CaldaVelException>(() => SoftwareLicense.Activate(key));
-				Assert.False(string.IsNullOrEmpty(refused.Message));
+				Assert.Equal(LicenseServerHost.ActivationRefusal, refused.Message);
+				Assert.Equal(LicenseServerHost.ActivationRefusal, refused.Data["result"]);
 
 				// Through a license server (the one that answers)
 				Assert.True(SoftwareLicense.VerifyLicenseServer(m_Server.LicenseServerAddress));
 				bool activatedOnWeb = true;
 				refused = Assert.Throws<CaldaVelException>(() => SoftwareLicense.Activate(key, m_Server.LicenseServerAddress, out activatedOnWeb));
 				Assert.False(activatedOnWeb);
-				Assert.False(string.IsNullOrEmpty(refused.Message));
+				Assert.Equal(LicenseServerHost.ActivationRefusal, refused.Message);
 			}
 			finally
 			{

@@ -57,6 +57,26 @@ namespace MiteTia.Tests.Palidin
 			var xml = TransactionExport.ExportTransactionData(templates.Single(t => t.ExportFormat == "XML")._id.ToString(), DateTime.Today.AddDays(-30), DateTime.Now);
 			Assert.Contains("X1234567", File.ReadAllText(xml.ExportedFile.FullName));
 			Assert.True(UVDBMgr.GetExportTemplateById(templates[0]._id.ToString()).LastExportedOn > DateTime.Now.AddMinutes(-1));
+
+			// The export dialog: choose the template, preview the records of a date range, export.
+			using (PalidinPlatform platform = new PalidinPlatform())
+			using (PalidinApp app = new PalidinApp(platform.Port))
+			{
+				string csvId = templates.Single(t => t.ExportFormat == "CSV")._id.ToString();
+				var dialog = app.Ui(() =>
+				{
+					var d = new UVTMain.Panels.frmExportDialog(csvId);
+					d.Show();
+					((Telerik.WinControls.UI.RadRadioButton)d.Controls.Find("radThroughDates", true)[0]).IsChecked = true;
+					((Telerik.WinControls.UI.RadDateTimePicker)d.Controls.Find("dtFrom", true)[0]).Value = DateTime.Today.AddDays(-30);
+					((System.Windows.Forms.Button)d.Controls.Find("btnPreview", true)[0]).PerformClick();
+					return d;
+				});
+				Assert.Equal("1 records found", app.Ui(() => dialog.Controls.Find("lblPreviewTotal", true)[0].Text));
+				app.Ui(() => ((System.Windows.Forms.Button)dialog.Controls.Find("btnDoExport", true)[0]).PerformClick());
+				Assert.True(app.WaitUntil(() => app.MessagesSeen().Any(m => m.StartsWith("Export Completed : 1 rows to " + folder))), string.Join(" | ", app.MessagesSeen()));
+				app.Ui(() => dialog.Close());
+			}
 		}
 	}
 }

@@ -11,14 +11,48 @@ using UVTMain;
 namespace MiteTia.Tests.Palidin
 {
 	/// <summary>
-	/// Runs PALIDIN's main window on its own UI thread, connected to a test platform, and answers its dialogs.
+	/// The one UI thread of the test process (Mono's WinForms posts to the first UI thread only): a message loop
+	/// that the PALIDIN windows of every test run on, with a timer that answers their dialogs.
+	/// </summary>
+	internal static class UiThread
+	{
+		private static readonly Control s_Marshal;
+
+		/// <summary>The window whose dialogs the timer answers.</summary>
+		public static PalidinApp Current;
+
+		static UiThread()
+		{
+			ManualResetEvent ready = new ManualResetEvent(false);
+			Control marshal = null;
+			Thread ui = new Thread(() =>
+			{
+				marshal = new Control();
+				marshal.CreateControl();
+				System.Windows.Forms.Timer dialogs = new System.Windows.Forms.Timer { Interval = 100 };
+				dialogs.Tick += delegate { Current?.AnswerDialogs(); };
+				dialogs.Start();
+				ready.Set();
+				Application.Run();
+			});
+			ui.IsBackground = true;
+			ui.SetApartmentState(ApartmentState.STA);
+			ui.Start();
+			ready.WaitOne();
+			s_Marshal = marshal;
+		}
+
+		public static T Invoke<T>(Func<T> f)
+		{
+			return (T)s_Marshal.Invoke(f);
+		}
+	}
+
+	/// <summary>
+	/// Runs PALIDIN's main window on the UI thread, connected to a test platform, and answers its dialogs.
 	/// </summary>
 	internal sealed class PalidinApp : IDisposable
 	{
-		private readonly Thread m_Ui;
-		private readonly ManualResetEvent m_Loaded = new ManualResetEvent(false);
-		private Exception m_Failure;
-
 		public MainForm2 Form;
 
 		/// <summary>The texts of the message boxes shown, in order.</summary>
@@ -54,32 +88,18 @@ namespace MiteTia.Tests.Palidin
 		public PalidinApp(int port)
 		{
 			Program.SETTINGS = UVSettingMgr.Load();
-			m_Ui = new Thread(() =>
+			UiThread.Current = this;
+			UiThread.Invoke(() =>
 			{
-				try
-				{
-					Form = new MainForm2();
-					MiteTiaSession session = Field<MiteTiaSession>("AssureSession");
-					typeof(MiteTiaSession).GetProperty("PlatformListenerPort").SetValue(session, port);
-					System.Windows.Forms.Timer dialogs = new System.Windows.Forms.Timer { Interval = 100 };
-					dialogs.Tick += delegate { AnswerDialogs(); };
-					dialogs.Start();
-					Form.Load += delegate { m_Loaded.Set(); };
-					Application.Run(Form);
-				}
-				catch (Exception ex)
-				{
-					m_Failure = ex;
-					m_Loaded.Set();
-				}
+				Form = new MainForm2();
+				MiteTiaSession session = Field<MiteTiaSession>("AssureSession");
+				typeof(MiteTiaSession).GetProperty("PlatformListenerPort").SetValue(session, port);
+				Form.Show();
+				return true;
 			});
-			m_Ui.SetApartmentState(ApartmentState.STA);
-			m_Ui.Start();
-			if (!m_Loaded.WaitOne(30000)) throw new TimeoutException("The main window did not load");
-			if (m_Failure != null) throw new InvalidOperationException("The main window failed", m_Failure);
 		}
 
-		private void AnswerDialogs()
+		internal void AnswerDialogs()
 		{
 			foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
 			{
@@ -132,12 +152,8 @@ namespace MiteTia.Tests.Palidin
 
 		public void Dispose()
 		{
-			try
-			{
-				if (Form != null && Form.IsHandleCreated) Form.BeginInvoke((Action)(() => Form.Close()));
-			}
-			catch (InvalidOperationException) { }
-			m_Ui.Join(20000);
+			UiThread.Invoke(() => { Form.Close(); Form.Dispose(); return true; });
+			UiThread.Current = null;
 		}
 
 		/// <summary>A folder of its own for a test.</summary>

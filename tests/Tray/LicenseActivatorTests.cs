@@ -119,12 +119,14 @@ namespace MiteTia.Tests.Tray
 		[Fact]
 		public void LicenseServerIsVerifiedAndRefusesActivation()
 		{
+			// Mono's WCF client waits for its answer through the thread's synchronization context; the test
+			// framework's own context would hold it back.
+			System.Threading.SynchronizationContext.SetSynchronizationContext(null);
 			Control<TextBox>("LicenseKeyTextBox").Text = Key("ABCDE-FGHIJ-KLMNO-PQRST-UVWX");
 			Control<RadioButton>("LicenseServerRadioButton").Checked = true;
 			// A server named on the local network (the box upper-cases what is typed)
 			Environment.SetEnvironmentVariable("LicenseServerPort", m_Server.Port.ToString());
 			Control<TextBox>("LicenseServerTextBox").Text = "localhost";
-			Console.WriteLine("DBG " + Control<TextBox>("LicenseServerTextBox").Text + " " + SoftwareLicense.VerifyLicenseServer("localhost") + " " + SoftwareLicense.VerifyLicenseServer(m_Server.LicenseServerAddress) + " " + m_Server.LicenseServerAddress);
 
 			List<string> seen = Dialogs.Answer(() => R.Click(m_Form, "VerifyLicenseServerButton_Click"), (form, text) => DialogResult.OK);
 			Assert.Equal(new[] { "CaldaVel License Server Is Available." }, seen);

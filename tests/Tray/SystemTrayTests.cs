@@ -13,13 +13,23 @@ using Xunit;
 
 namespace MiteTia.Tests.Tray
 {
+	/// <summary>Frees the platform's port for the tests that run after the tray's.</summary>
+	[CollectionDefinition("Tray")]
+	public class TrayCollection : ICollectionFixture<TrayCollection>, IDisposable
+	{
+		public void Dispose()
+		{
+			SystemTrayTests.s_Platform?.Dispose();
+		}
+	}
+
 	/// <summary>
 	/// The tray program's jobs, with the platform service played by <see cref="TrayPlatform"/>.
 	/// </summary>
 	[Collection("Tray")]
 	public class SystemTrayTests : IDisposable
 	{
-		private static TrayPlatform s_Platform;
+		internal static TrayPlatform s_Platform;
 		private object m_App;
 		private List<string> m_StartDialogs;
 
@@ -365,7 +375,7 @@ namespace MiteTia.Tests.Tray
 	{
 		private static System.Configuration.ApplicationSettingsBase Default
 		{
-			get { return R.Get<System.Configuration.ApplicationSettingsBase>(Type.GetType("CaldaVel.MiteTia.Platform.SystemSettings, CaldaVel.MiteTia.Platform.SystemTray", true), "Default"); }
+			get { return R.Get<System.Configuration.ApplicationSettingsBase>(Type.GetType("CaldaVel.MiteTia.Platform.SystemSettings, CaldaVel", true), "Default"); }
 		}
 
 		public static void Set(string name, object value) { Default[name] = value; }

@@ -412,7 +412,7 @@ namespace DocumentSampleCollector
 				{
 					IDocumentSample2 source = result.Sample as IDocumentSample2;
 
-					foreach (DocumentSide side in Enum.GetValues(typeof(DocumentSide)))
+					foreach (CaldaVel.MiteTia.Common.DocumentSide side in Enum.GetValues(typeof(CaldaVel.MiteTia.Common.DocumentSide)))
 					{
 						CaldaVel.Common.Imaging.FastBitmap image = source.GetLocationImage(side);
 

@@ -55,6 +55,20 @@ namespace CaldaVel.MiteTia.DemoApplication
 		}
 
 		/// <summary>
+		/// Shows the window on the thread of its owner (the platform's events arrive on another thread).
+		/// </summary>
+		public new void Show(IWin32Window owner)
+		{
+			Control control = owner as Control;
+			if (control != null && control.InvokeRequired)
+			{
+				control.BeginInvoke(new Action(() => base.Show(owner)));
+				return;
+			}
+			base.Show(owner);
+		}
+
+		/// <summary>
 		/// The corrected key: both lines joined.
 		/// </summary>
 		public string Key

@@ -48,6 +48,32 @@ namespace CaldaVel.MiteTia.DemoApplication
 			Controls.AddRange(new Control[] { m_Message, m_ContinueButton, m_CancelButton });
 		}
 
+		/// <summary>
+		/// Shows the prompt modally on the thread of its owner (the platform's events arrive on another thread).
+		/// </summary>
+		public new DialogResult ShowDialog(IWin32Window owner)
+		{
+			Control control = owner as Control;
+			if (control != null && control.InvokeRequired)
+			{
+				return (DialogResult)control.Invoke(new Func<DialogResult>(() => base.ShowDialog(owner)));
+			}
+			return base.ShowDialog(owner);
+		}
+
+		/// <summary>
+		/// Hides the prompt on the thread that shows it.
+		/// </summary>
+		public new void Hide()
+		{
+			if (IsHandleCreated && InvokeRequired)
+			{
+				Invoke(new Action(base.Hide));
+				return;
+			}
+			base.Hide();
+		}
+
 		private void ContinueButton_Click(object sender, EventArgs e)
 		{
 			Hide();

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Net.WebSockets;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 
@@ -10,12 +13,15 @@ namespace SentinelWebService
     /// <summary>
     /// The web socket server on <see cref="Config.WebSocketUri"/>: it accepts local clients and sends them
     /// the messages of the <see cref="MessageQueue"/> (the session events as JSON) as text messages.
+    /// It answers the opening handshake (RFC 6455) itself on a TCP listener, since HttpListener cannot
+    /// accept web sockets everywhere.
     /// </summary>
     public static class WebScktHandler
     {
         private static readonly object clientsLock = new object();
         private static readonly List<WebSocket> clients = new List<WebSocket>();
-        private static HttpListener listener;
+        private const string HandshakeGuid = "258EAFA5-E914-47DA-95CA-C5AB0DC85B11";
+        private static TcpListener listener;
         private static volatile bool stopping;
         private static volatile bool running;
 
@@ -30,7 +36,7 @@ namespace SentinelWebService
         /// <summary>
         /// Starts listening for web socket clients and sending them the queued messages.
         /// </summary>
-        /// <exception cref="HttpListenerException">the web socket port cannot be listened on</exception>
+        /// <exception cref="SocketException">the web socket port cannot be listened on</exception>
         public static void Start()
         {
             if (running)
@@ -40,8 +46,10 @@ namespace SentinelWebService
             string uri = Config.Instance.WebSocketUri;
             Log.Debug("WebScktHandler::Start() - WebSocketURI is: {0}", uri);
 
-            listener = new HttpListener();
-            listener.Prefixes.Add(uri);
+            // The URI is an HttpListener prefix, http://*:port/: listen on the port on every address.
+            string port = uri.TrimEnd('/');
+            port = port.Substring(port.LastIndexOf(':') + 1);
+            listener = new TcpListener(IPAddress.Any, Convert.ToInt32(port));
             listener.Start();
             running = true;
 
@@ -72,7 +80,7 @@ namespace SentinelWebService
                 if (stopListening && running)
                 {
                     running = false;
-                    listener.Close();
+                    listener.Stop();
                 }
             }
             catch (Exception e)
@@ -105,10 +113,10 @@ namespace SentinelWebService
         {
             while (running)
             {
-                HttpListenerContext context;
+                TcpClient client;
                 try
                 {
-                    context = listener.GetContext();
+                    client = listener.AcceptTcpClient();
                 }
                 catch (Exception e)
                 {
@@ -119,36 +127,95 @@ namespace SentinelWebService
                     }
                     return;
                 }
+                new Thread(() => Open(client)) { IsBackground = true, Name = "WebSocket receiver" }.Start();
+            }
+        }
 
-                try
+        /// <summary>
+        /// Answers the opening handshake of a client, then reads from it until it closes.
+        /// </summary>
+        private static void Open(TcpClient client)
+        {
+            try
+            {
+                NetworkStream stream = client.GetStream();
+                IPEndPoint remote = (IPEndPoint)client.Client.RemoteEndPoint;
+                Dictionary<string, string> headers = ReadRequestHeaders(stream);
+                string key;
+                if (!IPAddress.IsLoopback(remote.Address))
                 {
-                    if (!context.Request.IsLocal)
-                    {
-                        Log.Error("WebScktHandler::Accept() - Request arrives from an unauthorized origin");
-                        context.Response.StatusCode = (int)HttpStatusCode.Forbidden;
-                        context.Response.Close();
-                    }
-                    else if (!context.Request.IsWebSocketRequest)
-                    {
-                        context.Response.StatusCode = (int)HttpStatusCode.BadRequest;
-                        context.Response.Close();
-                    }
-                    else
-                    {
-                        WebSocket socket = context.AcceptWebSocketAsync(null).Result.WebSocket;
-                        Log.Info("WebScktHandler::Accept() - Web socket client connected from port {0}", context.Request.RemoteEndPoint.Port);
-                        lock (clientsLock)
-                        {
-                            clients.Add(socket);
-                        }
-                        new Thread(() => Receive(socket)) { IsBackground = true, Name = "WebSocket receiver" }.Start();
-                    }
+                    Log.Error("WebScktHandler::Open() - Request arrives from an unauthorized origin");
+                    Respond(stream, "403 Forbidden", null);
                 }
-                catch (Exception e)
+                else if (headers == null || !headers.TryGetValue("sec-websocket-key", out key)
+                    || !headers.TryGetValue("upgrade", out string upgrade) || !upgrade.Equals("websocket", StringComparison.OrdinalIgnoreCase))
                 {
-                    Log.Error(e, "Exception - WebScktHandler::Accept()");
+                    Respond(stream, "400 Bad Request", null);
+                }
+                else
+                {
+                    string accept;
+                    using (SHA1 sha1 = SHA1.Create())
+                    {
+                        accept = Convert.ToBase64String(sha1.ComputeHash(Encoding.ASCII.GetBytes(key.Trim() + HandshakeGuid)));
+                    }
+                    Respond(stream, "101 Switching Protocols", "Upgrade: websocket\r\nConnection: Upgrade\r\nSec-WebSocket-Accept: " + accept + "\r\n");
+
+                    WebSocket socket = WebSocketProtocol.CreateFromStream(stream, true, null, TimeSpan.FromSeconds(30));
+                    Log.Info("WebScktHandler::Open() - Web socket client connected from port {0}", remote.Port);
+                    lock (clientsLock)
+                    {
+                        clients.Add(socket);
+                    }
+                    Receive(socket);
                 }
             }
+            catch (Exception e)
+            {
+                Log.Error(e, "Exception - WebScktHandler::Open()");
+            }
+            client.Close();
+        }
+
+        /// <summary>
+        /// Reads the request line and headers of the handshake; the names of the headers in lower case.
+        /// </summary>
+        /// <returns>the headers, or null when the request is not a GET request</returns>
+        private static Dictionary<string, string> ReadRequestHeaders(Stream stream)
+        {
+            StringBuilder text = new StringBuilder();
+            while (text.Length < 16384 && !text.ToString().EndsWith("\r\n\r\n"))
+            {
+                int b = stream.ReadByte();
+                if (b < 0)
+                {
+                    return null;
+                }
+                text.Append((char)b);
+            }
+
+            string[] lines = text.ToString().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            if (lines.Length == 0 || !lines[0].StartsWith("GET ", StringComparison.Ordinal))
+            {
+                return null;
+            }
+            Dictionary<string, string> headers = new Dictionary<string, string>();
+            for (int i = 1; i < lines.Length; i++)
+            {
+                int colon = lines[i].IndexOf(':');
+                if (colon > 0)
+                {
+                    headers[lines[i].Substring(0, colon).Trim().ToLowerInvariant()] = lines[i].Substring(colon + 1).Trim();
+                }
+            }
+            return headers;
+        }
+
+        private static void Respond(Stream stream, string status, string headers)
+        {
+            byte[] response = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\n" + (headers ?? "Content-Length: 0\r\nConnection: close\r\n") + "\r\n");
+            stream.Write(response, 0, response.Length);
+            stream.Flush();
         }
 
         /// <summary>

@@ -69,7 +69,7 @@ namespace RevealID.ViewModel
 
         private void Session_ReaderStatusChanged(ReaderStatusEventArgs e)
         {
-            if (e.ReaderStatus == SDK.ReaderStatus.Capturing)
+            if (e.ReaderStatus == CaldaVel.MiteTia.SDK.ReaderStatus.Capturing)
             {
                 // When scanner starts
                 Popup(PopupDocumentEvent.Now);

@@ -1,5 +1,4 @@
 using System;
-using CaldaVel.MiteTia.SDK.CaptureService.Client;
 using System.IO;
 
 namespace RevealID.Utility

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Specialized;
+using CaldaVel.MiteTia.Common;
 
 namespace RevealID.Utility
 {

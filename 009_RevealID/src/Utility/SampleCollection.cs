@@ -1,7 +1,6 @@
 using System;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using System.IO;
-using CaldaVel.MiteTia.SDK.CaptureService.Client;
 using log4net;
 
 namespace RevealID.Utility

@@ -5,7 +5,7 @@ namespace RevealID.Utility
 {
     public static class VisualTreeHelperExt
     {
-        public static T FindAncestor<T>(DependencyObject dependencyObject)
+        public static T FindAncestor<T>(this DependencyObject dependencyObject)
             where T : class
         {
             DependencyObject target = dependencyObject;

@@ -72,7 +72,9 @@ namespace CaldaVel.MiteTia.Platform.Engine
 				{
 					match.Dpi1 = region.Bitmap.HorizontalResolution;
 					match.Dpi2 = pattern.HorizontalResolution;
-					match.Execute(region.Bitmap, pattern);
+					Bitmap result = null;
+					match.Execute(region.Bitmap, pattern, ref result);
+					if (result != null) result.Dispose();
 				}
 
 				PatternMatchResult best = match.BestMatch;

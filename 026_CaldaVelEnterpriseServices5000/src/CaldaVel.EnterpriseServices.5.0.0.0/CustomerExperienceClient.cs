@@ -14,7 +14,11 @@ namespace CaldaVel.EnterpriseServices {
         /// <summary>
         /// Specifies logging sample package information
         /// </summary>
-        DocumentSample
+        DocumentSample,
+        /// <summary>
+        /// Specifies the sample packages the Reveal ID application collects
+        /// </summary>
+        RevealIDApplication
     }
 
     /// <summary>

@@ -47,8 +47,9 @@ namespace CaldaVel.EnterpriseServices {
             if(licenseXml == null)
                 throw new ArgumentNullException("licenseXml");
             using(var cf = new ChannelFactory<ILicenseServer>(new WebHttpBinding(), Endpoint.Address)) {
-                cf.Endpoint.Behaviors.Add(new WebHttpBehavior());
+                cf.Endpoint.Behaviors.Add(new WebHttpClientBehavior());
                 var channel = cf.CreateChannel();
+                using(new NoSynchronizationContextScope())
                 using(new OperationContextScope((IContextChannel)channel)) {
                     var result = channel.ActivateLicense(licenseServiceUri, licenseXml);
                     return result;
@@ -68,8 +69,9 @@ namespace CaldaVel.EnterpriseServices {
             if(licenseXml == null)
                 throw new ArgumentNullException("licenseXml");
             using(var cf = new ChannelFactory<ILicenseServer>(new WebHttpBinding(), Endpoint.Address)) {
-                cf.Endpoint.Behaviors.Add(new WebHttpBehavior());
+                cf.Endpoint.Behaviors.Add(new WebHttpClientBehavior());
                 var channel = cf.CreateChannel();
+                using(new NoSynchronizationContextScope())
                 using(new OperationContextScope((IContextChannel)channel)) {
                     channel.DeactivateLicense(licenseServiceUri, licenseXml);
                 } // using
@@ -83,8 +85,9 @@ namespace CaldaVel.EnterpriseServices {
         /// <exception cref="ArgumentNullException">WebFaultArgument</exception>
         public LicenseActivity[] GetActivities(DateTime startDate) {
             using(var cf = new ChannelFactory<ILicenseServer>(new WebHttpBinding(), Endpoint.Address)) {
-                cf.Endpoint.Behaviors.Add(new WebHttpBehavior());
+                cf.Endpoint.Behaviors.Add(new WebHttpClientBehavior());
                 var channel = cf.CreateChannel();
+                using(new NoSynchronizationContextScope())
                 using(new OperationContextScope((IContextChannel)channel)) {
                     var result = channel.GetActivities(startDate);
                     return result;
@@ -106,8 +109,9 @@ namespace CaldaVel.EnterpriseServices {
             if(version == null)
                 throw new ArgumentNullException("version");
             using(var cf = new ChannelFactory<ILicenseServer>(new WebHttpBinding(), Endpoint.Address)) {
-                cf.Endpoint.Behaviors.Add(new WebHttpBehavior());
+                cf.Endpoint.Behaviors.Add(new WebHttpClientBehavior());
                 var channel = cf.CreateChannel();
+                using(new NoSynchronizationContextScope())
                 using(new OperationContextScope((IContextChannel)channel)) {
                     var result = channel.GetProductUpdate(licenseServiceUri, installKey, version, out productUpdate);
                     productUpdate = result ? productUpdate : null;
@@ -131,8 +135,9 @@ namespace CaldaVel.EnterpriseServices {
             if(version == null)
                 throw new ArgumentNullException("version");
             using(var cf = new ChannelFactory<ILicenseServer>(new WebHttpBinding(), Endpoint.Address)) {
-                cf.Endpoint.Behaviors.Add(new WebHttpBehavior());
+                cf.Endpoint.Behaviors.Add(new WebHttpClientBehavior());
                 var channel = cf.CreateChannel();
+                using(new NoSynchronizationContextScope())
                 using(new OperationContextScope((IContextChannel)channel)) {
                     var result = channel.GetProductUpdateLibrary(licenseServiceUri, installKey, version, licenseApplication, out productUpdate);
                     productUpdate = result ? productUpdate : null;
@@ -146,8 +151,9 @@ namespace CaldaVel.EnterpriseServices {
         /// </summary>
         public bool Ping() {
             using(var cf = new ChannelFactory<ILicenseServer>(new WebHttpBinding(), Endpoint.Address)) {
-                cf.Endpoint.Behaviors.Add(new WebHttpBehavior());
+                cf.Endpoint.Behaviors.Add(new WebHttpClientBehavior());
                 var channel = cf.CreateChannel();
+                using(new NoSynchronizationContextScope())
                 using(new OperationContextScope((IContextChannel)channel)) {
                     var result = channel.Ping();
                     return result;
@@ -167,8 +173,9 @@ namespace CaldaVel.EnterpriseServices {
             if(licenseXml == null)
                 throw new ArgumentNullException("licenseXml");
             using(var cf = new ChannelFactory<ILicenseServer>(new WebHttpBinding(), Endpoint.Address)) {
-                cf.Endpoint.Behaviors.Add(new WebHttpBehavior());
+                cf.Endpoint.Behaviors.Add(new WebHttpClientBehavior());
                 var channel = cf.CreateChannel();
+                using(new NoSynchronizationContextScope())
                 using(new OperationContextScope((IContextChannel)channel)) {
                     var result = channel.UpdateLicense(licenseServiceUri, licenseXml);
                     return result;

@@ -51,7 +51,7 @@ namespace CaldaVel.EnterpriseServices {
         protected internal ServiceClient(Binding binding, string remoteAddress) {
             this._channelFactory = new ChannelFactory<T>(binding, remoteAddress);
             if(binding is WebHttpBinding)
-                this.Endpoint.Behaviors.Add(new WebHttpBehavior());
+                this.Endpoint.Behaviors.Add(new WebHttpClientBehavior());
             this.CreateChannel();
         }
 

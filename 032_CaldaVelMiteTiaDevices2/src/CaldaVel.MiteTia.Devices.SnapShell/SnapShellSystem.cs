@@ -262,7 +262,14 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
         {
             if (m_Process != null && !m_Process.HasExited)
             {
-                m_Process.Kill();
+                try
+                {
+                    m_Process.Kill();
+                }
+                catch (InvalidOperationException)
+                {
+                    // it exited meanwhile
+                }
                 m_Process.WaitForExit();
             }
         }

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using RevealID.Utility;
-using RevealID.View;
 using System.Reflection;
 
 namespace RevealID.ViewModel
@@ -1327,7 +1326,7 @@ namespace RevealID.ViewModel
 			};
 
 			// Fields
-			foreach (var field in document.Fields) {
+			foreach (DocumentField field in document.Fields) {
 				switch (field.Name) {						
 					case "Data_SmartCard_EF.DG1":
 						HasEFDG1 = true;
@@ -1394,7 +1393,7 @@ namespace RevealID.ViewModel
 			}
 
 			// Alerts
-			foreach (var document_alert in document.Alerts) {
+			foreach (DocumentAlert document_alert in document.Alerts) {
 				switch (document_alert.Name) {
 					case "Passive Authentication":
 						PassiveAuthenticationResult = document_alert.Result;

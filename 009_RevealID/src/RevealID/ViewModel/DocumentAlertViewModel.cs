@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Dynamic;
 
 using RevealID.Utility;
-using RevealID.Services;
 
 using CaldaVel.MiteTia.SDK;
 using CaldaVel.MiteTia.SDK.TransactionDocument;

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using RevealID.ViewModel;
 
 namespace RevealID.Pages
 {
@@ -282,7 +283,7 @@ namespace RevealID.Pages
 
                 _Images.Children.Add(_button);
 
-                if ((_documentImageViewModel.Side == ViewModel.DocumentImageViewModel.SideType.Front) &&
+                if ((_documentImageViewModel.Side == CaldaVel.MiteTia.SDK.TransactionDocument.DocumentSide.Front) &&
                     (_documentImageViewModel.Lighting == "White"))
                 {
                     _Image.Source = Utility.BitmapToBitmapSource.Convert(_documentImageViewModel.Bitmap);

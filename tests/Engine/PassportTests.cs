@@ -1,0 +1,99 @@
+using System;
+using System.Linq;
+using CaldaVel.MiteTia.DocumentAudit;
+using CaldaVel.MiteTia.Platform.Engine;
+using CaldaVel.MiteTia.SDK.TransactionDocument;
+using CaldaVel.Tests.DocumentLibrary;
+using Xunit;
+using DocumentLighting = CaldaVel.MiteTia.Common.DocumentLighting;
+
+namespace CaldaVel.Tests.Engine
+{
+	[Collection("CaldaVel.Common.SoftwareLicense")]
+	public class PassportTests
+	{
+		/// <summary>A TD3 MRZ of the Utopia specimen passport, with check digits computed by the test (7-3-1).</summary>
+		internal static string[] Td3Mrz(string documentNumber, string birth, string expiry)
+		{
+			string number = documentNumber + CheckDigit(documentNumber);
+			string line2 = number + "UTO" + birth + CheckDigit(birth) + "F" + expiry + CheckDigit(expiry) + "ZE184226B<<<<<" + CheckDigit("ZE184226B<<<<<");
+			line2 += CheckDigit(line2.Substring(0, 10) + line2.Substring(13, 7) + line2.Substring(21, 22));
+			return new[] { "P<UTOERIKSSON<<ANNA<MARIA<<<<<<<<<<<<<<<<<<<", line2 };
+		}
+
+		/// <summary>
+		/// The library's passport drawing with the MRZ printed in its zone (monospace characters at the 2.54 mm
+		/// pitch of OCR-B, lines 4.5 mm apart) instead of the drawing's plain bars.
+		/// </summary>
+		internal static System.Drawing.Bitmap PassportImage(string[] mrz)
+		{
+			System.Drawing.Bitmap bitmap = DocumentImages.Passport();
+			using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bitmap))
+			using (System.Drawing.Font font = new System.Drawing.Font("DejaVu Sans Mono", 30, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Pixel))
+			{
+				g.FillRectangle(new System.Drawing.SolidBrush(bitmap.GetPixel(5, 5)), 20, 640, 1210, 220);
+				g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
+				for (int line = 0; line < mrz.Length; line++)
+				{
+					for (int i = 0; i < mrz[line].Length; i++)
+					{
+						g.DrawString(mrz[line][i].ToString(), font, System.Drawing.Brushes.Black, 60 + i * 25.4f, 700 + line * 45);
+					}
+				}
+			}
+			return bitmap;
+		}
+
+		internal static char CheckDigit(string text)
+		{
+			int[] weights = { 7, 3, 1 };
+			int sum = 0;
+			for (int i = 0; i < text.Length; i++)
+			{
+				char c = text[i];
+				int value = char.IsDigit(c) ? c - '0' : char.IsLetter(c) ? c - 'A' + 10 : 0;
+				sum += value * weights[i % 3];
+			}
+			return (char)('0' + sum % 10);
+		}
+
+		[Fact]
+		public void Td3PassportIsClassifiedExtractedAndAuthenticated()
+		{
+			object previous = EngineTestSupport.SetLicense("Library_Full", "Feature_Authentication");
+			try
+			{
+				EngineTestSupport.LoadLibraryBehindAccessCheck();
+				using (MiteTiaEngine engine = new MiteTiaEngine())
+				{
+					Assert.True(engine.Start(EngineTestSupport.Settings()));
+					SimulatedReader reader = new SimulatedReader(engine);
+					string[] mrz = Td3Mrz("L898902C3", "740812", "341231");
+					reader.Images[DocumentLighting.LightSpectrum.White] = PassportImage(mrz);
+					reader.Images[DocumentLighting.LightSpectrum.NearInfrared] = PassportImage(mrz);
+					reader.Images[DocumentLighting.LightSpectrum.UltravioletA] = PassportImage(mrz);
+					reader.Data["MRZ"] = SimulatedReader.MrzData(mrz);
+
+					var document = reader.Read();
+
+					Assert.Equal(EngineTestSupport.PassportId, document.DocumentInfo.Type.DocumentId);
+					var mrzField = document.Fields.Cast<CaldaVel.MiteTia.Platform.Engine.DocumentField>().Single(f => f.LibraryField.Name == "MRZ");
+					Assert.Equal(reader.Data["MRZ"], mrzField.Value);
+					var fields = document.Fields.Cast<CaldaVel.MiteTia.Platform.Engine.DocumentField>().ToDictionary(f => f.LibraryField.Name, f => f.Value);
+					Assert.Equal("L898902C3", fields["Document Number"]);
+					Assert.Equal("ANNA MARIA", fields["Given Name"]);
+					Assert.Equal(new DateTime(1974, 8, 12), fields["Birth Date"]);
+					Assert.Equal(new DateTime(2034, 12, 31), fields["Expiration Date"]);
+					var checkDigits = document.Authentications.Cast<CaldaVel.MiteTia.Platform.Engine.DocumentAuthentication>().Single(a => a.LibraryAuthentication.Name == "MRZ Check Digits");
+					Assert.Equal(AuthenticationResult.Passed, checkDigits.Result);
+					Assert.Equal(AuthenticationResult.Passed, document.DocumentInfo.Result);
+					Assert.Contains(EngineTestSupport.AuditEntries(reader.Context.Audit), entry => entry.Description == Audit.Authenticator);
+				}
+			}
+			finally
+			{
+				EngineTestSupport.RestoreLicense(previous);
+			}
+		}
+	}
+}
