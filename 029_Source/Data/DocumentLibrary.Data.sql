@@ -33,6 +33,7 @@ insert into [Reference] values (25, N'CaldaVel.MiteTia.DocumentLibrary.Region', 
 insert into [Reference] values (26, N'CaldaVel.MiteTia.DocumentLibrary.PatternImage', N'CaldaVel');
 insert into [Reference] values (27, N'CaldaVel.MiteTia.Platform.Engine.SaturateImageProcessor', N'CaldaVel');
 insert into [Reference] values (28, N'CaldaVel.Common.Imaging.Ocr.Pcr.BarcodeTypeEnum', N'CaldaVel');
+insert into [Reference] values (29, N'CaldaVel.MiteTia.Platform.Engine.DateCheck', N'CaldaVel');
 
 -- Issuers (type: 0 country, 1 US state; geographic_region: 2 EMEA, 4 North America), names in the invariant culture (LCID 127)
 insert into [Issuer] values (1, 0, N'UTO', null, 2, 1);
@@ -148,10 +149,12 @@ insert into [ProcessorType] values (10, 19, 1, N'Pattern Match Authenticator', 1
 insert into [ProcessorType] values (11, 20, 1, N'Image Extractor', 3);
 insert into [ProcessorType] values (12, 23, 1, N'Sub Field Extractor', 3);
 insert into [ProcessorType] values (13, 27, 1, N'Saturate Image Processor', 5);
+insert into [ProcessorType] values (14, 29, 1, N'Date Check', 1);
 
 -- Processors with their settings (a "Settings" collection and its items): the MRZ Authenticator checks the MRZ
 -- field of its document, the Sub Field Extractors cut a field out of the MRZ or barcode field, the Date Formatters
--- read MRZ dates (yyMMdd) and AAMVA dates (MMddyyyy), the Barcode Extractor takes the reader's PDF417 barcode (32)
+-- read MRZ dates (yyMMdd) and AAMVA dates (MMddyyyy), the Barcode Extractor takes the reader's PDF417 barcode (32),
+-- the Date Check makes its default check, of the birth date
 insert into [Processor] values (1, 1, null);
 insert into [Processor] values (2, 2, null);
 insert into [Processor] values (3, 3, null);
@@ -192,6 +195,7 @@ insert into [Processor] values (37, 12, 85);
 insert into [Processor] values (38, 12, 88);
 insert into [Processor] values (39, 10, 91);
 insert into [Processor] values (40, 10, 94);
+insert into [Processor] values (41, 14, 98);
 insert into [Setting] values (1, 2, null, 0, null, null, null, null, null, null, null, null);
 insert into [Setting] values (2, 10, 1, 0, null, 1, null, null, null, null, null, null);
 insert into [Setting] values (3, 11, 1, 1, null, null, null, null, null, null, 1, null);
@@ -288,6 +292,7 @@ insert into [Setting] values (93, 25, 91, 1, null, null, 1, null, null, null, nu
 insert into [Setting] values (94, 2, null, 0, null, null, null, null, null, null, null, null);
 insert into [Setting] values (95, 24, 94, 0, null, null, null, 10, null, null, null, null);
 insert into [Setting] values (97, 2, null, 0, null, null, null, null, null, null, null, null);
+insert into [Setting] values (98, 2, null, 0, null, null, null, null, null, null, null, null);
 insert into [Setting] values (96, 25, 94, 1, null, null, 2, null, null, null, null, null);
 insert into [Classification] values (1, 2, 1);
 insert into [Classification] values (2, 3, 1);
@@ -415,16 +420,19 @@ insert into [AuthenticationType] values (1, N'MRZ Check Digits');
 insert into [AuthenticationType] values (2, N'Barcode Read');
 insert into [AuthenticationType] values (3, N'Barcode Content');
 insert into [AuthenticationType] values (4, N'Visible Pattern');
+insert into [AuthenticationType] values (5, N'Birth Date Valid');
 insert into [AuthenticationResource] values (1, 127, N'MRZ Check Digits', N'Verifies the check digits of the machine readable zone', null, null, N'The check digits are valid', N'A check digit is wrong');
 insert into [AuthenticationResource] values (2, 127, N'Barcode Read', N'Verifies that the barcode can be read', null, null, N'The barcode was read', N'The barcode could not be read');
 insert into [AuthenticationResource] values (3, 127, N'Barcode Content', N'Verifies that the barcode data matches the printed data', null, null, N'The barcode data matches', N'The barcode data does not match');
 insert into [AuthenticationResource] values (4, 127, N'Visible Pattern', N'Compares the visible image with the document pattern', null, null, N'The pattern matches', N'The pattern does not match');
+insert into [AuthenticationResource] values (5, 127, N'Birth Date Valid', N'Verifies that the birth date lies between 1875 and today', null, null, N'The birth date is valid', N'The birth date is not valid');
 insert into [Authentication] values (1, 4, 1, 12, 0, 1, 1, 0.9, 1);
 insert into [Authentication] values (2, 4, 4, 39, 0, 1, 1, 0.8, 1);
 insert into [Authentication] values (3, 5, 1, 13, 0, 1, 1, 0.9, 1);
 insert into [Authentication] values (4, 7, 2, 8, 0, 1, 1, 0.9, 1);
 insert into [Authentication] values (5, 7, 3, 9, 0, 1, 1, 0.9, 1);
 insert into [Authentication] values (6, 7, 4, 40, 0, 1, 1, 0.8, 1);
+insert into [Authentication] values (7, 7, 5, 41, 0, 1, 1, 0.9, 1);
 
 -- Patterns (one per document, its id; channel data: 8 bins of 8 x 8 regions, Int16 little endian, value x 10000),
 -- computed from the front images drawn by the library tests and the licence back drawn by the engine test; the

@@ -58,7 +58,7 @@ namespace CaldaVel.Tests.DocumentLibrary
 			Assert.True(DocumentLibraryManager.GetRootDocument().IsAbstract);
 			Assert.Equal(29, DocumentLibraryManager.GetFields().Count());
 			Assert.Contains(DocumentLibraryManager.GetFields(), it => it.Name == "Expiration Date" && it.Document.DocumentId == DriverLicenseId);
-			Assert.Equal(6, DocumentLibraryManager.GetAuthentications().Count());
+			Assert.Equal(7, DocumentLibraryManager.GetAuthentications().Count());
 			Assert.Equal(new[] { 0, 1 }, DocumentLibraryManager.GetCaptureProfileTypes().Select(it => (int)it.DocumentSide).Distinct().OrderBy(it => it));
 
 			Document passport = DocumentLibraryManager.GetDocumentById(PassportId);

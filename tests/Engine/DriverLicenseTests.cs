@@ -74,12 +74,19 @@ namespace CaldaVel.Tests.Engine
 					Assert.Equal(new DateTime(1990, 6, 20), Field(document, "Birth Date"));
 					Assert.Equal(AuthenticationResult.Passed, Authentication(document, "Barcode Read"));
 					Assert.Equal(AuthenticationResult.Passed, Authentication(document, "Barcode Content"));
+					Assert.Equal(AuthenticationResult.Passed, Authentication(document, "Birth Date Valid"));
 
 					// the data subfile's type altered in its designator and its body: the barcode no longer parses
 					var tampered = Read(reader, DlidTestSupport.Version8Licence().Replace("DL00", "DX00").Replace("DLDAQ", "DXDAQ"));
 
 					Assert.Equal(AuthenticationResult.Passed, Authentication(tampered, "Barcode Read"));
 					Assert.Equal(AuthenticationResult.Failed, Authentication(tampered, "Barcode Content"));
+
+					// the birth date edited into the future, the barcode still well formed: the date check of the field fails
+					var edited = Read(reader, DlidTestSupport.Version8Licence(elements => elements["DBB"] = "06202090"));
+
+					Assert.Equal(AuthenticationResult.Passed, Authentication(edited, "Barcode Content"));
+					Assert.Equal(AuthenticationResult.Failed, Authentication(edited, "Birth Date Valid"));
 				}
 			}
 			finally

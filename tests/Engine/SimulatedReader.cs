@@ -43,9 +43,10 @@ namespace CaldaVel.Tests.Engine
 		/// <summary>The engine's processing context of the completed document (its audit among others).</summary>
 		public DocumentContext Context { get; private set; }
 
-		/// <summary>Presents a document to the engine and waits until it completes.</summary>
+		/// <summary>Presents a document to the engine, once it is ready again after the last one, and waits until it completes.</summary>
 		public Document Read()
 		{
+			SpinWait.SpinUntil(() => m_Engine.PlatformState == CaldaVel.MiteTia.SDK.PlatformState.Ready, TimeSpan.FromSeconds(30));
 			m_Complete.Reset();
 			DocumentReaderInfo readerInfo = new DocumentReaderInfo { DeviceClass = "Simulated", DeviceName = "Simulated reader", SerialNumber = "0001", DuplexSupported = BackImages.Count > 0 };
 			m_Engine.BeginDocument(readerInfo);

@@ -232,7 +232,7 @@ namespace MiteTia.Tests.LibraryCustomization
 			});
 
 			Assert.Equal("Authentications of Driver License (2018)", title);
-			Assert.Equal(new[] { "Barcode Content Driver License (2018)", "Barcode Read Driver License (2018)", "Visible Pattern Driver License (2018)" }, authentications);
+			Assert.Equal(new[] { "Barcode Content Driver License (2018)", "Barcode Read Driver License (2018)", "Birth Date Valid Driver License (2018)", "Visible Pattern Driver License (2018)" }, authentications);
 		}
 
 		[Fact]
