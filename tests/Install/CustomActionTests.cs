@@ -1,6 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Security.AccessControl;
+using System.Security.Principal;
+using CaldaVel.Common.Security;
 using Microsoft.Deployment.WindowsInstaller;
 using Microsoft.Win32;
 using Xunit;
@@ -29,19 +33,53 @@ namespace MiteTia.Tests.Install
 			Registry.CurrentUser.DeleteSubKeyTree(registryKey, false);
 		}
 
+		/// <summary>Copies sleep to a program of this name in the folder, so its processes are told by name.</summary>
+		private string SleepProgram(string name)
+		{
+			string program = Path.Combine(folder, name);
+			File.Copy("/bin/sleep", program);
+			Process.Start(new ProcessStartInfo("chmod", "+x " + program) { UseShellExecute = false }).WaitForExit();
+			return program;
+		}
+
 		[Fact]
 		public void StopProcessEndsEveryProcessOfThatName()
 		{
 			string name = "atsstop" + Process.GetCurrentProcess().Id;
-			string program = Path.Combine(folder, name);
-			File.Copy("/bin/sleep", program);
-			Process.Start(new ProcessStartInfo("chmod", "+x " + program) { UseShellExecute = false }).WaitForExit();
+			string program = SleepProgram(name);
 			using (Process process = Process.Start(new ProcessStartInfo(program, "60") { UseShellExecute = false }))
 			{
 				Assert.Equal(ActionResult.Success, host.Run("ATS_StopProcess", "CustomActionData", name));
 
 				Assert.True(process.WaitForExit(5000), host.Log);
 			}
+		}
+
+		[Fact]
+		public void ServiceIsStartedAndStopped()
+		{
+			string name = "atssvc" + Process.GetCurrentProcess().Id;
+			Environment.SetEnvironmentVariable("WINDOWS_SERVICES_DIR", folder);
+			File.WriteAllText(Path.Combine(folder, "MiteTiaTest.service"), SleepProgram(name) + " 60");
+
+			Assert.Equal(ActionResult.Success, host.Run("ATS_StartService", "CustomActionData", "MiteTiaTest"));
+			Process service = Assert.Single(Process.GetProcessesByName(name));
+
+			Assert.Equal(ActionResult.Success, host.Run("ATS_StopService", "ATS_STOPSERVICE_INPUT", "MiteTiaTest"));
+			Assert.True(service.HasExited, host.Log);
+		}
+
+		[Fact]
+		public void ServiceAclLetsUsersQueryStartAndStopTheService()
+		{
+			Environment.SetEnvironmentVariable("WINDOWS_SERVICES_DIR", folder);
+			File.WriteAllText(Path.Combine(folder, "MiteTiaTest.service"), "sleep 60");
+
+			Assert.Equal(ActionResult.Success, host.Run("ATS_ModifyServiceAcl", "CustomActionData", "MiteTiaTest"));
+
+			AuthorizationRuleCollection rules = InstallerHost.OnWindows(() => new ServiceSecurity("MiteTiaTest", AccessControlSections.Access).GetAccessRules(true, false, typeof(SecurityIdentifier)));
+			Assert.Contains(rules.Cast<ServiceAccessRule>(), rule => rule.IdentityReference == new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null)
+				&& rule.AccessControlType == AccessControlType.Allow && rule.ServiceRights == (ServiceRights.QueryStatus | ServiceRights.Start | ServiceRights.Stop));
 		}
 
 		[Fact]

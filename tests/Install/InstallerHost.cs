@@ -2,7 +2,9 @@
 // CaldaVel.MiteTia.Install.CustomActions and calls its [CustomAction] methods. It opens an install
 // session over the msi stand-in (stubs/native/msi), wraps it in a DTF Session (Session.FromHandle, as
 // DTF's own custom-action proxy does), declares the tables and installed products a package would
-// bring, sets the properties, and runs an action by its entry-point name with that session.
+// bring, sets the properties, and runs an action by its entry-point name with that session. As Windows
+// Installer runs on Windows, the host presents Windows to Mono while an action runs: Mono then takes its
+// Windows paths for services and their security, whose advapi32 calls reach the stand-in.
 using System;
 using System.IO;
 using System.Linq;
@@ -23,6 +25,17 @@ namespace MiteTia.Tests.Install
 
 		[DllImport("msi.dll", CharSet = CharSet.Unicode)]
 		private static extern uint MsiStandInSetProductInfo(string productCode, string property, string value);
+
+		[DllImport("__Internal")]
+		private static extern void mono_dllmap_insert(IntPtr assembly, string dll, string function, string targetDll, string targetFunction);
+
+		/// <summary>Mono looks for the DLLs of its own assemblies (System.ServiceProcess, mscorlib) beside those: it is pointed at the stand-ins beside the tests.</summary>
+		static InstallerHost()
+		{
+			string folder = Path.GetDirectoryName(typeof(InstallerHost).Assembly.Location);
+			mono_dllmap_insert(IntPtr.Zero, "advapi32.dll", null, Path.Combine(folder, "libadvapi32.so"), null);
+			mono_dllmap_insert(IntPtr.Zero, "kernel32.dll", "LocalFree", Path.Combine(folder, "libkernel32.so"), "LocalFree");
+		}
 
 		public InstallerHost()
 		{
@@ -67,9 +80,25 @@ namespace MiteTia.Tests.Install
 				.Single(method => method.GetCustomAttribute<CustomActionAttribute>() != null
 					&& (method.GetCustomAttribute<CustomActionAttribute>().Name ?? method.Name) == action);
 			Session.Log("Doing action: {0}", action);
-			ActionResult result = (ActionResult)entryPoint.Invoke(null, new object[] { Session });
+			ActionResult result = OnWindows(() => (ActionResult)entryPoint.Invoke(null, new object[] { Session }));
 			Session.Log("Action ended: {0}. Return value {1}.", action, result);
 			return result;
+		}
+
+		/// <summary>Runs code with Windows presented to Mono (its cached operating system), as the actions run.</summary>
+		public static T OnWindows<T>(Func<T> code)
+		{
+			FieldInfo os = typeof(Environment).GetField("os", BindingFlags.NonPublic | BindingFlags.Static);
+			object linux = os.GetValue(null);
+			os.SetValue(null, new OperatingSystem(PlatformID.Win32NT, new Version(10, 0)));
+			try
+			{
+				return code();
+			}
+			finally
+			{
+				os.SetValue(null, linux);
+			}
 		}
 
 		public void Dispose()
