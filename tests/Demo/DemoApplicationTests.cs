@@ -1,12 +1,15 @@
 using System;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using CaldaVel.Common.Imaging;
 using CaldaVel.MiteTia.DemoApplication;
 using CaldaVel.MiteTia.SDK;
 using CaldaVel.MiteTia.SDK.Events;
+using CaldaVel.MiteTia.SDK.TransactionDocument;
 using Xunit;
 
 namespace MiteTia.Tests.Demo
@@ -35,8 +38,20 @@ namespace MiteTia.Tests.Demo
 		}
 
 		[Fact]
-		public void NoPrivilegeUserPasswordValidatesSoTheQAFeaturesStayLocked()
+		public void AccessCheckRefusesOurBuildAndNoPrivilegeUserPasswordUnlocksTheQAFeatures()
 		{
+			DemoEnvironment.Ensure();
+			FieldInfo accessChecked = typeof(CaldaVel.Common.Configuration).GetField("m_SecurityChecked", BindingFlags.NonPublic | BindingFlags.Static);
+			accessChecked.SetValue(null, false);
+			try
+			{
+				Assert.Equal("Non-secure access attempted", Assert.Throws<CaldaVel.Common.CaldaVelException>(() => new DemoApplication()).Message);
+			}
+			finally
+			{
+				accessChecked.SetValue(null, true);
+			}
+
 			DemoHost.Settings["PrivilegeUserPassword"] = "any password";
 			try
 			{
@@ -81,7 +96,7 @@ namespace MiteTia.Tests.Demo
 				TreeView regions = host.Get<TreeView>("DocumentRegionTree");
 				Assert.Equal(new[] { "MRZ", "Photo" }, regions.Nodes.Cast<TreeNode>().Select(n => n.Text));
 				regions.SelectedNode = regions.Nodes[1];
-				Assert.Equal(new System.Drawing.Size(30, 40), host.Get<PictureBox>("ImageClip").Image.Size);
+				Assert.True(Shows(host.Get<PictureBox>("ImageClip"), Color.DarkRed), "the photo region's image is blank");
 
 				ListView alerts = host.Get<ListView>("DocumentAlertList");
 				Assert.Equal(new[] { "Check Digits", "UV Dull Paper", "Chip Authentication" }, alerts.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
@@ -99,9 +114,34 @@ namespace MiteTia.Tests.Demo
 
 				TabPage page = host.Get<TabControl>("TestImageDisplayTab").TabPages.Cast<TabPage>().Single();
 				Assert.Equal("White", page.Text);
-				Assert.IsType<ImagePanel>(page.Controls[0]);
+				Assert.True(Shows(((ImagePanel)page.Controls[0]).PictureBox, Color.DarkRed), "the page's image is blank");
 				Assert.Equal(new[] { "White", "300", "300", "125", "88", "Format24bppRgb" },
 					host.Get<ListView>("DocumentImagesList").Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(i => i.Text));
+
+				// A field clicked after the read shows its region: in the list the MRZ (on the light blue page), in the tree the photo.
+				host.Get<TabControl>("tabControl1").SelectedTab = host.Get<TabPage>("FieldTab");
+				fields.Items[1].Selected = true;
+				Assert.Equal("P<UTODOE<<JANE", host.Get<TextBox>("RegionText").Text);
+				Assert.True(Shows(host.Get<PictureBox>("ImageClip"), Color.LightBlue), "the MRZ region's image is blank");
+				R.Click(host.Form, "MenuViewFieldsTree_Click");
+				host.Get<TreeView>("DocumentFieldTree").SelectedNode = host.Get<TreeView>("DocumentFieldTree").Nodes[4];
+				R.Click(host.Form, "MenuViewFieldsList_Click");
+				Assert.True(Shows(host.Get<PictureBox>("ImageClip"), Color.DarkRed), "the photo field's image is blank");
+				DemoHost.AssertNoErrors();
+			}
+		}
+
+		/// <summary>Whether the control shows the colour on the screen (within a second or two).</summary>
+		private static bool Shows(Control control, Color color)
+		{
+			using (Bitmap shot = new Bitmap(control.Width, control.Height))
+			using (Graphics g = Graphics.FromImage(shot))
+			{
+				return Dialogs.WaitFor(() =>
+				{
+					g.CopyFromScreen(control.PointToScreen(Point.Empty), Point.Empty, shot.Size);
+					return Enumerable.Range(0, shot.Width * shot.Height).Any(i => shot.GetPixel(i % shot.Width, i / shot.Width).ToArgb() == color.ToArgb());
+				}, 2000);
 			}
 		}
 
@@ -114,6 +154,7 @@ namespace MiteTia.Tests.Demo
 				host.Platform.SampleAddress = builder.Address;
 				host.ReadPassport();
 				Assert.True(host.Get<MenuItem>("MenuFileSaveSample").Enabled);
+				DocumentImage first = (DocumentImage)host.Get<ListView>("DocumentImagesList").Items[0].Tag;
 
 				string sample = Path.Combine(DemoEnvironment.Folder, "passport.sample");
 				Assert.True(host.Form.SaveSample(sample));
@@ -130,6 +171,8 @@ namespace MiteTia.Tests.Demo
 				Assert.True(host.Form.TriggerSampleFile(sample));
 				Assert.True(host.Platform.Called("TriggerNewDocumentFromSample 6"));
 				Assert.True(Dialogs.WaitFor(() => host.Get<TextBox>("EventsTextBox").Text.Contains("DocumentComplete")));
+				// The first read's objects were disposed when this read's transaction began.
+				Assert.Null(R.Get<Bitmap>(first, "m_Bitmap"));
 				DemoHost.AssertNoErrors();
 			}
 		}

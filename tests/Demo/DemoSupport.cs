@@ -97,10 +97,10 @@ namespace MiteTia.Tests.Demo
 			return R.Get<T>(Form, name);
 		}
 
-		/// <summary>Reads the passport on the platform and waits until the window shows it complete.</summary>
+		/// <summary>Triggers a read of the passport on the platform and waits until the window shows it complete.</summary>
 		public void ReadPassport()
 		{
-			Platform.Read(Platform.NewPassport());
+			Session.TriggerNewDocument();
 			Assert.True(Dialogs.WaitFor(() => Get<TextBox>("EventsTextBox").Text.Contains("TransactionComplete")), "the document was not shown");
 		}
 

@@ -37,6 +37,7 @@ namespace CaldaVel.MiteTia.SDK
 		private readonly Dictionary<MiteTiaSessionEventType, Delegate> m_Handlers = new Dictionary<MiteTiaSessionEventType, Delegate>();
 		private MiteTiaSessionEventHandler m_PlatformReady;
 		private MiteTiaSessionEventHandler m_PlatformBusy;
+		private readonly List<IDisposable> m_EventObjects = new List<IDisposable>();
 		private DuplexChannelFactory<IDocumentAuthenticationPlatform> m_Factory;
 		private IDocumentAuthenticationPlatform m_Platform;
 		private int m_PlatformListenerPort = DefaultPlatformListenerPort;
@@ -186,6 +187,7 @@ namespace CaldaVel.MiteTia.SDK
 					EventSignal.Reset();
 					EventEmptySignal.Set();
 				}
+				DisposeEventObjects();
 			}
 			OnClose?.Invoke(this, EventArgs.Empty);
 		}
@@ -593,6 +595,11 @@ namespace CaldaVel.MiteTia.SDK
 					{
 						types |= MiteTiaSessionEventType.PlatformStatusChanged;
 					}
+					if (AutoDispose)
+					{
+						// The next transaction's beginning ends the objects kept from the previous one.
+						types |= MiteTiaSessionEventType.TransactionNew;
+					}
 				}
 				return types;
 			}
@@ -730,13 +737,21 @@ namespace CaldaVel.MiteTia.SDK
 			{
 				if (AutoDispose)
 				{
-					DisposeEventObjects(e);
+					KeepEventObjects(e);
 				}
 			}
 		}
 
-		private static void DisposeEventObjects(MiteTiaSessionEventArgs e)
+		/// <summary>
+		/// Keeps the object an event hands to the client usable while its transaction is the current one: the
+		/// previous transaction's objects are disposed when the next one begins or the session closes.
+		/// </summary>
+		private void KeepEventObjects(MiteTiaSessionEventArgs e)
 		{
+			if (e.EventType == MiteTiaSessionEventType.TransactionNew)
+			{
+				DisposeEventObjects();
+			}
 			IDisposable disposable = null;
 			if (e is DocumentEventArgs) disposable = ((DocumentEventArgs)e).Document;
 			else if (e is DocumentImageEventArgs) disposable = ((DocumentImageEventArgs)e).Image;
@@ -745,7 +760,16 @@ namespace CaldaVel.MiteTia.SDK
 			else if (e is DocumentAlertEventArgs) disposable = ((DocumentAlertEventArgs)e).Alert;
 			if (disposable != null)
 			{
-				disposable.Dispose();
+				lock (m_EventObjects) m_EventObjects.Add(disposable);
+			}
+		}
+
+		private void DisposeEventObjects()
+		{
+			lock (m_EventObjects)
+			{
+				m_EventObjects.ForEach(o => o.Dispose());
+				m_EventObjects.Clear();
 			}
 		}
 

@@ -1067,7 +1067,7 @@ namespace CaldaVel.MiteTia.DemoApplication
             this.MenuHelpAbout.Click += new System.EventHandler(this.MenuHelpAbout_Click);
             this.Session.AutoDispose = true;
             this.Session.OrientationCorrection = true;
-            this.Session.ThreadingModel = CaldaVel.MiteTia.SDK.ThreadModel.Free;
+            this.Session.ThreadingModel = CaldaVel.MiteTia.SDK.ThreadModel.SingleThreaded;
             this.Session.PlatformStatusChanged += new CaldaVel.MiteTia.SDK.Events.PlatformStatusEventHandler(this.Session_PlatformStatusChanged);
             this.Session.PlatformError += new CaldaVel.MiteTia.SDK.Events.PlatformErrorEventHandler(this.Session_PlatformError);
             this.Session.DocumentNew += new CaldaVel.MiteTia.SDK.Events.DocumentEventHandler(this.Session_DocumentNew);
