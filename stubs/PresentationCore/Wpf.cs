@@ -1,5 +1,6 @@
 // Run-time stand-in for the part of WPF's PresentationCore that PALIDIN's transaction report calls (fonts, pixel
-// formats, bitmap sources made from GDI bitmaps). Mono ships no WPF; on .NET Framework the real assembly is used.
+// formats, bitmap sources made from GDI bitmaps), and the command type that the sample collector's Commands class
+// holds. Mono ships no WPF; on .NET Framework the real assembly is used.
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -149,5 +150,16 @@ namespace System.Windows.Interop
 				}
 			}
 		}
+	}
+}
+
+namespace System.Windows.Input
+{
+	/// <summary>
+	/// The type alone: Mono needs it to lay out the sample collector's Commands class when code reflects over that
+	/// program (Web API does so over every loaded assembly). Nothing runs the commands under Mono.
+	/// </summary>
+	public class RoutedUICommand
+	{
 	}
 }

@@ -19,7 +19,7 @@ namespace MiteTia.Tests.CustomerExperience
 {
 	/// <summary>
 	/// What the customer-experience tests stand on: the server stand-in on a free port, the products "installed" in the
-	/// registry (MiteTia with its audit plug-in, the sample collection with a sample plug-in compiled here), the
+	/// registry (MiteTia with its audit plug-in, Assure-Alert with a sample plug-in compiled here), the
 	/// settings of the service kept in a store of their own, and reflection on the programs' internal classes.
 	/// </summary>
 	public sealed class CustomerExperienceTestBed : IDisposable
@@ -30,7 +30,7 @@ namespace MiteTia.Tests.CustomerExperience
 		public static readonly byte[] AuditMagic = { 0x84, 0xBC, 0x00, 0x00, 0x22, 0x4A, 0xD2, 0x71 };
 		public static readonly byte[] SampleMagic = { 0x84, 0xBC, 0x00, 0x00, 0x80, 0xC4, 0x7B, 0x9E };
 		private const string MiteTiaKey = @"SOFTWARE\CaldaVel\MiteTia Professional";
-		private const string SampleCollectionKey = @"SOFTWARE\CaldaVel\Automatic Sample Collection";
+		private const string AssureAlertKey = @"SOFTWARE\CaldaVel\Assure-Alert";
 		private static readonly string s_Root = Path.Combine(Path.GetTempPath(), "cx-tests-" + Guid.NewGuid().ToString("N"));
 
 		/// <summary>The service program's assembly and the admin program's.</summary>
@@ -43,10 +43,11 @@ namespace MiteTia.Tests.CustomerExperience
 			Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(s_Root, "registry"));
 			SampleDirectory = Path.Combine(s_Root, "samples");
 			Directory.CreateDirectory(SampleDirectory);
-			string plugins = Path.Combine(s_Root, "sample-collection");
+			string plugins = Path.Combine(s_Root, "assure-alert");
 			Directory.CreateDirectory(plugins);
-			// Stands for the sample collector's plug-in (002's DocumentSampleClient), which is a WPF program.
-			var parameters = new CompilerParameters(new[] { typeof(ICustomerExperienceClient).Assembly.Location }) { OutputAssembly = Path.Combine(plugins, "DocumentSampleCollector.exe"), GenerateExecutable = true };
+			// Assure-Alert's sample plug-in (not in this source). The sample collector's (002, DocumentSampleCollector.exe)
+			// is a WPF program that Mono cannot load, and the tests load the real one by that name.
+			var parameters = new CompilerParameters(new[] { typeof(ICustomerExperienceClient).Assembly.Location }) { OutputAssembly = Path.Combine(plugins, "AssureAlert.exe"), GenerateExecutable = true };
 			CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, @"
 				using CaldaVel.EnterpriseServices;
 				class DocumentSampleClient : ICustomerExperienceClient {
@@ -62,10 +63,10 @@ namespace MiteTia.Tests.CustomerExperience
 
 		private static readonly string[] s_InstallDirs;
 
-		/// <summary>Installs or removes the products with plug-ins (MiteTia and the sample collection).</summary>
+		/// <summary>Installs or removes the products with plug-ins (MiteTia and Assure-Alert).</summary>
 		public static void Install(bool installed)
 		{
-			string[] keys = { MiteTiaKey, SampleCollectionKey };
+			string[] keys = { MiteTiaKey, AssureAlertKey };
 			for (int index = 0; index < keys.Length; index++)
 			{
 				using (RegistryKey registryKey = Registry.LocalMachine.CreateSubKey(keys[index]))

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using CaldaVel.Common;
 using CaldaVel.MiteTia.Common;
 using DocumentSampleCollector;
@@ -34,6 +35,11 @@ namespace MiteTia.Tests.Wpf
 			Assert.Equal(CaldaVel.EnterpriseServices.CustomerExperienceType.DocumentSample, client.Type);
 			Assert.Equal(AbsolutePath.GetAbsolutePath("[CommonApplicationData]\\CaldaVel\\Enterprise Services\\Customer Experience\\Document Samples"), client.WorkingDirectory);
 			Assert.True(Path.IsPathRooted(client.WorkingDirectory));
+
+			// the Upload command copies the whole sample there, as a file the upload service takes for a sample
+			var copy = new MemoryStream();
+			new DocumentSampleView(DocumentSampleHeaderManager.Load(EmulatorTests.WriteSample("UTO uploaded"))).Save(copy);
+			Assert.Equal(new byte[] { 0x84, 0xBC, 0x00, 0x00, 0x80, 0xC4, 0x7B, 0x9E }, copy.ToArray().Take(8));
 		}
 	}
 }
