@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using CaldaVel.MiteTia.SDK;
 using UVTMain;
@@ -11,49 +10,12 @@ using UVTMain;
 namespace MiteTia.Tests.Palidin
 {
 	/// <summary>
-	/// The one UI thread of the test process (Mono's WinForms posts to the first UI thread only): a message loop
-	/// that the PALIDIN windows of every test run on, with a timer that answers their dialogs.
-	/// </summary>
-	internal static class UiThread
-	{
-		private static readonly Control s_Marshal;
-
-		/// <summary>The window whose dialogs the timer answers.</summary>
-		public static PalidinApp Current;
-
-		static UiThread()
-		{
-			ManualResetEvent ready = new ManualResetEvent(false);
-			Control marshal = null;
-			Thread ui = new Thread(() =>
-			{
-				marshal = new Control();
-				marshal.CreateControl();
-				System.Windows.Forms.Timer dialogs = new System.Windows.Forms.Timer { Interval = 100 };
-				dialogs.Tick += delegate { Current?.AnswerDialogs(); };
-				dialogs.Start();
-				ready.Set();
-				Application.Run();
-			});
-			ui.IsBackground = true;
-			ui.SetApartmentState(ApartmentState.STA);
-			ui.Start();
-			ready.WaitOne();
-			s_Marshal = marshal;
-		}
-
-		public static T Invoke<T>(Func<T> f)
-		{
-			return (T)s_Marshal.Invoke(f);
-		}
-	}
-
-	/// <summary>
-	/// Runs PALIDIN's main window on the UI thread, connected to a test platform, and answers its dialogs.
+	/// Runs PALIDIN's main window on the UI thread, connected to a test platform, with a timer that answers its dialogs.
 	/// </summary>
 	internal sealed class PalidinApp : IDisposable
 	{
 		public MainForm2 Form;
+		private readonly System.Windows.Forms.Timer m_Dialogs = new System.Windows.Forms.Timer { Interval = 100 };
 
 		/// <summary>The texts of the message boxes shown, in order.</summary>
 		public readonly List<string> Messages = new List<string>();
@@ -88,18 +50,16 @@ namespace MiteTia.Tests.Palidin
 		public PalidinApp(int port)
 		{
 			Program.SETTINGS = UVSettingMgr.Load();
-			UiThread.Current = this;
-			UiThread.Invoke(() =>
-			{
-				Form = new MainForm2();
-				MiteTiaSession session = Field<MiteTiaSession>("AssureSession");
-				typeof(MiteTiaSession).GetProperty("PlatformListenerPort").SetValue(session, port);
-				Form.Show();
-				return true;
-			});
+			UiThread.Claim();
+			m_Dialogs.Tick += delegate { AnswerDialogs(); };
+			m_Dialogs.Start();
+			Form = new MainForm2();
+			MiteTiaSession session = Field<MiteTiaSession>("AssureSession");
+			typeof(MiteTiaSession).GetProperty("PlatformListenerPort").SetValue(session, port);
+			Form.Show();
 		}
 
-		internal void AnswerDialogs()
+		private void AnswerDialogs()
 		{
 			foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
 			{
@@ -133,16 +93,10 @@ namespace MiteTia.Tests.Palidin
 			Form.Invoke(a);
 		}
 
-		/// <summary>Waits until the condition, checked on the UI thread, holds.</summary>
+		/// <summary>Waits until the condition holds while the UI thread runs.</summary>
 		public bool WaitUntil(Func<bool> condition, int milliseconds = 20000)
 		{
-			DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
-			while (DateTime.Now < end)
-			{
-				if (Ui(condition)) return true;
-				Thread.Sleep(100);
-			}
-			return false;
+			return UiThread.WaitFor(condition, milliseconds);
 		}
 
 		public string[] MessagesSeen()
@@ -152,8 +106,9 @@ namespace MiteTia.Tests.Palidin
 
 		public void Dispose()
 		{
-			UiThread.Invoke(() => { Form.Close(); Form.Dispose(); return true; });
-			UiThread.Current = null;
+			Form.Close();
+			Form.Dispose();
+			m_Dialogs.Dispose();
 		}
 
 		/// <summary>A folder of its own for a test.</summary>

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing.Printing;
+using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using Telerik.WinControls.UI;
@@ -33,6 +36,11 @@ namespace MiteTia.Tests.Palidin
 				Assert.Equal("pvpHomeParent", app.Ui(() => top.SelectedPage.Name));
 				Assert.True(app.WaitUntil(() => app.MessagesSeen().Any(m => m.StartsWith("You are not authorized to modify settings"))));
 
+				Program.SETTINGS.allowAnyUserToModify = true;
+				app.Ui(() => top.SelectedPage = app.Field<RadPageViewPage>("pvpSettingsParent"));
+				Assert.Equal("pvpSettingsParent", app.Ui(() => top.SelectedPage.Name));
+				app.Ui(() => top.SelectedPage = app.Field<RadPageViewPage>("pvpHomeParent"));
+				Program.SETTINGS.allowAnyUserToModify = false;
 				PalidinApp.SetAdministrator(true);
 				app.Ui(() => top.SelectedPage = app.Field<RadPageViewPage>("pvpSettingsParent"));
 				Assert.Equal("pvpSettingsParent", app.Ui(() => top.SelectedPage.Name));
@@ -55,6 +63,20 @@ namespace MiteTia.Tests.Palidin
 				Assert.Equal(6, saved.transactionHistoryRange);
 				Assert.True(Program.SETTINGS.promptRetryOnScanFail);
 			}
+		}
+
+		[Fact]
+		public void SettingsAreReadOnceAnotherReaderLetsGoOfTheFile()
+		{
+			PalidinApp.Settings(s => s.acceptExpiredId = true);
+			string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\PALIDIN\\Settings", "UVSettings.json");
+			Task<UVSettings> load;
+			using (new FileStream(file, FileMode.Open))
+			{
+				load = Task.Run(() => UVSettingMgr.Load());
+				Thread.Sleep(500);
+			}
+			Assert.True(load.Result.acceptExpiredId);
 		}
 
 		[Fact]

@@ -106,6 +106,7 @@ namespace MiteTia.Tests.Sdk
 					}
 				});
 				ui.SetApartmentState(ApartmentState.STA);
+				UiThread.Claim();
 				ui.Start();
 				Assert.True(ui.Join(20000));
 				Assert.Null(failure);

@@ -109,7 +109,7 @@ namespace UVTMain
                     }
                     catch (IOException ex)
                     {
-                        if (!ex.Message.StartsWith("The process cannot access the file "))
+                        if (ex.HResult != unchecked((int)0x80070020)) // ERROR_SHARING_VIOLATION (Mono words the message otherwise)
                         { throw new ApplicationException(); }
                         ct++;
                         System.Threading.Thread.Sleep(200);
