@@ -106,6 +106,8 @@ namespace MiteTia.Tests.Palidin
 
 		public void Dispose()
 		{
+			// The program keeps its session to the end of the process; an open one holds up the test domain's unload.
+			Field<MiteTiaSession>("AssureSession").Dispose();
 			Form.Close();
 			Form.Dispose();
 			m_Dialogs.Dispose();
