@@ -107,6 +107,10 @@ namespace MiteTia.Tests.CustomerExperience
 				AuditDirectory = client.WorkingDirectory;	// read the way the service reads it
 			}
 			Directory.CreateDirectory(AuditDirectory);
+			foreach (string file in Directory.GetFiles(AuditDirectory))	// audits other tests' transactions left: the service would upload them too
+			{
+				File.Delete(file);
+			}
 
 			Store = "CustomerExperience.Tests." + Guid.NewGuid().ToString("N");
 			Settings = Isolate(Service, "CustomerExperience.Settings", Store);
