@@ -270,6 +270,10 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
                 {
                     // it exited meanwhile
                 }
+                catch (System.ComponentModel.Win32Exception)
+                {
+                    // it is exiting (Mono: it exited meanwhile)
+                }
                 m_Process.WaitForExit();
             }
         }
