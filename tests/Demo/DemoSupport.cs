@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using CaldaVel.MiteTia.SDK;
 using Xunit;
@@ -237,17 +236,7 @@ namespace MiteTia.Tests.Demo
 		/// <summary>Waits for a condition while the thread's messages run.</summary>
 		public static bool WaitFor(Func<bool> condition, int milliseconds = 10000)
 		{
-			DateTime end = DateTime.UtcNow.AddMilliseconds(milliseconds);
-			while (!condition())
-			{
-				if (DateTime.UtcNow > end)
-				{
-					return false;
-				}
-				Application.DoEvents();
-				Thread.Sleep(20);
-			}
-			return true;
+			return UiThread.WaitFor(condition, milliseconds);
 		}
 	}
 }

@@ -228,17 +228,7 @@ namespace MiteTia.Tests.Tray
 		/// <summary>Waits for a condition while the thread's messages run.</summary>
 		public static bool WaitFor(Func<bool> condition, int milliseconds = 10000)
 		{
-			DateTime end = DateTime.UtcNow.AddMilliseconds(milliseconds);
-			while (!condition())
-			{
-				if (DateTime.UtcNow > end)
-				{
-					return false;
-				}
-				Application.DoEvents();
-				Thread.Sleep(20);
-			}
-			return true;
+			return UiThread.WaitFor(condition, milliseconds);
 		}
 	}
 
