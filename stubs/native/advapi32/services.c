@@ -26,6 +26,7 @@
 #include <sys/wait.h>
 #include <unistd.h>
 #include <wordexp.h>
+#include "utf16.h"
 
 typedef uint16_t wchar;
 
@@ -61,24 +62,18 @@ static int fail(int error) { errno = error; return 0; }
 static char *service_base(const wchar *name)
 {
 	const char *folder = getenv("WINDOWS_SERVICES_DIR");
-	char utf8[256 * 3 + 1], *base;
-	size_t o = 0;
+	char *utf8, *base = NULL;
 
 	if (folder == NULL || folder[0] == 0)
 		return fail(ERROR_DATABASE_DOES_NOT_EXIST), NULL;
-	for (; name != NULL && *name; name++) {
-		uint32_t c = *name;
-		if (c == '/' || c == '\\' || o + 3 >= sizeof(utf8) - 1)
-			return fail(ERROR_INVALID_NAME), NULL;
-		if (c < 0x80) utf8[o++] = (char)c;
-		else if (c < 0x800) { utf8[o++] = (char)(0xC0 | c >> 6); utf8[o++] = (char)(0x80 | (c & 0x3F)); }
-		else { utf8[o++] = (char)(0xE0 | c >> 12); utf8[o++] = (char)(0x80 | ((c >> 6) & 0x3F)); utf8[o++] = (char)(0x80 | (c & 0x3F)); }
-	}
-	if (o == 0)
-		return fail(ERROR_INVALID_NAME), NULL;
-	utf8[o] = 0;
-	if (asprintf(&base, "%s/%s", folder, utf8) < 0)
+	utf8 = utf16_to_utf8(name);
+	if (utf8 == NULL)
 		return NULL;
+	if (utf8[0] == 0 || strpbrk(utf8, "/\\") != NULL)
+		fail(ERROR_INVALID_NAME);
+	else if (asprintf(&base, "%s/%s", folder, utf8) < 0)
+		base = NULL;
+	free(utf8);
 	return base;
 }
 

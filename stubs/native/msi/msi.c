@@ -15,6 +15,7 @@
 #include <stdlib.h>
 #include <string.h>
 #include <strings.h>
+#include "utf16.h"
 
 typedef uint16_t wchar;
 
@@ -65,23 +66,6 @@ static wchar *wdup(const wchar *s)
 }
 
 static int wequal(const wchar *a, const wchar *b) { size_t n = wlen(a); return n == wlen(b) && (n == 0 || !memcmp(a, b, n * sizeof(wchar))); }
-
-static char *to_utf8(const wchar *s)
-{
-	size_t n = wlen(s), i, o = 0;
-	char *d = malloc(n * 3 + 1);
-	for (i = 0; i < n; i++) {
-		uint32_t c = s[i];
-		if (c >= 0xD800 && c < 0xDC00 && i + 1 < n && s[i + 1] >= 0xDC00 && s[i + 1] < 0xE000)
-			c = 0x10000 + ((c - 0xD800) << 10) + (s[++i] - 0xDC00);
-		if (c < 0x80) d[o++] = (char)c;
-		else if (c < 0x800) { d[o++] = (char)(0xC0 | c >> 6); d[o++] = (char)(0x80 | (c & 0x3F)); }
-		else if (c < 0x10000) { d[o++] = (char)(0xE0 | c >> 12); d[o++] = (char)(0x80 | ((c >> 6) & 0x3F)); d[o++] = (char)(0x80 | (c & 0x3F)); }
-		else { d[o++] = (char)(0xF0 | c >> 18); d[o++] = (char)(0x80 | ((c >> 12) & 0x3F)); d[o++] = (char)(0x80 | ((c >> 6) & 0x3F)); d[o++] = (char)(0x80 | (c & 0x3F)); }
-	}
-	d[o] = 0;
-	return d;
-}
 
 static wchar *from_ascii(const char *s)
 {
@@ -201,7 +185,7 @@ static void record_free(record *r)
 
 static int parse_int(const wchar *s, int32_t *value)
 {
-	char *text = to_utf8(s), *end;
+	char *text = utf16_to_utf8(s), *end;
 	long v = strtol(text, &end, 10);
 	int ok = *text != 0 && *end == 0;
 	free(text);
@@ -258,7 +242,7 @@ static wchar *format_record(session *s, record *r)
 				int32_t n;
 				memcpy(name, t + i + 1, (end - i - 1) * sizeof(wchar));
 				name[end - i - 1] = 0;
-				key = to_utf8(name);
+				key = utf16_to_utf8(name);
 				if (parse_int(name, &n)) { if (n >= 0 && (unsigned)n <= r->count) v = field_text(&r->fields[n]); }
 				else if (s != NULL && (pv = prop_get(s->properties, key)) != NULL) v = wdup(pv);
 				if (v) { size_t k; for (k = 0; v[k]; k++) PUT(v[k]); free(v); }
@@ -336,7 +320,7 @@ int32_t MsiStandInCreateSession(const wchar *logFile)
 	int32_t h;
 	s->db = calloc(1, sizeof(database));
 	if (logFile != NULL && logFile[0]) {
-		char *path = to_utf8(logFile);
+		char *path = utf16_to_utf8(logFile);
 		s->log = fopen(path, "a");
 		free(path);
 	}
@@ -357,8 +341,8 @@ uint32_t MsiStandInCreateTable(int32_t hDatabase, const wchar *name, const wchar
 	db = get(hDatabase, H_DATABASE);
 	if (db == NULL) { pthread_mutex_unlock(&lock); return ERROR_INVALID_HANDLE; }
 	t = calloc(1, sizeof(table));
-	t->name = to_utf8(name);
-	spec = to_utf8(columns);
+	t->name = utf16_to_utf8(name);
+	spec = utf16_to_utf8(columns);
 	for (item = strtok_r(spec, "\t", &save); item; item = strtok_r(NULL, "\t", &save)) {
 		char *space = strchr(item, ' ');
 		t->column = realloc(t->column, (t->columns + 1) * sizeof(column));
@@ -376,7 +360,7 @@ uint32_t MsiStandInCreateTable(int32_t hDatabase, const wchar *name, const wchar
 /* Records a property of an installed product (VersionString, ProductName, ...); the product is then installed. */
 uint32_t MsiStandInSetProductInfo(const wchar *productCode, const wchar *property, const wchar *value)
 {
-	char *code = to_utf8(productCode), *name = to_utf8(property);
+	char *code = utf16_to_utf8(productCode), *name = utf16_to_utf8(property);
 	product *p;
 	pthread_mutex_lock(&lock);
 	for (p = products; p && strcasecmp(p->code, code); p = p->next);
@@ -410,7 +394,7 @@ uint32_t MsiGetPropertyW(int32_t hInstall, const wchar *name, wchar *buffer, uin
 	pthread_mutex_lock(&lock);
 	s = get(hInstall, H_SESSION);
 	if (s == NULL) { pthread_mutex_unlock(&lock); return ERROR_INVALID_HANDLE; }
-	key = to_utf8(name);
+	key = utf16_to_utf8(name);
 	result = copy_out(prop_get(s->properties, key), buffer, size);
 	free(key);
 	pthread_mutex_unlock(&lock);
@@ -424,7 +408,7 @@ uint32_t MsiSetPropertyW(int32_t hInstall, const wchar *name, const wchar *value
 	pthread_mutex_lock(&lock);
 	s = get(hInstall, H_SESSION);
 	if (s == NULL || name == NULL || name[0] == 0) { pthread_mutex_unlock(&lock); return s ? ERROR_INVALID_PARAMETER : ERROR_INVALID_HANDLE; }
-	key = to_utf8(name);
+	key = utf16_to_utf8(name);
 	prop_set(&s->properties, key, value);
 	free(key);
 	pthread_mutex_unlock(&lock);
@@ -446,7 +430,7 @@ int32_t MsiProcessMessage(int32_t hInstall, uint32_t type, int32_t hRecord)
 	if (s == NULL || r == NULL) { pthread_mutex_unlock(&lock); return -1; }
 	if (s->log != NULL) {
 		wchar *text = format_record(s, r);
-		char *line = to_utf8(text);
+		char *line = utf16_to_utf8(text);
 		fprintf(s->log, "MSI (s) (%02X): %s\n", (unsigned)(type >> 24), line);
 		fflush(s->log);
 		free(line); free(text);
@@ -604,7 +588,7 @@ uint32_t MsiDatabaseOpenViewW(int32_t hDatabase, const wchar *query, int32_t *hV
 	pthread_mutex_lock(&lock);
 	db = get(hDatabase, H_DATABASE);
 	if (db == NULL) { pthread_mutex_unlock(&lock); return ERROR_INVALID_HANDLE; }
-	sql = to_utf8(query);
+	sql = utf16_to_utf8(query);
 	p = sql;
 	if (!keyword(&p, "SELECT") || !keyword(&p, "*") || !keyword(&p, "FROM")) goto bad;
 	p = read_name(p, name, sizeof(name));
@@ -750,7 +734,7 @@ uint32_t MsiViewGetColumnInfo(int32_t hView, uint32_t kind, int32_t *hRecord)
 
 static product *find_product(const wchar *productCode)
 {
-	char *code = to_utf8(productCode);
+	char *code = utf16_to_utf8(productCode);
 	product *p;
 	for (p = products; p && strcasecmp(p->code, code); p = p->next);
 	free(code);
@@ -775,7 +759,7 @@ uint32_t MsiGetProductInfoW(const wchar *productCode, const wchar *property, wch
 	pthread_mutex_lock(&lock);
 	p = find_product(productCode);
 	if (p == NULL) { pthread_mutex_unlock(&lock); return ERROR_UNKNOWN_PRODUCT; }
-	name = to_utf8(property);
+	name = utf16_to_utf8(property);
 	value = prop_get(p->info, name);
 	free(name);
 	result = value ? copy_out(value, buffer, size) : ERROR_UNKNOWN_PROPERTY;
