@@ -360,6 +360,10 @@ namespace BackgroundIntelligentTransfer
 					request.ContentLength = source.Length;
 					request.AllowWriteStreamBuffering = false;
 					request.Proxy = CreateProxy();
+					// BITS is a process of its own: it shares no connection with the caller's requests and keeps none
+					// open between transfers, which the server may close while the next one begins
+					request.ConnectionGroupName = typeof(TransferQueue).FullName;
+					request.KeepAlive = false;
 					file.BytesTotal = source.Length;
 					file.BytesTransferred = 0;
 					var buffer = new byte[65536];
