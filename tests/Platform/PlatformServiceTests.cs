@@ -172,6 +172,12 @@ namespace MiteTia.Tests.Platform
 			PlatformTestSupport.WriteServiceConfiguration(port, typeof(SampleReader).Assembly.Location);
 			string host = Path.Combine(Path.GetDirectoryName(typeof(PlatformServiceTests).Assembly.Location), "PlatformServiceHost.exe");
 			Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", host);
+			// the lock file of a service process that ended without removing it does not keep the service from starting
+			using (var ended = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("true") { UseShellExecute = false }))
+			{
+				ended.WaitForExit();
+				File.WriteAllText(Path.Combine(Path.GetTempPath(), "PlatformServiceHost.exe.lock"), ended.Id.ToString());
+			}
 			using (MiteTiaSession session = PlatformTestSupport.NewSession(port))
 			{
 				try

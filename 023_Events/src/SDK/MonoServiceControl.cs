@@ -32,6 +32,7 @@ namespace CaldaVel.MiteTia.SDK
 			}
 			if (start && serviceProcess == 0)
 			{
+				File.Delete(lockFile);	// left by a service process that ended without removing it: mono-service would not start
 				Run("mono-service", "\"" + program + "\"");
 				WaitFor(() => RunningServiceProcess(lockFile) != 0, timeout);
 			}
