@@ -172,11 +172,12 @@ namespace MiteTia.Tests.Platform
 			PlatformTestSupport.WriteServiceConfiguration(port, typeof(SampleReader).Assembly.Location);
 			string host = Path.Combine(Path.GetDirectoryName(typeof(PlatformServiceTests).Assembly.Location), "PlatformServiceHost.exe");
 			Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", host);
+			string lockFile = Path.Combine(Path.GetTempPath(), "PlatformServiceHost.exe.lock");
 			// the lock file of a service process that ended without removing it does not keep the service from starting
 			using (var ended = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("true") { UseShellExecute = false }))
 			{
 				ended.WaitForExit();
-				File.WriteAllText(Path.Combine(Path.GetTempPath(), "PlatformServiceHost.exe.lock"), ended.Id.ToString());
+				File.WriteAllText(lockFile, ended.Id.ToString());
 			}
 			using (MiteTiaSession session = PlatformTestSupport.NewSession(port))
 			{
@@ -184,13 +185,13 @@ namespace MiteTia.Tests.Platform
 				{
 					session.StartService();
 					Assert.True(PlatformTestSupport.WaitFor(() => TryOpen(session) && session.PlatformStatus == PlatformState.Ready, 120000), "service not started");
-					int serviceProcess = int.Parse(File.ReadAllText(Path.Combine(Path.GetTempPath(), "PlatformServiceHost.exe.lock")).Trim());
+					int serviceProcess = int.Parse(File.ReadAllText(lockFile).Trim());
 					Assert.NotEqual(System.Diagnostics.Process.GetCurrentProcess().Id, serviceProcess);
 					session.Close();
 
 					session.RestartService();
 					Assert.True(PlatformTestSupport.WaitFor(() => TryOpen(session) && session.PlatformStatus == PlatformState.Ready, 120000), "service not restarted");
-					Assert.NotEqual(serviceProcess, int.Parse(File.ReadAllText(Path.Combine(Path.GetTempPath(), "PlatformServiceHost.exe.lock")).Trim()));
+					Assert.NotEqual(serviceProcess, int.Parse(File.ReadAllText(lockFile).Trim()));
 					session.Close();
 				}
 				finally
