@@ -88,6 +88,30 @@ namespace MiteTia.Tests.Tray
 		}
 
 		[Fact]
+		public void SavedSettingsAreReadByTheServiceUnderMonoService()
+		{
+			Dialogs.FindAll<NumericUpDown>(Tab<Control>("m_DAPLogSettings")).First().Value = 5;
+			Assert.Equal(true, R.Call(m_Form, "ApplySettings"));
+
+			// mono-service's domain: another program reads the platform settings.
+			AppDomain service = AppDomain.CreateDomain("mono-service", null, AppDomain.CurrentDomain.SetupInformation);
+			try
+			{
+				service.DoCallBack(ReadSettingsAsTheService);
+				Assert.Equal(5, service.GetData("LogRetentionDays"));
+			}
+			finally
+			{
+				AppDomain.Unload(service);
+			}
+		}
+
+		private static void ReadSettingsAsTheService()
+		{
+			AppDomain.CurrentDomain.SetData("LogRetentionDays", SystemSettingsFor.Get<int>("LogRetentionDays"));
+		}
+
+		[Fact]
 		public void LicenseServerWithoutANameIsNotStored()
 		{
 			Control license = Tab<Control>("m_DAPLicenseSettings");

@@ -46,8 +46,8 @@ namespace MiteTia.Tests.Windows
 		[Fact]
 		public void SavedValues_AreReadBackByANewInstance()
 		{
-			LocalFileSystemSettingsProvider provider = new LocalFileSystemSettingsProvider();
-			string file = Path.Combine(provider.SettingsFolder, typeof(TestSettings).FullName + ".config");
+			// A settings class of a library (these tests) has the machine's file.
+			string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "CaldaVel", typeof(TestSettings).FullName + ".config");
 			try
 			{
 				DateTime date = new DateTime(2024, 2, 29, 13, 45, 0);

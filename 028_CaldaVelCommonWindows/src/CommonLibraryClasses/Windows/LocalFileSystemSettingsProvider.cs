@@ -9,7 +9,8 @@ namespace CaldaVel.Common.Windows
 {
 	/// <summary>
 	/// Settings provider that keeps user settings in a file on this machine: one file per settings
-	/// class, in a folder of the application under the user's local application data.
+	/// class, in a folder of the application under the user's local application data, or for a class
+	/// that several programs share, one file for the machine.
 	/// </summary>
 	public class LocalFileSystemSettingsProvider : SettingsProvider
 	{
@@ -108,12 +109,18 @@ namespace CaldaVel.Common.Windows
 		}
 
 		/// <summary>
-		/// Returns the settings file of the settings class the context names.
+		/// Returns the settings file of the settings class the context names. A class of a library rather than of a
+		/// program (the platform's settings) is shared by every program that loads it, the service and its tray
+		/// alike: its file is the machine's, in the common application data.
 		/// </summary>
 		private string GetSettingsFile(SettingsContext context)
 		{
 			string group = (context != null && context["GroupName"] != null) ? context["GroupName"].ToString() : "Settings";
-			return Path.Combine(this.SettingsFolder, group + ".config");
+			Type type = (context != null) ? context["SettingsClassType"] as Type : null;
+			string folder = (type != null && type.Assembly.EntryPoint == null)
+				? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "CaldaVel")
+				: this.SettingsFolder;
+			return Path.Combine(folder, group + ".config");
 		}
 
 		private XElement Load(SettingsContext context)
