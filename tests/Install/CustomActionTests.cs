@@ -6,6 +6,7 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using CaldaVel.Common.Security;
 using Microsoft.Deployment.WindowsInstaller;
+using MiteTia.Examples;
 using Microsoft.Win32;
 using Xunit;
 using Record = Microsoft.Deployment.WindowsInstaller.Record;
@@ -114,6 +115,27 @@ namespace MiteTia.Tests.Install
 			Assert.Equal(ActionResult.Success, host.Run("ATS_GetEnvironmentVariable", "ATS_GETENVIRONMENTVARIABLE_INPUT", "ATS_TEST_VARIABLE;READER"));
 
 			Assert.Equal("reader-42", host.Session["READER"]);
+		}
+
+		[Fact]
+		public void ExampleRunsTheNamedActionAndPrintsItsResultPropertiesAndLog()
+		{
+			Environment.SetEnvironmentVariable("ATS_TEST_VARIABLE", "reader-42");
+			TextWriter console = Console.Out;
+			StringWriter output = new StringWriter();
+			Console.SetOut(output);
+			try
+			{
+				Assert.Equal(0, Program.Main(new[] { "ATS_GetEnvironmentVariable", "ATS_GETENVIRONMENTVARIABLE_INPUT=ATS_TEST_VARIABLE;READER" }));
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+
+			Assert.Contains("ATS_GetEnvironmentVariable: Success", output.ToString());
+			Assert.Contains("  READER=reader-42", output.ToString());
+			Assert.Contains("Action ended: ATS_GetEnvironmentVariable. Return value Success.", output.ToString());
 		}
 
 		[Fact]

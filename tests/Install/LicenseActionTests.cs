@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Microsoft.Deployment.WindowsInstaller;
+using MiteTia.Examples;
 using Xunit;
 
 namespace MiteTia.Tests.Install

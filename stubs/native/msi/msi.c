@@ -7,6 +7,7 @@
  * session handle to DTF (Session.FromHandle). The session holds properties, one in-memory database
  * (tables of rows, queried through views with "SELECT * FROM T [WHERE [T.]Column=?]"), records, and
  * a log file that the session's messages are written to, as msiexec /l writes its log.
+ * MsiStandInGetPropertyName lists the session's properties to the host after an action.
  * Strings cross the interface as UTF-16 (DTF imports these functions with CharSet.Unicode).
  */
 #include <pthread.h>
@@ -369,6 +370,27 @@ uint32_t MsiStandInSetProductInfo(const wchar *productCode, const wchar *propert
 	pthread_mutex_unlock(&lock);
 	free(code); free(name);
 	return ERROR_SUCCESS;
+}
+
+/* Copies the name of the session's property at index (in the order the properties were first set) into
+ * buffer; ERROR_NO_MORE_ITEMS past the last one, as MsiEnum... functions do. */
+uint32_t MsiStandInGetPropertyName(int32_t hInstall, uint32_t index, wchar *buffer, uint32_t *size)
+{
+	session *s;
+	prop *p;
+	wchar *name;
+	unsigned result = ERROR_NO_MORE_ITEMS;
+	pthread_mutex_lock(&lock);
+	s = get(hInstall, H_SESSION);
+	if (s == NULL) { pthread_mutex_unlock(&lock); return ERROR_INVALID_HANDLE; }
+	for (p = s->properties; p && index; p = p->next, index--);
+	if (p != NULL) {
+		name = from_ascii(p->name);
+		result = copy_out(name, buffer, size);
+		free(name);
+	}
+	pthread_mutex_unlock(&lock);
+	return result;
 }
 
 /* ---- handles, properties, messages ---- */

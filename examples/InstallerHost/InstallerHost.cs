@@ -1,4 +1,4 @@
-// The installer host of the custom-action tests: it plays the part of Windows Installer, which loads
+// The installer host of this example and of the custom-action tests: it plays Windows Installer, which loads
 // CaldaVel.MiteTia.Install.CustomActions and calls its [CustomAction] methods. It opens an install
 // session over the msi stand-in (stubs/native/msi), wraps it in a DTF Session (Session.FromHandle, as
 // DTF's own custom-action proxy does), declares the tables and installed products a package would
@@ -6,16 +6,18 @@
 // Installer runs on Windows, the host presents Windows to Mono while an action runs: Mono then takes its
 // Windows paths for services and their security, whose advapi32 calls reach the stand-in.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Text;
 using CaldaVel.MiteTia.Install.CustomActions;
 using Microsoft.Deployment.WindowsInstaller;
 
-namespace MiteTia.Tests.Install
+namespace MiteTia.Examples
 {
-	internal sealed class InstallerHost : IDisposable
+	public sealed class InstallerHost : IDisposable
 	{
 		[DllImport("msi.dll", CharSet = CharSet.Unicode)]
 		private static extern int MsiStandInCreateSession(string logFile);
@@ -26,10 +28,13 @@ namespace MiteTia.Tests.Install
 		[DllImport("msi.dll", CharSet = CharSet.Unicode)]
 		private static extern uint MsiStandInSetProductInfo(string productCode, string property, string value);
 
+		[DllImport("msi.dll", CharSet = CharSet.Unicode)]
+		private static extern uint MsiStandInGetPropertyName(int session, uint index, StringBuilder name, ref uint size);
+
 		[DllImport("__Internal")]
 		private static extern void mono_dllmap_insert(IntPtr assembly, string dll, string function, string targetDll, string targetFunction);
 
-		/// <summary>Mono looks for the DLLs of its own assemblies (System.ServiceProcess, mscorlib) beside those: it is pointed at the stand-ins beside the tests.</summary>
+		/// <summary>Mono looks for the DLLs of its own assemblies (System.ServiceProcess, mscorlib) beside those: it is pointed at the stand-ins beside the host.</summary>
 		static InstallerHost()
 		{
 			string folder = Path.GetDirectoryName(typeof(InstallerHost).Assembly.Location);
@@ -51,6 +56,27 @@ namespace MiteTia.Tests.Install
 
 		/// <summary>The install log so far.</summary>
 		public string Log => File.ReadAllText(LogFile);
+
+		/// <summary>The names of the session's properties, in the order they were first set.</summary>
+		public IEnumerable<string> PropertyNames
+		{
+			get
+			{
+				for (uint index = 0; ; index++)
+				{
+					StringBuilder name = new StringBuilder(256);
+					uint size = (uint)name.Capacity;
+					uint error = MsiStandInGetPropertyName((int)Session.Handle, index, name, ref size);
+					if (error == 259)	// ERROR_NO_MORE_ITEMS
+					{
+						yield break;
+					}
+
+					Assert(error);
+					yield return name.ToString();
+				}
+			}
+		}
 
 		/// <summary>Declares a table of the package: "Name type" columns separated by tabs, key first.</summary>
 		public void CreateTable(string name, string columns)
