@@ -30,9 +30,9 @@ namespace MiteTia.Tests.Demo
 					host.Get<TabControl>("tabControl1").TabPages.Cast<TabPage>().Select(t => t.Text));
 				Assert.Equal("MiteTia Authenticator", host.Form.Text);
 				Assert.True(host.Platform.Called("OpenSession"));
-				// The status bar follows the state the platform reports.
-				host.Platform.Raise(new PlatformStatusEventArgs(MiteTiaSessionEventType.PlatformStatusChanged, PlatformState.Busy, PlatformState.Ready));
+				// The status bar shows the platform's state once the session opens, with no event of the platform.
 				Assert.True(Dialogs.WaitFor(() => host.Get<StatusBarPanel>("ConnectedPanel").Text == "Ready"));
+				Assert.True(host.Get<MenuItem>("MenuFileTriggerSample").Enabled);
 				Assert.Equal("Manual Trigger", host.Get<StatusBarPanel>("TriggerModePanel").Text);
 			}
 		}

@@ -158,6 +158,8 @@ namespace CaldaVel.MiteTia.SDK
 				}
 			}
 			OnOpen?.Invoke(this, EventArgs.Empty);
+			// The session's status changed from Disconnected to the platform's: its handlers learn it as they learn the platform's changes.
+			OnSessionEvent(new PlatformStatusEventArgs(MiteTiaSessionEventType.PlatformStatusChanged, PlatformState.Disconnected, PlatformStatus));
 		}
 
 		public void Close()
