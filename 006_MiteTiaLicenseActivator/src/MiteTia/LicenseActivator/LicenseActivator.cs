@@ -24,6 +24,7 @@ namespace CaldaVel.MiteTia.LicenseActivator
 
         private static readonly string _activatedLicenseFileName = "License_{0}_{1}.dlsc";
         private static readonly string _requestedLicenseFileName = "Request_{0}_{1}.dlsc";
+        private static readonly string _productName = "MiteTia";
 
         private readonly string m_TechnicalSupportName = String.IsNullOrWhiteSpace(SystemSettings.Default.TechnicalSupportName) ? @"Valridex Technical Support" : SystemSettings.Default.TechnicalSupportName;
         private readonly string m_TechnicalSupportPleaseContactMessage = String.IsNullOrWhiteSpace(SystemSettings.Default.TechnicalSupportPleaseContactMessage) ? (String.IsNullOrWhiteSpace(SystemSettings.Default.TechnicalSupportName) ? @"Please contact Valridex Technical Support" : String.Format(@"Please contact {0}", SystemSettings.Default.TechnicalSupportName)) : SystemSettings.Default.TechnicalSupportPleaseContactMessage;
@@ -756,19 +757,19 @@ namespace CaldaVel.MiteTia.LicenseActivator
                             {
                                 case LicenseType.Perpetual:
                                     ActivationStatusLabel.Text = String.Format(SoftwareLicense.IsMaintenanceExpired ? Properties.Resources.LicenseActivator_ActivationStatus_ActivatedExpired : Properties.Resources.LicenseActivator_ActivationStatus_Activated, SoftwareLicense.MaintenanceExpirationDate.ToShortDateString());
-                                    MessageLabel.Text = Properties.Resources.LicenseActivator_Message_Activated;
+                                    MessageLabel.Text = String.Format(Properties.Resources.LicenseActivator_Message_Activated, _productName);
                                     break;
                                 case LicenseType.Annual:
                                     ActivationStatusLabel.Text = String.Format(Properties.Resources.LicenseActivator_ActivationStatus_Annual, SoftwareLicense.ExpirationDate.ToShortDateString());
-                                    MessageLabel.Text = Properties.Resources.LicenseActivator_Message_Activated;
+                                    MessageLabel.Text = String.Format(Properties.Resources.LicenseActivator_Message_Activated, _productName);
                                     break;
                                 case LicenseType.Evaluation:
                                     ActivationStatusLabel.Text = String.Format(Properties.Resources.LicenseActivator_ActivationStatus_Evaluation, SoftwareLicense.ExpirationDate.ToShortDateString());
-                                    MessageLabel.Text = Properties.Resources.LicenseActivator_Message_Activated;
+                                    MessageLabel.Text = String.Format(Properties.Resources.LicenseActivator_Message_Activated, _productName);
                                     break;
                                 case LicenseType.Temporary:
                                     ActivationStatusLabel.Text = Properties.Resources.LicenseActivator_ActivationStatus_Temporary;
-                                    MessageLabel.Text = Properties.Resources.LicenseActivator_Message_Temporary;
+                                    MessageLabel.Text = String.Format(Properties.Resources.LicenseActivator_Message_Temporary, _productName);
                                     break;
                             }
 
@@ -781,15 +782,15 @@ namespace CaldaVel.MiteTia.LicenseActivator
                             {
                                 case LicenseType.Annual:
                                     ActivationStatusLabel.Text = Properties.Resources.LicenseActivator_ActivationStatus_AnnualExpired;
-                                    MessageLabel.Text = Properties.Resources.LicenseActivator_Message_Expired;
+                                    MessageLabel.Text = String.Format(Properties.Resources.LicenseActivator_Message_Expired, _productName);
                                     break;
                                 case LicenseType.Evaluation:
                                     ActivationStatusLabel.Text = Properties.Resources.LicenseActivator_ActivationStatus_EvaluationExpired;
-                                    MessageLabel.Text = Properties.Resources.LicenseActivator_Message_Expired;
+                                    MessageLabel.Text = String.Format(Properties.Resources.LicenseActivator_Message_Expired, _productName);
                                     break;
                                 case LicenseType.Temporary:
                                     ActivationStatusLabel.Text = Properties.Resources.LicenseActivator_ActivationStatus_TemporaryExpired;
-                                    MessageLabel.Text = Properties.Resources.LicenseActivator_Message_TemporaryExpired;
+                                    MessageLabel.Text = String.Format(Properties.Resources.LicenseActivator_Message_TemporaryExpired, _productName);
                                     break;
                             }
 
@@ -798,7 +799,7 @@ namespace CaldaVel.MiteTia.LicenseActivator
                         }
                     case LicenseStatus.Disabled:
                         ActivationStatusLabel.Text = String.Format(Properties.Resources.LicenseActivator_ActivationStatus_Disabled, m_TechnicalSupportPleaseContactMessage);
-                        MessageLabel.Text = Properties.Resources.LicenseActivator_Message_Activated;
+                        MessageLabel.Text = String.Format(Properties.Resources.LicenseActivator_Message_Activated, _productName);
                         EditionLabel.Text = SoftwareLicense.ProductEditionName;
                         break;
                 }
@@ -806,7 +807,7 @@ namespace CaldaVel.MiteTia.LicenseActivator
             else
             {
                 ActivationStatusLabel.Text = Properties.Resources.LicenseActivator_ActivationStatus_NotActivated;
-                MessageLabel.Text = Properties.Resources.LicenseActivator_Message_NotActivated;
+                MessageLabel.Text = String.Format(Properties.Resources.LicenseActivator_Message_NotActivated, _productName);
                 EditionLabel.Text = string.Empty;
             }
         }
