@@ -309,6 +309,13 @@ namespace Telerik.WinControls.UI
 	{
 		public string ThemeName { get; set; }
 
+		/// <summary>The chosen date; a value outside <see cref="DateTimePicker.MinDate"/> and <see cref="DateTimePicker.MaxDate"/> is ignored.</summary>
+		public new DateTime Value
+		{
+			get { return base.Value; }
+			set { if (value >= MinDate && value <= MaxDate) base.Value = value; }
+		}
+
 		public override string Text
 		{
 			get { return base.Text; }

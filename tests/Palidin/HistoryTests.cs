@@ -58,14 +58,16 @@ namespace MiteTia.Tests.Palidin
 			Assert.Contains("X1234567", File.ReadAllText(xml.ExportedFile.FullName));
 			Assert.True(UVDBMgr.GetExportTemplateById(templates[0]._id.ToString()).LastExportedOn > DateTime.Now.AddMinutes(-1));
 
-			// The export dialog: choose the template, preview the records of a date range, export.
+			// The export dialog: choose a template never exported yet, preview the records of a date range, export, read the file back.
+			var t1 = new ExportTemplate { _id = LiteDB.ObjectId.NewObjectId(), Name = "t1", ExportFormat = "CSV", SaveToLocation = PalidinApp.NewFolder(),
+				Fields = "Transaction Date|Result|Surname|Document Number", Filters = UVTMain.Enums.enumSettingsFilters.FailedResult };
+			UVDBMgr.UpsertExportTemplate(t1);
 			using (PalidinPlatform platform = new PalidinPlatform())
 			using (PalidinApp app = new PalidinApp(platform.Port))
 			{
-				string csvId = templates.Single(t => t.ExportFormat == "CSV")._id.ToString();
 				var dialog = app.Ui(() =>
 				{
-					var d = new UVTMain.Panels.frmExportDialog(csvId);
+					var d = new UVTMain.Panels.frmExportDialog(t1._id.ToString());
 					d.Show();
 					((Telerik.WinControls.UI.RadRadioButton)d.Controls.Find("radThroughDates", true)[0]).IsChecked = true;
 					((Telerik.WinControls.UI.RadDateTimePicker)d.Controls.Find("dtFrom", true)[0]).Value = DateTime.Today.AddDays(-30);
@@ -74,7 +76,8 @@ namespace MiteTia.Tests.Palidin
 				});
 				Assert.Equal("1 records found", app.Ui(() => dialog.Controls.Find("lblPreviewTotal", true)[0].Text));
 				app.Ui(() => ((System.Windows.Forms.Button)dialog.Controls.Find("btnDoExport", true)[0]).PerformClick());
-				Assert.True(app.WaitUntil(() => app.MessagesSeen().Any(m => m.StartsWith("Export Completed : 1 rows to " + folder))), string.Join(" | ", app.MessagesSeen()));
+				Assert.True(app.WaitUntil(() => app.MessagesSeen().Any(m => m.StartsWith("Export Completed : 1 rows to " + t1.SaveToLocation))), string.Join(" | ", app.MessagesSeen()));
+				Assert.Equal(File.ReadAllLines(csv.ExportedFile.FullName), File.ReadAllLines(Directory.GetFiles(t1.SaveToLocation).Single()));
 				app.Ui(() => dialog.Close());
 			}
 		}
