@@ -202,6 +202,17 @@ namespace MiteTia.Tests.Platform
 			}
 		}
 
+		/// <summary>Our unsigned service program stops at the access check as mono-service starts it: starting it fails.</summary>
+		[Fact]
+		public void StartingAServiceThatEndsAsItStartsFails()
+		{
+			Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", Assembly.Load("CaldaVel.MiteTia.Platform.Service").Location);
+			using (MiteTiaSession session = PlatformTestSupport.NewSession(PlatformTestSupport.FreePort()))
+			{
+				Assert.Contains("ended as it started", Assert.Throws<MiteTiaException>(() => session.StartService()).Message);
+			}
+		}
+
 		/// <summary>Opens the session unless it is connected; false when no platform listens.</summary>
 		private static bool TryOpen(MiteTiaSession session)
 		{

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Threading;
 
 namespace CaldaVel.MiteTia.SDK
@@ -33,8 +34,8 @@ namespace CaldaVel.MiteTia.SDK
 			if (start && serviceProcess == 0)
 			{
 				File.Delete(lockFile);	// left by a service process that ended without removing it: mono-service would not start
-				Run("mono-service", "\"" + program + "\"");
-				WaitFor(() => RunningServiceProcess(lockFile) != 0, timeout);
+				Run("mono-service", "-l:\"" + lockFile + "\" \"" + program + "\"");
+				WaitFor(() => (serviceProcess = serviceProcess != 0 ? serviceProcess : RunningServiceProcess(lockFile)) != 0 && IsStarted(serviceProcess), timeout);
 			}
 		}
 
@@ -63,6 +64,23 @@ namespace CaldaVel.MiteTia.SDK
 			catch (ArgumentException)
 			{
 				return false;
+			}
+		}
+
+		/// <summary>
+		/// Whether the service of a mono-service process came up: mono-service handles SIGTERM once the service's OnStart
+		/// returned, and ends when OnStart fails.
+		/// </summary>
+		private static bool IsStarted(int id)
+		{
+			try
+			{
+				Match handled = Regex.Match(File.ReadAllText("/proc/" + id + "/status"), @"SigCgt:\s*(\w+)");
+				return (Convert.ToUInt64(handled.Groups[1].Value, 16) & (1UL << 14)) != 0;	// bit of signal 15, SIGTERM
+			}
+			catch (IOException)
+			{
+				throw new MiteTiaException("The platform service ended as it started");
 			}
 		}
 
