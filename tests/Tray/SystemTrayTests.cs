@@ -61,6 +61,8 @@ namespace MiteTia.Tests.Tray
 		private object StartTray()
 		{
 			m_StartDialogs = Dialogs.Answer(() => m_App = R.New(R.Tray("SystemTrayApp")), (form, text) => DialogResult.OK);
+			// The tray handles the platform's state, which its session receives as it opens, on the SDK's event thread: before the test goes on.
+			Assert.True(R.Get<ManualResetEvent>(R.Get<object>(R.Get<object>(m_App, "m_Session"), "m_Base"), "EventEmptySignal").WaitOne(10000));
 			return m_App;
 		}
 
