@@ -86,7 +86,13 @@ namespace CaldaVel.Common.Imaging
 					throw new CaldaVelException("Cannot decode the JPEG 2000 image");
 				}
 
-				return ToFastBitmap(image);
+				FastBitmap bitmap = ToFastBitmap(image);
+				SizeF resolution = ReadResolution(data);
+				if (!resolution.IsEmpty)
+				{
+					bitmap.SetResolution(resolution.Width, resolution.Height);
+				}
+				return bitmap;
 			}
 			finally
 			{
@@ -222,7 +228,98 @@ namespace CaldaVel.Common.Imaging
 				GC.KeepAlive(seek);
 			}
 
-			output.WriteTo(stream);
+			byte[] jp2 = WriteResolution(output.ToArray(), bitmap.HorizontalResolution, bitmap.VerticalResolution);
+			stream.Write(jp2, 0, jp2.Length);
+		}
+
+		/// <summary>
+		/// Finds a box of the given type among the boxes from start to end of a JP2 file; -1 when there is none
+		/// </summary>
+		private static int FindBox(byte[] data, int start, int end, string type)
+		{
+			for (int at = start; at + 8 <= end; at += BoxLength(data, at))
+			{
+				if (System.Text.Encoding.ASCII.GetString(data, at + 4, 4) == type)
+				{
+					return at;
+				}
+				if (BoxLength(data, at) < 8)
+				{
+					return -1; // length 0 (to the end of the file) or 1 (an eight-byte length): the code stream, the last box
+				}
+			}
+			return -1;
+		}
+
+		private static int BoxLength(byte[] data, int at)
+		{
+			return (data[at] << 24) | (data[at + 1] << 16) | (data[at + 2] << 8) | data[at + 3];
+		}
+
+		/// <summary>
+		/// The capture (else the display) resolution of a JP2 file in dots per inch, from the resolution box in its header box;
+		/// empty when it has none
+		/// </summary>
+		private static SizeF ReadResolution(byte[] data)
+		{
+			int header = FindBox(data, 0, data.Length, "jp2h");
+			int res = header < 0 ? -1 : FindBox(data, header + 8, Math.Min(data.Length, header + BoxLength(data, header)), "res ");
+			int end = res < 0 ? -1 : Math.Min(data.Length, res + BoxLength(data, res));
+			int box = res < 0 ? -1 : FindBox(data, res + 8, end, "resc");
+			box = box < 0 && res >= 0 ? FindBox(data, res + 8, end, "resd") : box;
+			if (box < 0 || box + 18 > end)
+			{
+				return SizeF.Empty;
+			}
+			// VR_N, VR_D, HR_N, HR_D (16 bits), VR_E, HR_E (signed 8 bits): grid points per metre = N / D x 10^E
+			Func<int, int, double> perMetre = (at, exponent) => ((data[at] << 8) | data[at + 1]) / (double)Math.Max(1, (data[at + 2] << 8) | data[at + 3]) * Math.Pow(10, (sbyte)data[exponent]);
+			return new SizeF((float)(perMetre(box + 12, box + 17) * 0.0254), (float)(perMetre(box + 8, box + 16) * 0.0254));
+		}
+
+		/// <summary>
+		/// Writes a resolution in dots per inch into a JP2 file, as the capture resolution box of a resolution box at the end of its header box
+		/// </summary>
+		private static byte[] WriteResolution(byte[] jp2, float horizontal, float vertical)
+		{
+			int header = FindBox(jp2, 0, jp2.Length, "jp2h");
+			if (header < 0 || horizontal <= 0 || vertical <= 0)
+			{
+				return jp2;
+			}
+			byte[] res = new byte[26];
+			byte[] names = System.Text.Encoding.ASCII.GetBytes("res resc");
+			Array.Copy(names, 0, res, 4, 4);
+			Array.Copy(names, 4, res, 12, 4);
+			res[3] = 26;
+			res[11] = 18;
+			float[] dpi = { vertical, horizontal };
+			for (int axis = 0; axis < 2; axis++)
+			{
+				// dots per inch / 0.0254 = (dots per inch x 50) / 127 x 10^2 grid points per metre
+				double numerator = dpi[axis] * 50;
+				int exponent = 2;
+				while (numerator > ushort.MaxValue)
+				{
+					numerator /= 10;
+					exponent++;
+				}
+				int n = (int)Math.Round(numerator);
+				res[16 + axis * 4] = (byte)(n >> 8);
+				res[17 + axis * 4] = (byte)n;
+				res[19 + axis * 4] = 127;
+				res[24 + axis] = (byte)exponent;
+			}
+			int end = header + BoxLength(jp2, header);
+			byte[] result = new byte[jp2.Length + res.Length];
+			Array.Copy(jp2, result, end);
+			Array.Copy(res, 0, result, end, res.Length);
+			Array.Copy(jp2, end, result, end + res.Length, jp2.Length - end);
+			int length = BoxLength(jp2, header) + res.Length;
+			result[header] = (byte)(length >> 24);
+			result[header + 1] = (byte)(length >> 16);
+			result[header + 2] = (byte)(length >> 8);
+			result[header + 3] = (byte)length;
+			return result;
 		}
 
 		private static OpenJpeg.ImageComponent Component(OpenJpeg.Image image, int index)

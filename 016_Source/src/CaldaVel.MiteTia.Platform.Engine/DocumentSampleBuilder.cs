@@ -144,7 +144,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 
                                     using (MemoryStream imageStream = new MemoryStream())
                                     {
-                                        documentImage.Bitmap.Save(imageStream, System.Drawing.Imaging.ImageFormat.Bmp);
+                                        SaveBmp(documentImage.Bitmap, imageStream);
 
                                         if (compressed)
                                         {
@@ -202,7 +202,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 
                                         using (MemoryStream imageStream = new MemoryStream())
                                         {
-                                            ((Bitmap)imageField.Value).Save(imageStream, System.Drawing.Imaging.ImageFormat.Bmp);
+                                            SaveBmp((Bitmap)imageField.Value, imageStream);
 
                                             if (compressed)
                                             {
@@ -245,7 +245,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                                     {
                                         using (Bitmap bitmap = locationImage.ToBitmap())
                                         {
-                                            bitmap.Save(imageStream, System.Drawing.Imaging.ImageFormat.Bmp);
+                                            SaveBmp(bitmap, imageStream);
                                         }
 
                                         if (compressed)
@@ -425,6 +425,18 @@ namespace CaldaVel.MiteTia.Platform.Engine
             // any Unicode character, excluding the surrogate blocks, FFFE, and FFFF. 
             string re = @"[\uD800-\uDBFF](?![\uDC00-\uDFFF])|(?<![\uD800-\uDBFF])[\uDC00-\uDFFF]|[^\x09\x0A\x0D\x20-\uFFFD]";
             return System.Text.RegularExpressions.Regex.Replace(text, re, "");
+        }
+
+        /// <summary>
+        /// Writes the bitmap as a Windows bitmap with its resolution in the header (libgdiplus writes 96 dpi whatever the bitmap's).
+        /// </summary>
+        private static void SaveBmp(Bitmap bitmap, MemoryStream imageStream)
+        {
+            bitmap.Save(imageStream, System.Drawing.Imaging.ImageFormat.Bmp);
+            imageStream.Position = 38;
+            imageStream.Write(BitConverter.GetBytes((int)Math.Round(bitmap.HorizontalResolution / 0.0254)), 0, 4);
+            imageStream.Write(BitConverter.GetBytes((int)Math.Round(bitmap.VerticalResolution / 0.0254)), 0, 4);
+            imageStream.Seek(0, SeekOrigin.End);
         }
 
         /// <summary>

@@ -460,15 +460,18 @@ namespace CaldaVel.MiteTia.Common
                 {
                     bmp = Jpeg2000Image.Load(mem);
                 }
-                else if (imageBytes.Length > 2 && imageBytes[0] == 'B' && imageBytes[1] == 'M')
+                else if ((imageBytes.Length > 2 && imageBytes[0] == 'B' && imageBytes[1] == 'M') || !WpfPresent)
                 {
-                    // Windows bitmaps (uncompressed samples) are read with GDI+, present where WPF is absent.
+                    // Windows bitmaps (uncompressed samples), and every format where WPF is absent, are read with GDI+.
                     using (var bitmap = new System.Drawing.Bitmap(mem))
                     {
                         if (bitmap.HorizontalResolution <= 0 || bitmap.VerticalResolution <= 0)
                         {
-                            // A header without resolution reads as 96 dpi in GDI+ on Windows.
-                            bitmap.SetResolution(96, 96);
+                            // libgdiplus reports none for a Windows bitmap: its header's pixels per metre (biXPelsPerMeter,
+                            // biYPelsPerMeter); a header without resolution reads as 96 dpi in GDI+ on Windows.
+                            bool header = imageBytes[0] == 'B' && imageBytes.Length >= 46;
+                            float x = header ? BitConverter.ToInt32(imageBytes, 38) * 0.0254f : 0, y = header ? BitConverter.ToInt32(imageBytes, 42) * 0.0254f : 0;
+                            bitmap.SetResolution(x > 0 ? x : 96, y > 0 ? y : 96);
                         }
                         bmp = new FastBitmap(bitmap);
                     }
@@ -481,6 +484,9 @@ namespace CaldaVel.MiteTia.Common
 
             return bmp;
         }
+
+        // WPF's imaging (PresentationCore), which Mono lacks: HD Photo (compressed samples) needs it.
+        private static readonly bool WpfPresent = Type.GetType("System.Windows.Media.Imaging.BitmapFrame, PresentationCore, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35") != null;
 
         // Decodes the other formats with WPF, kept apart so that JPEG 2000 images load where WPF is absent.
         private static FastBitmap LoadImageFrame(MemoryStream mem)
