@@ -77,7 +77,7 @@ namespace CaldaVel.Tests.Engine
 					var document = reader.Read();
 
 					Assert.Equal(EngineTestSupport.PassportId, document.DocumentInfo.Type.DocumentId);
-					var mrzField = document.Fields.Cast<CaldaVel.MiteTia.Platform.Engine.DocumentField>().Single(f => f.LibraryField.Name == "MRZ");
+					var mrzField = document.Fields.Cast<CaldaVel.MiteTia.Platform.Engine.DocumentField>().Single(f => f.LibraryField.Name == "Data_MRZ");
 					Assert.Equal(reader.Data["MRZ"], mrzField.Value);
 					var fields = document.Fields.Cast<CaldaVel.MiteTia.Platform.Engine.DocumentField>().ToDictionary(f => f.LibraryField.Name, f => f.Value);
 					Assert.Equal("L898902C3", fields["Document Number"]);
