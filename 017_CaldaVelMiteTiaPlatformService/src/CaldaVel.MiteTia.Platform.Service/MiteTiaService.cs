@@ -601,6 +601,11 @@ namespace CaldaVel.MiteTia.Platform.Service
 		private Document RaiseDocument(MiteTiaSessionEventType type, EngineEvents.DocumentEventArgs e)
 		{
 			Document document = e.Document.CloneForSDK();
+			if (type == MiteTiaSessionEventType.DocumentComplete)
+			{
+				// the document's sample builder, which Document.SaveSample of the sessions reaches
+				e.Document.InitializeDocumentSample(document);
+			}
 			Raise(new SdkEvents.DocumentEventArgs(type, document, e.TransactionInfo.CloneForSDK()));
 			return document;
 		}
