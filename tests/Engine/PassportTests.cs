@@ -22,12 +22,12 @@ namespace CaldaVel.Tests.Engine
 		}
 
 		/// <summary>
-		/// The library's passport drawing with the MRZ printed in its zone (monospace characters at the 2.54 mm
-		/// pitch of OCR-B, lines 4.5 mm apart) instead of the drawing's plain bars.
+		/// The library's passport drawing (or another page at 10 pixels per millimetre) with the MRZ printed in its zone
+		/// (monospace characters at the 2.54 mm pitch of OCR-B, lines 4.5 mm apart) instead of the drawing's plain bars.
 		/// </summary>
-		internal static System.Drawing.Bitmap PassportImage(string[] mrz)
+		internal static System.Drawing.Bitmap PassportImage(string[] mrz, System.Drawing.Bitmap page = null)
 		{
-			System.Drawing.Bitmap bitmap = DocumentImages.Passport();
+			System.Drawing.Bitmap bitmap = page ?? DocumentImages.Passport();
 			using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bitmap))
 			using (System.Drawing.Font font = new System.Drawing.Font("DejaVu Sans Mono", 30, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Pixel))
 			{
@@ -42,6 +42,19 @@ namespace CaldaVel.Tests.Engine
 				}
 			}
 			return bitmap;
+		}
+
+		/// <summary>A TD3 data page of one's own design (photo on the right), not the library's drawing, with the MRZ printed.</summary>
+		internal static System.Drawing.Bitmap OwnPassportImage(string[] mrz)
+		{
+			System.Drawing.Bitmap page = new System.Drawing.Bitmap(1250, 880, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+			page.SetResolution(254, 254);
+			using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(page))
+			{
+				g.Clear(System.Drawing.Color.FromArgb(236, 232, 214));
+				g.FillRectangle(System.Drawing.Brushes.SaddleBrown, 880, 120, 320, 420);
+			}
+			return PassportImage(mrz, page);
 		}
 
 		internal static char CheckDigit(string text)

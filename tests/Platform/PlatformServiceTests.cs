@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.ServiceModel;
 using System.Threading;
+using System.Xml.Linq;
 using CaldaVel.MiteTia.Devices2;
 using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.MiteTia.SDK;
@@ -23,20 +24,23 @@ namespace MiteTia.Tests.Platform
 	{
 		private static readonly string[] Mrz = { "P<UTOERIKSSON<<ANNA<MARIA<<<<<<<<<<<<<<<<<<<", "L898902C36UTO7408122F3412314ZE184226B<<<<<10" };
 
-		/// <summary>Starts the service in this process and waits until its platform settled; stopping it is the caller's.</summary>
-		private static IDisposable StartService(bool licensed, int port)
+		/// <summary>
+		/// Starts the service (its sample reader and further readers) in this process and waits until its platform settled; stopping it
+		/// is the caller's.
+		/// </summary>
+		private static IDisposable StartService(bool licensed, int port, params XElement[] devices)
 		{
 			PlatformTestSupport.PassAccessCheck();
 			if (licensed)
 			{
-				PlatformTestSupport.ActivateLicence();
+				PlatformTestSupport.ActivateLicence("Device_Gemalto_AT10K");
 				PlatformTestSupport.LoadLibraryBehindAccessCheck();
 			}
 			else
 			{
 				PlatformTestSupport.DeactivateLicence();
 			}
-			PlatformTestSupport.WriteServiceConfiguration(port, typeof(SampleReader).Assembly.Location);
+			PlatformTestSupport.WriteServiceConfiguration(port, typeof(SampleReader).Assembly.Location, devices);
 
 			Type serviceType = Assembly.Load("CaldaVel.MiteTia.Platform.Service").GetType("CaldaVel.MiteTia.Platform.Service.DAPService");
 			System.ServiceProcess.ServiceBase service = (System.ServiceProcess.ServiceBase)Activator.CreateInstance(serviceType, true);
@@ -141,6 +145,88 @@ namespace MiteTia.Tests.Platform
 			}
 		}
 
+		/// <summary>What a session receives of the own passport, among others: its type (not the generic one), MRZ fields, the side and resolution of its images.</summary>
+		private static readonly System.Collections.Generic.HashSet<string> OwnPassportReceived = new System.Collections.Generic.HashSet<string>
+			{ "Passport (2020)", "Document Number=UK4729315", "Surname=ERIKSSON", "Given Name=ANNA MARIA", "White Front 254 dpi" };
+
+		/// <summary>A passport of one's own design in a sample whose images are PNG (read with GDI+ where WPF is absent) or JPEG 2000 files.</summary>
+		[Theory]
+		[InlineData("png")]
+		[InlineData("jp2")]
+		public void OwnPassportFromSampleIsClassifiedByItsMrzAtItsImagesResolution(string format)
+		{
+			int port = PlatformTestSupport.FreePort();
+			using (StartService(true, port))
+			using (MiteTiaSession session = OpenSession(port))
+			{
+				Assert.True(PlatformTestSupport.WaitFor(() => session.GetActiveReaders().Count == 1), "sample reader not opened");
+				string[] mrz = CaldaVel.Tests.Engine.PassportTests.Td3Mrz("UK4729315", "850314", "310922");
+				byte[] sample;
+				using (System.Drawing.Bitmap page = CaldaVel.Tests.Engine.PassportTests.OwnPassportImage(mrz))
+				{
+					sample = PlatformTestSupport.PassportSample(new[] { "White", "NearInfrared", "UltravioletA" }, mrz, page, format);
+				}
+
+				string[] received = new DocumentRecorder(session).Read(() => session.TriggerNewDocumentFromSample(new MemoryStream(sample)));
+				Assert.Superset(OwnPassportReceived, new System.Collections.Generic.HashSet<string>(received));
+			}
+		}
+
+		/// <summary>
+		/// A passport of one's own design on the window of the TORRADOR reader (images at their files' 254 dpi, the MRZ from its OCR):
+		/// the session receives its type and fields and the side of its images, saves its image and its sample, and the sample triggered
+		/// again gives the same.
+		/// </summary>
+		[Fact]
+		public void OwnPassportOnTheTorradorReaderIsClassifiedByItsMrzAndItsSampleGivesTheSame()
+		{
+			int port = PlatformTestSupport.FreePort();
+			string window = PlatformTestSupport.NewFolder("torrador");
+			Environment.SetEnvironmentVariable("TORRADOR_READER_DIR", window);
+			XElement torrador = new XElement("device", new XElement("assembly", typeof(SampleReader).Assembly.Location), new XElement("class", "CaldaVel.MiteTia.Devices2.TORRADORReader"),
+				new XElement("settings", new XElement("readMrz", true), new XElement("devices", new XElement("device", new XAttribute("readerType", "AT10K")))));
+			try
+			{
+				using (StartService(true, port, torrador))
+				using (MiteTiaSession session = OpenSession(port))
+				{
+					Assert.True(PlatformTestSupport.WaitFor(() => session.GetActiveReaders().Count == 2), "readers not opened");
+					session.DocumentTriggerMode = DocumentTriggerType.AutomaticTrigger;
+					session.DocumentDetectEnabled = true;
+					string[] mrz = CaldaVel.Tests.Engine.PassportTests.Td3Mrz("UK4729315", "850314", "310922");
+					DocumentRecorder recorder = new DocumentRecorder(session);
+
+					string[] read = recorder.Read(() =>
+					{
+						File.WriteAllText(Path.Combine(window, "mrz.txt"), string.Join("\n", mrz));
+						using (System.Drawing.Bitmap page = CaldaVel.Tests.Engine.PassportTests.OwnPassportImage(mrz))
+						{
+							foreach (string file in new[] { "front-ir.png", "front-uv.png", "front-white.png" })
+							{
+								File.WriteAllBytes(Path.Combine(window, file), PlatformTestSupport.ImageFile(page, "png"));
+							}
+						}
+					});
+					Assert.Superset(OwnPassportReceived, new System.Collections.Generic.HashSet<string>(read));
+					string saved = Path.Combine(window, "saved.png");
+					session.CurrentDocument.Images["White"].SaveBitmap(saved);
+					using (System.Drawing.Bitmap image = new System.Drawing.Bitmap(saved))
+					{
+						Assert.Equal(session.CurrentDocument.Images["White"].Bitmap.Size, image.Size);
+					}
+					MemoryStream sample = new MemoryStream();
+					session.CurrentDocument.SaveSample(sample, false);
+					File.Delete(Path.Combine(window, "front-white.png"));
+
+					Assert.Equal(read, recorder.Read(() => session.TriggerNewDocumentFromSample(new MemoryStream(sample.ToArray()))));
+				}
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("TORRADOR_READER_DIR", null);
+			}
+		}
+
 		[Fact]
 		public void WithoutLicenceThePlatformRequiresActivationAndProcessesNothing()
 		{
@@ -213,6 +299,33 @@ namespace MiteTia.Tests.Platform
 			catch (MiteTiaException)
 			{
 				return false;
+			}
+		}
+
+		/// <summary>What a session receives of a document: its type, its fields (name=value), its images (lighting, side, resolution).</summary>
+		private sealed class DocumentRecorder
+		{
+			private readonly ConcurrentQueue<string> m_Received = new ConcurrentQueue<string>();
+			private readonly AutoResetEvent m_Complete = new AutoResetEvent(false);
+
+			public DocumentRecorder(MiteTiaSession session)
+			{
+				session.DocumentClassified += e => m_Received.Enqueue(e.Document.DocumentInfo.Name + (e.Document.DocumentInfo.IsGenericType ? string.Empty : " (" + e.Document.DocumentInfo.Issue + ")"));
+				session.DocumentFieldChanged += e => m_Received.Enqueue(e.Field.Name + "=" + e.Field.Value);
+				session.DocumentImageAdded += e => m_Received.Enqueue(string.Format("{0} {1} {2:0} dpi", e.Image.Lighting, e.Image.Side, e.Image.Bitmap.HorizontalResolution));
+				session.DocumentComplete += e => m_Complete.Set();
+				session.DocumentError += e => m_Complete.Set();
+			}
+
+			/// <summary>Presents a document and returns, in order, what the session received until it completed or failed.</summary>
+			public string[] Read(Action present)
+			{
+				while (m_Received.TryDequeue(out string _))
+				{
+				}
+				present();
+				Assert.True(m_Complete.WaitOne(TimeSpan.FromSeconds(120)), "document not completed");
+				return m_Received.OrderBy(it => it).ToArray();
 			}
 		}
 

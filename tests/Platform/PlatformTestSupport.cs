@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -10,6 +11,7 @@ using System.Text;
 using System.Xml;
 using System.Xml.Linq;
 using CaldaVel.Common;
+using CaldaVel.Common.Imaging;
 using CaldaVel.MiteTia.DocumentLibrary;
 using CaldaVel.MiteTia.SDK;
 using CaldaVel.Tests.DocumentLibrary;
@@ -31,8 +33,8 @@ namespace MiteTia.Tests.Platform
 			typeof(Configuration).GetField("m_SecurityChecked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
 		}
 
-		/// <summary>Sets an active annual licence, as an activation would leave it.</summary>
-		public static void ActivateLicence()
+		/// <summary>Sets an active annual licence (with further feature options), as an activation would leave it.</summary>
+		public static void ActivateLicence(params string[] features)
 		{
 			Type stateType = typeof(SoftwareLicense).GetNestedType("LicenseState", BindingFlags.NonPublic);
 			object state = Activator.CreateInstance(stateType, true);
@@ -40,7 +42,7 @@ namespace MiteTia.Tests.Platform
 			stateType.GetField("Type").SetValue(state, LicenseType.Annual);
 			stateType.GetField("ExpirationDate").SetValue(state, DateTime.Today.AddYears(1));
 			stateType.GetField("MaintenanceExpirationDate").SetValue(state, DateTime.Today.AddYears(1));
-			stateType.GetField("FeatureOptions").SetValue(state, new[] { "Library_Full", "Feature_Authentication" });
+			stateType.GetField("FeatureOptions").SetValue(state, new[] { "Library_Full", "Feature_Authentication" }.Concat(features).ToArray());
 			typeof(SoftwareLicense).GetField("s_State", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, state);
 		}
 
@@ -125,10 +127,10 @@ namespace MiteTia.Tests.Platform
 		}
 
 		/// <summary>
-		/// Writes the shipped service configuration with the test's log file, port, reader assembly and library, and names it
-		/// by <see cref="ConfigurationVariable"/>.
+		/// Writes the shipped service configuration with the test's log file, port, reader assembly, further readers and library,
+		/// and names it by <see cref="ConfigurationVariable"/>.
 		/// </summary>
-		public static void WriteServiceConfiguration(int port, string readerAssembly)
+		public static void WriteServiceConfiguration(int port, string readerAssembly, params XElement[] devices)
 		{
 			XDocument configuration = XDocument.Load(Path.Combine(RepositoryRoot(), "017_CaldaVelMiteTiaPlatformService", "src", "DAPService.xml"));
 			XElement service = configuration.Root.Element("service");
@@ -137,6 +139,7 @@ namespace MiteTia.Tests.Platform
 			XElement platform = configuration.Root.Element("documentAuthenticationPlatform");
 			platform.Element("readers").Element("settings").Element("pollingInterval").Value = "100";
 			platform.Element("readers").Element("devices").Element("device").Element("assembly").Value = readerAssembly;
+			platform.Element("readers").Element("devices").Add(devices);
 			platform.Element("engine").Element("documentLibrary").Element("libraryFileName").Value = ShippedLibrary;
 			string file = Path.Combine(NewFolder("service"), "DAPService.xml");
 			configuration.Save(file);
@@ -144,20 +147,18 @@ namespace MiteTia.Tests.Platform
 		}
 
 		/// <summary>
-		/// A document sample file as the platform saves one: a passport data page under white, infrared and ultraviolet
-		/// light and its MRZ e-data.
+		/// A document sample file as the platform saves one: a passport data page (the library's drawing unless another is
+		/// given) under white, infrared and ultraviolet light, as image files of a format (bmp, png, jp2), and its MRZ e-data.
 		/// </summary>
-		public static byte[] PassportSample(string[] lightings, string[] mrz)
+		public static byte[] PassportSample(string[] lightings, string[] mrz, Bitmap page = null, string format = "bmp")
 		{
 			XElement images = new XElement("Images");
 			foreach (string lighting in lightings)
 			{
-				using (Bitmap bitmap = DocumentImages.Passport())
-				using (MemoryStream image = new MemoryStream())
+				using (Bitmap bitmap = page == null ? DocumentImages.Passport() : (Bitmap)page.Clone())
 				{
-					bitmap.Save(image, ImageFormat.Bmp);
 					images.Add(new XElement("Image", new XAttribute("Id", Guid.NewGuid()), new XAttribute("Side", "Front"), new XAttribute("Lighting", lighting),
-						new XAttribute("ContentType", "image/bmp"), Convert.ToBase64String(image.ToArray())));
+						new XAttribute("ContentType", "image/" + format), Convert.ToBase64String(ImageFile(bitmap, format))));
 				}
 			}
 			XDocument sample = new XDocument(new XElement("Sample", new XAttribute("Id", Guid.NewGuid()),
@@ -190,6 +191,45 @@ namespace MiteTia.Tests.Platform
 				writer.Flush();
 				return file.ToArray();
 			}
+		}
+
+		/// <summary>
+		/// An image file (bmp, png, jp2) of a bitmap; a PNG file with its resolution, as image programs write it (libgdiplus
+		/// writes none): a pHYs chunk (pixels per metre) after the header chunk.
+		/// </summary>
+		public static byte[] ImageFile(Bitmap bitmap, string format)
+		{
+			using (MemoryStream image = new MemoryStream())
+			{
+				if (format == "jp2")
+				{
+					Jpeg2000Image.Save(bitmap, image);
+					return image.ToArray();
+				}
+				bitmap.Save(image, format == "png" ? ImageFormat.Png : ImageFormat.Bmp);
+				byte[] file = image.ToArray();
+				if (format != "png")
+				{
+					return file;
+				}
+				uint perMetre = (uint)Math.Round(bitmap.HorizontalResolution / 0.0254);
+				byte[] chunk = new byte[] { 0, 0, 0, 9, (byte)'p', (byte)'H', (byte)'Y', (byte)'s' }.Concat(BigEndian(perMetre)).Concat(BigEndian(perMetre)).Concat(new byte[] { 1 }).ToArray();
+				uint crc = 0xFFFFFFFF;
+				for (int i = 4; i < chunk.Length; i++)
+				{
+					crc ^= chunk[i];
+					for (int bit = 0; bit < 8; bit++)
+					{
+						crc = (crc >> 1) ^ (0xEDB88320 & (0 - (crc & 1)));
+					}
+				}
+				return file.Take(33).Concat(chunk).Concat(BigEndian(~crc)).Concat(file.Skip(33)).ToArray();
+			}
+		}
+
+		private static byte[] BigEndian(uint value)
+		{
+			return new[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value };
 		}
 
 		private static string RepositoryRoot([CallerFilePath] string sourceFile = "")
