@@ -174,7 +174,7 @@ namespace Calrefen.FullPage
 			string file = ImageFile(light);
 			if (!s_Scanned || !File.Exists(file)) return null;
 			using (var image = new Bitmap(file))
-				return new Bitmap(image);
+				return image.Clone(new Rectangle(Point.Empty, image.Size), image.PixelFormat);
 		}
 
 		/// <summary>The raw scan data (24 bit pixels) under the light; null when nothing was scanned.</summary>
@@ -201,12 +201,12 @@ namespace Calrefen.FullPage
 			return 0.0;
 		}
 
-		/// <summary>The MRZ read by the PC-side OCR from the last scan, lines separated by CR LF.</summary>
+		/// <summary>The MRZ read by the PC-side OCR from the last scan, lines separated by CR.</summary>
 		public static string GetOcrPc()
 		{
 			string file = DeviceFile("mrz.txt");
 			if (!s_Scanned || !File.Exists(file)) return null;
-			return File.ReadAllText(file).Trim().Replace("\r\n", "\n").Replace("\n", "\r\n");
+			return File.ReadAllText(file).Trim().Replace("\r\n", "\n").Replace("\n", "\r");
 		}
 
 		/// <summary>The barcode the device decoder read (the Penta has none).</summary>
@@ -215,12 +215,13 @@ namespace Calrefen.FullPage
 			return null;
 		}
 
-		/// <summary>The next barcode the PC-side decoder read: 4 byte header ('Z' = PDF417 at index 2), data, 4 byte CRC; null after the last.</summary>
+		/// <summary>The next barcode the PC-side decoder read: 4 byte header ('Z' = PDF417 at index 2), data, 4 byte CRC; null after the last (the call after it reads the scan again).</summary>
 		public static byte[] GetBarcodePc()
 		{
 			string file = DeviceFile("barcode.bin");
-			if (!s_Scanned || s_BarcodeRead || !File.Exists(file)) return null;
-			s_BarcodeRead = true;
+			if (!s_Scanned || !File.Exists(file)) return null;
+			s_BarcodeRead = !s_BarcodeRead;
+			if (!s_BarcodeRead) return null;
 			byte[] data = File.ReadAllBytes(file);
 			byte[] result = new byte[data.Length + 8];
 			result[0] = 0x02; result[2] = (byte)'z';

@@ -22,8 +22,7 @@ namespace MiteTia.Tests.Readers
 			byte[] barcode = Encoding.ASCII.GetBytes("@\nANSI 636000080002DL00410278ZV03190008DLDAQT64235789\n");
 			File.WriteAllBytes(Path.Combine(folder, "barcode.bin"), barcode);
 			var settings = new XmlDocument();
-			settings.LoadXml("<settings><readMrz>true</readMrz><readBarcode>true</readBarcode><useDeviceCropping>true</useDeviceCropping>" +
-				"<imageAdjustments><imageAdjustment lighting=\"Visible\" /><imageAdjustment lighting=\"Infrared\" /></imageAdjustments></settings>");
+			settings.LoadXml("<settings><readMrz>true</readMrz><readBarcode>true</readBarcode></settings>");
 			Environment.SetEnvironmentVariable("CALREFEN_FULLPAGE_DIR", folder);
 			ReaderTestSupport.ActivateLicence("Device_Calrefen_PentaScanner");
 			try
@@ -46,15 +45,16 @@ namespace MiteTia.Tests.Readers
 					Assert.True(reader.SupportedDataTypes.HasFlag(ReaderDataType.Barcode));
 					reader.BeginDocument();
 					reader.BeginCapture();
-					reader.CaptureImageAsync(DocumentSide.Front, new DocumentLighting(DocumentLighting.LightSpectrum.Visible, DocumentLighting.LightAxis.Vertical), new DocumentCaptureSettings());
-					reader.CaptureImageAsync(DocumentSide.Front, new DocumentLighting(DocumentLighting.LightSpectrum.Infrared, DocumentLighting.LightAxis.Vertical), new DocumentCaptureSettings());
+					// the lightings as the platform's capture profiles ask for them (the device's default axis)
+					reader.CaptureImageAsync(DocumentSide.Front, new DocumentLighting(DocumentLighting.LightSpectrum.White), new DocumentCaptureSettings());
+					reader.CaptureImageAsync(DocumentSide.Front, new DocumentLighting(DocumentLighting.LightSpectrum.NearInfrared), new DocumentCaptureSettings());
 					reader.CaptureDataAsync(ReaderDataType.Barcode, "BARCODE");
 					reader.EndCapture();
 					Assert.True(recorder.Completed.WaitOne(10000), "capture not completed");
 
 					Assert.Equal(new[] { 36, 40 }, recorder.Widths.OrderBy(it => it));
 					var mrz = recorder.Data.Single(it => it.DataType == ReaderDataType.MRZ);
-					Assert.Equal(ReaderTestSupport.Td3Mrz, ((string)mrz.Data).Replace("\r\n", "\n"));
+					Assert.Equal(ReaderTestSupport.Td3Mrz, Encoding.ASCII.GetString((byte[])mrz.Data).Replace("\r", "\n"));
 					var barcodes = (BarcodeData[])recorder.Data.Single(it => it.DataType == ReaderDataType.Barcode).Data;
 					Assert.Equal(DocumentBarcodeType.PDF417, barcodes.Single().Type);
 					Assert.Equal(barcode, barcodes.Single().RawData);
@@ -67,5 +67,6 @@ namespace MiteTia.Tests.Readers
 				Environment.SetEnvironmentVariable("CALREFEN_FULLPAGE_DIR", null);
 			}
 		}
+
 	}
 }

@@ -161,9 +161,9 @@ namespace CaldaVel.MiteTia.Common
             Both = X | Y,
 
             /// <summary>
-            /// Same as <see cref="Coaxial"/>.
+            /// Same as <see cref="Default"/>: the one axis of the readers that light the document from above (full page scanners, cameras).
             /// </summary>
-            Vertical = Coaxial,
+            Vertical = Default,
 
             /// <summary>
             /// Coaxial.

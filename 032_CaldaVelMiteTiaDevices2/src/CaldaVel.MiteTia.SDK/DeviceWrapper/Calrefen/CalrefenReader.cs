@@ -1146,7 +1146,7 @@ namespace CaldaVel.MiteTia.Devices2
                             }
                         }
 
-                        if (m_Settings.ImageAdjustments[_lighting.Spectrum].Gamma != 1f)
+                        if (m_Settings.ImageAdjustments[_lighting.Spectrum] != null && m_Settings.ImageAdjustments[_lighting.Spectrum].Gamma != 1f)
                         {
                             Rectangle roi = new Rectangle(Point.Empty, image_.Size);
 
@@ -1722,7 +1722,7 @@ namespace CaldaVel.MiteTia.Devices2
 
             m_MrzDataCaptured = true;
 
-            FireDataCaptured(ReaderDataType.MRZ, "MRZ", !string.IsNullOrEmpty(mrzline) ? mrzline : null);
+            FireDataCaptured(ReaderDataType.MRZ, "MRZ", !string.IsNullOrEmpty(mrzline) ? Encoding.ASCII.GetBytes(mrzline) : null);
             
             Log.Debug("CalrefenReader: Exiting ReadMrz, elapsed = {0} ms", sw.ElapsedMilliseconds);
         }
