@@ -68,5 +68,45 @@ namespace MiteTia.Tests.Readers
 			}
 		}
 
+		[Fact]
+		public void ReadsThePassportChipThroughTheEPassReaderWithTheKeyItAskedFor()
+		{
+			string folder = ReaderTestSupport.NewFolder("calrefen");
+			string chip = ReaderTestSupport.NewFolder("chip");
+			File.WriteAllBytes(Path.Combine(chip, "COM.bin"), new byte[] { 0x60, 0x03, 0x5C, 0x01, 0x61 });
+			byte[] dg1 = ReaderTestSupport.IcaoDG1(ReaderTestSupport.Td3Mrz);
+			File.WriteAllBytes(Path.Combine(chip, "DG1.bin"), dg1);
+			var settings = new XmlDocument();
+			settings.LoadXml("<settings />");
+			Environment.SetEnvironmentVariable("CALREFEN_FULLPAGE_DIR", folder);
+			Environment.SetEnvironmentVariable("EPASS_CHIP_FOLDER", chip);
+			ReaderTestSupport.ActivateLicence("Device_Calrefen_PentaScanner");
+			try
+			{
+				using (var reader = new CalrefenReader())
+				{
+					var recorder = new CaptureRecorder(reader);
+					reader.ExternalInputRequired += (s, e) => reader.SetDataAccessKey(ReaderTestSupport.Td3Mrz);
+					reader.Open(reader.EnumerateDevices(null)[0], settings.DocumentElement);
+					Assert.True(reader.SupportedDataTypes.HasFlag(ReaderDataType.ContactlessCard));
+
+					reader.BeginDocument();
+					reader.BeginCapture();
+					reader.CaptureDataAsync(ReaderDataType.ContactlessCard, "ContactlessChip_DG1");
+					reader.EndCapture();
+					Assert.True(recorder.Completed.WaitOne(30000), "capture not completed");
+
+					var data = (ChipData)recorder.Data.Single(it => it.DataType == ReaderDataType.ContactlessCard).Data;
+					Assert.Equal(dg1, data.RawData);
+					reader.EndDocument();
+				}
+			}
+			finally
+			{
+				ReaderTestSupport.DeactivateLicence();
+				Environment.SetEnvironmentVariable("CALREFEN_FULLPAGE_DIR", null);
+				Environment.SetEnvironmentVariable("EPASS_CHIP_FOLDER", null);
+			}
+		}
 	}
 }

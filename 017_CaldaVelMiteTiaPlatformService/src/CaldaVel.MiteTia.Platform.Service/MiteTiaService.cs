@@ -105,7 +105,8 @@ namespace CaldaVel.MiteTia.Platform.Service
 			m_Engine.ImageRequest += (sender, e) => ActiveReader(r => r.CaptureImageAsync(e.Side, e.Lighting, e.Settings));
 			m_Engine.DataRequest += (sender, e) => ActiveReader(r => r.CaptureDataAsync(GetReaderDataType(e.DataIdentifier), e.DataIdentifier));
 			m_Engine.CaptureCompleteRequest += Engine_CaptureCompleteRequest;
-			m_Engine.DataAccessKeyAvailable += (sender, e) => ActiveReader(r => r.SetDataAccessKey(e.Value));
+			// A document without a key leaves the reader's request to the sessions (ReaderKeyRequest).
+			m_Engine.DataAccessKeyAvailable += (sender, e) => { if (!string.IsNullOrEmpty(e.Value)) ActiveReader(r => r.SetDataAccessKey(e.Value)); };
 
 			m_DeviceManager = new DeviceManager();
 			m_DeviceManager.DeviceOpened += DeviceManager_DeviceOpened;

@@ -1,6 +1,6 @@
 /*
  * Stand-in for ePassApi2Native.dll, the native API of the Calrefen ePass chip reader SDK (a device).
- * It simulates one chip reader ("ePass Simulated Reader") holding one chip whose files come from the
+ * It simulates one chip reader, the Penta scanner's ("PENTA_SCANNER_RFID_READER 0"), holding one chip whose files come from the
  * folder named by the environment variable EPASS_CHIP_FOLDER: DG1.bin ... DG16.bin and COM.bin, SOD.bin,
  * CVCA.bin, CardSecurity.bin, CardAccess.bin, ChipSecurity.bin, ComIdl.bin, SodIdl.bin (the bytes of
  * each file, tag and length included), and optionally CAN.txt (the card access number). No folder, or
@@ -25,8 +25,8 @@ enum {
 	R_CARD_ERROR_COMMUNICATION = 21, R_CARD_ERROR_ACCESS_DENIED = 26, R_INVALID_KEY_REFERENCE = 33, R_NO_SUPPORTED_DEVICE = 201
 };
 
-#define READER_NAME "ePass Simulated Reader"
-#define PASSPORT_ID "ePass Simulated Reader/0"
+#define READER_NAME "PENTA_SCANNER_RFID_READER 0"
+#define PASSPORT_ID "PENTA_SCANNER_RFID_READER 0/0"
 
 typedef void (*logging_callback)(const char *message);
 

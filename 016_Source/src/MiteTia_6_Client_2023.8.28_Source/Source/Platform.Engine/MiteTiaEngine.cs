@@ -1176,13 +1176,14 @@ namespace CaldaVel.MiteTia.Platform.Engine
                 else
                 {
                     int count = 3;
+                    DocumentContext document = m_CurrentDocument; // the document may close while this waits
 
-                    while (m_CurrentDocument.DataAccessKey == null && count-- > 0)
+                    while (document.DataAccessKey == null && count-- > 0)
                     {
                         Thread.Sleep(1000);
                     }
 
-                    result = m_CurrentDocument.DataAccessKey;
+                    result = document.DataAccessKey;
                 }
             }
 

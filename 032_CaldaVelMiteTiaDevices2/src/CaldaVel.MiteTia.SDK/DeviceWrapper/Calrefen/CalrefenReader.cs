@@ -1633,7 +1633,7 @@ namespace CaldaVel.MiteTia.Devices2
             dgsw.Stop();
             Log.Debug("CalrefenReaderChip: GetDatagroups, elapsed={0}ms", dgsw.ElapsedMilliseconds);
 
-            Array values = Enum.GetValues(typeof(ChipDataGroup));
+            Array values = Enum.GetValues(typeof(ChipDataGroup)).Cast<ChipDataGroup>().Distinct().ToArray(); // without the alias names, the index is the data group's number
             foreach (ChipDataGroup chipDataGroup in values)
             {
                 int chipDataGroupInt = Array.IndexOf(values, chipDataGroup);
