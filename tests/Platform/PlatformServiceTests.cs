@@ -23,20 +23,23 @@ namespace MiteTia.Tests.Platform
 	{
 		private static readonly string[] Mrz = { "P<UTOERIKSSON<<ANNA<MARIA<<<<<<<<<<<<<<<<<<<", "L898902C36UTO7408122F3412314ZE184226B<<<<<10" };
 
-		/// <summary>Starts the service in this process and waits until its platform settled; stopping it is the caller's.</summary>
-		private static IDisposable StartService(bool licensed, int port)
+		/// <summary>
+		/// Starts the service in this process and waits until its platform settled; stopping it is the caller's. Its reader is
+		/// the sample reader unless a class with its settings (and licence features) is given.
+		/// </summary>
+		private static IDisposable StartService(bool licensed, int port, string readerClass = null, string readerSettings = null, params string[] readerFeatures)
 		{
 			PlatformTestSupport.PassAccessCheck();
 			if (licensed)
 			{
-				PlatformTestSupport.ActivateLicence();
+				PlatformTestSupport.ActivateLicence(readerFeatures);
 				PlatformTestSupport.LoadLibraryBehindAccessCheck();
 			}
 			else
 			{
 				PlatformTestSupport.DeactivateLicence();
 			}
-			PlatformTestSupport.WriteServiceConfiguration(port, typeof(SampleReader).Assembly.Location);
+			PlatformTestSupport.WriteServiceConfiguration(port, typeof(SampleReader).Assembly.Location, readerClass, readerSettings);
 
 			Type serviceType = Assembly.Load("CaldaVel.MiteTia.Platform.Service").GetType("CaldaVel.MiteTia.Platform.Service.DAPService");
 			System.ServiceProcess.ServiceBase service = (System.ServiceProcess.ServiceBase)Activator.CreateInstance(serviceType, true);
@@ -138,6 +141,32 @@ namespace MiteTia.Tests.Platform
 				Assert.All(document.Images.Cast<DocumentImage>(), i => Assert.Equal(DocumentSide.Front, i.Side));
 				Assert.NotEmpty(document.Fields);
 				Assert.Equal(events.Count(e => e == MiteTiaSessionEventType.DocumentAlertAdded), document.Alerts.Count);
+			}
+		}
+
+		[Fact]
+		public void ReadersTheDriversStartWithoutDetectionDetectDocumentsAsThePlatformSays()
+		{
+			int port = PlatformTestSupport.FreePort();
+			string folder = PlatformTestSupport.NewFolder("arh");
+			File.WriteAllText(Path.Combine(folder, "device.txt"), "ComboScan000042");
+			string settings = Path.Combine(folder, "ARHReader.xml");
+			File.WriteAllText(settings, "<settings><devices><device readerType=\"ComboScan\" /></devices></settings>");
+			Environment.SetEnvironmentVariable("PR22_DEVICE_DIR", folder);
+			try
+			{
+				// the ARH driver opens with its document detection off
+				using (StartService(true, port, "CaldaVel.MiteTia.Devices2.ARHReader", "<settings href=\"" + settings + "\" />", "Device_ARH_ComboScan"))
+				using (MiteTiaSession session = OpenSession(port))
+				{
+					Assert.True(PlatformTestSupport.WaitFor(() => session.GetActiveReaders().Count == 1), "ARH reader not opened");
+					Assert.True(session.DocumentDetectEnabled);
+					Assert.True(session.GetActiveReaders()[0].DocumentDetectEnabled);
+				}
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("PR22_DEVICE_DIR", null);
 			}
 		}
 

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -31,8 +32,8 @@ namespace MiteTia.Tests.Platform
 			typeof(Configuration).GetField("m_SecurityChecked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
 		}
 
-		/// <summary>Sets an active annual licence, as an activation would leave it.</summary>
-		public static void ActivateLicence()
+		/// <summary>Sets an active annual licence, as an activation would leave it, with the readers' features given.</summary>
+		public static void ActivateLicence(params string[] readerFeatures)
 		{
 			Type stateType = typeof(SoftwareLicense).GetNestedType("LicenseState", BindingFlags.NonPublic);
 			object state = Activator.CreateInstance(stateType, true);
@@ -40,7 +41,7 @@ namespace MiteTia.Tests.Platform
 			stateType.GetField("Type").SetValue(state, LicenseType.Annual);
 			stateType.GetField("ExpirationDate").SetValue(state, DateTime.Today.AddYears(1));
 			stateType.GetField("MaintenanceExpirationDate").SetValue(state, DateTime.Today.AddYears(1));
-			stateType.GetField("FeatureOptions").SetValue(state, new[] { "Library_Full", "Feature_Authentication" });
+			stateType.GetField("FeatureOptions").SetValue(state, new[] { "Library_Full", "Feature_Authentication" }.Concat(readerFeatures).ToArray());
 			typeof(SoftwareLicense).GetField("s_State", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, state);
 		}
 
@@ -125,10 +126,10 @@ namespace MiteTia.Tests.Platform
 		}
 
 		/// <summary>
-		/// Writes the shipped service configuration with the test's log file, port, reader assembly and library, and names it
-		/// by <see cref="ConfigurationVariable"/>.
+		/// Writes the shipped service configuration with the test's log file, port, reader assembly (and class and settings
+		/// when given) and library, and names it by <see cref="ConfigurationVariable"/>.
 		/// </summary>
-		public static void WriteServiceConfiguration(int port, string readerAssembly)
+		public static void WriteServiceConfiguration(int port, string readerAssembly, string readerClass = null, string readerSettings = null)
 		{
 			XDocument configuration = XDocument.Load(Path.Combine(RepositoryRoot(), "017_CaldaVelMiteTiaPlatformService", "src", "DAPService.xml"));
 			XElement service = configuration.Root.Element("service");
@@ -136,7 +137,13 @@ namespace MiteTia.Tests.Platform
 			service.Element("listenerPort").Value = port.ToString();
 			XElement platform = configuration.Root.Element("documentAuthenticationPlatform");
 			platform.Element("readers").Element("settings").Element("pollingInterval").Value = "100";
-			platform.Element("readers").Element("devices").Element("device").Element("assembly").Value = readerAssembly;
+			XElement device = platform.Element("readers").Element("devices").Element("device");
+			device.Element("assembly").Value = readerAssembly;
+			if (readerClass != null)
+			{
+				device.Element("class").Value = readerClass;
+				device.Element("settings").ReplaceWith(XElement.Parse(readerSettings));
+			}
 			platform.Element("engine").Element("documentLibrary").Element("libraryFileName").Value = ShippedLibrary;
 			string file = Path.Combine(NewFolder("service"), "DAPService.xml");
 			configuration.Save(file);

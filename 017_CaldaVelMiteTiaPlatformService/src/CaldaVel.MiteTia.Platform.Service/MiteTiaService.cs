@@ -436,6 +436,7 @@ namespace CaldaVel.MiteTia.Platform.Service
 			{
 				reader.AutoTriggerMode = m_DocumentTriggerMode == DocumentTriggerType.AutomaticTrigger;
 				reader.ContactlessChipReadEnabled = m_ContactlessChipReadEnabled;
+				reader.AutoDocumentDetect = m_DocumentDetectEnabled;
 				reader.DocumentInserted += Reader_DocumentInserted;
 				reader.DocumentRemoved += Reader_DocumentRemoved;
 				reader.DocumentMayBeRemoved += Reader_DocumentMayBeRemoved;
