@@ -3,7 +3,7 @@
 // (the scanner is plugged while the folder exists):
 //   front-white.png, front-ir.png, front-uv.png   the snapshot images per light; a document is on the scanner
 //                        while front-white.png exists
-//   mrz.txt              the MRZ the scanner reads when MRZ auto trigger is on
+//   mrz.txt              the MRZ the scanner reads from its scan (after the exposure time) when MRZ auto trigger is on
 //   serial.txt           the serial number (default 1)
 // Events are queued and delivered by Runtime.HandleNextEvent, as the SDK does. Only the members that the
 // Calrefen Icon reader driver calls are here.
@@ -46,7 +46,7 @@ namespace Calrefen.Scan
 		{
 			Light = light;
 			FullPane = fullPane;
-			ClippedDocument = new Bitmap(fullPane);
+			ClippedDocument = fullPane.Clone(new Rectangle(Point.Empty, fullPane.Size), fullPane.PixelFormat);
 			ClippedFace = new Bitmap(1, 1);
 		}
 
@@ -214,7 +214,7 @@ namespace Calrefen.Scan
 			if (present && MrzAutoTriggerEnabled && File.Exists(mrzFile))
 			{
 				byte[] mrz = Encoding.ASCII.GetBytes(File.ReadAllText(mrzFile).Trim().Replace("\r\n", "\n").Replace("\n", "\r"));
-				Runtime.Queue(() => RaiseMrzEvent?.Invoke(this, new MrzEventArgs(mrz)));
+				Runtime.Queue(() => RaiseMrzEvent?.Invoke(this, new MrzEventArgs(mrz)), SnapshotMilliseconds);
 			}
 		}
 
@@ -230,7 +230,7 @@ namespace Calrefen.Scan
 				if (!File.Exists(file)) continue;
 				Bitmap image;
 				using (var loaded = new Bitmap(file))
-					image = new Bitmap(loaded);
+					image = loaded.Clone(new Rectangle(Point.Empty, loaded.Size), loaded.PixelFormat);
 				Light which = light.Key;
 				Runtime.Queue(() => RaiseSnapshotEvent?.Invoke(this, new SnapshotEventArgs(which, image)), SnapshotMilliseconds);
 			}
