@@ -142,7 +142,7 @@ namespace Pr22
 					string mrzFile = Path.Combine(page.Folder, "mrz.txt");
 					if (!System.IO.File.Exists(mrzFile))
 						General.ThrowException(ErrorCodes.ENTRY_NOT_FOUND, "No MRZ found");
-					document.Fields[field] = System.IO.File.ReadAllText(mrzFile).Trim().Replace("\r\n", "\n").Replace("\n", "\r\n");
+					document.Fields[field] = System.IO.File.ReadAllText(mrzFile).Trim().Replace("\r\n", "\n").Replace("\n", "\r");
 				}
 			}
 			return document;

@@ -55,7 +55,7 @@ namespace MiteTia.Tests.Readers
 					Assert.Equal(new[] { 36, 40 }, images.Select(it => it.Image.Width));
 					Assert.Equal(DocumentLighting.LightSpectrum.Infrared, images[0].Lighting.Spectrum);
 					var mrz = recorder.Data.Single(it => it.DataType == ReaderDataType.MRZ);
-					Assert.Equal(ReaderTestSupport.Td3Mrz, Encoding.ASCII.GetString((byte[])mrz.Data).Replace("\r\n", "\n"));
+					Assert.Equal(ReaderTestSupport.Td3Mrz, Encoding.ASCII.GetString((byte[])mrz.Data).Replace("\r", "\n"));
 					reader.EndDocument();
 
 					// The document is taken off.
