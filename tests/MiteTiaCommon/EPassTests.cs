@@ -61,6 +61,7 @@ namespace MiteTia.Tests.MiteTiaCommon
 			finally
 			{
 				Call("FinalizeFramework");
+				Environment.SetEnvironmentVariable("EPASS_CHIP_FOLDER", null);
 			}
 		}
 	}
