@@ -33,7 +33,7 @@ namespace MiteTia.Tests.Platform
 			PlatformTestSupport.PassAccessCheck();
 			if (licensed)
 			{
-				PlatformTestSupport.ActivateLicence("Device_Gemalto_AT10K");
+				PlatformTestSupport.ActivateLicence("Device_Gemalto_AT10K", "Device_ARH_ComboScan");
 				PlatformTestSupport.LoadLibraryBehindAccessCheck();
 			}
 			else
@@ -224,6 +224,34 @@ namespace MiteTia.Tests.Platform
 			finally
 			{
 				Environment.SetEnvironmentVariable("TORRADOR_READER_DIR", null);
+			}
+		}
+
+		[Fact]
+		public void ReadersTheDriversStartWithoutDetectionDetectDocumentsAsThePlatformSays()
+		{
+			int port = PlatformTestSupport.FreePort();
+			string folder = PlatformTestSupport.NewFolder("arh");
+			File.WriteAllText(Path.Combine(folder, "device.txt"), "ComboScan000042");
+			string settings = Path.Combine(folder, "ARHReader.xml");
+			File.WriteAllText(settings, "<settings><devices><device readerType=\"ComboScan\" /></devices></settings>");
+			Environment.SetEnvironmentVariable("PR22_DEVICE_DIR", folder);
+			try
+			{
+				// the ARH driver opens with its document detection off
+				XElement arh = new XElement("device", new XElement("assembly", typeof(SampleReader).Assembly.Location), new XElement("class", "CaldaVel.MiteTia.Devices2.ARHReader"),
+					new XElement("settings", new XAttribute("href", settings)));
+				using (StartService(true, port, arh))
+				using (MiteTiaSession session = OpenSession(port))
+				{
+					Assert.True(PlatformTestSupport.WaitFor(() => session.GetActiveReaders().Count == 2), "ARH reader not opened");
+					Assert.True(session.DocumentDetectEnabled);
+					Assert.All(session.GetActiveReaders(), reader => Assert.True(reader.DocumentDetectEnabled));
+				}
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("PR22_DEVICE_DIR", null);
 			}
 		}
 

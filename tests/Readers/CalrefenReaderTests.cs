@@ -22,8 +22,7 @@ namespace MiteTia.Tests.Readers
 			byte[] barcode = Encoding.ASCII.GetBytes("@\nANSI 636000080002DL00410278ZV03190008DLDAQT64235789\n");
 			File.WriteAllBytes(Path.Combine(folder, "barcode.bin"), barcode);
 			var settings = new XmlDocument();
-			settings.LoadXml("<settings><readMrz>true</readMrz><readBarcode>true</readBarcode><useDeviceCropping>true</useDeviceCropping>" +
-				"<imageAdjustments><imageAdjustment lighting=\"Visible\" /><imageAdjustment lighting=\"Infrared\" /></imageAdjustments></settings>");
+			settings.LoadXml("<settings><readMrz>true</readMrz><readBarcode>true</readBarcode></settings>");
 			Environment.SetEnvironmentVariable("CALREFEN_FULLPAGE_DIR", folder);
 			ReaderTestSupport.ActivateLicence("Device_Calrefen_PentaScanner");
 			try
@@ -46,15 +45,16 @@ namespace MiteTia.Tests.Readers
 					Assert.True(reader.SupportedDataTypes.HasFlag(ReaderDataType.Barcode));
 					reader.BeginDocument();
 					reader.BeginCapture();
-					reader.CaptureImageAsync(DocumentSide.Front, new DocumentLighting(DocumentLighting.LightSpectrum.Visible, DocumentLighting.LightAxis.Vertical), new DocumentCaptureSettings());
-					reader.CaptureImageAsync(DocumentSide.Front, new DocumentLighting(DocumentLighting.LightSpectrum.Infrared, DocumentLighting.LightAxis.Vertical), new DocumentCaptureSettings());
+					// the lightings as the platform's capture profiles ask for them (the device's default axis)
+					reader.CaptureImageAsync(DocumentSide.Front, new DocumentLighting(DocumentLighting.LightSpectrum.White), new DocumentCaptureSettings());
+					reader.CaptureImageAsync(DocumentSide.Front, new DocumentLighting(DocumentLighting.LightSpectrum.NearInfrared), new DocumentCaptureSettings());
 					reader.CaptureDataAsync(ReaderDataType.Barcode, "BARCODE");
 					reader.EndCapture();
 					Assert.True(recorder.Completed.WaitOne(10000), "capture not completed");
 
 					Assert.Equal(new[] { 36, 40 }, recorder.Widths.OrderBy(it => it));
 					var mrz = recorder.Data.Single(it => it.DataType == ReaderDataType.MRZ);
-					Assert.Equal(ReaderTestSupport.Td3Mrz, ((string)mrz.Data).Replace("\r\n", "\n"));
+					Assert.Equal(ReaderTestSupport.Td3Mrz, Encoding.ASCII.GetString((byte[])mrz.Data).Replace("\r", "\n"));
 					var barcodes = (BarcodeData[])recorder.Data.Single(it => it.DataType == ReaderDataType.Barcode).Data;
 					Assert.Equal(DocumentBarcodeType.PDF417, barcodes.Single().Type);
 					Assert.Equal(barcode, barcodes.Single().RawData);
@@ -65,6 +65,47 @@ namespace MiteTia.Tests.Readers
 			{
 				ReaderTestSupport.DeactivateLicence();
 				Environment.SetEnvironmentVariable("CALREFEN_FULLPAGE_DIR", null);
+			}
+		}
+
+		[Fact]
+		public void ReadsThePassportChipThroughTheEPassReaderWithTheKeyItAskedFor()
+		{
+			string folder = ReaderTestSupport.NewFolder("calrefen");
+			string chip = ReaderTestSupport.NewFolder("chip");
+			File.WriteAllBytes(Path.Combine(chip, "COM.bin"), new byte[] { 0x60, 0x03, 0x5C, 0x01, 0x61 });
+			byte[] dg1 = ReaderTestSupport.IcaoDG1(ReaderTestSupport.Td3Mrz);
+			File.WriteAllBytes(Path.Combine(chip, "DG1.bin"), dg1);
+			var settings = new XmlDocument();
+			settings.LoadXml("<settings />");
+			Environment.SetEnvironmentVariable("CALREFEN_FULLPAGE_DIR", folder);
+			Environment.SetEnvironmentVariable("EPASS_CHIP_FOLDER", chip);
+			ReaderTestSupport.ActivateLicence("Device_Calrefen_PentaScanner");
+			try
+			{
+				using (var reader = new CalrefenReader())
+				{
+					var recorder = new CaptureRecorder(reader);
+					reader.ExternalInputRequired += (s, e) => reader.SetDataAccessKey(ReaderTestSupport.Td3Mrz);
+					reader.Open(reader.EnumerateDevices(null)[0], settings.DocumentElement);
+					Assert.True(reader.SupportedDataTypes.HasFlag(ReaderDataType.ContactlessCard));
+
+					reader.BeginDocument();
+					reader.BeginCapture();
+					reader.CaptureDataAsync(ReaderDataType.ContactlessCard, "ContactlessChip_DG1");
+					reader.EndCapture();
+					Assert.True(recorder.Completed.WaitOne(30000), "capture not completed");
+
+					var data = (ChipData)recorder.Data.Single(it => it.DataType == ReaderDataType.ContactlessCard).Data;
+					Assert.Equal(dg1, data.RawData);
+					reader.EndDocument();
+				}
+			}
+			finally
+			{
+				ReaderTestSupport.DeactivateLicence();
+				Environment.SetEnvironmentVariable("CALREFEN_FULLPAGE_DIR", null);
+				Environment.SetEnvironmentVariable("EPASS_CHIP_FOLDER", null);
 			}
 		}
 	}
