@@ -246,7 +246,7 @@ namespace MiteTia.Tests.Platform
 				{
 					Assert.True(PlatformTestSupport.WaitFor(() => session.GetActiveReaders().Count == 2), "ARH reader not opened");
 					Assert.True(session.DocumentDetectEnabled);
-					Assert.All(session.GetActiveReaders(), reader => Assert.True(reader.DocumentDetectEnabled));
+					Assert.All(session.GetActiveReaders().Cast<ReaderInfo>(), reader => Assert.True(reader.DocumentDetectEnabled));
 				}
 			}
 			finally
