@@ -108,5 +108,35 @@ namespace CaldaVel.Tests.Engine
 				EngineTestSupport.RestoreLicense(previous);
 			}
 		}
+
+		/// <summary>
+		/// A passport on a reader that gives images only (the SnapShell camera): the engine looks for the MRZ in the images (through
+		/// its image processors, whose bitmaps made anew have no resolution under Mono) and completes the document.
+		/// </summary>
+		[Fact]
+		public void PassportWithoutMrzDataIsProcessedFromItsImages()
+		{
+			object previous = EngineTestSupport.SetLicense("Library_Full", "Feature_Authentication");
+			try
+			{
+				EngineTestSupport.LoadLibraryBehindAccessCheck();
+				using (MiteTiaEngine engine = new MiteTiaEngine())
+				{
+					Assert.True(engine.Start(EngineTestSupport.Settings()));
+					SimulatedReader reader = new SimulatedReader(engine);
+					string[] mrz = Td3Mrz("L898902C3", "740812", "341231");
+					foreach (DocumentLighting.LightSpectrum light in new[] { DocumentLighting.LightSpectrum.White, DocumentLighting.LightSpectrum.NearInfrared, DocumentLighting.LightSpectrum.UltravioletA })
+					{
+						reader.Images[light] = PassportImage(mrz);
+					}
+
+					Assert.Null(reader.Read().DocumentInfo.DocumentError);
+				}
+			}
+			finally
+			{
+				EngineTestSupport.RestoreLicense(previous);
+			}
+		}
 	}
 }

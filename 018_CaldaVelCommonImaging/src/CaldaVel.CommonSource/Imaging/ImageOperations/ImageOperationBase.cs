@@ -505,8 +505,8 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                     result.Palette = palette;
                 }
             }
-            // result was just created, so we have to copy source resolution
-            if (preferredSource != null)
+            // result was just created, so we have to copy source resolution (if it has one: a bitmap made anew has none under Mono)
+            if (preferredSource != null && preferredSource.HorizontalResolution > 0 && preferredSource.VerticalResolution > 0)
             {
                 result.SetResolution(preferredSource.HorizontalResolution, preferredSource.VerticalResolution);
             }
