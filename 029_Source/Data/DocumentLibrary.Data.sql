@@ -1,6 +1,6 @@
 -- Content of the shipped document library (SQL Server Compact dialect): the root and generic documents the
--- classifier starts from, a TD3 passport and a TD1 identity card with MRZ (Utopia, the ICAO specimen issuer)
--- and a US driver licence with a PDF417 barcode (California), with their capture profiles, regions, fields,
+-- classifier starts from, a TD3 passport (with chip) and a TD1 identity card with MRZ (Utopia, the ICAO specimen
+-- issuer) and a US driver licence with a PDF417 barcode (California), with their capture profiles, regions, fields,
 -- processors (the engine's plug-in types), authentications and patterns. Statements end with ";".
 
 insert into [ProductInfo] values (1, N'MiteTia Document Library', N'6.0.8.1', '2026-01-15 00:00:00', N'6.0.0.0');
@@ -34,6 +34,12 @@ insert into [Reference] values (26, N'CaldaVel.MiteTia.DocumentLibrary.PatternIm
 insert into [Reference] values (27, N'CaldaVel.MiteTia.Platform.Engine.SaturateImageProcessor', N'CaldaVel');
 insert into [Reference] values (28, N'CaldaVel.Common.Imaging.Ocr.Pcr.BarcodeTypeEnum', N'CaldaVel');
 insert into [Reference] values (29, N'CaldaVel.MiteTia.Platform.Engine.DateCheck', N'CaldaVel');
+insert into [Reference] values (30, N'CaldaVel.MiteTia.Platform.Engine.ChipDataGroupExtractor', N'CaldaVel');
+insert into [Reference] values (31, N'CaldaVel.MiteTia.Platform.Engine.ChipFieldExtractor', N'CaldaVel');
+insert into [Reference] values (32, N'CaldaVel.MiteTia.Platform.Engine.OzoneIsSodSignatureValidAuthenticator', N'CaldaVel');
+insert into [Reference] values (33, N'CaldaVel.MiteTia.Platform.Engine.OzoneValidateDataGroupAuthenticator', N'CaldaVel');
+insert into [Reference] values (34, N'CaldaVel.MiteTia.Common.ChipDataGroup', N'CaldaVel');
+insert into [Reference] values (35, N'System.Byte[]', N'mscorlib');
 
 -- Issuers (type: 0 country, 1 US state; geographic_region: 2 EMEA, 4 North America), names in the invariant culture (LCID 127)
 insert into [Issuer] values (1, 0, N'UTO', null, 2, 1);
@@ -72,6 +78,9 @@ insert into [Property] values (1, 2, 1, null, 1, null);
 insert into [Property] values (2, 3, 1, null, 1, null);
 insert into [PropertyType] values (2, 4, N'2DBarcodePresent');
 insert into [Property] values (3, 8, 2, null, 1, null);
+-- The passport's chip is opened with the key its MRZ Data field holds (the MRZ's lines)
+insert into [PropertyType] values (3, 22, N'RFIDChipBACField');
+insert into [Property] values (4, 4, 3, 23, null, null);
 
 -- Capture profile types (document_side: 0 front, 1 back; light_spectrum: 1 IR, 2 white, 4 UV; light_axis 0 default) and profiles
 insert into [CaptureProfileType] values (1, 0, 2, 0, 1);
@@ -122,6 +131,8 @@ insert into [SettingType] values (26, 28, N'barcodeType');
 insert into [SettingType] values (27, 22, N'line1Region');
 insert into [SettingType] values (28, 22, N'line2Region');
 insert into [SettingType] values (29, 22, N'line3Region');
+insert into [SettingType] values (30, 34, N'dataGroup');
+insert into [SettingType] values (31, 1, N'fieldMnemonic');
 insert into [ConfigurationSetting] values (1, 1, null, 0, null, null, null, null, null);
 insert into [ConfigurationSetting] values (2, 3, 1, 0, null, null, null, null, null);
 insert into [ConfigurationSetting] values (3, 4, 2, 0, null, null, 0.5, null, null);
@@ -150,11 +161,17 @@ insert into [ProcessorType] values (11, 20, 1, N'Image Extractor', 3);
 insert into [ProcessorType] values (12, 23, 1, N'Sub Field Extractor', 3);
 insert into [ProcessorType] values (13, 27, 1, N'Saturate Image Processor', 5);
 insert into [ProcessorType] values (14, 29, 1, N'Date Check', 1);
+insert into [ProcessorType] values (15, 30, 1, N'Chip Data Group Extractor', 3);
+insert into [ProcessorType] values (16, 31, 1, N'Chip Field Extractor', 3);
+insert into [ProcessorType] values (17, 32, 1, N'Chip Security Object Signature Authenticator', 1);
+insert into [ProcessorType] values (18, 33, 1, N'Chip Data Group Hash Authenticator', 1);
 
 -- Processors with their settings (a "Settings" collection and its items): the MRZ Authenticator checks the MRZ
 -- field of its document, the Sub Field Extractors cut a field out of the MRZ or barcode field, the Date Formatters
 -- read MRZ dates (yyMMdd) and AAMVA dates (MMddyyyy), the Barcode Extractor takes the reader's PDF417 barcode (32),
--- the Date Check makes its default check, of the birth date
+-- the Date Check makes its default check, of the birth date; the chip's: the Data Group Extractors take a data group
+-- (ChipDataGroup: 1 DG1, 2 DG2, 19 SOD) of the reader's chip data, the Chip Field Extractors a field of one, the Data
+-- Group Hash Authenticators compare a data group with its hash in the signed security object (passive authentication)
 insert into [Processor] values (1, 1, null);
 insert into [Processor] values (2, 2, null);
 insert into [Processor] values (3, 3, null);
@@ -196,6 +213,17 @@ insert into [Processor] values (38, 12, 88);
 insert into [Processor] values (39, 10, 91);
 insert into [Processor] values (40, 10, 94);
 insert into [Processor] values (41, 14, 98);
+insert into [Processor] values (42, 15, 99);
+insert into [Processor] values (43, 15, 101);
+insert into [Processor] values (44, 15, 103);
+insert into [Processor] values (45, 16, 105);
+insert into [Processor] values (46, 16, 108);
+insert into [Processor] values (47, 16, 111);
+insert into [Processor] values (48, 16, 114);
+insert into [Processor] values (49, 16, 117);
+insert into [Processor] values (50, 17, null);
+insert into [Processor] values (51, 18, 99);
+insert into [Processor] values (52, 18, 101);
 insert into [Setting] values (1, 2, null, 0, null, null, null, null, null, null, null, null);
 insert into [Setting] values (2, 10, 1, 0, null, 1, null, null, null, null, null, null);
 insert into [Setting] values (3, 11, 1, 1, null, null, null, null, null, null, 1, null);
@@ -294,6 +322,27 @@ insert into [Setting] values (95, 24, 94, 0, null, null, null, 10, null, null, n
 insert into [Setting] values (97, 2, null, 0, null, null, null, null, null, null, null, null);
 insert into [Setting] values (98, 2, null, 0, null, null, null, null, null, null, null, null);
 insert into [Setting] values (96, 25, 94, 1, null, null, 2, null, null, null, null, null);
+insert into [Setting] values (99, 2, null, 0, null, null, null, null, null, null, null, null);
+insert into [Setting] values (100, 30, 99, 0, null, null, null, null, null, null, 1, null);
+insert into [Setting] values (101, 2, null, 0, null, null, null, null, null, null, null, null);
+insert into [Setting] values (102, 30, 101, 0, null, null, null, null, null, null, 2, null);
+insert into [Setting] values (103, 2, null, 0, null, null, null, null, null, null, null, null);
+insert into [Setting] values (104, 30, 103, 0, null, null, null, null, null, null, 19, null);
+insert into [Setting] values (105, 2, null, 0, null, null, null, null, null, null, null, null);
+insert into [Setting] values (106, 30, 105, 0, null, null, null, null, null, null, 1, null);
+insert into [Setting] values (107, 31, 105, 1, null, null, null, null, null, null, null, N'DocumentNumber');
+insert into [Setting] values (108, 2, null, 0, null, null, null, null, null, null, null, null);
+insert into [Setting] values (109, 30, 108, 0, null, null, null, null, null, null, 1, null);
+insert into [Setting] values (110, 31, 108, 1, null, null, null, null, null, null, null, N'Surname');
+insert into [Setting] values (111, 2, null, 0, null, null, null, null, null, null, null, null);
+insert into [Setting] values (112, 30, 111, 0, null, null, null, null, null, null, 1, null);
+insert into [Setting] values (113, 31, 111, 1, null, null, null, null, null, null, null, N'GivenName');
+insert into [Setting] values (114, 2, null, 0, null, null, null, null, null, null, null, null);
+insert into [Setting] values (115, 30, 114, 0, null, null, null, null, null, null, 1, null);
+insert into [Setting] values (116, 31, 114, 1, null, null, null, null, null, null, null, N'DateOfBirth');
+insert into [Setting] values (117, 2, null, 0, null, null, null, null, null, null, null, null);
+insert into [Setting] values (118, 30, 117, 0, null, null, null, null, null, null, 1, null);
+insert into [Setting] values (119, 31, 117, 1, null, null, null, null, null, null, null, N'ExpirationDate');
 insert into [Classification] values (1, 2, 1);
 insert into [Classification] values (2, 3, 1);
 insert into [Classification] values (3, 4, 1);
@@ -331,6 +380,14 @@ insert into [FieldType] values (11, 1, N'MRZ Data');
 insert into [FieldType] values (12, 1, N'MRZ Line 1');
 insert into [FieldType] values (13, 1, N'MRZ Line 2');
 insert into [FieldType] values (14, 1, N'MRZ Line 3');
+insert into [FieldType] values (15, 35, N'Data_SmartCard_EF.DG1');
+insert into [FieldType] values (16, 35, N'Data_SmartCard_EF.DG2');
+insert into [FieldType] values (17, 35, N'Data_SmartCard_EF.SOD');
+insert into [FieldType] values (18, 1, N'SC Document Number');
+insert into [FieldType] values (19, 1, N'SC Surname');
+insert into [FieldType] values (20, 1, N'SC Given Name');
+insert into [FieldType] values (21, 5, N'SC Birth Date');
+insert into [FieldType] values (22, 5, N'SC Expiration Date');
 insert into [FieldResource] values (1, 127, N'Document Number', null);
 insert into [FieldResource] values (2, 127, N'Surname', null);
 insert into [FieldResource] values (3, 127, N'Given Name', null);
@@ -345,6 +402,14 @@ insert into [FieldResource] values (11, 127, N'MRZ Data', N'The machine readable
 insert into [FieldResource] values (12, 127, N'MRZ Line 1', null);
 insert into [FieldResource] values (13, 127, N'MRZ Line 2', null);
 insert into [FieldResource] values (14, 127, N'MRZ Line 3', null);
+insert into [FieldResource] values (15, 127, N'Data_SmartCard_EF.DG1', N'The chip''s data group 1 (MRZ)');
+insert into [FieldResource] values (16, 127, N'Data_SmartCard_EF.DG2', N'The chip''s data group 2 (face)');
+insert into [FieldResource] values (17, 127, N'Data_SmartCard_EF.SOD', N'The chip''s document security object');
+insert into [FieldResource] values (18, 127, N'SC Document Number', N'The document number on the chip');
+insert into [FieldResource] values (19, 127, N'SC Surname', N'The surname on the chip');
+insert into [FieldResource] values (20, 127, N'SC Given Name', N'The given names on the chip');
+insert into [FieldResource] values (21, 127, N'SC Birth Date', N'The birth date on the chip');
+insert into [FieldResource] values (22, 127, N'SC Expiration Date', N'The expiry date on the chip');
 insert into [Field] values (1, 4, 8, null, 4, 1, 0, 1, 1, 1);
 insert into [Field] values (2, 4, 1, null, 15, null, 0, 1, 1, 0);
 insert into [Field] values (3, 4, 2, null, 16, null, 0, 1, 1, 0);
@@ -374,6 +439,14 @@ insert into [Field] values (26, 5, 11, null, 33, null, 0, 1, 1, 1);
 insert into [Field] values (27, 5, 12, null, 36, null, 0, 1, 1, 1);
 insert into [Field] values (28, 5, 13, null, 37, null, 0, 1, 1, 1);
 insert into [Field] values (29, 5, 14, null, 38, null, 0, 1, 1, 1);
+insert into [Field] values (30, 4, 15, null, 42, null, 0, 1, 1, 1);
+insert into [Field] values (31, 4, 16, null, 43, null, 0, 1, 1, 1);
+insert into [Field] values (32, 4, 17, null, 44, null, 0, 1, 1, 1);
+insert into [Field] values (33, 4, 18, null, 45, null, 0, 1, 1, 0);
+insert into [Field] values (34, 4, 19, null, 46, null, 0, 1, 1, 0);
+insert into [Field] values (35, 4, 20, null, 47, null, 0, 1, 1, 0);
+insert into [Field] values (36, 4, 21, null, 48, null, 0, 1, 1, 0);
+insert into [Field] values (37, 4, 22, null, 49, null, 0, 1, 1, 0);
 insert into [Formatter] values (5, 6, 0);
 insert into [Formatter] values (6, 6, 0);
 insert into [Formatter] values (13, 6, 0);
@@ -421,11 +494,17 @@ insert into [AuthenticationType] values (2, N'Barcode Read');
 insert into [AuthenticationType] values (3, N'Barcode Content');
 insert into [AuthenticationType] values (4, N'Visible Pattern');
 insert into [AuthenticationType] values (5, N'Birth Date Valid');
+insert into [AuthenticationType] values (6, N'Chip Signature');
+insert into [AuthenticationType] values (7, N'Chip DG1 Hash');
+insert into [AuthenticationType] values (8, N'Chip DG2 Hash');
 insert into [AuthenticationResource] values (1, 127, N'MRZ Check Digits', N'Verifies the check digits of the machine readable zone', null, null, N'The check digits are valid', N'A check digit is wrong');
 insert into [AuthenticationResource] values (2, 127, N'Barcode Read', N'Verifies that the barcode can be read', null, null, N'The barcode was read', N'The barcode could not be read');
 insert into [AuthenticationResource] values (3, 127, N'Barcode Content', N'Verifies that the barcode data matches the printed data', null, null, N'The barcode data matches', N'The barcode data does not match');
 insert into [AuthenticationResource] values (4, 127, N'Visible Pattern', N'Compares the visible image with the document pattern', null, null, N'The pattern matches', N'The pattern does not match');
 insert into [AuthenticationResource] values (5, 127, N'Birth Date Valid', N'Verifies that the birth date lies between 1875 and today', null, null, N'The birth date is valid', N'The birth date is not valid');
+insert into [AuthenticationResource] values (6, 127, N'Chip Signature', N'Verifies the document signer''s signature of the chip''s security object', null, null, N'The security object is signed', N'The signature of the security object is not valid');
+insert into [AuthenticationResource] values (7, 127, N'Chip DG1 Hash', N'Compares data group 1 of the chip with its signed hash', null, null, N'Data group 1 is as signed', N'Data group 1 is not as signed');
+insert into [AuthenticationResource] values (8, 127, N'Chip DG2 Hash', N'Compares data group 2 of the chip with its signed hash', null, null, N'Data group 2 is as signed', N'Data group 2 is not as signed');
 insert into [Authentication] values (1, 4, 1, 12, 0, 1, 1, 0.9, 1);
 insert into [Authentication] values (2, 4, 4, 39, 0, 1, 1, 0.8, 1);
 insert into [Authentication] values (3, 5, 1, 13, 0, 1, 1, 0.9, 1);
@@ -433,6 +512,9 @@ insert into [Authentication] values (4, 7, 2, 8, 0, 1, 1, 0.9, 1);
 insert into [Authentication] values (5, 7, 3, 9, 0, 1, 1, 0.9, 1);
 insert into [Authentication] values (6, 7, 4, 40, 0, 1, 1, 0.8, 1);
 insert into [Authentication] values (7, 7, 5, 41, 0, 1, 1, 0.9, 1);
+insert into [Authentication] values (8, 4, 6, 50, 0, 1, 1, 0.9, 1);
+insert into [Authentication] values (9, 4, 7, 51, 0, 1, 1, 0.9, 1);
+insert into [Authentication] values (10, 4, 8, 52, 0, 1, 1, 0.9, 1);
 
 -- Patterns (one per document, its id; channel data: 8 bins of 8 x 8 regions, Int16 little endian, value x 10000),
 -- computed from the front images drawn by the library tests and the licence back drawn by the engine test; the

@@ -56,9 +56,9 @@ namespace CaldaVel.Tests.DocumentLibrary
 			Assert.Equal(new Version(6, 0, 8, 1), DocumentLibraryManager.GetProductInfo().Version);
 			Assert.Equal(8, DocumentLibraryManager.GetDocuments().Count());
 			Assert.True(DocumentLibraryManager.GetRootDocument().IsAbstract);
-			Assert.Equal(29, DocumentLibraryManager.GetFields().Count());
+			Assert.Equal(37, DocumentLibraryManager.GetFields().Count());
 			Assert.Contains(DocumentLibraryManager.GetFields(), it => it.Name == "Expiration Date" && it.Document.DocumentId == DriverLicenseId);
-			Assert.Equal(7, DocumentLibraryManager.GetAuthentications().Count());
+			Assert.Equal(10, DocumentLibraryManager.GetAuthentications().Count());
 			Assert.Equal(new[] { 0, 1 }, DocumentLibraryManager.GetCaptureProfileTypes().Select(it => (int)it.DocumentSide).Distinct().OrderBy(it => it));
 
 			Document passport = DocumentLibraryManager.GetDocumentById(PassportId);

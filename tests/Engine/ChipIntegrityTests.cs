@@ -33,7 +33,7 @@ namespace CaldaVel.Tests.Engine
 		/// An EF.SOD as a document signer issues it: a CMS SignedData over the LDS security object (SHA-256 hashes of
 		/// the data groups), signed with a test document signer key whose certificate (issued by a test country CA) travels in the SignedData, under tag 0x77.
 		/// </summary>
-		private static byte[] SecurityObject(params byte[][] dataGroups)
+		internal static byte[] SecurityObject(params byte[][] dataGroups)
 		{
 			RsaKeyPairGenerator keys = new RsaKeyPairGenerator();
 			keys.Init(new KeyGenerationParameters(new SecureRandom(), 2048));

@@ -99,6 +99,8 @@ namespace CaldaVel.Tests.Engine
 					Assert.Equal(new DateTime(2034, 12, 31), fields["Expiration Date"]);
 					var checkDigits = document.Authentications.Cast<CaldaVel.MiteTia.Platform.Engine.DocumentAuthentication>().Single(a => a.LibraryAuthentication.Name == "MRZ Check Digits");
 					Assert.Equal(AuthenticationResult.Passed, checkDigits.Result);
+					// read without a chip: the chip's authentications are skipped, none fails
+					Assert.All(document.Authentications.Cast<CaldaVel.MiteTia.Platform.Engine.DocumentAuthentication>(), a => Assert.Equal(AuthenticationResult.Passed, a.Result));
 					Assert.Equal(AuthenticationResult.Passed, document.DocumentInfo.Result);
 					Assert.Contains(EngineTestSupport.AuditEntries(reader.Context.Audit), entry => entry.Description == Audit.Authenticator);
 				}

@@ -23,6 +23,7 @@ namespace CaldaVel.Tests.Engine
 			m_Engine = engine;
 			engine.RequestCaptures += OnRequestCaptures;
 			engine.ImageRequest += (sender, e) => AddImage(e.Side, e.Lighting, e.Settings);
+			engine.DataRequest += (sender, e) => AddData(e.DataIdentifier);
 			engine.CaptureCompleteRequest += (sender, e) => engine.CaptureCompleted();
 			engine.DocumentComplete += (sender, e) => { Completed = e.Document; Context = engine.CurrentDocument; m_Complete.Set(); };
 			engine.DocumentError += (sender, e) => { Completed = e.Document; m_Complete.Set(); };
@@ -80,10 +81,16 @@ namespace CaldaVel.Tests.Engine
 			}
 			foreach (DataCaptureProfile profile in e.DataCaptures)
 			{
-				object data;
-				Data.TryGetValue(profile.Name, out data);
-				m_Engine.AddData(profile.Name, data, "simulated");
+				AddData(profile.Name);
 			}
+		}
+
+		/// <summary>Answers a data request with the data held for it, or with none (data the reader cannot read).</summary>
+		private void AddData(string identifier)
+		{
+			object data;
+			Data.TryGetValue(identifier, out data);
+			m_Engine.AddData(identifier, data, "simulated");
 		}
 	}
 }

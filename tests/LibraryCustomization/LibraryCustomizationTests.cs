@@ -241,7 +241,8 @@ namespace MiteTia.Tests.LibraryCustomization
 			Control screen = ShowTab("_fieldsTabPage", "_fieldsControl");
 			ListView list = Get<ListView>(screen, "_listView");
 
-			Assert.Equal(new[] { "Birth Date", "Document Number", "Expiration Date", "Given Name", "License Number", "Nationality", "Photo", "Surname" },
+			Assert.Equal(new[] { "Birth Date", "Document Number", "Expiration Date", "Given Name", "License Number", "Nationality", "Photo",
+				"SC Birth Date", "SC Document Number", "SC Expiration Date", "SC Given Name", "SC Surname", "Surname" },
 				list.Items.Cast<ListViewItem>().Select(it => it.Text));
 			ListViewItem surname = Item(list, "Surname");
 			Assert.Equal(1, surname.StateImageIndex);
@@ -323,9 +324,9 @@ namespace MiteTia.Tests.LibraryCustomization
 			Get<TextBox>(find, "txtSearch").Text = "name";
 			Get<Button>(find, "btnFind").PerformClick();
 
-			Assert.Equal(new[] { "Given Name", "Surname" }, Get<ListBox>(find, "listBoxRes").Items.Cast<string>());
-			Assert.Equal("Found 2 Results", Get<Label>(find, "lbResFound").Text);
-			Get<ListBox>(find, "listBoxRes").SelectedIndex = 1;
+			Assert.Equal(new[] { "Given Name", "SC Given Name", "SC Surname", "Surname" }, Get<ListBox>(find, "listBoxRes").Items.Cast<string>());
+			Assert.Equal("Found 4 Results", Get<Label>(find, "lbResFound").Text);
+			Get<ListBox>(find, "listBoxRes").SelectedIndex = 3;
 			Assert.Equal(new[] { "Surname" }, Get<ListView>(screen, "_listView").SelectedItems.Cast<ListViewItem>().Select(it => it.Text));
 
 			find.Close();

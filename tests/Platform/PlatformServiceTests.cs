@@ -33,7 +33,7 @@ namespace MiteTia.Tests.Platform
 			PlatformTestSupport.PassAccessCheck();
 			if (licensed)
 			{
-				PlatformTestSupport.ActivateLicence("Device_Gemalto_AT10K", "Device_ARH_ComboScan");
+				PlatformTestSupport.ActivateLicence("Device_Gemalto_AT10K", "Device_ARH_ComboScan", "Device_Calrefen_PentaScanner");
 				PlatformTestSupport.LoadLibraryBehindAccessCheck();
 			}
 			else
@@ -227,6 +227,62 @@ namespace MiteTia.Tests.Platform
 			}
 		}
 
+		/// <summary>
+		/// A passport on the Calrefen full page reader whose chip (ICAO data groups and a security object signed by a document signer
+		/// of the test's) lies on the ePass reader: the platform opens the chip with the key of its MRZ (no session is asked), and the
+		/// session receives the chip's fields and the passive authentication of its data groups.
+		/// </summary>
+		[Fact]
+		public void PassportChipOnTheCalrefenReaderGivesItsFieldsAndPassiveAuthenticationToTheSession()
+		{
+			int port = PlatformTestSupport.FreePort();
+			string scanner = PlatformTestSupport.NewFolder("calrefen");
+			string chip = PlatformTestSupport.NewFolder("chip");
+			string[] mrz = CaldaVel.Tests.Engine.PassportTests.Td3Mrz("L898902C3", "740812", "341231");
+			byte[] dg1 = MiteTia.Tests.Readers.ReaderTestSupport.IcaoDG1(string.Join("\n", mrz));
+			byte[] dg2 = { 0x75, 0x03, 0x01, 0x02, 0x03 };
+			File.WriteAllBytes(Path.Combine(chip, "COM.bin"), new byte[] { 0x60, 0x04, 0x5C, 0x02, 0x61, 0x75 });
+			File.WriteAllBytes(Path.Combine(chip, "DG1.bin"), dg1);
+			File.WriteAllBytes(Path.Combine(chip, "DG2.bin"), dg2);
+			File.WriteAllBytes(Path.Combine(chip, "SOD.bin"), CaldaVel.Tests.Engine.ChipIntegrityTests.SecurityObject(dg1, dg2));
+			Environment.SetEnvironmentVariable("CALREFEN_FULLPAGE_DIR", scanner);
+			Environment.SetEnvironmentVariable("EPASS_CHIP_FOLDER", chip);
+			XElement calrefen = new XElement("device", new XElement("assembly", typeof(SampleReader).Assembly.Location), new XElement("class", "CaldaVel.MiteTia.Devices2.CalrefenReader"),
+				new XElement("settings", new XElement("readMrz", true)));
+			try
+			{
+				using (StartService(true, port, calrefen, new XElement("captureProfile", new XElement("name", "ContactlessChip"))))
+				using (MiteTiaSession session = OpenSession(port))
+				{
+					Assert.True(PlatformTestSupport.WaitFor(() => session.GetActiveReaders().Count == 2), "readers not opened");
+					session.DocumentTriggerMode = DocumentTriggerType.AutomaticTrigger;
+					session.DocumentDetectEnabled = true;
+					int keyRequests = 0;
+					session.ReaderKeyRequest += e => Interlocked.Increment(ref keyRequests);
+
+					string[] read = new DocumentRecorder(session).Read(() =>
+					{
+						File.WriteAllText(Path.Combine(scanner, "mrz.txt"), string.Join("\n", mrz));
+						using (System.Drawing.Bitmap page = CaldaVel.Tests.Engine.PassportTests.PassportImage(mrz))
+						{
+							foreach (string file in new[] { "front-ir.png", "front-white.png" })
+							{
+								File.WriteAllBytes(Path.Combine(scanner, file), PlatformTestSupport.ImageFile(page, "png"));
+							}
+						}
+					});
+					Assert.Superset(new System.Collections.Generic.HashSet<string> { "Passport (2020)", "SC Document Number=L898902C3", "SC Surname=ERIKSSON",
+						"SC Given Name=ANNA MARIA", "Chip Signature passed", "Chip DG1 Hash passed", "Chip DG2 Hash passed" }, new System.Collections.Generic.HashSet<string>(read));
+					Assert.Equal(0, keyRequests);
+				}
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("CALREFEN_FULLPAGE_DIR", null);
+				Environment.SetEnvironmentVariable("EPASS_CHIP_FOLDER", null);
+			}
+		}
+
 		[Fact]
 		public void ReadersTheDriversStartWithoutDetectionDetectDocumentsAsThePlatformSays()
 		{
@@ -341,7 +397,7 @@ namespace MiteTia.Tests.Platform
 			}
 		}
 
-		/// <summary>What a session receives of a document: its type, its fields (name=value), its images (lighting, side, resolution).</summary>
+		/// <summary>What a session receives of a document: its type, its fields (name=value), its images (lighting, side, resolution), its alerts (passed or not).</summary>
 		private sealed class DocumentRecorder
 		{
 			private readonly ConcurrentQueue<string> m_Received = new ConcurrentQueue<string>();
@@ -352,6 +408,7 @@ namespace MiteTia.Tests.Platform
 				session.DocumentClassified += e => m_Received.Enqueue(e.Document.DocumentInfo.Name + (e.Document.DocumentInfo.IsGenericType ? string.Empty : " (" + e.Document.DocumentInfo.Issue + ")"));
 				session.DocumentFieldChanged += e => m_Received.Enqueue(e.Field.Name + "=" + e.Field.Value);
 				session.DocumentImageAdded += e => m_Received.Enqueue(string.Format("{0} {1} {2:0} dpi", e.Image.Lighting, e.Image.Side, e.Image.Bitmap.HorizontalResolution));
+				session.DocumentAlertAdded += e => m_Received.Enqueue(e.Alert.Name + (e.Alert.Result == AuthenticationResult.Passed ? " passed" : " not passed"));
 				session.DocumentComplete += e => m_Complete.Set();
 				session.DocumentError += e => m_Complete.Set();
 			}

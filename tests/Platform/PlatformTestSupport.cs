@@ -127,8 +127,8 @@ namespace MiteTia.Tests.Platform
 		}
 
 		/// <summary>
-		/// Writes the shipped service configuration with the test's log file, port, reader assembly, further readers and library,
-		/// and names it by <see cref="ConfigurationVariable"/>.
+		/// Writes the shipped service configuration with the test's log file, port, reader assembly, further readers (and data
+		/// capture profiles, the <c>captureProfile</c> elements among them) and library, and names it by <see cref="ConfigurationVariable"/>.
 		/// </summary>
 		public static void WriteServiceConfiguration(int port, string readerAssembly, params XElement[] devices)
 		{
@@ -139,7 +139,8 @@ namespace MiteTia.Tests.Platform
 			XElement platform = configuration.Root.Element("documentAuthenticationPlatform");
 			platform.Element("readers").Element("settings").Element("pollingInterval").Value = "100";
 			platform.Element("readers").Element("devices").Element("device").Element("assembly").Value = readerAssembly;
-			platform.Element("readers").Element("devices").Add(devices);
+			platform.Element("readers").Element("devices").Add(devices.Where(it => it.Name == "device"));
+			platform.Descendants("dataProfiles").Single().Add(devices.Where(it => it.Name == "captureProfile"));
 			platform.Element("engine").Element("documentLibrary").Element("libraryFileName").Value = ShippedLibrary;
 			string file = Path.Combine(NewFolder("service"), "DAPService.xml");
 			configuration.Save(file);

@@ -275,7 +275,8 @@ namespace CaldaVel.MiteTia.Platform.Engine
             if (COMEData == null || COMEData.Data == null) return;
             var chipData = (ChipData)COMEData.Data;
                    
-            var dataGroup = FindChipDataGroup(chipData.chipEncodingStandard, documentField);
+            // DoD and ISO chips hold the field in the data group of its name, others in the library's (an ICAO chip's DG1)
+            var dataGroup = FindChipDataGroup(chipData.chipEncodingStandard, documentField) ?? info.DataGroup;
             if (dataGroup == null) return;
 
             DocumentEData eData = document.GetEData("ContactlessChip_" + dataGroup);

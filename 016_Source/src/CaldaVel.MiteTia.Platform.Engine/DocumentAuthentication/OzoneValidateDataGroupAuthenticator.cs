@@ -57,7 +57,8 @@ namespace CaldaVel.MiteTia.Platform.Engine
             }
             else
             {
-                docAuth.Result = s.AuthenticationResult.Unknown;
+                // no chip read: skipped (Unknown is the engine's undetermined result, which a raw result of 0 fails)
+                docAuth.Skipped = true;
             }
         }
 

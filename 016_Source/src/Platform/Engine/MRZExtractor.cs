@@ -239,15 +239,17 @@ namespace CaldaVel.MiteTia.Platform.Engine
                     var dc = (DocumentContext) document;
                     lock (dc)
                     {
+                        // The line fields join the document once it is classified: the MRZ Data extracted earlier (as the chip's
+                        // key field) is extracted again then, as every field extracted during classification is.
                         DocumentField line1Field = CreateMRZLineField(document, info.Line1Field, line1);
-                        if (line1Field != null)
+                        if (line1Field != null && dc.IsClassified)
                         {
                             documentField.References.Add(line1Field);
                             dc.Document.Fields.Add(line1Field);
                         }
 
                         DocumentField line2Field = CreateMRZLineField(document, info.Line2Field, line2);
-                        if (line2Field != null)
+                        if (line2Field != null && dc.IsClassified)
                         {
                             documentField.References.Add(line2Field);
                             dc.Document.Fields.Add(line2Field);
@@ -256,7 +258,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                         if (info.Line3Field != null)
                         {
                             DocumentField line3Field = CreateMRZLineField(document, info.Line3Field, line3);
-                            if (line3Field != null)
+                            if (line3Field != null && dc.IsClassified)
                             {
                                 documentField.References.Add(line3Field);
                                 dc.Document.Fields.Add(line3Field);
