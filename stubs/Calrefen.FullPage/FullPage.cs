@@ -9,6 +9,7 @@
 // Only the members that the Calrefen reader driver calls are here.
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Text;
 using System.Threading;
@@ -173,8 +174,15 @@ namespace Calrefen.FullPage
 		{
 			string file = ImageFile(light);
 			if (!s_Scanned || !File.Exists(file)) return null;
+			// the scanner's 24 bit colour at the file's resolution, whatever the file's pixel format
 			using (var image = new Bitmap(file))
-				return image.Clone(new Rectangle(Point.Empty, image.Size), image.PixelFormat);
+			{
+				var scan = new Bitmap(image.Width, image.Height, PixelFormat.Format24bppRgb);
+				using (Graphics g = Graphics.FromImage(scan))
+					g.DrawImage(image, new Rectangle(Point.Empty, image.Size));
+				scan.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+				return scan;
+			}
 		}
 
 		/// <summary>The raw scan data (24 bit pixels) under the light; null when nothing was scanned.</summary>

@@ -228,9 +228,15 @@ namespace Calrefen.Scan
 			{
 				string file = Path.Combine(Folder, light.Value);
 				if (!File.Exists(file)) continue;
+				// the scanner's 24 bit colour at the file's resolution, whatever the file's pixel format
 				Bitmap image;
 				using (var loaded = new Bitmap(file))
-					image = loaded.Clone(new Rectangle(Point.Empty, loaded.Size), loaded.PixelFormat);
+				{
+					image = new Bitmap(loaded.Width, loaded.Height, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+					using (Graphics g = Graphics.FromImage(image))
+						g.DrawImage(loaded, new Rectangle(Point.Empty, loaded.Size));
+					image.SetResolution(loaded.HorizontalResolution, loaded.VerticalResolution);
+				}
 				Light which = light.Key;
 				Runtime.Queue(() => RaiseSnapshotEvent?.Invoke(this, new SnapshotEventArgs(which, image)), SnapshotMilliseconds);
 			}

@@ -15,8 +15,11 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.IO.MemoryMappedFiles;
+using System.Linq;
 using System.Text;
 using System.Threading;
 
@@ -227,6 +230,17 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell.StandIn
 			if (!File.Exists(file))
 				return false;
 			byte[] image = File.ReadAllBytes(file);
+			// the camera's 24 bit colour, as a PNG file with the file's resolution chunk (pHYs), which libgdiplus does not write
+			using (var loaded = new Bitmap(new MemoryStream(image)))
+			using (var scan = new Bitmap(loaded.Width, loaded.Height, PixelFormat.Format24bppRgb))
+			using (var png = new MemoryStream())
+			{
+				using (Graphics g = Graphics.FromImage(scan))
+					g.DrawImage(loaded, new Rectangle(Point.Empty, loaded.Size));
+				scan.Save(png, ImageFormat.Png);
+				int phys = Encoding.ASCII.GetString(image).IndexOf("pHYs") - 4;
+				image = png.ToArray().Take(33).Concat(phys < 0 ? new byte[0] : image.Skip(phys).Take(21)).Concat(png.ToArray().Skip(33)).ToArray();
+			}
 			var block = new byte[4 + image.Length];
 			BitConverter.GetBytes(image.Length).CopyTo(block, 0);
 			image.CopyTo(block, 4);

@@ -173,7 +173,8 @@ namespace MiteTia.Tests.Platform
 		}
 
 		/// <summary>
-		/// A passport of one's own design on the window of the TORRADOR reader (images at their files' 254 dpi, the MRZ from its OCR):
+		/// A passport of one's own design on the window of the TORRADOR reader (images at their files' 254 dpi, 32-bit RGBA PNG files as image
+		/// programs often write them, which the reader takes in its 24-bit colour; the MRZ from its OCR):
 		/// the session receives its type and fields and the side of its images, saves its image and its sample, and the sample triggered
 		/// again gives the same.
 		/// </summary>
@@ -200,10 +201,16 @@ namespace MiteTia.Tests.Platform
 					{
 						File.WriteAllText(Path.Combine(window, "mrz.txt"), string.Join("\n", mrz));
 						using (System.Drawing.Bitmap page = CaldaVel.Tests.Engine.PassportTests.OwnPassportImage(mrz))
+						using (System.Drawing.Bitmap rgba = new System.Drawing.Bitmap(page.Width, page.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb))
 						{
+							using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(rgba))
+							{
+								g.DrawImage(page, new System.Drawing.Rectangle(System.Drawing.Point.Empty, page.Size));
+							}
+							rgba.SetResolution(page.HorizontalResolution, page.VerticalResolution);
 							foreach (string file in new[] { "front-ir.png", "front-uv.png", "front-white.png" })
 							{
-								File.WriteAllBytes(Path.Combine(window, file), PlatformTestSupport.ImageFile(page, "png"));
+								File.WriteAllBytes(Path.Combine(window, file), PlatformTestSupport.ImageFile(rgba, "png"));
 							}
 						}
 					});

@@ -78,6 +78,9 @@ static int (*pGdipGetImageHeight)(void *, unsigned int *);
 static int (*pGdipBitmapGetPixel)(void *, int, int, uint32_t *);
 static int (*pGdipBitmapSetPixel)(void *, int, int, uint32_t);
 static int (*pGdipDisposeImage)(void *);
+static int (*pGdipCreateBitmapFromScan0)(int, int, int, int, void *, void **);
+static int (*pGdipGetImageHorizontalResolution)(void *, float *);
+static int (*pGdipBitmapSetResolution)(void *, float, float);
 
 static int LoadGdiplus(void)
 {
@@ -93,7 +96,11 @@ static int LoadGdiplus(void)
 	pGdipBitmapGetPixel = dlsym(lib, "GdipBitmapGetPixel");
 	pGdipBitmapSetPixel = dlsym(lib, "GdipBitmapSetPixel");
 	pGdipDisposeImage = dlsym(lib, "GdipDisposeImage");
-	if (!pGdiplusStartup || !pGdipCreateBitmapFromFile || !pGdipBitmapGetPixel || !pGdipBitmapSetPixel || !pGdipDisposeImage) { loaded = -1; return 0; }
+	pGdipCreateBitmapFromScan0 = dlsym(lib, "GdipCreateBitmapFromScan0");
+	pGdipGetImageHorizontalResolution = dlsym(lib, "GdipGetImageHorizontalResolution");
+	pGdipBitmapSetResolution = dlsym(lib, "GdipBitmapSetResolution");
+	if (!pGdiplusStartup || !pGdipCreateBitmapFromFile || !pGdipBitmapGetPixel || !pGdipBitmapSetPixel || !pGdipDisposeImage
+		|| !pGdipCreateBitmapFromScan0 || !pGdipGetImageHorizontalResolution || !pGdipBitmapSetResolution) { loaded = -1; return 0; }
 	struct { uint32_t version; void *debugCallback; int suppressBackgroundThread; int suppressExternalCodecs; } input = { 1, NULL, 0, 0 };
 	unsigned long token;
 	pGdiplusStartup(&token, &input, NULL);
@@ -276,16 +283,23 @@ int TORRADORReader_CameraTakeSnapshot(unsigned char blocking, int light, int lig
 	unsigned int width = 0, height = 0;
 	pGdipGetImageWidth(image, &width);
 	pGdipGetImageHeight(image, &height);
+	/* the camera's 24 bit colour (PixelFormat24bppRGB) at the file's resolution, whatever the file's pixel format */
+	void *snapshot = NULL;
+	float dpi = 0;
+	if (pGdipCreateBitmapFromScan0((int)width, (int)height, 0, 0x00021808, NULL, &snapshot) != 0 || !snapshot) { pGdipDisposeImage(image); return UNKNOWN_ERROR_OCCURRED; }
+	pGdipGetImageHorizontalResolution(image, &dpi);
+	if (dpi > 0) pGdipBitmapSetResolution(snapshot, dpi, dpi);
 	for (unsigned int y = 0; y < height; y++)
 		for (unsigned int x = 0; x < width; x++)
 		{
 			uint32_t argb;
 			if (pGdipBitmapGetPixel(image, (int)x, (int)y, &argb) == 0)
-				pGdipBitmapSetPixel(image, (int)x, (int)y, Scale(argb, factor));
+				pGdipBitmapSetPixel(snapshot, (int)x, (int)y, Scale(argb, factor));
 		}
+	pGdipDisposeImage(image);
 
 	CppBitmap *bitmap = calloc(1, sizeof *bitmap);
-	bitmap->nativeImage = image;
+	bitmap->nativeImage = snapshot;
 	if (callback) callback(param, sequenceNum, DF_IMAGE, (int)sizeof *bitmap, bitmap);
 	return NO_ERROR_OCCURRED;
 }
