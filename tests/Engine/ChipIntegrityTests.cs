@@ -35,6 +35,12 @@ namespace CaldaVel.Tests.Engine
 		/// </summary>
 		internal static byte[] SecurityObject(params byte[][] dataGroups)
 		{
+			return SecurityObject(false, dataGroups);
+		}
+
+		/// <summary>An EF.SOD whose signer info names the signature algorithm, or (rsaEncryption) the key's and the digest's apart, as openssl and many issuers sign.</summary>
+		private static byte[] SecurityObject(bool rsaEncryption, byte[][] dataGroups)
+		{
 			RsaKeyPairGenerator keys = new RsaKeyPairGenerator();
 			keys.Init(new KeyGenerationParameters(new SecureRandom(), 2048));
 			AsymmetricCipherKeyPair country = keys.GenerateKeyPair();
@@ -60,7 +66,14 @@ namespace CaldaVel.Tests.Engine
 				new AlgorithmIdentifier(new DerObjectIdentifier("2.16.840.1.101.3.4.2.1")), new DerSequence(hashes));
 
 			CmsSignedDataGenerator generator = new CmsSignedDataGenerator();
-			generator.AddSignerInfoGenerator(new SignerInfoGeneratorBuilder().Build(new Asn1SignatureFactory("SHA256WITHRSA", pair.Private), certificate));
+			if (rsaEncryption)
+			{
+				generator.AddSigner(pair.Private, certificate, CmsSignedGenerator.EncryptionRsa, CmsSignedGenerator.DigestSha256);
+			}
+			else
+			{
+				generator.AddSignerInfoGenerator(new SignerInfoGeneratorBuilder().Build(new Asn1SignatureFactory("SHA256WITHRSA", pair.Private), certificate));
+			}
 			generator.AddCertificates(X509StoreFactory.Create("Certificate/Collection", new X509CollectionStoreParameters(new[] { certificate })));
 			CmsSignedData signed = generator.Generate("2.23.136.1.1.1", new CmsProcessableByteArray(securityObject.GetDerEncoded()), true);
 			byte[] content = signed.GetEncoded();
@@ -87,6 +100,12 @@ namespace CaldaVel.Tests.Engine
 			byte[] tamperedSod = (byte[])sod.Clone();
 			tamperedSod[tamperedSod.Length - 10] ^= 0x01;
 			Assert.False(new ChipIntegrityChecks(tamperedSod).IsSodSignatureValid());
+
+			// signed naming rsaEncryption and the digest apart: the forged signature is refused too
+			byte[] rsaSod = SecurityObject(true, new[] { dg1, dg2 });
+			Assert.True(new ChipIntegrityChecks(rsaSod).IsSodSignatureValid());
+			rsaSod[rsaSod.Length - 10] ^= 0x01;
+			Assert.False(new ChipIntegrityChecks(rsaSod).IsSodSignatureValid());
 		}
 	}
 }

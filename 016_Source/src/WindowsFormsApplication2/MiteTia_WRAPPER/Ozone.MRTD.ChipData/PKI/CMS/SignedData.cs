@@ -1,4 +1,5 @@
 using Org.BouncyCastle.Asn1;
+using Org.BouncyCastle.Asn1.Pkcs;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Cms;
 using Org.BouncyCastle.Crypto;
@@ -124,7 +125,9 @@ namespace Ozone.MRTD.ChipData.PKI.CMS
                     // The CMS lib also doesn't allow you to get the expected digest and compare it. Instead
                     // you have to take on face value whether it verifies or not which is exactly the opposite
                     // of what we do here...
-                    bool tbsVerified = IsTBSSignatureValid(signer.EncryptionAlgorithmID, tbs, signature, x509Cert);
+                    // An RSA signer info may name the key's algorithm only (rsaEncryption): its signature is the digest's with RSA.
+                    string signerAlgorithm = signer.EncryptionAlgOid == PkcsObjectIdentifiers.RsaEncryption.Id ? DigestUtilities.GetAlgorithmName(signer.DigestAlgorithmID.Algorithm) + "withRSA" : signer.EncryptionAlgOid;
+                    bool tbsVerified = IsTBSSignatureValid(signerAlgorithm, tbs, signature, x509Cert);
                     bool digestVerified = IsDigestValid(signer.DigestAlgOid, byteRepresentation, digest);
 
                     verified = tbsVerified && digestVerified;
@@ -136,10 +139,10 @@ namespace Ozone.MRTD.ChipData.PKI.CMS
             return true; ;
         }
 
-        private static bool IsTBSSignatureValid(AlgorithmIdentifier algorithm, byte[] tbsData, byte[] signature, X509Certificate certificate)
+        private static bool IsTBSSignatureValid(string algorithm, byte[] tbsData, byte[] signature, X509Certificate certificate)
         {
             AsymmetricKeyParameter key = certificate.GetPublicKey();
-            ISigner verifier = SignerUtilities.GetSigner(algorithm.Algorithm.Id);
+            ISigner verifier = SignerUtilities.GetSigner(algorithm);
             verifier.Init(false, key);
             verifier.BlockUpdate(tbsData, 0, tbsData.Length);
             return verifier.VerifySignature(signature);
