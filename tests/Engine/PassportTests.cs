@@ -99,8 +99,40 @@ namespace CaldaVel.Tests.Engine
 					Assert.Equal(new DateTime(2034, 12, 31), fields["Expiration Date"]);
 					var checkDigits = document.Authentications.Cast<CaldaVel.MiteTia.Platform.Engine.DocumentAuthentication>().Single(a => a.LibraryAuthentication.Name == "MRZ Check Digits");
 					Assert.Equal(AuthenticationResult.Passed, checkDigits.Result);
+					// read without a chip: the chip's authentications are skipped, none fails
+					Assert.All(document.Authentications.Cast<CaldaVel.MiteTia.Platform.Engine.DocumentAuthentication>(), a => Assert.Equal(AuthenticationResult.Passed, a.Result));
 					Assert.Equal(AuthenticationResult.Passed, document.DocumentInfo.Result);
 					Assert.Contains(EngineTestSupport.AuditEntries(reader.Context.Audit), entry => entry.Description == Audit.Authenticator);
+				}
+			}
+			finally
+			{
+				EngineTestSupport.RestoreLicense(previous);
+			}
+		}
+
+		/// <summary>
+		/// A passport on a reader that gives images only (the SnapShell camera): the engine looks for the MRZ in the images (through
+		/// its image processors, whose bitmaps made anew have no resolution under Mono) and completes the document.
+		/// </summary>
+		[Fact]
+		public void PassportWithoutMrzDataIsProcessedFromItsImages()
+		{
+			object previous = EngineTestSupport.SetLicense("Library_Full", "Feature_Authentication");
+			try
+			{
+				EngineTestSupport.LoadLibraryBehindAccessCheck();
+				using (MiteTiaEngine engine = new MiteTiaEngine())
+				{
+					Assert.True(engine.Start(EngineTestSupport.Settings()));
+					SimulatedReader reader = new SimulatedReader(engine);
+					string[] mrz = Td3Mrz("L898902C3", "740812", "341231");
+					foreach (DocumentLighting.LightSpectrum light in new[] { DocumentLighting.LightSpectrum.White, DocumentLighting.LightSpectrum.NearInfrared, DocumentLighting.LightSpectrum.UltravioletA })
+					{
+						reader.Images[light] = PassportImage(mrz);
+					}
+
+					Assert.Null(reader.Read().DocumentInfo.DocumentError);
 				}
 			}
 			finally
