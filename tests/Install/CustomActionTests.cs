@@ -196,6 +196,14 @@ namespace MiteTia.Tests.Install
 			}
 		}
 
+		[Fact]
+		public void FeatureStateVisibilityWithoutAFeatureTableFailsWithTheInstallerMessage()
+		{
+			Assert.Equal(ActionResult.Failure, host.Run("ATS_SetFeatureStateVisibility", "ATS_SETFEATURESTATEVISIBILITY_INPUT", "Platform;0;0"));
+
+			Assert.Contains("Exception occurred: Microsoft.Deployment.WindowsInstaller.BadQuerySyntaxException: SQL query syntax invalid or unsupported.", host.Log);
+		}
+
 		private static object[] Row(Database database, string feature)
 		{
 			using (View view = database.OpenView("SELECT * FROM Feature WHERE Feature=?"))
