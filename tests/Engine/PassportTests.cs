@@ -112,6 +112,42 @@ namespace CaldaVel.Tests.Engine
 		}
 
 		/// <summary>
+		/// The chip capture profile asks the reader for each data group of the chip once, not once a name of it (the Calrefen reader
+		/// waits on all its queued requests at once, 64 at most).
+		/// </summary>
+		[Fact]
+		public void ChipProfileAsksTheReaderForEachDataGroupOnce()
+		{
+			object previous = EngineTestSupport.SetLicense("Library_Full", "Feature_Authentication");
+			try
+			{
+				EngineTestSupport.LoadLibraryBehindAccessCheck();
+				using (MiteTiaEngine engine = new MiteTiaEngine())
+				{
+					System.Xml.XmlElement settings = EngineTestSupport.Settings();
+					settings.SelectSingleNode("//dataProfiles").InnerXml += "<captureProfile><name>ContactlessChip</name></captureProfile>";
+					Assert.True(engine.Start(settings));
+					var asked = new System.Collections.Concurrent.ConcurrentQueue<string>();
+					engine.RequestCaptures += (sender, e) => { foreach (var profile in e.DataCaptures) asked.Enqueue(profile.Name); };
+					SimulatedReader reader = new SimulatedReader(engine);
+					string[] mrz = Td3Mrz("L898902C3", "740812", "341231");
+					reader.Images[DocumentLighting.LightSpectrum.White] = PassportImage(mrz);
+					reader.Data["MRZ"] = SimulatedReader.MrzData(mrz);
+
+					reader.Read();
+
+					var chip = asked.Where(it => it.StartsWith("ContactlessChip_")).ToList();
+					Assert.Contains("ContactlessChip_DG1", chip);
+					Assert.Equal(chip.Distinct(), chip);
+				}
+			}
+			finally
+			{
+				EngineTestSupport.RestoreLicense(previous);
+			}
+		}
+
+		/// <summary>
 		/// A passport on a reader that gives images only (the SnapShell camera): the engine looks for the MRZ in the images (through
 		/// its image processors, whose bitmaps made anew have no resolution under Mono) and completes the document.
 		/// </summary>

@@ -1893,7 +1893,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                 var dataCaptureProfiles = m_InitialDataCaptureProfiles
                     .OfType<DataCaptureProfile>()
                     .SelectMany(profile => profile.Name == "ContactlessChip"
-                            ? ((ChipDataGroup[])Enum.GetValues(typeof(ChipDataGroup))).Cast<ChipDataGroup>()
+                            ? ((ChipDataGroup[])Enum.GetValues(typeof(ChipDataGroup))).Cast<ChipDataGroup>().Distinct() // once a data group, not once a name of it
                             .Select(dg => new DataCaptureProfile(string.Format("{0}_{1}", profile.Name, dg)))
                             : new[] { profile });
 
@@ -1989,7 +1989,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                                             m_InitialDataCaptureProfiles
                                                 .OfType<DataCaptureProfile>()
                                                 .SelectMany(profile => profile.Name == "ContactlessChip"
-                                                        ? ((ChipDataGroup[])Enum.GetValues(typeof(ChipDataGroup))).Cast<ChipDataGroup>()
+                                                        ? ((ChipDataGroup[])Enum.GetValues(typeof(ChipDataGroup))).Cast<ChipDataGroup>().Distinct() // once a data group, not once a name of it
                                                         .Select(dg => new DataCaptureProfile(string.Format("{0}_{1}", profile.Name, dg)))
                                                         : Enumerable.Empty<DataCaptureProfile>()));
 
