@@ -3,6 +3,8 @@
 // variable CALREFEN_FULLPAGE_DIR (the scanner is plugged while the folder exists):
 //   front-white.png, front-ir.png, front-uv.png   the images of the last scan per light; a document is on
 //                       the scanner while front-white.png exists
+//   back-white.png, back-ir.png, back-uv.png   the back of a two-sided document, which the user turned over: a scan
+//                       gives it for a light asked again after the front's image under it
 //   mrz.txt             the MRZ the PC-side OCR reads
 //   barcode.bin         the barcode the PC-side decoder reads (PDF417)
 //   model.txt, serial.txt   the device properties (default "Penta", "1")
@@ -69,6 +71,8 @@ namespace Calrefen.FullPage
 		private static bool s_Scanned;
 		private static bool s_DocumentPresent;
 		private static bool s_BarcodeRead;
+		private static string s_Side = "front";
+		private static readonly System.Collections.Generic.HashSet<LightSource> s_Taken = new System.Collections.Generic.HashSet<LightSource>();
 		private static Timer s_Detection;
 		private static ScanSettings s_Settings = new ScanSettings();
 
@@ -152,6 +156,8 @@ namespace Calrefen.FullPage
 		{
 			DeviceFile(string.Empty);
 			s_Scanned = true;
+			s_Side = "front";
+			s_Taken.Clear();
 		}
 
 		public static void ResetScan()
@@ -159,13 +165,20 @@ namespace Calrefen.FullPage
 			s_Scanned = false;
 		}
 
+		/// <summary>The image file of the side lying on the scanner: the front, until a light is asked again and the document has a back.</summary>
 		private static string ImageFile(LightSource light)
 		{
+			if (!s_Taken.Add(light) && s_Side == "front" && File.Exists(DeviceFile("back-white.png")))
+			{
+				s_Side = "back";
+				s_Taken.Clear();
+				s_Taken.Add(light);
+			}
 			switch (light)
 			{
-				case LightSource.Infrared: return DeviceFile("front-ir.png");
-				case LightSource.Ultraviolet: return DeviceFile("front-uv.png");
-				default: return DeviceFile("front-white.png");
+				case LightSource.Infrared: return DeviceFile(s_Side + "-ir.png");
+				case LightSource.Ultraviolet: return DeviceFile(s_Side + "-uv.png");
+				default: return DeviceFile(s_Side + "-white.png");
 			}
 		}
 

@@ -15,7 +15,7 @@ namespace MiteTia.Tests.Readers
 	public class CalrefenReaderTests
 	{
 		[Fact]
-		public void CapturesImagesPerLightMrzAndBarcode()
+		public void CapturesImagesPerLightAndSideMrzAndBarcode()
 		{
 			string folder = ReaderTestSupport.NewFolder("calrefen");
 			File.WriteAllText(Path.Combine(folder, "mrz.txt"), ReaderTestSupport.Td3Mrz);
@@ -39,6 +39,7 @@ namespace MiteTia.Tests.Readers
 
 					// The document is put on the scanner.
 					ReaderTestSupport.WriteImage(Path.Combine(folder, "front-ir.png"), 36, 24, Color.FromArgb(90, 90, 90));
+					ReaderTestSupport.WriteImage(Path.Combine(folder, "back-white.png"), 44, 24, Color.FromArgb(210, 210, 210));
 					ReaderTestSupport.WriteImage(Path.Combine(folder, "front-white.png"), 40, 24, Color.FromArgb(200, 200, 200));
 					Assert.True(recorder.Detected.WaitOne(10000), "document not detected");
 
@@ -49,13 +50,15 @@ namespace MiteTia.Tests.Readers
 					reader.CaptureImageAsync(DocumentSide.Front, new DocumentLighting(DocumentLighting.LightSpectrum.White), new DocumentCaptureSettings());
 					reader.CaptureImageAsync(DocumentSide.Front, new DocumentLighting(DocumentLighting.LightSpectrum.NearInfrared), new DocumentCaptureSettings());
 					reader.CaptureDataAsync(ReaderDataType.Barcode, "BARCODE");
+					// the back, as the platform asks for it once the front is classified: the document turned over
+					reader.CaptureImageAsync(DocumentSide.Back, new DocumentLighting(DocumentLighting.LightSpectrum.White), new DocumentCaptureSettings());
 					reader.EndCapture();
 					Assert.True(recorder.Completed.WaitOne(10000), "capture not completed");
 
-					Assert.Equal(new[] { 36, 40 }, recorder.Widths.OrderBy(it => it));
+					Assert.Equal(new[] { 36, 40, 44 }, recorder.Widths.OrderBy(it => it));
 					var mrz = recorder.Data.Single(it => it.DataType == ReaderDataType.MRZ);
 					Assert.Equal(ReaderTestSupport.Td3Mrz, Encoding.ASCII.GetString((byte[])mrz.Data).Replace("\r", "\n"));
-					var barcodes = (BarcodeData[])recorder.Data.Single(it => it.DataType == ReaderDataType.Barcode).Data;
+					var barcodes = (BarcodeData[])recorder.Data.Last(it => it.DataType == ReaderDataType.Barcode).Data;
 					Assert.Equal(DocumentBarcodeType.PDF417, barcodes.Single().Type);
 					Assert.Equal(barcode, barcodes.Single().RawData);
 					reader.EndDocument();
