@@ -56,9 +56,9 @@ namespace CaldaVel.Tests.DocumentLibrary
 			Assert.Equal(new Version(6, 0, 8, 1), DocumentLibraryManager.GetProductInfo().Version);
 			Assert.Equal(8, DocumentLibraryManager.GetDocuments().Count());
 			Assert.True(DocumentLibraryManager.GetRootDocument().IsAbstract);
-			Assert.Equal(37, DocumentLibraryManager.GetFields().Count());
+			Assert.Equal(64, DocumentLibraryManager.GetFields().Count());
 			Assert.Contains(DocumentLibraryManager.GetFields(), it => it.Name == "Expiration Date" && it.Document.DocumentId == DriverLicenseId);
-			Assert.Equal(10, DocumentLibraryManager.GetAuthentications().Count());
+			Assert.Equal(16, DocumentLibraryManager.GetAuthentications().Count());
 			Assert.Equal(new[] { 0, 1 }, DocumentLibraryManager.GetCaptureProfileTypes().Select(it => (int)it.DocumentSide).Distinct().OrderBy(it => it));
 
 			Document passport = DocumentLibraryManager.GetDocumentById(PassportId);
@@ -128,7 +128,7 @@ namespace CaldaVel.Tests.DocumentLibrary
 		{
 			LoadBehindAccessCheck(m_Library, InstallFolder);
 			DocumentLibraryManager.GetDocumentById(IdentityCardId).Active = false;
-			DocumentLibraryManager.GetAuthentications().Single(it => it.Name == "MRZ Check Digits" && it.Document.DocumentId == PassportId).Importance = 3;
+			DocumentLibraryManager.GetAuthentications().First(it => it.Name == "MRZ Check Digits" && it.Document.DocumentId == PassportId).Importance = 3;
 			DocumentLibraryManager.GetFields().Single(it => it.Name == "Nationality").Active = false;
 			MemoryStream tuning = new MemoryStream();
 			DocumentLibraryManager.ExportTuning(tuning);
@@ -139,7 +139,7 @@ namespace CaldaVel.Tests.DocumentLibrary
 			DocumentLibraryManager.ImportTuning(new MemoryStream(tuning.ToArray()));
 
 			Assert.False(DocumentLibraryManager.GetDocuments().Single(it => it.DocumentId == IdentityCardId).Active);
-			Assert.Equal(3, DocumentLibraryManager.GetAuthentications().Single(it => it.Name == "MRZ Check Digits" && it.Document.DocumentId == PassportId).Importance);
+			Assert.Equal(3, DocumentLibraryManager.GetAuthentications().First(it => it.Name == "MRZ Check Digits" && it.Document.DocumentId == PassportId).Importance);
 			Assert.False(DocumentLibraryManager.GetFields().Single(it => it.Name == "Nationality").Active);
 			Assert.True(DocumentLibraryManager.GetFields().Single(it => it.Name == "Surname" && it.Document.DocumentId == PassportId).Active);
 		}

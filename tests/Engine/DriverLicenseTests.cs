@@ -72,6 +72,14 @@ namespace CaldaVel.Tests.Engine
 					Assert.Equal("D1234567", Field(document, "License Number"));
 					Assert.Equal("SMITH", Field(document, "Surname"));
 					Assert.Equal(new DateTime(1990, 6, 20), Field(document, "Birth Date"));
+					Assert.Equal("JOHN QUINCY SMITH", Field(document, "Full Name"));
+					Assert.Equal("M", Field(document, "Sex"));
+					Assert.Equal(new DateTime(2020, 1, 15), Field(document, "Issue Date"));
+					Assert.Equal("California", Field(document, "Issuing State Name"));
+					Assert.Equal("123 MAIN STREET", Field(document, "Address Line 1"));
+					Assert.Equal("BAKERSFIELD", Field(document, "Address City"));
+					Assert.Equal("BRO", Field(document, "Hair Color"));
+					Assert.Equal("180", Field(document, "Weight"));
 					Assert.Equal(AuthenticationResult.Passed, Authentication(document, "Barcode Read"));
 					Assert.Equal(AuthenticationResult.Passed, Authentication(document, "Barcode Content"));
 					Assert.Equal(AuthenticationResult.Passed, Authentication(document, "Birth Date Valid"));

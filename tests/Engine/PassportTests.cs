@@ -97,12 +97,52 @@ namespace CaldaVel.Tests.Engine
 					Assert.Equal("ANNA MARIA", fields["Given Name"]);
 					Assert.Equal(new DateTime(1974, 8, 12), fields["Birth Date"]);
 					Assert.Equal(new DateTime(2034, 12, 31), fields["Expiration Date"]);
-					var checkDigits = document.Authentications.Cast<CaldaVel.MiteTia.Platform.Engine.DocumentAuthentication>().Single(a => a.LibraryAuthentication.Name == "MRZ Check Digits");
-					Assert.Equal(AuthenticationResult.Passed, checkDigits.Result);
+					Assert.Equal(4, document.Authentications.Cast<CaldaVel.MiteTia.Platform.Engine.DocumentAuthentication>().Count(a => a.LibraryAuthentication.Name == "MRZ Check Digits"));
+					Assert.Equal("F", fields["Sex"]);
+					Assert.Equal("ANNA MARIA ERIKSSON", fields["Full Name"]);
+					Assert.Equal("Passport", fields["Document Class Name"]);
+					Assert.Equal("Utopia", fields["Issuing State Name"]);
 					// read without a chip: the chip's authentications are skipped, none fails
 					Assert.All(document.Authentications.Cast<CaldaVel.MiteTia.Platform.Engine.DocumentAuthentication>(), a => Assert.Equal(AuthenticationResult.Passed, a.Result));
 					Assert.Equal(AuthenticationResult.Passed, document.DocumentInfo.Result);
 					Assert.Contains(EngineTestSupport.AuditEntries(reader.Context.Audit), entry => entry.Description == Audit.Authenticator);
+				}
+			}
+			finally
+			{
+				EngineTestSupport.RestoreLicense(previous);
+			}
+		}
+
+		/// <summary>
+		/// A passport whose document number check digit is wrong, its composite digit computed over the line as printed: one of its
+		/// MRZ Check Digits fails, and the document with it.
+		/// </summary>
+		[Fact]
+		public void PassportWithAWrongDocumentNumberCheckDigitFails()
+		{
+			object previous = EngineTestSupport.SetLicense("Library_Full", "Feature_Authentication");
+			try
+			{
+				EngineTestSupport.LoadLibraryBehindAccessCheck();
+				using (MiteTiaEngine engine = new MiteTiaEngine())
+				{
+					Assert.True(engine.Start(EngineTestSupport.Settings()));
+					SimulatedReader reader = new SimulatedReader(engine);
+					string[] mrz = Td3Mrz("L898902C3", "740812", "341231");
+					string line2 = mrz[1].Substring(0, 9) + (mrz[1][9] == '2' ? '3' : '2') + mrz[1].Substring(10, 33);
+					mrz[1] = line2 + CheckDigit(line2.Substring(0, 10) + line2.Substring(13, 7) + line2.Substring(21, 22));
+					foreach (DocumentLighting.LightSpectrum light in new[] { DocumentLighting.LightSpectrum.White, DocumentLighting.LightSpectrum.NearInfrared, DocumentLighting.LightSpectrum.UltravioletA })
+					{
+						reader.Images[light] = PassportImage(mrz);
+					}
+					reader.Data["MRZ"] = SimulatedReader.MrzData(mrz);
+
+					var document = reader.Read();
+
+					Assert.Equal(EngineTestSupport.PassportId, document.DocumentInfo.Type.DocumentId);
+					Assert.Contains(document.Authentications.Cast<CaldaVel.MiteTia.Platform.Engine.DocumentAuthentication>(), a => a.LibraryAuthentication.Name == "MRZ Check Digits" && a.Result == AuthenticationResult.Failed);
+					Assert.Equal(AuthenticationResult.Failed, document.DocumentInfo.Result);
 				}
 			}
 			finally
