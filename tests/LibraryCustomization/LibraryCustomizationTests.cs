@@ -241,8 +241,10 @@ namespace MiteTia.Tests.LibraryCustomization
 			Control screen = ShowTab("_fieldsTabPage", "_fieldsControl");
 			ListView list = Get<ListView>(screen, "_listView");
 
-			Assert.Equal(new[] { "Birth Date", "Document Number", "Expiration Date", "Given Name", "License Number", "Nationality", "Photo",
-				"SC Birth Date", "SC Document Number", "SC Expiration Date", "SC Given Name", "SC Surname", "Surname" },
+			Assert.Equal(new[] { "Address City", "Address Line 1", "Address Postal Code", "Address State", "Birth Date", "Document Class Code",
+				"Document Class Name", "Document Number", "Expiration Date", "Eye Color", "Full Name", "Given Name", "Hair Color", "Height", "Issue Date",
+				"Issuing State Code", "Issuing State Name", "License Number", "Nationality", "Photo", "SC Birth Date", "SC Document Number",
+				"SC Expiration Date", "SC Given Name", "SC Surname", "Sex", "Surname", "Weight" },
 				list.Items.Cast<ListViewItem>().Select(it => it.Text));
 			ListViewItem surname = Item(list, "Surname");
 			Assert.Equal(1, surname.StateImageIndex);
@@ -324,9 +326,10 @@ namespace MiteTia.Tests.LibraryCustomization
 			Get<TextBox>(find, "txtSearch").Text = "name";
 			Get<Button>(find, "btnFind").PerformClick();
 
-			Assert.Equal(new[] { "Given Name", "SC Given Name", "SC Surname", "Surname" }, Get<ListBox>(find, "listBoxRes").Items.Cast<string>());
-			Assert.Equal("Found 4 Results", Get<Label>(find, "lbResFound").Text);
-			Get<ListBox>(find, "listBoxRes").SelectedIndex = 3;
+			Assert.Equal(new[] { "Document Class Name", "Full Name", "Given Name", "Issuing State Name", "SC Given Name", "SC Surname", "Surname" },
+				Get<ListBox>(find, "listBoxRes").Items.Cast<string>());
+			Assert.Equal("Found 7 Results", Get<Label>(find, "lbResFound").Text);
+			Get<ListBox>(find, "listBoxRes").SelectedIndex = 6;
 			Assert.Equal(new[] { "Surname" }, Get<ListView>(screen, "_listView").SelectedItems.Cast<ListViewItem>().Select(it => it.Text));
 
 			find.Close();
