@@ -112,11 +112,14 @@ namespace CaldaVel.Tests.Engine
 		}
 
 		/// <summary>
-		/// A passport on a reader that gives images only (the SnapShell camera): the engine looks for the MRZ in the images (through
-		/// its image processors, whose bitmaps made anew have no resolution under Mono) and completes the document.
+		/// A passport on a reader that gives images only (the SnapShell camera; a TWAIN scanner of white light only): the engine
+		/// looks for the MRZ in the images (through its image processors, whose bitmaps made anew have no resolution under Mono)
+		/// and completes the document.
 		/// </summary>
-		[Fact]
-		public void PassportWithoutMrzDataIsProcessedFromItsImages()
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void PassportWithoutMrzDataIsProcessedFromItsImages(bool infraredAndUltraviolet)
 		{
 			object previous = EngineTestSupport.SetLicense("Library_Full", "Feature_Authentication");
 			try
@@ -127,7 +130,7 @@ namespace CaldaVel.Tests.Engine
 					Assert.True(engine.Start(EngineTestSupport.Settings()));
 					SimulatedReader reader = new SimulatedReader(engine);
 					string[] mrz = Td3Mrz("L898902C3", "740812", "341231");
-					foreach (DocumentLighting.LightSpectrum light in new[] { DocumentLighting.LightSpectrum.White, DocumentLighting.LightSpectrum.NearInfrared, DocumentLighting.LightSpectrum.UltravioletA })
+					foreach (DocumentLighting.LightSpectrum light in new[] { DocumentLighting.LightSpectrum.White, DocumentLighting.LightSpectrum.NearInfrared, DocumentLighting.LightSpectrum.UltravioletA }.Take(infraredAndUltraviolet ? 3 : 1))
 					{
 						reader.Images[light] = PassportImage(mrz);
 					}

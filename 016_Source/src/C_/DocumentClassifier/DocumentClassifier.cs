@@ -201,7 +201,8 @@ namespace CaldaVel.MiteTia.Platform.Engine
                                 CaldaVel.MiteTia.Common.DocumentCaptureProfile    profile = document.WaitForFirstAvailableImage(new CaldaVel.MiteTia.Common.DocumentCaptureProfile(document.CurrentSide, new DocumentLighting(DocumentLighting.LightSpectrum.IR)),
                                     new CaldaVel.MiteTia.Common.DocumentCaptureProfile(document.CurrentSide, new DocumentLighting(DocumentLighting.LightSpectrum.UV)));
 
-                                mrzImage = document.GetImage(document.CurrentSide, profile.Lighting);
+                                // A reader of white light only (a TWAIN scanner) has the MRZ looked for in its white image, as MrzPresent allows.
+                                mrzImage = document.GetImage(document.CurrentSide, profile != null ? profile.Lighting : new DocumentLighting(DocumentLighting.LightSpectrum.White));
                             }
 
                             if (mrzPresent == null)
