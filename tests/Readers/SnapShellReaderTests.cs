@@ -84,15 +84,18 @@ namespace MiteTia.Tests.Readers
 					reader.BeginCapture();
 					foreach (var spectrum in new[] { DocumentLighting.LightSpectrum.White, DocumentLighting.LightSpectrum.Infrared, DocumentLighting.LightSpectrum.Ultraviolet })
 						reader.CaptureImageAsync(DocumentSide.Front, new DocumentLighting(spectrum, DocumentLighting.LightAxis.Vertical), new DocumentCaptureSettings());
+					// The engine may ask for the back while the reader is active: the camera has none, and says so at once.
+					reader.CaptureImageAsync(DocumentSide.Back, new DocumentLighting(DocumentLighting.LightSpectrum.Infrared, DocumentLighting.LightAxis.Vertical), new DocumentCaptureSettings());
 					reader.CaptureDataAsync(ReaderDataType.MRZ, "MRZ");
 					reader.EndCapture();
-					Assert.True(recorder.Completed.WaitOne(20000), "capture not completed");
+					Assert.True(recorder.Completed.WaitOne(10000), "capture not completed");
 
 					// Each lighting's image is the file the camera saw in that light.
-					var widths = recorder.Images.Zip(recorder.Widths, (image, width) => new { image.Lighting.Spectrum, width }).ToDictionary(it => it.Spectrum, it => it.width);
-					Assert.Equal(40, widths[DocumentLighting.LightSpectrum.White]);
-					Assert.Equal(36, widths[DocumentLighting.LightSpectrum.Infrared]);
-					Assert.Equal(32, widths[DocumentLighting.LightSpectrum.Ultraviolet]);
+					var widths = recorder.Images.Zip(recorder.Widths, (image, width) => new { image.Side, image.Lighting.Spectrum, width }).ToDictionary(it => Tuple.Create(it.Side, it.Spectrum), it => it.width);
+					Assert.Equal(-1, widths[Tuple.Create(DocumentSide.Back, DocumentLighting.LightSpectrum.Infrared)]);
+					Assert.Equal(40, widths[Tuple.Create(DocumentSide.Front, DocumentLighting.LightSpectrum.White)]);
+					Assert.Equal(36, widths[Tuple.Create(DocumentSide.Front, DocumentLighting.LightSpectrum.Infrared)]);
+					Assert.Equal(32, widths[Tuple.Create(DocumentSide.Front, DocumentLighting.LightSpectrum.Ultraviolet)]);
 					// The camera gives images only: the MRZ is read from them by the engine, not by the reader.
 					Assert.Null(recorder.Data.Single(it => it.DataType == ReaderDataType.MRZ).Data);
 					reader.EndDocument();

@@ -487,7 +487,8 @@ namespace CaldaVel.MiteTia.Devices2
 			var sw = Stopwatch.StartNew();
 			
 			ISnapShellImgCollector imgCollector = null;
-			if (lighting.Axis == DocumentLighting.LightAxis.Vertical)
+			// the camera sees the front only: a back has no image (each front collector gives its image once)
+			if (side == DocumentSide.Front && lighting.Axis == DocumentLighting.LightAxis.Vertical)
 			{
 				switch (lighting.Spectrum)
 				{
