@@ -174,8 +174,8 @@ namespace MiteTia.Tests.Platform
 
 		/// <summary>
 		/// A passport of one's own design on the window of the TORRADOR reader (images at their files' 254 dpi, 32-bit RGBA PNG files as image
-		/// programs often write them, which the reader takes in its 24-bit colour; the MRZ from its OCR):
-		/// the session receives its type and fields and the side of its images, saves its image and its sample, and the sample triggered
+		/// programs often write them, which the reader takes in its 24-bit colour; the MRZ from its OCR), read as it is laid there with no
+		/// trigger mode set (the platform's automatic trigger mode): the session receives its type and fields and the side of its images, saves its image and its sample, and the sample triggered
 		/// again gives the same.
 		/// </summary>
 		[Fact]
@@ -192,7 +192,6 @@ namespace MiteTia.Tests.Platform
 				using (MiteTiaSession session = OpenSession(port))
 				{
 					Assert.True(PlatformTestSupport.WaitFor(() => session.GetActiveReaders().Count == 2), "readers not opened");
-					session.DocumentTriggerMode = DocumentTriggerType.AutomaticTrigger;
 					session.DocumentDetectEnabled = true;
 					string[] mrz = CaldaVel.Tests.Engine.PassportTests.Td3Mrz("UK4729315", "850314", "310922");
 					DocumentRecorder recorder = new DocumentRecorder(session);

@@ -57,7 +57,7 @@ namespace CaldaVel.MiteTia.Platform.Service
 		private readonly BlockingCollection<MiteTiaSessionEventArgs> m_Events = new BlockingCollection<MiteTiaSessionEventArgs>();
 		private readonly Thread m_EventThread;
 
-		private DocumentTriggerType m_DocumentTriggerMode = DocumentTriggerType.ManualTrigger;
+		private DocumentTriggerType m_DocumentTriggerMode = DocumentTriggerType.AutomaticTrigger;
 		private bool m_DocumentDetectEnabled = true;
 		private DuplexModeType m_DuplexMode;
 		private bool m_ContactlessChipReadEnabled = true;
