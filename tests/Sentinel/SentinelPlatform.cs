@@ -101,7 +101,8 @@ namespace MiteTia.Tests.Sentinel
 			document.DocumentInfo = new DocumentInfo("D1", DateTime.Now, 0, DocumentCompletionStatus.Complete, null, 0, true,
 				new DocumentType("P1", Guid.NewGuid().ToString(), "Test passport", DocumentClass.Passport, "P", "Passport", "UTO", "Utopia", "1", "A", "", false, "UTO", IssuerType.Unknown), reader, System.Drawing.SizeF.Empty, null, AuthenticationResult.Unknown, null, 0, 0, 0, 0, false, false);
 			m_Document = document;
-			m_Status = PlatformState.WaitForRemove;
+			// The engine is ready again once the document is complete.
+			m_Status = PlatformState.Ready;
 			IMiteTiaSessionEvents callback = m_Callback;
 			new Thread(() =>
 			{

@@ -108,9 +108,9 @@ namespace CaldaVel.MiteTia.SDK {
 		Processing = Busy,
 
 		/// <summary>
-		/// Same as <see cref="Busy"/>.
+		/// Same as <see cref="Ready"/>: the platform is ready again once a document is complete, which waits to be taken.
 		/// </summary>
-		WaitForRemove = Busy,
+		WaitForRemove = Ready,
 
 		/// <summary>
 		/// Same as <see cref="ActivationRequired"/>.
