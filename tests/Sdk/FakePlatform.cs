@@ -25,9 +25,9 @@ namespace MiteTia.Tests.Sdk
 		public readonly ManualResetEvent SessionClosed = new ManualResetEvent(false);
 		public string Application;
 
-		public FakePlatform()
+		public FakePlatform(int port = 0)
 		{
-			Port = FreePort();
+			Port = port != 0 ? port : FreePort();
 			NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
 			binding.MaxReceivedMessageSize = 64 * 1024 * 1024;
 			m_Host = new ServiceHost(this, new Uri(string.Format("net.tcp://localhost:{0}/CaldaVel", Port)));

@@ -117,6 +117,35 @@ namespace MiteTia.Tests.Sdk
 		}
 
 		[Fact]
+		public void OpenSessionReportsTheStoppedServiceAndConnectsOnceItRunsAgain()
+		{
+			Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", "/nonexistent/PlatformService.exe");
+			try
+			{
+				int port = FakePlatform.FreePort();
+				using (MiteTiaSession session = NewSession(port, ThreadModel.MultiThreaded))
+				{
+					session.Open();
+					Assert.Equal(PlatformState.Stopped, session.PlatformStatus);
+					using (new FakePlatform(port))
+					{
+						Assert.Equal(PlatformState.Ready, session.PlatformStatus);
+					}
+					Assert.Equal(PlatformState.Stopped, session.PlatformStatus);
+					using (new FakePlatform(port))
+					{
+						Assert.Equal(PlatformState.Ready, session.PlatformStatus);
+						Assert.True(session.IsConnected);
+					}
+				}
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", null);
+			}
+		}
+
+		[Fact]
 		public void OpenWithoutARunningPlatformFailsWithAMiteTiaException()
 		{
 			using (MiteTiaSession session = NewSession(FakePlatform.FreePort(), ThreadModel.MultiThreaded))

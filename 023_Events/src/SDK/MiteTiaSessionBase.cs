@@ -41,6 +41,7 @@ namespace CaldaVel.MiteTia.SDK
 		private DuplexChannelFactory<IDocumentAuthenticationPlatform> m_Factory;
 		private IDocumentAuthenticationPlatform m_Platform;
 		private int m_PlatformListenerPort = DefaultPlatformListenerPort;
+		private bool m_Opened;
 
 		// Values kept while no platform is connected
 		private DocumentTriggerType m_DocumentTriggerMode = DocumentTriggerType.ManualTrigger;
@@ -141,6 +142,7 @@ namespace CaldaVel.MiteTia.SDK
 					// The platform went away from the previous session: end it first.
 					Close();
 				}
+				m_Opened = true;
 				EndpointAddress address = GetPlatformAddress(m_PlatformListenerPort);
 				try
 				{
@@ -154,6 +156,11 @@ namespace CaldaVel.MiteTia.SDK
 				catch (Exception ex)
 				{
 					AbortChannel();
+					if (IsServiceStopped())
+					{
+						// The session connects once the service runs (PlatformStatus).
+						return;
+					}
 					throw new MiteTiaException(ex, "Cannot connect to the platform service at {0}: {1}", address.Uri, ex.Message);
 				}
 			}
@@ -166,6 +173,7 @@ namespace CaldaVel.MiteTia.SDK
 		{
 			lock (m_Lock)
 			{
+				m_Opened = false;
 				if (m_Platform == null)
 				{
 					return;
@@ -302,12 +310,56 @@ namespace CaldaVel.MiteTia.SDK
 				throw new MiteTiaException(ex, "Cannot control the service '{0}': {1}", PlatformServiceName, ex.Message);
 			}
 		}
+
+		/// <summary>
+		/// Whether the service manager knows the platform's service stopped.
+		/// </summary>
+		private static bool IsServiceStopped()
+		{
+			try
+			{
+				if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+				{
+					return MonoServiceControl.IsStopped();
+				}
+				using (ServiceController service = new ServiceController(PlatformServiceName))
+				{
+					return service.Status == ServiceControllerStatus.Stopped;
+				}
+			}
+			catch (InvalidOperationException)
+			{
+				return false;
+			}
+		}
 		#endregion
 
 		#region Platform information
+		/// <summary>
+		/// The platform's state; an open session that lost the platform, or opened while its service was stopped, connects
+		/// again here and reports <see cref="PlatformState.Stopped"/> while the service is stopped.
+		/// </summary>
 		public PlatformState PlatformStatus
 		{
-			get { return IsConnected ? Call(p => p.GetPlatformStatus()) : PlatformState.Disconnected; }
+			get
+			{
+				try
+				{
+					if (m_Opened && !IsConnected)
+					{
+						Open();
+					}
+					if (IsConnected)
+					{
+						return Call(p => p.GetPlatformStatus());
+					}
+				}
+				catch (MiteTiaException) when (m_Opened && !IsConnected)
+				{
+					// The platform went away: the next call connects again.
+				}
+				return m_Opened && IsServiceStopped() ? PlatformState.Stopped : PlatformState.Disconnected;
+			}
 		}
 
 		public LicenseInfo LicenseInfo

@@ -40,6 +40,15 @@ namespace CaldaVel.MiteTia.SDK
 		}
 
 		/// <summary>
+		/// Whether the service program is named and does not run.
+		/// </summary>
+		public static bool IsStopped()
+		{
+			string program = Environment.GetEnvironmentVariable(ServiceProgramVariable);
+			return !string.IsNullOrEmpty(program) && RunningServiceProcess(Path.Combine(Path.GetTempPath(), Path.GetFileName(program) + ".lock")) == 0;
+		}
+
+		/// <summary>
 		/// The id of the service process named in the lock file, or 0 when it does not run.
 		/// </summary>
 		private static int RunningServiceProcess(string lockFile)
