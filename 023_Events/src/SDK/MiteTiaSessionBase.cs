@@ -281,9 +281,16 @@ namespace CaldaVel.MiteTia.SDK
 			ControlService(true, true);
 		}
 
-		private static void ControlService(bool start, bool stop)
+		private void ControlService(bool start, bool stop)
 		{
 			TimeSpan timeout = TimeSpan.FromSeconds(ServiceTimeoutSeconds);
+			IDocumentAuthenticationPlatform platform = m_Platform;
+			if (stop && platform != null)
+			{
+				// The platform goes away with its service (Mono's channel would wait for the reply of a platform that ended): the
+				// session connects again afterwards.
+				((ICommunicationObject)platform).Abort();
+			}
 			try
 			{
 				if (Environment.OSVersion.Platform != PlatformID.Win32NT)
