@@ -110,6 +110,8 @@ namespace MiteTia.Tests.Tray
 				s_Platform.Dispose();
 				s_Platform = null;
 			}
+			// No service program named: the platform's state is unknown (a stopped service program would be offered to start).
+			Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", null);
 
 			StartTray();
 			Dialogs.DrainExit();
