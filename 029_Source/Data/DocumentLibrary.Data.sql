@@ -62,12 +62,12 @@ insert into [ClassResource] values (3, 127, N'Driver License');
 insert into [ClassResource] values (4, 127, N'Identification Card');
 
 -- Documents: the abstract root, the generic documents under it and the issued documents under those
--- (size: 101 ID1, 103 ID3; mrz_type: 0 unknown, 1 none, 2 standard)
+-- (size: 101 ID1, 103 ID3; mrz_type: 0 unknown, 1 none, 2 standard; class_code: with an MRZ, the first letter of its document code)
 insert into [Document] values (1, '{6D1C0000-29A0-4B0E-9C10-000000000001}', null, null, 1, N'Document', null, null, null, null, 0, 0, 1, 1, 1, 1, 0, 0);
 insert into [Document] values (2, '{6D1C0000-29A0-4B0E-9C10-000000000002}', 1, null, 2, N'Passport', null, null, N'P', null, 103, 2, 1, 1, 0, 1, 1, 0);
-insert into [Document] values (3, '{6D1C0000-29A0-4B0E-9C10-000000000003}', 1, null, 4, N'Identification Card', null, null, N'ID', null, 101, 2, 1, 1, 0, 1, 1, 0);
+insert into [Document] values (3, '{6D1C0000-29A0-4B0E-9C10-000000000003}', 1, null, 4, N'Identification Card', null, null, N'I', null, 101, 2, 1, 1, 0, 1, 1, 0);
 insert into [Document] values (4, '{6D1C0000-29A0-4B0E-9C10-000000000004}', 2, 1, 2, N'Passport', N'2020', null, N'P', null, 103, 2, 1, 1, 0, 0, 1, 0);
-insert into [Document] values (5, '{6D1C0000-29A0-4B0E-9C10-000000000005}', 3, 1, 4, N'Identification Card', N'2021', null, N'ID', null, 101, 2, 1, 1, 0, 0, 1, 0);
+insert into [Document] values (5, '{6D1C0000-29A0-4B0E-9C10-000000000005}', 3, 1, 4, N'Identification Card', N'2021', null, N'I', null, 101, 2, 1, 1, 0, 0, 1, 0);
 insert into [Document] values (6, '{6D1C0000-29A0-4B0E-9C10-000000000006}', 1, 2, 3, N'Driver License', null, null, N'DL', null, 101, 1, 1, 1, 0, 1, 1, 0);
 insert into [Document] values (7, '{6D1C0000-29A0-4B0E-9C10-000000000007}', 6, 3, 3, N'Driver License', N'2018', null, N'DL', null, 101, 1, 1, 1, 0, 0, 1, 0);
 insert into [Document] values (8, '{6D1C0000-29A0-4B0E-9C10-000000000008}', 6, 3, 3, N'Driver License Back', N'2018', null, N'DL', null, 101, 1, 1, 1, 0, 0, 0, 1);

@@ -153,7 +153,7 @@ namespace MiteTia.Tests.LibraryCustomization
 				"Driver License: Driver License, Driver License (2018), Driver License Back (2018); Identification Card: Identification Card, Identification Card (2021); Passport: Passport, Passport (2020)",
 				"California (CA): Driver License (2018), Driver License Back (2018); United States (USA): Driver License; Utopia (UTO): Identification Card (2021), Passport (2020)",
 				"ID1: Driver License, Driver License (2018), Driver License Back (2018), Identification Card, Identification Card (2021); ID3: Passport, Passport (2020)",
-				"DL: Driver License, Driver License (2018), Driver License Back (2018); ID: Identification Card, Identification Card (2021); P: Passport, Passport (2020)",
+				"DL: Driver License, Driver License (2018), Driver License Back (2018); I: Identification Card, Identification Card (2021); P: Passport, Passport (2020)",
 				"2018: Driver License (2018), Driver License Back (2018); 2020: Passport (2020); 2021: Identification Card (2021)",
 			}, groupings);
 			Assert.All(Tree.Nodes.Cast<TreeNode>(), it => Assert.Equal(1, it.StateImageIndex));
