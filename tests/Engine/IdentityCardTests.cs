@@ -47,7 +47,7 @@ namespace CaldaVel.Tests.Engine
 					}
 					reader.Data["MRZ"] = SimulatedReader.MrzData(mrz);
 
-					Assert.Equal(new Guid("{6D1C0000-29A0-4B0E-9C10-000000000005}"), reader.Read().DocumentInfo.Type.DocumentId);
+					Assert.Equal(LibraryTestSupport.IdentityCardId, reader.Read().DocumentInfo.Type.DocumentId);
 				}
 			}
 			finally
