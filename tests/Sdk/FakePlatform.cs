@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.ServiceModel;
+using System.ServiceModel.Dispatcher;
 using System.Threading;
 using CaldaVel.MiteTia.SDK;
 using CaldaVel.MiteTia.SDK.Events;
@@ -47,6 +49,18 @@ namespace MiteTia.Tests.Sdk
 		public void Dispose()
 		{
 			m_Host.Abort();
+		}
+
+		/// <summary>
+		/// Sets the time after which Mono's service host ends a session channel that received nothing: its dispatcher's
+		/// receive timeout (WCF's default ten minutes, which the binding does not reach).
+		/// </summary>
+		public void SetReceiveTimeout(TimeSpan timeout)
+		{
+			foreach (ChannelDispatcher dispatcher in m_Host.ChannelDispatchers)
+			{
+				typeof(ChannelDispatcher).GetField("timeouts", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dispatcher, new NetTcpBinding { ReceiveTimeout = timeout });
+			}
 		}
 
 		/// <summary>Raises an event on the session from a platform thread, as the engine does.</summary>

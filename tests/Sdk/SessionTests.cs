@@ -50,6 +50,23 @@ namespace MiteTia.Tests.Sdk
 		}
 
 		[Fact]
+		public void IdleSessionStillReceivesEventsAfterThePlatformsReceiveTimeout()
+		{
+			using (FakePlatform platform = new FakePlatform())
+			using (MiteTiaSession session = NewSession(platform.Port, ThreadModel.MultiThreaded))
+			{
+				ManualResetEvent received = new ManualResetEvent(false);
+				session.DocumentNew += e => received.Set();
+				platform.SetReceiveTimeout(TimeSpan.FromSeconds(40));
+				session.Open();
+
+				Thread.Sleep(45000);
+				platform.TriggerNewDocument("SampleReader");
+				Assert.True(received.WaitOne(10000), "DocumentNew was not dispatched to the idle session");
+			}
+		}
+
+		[Fact]
 		public void PlatformIsAskedOnlyForTheEventTypesThatHaveHandlers()
 		{
 			using (FakePlatform platform = new FakePlatform())

@@ -33,6 +33,12 @@ namespace CaldaVel.MiteTia.SDK
 
 		private const int ServiceTimeoutSeconds = 60;
 
+		/// <summary>
+		/// How often an open session calls the platform: Mono's service host ends a session channel that received nothing for
+		/// ten minutes (its dispatcher keeps WCF's default receive timeout, whatever ReceiveTimeout the binding sets).
+		/// </summary>
+		private static readonly TimeSpan KeepAliveInterval = TimeSpan.FromSeconds(30);
+
 		private readonly object m_Lock = new object();
 		private readonly Dictionary<MiteTiaSessionEventType, Delegate> m_Handlers = new Dictionary<MiteTiaSessionEventType, Delegate>();
 		private MiteTiaSessionEventHandler m_PlatformReady;
@@ -42,6 +48,7 @@ namespace CaldaVel.MiteTia.SDK
 		private IDocumentAuthenticationPlatform m_Platform;
 		private int m_PlatformListenerPort = DefaultPlatformListenerPort;
 		private bool m_Opened;
+		private Timer m_KeepAlive;
 
 		// Values kept while no platform is connected
 		private DocumentTriggerType m_DocumentTriggerMode = DocumentTriggerType.ManualTrigger;
@@ -152,6 +159,7 @@ namespace CaldaVel.MiteTia.SDK
 					Assembly entry = Assembly.GetEntryAssembly();
 					m_Platform.OpenSession(entry != null ? entry.GetName().Name : AppDomain.CurrentDomain.FriendlyName,
 						Process.GetCurrentProcess().Id, EventTypes);
+					m_KeepAlive = new Timer(state => KeepAlive(), null, KeepAliveInterval, KeepAliveInterval);
 				}
 				catch (Exception ex)
 				{
@@ -202,8 +210,25 @@ namespace CaldaVel.MiteTia.SDK
 			OnClose?.Invoke(this, EventArgs.Empty);
 		}
 
+		private void KeepAlive()
+		{
+			try
+			{
+				Call(p => p.GetPlatformStatus());
+			}
+			catch (MiteTiaException ex)
+			{
+				ApplicationTrace.WriteLine(TraceLevel.Warning, "MiteTiaSessionBase: keeping the session open: {0}", ex.Message);
+			}
+		}
+
 		private void AbortChannel()
 		{
+			if (m_KeepAlive != null)
+			{
+				m_KeepAlive.Dispose();
+				m_KeepAlive = null;
+			}
 			if (m_Platform != null)
 			{
 				((ICommunicationObject)m_Platform).Abort();
