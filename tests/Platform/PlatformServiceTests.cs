@@ -96,6 +96,20 @@ namespace MiteTia.Tests.Platform
 			}
 		}
 
+		/// <summary>A session names a reader by its name or its serial number, with the wildcards * and ?.</summary>
+		[Fact]
+		public void SessionFindsAReaderByItsNameOrSerialNumberWithWildcards()
+		{
+			int port = PlatformTestSupport.FreePort();
+			using (StartService(true, port))
+			using (MiteTiaSession session = OpenSession(port))
+			{
+				Assert.True(PlatformTestSupport.WaitFor(() => session.GetActiveReaders().Count == 1), "sample reader not opened");
+				Assert.All(new[] { "SampleReader", "*", "Sample*", "?ampleReade?", "0" }, name => Assert.Equal("SampleReader", session.GetReaderInfo(name).DeviceName));
+				Assert.Null(session.GetReaderInfo("Sample"));
+			}
+		}
+
 		[Fact]
 		public void DocumentFromSampleIsProcessedAndPublishedToTheSession()
 		{

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Xml;
 
@@ -371,13 +372,15 @@ namespace CaldaVel.MiteTia.Platform.Service
 		}
 
 		/// <summary>
-		/// The open readers named <paramref name="reader"/>, or all of them for null.
+		/// The open readers whose name or serial number matches <paramref name="reader"/>, with the wildcards
+		/// * (any run of characters) and ? (one character), or all of them for null.
 		/// </summary>
 		private IDocumentReaderDevice[] GetReaders(string reader)
 		{
+			Regex pattern = new Regex("^" + Regex.Escape(reader ?? "*").Replace(@"\*", ".*").Replace(@"\?", ".") + "$");
 			lock (m_Readers)
 			{
-				return m_Readers.Where(r => reader == null || r.DeviceName == reader).ToArray();
+				return m_Readers.Where(r => pattern.IsMatch(r.DeviceName) || pattern.IsMatch(r.DeviceSerialNumber ?? string.Empty)).ToArray();
 			}
 		}
 
