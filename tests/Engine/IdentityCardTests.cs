@@ -17,6 +17,31 @@ namespace CaldaVel.Tests.Engine
 		[Fact]
 		public void Td1CardIsClassifiedByItsMrzAsTheIdentityCard()
 		{
+			Assert.Equal(LibraryTestSupport.IdentityCardId, Read(DocumentImages.IdentityCard));
+		}
+
+		/// <summary>
+		/// A TD1 card of another design than the library's drawing (lilac with a round seal, without its header band, photo and data lines): as for the
+		/// passports, its MRZ, not its likeness to the drawing, makes it the identity card.
+		/// </summary>
+		[Fact]
+		public void Td1CardOfAnotherDesignIsClassifiedByItsMrz()
+		{
+			Assert.Equal(LibraryTestSupport.IdentityCardId, Read(() =>
+			{
+				Bitmap card = new Bitmap(860, 540, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+				card.SetResolution(254, 254);
+				using (Graphics g = Graphics.FromImage(card))
+				{
+					g.Clear(Color.FromArgb(226, 218, 236));
+					g.FillEllipse(new SolidBrush(Color.FromArgb(150, 110, 180)), 330, 60, 200, 200);
+				}
+				return card;
+			}));
+		}
+
+		private static Guid Read(Func<Bitmap> draw)
+		{
 			object previous = EngineTestSupport.SetLicense("Library_Full", "Feature_Authentication");
 			try
 			{
@@ -30,7 +55,7 @@ namespace CaldaVel.Tests.Engine
 					string[] mrz = { line1, line2 + PassportTests.CheckDigit(line1.Substring(5) + line2.Substring(0, 7) + line2.Substring(8, 7) + line2.Substring(18)), "ERIKSSON<<ANNA<MARIA<<<<<<<<<<" };
 					foreach (DocumentLighting.LightSpectrum light in new[] { DocumentLighting.LightSpectrum.White, DocumentLighting.LightSpectrum.NearInfrared })
 					{
-						Bitmap card = DocumentImages.IdentityCard();
+						Bitmap card = draw();
 						using (Graphics g = Graphics.FromImage(card))
 						using (Font font = new Font("DejaVu Sans Mono", 30, FontStyle.Bold, GraphicsUnit.Pixel))
 						{
@@ -47,7 +72,7 @@ namespace CaldaVel.Tests.Engine
 					}
 					reader.Data["MRZ"] = SimulatedReader.MrzData(mrz);
 
-					Assert.Equal(LibraryTestSupport.IdentityCardId, reader.Read().DocumentInfo.Type.DocumentId);
+					return reader.Read().DocumentInfo.Type.DocumentId;
 				}
 			}
 			finally
