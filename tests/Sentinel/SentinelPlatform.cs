@@ -22,6 +22,8 @@ namespace MiteTia.Tests.Sentinel
 		private bool m_PresentationCorrection = true;
 
 		public readonly List<string> Calls = new List<string>();
+		/// <summary>The state that the platform reports from now on (an opened session sets it to Ready).</summary>
+		public PlatformState Status { set { m_Status = value; } }
 		public byte[] Sample;
 
 		public SentinelPlatform()

@@ -9,6 +9,7 @@ using System.Text;
 using System.Text.Json;
 using System.Threading;
 using System.Web.Http;
+using CaldaVel.MiteTia.SDK;
 using SentinelWebService;
 using Xunit;
 
@@ -118,6 +119,23 @@ namespace MiteTia.Tests.Sentinel
 					Assert.True(json.RootElement.TryGetProperty("Document", out _), body);
 				}
 				Assert.Contains("\"D1\"", body);
+			}
+			finally
+			{
+				m_Sentinel.Delete(guid);
+			}
+		}
+
+		[Fact]
+		public void CurrentDocumentWhileThePlatformIsBusyIsServiceUnavailable()
+		{
+			Guid guid = OpenSession();
+			try
+			{
+				m_Sentinel.Platform.Status = PlatformState.Busy;
+				HttpResponseMessage response = m_Sentinel.Get(guid + "/document");
+				Assert.Equal(HttpStatusCode.ServiceUnavailable, response.StatusCode);
+				Assert.Equal("DAPService is currently busy. Try again later", response.ReasonPhrase);
 			}
 			finally
 			{

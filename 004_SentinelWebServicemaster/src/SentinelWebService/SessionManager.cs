@@ -457,7 +457,7 @@ namespace SentinelWebService
                     throw new InvalidOperationException(String.Format("DAPService is busy {0}. Please try later: ", session.PlatformStatus));
                 }
             }
-            catch (Exception exc)
+            catch (Exception exc) when (!(exc is InvalidOperationException))
             {
                 Log.Error(exc, "Exception occured");
             }
