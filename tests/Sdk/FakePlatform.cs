@@ -26,6 +26,8 @@ namespace MiteTia.Tests.Sdk
 		public readonly List<MiteTiaSessionEventType> EventTypesReceived = new List<MiteTiaSessionEventType>();
 		public readonly ManualResetEvent SessionClosed = new ManualResetEvent(false);
 		public string Application;
+		/// <summary>Reset while the platform answers no status request.</summary>
+		public readonly ManualResetEvent Answering = new ManualResetEvent(true);
 
 		public FakePlatform(int port = 0)
 		{
@@ -100,7 +102,7 @@ namespace MiteTia.Tests.Sdk
 			lock (EventTypesReceived) EventTypesReceived.Add(eventTypes);
 		}
 
-		public PlatformState GetPlatformStatus() { return PlatformState.Ready; }
+		public PlatformState GetPlatformStatus() { Answering.WaitOne(); return PlatformState.Ready; }
 
 		public string GetSoftwareVersion() { return "6.0.8.48"; }
 

@@ -1,4 +1,6 @@
 using System;
+using System.Reflection;
+using System.ServiceModel;
 using System.Threading;
 using System.Windows.Forms;
 using CaldaVel.MiteTia.SDK;
@@ -159,6 +161,34 @@ namespace MiteTia.Tests.Sdk
 			finally
 			{
 				Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", null);
+			}
+		}
+
+		[Fact]
+		public void RequestQueuedBehindOneThatTimedOutFailsWithAMiteTiaExceptionAndTheSessionConnectsAgain()
+		{
+			using (FakePlatform platform = new FakePlatform())
+			using (MiteTiaSession session = NewSession(platform.Port, ThreadModel.MultiThreaded))
+			{
+				session.Open();
+				// The session's requests time out after two seconds instead of a minute.
+				object core = typeof(MiteTiaSession).GetField("m_Base", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session);
+				((IContextChannel)core.GetType().GetField("m_Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(core)).OperationTimeout = TimeSpan.FromSeconds(2);
+				platform.Answering.Reset();
+				Thread unanswered = new Thread(() => session.PlatformStatus.ToString());
+				unanswered.Start();
+				Thread.Sleep(500);
+
+				Exception queued = Record.Exception(() => session.SoftwareVersion);
+				platform.Answering.Set();
+				Assert.IsType<MiteTiaException>(queued);
+				Assert.True(unanswered.Join(10000));
+				platform.Dispose();
+				using (new FakePlatform(platform.Port))
+				{
+					Assert.Equal(PlatformState.Ready, session.PlatformStatus);
+					session.Close();
+				}
 			}
 		}
 

@@ -277,6 +277,11 @@ namespace CaldaVel.MiteTia.SDK
 				((ICommunicationObject)platform).Abort();
 				throw new MiteTiaException(ex, "Lost the connection with the platform: {0}", ex.Message);
 			}
+			catch (ObjectDisposedException ex)
+			{
+				// The channel ended (the request before timed out, or the service stopped) while this one waited its turn.
+				throw new MiteTiaException(ex, "Lost the connection with the platform: {0}", ex.Message);
+			}
 			catch (System.TimeoutException ex)
 			{
 				((ICommunicationObject)platform).Abort();
