@@ -5,6 +5,7 @@ using System.Threading;
 using System.Windows.Forms;
 using CaldaVel.MiteTia.SDK;
 using CaldaVel.MiteTia.SDK.Events;
+using CaldaVel.MiteTia.SDK.TransactionDocument;
 using Xunit;
 
 namespace MiteTia.Tests.Sdk
@@ -189,6 +190,35 @@ namespace MiteTia.Tests.Sdk
 					Assert.Equal(PlatformState.Ready, session.PlatformStatus);
 					session.Close();
 				}
+			}
+		}
+
+		[Fact]
+		public void SessionThatConnectsAgainKeepsTheDocumentItsClientHolds()
+		{
+			Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", "/nonexistent/PlatformService.exe");
+			try
+			{
+				using (FakePlatform platform = new FakePlatform())
+				using (MiteTiaSession session = NewSession(platform.Port, ThreadModel.MultiThreaded))
+				{
+					Document held = null;
+					ManualResetEvent received = new ManualResetEvent(false);
+					session.AutoDispose = true;
+					session.DocumentNew += e => { held = e.Document; received.Set(); };
+					session.Open();
+					session.TriggerNewDocument();
+					Assert.True(received.WaitOne(10000), "DocumentNew was not dispatched");
+
+					// The session ends its channel as it stops the service, and connects again when asked for the platform's status.
+					session.StopService();
+					Assert.Equal(PlatformState.Ready, session.PlatformStatus);
+					Assert.NotNull(held.DocumentInfo);
+				}
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", null);
 			}
 		}
 

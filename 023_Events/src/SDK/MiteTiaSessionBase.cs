@@ -146,8 +146,8 @@ namespace CaldaVel.MiteTia.SDK
 				}
 				if (m_Platform != null)
 				{
-					// The platform went away from the previous session: end it first.
-					Close();
+					// The platform went away from the previous session: end it first, keeping the objects its client holds.
+					Close(false);
 				}
 				m_Opened = true;
 				EndpointAddress address = GetPlatformAddress(m_PlatformListenerPort);
@@ -179,6 +179,11 @@ namespace CaldaVel.MiteTia.SDK
 
 		public void Close()
 		{
+			Close(true);
+		}
+
+		private void Close(bool disposeEventObjects)
+		{
 			lock (m_Lock)
 			{
 				m_Opened = false;
@@ -205,7 +210,10 @@ namespace CaldaVel.MiteTia.SDK
 					EventSignal.Reset();
 					EventEmptySignal.Set();
 				}
-				DisposeEventObjects();
+				if (disposeEventObjects)
+				{
+					DisposeEventObjects();
+				}
 			}
 			OnClose?.Invoke(this, EventArgs.Empty);
 		}
