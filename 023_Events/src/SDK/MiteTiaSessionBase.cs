@@ -285,9 +285,11 @@ namespace CaldaVel.MiteTia.SDK
 				((ICommunicationObject)platform).Abort();
 				throw new MiteTiaException(ex, "Lost the connection with the platform: {0}", ex.Message);
 			}
-			catch (ObjectDisposedException ex)
+			catch (Exception ex) when (ex is ObjectDisposedException || ex is IOException)
 			{
-				// The channel ended (the request before timed out, or the service stopped) while this one waited its turn.
+				// Mono's answers when the platform's connection was shut down, or when the channel ended (the request before
+				// timed out, or the service stopped) while this request waited its turn.
+				((ICommunicationObject)platform).Abort();
 				throw new MiteTiaException(ex, "Lost the connection with the platform: {0}", ex.Message);
 			}
 			catch (System.TimeoutException ex)
