@@ -1,8 +1,11 @@
 using System;
+using System.Reflection;
+using System.ServiceModel;
 using System.Threading;
 using System.Windows.Forms;
 using CaldaVel.MiteTia.SDK;
 using CaldaVel.MiteTia.SDK.Events;
+using CaldaVel.MiteTia.SDK.TransactionDocument;
 using Xunit;
 
 namespace MiteTia.Tests.Sdk
@@ -154,6 +157,63 @@ namespace MiteTia.Tests.Sdk
 						Assert.Equal(PlatformState.Ready, session.PlatformStatus);
 						Assert.True(session.IsConnected);
 					}
+				}
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", null);
+			}
+		}
+
+		[Fact]
+		public void RequestQueuedBehindOneThatTimedOutFailsWithAMiteTiaExceptionAndTheSessionConnectsAgain()
+		{
+			using (FakePlatform platform = new FakePlatform())
+			using (MiteTiaSession session = NewSession(platform.Port, ThreadModel.MultiThreaded))
+			{
+				session.Open();
+				// The session's requests time out after two seconds instead of a minute.
+				object core = typeof(MiteTiaSession).GetField("m_Base", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session);
+				((IContextChannel)core.GetType().GetField("m_Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(core)).OperationTimeout = TimeSpan.FromSeconds(2);
+				platform.Answering.Reset();
+				Thread unanswered = new Thread(() => session.PlatformStatus.ToString());
+				unanswered.Start();
+				Thread.Sleep(500);
+
+				Exception queued = Record.Exception(() => session.SoftwareVersion);
+				platform.Answering.Set();
+				Assert.IsType<MiteTiaException>(queued);
+				Assert.True(unanswered.Join(10000));
+				platform.Dispose();
+				using (new FakePlatform(platform.Port))
+				{
+					Assert.Equal(PlatformState.Ready, session.PlatformStatus);
+					session.Close();
+				}
+			}
+		}
+
+		[Fact]
+		public void SessionThatConnectsAgainKeepsTheDocumentItsClientHolds()
+		{
+			Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", "/nonexistent/PlatformService.exe");
+			try
+			{
+				using (FakePlatform platform = new FakePlatform())
+				using (MiteTiaSession session = NewSession(platform.Port, ThreadModel.MultiThreaded))
+				{
+					Document held = null;
+					ManualResetEvent received = new ManualResetEvent(false);
+					session.AutoDispose = true;
+					session.DocumentNew += e => { held = e.Document; received.Set(); };
+					session.Open();
+					session.TriggerNewDocument();
+					Assert.True(received.WaitOne(10000), "DocumentNew was not dispatched");
+
+					// The session ends its channel as it stops the service, and connects again when asked for the platform's status.
+					session.StopService();
+					Assert.Equal(PlatformState.Ready, session.PlatformStatus);
+					Assert.NotNull(held.DocumentInfo);
 				}
 			}
 			finally

@@ -146,8 +146,8 @@ namespace CaldaVel.MiteTia.SDK
 				}
 				if (m_Platform != null)
 				{
-					// The platform went away from the previous session: end it first.
-					Close();
+					// The platform went away from the previous session: end it first, keeping the objects its client holds.
+					Close(false);
 				}
 				m_Opened = true;
 				EndpointAddress address = GetPlatformAddress(m_PlatformListenerPort);
@@ -179,6 +179,11 @@ namespace CaldaVel.MiteTia.SDK
 
 		public void Close()
 		{
+			Close(true);
+		}
+
+		private void Close(bool disposeEventObjects)
+		{
 			lock (m_Lock)
 			{
 				m_Opened = false;
@@ -205,7 +210,10 @@ namespace CaldaVel.MiteTia.SDK
 					EventSignal.Reset();
 					EventEmptySignal.Set();
 				}
-				DisposeEventObjects();
+				if (disposeEventObjects)
+				{
+					DisposeEventObjects();
+				}
 			}
 			OnClose?.Invoke(this, EventArgs.Empty);
 		}
@@ -274,6 +282,13 @@ namespace CaldaVel.MiteTia.SDK
 			catch (CommunicationException ex)
 			{
 				// The session is over: the platform went away.
+				((ICommunicationObject)platform).Abort();
+				throw new MiteTiaException(ex, "Lost the connection with the platform: {0}", ex.Message);
+			}
+			catch (Exception ex) when (ex is ObjectDisposedException || ex is IOException)
+			{
+				// Mono's answers when the platform's connection was shut down, or when the channel ended (the request before
+				// timed out, or the service stopped) while this request waited its turn.
 				((ICommunicationObject)platform).Abort();
 				throw new MiteTiaException(ex, "Lost the connection with the platform: {0}", ex.Message);
 			}
