@@ -279,16 +279,10 @@ namespace CaldaVel.MiteTia.SDK
 			{
 				throw new MiteTiaException(ex, "The platform refused the request: {0}", ex.Message);
 			}
-			catch (CommunicationException ex)
+			catch (Exception ex) when (ex is CommunicationException || ex is ObjectDisposedException || ex is IOException)
 			{
-				// The session is over: the platform went away.
-				((ICommunicationObject)platform).Abort();
-				throw new MiteTiaException(ex, "Lost the connection with the platform: {0}", ex.Message);
-			}
-			catch (Exception ex) when (ex is ObjectDisposedException || ex is IOException)
-			{
-				// Mono's answers when the platform's connection was shut down, or when the channel ended (the request before
-				// timed out, or the service stopped) while this request waited its turn.
+				// The session is over: the platform went away (Mono answers with an IOException when the platform shut the
+				// connection, and with an ObjectDisposedException when the channel ended while this request waited its turn).
 				((ICommunicationObject)platform).Abort();
 				throw new MiteTiaException(ex, "Lost the connection with the platform: {0}", ex.Message);
 			}
