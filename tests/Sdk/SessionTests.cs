@@ -194,6 +194,31 @@ namespace MiteTia.Tests.Sdk
 		}
 
 		[Fact]
+		public void OpenSessionWhosePlatformWentAwayConnectsAgainByItselfAndReportsTheStatus()
+		{
+			using (FakePlatform platform = new FakePlatform())
+			using (MiteTiaSession session = NewSession(platform.Port, ThreadModel.MultiThreaded))
+			{
+				ManualResetEvent ready = new ManualResetEvent(false);
+				session.PlatformStatusChanged += e => { if (e.NewPlatformStatus == PlatformState.Ready) ready.Set(); };
+				session.Open();
+				Assert.True(ready.WaitOne(10000));
+				ready.Reset();
+				// The session keeps itself open every half second instead of every 30 seconds, and its requests time out after
+				// two seconds instead of a minute (Mono's aborted service host leaves the session's connection unanswered).
+				object core = typeof(MiteTiaSession).GetField("m_Base", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session);
+				((System.Threading.Timer)core.GetType().GetField("m_KeepAlive", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(core)).Change(500, 500);
+				((IContextChannel)core.GetType().GetField("m_Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(core)).OperationTimeout = TimeSpan.FromSeconds(2);
+				platform.Dispose();
+				using (new FakePlatform(platform.Port))
+				{
+					Assert.True(ready.WaitOne(10000), "The session did not connect again by itself");
+					Assert.True(session.IsConnected);
+				}
+			}
+		}
+
+		[Fact]
 		public void SessionThatConnectsAgainKeepsTheDocumentItsClientHolds()
 		{
 			Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", "/nonexistent/PlatformService.exe");

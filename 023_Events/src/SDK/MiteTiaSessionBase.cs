@@ -35,7 +35,8 @@ namespace CaldaVel.MiteTia.SDK
 
 		/// <summary>
 		/// How often an open session calls the platform: Mono's service host ends a session channel that received nothing for
-		/// ten minutes (its dispatcher keeps WCF's default receive timeout, whatever ReceiveTimeout the binding sets).
+		/// ten minutes (its dispatcher keeps WCF's default receive timeout, whatever ReceiveTimeout the binding sets). An open
+		/// session whose platform went away tries as often to connect again.
 		/// </summary>
 		private static readonly TimeSpan KeepAliveInterval = TimeSpan.FromSeconds(30);
 
@@ -159,7 +160,10 @@ namespace CaldaVel.MiteTia.SDK
 					Assembly entry = Assembly.GetEntryAssembly();
 					m_Platform.OpenSession(entry != null ? entry.GetName().Name : AppDomain.CurrentDomain.FriendlyName,
 						Process.GetCurrentProcess().Id, EventTypes);
-					m_KeepAlive = new Timer(state => KeepAlive(), null, KeepAliveInterval, KeepAliveInterval);
+					if (m_KeepAlive == null)
+					{
+						m_KeepAlive = new Timer(state => KeepAlive(), null, KeepAliveInterval, KeepAliveInterval);
+					}
 				}
 				catch (Exception ex)
 				{
@@ -212,6 +216,12 @@ namespace CaldaVel.MiteTia.SDK
 				}
 				if (disposeEventObjects)
 				{
+					// The session ends for good: its keep-alive, which connects again otherwise, too.
+					if (m_KeepAlive != null)
+					{
+						m_KeepAlive.Dispose();
+						m_KeepAlive = null;
+					}
 					DisposeEventObjects();
 				}
 			}
@@ -222,7 +232,9 @@ namespace CaldaVel.MiteTia.SDK
 		{
 			try
 			{
-				Call(p => p.GetPlatformStatus());
+				// Calls the platform, or connects again to a platform that went away: its client then learns the platform's
+				// status (PlatformStatusChanged) as after Open.
+				PlatformState status = PlatformStatus;
 			}
 			catch (MiteTiaException ex)
 			{
@@ -232,11 +244,6 @@ namespace CaldaVel.MiteTia.SDK
 
 		private void AbortChannel()
 		{
-			if (m_KeepAlive != null)
-			{
-				m_KeepAlive.Dispose();
-				m_KeepAlive = null;
-			}
 			if (m_Platform != null)
 			{
 				((ICommunicationObject)m_Platform).Abort();
