@@ -61,8 +61,9 @@ namespace MiteTia.Tests.Tray
 		private object StartTray()
 		{
 			m_StartDialogs = Dialogs.Answer(() => m_App = R.New(R.Tray("SystemTrayApp")), (form, text) => DialogResult.OK);
-			// The tray handles the platform's state, which its session receives as it opens, on the SDK's event thread: before the test goes on.
-			Assert.True(R.Get<ManualResetEvent>(R.Get<object>(R.Get<object>(m_App, "m_Session"), "m_Base"), "EventEmptySignal").WaitOne(10000));
+			// The tray handles the platform's state, which its session receives as it opens, on its own thread: before the test goes on.
+			ManualResetEvent handled = R.Get<ManualResetEvent>(R.Get<object>(R.Get<object>(m_App, "m_Session"), "m_Base"), "EventEmptySignal");
+			Assert.True(Dialogs.WaitFor(() => handled.WaitOne(0)));
 			return m_App;
 		}
 

@@ -208,15 +208,16 @@ namespace CaldaVel.MiteTia.SDK
 				}
 				// The platform ended the session; the channel itself is dropped.
 				AbortChannel();
-				lock (EventQueue)
-				{
-					EventQueue.Clear();
-					EventSignal.Reset();
-					EventEmptySignal.Set();
-				}
 				if (disposeEventObjects)
 				{
-					// The session ends for good: its keep-alive, which connects again otherwise, too.
+					// The session ends for good: its queued events and its keep-alive (which connects again otherwise) too. A session
+					// that connects again, maybe on the keep-alive's thread while its client's thread dispatches the queue, keeps them.
+					lock (EventQueue)
+					{
+						EventQueue.Clear();
+						EventSignal.Reset();
+						EventEmptySignal.Set();
+					}
 					if (m_KeepAlive != null)
 					{
 						m_KeepAlive.Dispose();
@@ -235,6 +236,11 @@ namespace CaldaVel.MiteTia.SDK
 				// Calls the platform, or connects again to a platform that went away: its client then learns the platform's
 				// status (PlatformStatusChanged) as after Open.
 				PlatformState status = PlatformStatus;
+				if (m_Opened && !IsConnected)
+				{
+					// The platform went away during this call (Mono's channel may notice it only at the request's timeout): connect again now.
+					status = PlatformStatus;
+				}
 			}
 			catch (MiteTiaException ex)
 			{

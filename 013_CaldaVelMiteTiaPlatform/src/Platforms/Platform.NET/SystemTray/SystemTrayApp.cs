@@ -150,7 +150,8 @@ namespace CaldaVel.MiteTia.Platform.SystemTray
 
                 // Initialize session
                 m_Session = new MiteTiaSession();
-                m_Session.ThreadingModel = ThreadModel.Any;
+                // Its handlers set the notification icon, which Mono's WinForms paints on this thread only.
+                m_Session.ThreadingModel = ThreadModel.SingleThreaded;
                 m_Session.AutoDispose = true;
                 m_Session.DocumentComplete += new DocumentEventHandler(OnDocumentComplete);
                 m_Session.DocumentFlip += new MiteTiaSessionEventHandler(OnDocumentFlip);
