@@ -219,6 +219,23 @@ namespace MiteTia.Tests.Sdk
 		}
 
 		[Fact]
+		public void SettingReadWhileThePlatformGoesAwayGivesTheKeptValue()
+		{
+			using (FakePlatform platform = new FakePlatform())
+			using (MiteTiaSession session = NewSession(platform.Port, ThreadModel.MultiThreaded))
+			{
+				session.Open();
+				object core = typeof(MiteTiaSession).GetField("m_Base", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session);
+				((IContextChannel)core.GetType().GetField("m_Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(core)).OperationTimeout = TimeSpan.FromSeconds(2);
+				platform.Dispose();
+
+				// DemoApplication reads it from its window's timer, which a MiteTiaException would end.
+				Assert.Equal(DocumentTriggerType.ManualTrigger, session.DocumentTriggerMode);
+				Assert.False(session.IsConnected);
+			}
+		}
+
+		[Fact]
 		public void SessionThatConnectsAgainKeepsTheDocumentItsClientHolds()
 		{
 			Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", "/nonexistent/PlatformService.exe");

@@ -186,11 +186,13 @@ namespace CaldaVel.MiteTia.SDK
 			Close(true);
 		}
 
-		private void Close(bool disposeEventObjects)
+		/// <param name="forGood">Whether the session ends; else it connects again, and stays open meanwhile (other threads read
+		/// its status then).</param>
+		private void Close(bool forGood)
 		{
 			lock (m_Lock)
 			{
-				m_Opened = false;
+				m_Opened &= !forGood;
 				if (m_Platform == null)
 				{
 					return;
@@ -208,10 +210,10 @@ namespace CaldaVel.MiteTia.SDK
 				}
 				// The platform ended the session; the channel itself is dropped.
 				AbortChannel();
-				if (disposeEventObjects)
+				if (forGood)
 				{
-					// The session ends for good: its queued events and its keep-alive (which connects again otherwise) too. A session
-					// that connects again, maybe on the keep-alive's thread while its client's thread dispatches the queue, keeps them.
+					// Its queued events, its keep-alive (which connects again otherwise) and the objects its client holds end too. A
+					// session that connects again, maybe on the keep-alive's thread while its client's thread dispatches the queue, keeps them.
 					lock (EventQueue)
 					{
 						EventQueue.Clear();
@@ -628,55 +630,75 @@ namespace CaldaVel.MiteTia.SDK
 		#endregion
 
 		#region Settings
+		/// <summary>
+		/// A setting of the platform, or the value kept for it while no platform is connected, also when the platform went away
+		/// during the call (programs read the settings from their timers).
+		/// </summary>
+		private T Setting<T>(Func<IDocumentAuthenticationPlatform, T> operation, T kept)
+		{
+			try
+			{
+				if (IsConnected)
+				{
+					return Call(operation);
+				}
+			}
+			catch (MiteTiaException ex) when (!(ex.InnerException is FaultException))
+			{
+				// Not refused: the platform went away (another thread may have connected again since).
+			}
+			return kept;
+		}
+
 		public bool AutoDispose { get; set; }
 
 		public bool OrientationCorrection { get; set; }
 
 		public bool PresentationCorrection
 		{
-			get { return IsConnected ? Call(p => p.GetPresentationCorrection()) : m_PresentationCorrection; }
+			get { return Setting(p => p.GetPresentationCorrection(), m_PresentationCorrection); }
 			set { m_PresentationCorrection = value; if (IsConnected) Call(p => p.SetPresentationCorrection(value)); }
 		}
 
 		public DocumentTriggerType DocumentTriggerMode
 		{
-			get { return IsConnected ? Call(p => p.GetDocumentTriggerMode()) : m_DocumentTriggerMode; }
+			get { return Setting(p => p.GetDocumentTriggerMode(), m_DocumentTriggerMode); }
 			set { m_DocumentTriggerMode = value; if (IsConnected) Call(p => p.SetDocumentTriggerMode(null, value)); }
 		}
 
 		public bool DocumentDetectEnabled
 		{
-			get { return IsConnected ? Call(p => p.GetDocumentDetectEnabled()) : m_DocumentDetectEnabled; }
+			get { return Setting(p => p.GetDocumentDetectEnabled(), m_DocumentDetectEnabled); }
 			set { m_DocumentDetectEnabled = value; if (IsConnected) Call(p => p.SetDocumentDetectEnabled(null, value)); }
 		}
 
 		public AuthenticationSensitivityType AuthenticationSensitivity
 		{
-			get { return IsConnected ? Call(p => p.GetAuthenticationSensitivity()) : m_AuthenticationSensitivity; }
+			get { return Setting(p => p.GetAuthenticationSensitivity(), m_AuthenticationSensitivity); }
 			set { m_AuthenticationSensitivity = value; if (IsConnected) Call(p => p.SetAuthenticationSensitivity(value)); }
 		}
 
 		public DuplexModeType DuplexMode
 		{
-			get { return IsConnected ? Call(p => p.GetDuplexMode()) : m_DuplexMode; }
+			get { return Setting(p => p.GetDuplexMode(), m_DuplexMode); }
 			set { m_DuplexMode = value; if (IsConnected) Call(p => p.SetDuplexMode(null, value)); }
 		}
 
 		public ClassificationMode ClassificationMode
 		{
-			get { return IsConnected ? Call(p => p.GetClassificationMode()) : m_ClassificationMode; }
+			get { return Setting(p => p.GetClassificationMode(), m_ClassificationMode); }
 			set { m_ClassificationMode = value; if (IsConnected) Call(p => p.SetClassificationMode(value)); }
 		}
 
 		public DocumentType ManualDocumentType
 		{
-			get { return IsConnected ? Call(p => p.GetManualDocumentType()) : m_ManualDocumentType; }
+			get { return Setting(p => p.GetManualDocumentType(), m_ManualDocumentType); }
 			set { m_ManualDocumentType = value; if (IsConnected) Call(p => p.SetManualDocumentType(value)); }
 		}
 
 		public bool ContactlessChipReadEnabled
 		{
-			get { return IsConnected ? Call(p => p.GetContactlessChipReadEnabled()) : m_ContactlessChipReadEnabled; }
+			get { return Setting(p => p.GetContactlessChipReadEnabled(), m_ContactlessChipReadEnabled); }
 			set { m_ContactlessChipReadEnabled = value; if (IsConnected) Call(p => p.SetContactlessChipReadEnabled(value)); }
 		}
 		#endregion
