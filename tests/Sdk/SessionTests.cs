@@ -24,6 +24,13 @@ namespace MiteTia.Tests.Sdk
 			return session;
 		}
 
+		/// <summary>A field of the session's core (MiteTiaSessionBase).</summary>
+		private static T Core<T>(MiteTiaSession session, string field)
+		{
+			object core = typeof(MiteTiaSession).GetField("m_Base", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session);
+			return (T)core.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(core);
+		}
+
 		[Fact]
 		public void SessionOpensReadsThePlatformReceivesEventsOnItsEventThreadAndCloses()
 		{
@@ -173,8 +180,7 @@ namespace MiteTia.Tests.Sdk
 			{
 				session.Open();
 				// The session's requests time out after two seconds instead of a minute.
-				object core = typeof(MiteTiaSession).GetField("m_Base", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session);
-				((IContextChannel)core.GetType().GetField("m_Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(core)).OperationTimeout = TimeSpan.FromSeconds(2);
+				Core<IContextChannel>(session, "m_Platform").OperationTimeout = TimeSpan.FromSeconds(2);
 				platform.Answering.Reset();
 				Thread unanswered = new Thread(() => session.PlatformStatus.ToString());
 				unanswered.Start();
@@ -206,9 +212,8 @@ namespace MiteTia.Tests.Sdk
 				ready.Reset();
 				// The session keeps itself open every half second instead of every 30 seconds, and its requests time out after
 				// two seconds instead of a minute (Mono's aborted service host leaves the session's connection unanswered).
-				object core = typeof(MiteTiaSession).GetField("m_Base", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session);
-				((System.Threading.Timer)core.GetType().GetField("m_KeepAlive", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(core)).Change(500, 500);
-				((IContextChannel)core.GetType().GetField("m_Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(core)).OperationTimeout = TimeSpan.FromSeconds(2);
+				Core<System.Threading.Timer>(session, "m_KeepAlive").Change(500, 500);
+				Core<IContextChannel>(session, "m_Platform").OperationTimeout = TimeSpan.FromSeconds(2);
 				platform.Dispose();
 				using (new FakePlatform(platform.Port))
 				{
@@ -225,8 +230,7 @@ namespace MiteTia.Tests.Sdk
 			using (MiteTiaSession session = NewSession(platform.Port, ThreadModel.MultiThreaded))
 			{
 				session.Open();
-				object core = typeof(MiteTiaSession).GetField("m_Base", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session);
-				((IContextChannel)core.GetType().GetField("m_Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(core)).OperationTimeout = TimeSpan.FromSeconds(2);
+				Core<IContextChannel>(session, "m_Platform").OperationTimeout = TimeSpan.FromSeconds(2);
 				platform.Dispose();
 
 				// DemoApplication reads it from its window's timer, which a MiteTiaException would end.
