@@ -158,8 +158,12 @@ namespace CaldaVel.MiteTia.SDK
 					m_Platform = m_Factory.CreateChannel();
 					((ICommunicationObject)m_Platform).Open();
 					Assembly entry = Assembly.GetEntryAssembly();
-					m_Platform.OpenSession(entry != null ? entry.GetName().Name : AppDomain.CurrentDomain.FriendlyName,
-						Process.GetCurrentProcess().Id, EventTypes);
+					// Other threads see the channel open from here on, and call the platform (the keep-alive, a window's timer).
+					lock (m_CallLock)
+					{
+						m_Platform.OpenSession(entry != null ? entry.GetName().Name : AppDomain.CurrentDomain.FriendlyName,
+							Process.GetCurrentProcess().Id, EventTypes);
+					}
 					if (m_KeepAlive == null)
 					{
 						m_KeepAlive = new Timer(state => KeepAlive(), null, KeepAliveInterval, KeepAliveInterval);
