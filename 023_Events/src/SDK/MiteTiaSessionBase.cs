@@ -50,6 +50,7 @@ namespace CaldaVel.MiteTia.SDK
 		private int m_PlatformListenerPort = DefaultPlatformListenerPort;
 		private bool m_Opened;
 		private Timer m_KeepAlive;
+		private int m_KeepingAlive;
 
 		// Values kept while no platform is connected
 		private DocumentTriggerType m_DocumentTriggerMode = DocumentTriggerType.ManualTrigger;
@@ -237,6 +238,12 @@ namespace CaldaVel.MiteTia.SDK
 
 		private void KeepAlive()
 		{
+			// One tick at a time: while a tick waited for a platform that did not answer, each later tick took a pool thread to
+			// wait behind it, and the channel that connected again found no thread for its reply.
+			if (Interlocked.Exchange(ref m_KeepingAlive, 1) == 1)
+			{
+				return;
+			}
 			try
 			{
 				// Calls the platform, or connects again to a platform that went away: its client then learns the platform's
@@ -251,6 +258,10 @@ namespace CaldaVel.MiteTia.SDK
 			catch (MiteTiaException ex)
 			{
 				ApplicationTrace.WriteLine(TraceLevel.Warning, "MiteTiaSessionBase: keeping the session open: {0}", ex.Message);
+			}
+			finally
+			{
+				m_KeepingAlive = 0;
 			}
 		}
 
