@@ -121,6 +121,9 @@ namespace CaldaVel.MiteTia.Platform.Service
 				//Allow us to connect to the pipe
 				m_ServiceHost.AddServiceEndpoint(typeof (SDK.IDocumentAuthenticationPlatform), namedPipes, "MiteTiaService");
 
+				//Take the sessions and calls that .NET 4 takes: Mono's host keeps .NET 3.0's 10 sessions and accepts no channel past them
+				m_ServiceHost.Description.Behaviors.Add(new System.ServiceModel.Description.ServiceThrottlingBehavior { MaxConcurrentSessions = 100 * Environment.ProcessorCount, MaxConcurrentCalls = 16 * Environment.ProcessorCount });
+
 				//Open the host to connections
 				m_ServiceHost.Open();
 

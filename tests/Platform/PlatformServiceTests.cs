@@ -90,6 +90,11 @@ namespace MiteTia.Tests.Platform
 				Assert.Equal(DocumentLibraryManager.GetProductInfo().Version, session.LibraryVersion);
 				Assert.NotNull(session.SoftwareVersion);
 
+				// Past the ten sessions of Mono's default throttle, where an opening session waited for good
+				MiteTiaSession[] more = Enumerable.Range(0, 10).Select(i => PlatformTestSupport.NewSession(port)).ToArray();
+				Assert.True(System.Threading.Tasks.Task.Run(() => Array.ForEach(more, it => it.Open())).Wait(30000), "The platform took no more sessions");
+				Array.ForEach(more, it => it.Dispose());
+
 				session.Close();
 				Assert.False(session.IsConnected);
 				Assert.Equal(PlatformState.Disconnected, session.PlatformStatus);

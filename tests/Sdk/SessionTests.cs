@@ -224,6 +224,33 @@ namespace MiteTia.Tests.Sdk
 		}
 
 		[Fact]
+		public void SessionOpenedWhileItsServiceIsStoppedConnectsByItselfOnceThePlatformRuns()
+		{
+			Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", "/nonexistent/PlatformService.exe");
+			try
+			{
+				int port = FakePlatform.FreePort();
+				using (MiteTiaSession session = NewSession(port, ThreadModel.MultiThreaded))
+				{
+					ManualResetEvent ready = new ManualResetEvent(false);
+					session.PlatformStatusChanged += e => { if (e.NewPlatformStatus == PlatformState.Ready) ready.Set(); };
+					session.Open();
+					Assert.False(session.IsConnected);
+					// The session keeps itself open every half second instead of every 30 seconds.
+					Core<System.Threading.Timer>(session, "m_KeepAlive").Change(500, 500);
+					using (new FakePlatform(port))
+					{
+						Assert.True(ready.WaitOne(10000), "The session did not connect by itself");
+					}
+				}
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", null);
+			}
+		}
+
+		[Fact]
 		public void SettingReadWhileThePlatformGoesAwayGivesTheKeptValue()
 		{
 			using (FakePlatform platform = new FakePlatform())
@@ -259,6 +286,9 @@ namespace MiteTia.Tests.Sdk
 					// The session ends its channel as it stops the service, and connects again when asked for the platform's status.
 					session.StopService();
 					Assert.Equal(PlatformState.Ready, session.PlatformStatus);
+					Assert.NotNull(held.DocumentInfo);
+					// DemoApplication's window still shows it after its Session Open menu closed the session.
+					session.Close();
 					Assert.NotNull(held.DocumentInfo);
 				}
 			}

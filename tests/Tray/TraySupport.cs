@@ -255,6 +255,8 @@ namespace MiteTia.Tests.Tray
 			binding.MaxReceivedMessageSize = 64 * 1024 * 1024;
 			m_Host = new ServiceHost(this, new Uri(string.Format("net.tcp://localhost:{0}/CaldaVel", DefaultPort)));
 			m_Host.AddServiceEndpoint(typeof(IDocumentAuthenticationPlatform), binding, "MiteTiaService");
+			// As the platform service's host: Mono's default throttle accepts no session past the tenth.
+			m_Host.Description.Behaviors.Add(new System.ServiceModel.Description.ServiceThrottlingBehavior { MaxConcurrentSessions = 100 * Environment.ProcessorCount, MaxConcurrentCalls = 16 * Environment.ProcessorCount });
 			m_Host.Open();
 		}
 

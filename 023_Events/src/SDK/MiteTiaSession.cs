@@ -955,10 +955,13 @@ namespace CaldaVel.MiteTia.SDK
 			{
 				case ThreadModel.MultiThreaded :
 				{
-					// Start the Event thread 
-					m_EventThread = new Thread(new ThreadStart(EventThreadEntry));
-					m_EventThread.Name = "Platform SDK Event Thread";
-					m_EventThread.Start();
+					// Start the Event thread (a session that opened while the platform's service was stopped has it already)
+					if (m_EventThread == null)
+					{
+						m_EventThread = new Thread(new ThreadStart(EventThreadEntry));
+						m_EventThread.Name = "Platform SDK Event Thread";
+						m_EventThread.Start();
+					}
 					break;
 				}
 				case ThreadModel.SingleThreaded :

@@ -36,7 +36,7 @@ namespace CaldaVel.MiteTia.SDK
 		/// <summary>
 		/// How often an open session calls the platform: Mono's service host ends a session channel that received nothing for
 		/// ten minutes (its dispatcher keeps WCF's default receive timeout, whatever ReceiveTimeout the binding sets). An open
-		/// session whose platform went away tries as often to connect again.
+		/// session whose platform went away, or that opened while its service was stopped, tries as often to connect.
 		/// </summary>
 		private static readonly TimeSpan KeepAliveInterval = TimeSpan.FromSeconds(30);
 
@@ -165,25 +165,28 @@ namespace CaldaVel.MiteTia.SDK
 						m_Platform.OpenSession(entry != null ? entry.GetName().Name : AppDomain.CurrentDomain.FriendlyName,
 							Process.GetCurrentProcess().Id, EventTypes);
 					}
-					if (m_KeepAlive == null)
-					{
-						m_KeepAlive = new Timer(state => KeepAlive(), null, KeepAliveInterval, KeepAliveInterval);
-					}
 				}
 				catch (Exception ex)
 				{
 					AbortChannel();
-					if (IsServiceStopped())
+					if (!IsServiceStopped())
 					{
-						// The session connects once the service runs (PlatformStatus).
-						return;
+						throw new MiteTiaException(ex, "Cannot connect to the platform service at {0}: {1}", address.Uri, ex.Message);
 					}
-					throw new MiteTiaException(ex, "Cannot connect to the platform service at {0}: {1}", address.Uri, ex.Message);
+				}
+				if (m_KeepAlive == null)
+				{
+					m_KeepAlive = new Timer(state => KeepAlive(), null, KeepAliveInterval, KeepAliveInterval);
 				}
 			}
+			// Also while the service is stopped (the session connects once it runs: PlatformStatus, the keep-alive), so that its
+			// events are dispatched on the thread of the client that opened it.
 			OnOpen?.Invoke(this, EventArgs.Empty);
-			// The session's status changed from Disconnected to the platform's: its handlers learn it as they learn the platform's changes.
-			OnSessionEvent(new PlatformStatusEventArgs(MiteTiaSessionEventType.PlatformStatusChanged, PlatformState.Disconnected, PlatformStatus));
+			if (m_Platform != null)
+			{
+				// The session's status changed from Disconnected to the platform's: its handlers learn it as they learn the platform's changes.
+				OnSessionEvent(new PlatformStatusEventArgs(MiteTiaSessionEventType.PlatformStatusChanged, PlatformState.Disconnected, PlatformStatus));
+			}
 		}
 
 		public void Close()
@@ -198,7 +201,7 @@ namespace CaldaVel.MiteTia.SDK
 			lock (m_Lock)
 			{
 				m_Opened &= !forGood;
-				if (m_Platform == null)
+				if (m_Platform == null && m_KeepAlive == null)
 				{
 					return;
 				}
@@ -217,8 +220,9 @@ namespace CaldaVel.MiteTia.SDK
 				AbortChannel();
 				if (forGood)
 				{
-					// Its queued events, its keep-alive (which connects again otherwise) and the objects its client holds end too. A
-					// session that connects again, maybe on the keep-alive's thread while its client's thread dispatches the queue, keeps them.
+					// Its queued events and its keep-alive (which connects again otherwise) end too; the objects its client holds end with
+					// the session (a window may still show them). A session that connects again, maybe on the keep-alive's thread while
+					// its client's thread dispatches the queue, keeps them.
 					lock (EventQueue)
 					{
 						EventQueue.Clear();
@@ -230,7 +234,6 @@ namespace CaldaVel.MiteTia.SDK
 						m_KeepAlive.Dispose();
 						m_KeepAlive = null;
 					}
-					DisposeEventObjects();
 				}
 			}
 			OnClose?.Invoke(this, EventArgs.Empty);
@@ -282,6 +285,7 @@ namespace CaldaVel.MiteTia.SDK
 		public void Dispose()
 		{
 			Close();
+			DisposeEventObjects();
 			GC.SuppressFinalize(this);
 		}
 
@@ -889,7 +893,7 @@ namespace CaldaVel.MiteTia.SDK
 
 		/// <summary>
 		/// Keeps the object an event hands to the client usable while its transaction is the current one: the
-		/// previous transaction's objects are disposed when the next one begins or the session closes.
+		/// previous transaction's objects are disposed when the next one begins or the session is disposed.
 		/// </summary>
 		private void KeepEventObjects(MiteTiaSessionEventArgs e)
 		{
