@@ -91,9 +91,9 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell.StandIn
 
 		private Thread Serve(MailBox mailBox, Func<BinaryReader, BinaryWriter, Action> onCommand)
 		{
+			mailBox.ToServer.Exchange(0);
 			var thread = new Thread(() =>
 			{
-				mailBox.ToServer.Exchange(0);
 				while (m_Running)
 				{
 					if (!mailBox.ToServer.WaitAndReset(100))
