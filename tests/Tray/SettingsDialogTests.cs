@@ -141,10 +141,12 @@ namespace MiteTia.Tests.Tray
 			Assert.Contains(profiles.Items.Cast<object>(), it => it.ToString() == "MiteTia Default");
 
 			// Save As: a taken name is refused, a new one is added and selected.
+			Form saveAs = null;
 			List<string> seen = Dialogs.Answer(() => R.Call(control, "SaveAsButton_Click", null, EventArgs.Empty), (form, text) =>
 			{
 				if (text == "Save Profile As")
 				{
+					saveAs = form;
 					// A taken name first, then a new one.
 					TextBox name = Dialogs.Find<TextBox>(form);
 					name.Text = name.Tag == null ? "MiteTia Default" : "Quiet Desk";
@@ -153,6 +155,9 @@ namespace MiteTia.Tests.Tray
 				return DialogResult.OK;
 			});
 			Assert.Equal(new[] { "Save Profile As", "Enter a profile name that no other profile has." }, seen);
+			// Disposed, with the message box that Mono's MessageBox leaves among its owned forms: Mono's finalizer of a form
+			// lays out its owner, and libgdiplus's text on the finalizer thread corrupts the memory of the window's thread.
+			Assert.True(saveAs.IsDisposed);
 			Assert.Equal("Quiet Desk", profiles.SelectedItem.ToString());
 			Assert.DoesNotContain(profiles.Items.Cast<object>(), it => it.ToString().EndsWith("(modified)"));
 

@@ -266,7 +266,7 @@ namespace CaldaVel.MiteTia.Platform.SystemTray
         private void SaveActiveProfileAs(bool select)
         {
             var activeProfile = _soundSettings.ActiveProfile;
-            var form = new SaveProfileForm(_soundSettings.Profiles, activeProfile.Name);
+            using var form = new SaveProfileForm(_soundSettings.Profiles, activeProfile.Name);
             var result = form.ShowDialog(_tabControlHostForm);
             if (result == DialogResult.OK)
             {
