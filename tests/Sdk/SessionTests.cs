@@ -1,7 +1,10 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.ServiceModel;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using CaldaVel.MiteTia.SDK;
 using CaldaVel.MiteTia.SDK.Events;
@@ -295,6 +298,27 @@ namespace MiteTia.Tests.Sdk
 			finally
 			{
 				Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", null);
+			}
+		}
+
+		[Fact]
+		public void ChannelThatThePlatformDoesNotTakeIsGivenUpAndAnotherOpened()
+		{
+			// As Mono's net.tcp listener can: the first connection is held without an answer, then the platform listens.
+			int port = FakePlatform.FreePort();
+			TcpListener front = new TcpListener(IPAddress.Loopback, port);
+			front.Start();
+			MiteTiaSession session = NewSession(port, ThreadModel.MultiThreaded);
+			Task opening = Task.Run(() => session.Open());
+			TcpClient held = front.AcceptTcpClient();
+			front.Stop();
+			using (FakePlatform platform = new FakePlatform(port))
+			using (session)
+			{
+				bool opened = opening.Wait(30000);
+				held.Close();
+				Assert.True(opened, "Open waits for the connection that was not taken");
+				Assert.Equal(PlatformState.Ready, session.PlatformStatus);
 			}
 		}
 

@@ -40,6 +40,13 @@ namespace CaldaVel.MiteTia.SDK
 		/// </summary>
 		private static readonly TimeSpan KeepAliveInterval = TimeSpan.FromSeconds(30);
 
+		/// <summary>
+		/// How long a channel waits for the platform to take it. Mono's net.tcp listener leaves some connections unanswered: one
+		/// that arrives as it starts to wait for the next (taken only once another connects), one that arrives while another
+		/// session's channel closes (dropped), and Mono's channel waits for good for the answer. The session then opens another.
+		/// </summary>
+		private static readonly TimeSpan ChannelTakenTimeout = TimeSpan.FromSeconds(5);
+
 		private readonly object m_Lock = new object();
 		private readonly Dictionary<MiteTiaSessionEventType, Delegate> m_Handlers = new Dictionary<MiteTiaSessionEventType, Delegate>();
 		private MiteTiaSessionEventHandler m_PlatformReady;
@@ -155,9 +162,7 @@ namespace CaldaVel.MiteTia.SDK
 				EndpointAddress address = GetPlatformAddress(m_PlatformListenerPort);
 				try
 				{
-					m_Factory = new DuplexChannelFactory<IDocumentAuthenticationPlatform>(new InstanceContext(this), CreatePlatformBinding(), address);
-					m_Platform = m_Factory.CreateChannel();
-					((ICommunicationObject)m_Platform).Open();
+					OpenChannel(address);
 					Assembly entry = Assembly.GetEntryAssembly();
 					// Other threads see the channel open from here on, and call the platform (the keep-alive, a window's timer).
 					lock (m_CallLock)
@@ -265,6 +270,31 @@ namespace CaldaVel.MiteTia.SDK
 			finally
 			{
 				m_KeepingAlive = 0;
+			}
+		}
+
+		/// <summary>
+		/// Opens the channel to the platform within the binding's open timeout, opening another while the platform does not take it.
+		/// </summary>
+		private void OpenChannel(EndpointAddress address)
+		{
+			NetTcpBinding binding = CreatePlatformBinding();
+			DateTime end = DateTime.UtcNow + binding.OpenTimeout;
+			while (true)
+			{
+				m_Factory = new DuplexChannelFactory<IDocumentAuthenticationPlatform>(new InstanceContext(this), binding, address);
+				m_Platform = m_Factory.CreateChannel();
+				IAsyncResult opening = ((ICommunicationObject)m_Platform).BeginOpen(null, null);
+				if (opening.AsyncWaitHandle.WaitOne(ChannelTakenTimeout))
+				{
+					((ICommunicationObject)m_Platform).EndOpen(opening);
+					return;
+				}
+				AbortChannel();
+				if (DateTime.UtcNow > end)
+				{
+					throw new System.TimeoutException("The platform did not take the session's channel");
+				}
 			}
 		}
 
