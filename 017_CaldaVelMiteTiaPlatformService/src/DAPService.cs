@@ -11,6 +11,9 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Threading;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
 
 using CaldaVel.MiteTia.Platform;
 using CaldaVel.Common;
@@ -123,6 +126,12 @@ namespace CaldaVel.MiteTia.Platform.Service
 
 				//Take the sessions and calls that .NET 4 takes: Mono's host keeps .NET 3.0's 10 sessions and accepts no channel past them
 				m_ServiceHost.Description.Behaviors.Add(new System.ServiceModel.Description.ServiceThrottlingBehavior { MaxConcurrentSessions = 100 * Environment.ProcessorCount, MaxConcurrentCalls = 16 * Environment.ProcessorCount });
+				//Answer requests that arrive side by side at a host that just opened, which Mono's host does not by itself
+				m_ServiceHost.Description.Behaviors.Add(new PlatformOpenedWithHost());
+				foreach (OperationDescription operation in m_ServiceHost.Description.Endpoints[0].Contract.Operations)
+				{
+					operation.Behaviors.Add(new MessagesFormattedInTurn());
+				}
 
 				//Open the host to connections
 				m_ServiceHost.Open();
@@ -284,6 +293,116 @@ namespace CaldaVel.MiteTia.Platform.Service
 			catch (Exception e)
 			{
 				Log.Error(e, "DAPService: Error occurred during DAPService startup");
+			}
+		}
+
+		/// <summary>
+		/// Opens the platform's one instance context as the host opens, before it takes requests, as .NET does: Mono's host opened it on
+		/// the first request without a lock, and another first request beside it failed and was never answered.
+		/// </summary>
+		private sealed class PlatformOpenedWithHost : IServiceBehavior
+		{
+			public void ApplyDispatchBehavior(ServiceDescription description, ServiceHostBase host)
+			{
+				foreach (ChannelDispatcher dispatcher in host.ChannelDispatchers)
+				{
+					foreach (EndpointDispatcher endpoint in dispatcher.Endpoints)
+					{
+						InstanceContext platform = endpoint.DispatchRuntime.SingletonInstanceContext;
+						if (platform != null && platform.State == CommunicationState.Created)
+						{
+							platform.Open();
+						}
+					}
+				}
+			}
+
+			public void AddBindingParameters(ServiceDescription description, ServiceHostBase host, System.Collections.ObjectModel.Collection<ServiceEndpoint> endpoints,
+				BindingParameterCollection parameters)
+			{
+			}
+
+			public void Validate(ServiceDescription description, ServiceHostBase host)
+			{
+			}
+		}
+
+		/// <summary>
+		/// Formats an operation's requests and replies one at a time: Mono's formatter fills its cache of serializers without a lock, and
+		/// the first replies of an operation written side by side failed ("Object reference not set" in its cache) and were never sent.
+		/// </summary>
+		private sealed class MessagesFormattedInTurn : IOperationBehavior, IDispatchMessageFormatter
+		{
+			private IDispatchMessageFormatter m_Formatter;
+
+			public void ApplyDispatchBehavior(OperationDescription description, DispatchOperation dispatch)
+			{
+				m_Formatter = dispatch.Formatter;
+				dispatch.Formatter = this;
+			}
+
+			public void DeserializeRequest(Message message, object[] parameters)
+			{
+				lock (m_Formatter)
+				{
+					m_Formatter.DeserializeRequest(message, parameters);
+				}
+			}
+
+			public Message SerializeReply(MessageVersion version, object[] parameters, object result)
+			{
+				lock (m_Formatter)
+				{
+					return new ReplyWrittenInTurn(m_Formatter.SerializeReply(version, parameters, result), m_Formatter);
+				}
+			}
+
+			public void AddBindingParameters(OperationDescription description, BindingParameterCollection parameters)
+			{
+			}
+
+			public void ApplyClientBehavior(OperationDescription description, ClientOperation proxy)
+			{
+			}
+
+			public void Validate(OperationDescription description)
+			{
+			}
+		}
+
+		/// <summary>A reply whose body is written (and serialized by its formatter) in turn with the other messages of its operation.</summary>
+		private sealed class ReplyWrittenInTurn : Message
+		{
+			private readonly Message m_Reply;
+			private readonly object m_Formatter;
+
+			public ReplyWrittenInTurn(Message reply, object formatter)
+			{
+				m_Reply = reply;
+				m_Formatter = formatter;
+			}
+
+			public override MessageHeaders Headers
+			{
+				get { return m_Reply.Headers; }
+			}
+
+			public override MessageProperties Properties
+			{
+				get { return m_Reply.Properties; }
+			}
+
+			public override MessageVersion Version
+			{
+				get { return m_Reply.Version; }
+			}
+
+			protected override void OnWriteBodyContents(System.Xml.XmlDictionaryWriter writer)
+			{
+				lock (m_Formatter)
+				{
+					m_Reply.WriteBodyContents(writer);
+				}
 			}
 		}
 

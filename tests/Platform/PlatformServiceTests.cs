@@ -397,6 +397,38 @@ namespace MiteTia.Tests.Platform
 			}
 		}
 
+		/// <summary>
+		/// Programs that waited for the platform open their sessions at the same moment as its service has started under mono-service:
+		/// the service answers each first request.
+		/// </summary>
+		[Fact]
+		public void SessionsOpenedTogetherAsTheServiceStartsAreAllAnswered()
+		{
+			int port = PlatformTestSupport.FreePort();
+			PlatformTestSupport.WriteServiceConfiguration(port, typeof(SampleReader).Assembly.Location);
+			Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", Path.Combine(Path.GetDirectoryName(typeof(PlatformServiceTests).Assembly.Location), "PlatformServiceHost.exe"));
+			MiteTiaSession[] sessions = Enumerable.Range(0, 4).Select(i => PlatformTestSupport.NewSession(port)).ToArray();
+			try
+			{
+				sessions[0].StartService();
+				ManualResetEvent start = new ManualResetEvent(false);
+				Thread[] opening = sessions.Select(session => new Thread(() => { start.WaitOne(); TryOpen(session); })).ToArray();
+				Array.ForEach(opening, thread => thread.Start());
+
+				start.Set();
+				Assert.True(opening.All(thread => thread.Join(20000)), "A session waits for the platform's answer");
+				Assert.All(sessions, session => Assert.True(session.IsConnected));
+			}
+			finally
+			{
+				// Ended before their platform goes away, whose end Mono's channel notices only at the request's timeout
+				Array.ForEach(sessions, session => session.Close());
+				sessions[0].StopService();
+				Array.ForEach(sessions, session => session.Dispose());
+				Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", null);
+			}
+		}
+
 		/// <summary>Our unsigned service program stops at the access check as mono-service starts it: starting it fails.</summary>
 		[Fact]
 		public void StartingAServiceThatEndsAsItStartsFails()
