@@ -28,6 +28,10 @@ namespace MiteTia.Tests.Sdk
 		public string Application;
 		/// <summary>Reset while the platform answers no status request.</summary>
 		public readonly ManualResetEvent Answering = new ManualResetEvent(true);
+		/// <summary>When given, OpenSession waits until it is set and then refuses the session.</summary>
+		public ManualResetEvent RefuseSession;
+		public readonly ManualResetEvent SessionRequested = new ManualResetEvent(false);
+		public int SoftwareVersionRequests;
 
 		public FakePlatform(int port = 0)
 		{
@@ -87,6 +91,11 @@ namespace MiteTia.Tests.Sdk
 
 		public void OpenSession(string application, int processId, MiteTiaSessionEventType eventTypes)
 		{
+			SessionRequested.Set();
+			if (RefuseSession != null && RefuseSession.WaitOne())
+			{
+				throw new FaultException("The session is refused");
+			}
 			Application = application;
 			m_Callback = OperationContext.Current.GetCallbackChannel<IMiteTiaSessionEvents>();
 			lock (EventTypesReceived) EventTypesReceived.Add(eventTypes);
@@ -104,7 +113,7 @@ namespace MiteTia.Tests.Sdk
 
 		public PlatformState GetPlatformStatus() { Answering.WaitOne(); return PlatformState.Ready; }
 
-		public string GetSoftwareVersion() { return "6.0.8.48"; }
+		public string GetSoftwareVersion() { Interlocked.Increment(ref SoftwareVersionRequests); return "6.0.8.48"; }
 
 		public string GetLibraryVersion() { return "2024.1"; }
 

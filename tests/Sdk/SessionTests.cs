@@ -323,6 +323,26 @@ namespace MiteTia.Tests.Sdk
 		}
 
 		[Fact]
+		public void CallThatWaitedForASessionThatFailedToOpenDoesNotGoOutOnItsChannel()
+		{
+			using (FakePlatform platform = new FakePlatform { RefuseSession = new ManualResetEvent(false) })
+			using (MiteTiaSession session = NewSession(platform.Port, ThreadModel.MultiThreaded))
+			{
+				Task opening = Task.Run(() => session.Open());
+				Assert.True(platform.SessionRequested.WaitOne(10000));
+				// DemoApplication's window timer reads a setting meanwhile; it waits for the session to open.
+				Task<Exception> call = Task.Run(() => Record.Exception(() => session.SoftwareVersion));
+				Thread.Sleep(500);
+
+				platform.RefuseSession.Set();
+				Assert.IsType<MiteTiaException>(Record.Exception(() => opening.Wait()).InnerException);
+				Assert.True(call.Wait(10000), "The call went out on the channel that the session gave up, and waits for its answer");
+				Assert.IsType<MiteTiaException>(call.Result);
+				Assert.Equal(0, platform.SoftwareVersionRequests);
+			}
+		}
+
+		[Fact]
 		public void OpenWithoutARunningPlatformFailsWithAMiteTiaException()
 		{
 			using (MiteTiaSession session = NewSession(FakePlatform.FreePort(), ThreadModel.MultiThreaded))

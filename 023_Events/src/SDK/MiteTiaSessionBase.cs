@@ -167,8 +167,17 @@ namespace CaldaVel.MiteTia.SDK
 					// Other threads see the channel open from here on, and call the platform (the keep-alive, a window's timer).
 					lock (m_CallLock)
 					{
-						m_Platform.OpenSession(entry != null ? entry.GetName().Name : AppDomain.CurrentDomain.FriendlyName,
-							Process.GetCurrentProcess().Id, EventTypes);
+						try
+						{
+							m_Platform.OpenSession(entry != null ? entry.GetName().Name : AppDomain.CurrentDomain.FriendlyName,
+								Process.GetCurrentProcess().Id, EventTypes);
+						}
+						catch
+						{
+							// Before the calls that waited for the session take their turn: none goes out on the channel given up.
+							AbortChannel();
+							throw;
+						}
 					}
 				}
 				catch (Exception ex)
@@ -336,6 +345,12 @@ namespace CaldaVel.MiteTia.SDK
 				// One request at a time on the channel: Mono's net.tcp duplex channel mixes up concurrent replies.
 				lock (m_CallLock)
 				{
+					// The session gave up this channel while the request waited its turn (Mono's request on a channel aborted as
+					// it went out waits for its answer until the request's timeout).
+					if (platform != m_Platform)
+					{
+						throw new MiteTiaException("The session is not connected to the platform");
+					}
 					return operation(platform);
 				}
 			}
