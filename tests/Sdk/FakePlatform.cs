@@ -17,7 +17,7 @@ namespace MiteTia.Tests.Sdk
 	/// service (NetTcpBinding on localhost), so that a real session talks to it over TCP.
 	/// </summary>
 	[ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, IncludeExceptionDetailInFaults = true)]
-	internal sealed class FakePlatform : IDocumentAuthenticationPlatform, IDisposable
+	internal sealed class FakePlatform : IDocumentAuthenticationPlatform, IDispatchMessageInspector, IDisposable
 	{
 		private readonly ServiceHost m_Host;
 		private IMiteTiaSessionEvents m_Callback;
@@ -32,6 +32,8 @@ namespace MiteTia.Tests.Sdk
 		public ManualResetEvent RefuseSession;
 		public readonly ManualResetEvent SessionRequested = new ManualResetEvent(false);
 		public int SoftwareVersionRequests;
+		/// <summary>Set to 1: the next reply reaches the session without its result, as Mono's host may write one.</summary>
+		public int NextReplyUnreadable;
 
 		public FakePlatform(int port = 0)
 		{
@@ -41,6 +43,22 @@ namespace MiteTia.Tests.Sdk
 			m_Host = new ServiceHost(this, new Uri(string.Format("net.tcp://localhost:{0}/CaldaVel", Port)));
 			m_Host.AddServiceEndpoint(typeof(IDocumentAuthenticationPlatform), binding, "MiteTiaService");
 			m_Host.Open();
+			((ChannelDispatcher)m_Host.ChannelDispatchers[0]).Endpoints[0].DispatchRuntime.MessageInspectors.Add(this);
+		}
+
+		public object AfterReceiveRequest(ref System.ServiceModel.Channels.Message request, IClientChannel channel, InstanceContext context)
+		{
+			return null;
+		}
+
+		public void BeforeSendReply(ref System.ServiceModel.Channels.Message reply, object correlationState)
+		{
+			if (Interlocked.Exchange(ref NextReplyUnreadable, 0) == 1)
+			{
+				System.ServiceModel.Channels.Message unreadable = System.ServiceModel.Channels.Message.CreateMessage(reply.Version, reply.Headers.Action);
+				unreadable.Headers.RelatesTo = reply.Headers.RelatesTo;
+				reply = unreadable;
+			}
 		}
 
 		public static int FreePort()
@@ -117,6 +135,8 @@ namespace MiteTia.Tests.Sdk
 
 		public string GetLibraryVersion() { return "2024.1"; }
 
+		public DocumentTriggerType GetDocumentTriggerMode() { return DocumentTriggerType.AutomaticTrigger; }
+
 		public ReaderInfoCollection GetActiveReaders()
 		{
 			ReaderInfoCollection readers = new ReaderInfoCollection();
@@ -148,7 +168,6 @@ namespace MiteTia.Tests.Sdk
 		public void ContinueDocument() { throw new NotSupportedException(); }
 		public Document GetCurrentDocument() { throw new NotSupportedException(); }
 		public Transaction GetCurrentTransaction() { throw new NotSupportedException(); }
-		public DocumentTriggerType GetDocumentTriggerMode() { throw new NotSupportedException(); }
 		public void SetDocumentTriggerMode(string reader, DocumentTriggerType mode) { throw new NotSupportedException(); }
 		public bool GetDocumentDetectEnabled() { throw new NotSupportedException(); }
 		public void SetDocumentDetectEnabled(string reader, bool enabled) { throw new NotSupportedException(); }

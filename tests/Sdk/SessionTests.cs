@@ -270,6 +270,24 @@ namespace MiteTia.Tests.Sdk
 		}
 
 		[Fact]
+		public void SettingWhoseReplyCannotBeReadGivesTheKeptValueAndTheSessionConnectsAgain()
+		{
+			using (FakePlatform platform = new FakePlatform())
+			using (MiteTiaSession session = NewSession(platform.Port, ThreadModel.MultiThreaded))
+			{
+				session.Open();
+				Assert.Equal(DocumentTriggerType.AutomaticTrigger, session.DocumentTriggerMode);
+				platform.NextReplyUnreadable = 1;
+
+				// DemoApplication reads it from its window's timer, which the proxy's NullReferenceException ended.
+				Assert.Equal(DocumentTriggerType.ManualTrigger, session.DocumentTriggerMode);
+				Assert.False(session.IsConnected);
+				Assert.Equal(PlatformState.Ready, session.PlatformStatus);
+				Assert.True(session.IsConnected);
+			}
+		}
+
+		[Fact]
 		public void SessionThatConnectsAgainKeepsTheDocumentItsClientHolds()
 		{
 			Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", "/nonexistent/PlatformService.exe");

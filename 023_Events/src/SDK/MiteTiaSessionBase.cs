@@ -358,10 +358,13 @@ namespace CaldaVel.MiteTia.SDK
 			{
 				throw new MiteTiaException(ex, "The platform refused the request: {0}", ex.Message);
 			}
-			catch (Exception ex) when (ex is CommunicationException || ex is ObjectDisposedException || ex is IOException)
+			catch (Exception ex) when (ex is CommunicationException || ex is ObjectDisposedException || ex is IOException ||
+				ex is System.Xml.XmlException || ex is NullReferenceException)
 			{
 				// The session is over: the platform went away (Mono answers with an IOException when the platform shut the
-				// connection, and with an ObjectDisposedException when the channel ended while this request waited its turn).
+				// connection, and with an ObjectDisposedException when the channel ended while this request waited its turn), or
+				// the channel can no longer be read: Mono's host may write a reply with the dictionary of another session's
+				// channel, which the proxy cannot read (XmlException) or reads without a result (NullReferenceException).
 				((ICommunicationObject)platform).Abort();
 				throw new MiteTiaException(ex, "Lost the connection with the platform: {0}", ex.Message);
 			}
