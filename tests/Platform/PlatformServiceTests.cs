@@ -429,6 +429,36 @@ namespace MiteTia.Tests.Platform
 			}
 		}
 
+		[Fact]
+		public void SessionThatStopsItsServiceDoesNotConnectAgainToThePlatformAsItGoesAway()
+		{
+			int port = PlatformTestSupport.FreePort();
+			PlatformTestSupport.WriteServiceConfiguration(port, typeof(SampleReader).Assembly.Location);
+			Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", Path.Combine(Path.GetDirectoryName(typeof(PlatformServiceTests).Assembly.Location), "PlatformServiceHost.exe"));
+			using (MiteTiaSession session = PlatformTestSupport.NewSession(port))
+			{
+				try
+				{
+					session.StartService();
+					session.Open();
+					// As the tray's window timer asks while its menu's thread stops the service
+					bool stopped = false;
+					Thread asking = new Thread(() => { while (!Volatile.Read(ref stopped)) session.PlatformStatus.ToString(); });
+					asking.Start();
+					session.StopService();
+					Volatile.Write(ref stopped, true);
+
+					Assert.True(asking.Join(10000), "The session waits for the platform that ended");
+					Assert.False(session.IsConnected);
+				}
+				finally
+				{
+					session.StopService();
+					Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", null);
+				}
+			}
+		}
+
 		/// <summary>Our unsigned service program stops at the access check as mono-service starts it: starting it fails.</summary>
 		[Fact]
 		public void StartingAServiceThatEndsAsItStartsFails()

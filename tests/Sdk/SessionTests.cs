@@ -288,6 +288,24 @@ namespace MiteTia.Tests.Sdk
 		}
 
 		[Fact]
+		public void StatusRequestToAPlatformThatDoesNotAnswerEndsBeforeTheBindingsMinute()
+		{
+			using (FakePlatform platform = new FakePlatform())
+			using (MiteTiaSession session = NewSession(platform.Port, ThreadModel.MultiThreaded))
+			{
+				session.Open();
+				// As a platform that ended, which Mono's channel does not notice
+				platform.Answering.Reset();
+				DateTime asked = DateTime.UtcNow;
+
+				Assert.Equal(PlatformState.Disconnected, session.PlatformStatus);
+				Assert.InRange(DateTime.UtcNow - asked, TimeSpan.Zero, TimeSpan.FromSeconds(30));
+				Assert.False(session.IsConnected);
+				platform.Answering.Set();
+			}
+		}
+
+		[Fact]
 		public void SessionThatConnectsAgainKeepsTheDocumentItsClientHolds()
 		{
 			Environment.SetEnvironmentVariable("MITETIA_PLATFORM_SERVICE", "/nonexistent/PlatformService.exe");

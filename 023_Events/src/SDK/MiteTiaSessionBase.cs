@@ -47,6 +47,12 @@ namespace CaldaVel.MiteTia.SDK
 		/// </summary>
 		private static readonly TimeSpan ChannelTakenTimeout = TimeSpan.FromSeconds(5);
 
+		/// <summary>
+		/// How long a status request waits for its answer: Mono's channel does not notice that the platform ended, and the
+		/// keep-alive's request to a platform that went away connects again after it, not after the binding's minute.
+		/// </summary>
+		private static readonly TimeSpan StatusTimeout = TimeSpan.FromSeconds(15);
+
 		private readonly object m_Lock = new object();
 		private readonly Dictionary<MiteTiaSessionEventType, Delegate> m_Handlers = new Dictionary<MiteTiaSessionEventType, Delegate>();
 		private MiteTiaSessionEventHandler m_PlatformReady;
@@ -400,15 +406,25 @@ namespace CaldaVel.MiteTia.SDK
 		private void ControlService(bool start, bool stop)
 		{
 			TimeSpan timeout = TimeSpan.FromSeconds(ServiceTimeoutSeconds);
-			IDocumentAuthenticationPlatform platform = m_Platform;
-			if (stop && platform != null)
-			{
-				// The platform goes away with its service (Mono's channel would wait for the reply of a platform that ended): the
-				// session connects again afterwards.
-				((ICommunicationObject)platform).Abort();
-			}
+			bool stopping = false;
 			try
 			{
+				if (stop)
+				{
+					// No thread of the session connects again meanwhile to the platform that goes away (the tray's window timer did,
+					// and its next request waited a minute for the platform that had ended).
+					Monitor.Enter(m_Lock, ref stopping);
+				}
+				IDocumentAuthenticationPlatform platform = m_Platform;
+				if (stop && platform != null)
+				{
+					// The platform goes away with its service (Mono's channel would wait for the reply of a platform that ended): the
+					// session connects again afterwards. After the request under way, which Mono's abort would not wake.
+					lock (m_CallLock)
+					{
+						((ICommunicationObject)platform).Abort();
+					}
+				}
 				if (Environment.OSVersion.Platform != PlatformID.Win32NT)
 				{
 					MonoServiceControl.Control(start, stop, timeout);
@@ -431,6 +447,13 @@ namespace CaldaVel.MiteTia.SDK
 			catch (Exception ex) when (!(ex is MiteTiaException))
 			{
 				throw new MiteTiaException(ex, "Cannot control the service '{0}': {1}", PlatformServiceName, ex.Message);
+			}
+			finally
+			{
+				if (stopping)
+				{
+					Monitor.Exit(m_Lock);
+				}
 			}
 		}
 
@@ -474,7 +497,20 @@ namespace CaldaVel.MiteTia.SDK
 					}
 					if (IsConnected)
 					{
-						return Call(p => p.GetPlatformStatus());
+						return Call(p =>
+						{
+							IContextChannel channel = (IContextChannel)p;
+							TimeSpan timeout = channel.OperationTimeout;
+							channel.OperationTimeout = timeout < StatusTimeout ? timeout : StatusTimeout;
+							try
+							{
+								return p.GetPlatformStatus();
+							}
+							finally
+							{
+								channel.OperationTimeout = timeout;
+							}
+						});
 					}
 				}
 				catch (MiteTiaException) when (m_Opened && !IsConnected)
