@@ -49,6 +49,8 @@ namespace DocumentSampleCollector
 		private SortBy CurrentSortBy = SortBy.ByDocumentType;
 		
 		private BackgroundWorker saveSampleWorker = new BackgroundWorker();
+
+		private BackgroundWorker loadSampleWorker;
 				
 		public MainWindow()
 		{
@@ -240,6 +242,7 @@ namespace DocumentSampleCollector
 			StatusLabel.Text = "Opening sample...";
 
 			tabControl.Items.Clear();
+			loadSampleWorker = null;
 
 			gridSampleInformation.DataContext = sample;
 
@@ -250,6 +253,7 @@ namespace DocumentSampleCollector
 				BackgroundWorker sampleWorker = new BackgroundWorker();
 				sampleWorker.DoWork += new DoWorkEventHandler(LoadSampleWorker_DoWork);
 				sampleWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(LoadSampleWorker_RunWorkerCompleted);
+				loadSampleWorker = sampleWorker;
 				sampleWorker.RunWorkerAsync(sample);
 			}
 		}
@@ -337,6 +341,20 @@ namespace DocumentSampleCollector
 
 		private void LoadSampleWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
+			if (sender != loadSampleWorker)
+			{
+				if (e.Error == null)
+				{
+					(e.Result as SampleResult).Sample.Dispose();
+				}
+				if (loadSampleWorker == null)
+				{
+					StatusLabel.Text = Session.PlatformStatus + "";
+					this.Cursor = Cursors.Arrow;
+				}
+				return;
+			}
+
 			if (e.Error == null)
 			{
 				var result = e.Result as SampleResult;
@@ -555,7 +573,7 @@ namespace DocumentSampleCollector
 							lock (Samples)
 							{
 								var result = new DocumentSampleView(DocumentSampleHeaderManager.Load(sample));
-								Samples.Add(result);
+								Dispatcher.BeginInvoke(new Action(() => Samples.Add(result)));
 							}
 						}
 					}
@@ -573,7 +591,7 @@ namespace DocumentSampleCollector
 								lock (Samples)
 								{
 									var result = new DocumentSampleView(DocumentSampleHeaderManager.Load(sample));
-									Samples.Add(result);
+									Dispatcher.BeginInvoke(new Action(() => Samples.Add(result)));
 								}
 							}
 						}
@@ -915,6 +933,12 @@ namespace DocumentSampleCollector
 			{
 				StatusLabel.Text = "Collecting sample...";
 				this.Cursor = Cursors.Wait;
+				if (saveSampleWorker.IsBusy)
+				{
+					saveSampleWorker = new BackgroundWorker();
+					saveSampleWorker.DoWork += new DoWorkEventHandler(SaveSampleWorker_DoWork);
+					saveSampleWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(SaveSampleWorker_RunWorkerCompleted);
+				}
 				saveSampleWorker.RunWorkerAsync(e);
 			}
 		}
