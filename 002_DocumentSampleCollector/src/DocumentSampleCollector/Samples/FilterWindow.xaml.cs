@@ -47,9 +47,9 @@ namespace DocumentSampleCollector
 			if (UseRating.IsChecked == true)
 			{
 				if (Caution.IsChecked == true)
-					List.List.SuspectResults.Add(AuthenticationResult.Caution);
+					List.List.CautionResults.Add(AuthenticationResult.Caution);
 				else if (List.List.CautionResults.Contains(AuthenticationResult.Caution))
-					List.List.SuspectResults.Remove(AuthenticationResult.Caution);
+					List.List.CautionResults.Remove(AuthenticationResult.Caution);
 			}
 		}
 
