@@ -29,7 +29,8 @@ namespace DocumentSampleCollector
             ValidateConfigurationFile();
 
             // Upgrade settings to avoid having to delete the configuration file when the settings are changed
-            Properties.Settings.Default.Upgrade();
+            if (!ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoamingAndLocal).HasFile)
+                Properties.Settings.Default.Upgrade();
 
             string name = window.Name;
             string topSet = string.Format("{0}_Top", name);
