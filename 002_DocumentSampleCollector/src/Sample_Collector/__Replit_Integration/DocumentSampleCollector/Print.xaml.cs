@@ -62,6 +62,7 @@ namespace DocumentSampleCollector
                     {
                         fastBitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Bmp);
                     }
+                    stream.Position = 0;
 
                     BitmapImage src = new BitmapImage();
                     src.BeginInit();
