@@ -71,6 +71,7 @@ namespace DocumentSampleCollector
                     return Timestamp.Date.CompareTo(other.Timestamp.Date);
 
                 case SortBy.ByDocumentType:
+                case SortBy.ByCaptureLocation:
                     return string.Compare(Name, other.Name, StringComparison.CurrentCultureIgnoreCase);
 
                 default:
