@@ -439,13 +439,20 @@ namespace CaldaVel.MiteTia.DemoApplication
 
 		private void OKButton_Click(object sender, System.EventArgs e)
 		{
+			int loops, loopDelay, stepDelay, position;
+			if (!int.TryParse(StepLoops.Text, out loops) || !int.TryParse(LoopDelay.Text, out loopDelay) ||
+				!int.TryParse(StepDelay.Text, out stepDelay) || !int.TryParse(StepPosition.Text, out position))
+			{
+				MessageBox.Show(this, "Loops, delays and position must be whole numbers.", "Edit Step Properties", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				return;
+			}
 			m_Step.Name = StepName.Text;
 			m_Step.Remark = StepRemark.Text;
 			m_Step.Path = StepPath.Text;
-			m_Step.RequestedLoops = Convert.ToInt32(StepLoops.Text);
-			m_Step.LoopDelaySeconds = Convert.ToInt32 (LoopDelay.Text);
-			m_Step.StepDelaySeconds = Convert.ToInt32(StepDelay.Text);
-			m_Step.Position = Convert.ToInt32(StepPosition.Text) - 1;
+			m_Step.RequestedLoops = loops;
+			m_Step.LoopDelaySeconds = loopDelay;
+			m_Step.StepDelaySeconds = stepDelay;
+			m_Step.Position = position - 1;
 		
 			m_Step.ShouldFail = ShouldFail.CheckState;
 			m_Step.AutoTrigger = AutoTrigger.CheckState;
