@@ -402,5 +402,19 @@ namespace MiteTia.Tests.Demo
 				DemoHost.AssertNoErrors();
 			}
 		}
+
+		[Fact]
+		public void StepMovedPastTheLastPositionBecomesTheLastStep()
+		{
+			ScannerTest test = new ScannerTest();
+			ScannerTestStep connect = new ScannerTestStep { Name = "Connect" };
+			test.AddStep(connect);
+			test.AddStep(new ScannerTestStep { Name = "Read" });
+			test.AddStep(new ScannerTestStep { Name = "Fields" });
+
+			test.UpdateStep(0, connect, 3);
+
+			Assert.Equal(new[] { "Read", "Fields", "Connect" }, test.Steps.Select(s => s.Name).ToArray());
+		}
 	}
 }

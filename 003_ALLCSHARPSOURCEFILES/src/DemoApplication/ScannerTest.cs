@@ -111,7 +111,7 @@ namespace CaldaVel.MiteTia.DemoApplication
             {
                 m_Steps[iStep] = step;
                 iPosition = Math.Max(0, iPosition);
-                iPosition = Math.Min(m_Steps.Count, iPosition);
+                iPosition = Math.Min(m_Steps.Count - 1, iPosition);
                 if (iStep != iPosition)
                 {
                     if (iPosition < iStep)
@@ -456,11 +456,18 @@ namespace CaldaVel.MiteTia.DemoApplication
             {
                 System.Diagnostics.ProcessStartInfo procInfo = new System.Diagnostics.ProcessStartInfo();
                 procInfo.FileName = step.Path;
-                using (System.Diagnostics.Process proc = System.Diagnostics.Process.Start(procInfo))
+                try
                 {
-                    proc.WaitForExit();
-                    int ExitCode = proc.ExitCode;
-                    Status = true;
+                    using (System.Diagnostics.Process proc = System.Diagnostics.Process.Start(procInfo))
+                    {
+                        proc.WaitForExit();
+                        int ExitCode = proc.ExitCode;
+                        Status = true;
+                    }
+                }
+                catch (Exception)
+                {
+                    Status = false;
                 }
             }
             if (Status)
@@ -791,12 +798,13 @@ namespace CaldaVel.MiteTia.DemoApplication
                             step.StepDelaySeconds, Convert.ToInt32(step.ShouldFail), 
                             Convert.ToInt32(step.AutoTrigger), Convert.ToInt32(step.DocumentDetect), 
                             Convert.ToInt32(step.ContactlessChipRead), Convert.ToInt32(step.Duplex), Convert.ToInt32(step.OrientationCorrection), 
-                            Convert.ToInt32(step.PresentationCorrection), step.Name, step.Path, Prepare4Write(step.Remark));
+                            Convert.ToInt32(step.PresentationCorrection), Prepare4Write(step.Name), Prepare4Write(step.Path), Prepare4Write(step.Remark));
                         sw.WriteLine(strLine);
                     }
                 }
 
                 sw.Close();
+                return true;
             }
             catch (Exception ex)
             {
