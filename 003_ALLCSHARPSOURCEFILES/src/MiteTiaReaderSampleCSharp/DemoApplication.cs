@@ -194,13 +194,13 @@ namespace CaldaVel.MiteTia.DemoApplication
                         string genderString = (e.Field.Value != null) ? e.Field.Value.ToString() : string.Empty;
                         string genderLower = genderString.ToLower();
 
-                        if (genderLower.IndexOf('m') >= 0)
-                        {
-                            BioSex.Text = "Male";
-                        }
-                        else if (genderLower.IndexOf('f') >= 0)
+                        if (genderLower.IndexOf('f') >= 0)
                         {
                             BioSex.Text = "Female";
+                        }
+                        else if (genderLower.IndexOf('m') >= 0)
+                        {
+                            BioSex.Text = "Male";
                         }
                         else
                         {
