@@ -293,6 +293,14 @@ namespace CaldaVel.MiteTia.DemoApplication
                     }
                 };
 
+            saveThread.RunWorkerCompleted += (_sender, _e) =>
+                {
+                    if ( _e.Error != null )
+                    {
+                        MessageBox.Show( this, string.Format( "Error trying to save sample {0}: {1}", filename, _e.Error.Message ) );
+                    }
+                };
+
             saveThread.RunWorkerAsync( filename );
 
             return true;
@@ -667,13 +675,13 @@ namespace CaldaVel.MiteTia.DemoApplication
             {
                 string mFstring = sexField.Value.ToString().ToLower();
 
-                if (mFstring.IndexOf('m') >= 0)
-                {
-                    sex = "Male";
-                }
-                else if (mFstring.IndexOf('f') >= 0)
+                if (mFstring.IndexOf('f') >= 0)
                 {
                     sex = "Female";
+                }
+                else if (mFstring.IndexOf('m') >= 0)
+                {
+                    sex = "Male";
                 }
             }
 
