@@ -59,6 +59,10 @@ namespace SentinelWebService
                     Log.Debug("CancellationAwareMiddleware::Invoke() - Session for port {0} should be stopped ", owinContext.Request.RemotePort);
                     SessionManager.Stop(false);
                 }
+                else if (!owinContext.Request.CallCancelled.IsCancellationRequested)
+                {
+                    throw;
+                }
             }
         }
     }
