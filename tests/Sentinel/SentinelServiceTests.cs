@@ -194,10 +194,10 @@ namespace MiteTia.Tests.Sentinel
 			try
 			{
 				Assert.Equal(HttpStatusCode.OK, m_Sentinel.Put(guid + "/settings/orientation-correction/false").StatusCode);
-				Assert.Equal("{\"OrientationCorrection\": False}", m_Sentinel.Get(guid + "/settings/orientation-correction").Content.ReadAsStringAsync().Result);
+				Assert.Equal("{\"OrientationCorrection\": false}", m_Sentinel.Get(guid + "/settings/orientation-correction").Content.ReadAsStringAsync().Result);
 
 				Assert.Equal(HttpStatusCode.OK, m_Sentinel.Put(guid + "/settings/presentation-correction/false").StatusCode);
-				Assert.Contains("False", m_Sentinel.Get(guid + "/settings/presentation-correction").Content.ReadAsStringAsync().Result);
+				Assert.Contains("false", m_Sentinel.Get(guid + "/settings/presentation-correction").Content.ReadAsStringAsync().Result);
 				Assert.False(m_Sentinel.Platform.GetPresentationCorrection());
 			}
 			finally

@@ -712,7 +712,7 @@ namespace SentinelWebService
                 Log.Debug("Finished GET Session(GUID) GUID: {0} OrientationCorrection: {1} ", guid, result);
                 return new HttpResponseMessage(HttpStatusCode.OK)
                 {
-                    Content = new StringContent("{\"OrientationCorrection\": " + result.ToString() + "}"),
+                    Content = new StringContent("{\"OrientationCorrection\": " + System.Text.Json.JsonSerializer.Serialize(result) + "}"),
                     ReasonPhrase = "OK"
                 };
             }
@@ -833,7 +833,7 @@ namespace SentinelWebService
                 var result = SessionManager.GetPresentationCorrectionSessionProperty(guid);
                 var respo = new HttpResponseMessage(HttpStatusCode.OK)
                 {
-                    Content = new StringContent("{\"PresentationCorrection\": " + result.ToString() + " }"),
+                    Content = new StringContent("{\"PresentationCorrection\": " + System.Text.Json.JsonSerializer.Serialize(result) + " }"),
                 };
 
                 Log.Debug("Finished GET session: {0} PresentationCorrection: {1}", guid, result);
