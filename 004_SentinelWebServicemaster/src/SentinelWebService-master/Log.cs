@@ -194,7 +194,7 @@ namespace SentinelWebService
                     exceptionMessage += ex.InnerException.Message;
                     exceptionMessage += " ";
                 }
-                return AntiXssEncoder.XmlEncode(String.Format(className + "::" + methodName + " Line: " + lineNumber.ToString() + " Message: " + ex.Message + " StackTrace: " + ex.StackTrace + exceptionMessage + " " + message, list));
+                return AntiXssEncoder.XmlEncode(className + "::" + methodName + " Line: " + lineNumber.ToString() + " Message: " + ex.Message + " StackTrace: " + ex.StackTrace + exceptionMessage + " " + String.Format(message, list));
             }
         }
     }
