@@ -182,6 +182,9 @@ namespace Calrefen.EPass
          // determine target path
          string targetPath = System.IO.Path.Combine(path, unpackedFileName);
 
+         // make sure the target directory exists
+         Directory.CreateDirectory(Path.GetDirectoryName(targetPath));
+
          // hash string
          string hashCheck = "";
 
