@@ -38,7 +38,7 @@ namespace TORRADOR.Readers.Interop
     /// </summary>
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     [return: MarshalAs(UnmanagedType.I1)]
-    internal delegate void MrzCorrectionDelegate(IntPtr aParam,
+    internal delegate bool MrzCorrectionDelegate(IntPtr aParam,
                                                  IntPtr aMrzLine1, IntPtr aMrzLine2, IntPtr aMrzLine3, Int32 aLineCount);
 
     #endregion
