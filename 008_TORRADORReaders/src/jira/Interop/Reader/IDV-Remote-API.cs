@@ -205,11 +205,11 @@ namespace TORRADOR.Readers.Modules
             try
             {
                 ErrCode = LowLevelAPI.IDVRemoteChipVerify(aBlocking, 
-                    h1.AddrOfPinnedObject(), aDG01.Length,
-                    h2.AddrOfPinnedObject(), aDG02.Length,
-                    h3.AddrOfPinnedObject(), aDG03.Length,
-                    h4.AddrOfPinnedObject(), aEFCOM.Length,
-                    h5.AddrOfPinnedObject(), aSOD.Length,
+                    h1.AddrOfPinnedObject(), aDG01 == null ? 0 : aDG01.Length,
+                    h2.AddrOfPinnedObject(), aDG02 == null ? 0 : aDG02.Length,
+                    h3.AddrOfPinnedObject(), aDG03 == null ? 0 : aDG03.Length,
+                    h4.AddrOfPinnedObject(), aEFCOM == null ? 0 : aEFCOM.Length,
+                    h5.AddrOfPinnedObject(), aSOD == null ? 0 : aSOD.Length,
                     aTimeout,
                     ref aDocProcessingSettings,
                     pinnedAccessToken.IsAllocated ? pinnedAccessToken.AddrOfPinnedObject() : IntPtr.Zero,
