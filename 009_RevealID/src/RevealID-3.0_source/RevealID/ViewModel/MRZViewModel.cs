@@ -68,6 +68,11 @@ namespace RevealID.ViewModel
                         var region = f.GetReferences(typeof(DocumentRegion)).OfType<DocumentRegion>().FirstOrDefault();
                         Line3Bitmap = (region == null) ? null : region.Bitmap;
                     }
+                    else
+                    {
+                        Line3 = null;
+                        Line3Bitmap = null;
+                    }
                 }
             }
 
