@@ -54,6 +54,24 @@ namespace RevealID.Utility
                 };
                 return dsp;
             }
+
+            public override bool Equals(object obj)
+            {
+                var other = obj as DocumentSearchProperties;
+                return other != null && ImageId == other.ImageId && Side == other.Side && Lighting == other.Lighting && DataSource == other.DataSource;
+            }
+
+            public override int GetHashCode()
+            {
+                unchecked
+                {
+                    int hash = ImageId.GetHashCode();
+                    hash = hash * 31 + Side.GetHashCode();
+                    hash = hash * 31 + (Lighting != null ? Lighting.GetHashCode() : 0);
+                    hash = hash * 31 + DataSource.GetHashCode();
+                    return hash;
+                }
+            }
         }
 
         static IGrouping<Utility.DocumentSearchProperties, DocumentRegion>[] ExtractRegionsByGroups(DocumentRegion[] regions, DocumentDataSource? src = null)
@@ -95,7 +113,7 @@ namespace RevealID.Utility
             if (inputGenericDocument.GetReferences(typeof(DocumentField)).OfType<DocumentField>().Any())
             {
                 docRegionsByGroups = ExtractRegionsByGroups(inputGenericDocument.GetReferences(typeof(DocumentField)).OfType<DocumentField>().Where(f => f.DataSource == DocumentDataSource.PDF417 || f.DataSource == DocumentDataSource.MRZ)
-                                                                                                                 .SelectMany(f_ => f_.GetReferences(typeof(DocumentRegion)).OfType<DocumentRegion>())
+                                                                                                                 .SelectMany(f_ => f_.GetReferences(typeof(DocumentRegion)).OfType<DocumentRegion>().Select(r => new Tuple<DocumentRegion, DocumentDataSource?>(r, f_.DataSource)))
                                                                                                                  .ToArray());
             }
             return docRegionsByGroups;
