@@ -392,6 +392,7 @@ namespace RevealID.ViewModel
 				if (value == _PassiveAuthenticationResult) return;
 				_PassiveAuthenticationResult = value;
 				OnPropertyChanged("PassiveAuthenticationResult");
+				OnPropertyChanged("PassiveAuthenticationValue");
 			}
 		}
 		
@@ -418,6 +419,7 @@ namespace RevealID.ViewModel
 				if (value == _ChipCertificateChainValidResult) return;
 				_ChipCertificateChainValidResult = value;
 				OnPropertyChanged("ChipCertificateChainValidResult");
+				OnPropertyChanged("ChipCertificateChainValidValue");
 			}
 		}
 		
@@ -444,6 +446,7 @@ namespace RevealID.ViewModel
 				if (value == _DocumentSignerCertificateExpiredResult) return;
 				_DocumentSignerCertificateExpiredResult = value;
 				OnPropertyChanged("DocumentSignerCertificateExpiredResult");
+				OnPropertyChanged("DocumentSignerCertificateExpiredValue");
 			}
 		}
 		
@@ -473,6 +476,7 @@ namespace RevealID.ViewModel
 				if (value == _ActiveAuthenticationResult) return;
 				_ActiveAuthenticationResult = value;
 				OnPropertyChanged("ActiveAuthenticationResult");
+				OnPropertyChanged("ActiveAuthenticationValue");
 			}
 		}
 		
@@ -499,6 +503,7 @@ namespace RevealID.ViewModel
 				if (value == _ChipAuthenticationResult) return;
 				_ChipAuthenticationResult = value;
 				OnPropertyChanged("ChipAuthenticationResult");
+				OnPropertyChanged("ChipAuthenticationValue");
 			}
 		}
 		
@@ -525,6 +530,7 @@ namespace RevealID.ViewModel
 				if (value == _TerminalAuthenticationResult) return;
 				_TerminalAuthenticationResult = value;
 				OnPropertyChanged("TerminalAuthenticationResult");
+				OnPropertyChanged("TerminalAuthenticationValue");
 			}
 		}
 		
@@ -554,6 +560,7 @@ namespace RevealID.ViewModel
 				if (value == _BasicAccessControlResult) return;
 				_BasicAccessControlResult = value;
 				OnPropertyChanged("BasicAccessControlResult");
+				OnPropertyChanged("BasicAccessControlValue");
 			}
 		}
 		
@@ -583,6 +590,7 @@ namespace RevealID.ViewModel
 				if (value == _SupplementalAccessControlResult) return;
 				_SupplementalAccessControlResult = value;
 				OnPropertyChanged("SupplementalAccessControlResult");
+				OnPropertyChanged("SupplementalAccessControlValue");
 			}
 		}
 		
@@ -612,6 +620,7 @@ namespace RevealID.ViewModel
 				if (value == _SodSignatureCheckResult) return;
 				_SodSignatureCheckResult = value;
 				OnPropertyChanged("SodSignatureCheckResult");
+				OnPropertyChanged("SodSignatureCheckValue");
 			}
 		}
 		
@@ -638,6 +647,7 @@ namespace RevealID.ViewModel
 				if (value == _ComSodCrosscheckResult) return;
 				_ComSodCrosscheckResult = value;
 				OnPropertyChanged("ComSodCrosscheckResult");
+				OnPropertyChanged("ComSodCrosscheckValue");
 			}
 		}
 		
@@ -1447,6 +1457,9 @@ namespace RevealID.ViewModel
 					case "DG16 Integrity Check":
 						var refDG = document_alert.GetReferences().OfType<DocumentField>().FirstOrDefault(a => a.Name.StartsWith("Data_SmartCard_EF.DG"));
 						_DataGroupResults.Add(refDG.Name, document_alert.Result);
+						var dgName = refDG.Name.Substring(refDG.Name.LastIndexOf('.') + 1);
+						OnPropertyChanged("EF" + dgName + "Result");
+						OnPropertyChanged("EF" + dgName + "Value");
 						break;
 				}
 			}
