@@ -339,6 +339,10 @@ namespace RevealID.ViewModel
                         TimeSpan diff = _expirationDate.Value - System.DateTime.Today;
                         this.ExpireDays = (int)diff.TotalDays;
                     }
+                    else
+                    {
+                        this.ExpireDays = 0;
+                    }
                 }
             }
         }
