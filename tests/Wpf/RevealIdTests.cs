@@ -139,6 +139,13 @@ namespace MiteTia.Tests.Wpf
 		}
 
 		[Fact]
+		public void ValidVisaMrzIsValid()
+		{
+			var parser = new MRZParser(new[] { "V<UTOERIKSSON<<ANNA<MARIA<<<<<<<<<<<<<<<<<<<", "L8988901C4XXX4009078F96121096ZE184226B<<<<<<", string.Empty });
+			Assert.True(parser.Parse());
+		}
+
+		[Fact]
 		public void ChipDetailsTellWhichDataGroupsWereRead()
 		{
 			Document document = NewDocument(AuthenticationResult.Passed, new DateTime(1974, 8, 12), DateTime.Today.AddYears(3));

@@ -572,7 +572,7 @@ namespace RevealID.Utility
             }
 
             m_CompositeCheckDigit = GetField("CompositeCheck");
-            if (m_CompositeCheckDigit.Length > 0)
+            if ((m_CompositeCheckDigit.Length > 0) && ((m_DocClassCode.Length == 0) || (m_DocClassCode[0] != VisaIndicator)))
             {
                 string d = GetCheckString();
                 int cd = CheckDigit(d);
