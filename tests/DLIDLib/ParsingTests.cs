@@ -138,7 +138,7 @@ namespace MiteTia.Tests.Dlid
 		{
 			TravelDocument document = ParseMrz("P<UTOERIKSSON<<ANNA<MARIA<<<<<<<<<<<<<<<<<<<", "L898902C37UTO7408122F1204159ZE184226B<<<<<10");
 
-			Assert.Throws<ParseException>(() => document.ChecksumInvalid);
+			Assert.True(document.ChecksumInvalid);
 		}
 
 		[Fact]

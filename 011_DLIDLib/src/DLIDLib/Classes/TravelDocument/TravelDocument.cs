@@ -251,7 +251,8 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 					result = true;
 					return result;
 				}
-				throw new ParseException(StringTable.GetString(5829));
+				result = false;
+				return result;
 			}
 			catch (ArgumentException ex)
 			{
