@@ -48,7 +48,8 @@ namespace MelmeVel.DLIDLib.TravelDocuments
                 this.RawGender = parser.EatChar();
                 this.RawExpirationDate = parser.EatNextValue(6, TrackDataParser.TrimStyles.TrimBoth);
                 this.ExpirationCheckDigit = byte.Parse(parser.EatNextValue(1, TrackDataParser.TrimStyles.TrimBoth));
-                this.m_Optional = parser.EatNextValue(9, TrackDataParser.TrimStyles.TrimBoth);
+                this.m_Optional = parser.EatNextValue(8, TrackDataParser.TrimStyles.TrimBoth);
+                this.m_OptionalChecksum = byte.Parse(parser.EatNextValue(1, TrackDataParser.TrimStyles.TrimBoth));
                 this.m_OverallChecksum = byte.Parse(parser.EatNextValue(1, TrackDataParser.TrimStyles.TrimBoth));
             }
             catch (InvalidFormatException exception1)
