@@ -271,17 +271,17 @@ namespace MelmeVel.DLIDLib
                             }
                             else if (RawData.Length == 88 | RawData.Length == 89)
                             {
-                                if (LacksAcronym(RawData, "DOD"))
-                                {
-                                    parsed = new MilitaryID_CAC(RawData);
-                                }
-                                else if (RawData.StartsWith("61"))
+                                if (RawData.StartsWith("61"))
                                 {
                                     parsed = new TravelDocument_MRP(RawData);
                                 }
                                 else if (RawData.StartsWith("C3"))
                                 {
                                     parsed = new TravelDocument_MRVA(RawData);
+                                }
+                                else if (LacksAcronym(RawData, "DOD"))
+                                {
+                                    parsed = new MilitaryID_CAC(RawData);
                                 }
                             }
                             else if (RawData.Length == 73)
