@@ -56,10 +56,10 @@ namespace MelmeVel.DLIDLib.Reporting
 
             do
             {
-                string chunk = RawData.Substring(offset, Math.Min(chunkSize, checked(RawData.Length - offset - 1)));
+                string chunk = RawData.Substring(offset, Math.Min(chunkSize, checked(RawData.Length - offset)));
                 builder.Append(Convert.ToBase64String(rsa.Encrypt(System.Text.Encoding.Default.GetBytes(chunk), false)));
                 offset = checked(offset + chunkSize);
-            } while (offset < RawData.Length - 1);
+            } while (offset < RawData.Length);
 
             encrypted = builder.ToString();
             return encrypted;
