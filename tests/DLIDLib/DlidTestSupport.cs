@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Text;
 using MelmeVel.DLIDLib;
 using MelmeVel.DLIDLib.AAMVA;
+using MelmeVel.DLIDLib.Immigration;
 using MelmeVel.DLIDLib.Military;
 using MelmeVel.DLIDLib.TravelDocuments;
 using MelmeVel.DLIDLib.Validation;
@@ -65,6 +66,11 @@ namespace MiteTia.Tests.Dlid
 		internal static TravelDocument ParseMrz(params string[] lines)
 		{
 			return (TravelDocument)CallStatic(typeof(TravelDocument), "FromMrz", string.Join("\r", lines));
+		}
+
+		internal static EAD_MRZ ParseEad(params string[] lines)
+		{
+			return (EAD_MRZ)Create(typeof(EAD_MRZ), string.Join("\r", lines));
 		}
 
 		internal static MilitaryID_Teslin ParseTeslin(string data)

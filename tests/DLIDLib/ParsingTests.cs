@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using MelmeVel.DLIDLib;
 using MelmeVel.DLIDLib.AAMVA;
+using MelmeVel.DLIDLib.Immigration;
 using MelmeVel.DLIDLib.Licensing;
 using MelmeVel.DLIDLib.Military;
 using MelmeVel.DLIDLib.TravelDocuments;
@@ -139,6 +140,17 @@ namespace MiteTia.Tests.Dlid
 			TravelDocument document = ParseMrz("P<UTOERIKSSON<<ANNA<MARIA<<<<<<<<<<<<<<<<<<<", "L898902C37UTO7408122F1204159ZE184226B<<<<<10");
 
 			Assert.True(document.ChecksumInvalid);
+		}
+
+		[Fact]
+		public void EmploymentAuthorizationMrz_GivesHolderDetails()
+		{
+			EAD_MRZ card = ParseEad("I<USA0123456784SRC0123456789<<", "8501156F3001019MEX<<<<<<<<<<<0", "GARCIA<<MARIA<ELENA<<<<<<<<<<<");
+
+			Assert.Equal("012345678", card.IdNumber);
+			Assert.Equal(("MARIA", "ELENA", "GARCIA"), (card.Name.FirstName, card.Name.MiddleNames, card.Name.LastName));
+			Assert.Equal(new DateTime(1985, 1, 15), card.Birthdate);
+			Assert.False(card.ChecksumInvalid);
 		}
 
 		[Fact]

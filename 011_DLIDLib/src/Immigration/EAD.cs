@@ -37,8 +37,7 @@ namespace MelmeVel.DLIDLib.Immigration
 		{
 			get
 			{
-				var _with1 = _Name;
-				return new UnitNormalization.Name(_with1.Before(_Issuer), _Issuer);
+				return new UnitNormalization.Name(PersonName.gd(_Name, _Issuer), (string)null);
 			}
 		}
 
@@ -100,8 +99,8 @@ namespace MelmeVel.DLIDLib.Immigration
 				if (rows[0].Length != 30)
 					throw new InvalidFormatException($"MRZ row #1 must be 30 chars; Found {rows[0].Length}");
 				var fs = new TrackDataParser(rows[0]);
-                if (fs.EatChars(2).ToString() != "i<")
-					throw new InvalidFormatException("MRZ row #1 does not start with 'i<'");
+                if (fs.EatChars(2).ToString() != "I<")
+					throw new InvalidFormatException("MRZ row #1 does not start with 'I<'");
                 _Issuer = fs.EatNextValue(3, TrackDataParser.TrimStyles.TrimBoth);
 				_IdNumber = fs.EatNextValue(9, TrackDataParser.TrimStyles.TrimBoth);
                 chkSum1 = byte.Parse(fs.EatNextValue(1, TrackDataParser.TrimStyles.TrimBoth));
@@ -148,7 +147,7 @@ namespace MelmeVel.DLIDLib.Immigration
 		            return true;
 				if (!ValidateCheckDigit(_Expiration, chkSum3))
 					return true;
-				if (!ValidateCheckDigit(_IdNumber + chkSum1 + _DOB + chkSum2 + _Expiration + chkSum3 , chkSum4))
+				if (!ValidateCheckDigit(_IdNumber + chkSum1 + _CardNumber.PadRight(15, '<') + _DOB + chkSum2 + _Expiration + chkSum3 + _Nationality.PadRight(14, '<').Substring(3), chkSum4))
 					return true;
 				return false;
 			}			
@@ -164,7 +163,7 @@ namespace MelmeVel.DLIDLib.Immigration
 				if (result == Expected)
 					return true;
 				else
-					throw new ParseException("Data does not match the expected check digit value!");
+					return false;
 			}
 			catch (ArgumentException ex)
 			{
