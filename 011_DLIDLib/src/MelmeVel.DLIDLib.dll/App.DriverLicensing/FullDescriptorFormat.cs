@@ -111,7 +111,7 @@ namespace App.DriverLicensing
 				{
 					return true;
 				}
-				if (this.ib(new FullDescriptorFormat(normalized)))
+				if (normalized.Length >= 15 && this.ib(new FullDescriptorFormat(normalized)))
 				{
 					return true;
 				}
