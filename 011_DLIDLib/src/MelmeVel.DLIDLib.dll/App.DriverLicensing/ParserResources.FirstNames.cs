@@ -43,7 +43,7 @@ namespace App.DriverLicensing
 					return int.Parse(entry.Substring(separator + 1), Defaults.Culture);
 				}
 			}
-			return LetterCode(initialCodes, name[0]);
+			return name.Length == 0 ? 0 : LetterCode(initialCodes, name[0]);
 		}
 
 		/// <summary>The code of a middle initial (0 without one).</summary>
