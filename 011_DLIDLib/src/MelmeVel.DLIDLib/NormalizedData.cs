@@ -181,8 +181,8 @@ namespace MelmeVel.DLIDLib.UnitNormalization
 		None = 0x0,
 		LastName = 0x1,
 		FirstName = 0x2,
-		MiddleName = 0x3,
-		All = 0x3
+		MiddleName = 0x4,
+		All = 0x7
 	}
 
 	/// <summary>
