@@ -83,7 +83,7 @@ namespace App.DriverLicensing
 					bool flag6 = compiledStructure.Version == 636012;
 					if (flag6)
 					{
-						bool flag7 = this.ParseData[0] == '^';
+						bool flag7 = this.ParseData.Length > 0 && this.ParseData[0] == '^';
 						if (flag7)
 						{
 							this.ParseData = this.ParseData.Substring(1);
