@@ -334,7 +334,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
       //Split a numeric suffix off the first name.
       if (string.IsNullOrEmpty(this.suffix))
       {
-        x = this.firstname.LastIndexOf(" ");
+        x = this.firstname == null ? -1 : this.firstname.LastIndexOf(" ");
         if (x >= 0 && StringChecks.IsNumeric(this.firstname.Substring(x + 1), false))
         {
           this.suffix = this.firstname.Substring(x + 1);
@@ -387,7 +387,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
       //Split the middle name off the firstname
       if (string.IsNullOrEmpty(this.middlename))
       {
-        x = this.firstname.IndexOf(" ");
+        x = this.firstname == null ? -1 : this.firstname.IndexOf(" ");
         if (x > 0)
         {
           this.middlename = FirstName.Substring(x + 1);
