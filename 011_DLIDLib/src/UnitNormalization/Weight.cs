@@ -108,8 +108,8 @@ namespace MelmeVel.DLIDLib.UnitNormalization
             {
               case Mode.Unspecified:
               case Mode.lb: //Let the unit override the string, what ever...
-                double w = double.Parse(Strings.Left(weight, 3).TrimEnd(), Defaults.Culture);
-                this.weight = w * UnitNormalization.Weight.kgConversion;
+                double w = double.Parse(weight.TrimEnd('K', 'G', 'S', ' '), Defaults.Culture);
+                this.weight = units == Mode.lb ? w * UnitNormalization.Weight.kgConversion : w;
                 break;
               default:
                 throw new ArgumentException(Resources.Weight__This_should_never_have + units.ToString());
@@ -123,8 +123,8 @@ namespace MelmeVel.DLIDLib.UnitNormalization
             {
               case Mode.Unspecified:
               case Mode.kg: //override units
-                var w = double.Parse(Strings.Left(weight, 3).TrimEnd(), Defaults.Culture);
-                this.weight = w;
+                var w = double.Parse(weight.TrimEnd('L', 'B', ' '), Defaults.Culture);
+                this.weight = units == Mode.kg ? w : w * UnitNormalization.Weight.kgConversion;
                 break;
               default:
                 throw new ArgumentException(Resources.Weight__Old_LB_Check_Code___ + units.ToString());
@@ -160,6 +160,8 @@ namespace MelmeVel.DLIDLib.UnitNormalization
         WeightRange _retVal_On0 = default(WeightRange);
         int Weight;
 
+        if (double.IsNaN(this.weight))
+          return WeightRange.Invalid;
         Weight = this.KilogramsRounded;
         if (Weight >= 0 && Weight <= 31)
         {
