@@ -185,6 +185,25 @@ namespace CaldaVel.MiteTia.Platform.SystemTray
 			{
 				m_ActivationActionArgs = null;
 			}
+			v_Node = node["actions/action[@action='calibration']", false];
+			if (v_Node != null)
+			{
+				m_CalibrationActionFileName = v_Node.GetString("fileName");
+				m_CalibrationActionVerb = v_Node.GetString("verb");
+				m_CalibrationActionArgs = v_Node.GetString("args");
+				if (m_CalibrationActionFileName.Length == 0)
+				{
+					m_CalibrationActionFileName = null;
+				}
+				if (m_CalibrationActionVerb.Length == 0)
+				{
+					m_CalibrationActionVerb = null;
+				}
+				if (m_CalibrationActionArgs.Length == 0)
+				{
+					m_CalibrationActionArgs = null;
+				}
+			}
 			return ;
 		}
 
