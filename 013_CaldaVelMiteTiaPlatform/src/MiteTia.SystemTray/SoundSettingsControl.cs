@@ -86,7 +86,7 @@ namespace CaldaVel.MiteTia.Platform.SystemTray
                     {
                         var soundFile = new SoundFile(filename, soundStream, false);
                         _soundSettings.AddFile(soundFile);
-                        var index = 0;
+                        var index = 1;
                         foreach (var it in _soundSettings.Files)
                         {
                             _fileComboBox.Items.Remove(it);
