@@ -316,10 +316,11 @@ namespace CaldaVel.MiteTia.Platform.SystemTray
                 this.Cursor = Cursors.WaitCursor;
 
                 // Apply settings...
-                ApplySettings();
-
-                // Close...
-                this.Close();
+                if (ApplySettings())
+                {
+                    // Close...
+                    this.Close();
+                }
             }
             finally
             {
