@@ -69,6 +69,7 @@ namespace CaldaVel.EnterpriseServices
       this._filterListBox.Name = "_filterListBox";
       this._filterListBox.ThreeDCheckBoxes = true;
       this._filterListBox.SelectedValueChanged += new System.EventHandler(FilterListBox_SelectedValueChanged);
+      this._filterListBox.ItemCheck += new System.Windows.Forms.ItemCheckEventHandler(FilterListBox_ItemCheck);
       // 
       // groupBox2
       // 
@@ -201,6 +202,13 @@ namespace CaldaVel.EnterpriseServices
     }
 
     #endregion
+
+    private void FilterListBox_ItemCheck(object sender, ItemCheckEventArgs e)
+    {
+      // The check state is applied after this event, so read it once the change is done.
+      if (this._filterListBox.Focused)
+        this.BeginInvoke(new System.EventHandler(FilterListBox_SelectedValueChanged), sender, System.EventArgs.Empty);
+    }
 
     private CheckedListBox _filterListBox;
     private NumericUpDown _retentionUpDown;
