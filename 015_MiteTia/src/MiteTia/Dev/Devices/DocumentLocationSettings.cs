@@ -213,7 +213,7 @@ namespace CaldaVel.MiteTia.Devices
 					{
 						System.Xml.XmlNodeList nodes = null;
 						if (tempNode != null)
-							nodes = tempNode.Xml.OwnerDocument.GetElementsByTagName(ValidSizeTag);
+							nodes = tempNode.Xml.SelectNodes(".//" + ValidSizeTag);
 
 						ValidSize[] vs = new ValidSize[nodes.Count];
 						int i = 0;
