@@ -28,6 +28,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
         public Boolean Equivalent
         {
             get { return m_Equivalent; }
+            set { m_Equivalent = value; }
         }
     }
 }
