@@ -255,6 +255,7 @@ namespace CaldaVel.MiteTia.Platform.Engine.Data
                         new Uri(string.Format("net.tcp://localhost:{0}/CaldaVel/MiteTiaService/DocumentSampleBuilder", FreeTcpPort())));
 
                     NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
+                    binding.HostNameComparisonMode = HostNameComparisonMode.Exact;
                     binding.ReceiveTimeout = TimeSpan.MaxValue;
                     binding.TransferMode = TransferMode.StreamedResponse;
 
