@@ -90,7 +90,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 				matchSeries = matchSeries.TrimEnd(new char[] { '<' });
 				if (documentSeries.Length >= 2)
 				{
-					result = documentSeries[0] == matchSeries[0] && documentSeries[1] == matchSeries[1];
+					result = documentSeries[0] == matchSeries[0] && (matchSeries.Length < 2 || documentSeries[1] == matchSeries[1]);
 				}
 			}
 			return result;
