@@ -36,7 +36,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 				else
 				{
 					DocumentAnchor docAnchor = document.GetAnchor(anchor);
-					if (docAnchor.Results is string)
+					if (docAnchor != null && docAnchor.Results is string)
 					{
 						fieldValue = ((string)docAnchor.Results);
 					}
@@ -86,6 +86,11 @@ namespace CaldaVel.MiteTia.Platform.Engine
 			}
 			TextMatchValidatorInfo info = new TextMatchValidatorInfo(val.Processor.Settings);
 			DocumentField docField = document.GetField(info.Field);
+			if (docField == null)
+			{
+				Log.Warning("TextMatchValidator: Field not present on document");
+				return null;
+			}
 			DocumentAnchor docAnchor = new DocumentAnchor(libraryAnchor);
 			docAnchor.SetPosition(docField.RegionOfInterest.Location, 250);
 
