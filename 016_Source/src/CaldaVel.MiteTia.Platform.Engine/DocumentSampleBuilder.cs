@@ -596,7 +596,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                     XElement xParagraph = new XElement("Paragraph",
                         new XAttribute("Confidence", paragraph.Confidence),
                         new XAttribute("Rectangle", paragraph.Rectangle),
-                        new XAttribute("Text", paragraph.Text));
+                        new XAttribute("Text", paragraph.Text ?? String.Empty));
 
                     foreach (SDK.Text.TextLine line in paragraph.Lines)
                     {
