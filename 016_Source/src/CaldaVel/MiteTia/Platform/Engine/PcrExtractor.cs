@@ -23,6 +23,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
         ArrayList m_FieldFormats = new ArrayList();
         string m_TextFormatTemplateFilename = string.Empty;
         Hashtable m_FontTable = new Hashtable();
+        bool m_Counted = false;
 
         #region Public Methods
 
@@ -52,6 +53,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                 {
                     LoadEngine();
                     m_RefCount++;
+                    m_Counted = true;
                 }
             }
             catch (Exception e)
@@ -172,6 +174,11 @@ namespace CaldaVel.MiteTia.Platform.Engine
             // Desconstructor
             lock (m_SyncObject)
             {
+                if (!m_Counted)
+                {
+                    return;
+                }
+                m_Counted = false;
                 m_RefCount--;
                 if (m_RefCount == 0)
                 {
