@@ -36,7 +36,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 				monthFormat = "MM";
 				foreach (MonthLookupEntry monthEntry in m_MonthLookupTable)
 				{
-					if (m_DateValue.IndexOf(monthEntry.MonthName) > 0)
+					if (m_DateValue.IndexOf(monthEntry.MonthName) >= 0)
 					{
 						return monthEntry.MonthValue;
 					}
@@ -79,7 +79,8 @@ namespace CaldaVel.MiteTia.Platform.Engine
 				{
 					String monthName = m_Culture.DateTimeFormat.MonthNames[i];
 
-					if (val.IndexOf(monthName.ToLower(m_Culture)) > 0)
+					if (monthName.Length != 0 && 
+						(val.IndexOf(monthName.ToLower(m_Culture)) >= 0))
 					{
 						i++;
 
