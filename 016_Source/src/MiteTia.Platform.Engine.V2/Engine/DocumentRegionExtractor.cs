@@ -452,9 +452,9 @@ namespace CaldaVel.MiteTia.Platform.Engine
                 int newX = cornersMinX - padding + clipRect.X >= 0 ? cornersMinX - padding + clipRect.X : 0;
                 int newY = cornersMinY - padding + clipRect.Y >= 0 ? cornersMinY - padding + clipRect.Y : 0;
 
-                int newWidth = cornersMaxX + 2 * padding < docImage.Bitmap.Width ? cornersMaxX - cornersMinX + 1 + 2 * padding : docImage.Bitmap.Width - newX;
+                int newWidth = Math.Min(cornersMaxX - cornersMinX + 1 + 2 * padding, docImage.Bitmap.Width - newX);
                 
-                int newHeight = cornersMaxY + 2 * padding < docImage.Bitmap.Height ? cornersMaxY - cornersMinY + 1 + 2 * padding : docImage.Bitmap.Height - newY;
+                int newHeight = Math.Min(cornersMaxY - cornersMinY + 1 + 2 * padding, docImage.Bitmap.Height - newY);
 
                 var rotateClip = new Rectangle(newX, newY, newWidth, newHeight);
 
