@@ -49,7 +49,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                     if (!string.IsNullOrEmpty(subField.EndDelimiter))
                     {
                         // Find the end of the field
-                        int endPoint = sv.IndexOf(subField.EndDelimiter, subFieldPosition);
+                        int endPoint = (subFieldPosition <= sv.Length) ? sv.IndexOf(subField.EndDelimiter, subFieldPosition) : -1;
 
                         // Check to see if the end point is valid
                         if (endPoint >= 0)
@@ -63,7 +63,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                     if (!string.IsNullOrEmpty(subField.BeginDelimiter))
                     {
                         // Find the end of the delimiter
-                        int beginPoint = sv.IndexOf(subField.BeginDelimiter, subFieldPosition);
+                        int beginPoint = (subFieldPosition <= sv.Length) ? sv.IndexOf(subField.BeginDelimiter, subFieldPosition) : -1;
 
                         // Make sure there is a valid starting point and 
                         // that the area we are going to extract is within the array bounds
