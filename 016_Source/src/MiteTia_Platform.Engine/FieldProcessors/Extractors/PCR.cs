@@ -330,6 +330,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 			}
 			catch (Exception ex)
 			{
+				GC.SuppressFinalize(this);
 				throw new CaldaVelException(ex, "RSOcrExtractor:  Failed to load OCR engine", ex);
 			}
 
