@@ -86,6 +86,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             clone.EntireImage = EntireImage;
             clone.CaptureProfile = CaptureProfile;
             clone.Region = Region;
+            clone.m_Scorer = m_Scorer;
             foreach( CIE76ColorDifferenceFeature feature in m_ColorDifferenceFeatures )
             {
                 clone.ColorDifferenceFeatures.Add( feature.Clone() );
