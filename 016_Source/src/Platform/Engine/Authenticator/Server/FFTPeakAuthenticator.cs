@@ -156,6 +156,10 @@ namespace CaldaVel.MiteTia.Platform.Engine
                     {
                         missingOnly = true;
                     }
+                    else if (tempScore > bestScore)
+                    {
+                        bestScore = tempScore;
+                    }
                 }
                 else if (tempScore > bestScore)
                 {
