@@ -93,6 +93,11 @@ namespace CaldaVel.MiteTia.Platform.Engine
         {
           birthDate = (DateTime)birthDateField.Value;
         }
+        else
+        {
+          docAuth.Skipped = true;
+          return;
+        }
 
         DateTime earliestBday = new DateTime(1875, 1, 1);
 
@@ -139,6 +144,11 @@ namespace CaldaVel.MiteTia.Platform.Engine
           if (expiringDateField.Value is DateTime)
           {
             expirationDate = (DateTime)expiringDateField.Value;
+          }
+          else
+          {
+            docAuth.Skipped = true;
+            return;
           }
 
           if (expirationDate < DateTime.Today)
