@@ -61,18 +61,24 @@ namespace CaldaVel.MiteTia.Platform.Engine
                     new Imaging.ImageOperations.ColorConvert(Intel.Ipp.ConvertOper.CToGreen).Execute(fast, out green);
                     new Imaging.ImageOperations.ColorConvert(Intel.Ipp.ConvertOper.CToBlue).Execute(fast, out blue);
                     new Imaging.ImageOperations.Arith2(Intel.Ipp.Arith2Oper.Add, ValueRange8.Max).Execute(green, blue, out monoBitmap);
+                    green.Dispose();
+                    blue.Dispose();
                     break;
                 case OcrPreprocessorInfo.TextColorEnum.Green:
                     FastBitmap red, blue2;
                     new Imaging.ImageOperations.ColorConvert(Intel.Ipp.ConvertOper.CToRed).Execute(fast, out red);
                     new Imaging.ImageOperations.ColorConvert(Intel.Ipp.ConvertOper.CToBlue).Execute(fast, out blue2);
                     new Imaging.ImageOperations.Arith2(Intel.Ipp.Arith2Oper.Add, ValueRange8.Max).Execute(red, blue2, out monoBitmap);
+                    red.Dispose();
+                    blue2.Dispose();
                     break;
                 case OcrPreprocessorInfo.TextColorEnum.Blue:
                     FastBitmap red2, green2;
                     new Imaging.ImageOperations.ColorConvert(Intel.Ipp.ConvertOper.CToRed).Execute(fast, out red2);
                     new Imaging.ImageOperations.ColorConvert(Intel.Ipp.ConvertOper.CToGreen).Execute(fast, out green2);
                     new Imaging.ImageOperations.Arith2(Intel.Ipp.Arith2Oper.Add, ValueRange8.Max).Execute(red2, green2, out monoBitmap);
+                    red2.Dispose();
+                    green2.Dispose();
                     break;
                 }
 
