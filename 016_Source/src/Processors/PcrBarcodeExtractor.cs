@@ -202,6 +202,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                         {
                             DocumentRegionText region = new DocumentRegionText();
                             region.Text = Encoding.ASCII.GetString(barcodeDataToParse.RawData);
+                            documentField.Text = region;
                             documentField.Value = region.Text;
                             documentField.Reliability = m_Reliability;
 
