@@ -71,7 +71,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             docAuth.References.Add(region);
 
             docAuth.ZScore = info.Scorer.CalculateZScore(rawScore, region.Bitmap.HorizontalResolution, document.DeviceInfo, false);
-            docAuth.NormalizedZScore = info.Scorer.CalculateZScore(rawScore, region.Bitmap.HorizontalResolution, document.DeviceInfo, false);
+            docAuth.NormalizedZScore = info.Scorer.CalculateZScore(rawScore, region.Bitmap.HorizontalResolution, document.DeviceInfo, true);
             docAuth.Reliability = Reliability;
             docAuth.RawResult = rawScore >= info.Threshold ? 1.0f : 0.0f;
 
