@@ -93,7 +93,8 @@ namespace CaldaVel.MiteTia.Platform.Engine
 
 		public SDK.TransactionDocument.DocumentImage CloneForSDK()
 		{
-			lock (m_needsSetResolution)
+			lock (this)
+			lock (m_needsSetResolutionLock)
 			{
 				if ((bool)m_needsSetResolution)
 				{
@@ -189,7 +190,8 @@ namespace CaldaVel.MiteTia.Platform.Engine
 		{
 			get
 			{
-				lock (m_needsSetResolution)
+				lock (this)
+				lock (m_needsSetResolutionLock)
 				{
 					if ((bool)m_needsSetResolution)
 					{
@@ -219,7 +221,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 
 				if ((m_HorizontalSize != 0) && (m_VerticalSize != 0))
 				{
-					lock (m_needsSetResolution)
+					lock (m_needsSetResolutionLock)
 					{
 						m_needsSetResolution = true;
 						m_needsSetResolutionValue1 = ((float)value.Width) / m_HorizontalSize;
@@ -341,7 +343,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 		{
 			if (!force)
 			{
-				lock (m_needsSetResolution)
+				lock (m_needsSetResolutionLock)
 				{
                 m_needsSetResolution = true;
 					m_needsSetResolutionValue1 = horizontalSize;
@@ -451,6 +453,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 		private float m_VerticalSize;
 
 		private object m_needsSetResolution = false;
+		private readonly object m_needsSetResolutionLock = new object();
 		private float m_needsSetResolutionValue1;
 		private float m_needsSetResolutionValue2;
 
@@ -459,7 +462,8 @@ namespace CaldaVel.MiteTia.Platform.Engine
 		/// </summary>
 		internal void SetFinalized()
 		{
-			lock (m_needsSetResolution)
+			lock (this)
+			lock (m_needsSetResolutionLock)
 			{
 				if ((bool)m_needsSetResolution)
 					SetResolution(m_needsSetResolutionValue1, m_needsSetResolutionValue2, true);
