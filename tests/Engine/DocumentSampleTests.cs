@@ -1,4 +1,7 @@
+using System.Drawing;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using CaldaVel.MiteTia.Platform.Engine;
 using Xunit;
 using DocumentLighting = CaldaVel.MiteTia.Common.DocumentLighting;
@@ -43,6 +46,43 @@ namespace CaldaVel.Tests.Engine
 			}
 			finally
 			{
+				EngineTestSupport.RestoreLicense(previous);
+			}
+		}
+
+		[Fact]
+		public void SampleIsLoadedWithItsSizeUnderACommaDecimalCulture()
+		{
+			object previous = EngineTestSupport.SetLicense("Library_Full", "Feature_Authentication");
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			try
+			{
+				EngineTestSupport.LoadLibraryBehindAccessCheck();
+				using (MiteTiaEngine engine = new MiteTiaEngine())
+				{
+					Assert.True(engine.Start(EngineTestSupport.Settings()));
+					engine.ClassificationMode = CaldaVel.MiteTia.SDK.ClassificationMode.Manual;
+					SimulatedReader reader = new SimulatedReader(engine);
+					Bitmap card = new Bitmap(856, 540, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+					card.SetResolution(254, 254);
+					reader.Images[DocumentLighting.LightSpectrum.White] = card;
+					var document = reader.Read();
+
+					var sdkDocument = document.CloneForSDK();
+					document.InitializeDocumentSample(sdkDocument);
+					MemoryStream sample = new MemoryStream();
+					sdkDocument.SaveSample(sample, false);
+					sample.Position = 0;
+
+					Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+					var loaded = engine.LoadDocumentFromSample(sample);
+					Assert.Equal(sdkDocument.DocumentInfo.Size, loaded.DocumentInfo.Size);
+					engine.ReleaseDocumentSharedMemory(loaded.DocumentInfo.Id);
+				}
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
 				EngineTestSupport.RestoreLicense(previous);
 			}
 		}

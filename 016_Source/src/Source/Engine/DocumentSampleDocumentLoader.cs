@@ -419,11 +419,11 @@ namespace CaldaVel.MiteTia.Platform.Engine
         {
             Regex w = new Regex(@"Width=\d+\.\d+|Width=\d+");
             var mw = w.Match(s);
-            float Width = Convert.ToSingle(s.Substring(mw.Index, mw.Length).Split('=')[1]);
+            float Width = Convert.ToSingle(s.Substring(mw.Index, mw.Length).Split('=')[1], CultureInfo.InvariantCulture);
 
             Regex h = new Regex(@"Height=\d+\.\d+|Height=\d+");
             var mh = h.Match(s);
-            float Height = Convert.ToSingle(s.Substring(mh.Index, mh.Length).Split('=')[1]);
+            float Height = Convert.ToSingle(s.Substring(mh.Index, mh.Length).Split('=')[1], CultureInfo.InvariantCulture);
 
             return new SizeF(Width, Height);
         }
