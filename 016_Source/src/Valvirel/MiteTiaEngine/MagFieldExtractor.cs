@@ -46,12 +46,12 @@ namespace CaldaVel.MiteTia.Platform.Engine
 			if (!Log.IsInternalEnabled)
 			{
 				Log.Debug("MagFieldExtractor:  Extracted field {0} from field name {1} (mnemonic={2})",
-					documentField.LibraryField.Name, magstripeInfo.MagstripeField.LibraryField.Name, extractor_info.FieldMnemonic);
+					documentField.LibraryField.Name, (magstripeInfo.MagstripeField != null ? magstripeInfo.MagstripeField.LibraryField.Name : null), extractor_info.FieldMnemonic);
 			}
 			else
 			{
 				Log.Internal("MagFieldExtractor:  Extracted field {0} from field name {1} (mnemonic={2}) - value=[{3}]",
-					documentField.LibraryField.Name, magstripeInfo.MagstripeField.LibraryField.Name, extractor_info.FieldMnemonic, documentField.Value);
+					documentField.LibraryField.Name, (magstripeInfo.MagstripeField != null ? magstripeInfo.MagstripeField.LibraryField.Name : null), extractor_info.FieldMnemonic, documentField.Value);
 			}
 		}
 
