@@ -113,7 +113,7 @@ namespace Ozone.MRTD.ChipData.PKI.CMS
                     // if we are here, it means we failed the standard way
                     // lets do it manually then perhaps?
                     byte[] tbs = signer.GetEncodedSignedAttributes();
-                    byte[] digest = signer.GetContentDigest();
+                    byte[] digest = Asn1OctetString.GetInstance(signer.SignedAttributes[Org.BouncyCastle.Asn1.Cms.CmsAttributes.MessageDigest].AttrValues[0]).GetOctets();
                     byte[] signature = signer.GetSignature();
                     string signatureAlgorithm = signer.EncryptionAlgOid;
 
