@@ -489,19 +489,19 @@ namespace CaldaVel.MiteTia.Platform.Service
 		public static extern Int32 GetLastError();
 
 		[DllImport("advapi32.dll", CharSet=CharSet.Auto)]
-		private static extern UInt64 OpenSCManager(String machineName, String databaseName, ServiceControlAccessRights desiredAccess);
+		private static extern IntPtr OpenSCManager(String machineName, String databaseName, ServiceControlAccessRights desiredAccess);
 
 		[DllImport("advapi32.dll")]
-		private static extern Boolean CloseServiceHandle(UInt64 hSCObject);
+		private static extern Boolean CloseServiceHandle(IntPtr hSCObject);
 
 		[DllImport("advapi32.dll", CharSet=CharSet.Auto)]
-		private static extern UInt64 OpenService(UInt64 hSCManager, String serviceName, ServiceControlAccessRights desiredAccess);
+		private static extern IntPtr OpenService(IntPtr hSCManager, String serviceName, ServiceControlAccessRights desiredAccess);
 
 		[DllImport("advapi32.dll", CharSet=CharSet.Auto)]
-		private static extern Boolean ChangeServiceConfig(UInt64 hService, ServiceControlType dwServiceType, Int32 dwStartType, Int32 dwErrorControl, String lpBinaryPathName, String lpLoadOrderGroup, IntPtr lpdwTagId, String lpDependencies, String lpServiceStartName, String lpPassword, String lpDisplayName);
+		private static extern Boolean ChangeServiceConfig(IntPtr hService, ServiceControlType dwServiceType, Int32 dwStartType, Int32 dwErrorControl, String lpBinaryPathName, String lpLoadOrderGroup, IntPtr lpdwTagId, String lpDependencies, String lpServiceStartName, String lpPassword, String lpDisplayName);
 
 		[DllImport("advapi32.dll", CharSet=CharSet.Auto)]
-		private static extern Boolean ChangeServiceConfig2(UInt64 hService, ServiceConfig2InfoLevel dwInfoLevel, ref ServiceConfigDescriptionInfo lpInfo);
+		private static extern Boolean ChangeServiceConfig2(IntPtr hService, ServiceConfig2InfoLevel dwInfoLevel, ref ServiceConfigDescriptionInfo lpInfo);
 
 		private System.ServiceProcess.ServiceInstaller m_ServiceInstaller;
 		private System.ServiceProcess.ServiceProcessInstaller m_ProcessInstaller;
@@ -546,14 +546,14 @@ namespace CaldaVel.MiteTia.Platform.Service
 		/// <summary>Change a service's process type and description after it has been installed.</summary>
 		private static void ChangeServiceTypeAndDescription(String serviceName, ServiceControlType flags, String description)
 		{
-			UInt64 scmHandle = OpenSCManager(null, null, ServiceControlAccessRights.AllAccess);
-			if (scmHandle == 0)
+			IntPtr scmHandle = OpenSCManager(null, null, ServiceControlAccessRights.AllAccess);
+			if (scmHandle == IntPtr.Zero)
 			{
 				throw new Win32Exception(GetLastError(), "Error calling OpenSCManager");
 			}
 
-			UInt64 serviceHandle = OpenService(scmHandle, serviceName, ServiceControlAccessRights.AllAccess);
-			if (serviceHandle == 0)
+			IntPtr serviceHandle = OpenService(scmHandle, serviceName, ServiceControlAccessRights.AllAccess);
+			if (serviceHandle == IntPtr.Zero)
 			{
 				throw new Win32Exception(GetLastError(), "Error calling OpenService");
 			}
