@@ -107,10 +107,11 @@ namespace CaldaVel.Common.Imaging.Intel
                     IntPtr dst = Util.ExecutePtr(twolockedBITS, dstRoi, dstRoi);
                     int borderX = 1;
                     int borderY = 1;
+                    int srcStride = onelockedBITS.Stride;
                     if (srcRoi.X < borderX || (srcRoi.X + srcRoi.Width) > (onelockedBITS.Width - borderX) || srcRoi.Y < borderY || (srcRoi.Y + srcRoi.Height) > (onelockedBITS.Height - borderY))
                     {
                         border = new FastBitmap(srcRoi.Size.Width + (2 * borderX), srcRoi.Size.Height + (2 * borderY), onelockedBITS.PixelFormat);
-                        IntPtr ptr3 = FastBitmap.GetPointer(border.Bits, srcRoi.X, srcRoi.Y);
+                        IntPtr ptr3 = FastBitmap.GetPointer(border.Bits, 0, 0);
                         switch (srcBmp.PixelFormat)
                         {
                             case PixelFormat.Format8bppIndexed:
@@ -121,17 +122,17 @@ namespace CaldaVel.Common.Imaging.Intel
                                 Ipp.ippiCopyReplicateBorder_8u_C3R(src, onelockedBITS.Stride, srcRoi.Size, ptr3, border.Bits.Stride, border.Size, borderX, borderY);
                                 break;
                         }
-                        onelockedBITS = border.Bits;
-                        src = FastBitmap.GetPointer(border.Bits, srcRoi.X + borderX, srcRoi.Y + borderY);
+                        srcStride = border.Bits.Stride;
+                        src = FastBitmap.GetPointer(border.Bits, borderX, borderY);
                     }
                     switch (srcBmp.PixelFormat)
                     {
                         case PixelFormat.Format8bppIndexed:
-                            Ipp.ippiFilterSobelHoriz_8u_C1R(src, onelockedBITS.Stride, dst, twolockedBITS.Stride, srcRoi.Size);
+                            Ipp.ippiFilterSobelHoriz_8u_C1R(src, srcStride, dst, twolockedBITS.Stride, srcRoi.Size);
                             break;
 
                         case PixelFormat.Format24bppRgb:
-                            Ipp.ippiFilterSobelHoriz_8u_C3R(src, onelockedBITS.Stride, twolockedBITS.Scan0, twolockedBITS.Stride, srcRoi.Size);
+                            Ipp.ippiFilterSobelHoriz_8u_C3R(src, srcStride, twolockedBITS.Scan0, twolockedBITS.Stride, srcRoi.Size);
                             break;
                     }
                 }
@@ -181,10 +182,11 @@ namespace CaldaVel.Common.Imaging.Intel
                     IntPtr dst = Util.ExecutePtr(twolockedBITS, dstRoi, dstRoi);
                     int borderX = 1;
                     int borderY = 1;
+                    int srcStride = onelockedBITS.Stride;
                     if (srcRoi.X < borderX || (srcRoi.X + srcRoi.Width) > (onelockedBITS.Width - borderX) || srcRoi.Y < borderY || (srcRoi.Y + srcRoi.Height) > (onelockedBITS.Height - borderY))
                     {
                         border = new FastBitmap(srcRoi.Size.Width + (2 * borderX), srcRoi.Size.Height + (2 * borderY), onelockedBITS.PixelFormat);
-                        IntPtr ptr3 = FastBitmap.GetPointer(border.Bits, srcRoi.X, srcRoi.Y);
+                        IntPtr ptr3 = FastBitmap.GetPointer(border.Bits, 0, 0);
                         switch (srcBmp.PixelFormat)
                         {
                             case PixelFormat.Format8bppIndexed:
@@ -195,17 +197,17 @@ namespace CaldaVel.Common.Imaging.Intel
                                 Ipp.ippiCopyReplicateBorder_8u_C3R(src, onelockedBITS.Stride, srcRoi.Size, ptr3, border.Bits.Stride, border.Size, borderX, borderY);
                                 break;
                         }
-                        onelockedBITS = border.Bits;
-                        src = FastBitmap.GetPointer(border.Bits, srcRoi.X + borderX, srcRoi.Y + borderY);
+                        srcStride = border.Bits.Stride;
+                        src = FastBitmap.GetPointer(border.Bits, borderX, borderY);
                     }
                     switch (srcBmp.PixelFormat)
                     {
                         case PixelFormat.Format8bppIndexed:
-                            Ipp.ippiFilterSobelVert_8u_C1R(src, onelockedBITS.Stride, dst, twolockedBITS.Stride, srcRoi.Size);
+                            Ipp.ippiFilterSobelVert_8u_C1R(src, srcStride, dst, twolockedBITS.Stride, srcRoi.Size);
                             break;
 
                         case PixelFormat.Format24bppRgb:
-                            Ipp.ippiFilterSobelVert_8u_C3R(src, onelockedBITS.Stride, twolockedBITS.Scan0, twolockedBITS.Stride, srcRoi.Size);
+                            Ipp.ippiFilterSobelVert_8u_C3R(src, srcStride, twolockedBITS.Scan0, twolockedBITS.Stride, srcRoi.Size);
                             break;
                     }
                 }
@@ -346,12 +348,12 @@ namespace CaldaVel.Common.Imaging.Intel
                 hlsLockedBITS = hlsBmp.LockBits(hlsRoi, ImageLockMode.ReadWrite, hlsBmp.PixelFormat);
                 int[] destChannels = new int[] { 2, 1, 0 };
                 //ipp에서는 C#과 반대로 b,g,r순이므로 변환 함수의 사용을 위회 swap
-                Ipp.ippiSwapChannels_8u_C3IR(bgrLockedBITS.Scan0, bgrLockedBITS.Stride, bgrRoi.Size, destChannels);
                 if (bgrBmp.PixelFormat == PixelFormat.Format24bppRgb)
                 {
+                    Ipp.ippiSwapChannels_8u_C3IR(bgrLockedBITS.Scan0, bgrLockedBITS.Stride, bgrRoi.Size, destChannels);
                     Ipp.ippiRGBToHLS_8u_C3R(bgrLockedBITS.Scan0, bgrLockedBITS.Stride, hlsLockedBITS.Scan0, hlsLockedBITS.Stride, hlsRoi.Size);
+                    Ipp.ippiSwapChannels_8u_C3IR(bgrLockedBITS.Scan0, bgrLockedBITS.Stride, bgrRoi.Size, destChannels);
                 }
-                Ipp.ippiSwapChannels_8u_C3IR(bgrLockedBITS.Scan0, bgrLockedBITS.Stride, bgrRoi.Size, destChannels);
             }
             finally
             {
