@@ -24,6 +24,7 @@ namespace CaldaVel.Common.Imaging.ImageOp
       IntPtr srcBmpDataPtr = Util.ExecutePtr(srcBmpData, srcRoi, srcExecRoi);
       IntPtr dstBmpDataPtr = Util.ExecutePtr(dstBmpData, dstRoi, dstExecRoi);
       int[] mapping = new int[] { 2, 1, 0 };
+      if (srcBmpData.PixelFormat != PixelFormat.Format24bppRgb) return;
       // we use BGR order, but ippi expect RGB order
       // we first change to RGB order ...
       Ipp.ippiSwapChannels_8u_C3IR(srcBmpDataPtr, srcBmpData.Stride, srcExecRoi.Size, mapping);
