@@ -210,7 +210,7 @@ public class FindDocumentContour : ImageOperationBase
 					byte thresh;
 					Ippi.ippiComputeThreshold_Otsu_8u_C1R(source1.Scan0, source1.Stride, sourceSize, out thresh);
 
-					thresh = (byte)Math.Round(thresh * otsuFactor);
+					thresh = (byte)Math.Min(255.0, Math.Round(thresh * otsuFactor));
 					binaryBmp = new FastBitmap(source1.Width, source1.Height, source1.PixelFormat);
 
 					Ippi.ippiThreshold_Val_8u_C1R(source1.Scan0, source1.Stride, binaryBmp.Bits.Scan0, binaryBmp.Bits.Stride, sourceSize, thresh, 0, IppCmpOp.ippCmpLess);
@@ -297,6 +297,8 @@ public class FindDocumentContour : ImageOperationBase
 
 			resultBmp = new Bitmap(imageBmp.Width, imageBmp.Height, imageBmp.PixelFormat);
 			resultBmp.SetResolution(imageBmp.HorizontalResolution, imageBmp.VerticalResolution);
+			if (imageBmp.PixelFormat == PixelFormat.Format8bppIndexed)
+				resultBmp.Palette = imageBmp.Palette;
 
 			resultBmpData = resultBmp.LockBits(new Rectangle(Point.Empty, resultBmp.Size), ImageLockMode.WriteOnly, resultBmp.PixelFormat);
 			try
