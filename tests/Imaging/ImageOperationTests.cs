@@ -37,6 +37,19 @@ namespace CaldaVel.Tests.Imaging
 		}
 
 		[Fact]
+		public void MinMaxPercent_WithNoPercentGivesTheDarkestAndBrightestLevels()
+		{
+			using (FastBitmap image = FastGray(4, 1, (x, y) => (byte)(10 + 20 * x)))
+			{
+				MinMaxPercent levels = new MinMaxPercent();
+				levels.Execute(image);
+
+				Assert.Equal(10, levels.MinLevels[0]);
+				Assert.Equal(70, levels.MaxLevels[0]);
+			}
+		}
+
+		[Fact]
 		public void ColorDifference_FromAColourIsZeroOnThatColour()
 		{
 			using (Bitmap bmp = Color24(2, 1, (x, y) => x == 0 ? Color.FromArgb(200, 30, 40) : Color.FromArgb(10, 120, 230)))

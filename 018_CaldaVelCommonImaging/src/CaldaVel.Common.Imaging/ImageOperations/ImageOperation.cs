@@ -178,7 +178,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                 IntPtr bsource2Ptr = (IntPtr)FastBitmap.GetPointer(bsource2Bmp.Bits, source2Offset.X, source2Offset.Y);
 
                 ColorToGray c2g = new ColorToGray();
-                c2g.ExecuteImpl(source1Data, null, source1Size, source1Offset, Point.Empty, rsource1Data, source1Offset);
+                c2g.ExecuteImpl(source1Data, null, source1Size, source1Offset, Point.Empty, gsource1Data, source1Offset);
 
                 IntPtr[] source2RGBPtrs = new IntPtr[] { bsource2Ptr, jsource2Ptr, rsource2Ptr };
 
@@ -413,8 +413,8 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             {
                 case PixelFormat.Format24bppRgb:
                     {
-                        if (mean == null) mean = new double[3];
-                        if (stdDev == null) stdDev = new double[3];
+                        if (mean == null || mean.Length < 3) mean = new double[3];
+                        if (stdDev == null || stdDev.Length < 3) stdDev = new double[3];
 
                         for (int channel = 1; channel <= 3; channel++)
                         {
@@ -698,7 +698,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 				{
 					count += histogram[band][level];
 					sum += histogram[band][level] * level;
-					if(count >= minCount)
+					if(count > 0 && count >= minCount)
 						break;
 				}
 				minLevels[band] = (byte)(sum/count);
@@ -710,7 +710,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 				{
 					count += histogram[band][level];
 					sum += histogram[band][level] * level;
-					if(count >= maxCount)
+					if(count > 0 && count >= maxCount)
 						break;
 				}
 				maxLevels[band] = (byte)(sum/count);
