@@ -100,10 +100,10 @@ namespace CaldaVel.Common.Imaging.ImageOperations {
 					// Create Histogram
 					int[][] histogram = new int[1][];
 					histogram[0] = new int[256];
-					Intel.Ipp.ippiHistogramEven_8u_C1R(hueBitmapPtr, hueBitmapData.Stride, origRoi.Size, histogram, histogram[0].Length + 1, 0, histogram[0].Length);
+					Intel.Ipp.ippiHistogramEven_8u_C1R(hueBitmapPtr, hueBitmapData.Stride, sourceSize, histogram, histogram[0].Length + 1, 0, histogram[0].Length);
 					int[] levels = null;
 					int[] values = null;
-					ComputeLut(origRoi, histogram, 0, blackThreshold, whiteThreshold, out levels, out values);
+					ComputeLut(new Rectangle(source1Offset, sourceSize), histogram, 0, blackThreshold, whiteThreshold, out levels, out values);
 					// Perform LUT
 					FastBitmap stretchedBitmap = ImageOperationBase.CreateTemporaryBitmap(source1.Width, source1.Height, PixelFormat.Format8bppIndexed);
 					var stretchedBitmapData = stretchedBitmap.Bits;
@@ -122,11 +122,11 @@ namespace CaldaVel.Common.Imaging.ImageOperations {
 				case PixelFormat.Format8bppIndexed:
 					int[][] histogram1 = new int[1][];
 					histogram1[0] = new int[256];
-					Intel.Ipp.ippiHistogramEven_8u_C1R(src1Ptr, source1.Stride, origRoi.Size, histogram1, histogram1[0].Length + 1, 0, histogram1[0].Length);
+					Intel.Ipp.ippiHistogramEven_8u_C1R(src1Ptr, source1.Stride, sourceSize, histogram1, histogram1[0].Length + 1, 0, histogram1[0].Length);
 					int[] levels1 = null;
 					int[] values1 = null;
-					ComputeLut(origRoi, histogram1, 0, blackThreshold, whiteThreshold, out levels1, out values1);
-					ImageOp.LutLinear.Execute(source1, origRoi, origRoi, result, resultRoi, resultRoi, levels1, values1);
+					ComputeLut(new Rectangle(source1Offset, sourceSize), histogram1, 0, blackThreshold, whiteThreshold, out levels1, out values1);
+					ImageOp.LutLinear.Execute(source1, origRoi, new Rectangle(source1Offset, sourceSize), result, resultRoi, new Rectangle(resultOffset, sourceSize), levels1, values1);
 					break;
 				default:
 					throw new CaldaVelException("Unsupported pixel type {0} in ContrastStretch image operation", source1.PixelFormat);
