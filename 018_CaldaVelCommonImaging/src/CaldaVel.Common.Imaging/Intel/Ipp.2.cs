@@ -795,12 +795,15 @@ namespace CaldaVel.Common.Imaging.Intel {
                                            out Single[] Maxs,
                                            out Int32[] XVals,
                                            out Int32[] YVals) {
+      Maxs = new Single[3];
+      XVals = new Int32[3];
+      YVals = new Int32[3];
       CheckRC(_ippiMaxIndx_32f_C3R(  src,
                                      srcStep,
                                      roiSize,
-                                     out Maxs,
-                                     out XVals,
-                                     out YVals));
+                                     Maxs,
+                                     XVals,
+                                     YVals));
     }
     public static void ippiMean_8u_C1R(IntPtr src,
                                        Int32 srcStep,
@@ -814,11 +817,12 @@ namespace CaldaVel.Common.Imaging.Intel {
     public static void ippiMean_8u_C3R(IntPtr src,
                                        Int32 srcStep,
                                        System.Drawing.Size roiSize,
-                                       out Double mean) {
+                                       out Double[] mean) {
+      mean = new Double[3];
       CheckRC(_ippiMean_8u_C3R(  src,
                                  srcStep,
                                  roiSize,
-                                 out mean));
+                                 mean));
     }
 
     public static void ippiMin_32f_C1R(IntPtr src,

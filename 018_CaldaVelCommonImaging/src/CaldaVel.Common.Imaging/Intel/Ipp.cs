@@ -194,11 +194,11 @@ namespace CaldaVel.Common.Imaging.Intel
         [DllImport(iDll, EntryPoint = "ippiAddC_16u_C1IRSfs")]
         private static extern IppStatus _ippiAddC_16u_C1IRSfs(byte value, IntPtr src1, int src1Step, Size roiSize, int scaleFactor);
         [DllImport(iDll, EntryPoint = "ippiAddC_16u_C3IRSfs")]
-        private static extern IppStatus _ippiAddC_16u_C3IRSfs(byte[] values, IntPtr src1, int src1Step, Size roiSize, int scaleFactor);
+        private static extern IppStatus _ippiAddC_16u_C3IRSfs(ushort[] values, IntPtr src1, int src1Step, Size roiSize, int scaleFactor);
         [DllImport(iDll, EntryPoint = "ippiAddC_16u_C1RSfs")]
         private static extern IppStatus _ippiAddC_16u_C1RSfs(IntPtr src1, int src1Step, byte value, IntPtr dst1, int dst1Step, Size roiSize, int scaleFactor);
         [DllImport(iDll, EntryPoint = "ippiAddC_16u_C3RSfs")]
-        private static extern IppStatus _ippiAddC_16u_C3RSfs(IntPtr src1, int src1Step, byte[] values, IntPtr dst1, int dst1Step, Size roiSize, int scaleFactor);
+        private static extern IppStatus _ippiAddC_16u_C3RSfs(IntPtr src1, int src1Step, ushort[] values, IntPtr dst1, int dst1Step, Size roiSize, int scaleFactor);
         [DllImport(iDll, EntryPoint = "ippiAddRandGauss_Direct_8u_C1IR")]
         private static extern IppStatus _ippiAddRandGauss_Direct_8u_C1IR(IntPtr src1, int src1Step, Size roiSize, byte lowvalue, byte highvalue, ref int seed);
         [DllImport(iDll, EntryPoint = "ippiAddRandGauss_Direct_8u_C3IR")]
@@ -522,11 +522,11 @@ namespace CaldaVel.Common.Imaging.Intel
         [DllImport(iDll, EntryPoint = "ippiMaxIndx_32f_C1R")]
         private static extern IppStatus _ippiMaxIndx_32f_C1R(IntPtr src, int srcStep, Size roiSize, out float Max, out int XVal, out int YVal);
         [DllImport(iDll, EntryPoint = "ippiMaxIndx_32f_C3R")]
-        private static extern IppStatus _ippiMaxIndx_32f_C3R(IntPtr src, int srcStep, Size roiSize, out float[] Maxs, out int[] XVals, out int[] YVals);
+        private static extern IppStatus _ippiMaxIndx_32f_C3R(IntPtr src, int srcStep, Size roiSize, [Out]float[] Maxs, [Out]int[] XVals, [Out]int[] YVals);
         [DllImport(iDll, EntryPoint = "ippiMean_8u_C1R")]
         private static extern IppStatus _ippiMean_8u_C1R(IntPtr src, int srcStep, Size roiSize, out double mean);
         [DllImport(iDll, EntryPoint = "ippiMean_8u_C3R")]
-        private static extern IppStatus _ippiMean_8u_C3R(IntPtr src, int srcStep, Size roiSize, out double mean);
+        private static extern IppStatus _ippiMean_8u_C3R(IntPtr src, int srcStep, Size roiSize, [Out]double[] mean);
         [DllImport(iDll, EntryPoint = "ippiMin_32f_C1R")]
         private static extern IppStatus _ippiMin_32f_C1R(IntPtr src, int srcStep, Size roiSize, out float Min);
         [DllImport(iDll, EntryPoint = "ippiMin_8u_C1R")]

@@ -436,7 +436,7 @@ namespace CaldaVel.Common.Imaging.Intel
             CheckRC(_ippiAddC_16u_C1IRSfs(value, src1, src1Step, roiSize, scaleFactor));
         }
 
-        public static void ippiAddC_16u_C3IRSfs(byte[] values, nint src1, int src1Step, Size roiSize, int scaleFactor)
+        public static void ippiAddC_16u_C3IRSfs(ushort[] values, nint src1, int src1Step, Size roiSize, int scaleFactor)
         {
             CheckRC(_ippiAddC_16u_C3IRSfs(values, src1, src1Step, roiSize, scaleFactor));
         }
@@ -446,7 +446,7 @@ namespace CaldaVel.Common.Imaging.Intel
             CheckRC(_ippiAddC_16u_C1RSfs(src1, src1Step, value, dst1, dst1Step, roiSize, scaleFactor));
         }
 
-        public static void ippiAddC_16u_C3RSfs(nint src1, int src1Step, byte[] values, nint dst1, int dst1Step, Size roiSize, int scaleFactor)
+        public static void ippiAddC_16u_C3RSfs(nint src1, int src1Step, ushort[] values, nint dst1, int dst1Step, Size roiSize, int scaleFactor)
         {
             CheckRC(_ippiAddC_16u_C3RSfs(src1, src1Step, values, dst1, dst1Step, roiSize, scaleFactor));
         }
