@@ -294,7 +294,10 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                 source2Bits = source2.Bits;
             }
 
-            this.ValidateSourceRoi(source1Bits, source2Bits, ref sourceSize, source1Offset, source2Offset);
+            if (source1Bits != null || source2Bits != null)
+            {
+                this.ValidateSourceRoi(source1Bits, source2Bits, ref sourceSize, source1Offset, source2Offset);
+            }
 
             #region Determine the result bits
             if (result != null)
@@ -487,7 +490,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                     ColorPalette preferredPalette = preferredSource.Palette;
                     ColorPalette palette = result.Palette;
 
-                    for (int i = 0; i < 256; i++)
+                    for (int i = 0; i < 256 && i < preferredPalette.Entries.Length; i++)
                     {
                         palette.Entries[i] = preferredPalette.Entries[i];
                     }
