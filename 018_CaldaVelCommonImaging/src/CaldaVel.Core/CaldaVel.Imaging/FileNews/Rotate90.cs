@@ -156,7 +156,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                     Ipp.ippiRotate_8u_C1R(pSource, sourceSize, source.Stride, sourceROI, pResult, result.Stride, destROI, angle, xShift, yShift, interpolation);
                     break;
                 default:
-                    break;
+                    throw new CaldaVelException("Pixel format is not supported in Rotate90 image operation");
             }
         }
 
