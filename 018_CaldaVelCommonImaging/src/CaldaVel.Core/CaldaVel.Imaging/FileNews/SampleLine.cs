@@ -120,6 +120,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             int total = 0;
             int start = -1;
             int end = 0;
+            int count = 0;
 
             byte[] bLine = Line;
 
@@ -131,6 +132,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                         if (bLine[x] >= lowerBound && bLine[x] <= upperBound)
                         {
                             total += bLine[x];
+                            count++;
                             if (start == -1)
                                 start = x;
                             end = x;
@@ -143,7 +145,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 
             double avg;
             if (start != -1)
-                avg = (total / (end - start + 1));
+                avg = ((double)total / count);
             else
                 avg = 0;
             return avg;
