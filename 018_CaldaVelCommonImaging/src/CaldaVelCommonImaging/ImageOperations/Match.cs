@@ -119,7 +119,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                 ColorToGray bs = new ColorToGray();
                 image1 = temp1bitmap.Bits;
                 image1offset = source1Offset;
-                bs.ExecuteImpl(source1, null, source1Size, source1Offset,  Point.Empty, image1, source1Offset);
+                bs.ExecuteImpl(source1, null, source1Size, Point.Empty,  Point.Empty, image1, Point.Empty);
             }
 
             if (source2.PixelFormat == PixelFormat.Format8bppIndexed)
@@ -133,15 +133,15 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                 ColorToGray bt = new ColorToGray();
                 image2 = temp2bitmap.Bits;
                 image2offset = source2Offset;
-                bt.ExecuteImpl(source2, null, source2Size, source2Offset,  Point.Empty, image2, source2Offset);
+                bt.ExecuteImpl(source2, null, source2Size, Point.Empty,  Point.Empty, image2, Point.Empty);
             }
 
             IntPtr ipSrc = FastBitmap.GetPointer(image1, image1offset.X, image1offset.Y);
             IntPtr ipTarget = FastBitmap.GetPointer(image2, image2offset.X, image2offset.Y);
             IntPtr ipDest = FastBitmap.GetPointer(result, resultOffset.X, resultOffset.Y);
 
-            Size RoiSize = new Size(image1.Width, image1.Height);
-            Size RoiSizeT = new Size(image2.Width, image2.Height);
+            Size RoiSize = new Size(image1.Width - image1offset.X, image1.Height - image1offset.Y);
+            Size RoiSizeT = new Size(image2.Width - image2offset.X, image2.Height - image2offset.Y);
 
             FastBitmap destfp = CreateTemporaryBitmap(image1.Width, image1.Height, PixelFormat.Format32bppRgb);
             BitmapData destbm = destfp.Bits;
@@ -170,7 +170,8 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                     break;
 
                 case MatchMethod.SqDiffNorm:
-                    GetBufferSize = 0;
+                    Native.ippiMatchTemplateGetBufSize_SqDiffNorm(RoiSize, RoiSizeT, Native.DataType.ipp8u, out GetBufferSize);
+                    GetBufferBuffer = new byte[GetBufferSize];
 
                     Native.ippiMatchTemplate_SqDiffNormed_8u32f_C1R(ipSrc, image1.Stride, RoiSize,
                         ipTarget, image2.Stride, RoiSizeT,
