@@ -130,7 +130,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             Size source1ROISize = sourceSize;
 
             IntPtr pSource2 = FastBitmap.GetPointer(source2Data, source2Offset.X, source2Offset.Y);
-            Size source2ROISize = new Size(source2Data.Width, source2Data.Height);
+            Size source2ROISize = new Size(source2Data.Width - source2Offset.X, source2Data.Height - source2Offset.Y);
 
             FastBitmap temp1bitmap = null;
             FastBitmap temp2bitmap = null;
