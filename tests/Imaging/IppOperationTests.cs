@@ -50,6 +50,19 @@ namespace CaldaVel.Tests.Imaging
 		}
 
 		[Fact]
+		public void Arith2_InPlaceOnTheFirstSourceSubtractsItFromTheSecond()
+		{
+			using (FastBitmap a = FastGray(4, 1, (x, y) => new byte[] { 2, 2, 4, 9 }[x]))
+			using (FastBitmap b = FastGray(4, 1, (x, y) => new byte[] { 7, 5, 3, 1 }[x]))
+			{
+				FastBitmap result = a;
+				new Arith2(Ipp.Arith2Oper.Sub, 0).Execute(a, b, ref result);
+
+				Assert.Equal(new byte[] { 5, 3, 0, 0 }, new[] { At(a, 0, 0), At(a, 1, 0), At(a, 2, 0), At(a, 3, 0) });
+			}
+		}
+
+		[Fact]
 		public void Arith2_DivisionByZeroPixelRaisesIppWarningAsException()
 		{
 			using (FastBitmap a = FastGray(2, 1, (x, y) => (byte)x))

@@ -140,12 +140,18 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                            ippiAdd_8u_C1IRSfs(srcPtr, src.Stride, dstPtr, result.Stride, sourceSize, scaleFactor);
                         break;
                      case Arith2Oper.Sub:
+                        if (source1 == result)
+                           ippiSub_8u_C1RSfs(dstPtr, result.Stride, srcPtr, src.Stride, dstPtr, result.Stride, sourceSize, scaleFactor);
+                        else
                            ippiSub_8u_C1IRSfs(srcPtr, src.Stride, dstPtr, result.Stride, sourceSize, scaleFactor);
                         break;
                      case Arith2Oper.Mul:
                            ippiMul_8u_C1IRSfs(srcPtr, src.Stride, dstPtr, result.Stride, sourceSize, scaleFactor);
                         break;
                      case Arith2Oper.Div:
+                        if (source1 == result)
+                           ippiDiv_8u_C1RSfs(dstPtr, result.Stride, srcPtr, src.Stride, dstPtr, result.Stride, sourceSize, scaleFactor);
+                        else
                            ippiDiv_8u_C1IRSfs(srcPtr, src.Stride, dstPtr, result.Stride, sourceSize, scaleFactor);
                         break;
                      case Arith2Oper.MulScale:
@@ -165,12 +171,18 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                            ippiAdd_8u_C3IRSfs(srcPtr, src.Stride, dstPtr, result.Stride, sourceSize, scaleFactor);
                         break;
                      case Arith2Oper.Sub:
+                        if (source1 == result)
+                           ippiSub_8u_C3RSfs(dstPtr, result.Stride, srcPtr, src.Stride, dstPtr, result.Stride, sourceSize, scaleFactor);
+                        else
                            ippiSub_8u_C3IRSfs(srcPtr, src.Stride, dstPtr, result.Stride, sourceSize, scaleFactor);
                         break;
                      case Arith2Oper.Mul:
                            ippiMul_8u_C3IRSfs(srcPtr, src.Stride, dstPtr, result.Stride, sourceSize, scaleFactor);
                         break;
                      case Arith2Oper.Div:
+                        if (source1 == result)
+                           ippiDiv_8u_C3RSfs(dstPtr, result.Stride, srcPtr, src.Stride, dstPtr, result.Stride, sourceSize, scaleFactor);
+                        else
                            ippiDiv_8u_C3IRSfs(srcPtr, src.Stride, dstPtr, result.Stride, sourceSize, scaleFactor);
                         break;
                      case Arith2Oper.MulScale:
