@@ -124,10 +124,10 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             }
 
             Red1Data = m_Red1Bmp.LockBits(new Rectangle(Point.Empty, m_Red1Bmp.Size), ImageLockMode.ReadWrite, m_Red1Bmp.PixelFormat);
-            Grn1Data = m_Grn1Bmp.LockBits(new Rectangle(Point.Empty, m_Grn1Bmp.Size), ImageLockMode.WriteOnly, m_Grn1Bmp.PixelFormat);
+            Grn1Data = m_Grn1Bmp.LockBits(new Rectangle(Point.Empty, m_Grn1Bmp.Size), ImageLockMode.ReadOnly, m_Grn1Bmp.PixelFormat);
 
-            Grn2Data = m_Grn2Bmp.LockBits(new Rectangle(Point.Empty, m_Grn2Bmp.Size), ImageLockMode.WriteOnly, m_Grn2Bmp.PixelFormat);
-            Blu2Data = m_Blu2Bmp.LockBits(new Rectangle(Point.Empty, m_Blu2Bmp.Size), ImageLockMode.WriteOnly, m_Blu2Bmp.PixelFormat);
+            Grn2Data = m_Grn2Bmp.LockBits(new Rectangle(Point.Empty, m_Grn2Bmp.Size), ImageLockMode.ReadOnly, m_Grn2Bmp.PixelFormat);
+            Blu2Data = m_Blu2Bmp.LockBits(new Rectangle(Point.Empty, m_Blu2Bmp.Size), ImageLockMode.ReadOnly, m_Blu2Bmp.PixelFormat);
 
             ExecuteImpl(Red1Data, m_Red1Loc,
                         Grn1Data, m_Grn1Loc,
