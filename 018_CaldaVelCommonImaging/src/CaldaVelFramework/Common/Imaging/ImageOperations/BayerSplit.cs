@@ -108,7 +108,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                sourceSize.Height = source1.Height - source1Offset.Y;
             }
 
-            if (m_Red1Bmp == null)
+            if (m_Red1Bmp == null || m_Red1Bmp.Width < sourceSize.Width/2 || m_Red1Bmp.Height < sourceSize.Height/2)
             {
                m_Red1Bmp = new Bitmap(sourceSize.Width/2, sourceSize.Height/2, source1.PixelFormat);
 
@@ -119,7 +119,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                m_Red1Bmp.Palette = cp;
             }
       
-            if (m_Grn1Bmp == null)
+            if (m_Grn1Bmp == null || m_Grn1Bmp.Width < sourceSize.Width/2 || m_Grn1Bmp.Height < sourceSize.Height/2)
             {
                m_Grn1Bmp = new Bitmap(sourceSize.Width/2, sourceSize.Height/2, source1.PixelFormat);
                   
@@ -130,7 +130,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                m_Grn1Bmp.Palette = cp;
             }
 
-            if (m_Grn2Bmp == null)
+            if (m_Grn2Bmp == null || m_Grn2Bmp.Width < sourceSize.Width/2 || m_Grn2Bmp.Height < sourceSize.Height/2)
             {
                m_Grn2Bmp = new Bitmap(sourceSize.Width/2, sourceSize.Height/2, source1.PixelFormat);
                
@@ -141,7 +141,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                m_Grn2Bmp.Palette = cp;
             }
             
-            if (m_Blu2Bmp == null)
+            if (m_Blu2Bmp == null || m_Blu2Bmp.Width < sourceSize.Width/2 || m_Blu2Bmp.Height < sourceSize.Height/2)
             {
                m_Blu2Bmp = new Bitmap(sourceSize.Width/2, sourceSize.Height/2, source1.PixelFormat);
                   
