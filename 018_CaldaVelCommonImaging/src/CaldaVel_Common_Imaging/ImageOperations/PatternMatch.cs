@@ -230,6 +230,8 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             if (source1.PixelFormat ==  PixelFormat.Format24bppRgb && source2.PixelFormat == PixelFormat.Format24bppRgb)
                 colororg = true;
 
+            if (matchlist == null)
+                matchlist = new ArrayList();
             matchlist.Clear();
             bestmatch.DiffScore = 0;
             bestmatch.RawScore = 0;
@@ -328,7 +330,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             {
                 fb2 = CreateTemporaryBitmap(tmp.Width, tmp.Height, tmp.PixelFormat);
                 matchData = fb2.Bits;
-                matchLoc = loc2;
+                matchLoc = Point.Empty;
                 matchPtr = FastBitmap.GetPointer(matchData, matchLoc.X, matchLoc.Y);
                 matchSize = new Size(matchData.Width, matchData.Height);
                 switch (tmp.PixelFormat)
@@ -615,6 +617,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                 if (colororg)
                 {
                     validdiff = matcher.BestMatch;
+                    validraw = matcher.BestMatch;
                 }
                 else
                 {
@@ -645,7 +648,6 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                     validraw = match.ScoreMatch;
                     validdiff = match.ScoreDiff;
                 }
-                validraw = matcher.BestMatch;
                 if (combineScores)
                     valid = (validraw + validdiff) / (double)2;
                 else
