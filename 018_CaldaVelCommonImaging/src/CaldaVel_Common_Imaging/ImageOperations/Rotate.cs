@@ -71,16 +71,22 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             //dimensions of the result to accommodate the transformation: between -45 and 45 degrees the size stays the same,
             //between 45 and 135 degrees (either direction) width and height are swapped
             Size resultSize = Size.Empty;
+            double angle = Math.IEEERemainder(m_Angle, 360);
             
-            if (m_Angle >= -45 && m_Angle < 45)
+            if (angle >= -45 && angle < 45)
             {
                 resultSize.Width = sourceSize.Width;
                 resultSize.Height = sourceSize.Height;
             }
-            else if (m_Angle >= 45 && m_Angle < 135 || m_Angle < -45 && m_Angle >= -135)
+            else if (angle >= 45 && angle < 135 || angle < -45 && angle >= -135)
             {
                 resultSize.Width = sourceSize.Height;
                 resultSize.Height = sourceSize.Width;
+            }
+            else
+            {
+                resultSize.Width = sourceSize.Width;
+                resultSize.Height = sourceSize.Height;
             }
 
             resultSize.Width += resultOffset.X;
@@ -122,7 +128,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             double xshift = 0;
             double newwidth = sourceSize.Width;
             
-            resultRect = new Rectangle(resultOffset, sourceSize);
+            resultRect = new Rectangle(Point.Empty, new Size(result.Width - resultOffset.X, result.Height - resultOffset.Y));
 
             // Now do transformation
 
@@ -152,6 +158,8 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                         }
                     break;
                 }
+                default:
+                    throw new CaldaVelException("Unsupported pixel format in Rotate image operation");
             }
         }
     }
