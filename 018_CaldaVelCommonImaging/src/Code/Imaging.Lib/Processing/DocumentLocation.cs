@@ -55,13 +55,14 @@ namespace CaldaVel.Common.Imaging.Processing {
 		{
 			m_SkewCorrectionChecked = false;
 			m_SkewCorrectionSettingsExceeded = false;
+			m_TotalSkewAngle = 0.0;
 
 			CaldaVel.Common.RectangleM roiM = new CaldaVel.Common.RectangleM(roi, bitmap.HorizontalResolution, CaldaVel.Common.Measure.ResolutionUnit.Metric);
 			if (!roi.IsEmpty)
 			{
-				if (roiM.Height.Millimeters <= (ID1Size.Height * 1.1))
+				if (Math.Min(roiM.Height.Millimeters, roiM.Width.Millimeters) <= (ID1Size.Height * 1.1))
 					m_orientingData.DocId = DocumentId.ID1;
-				else if (roiM.Height.Millimeters <= (ID2Size.Height * 1.1))
+				else if (Math.Min(roiM.Height.Millimeters, roiM.Width.Millimeters) <= (ID2Size.Height * 1.1))
 					m_orientingData.DocId = DocumentId.ID2;
 				else
 					m_orientingData.DocId = DocumentId.ID3;
