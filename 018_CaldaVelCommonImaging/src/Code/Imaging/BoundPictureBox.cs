@@ -180,6 +180,7 @@ namespace CaldaVel.Common.Imaging
 				case Edge.Top:
 					if ((Bottom - newPoint.Y) < minRegionSize)
 					{
+						Location = new Point(Location.X, Bottom - minRegionSize);
 						Height = minRegionSize;
 					}
 					else
@@ -203,6 +204,7 @@ namespace CaldaVel.Common.Imaging
 				case Edge.Left:
 					if ((Right - newPoint.X) < minRegionSize)
 					{
+						Location = new Point(Right - minRegionSize, Location.Y);
 						Width = minRegionSize;
 					}
 					else
@@ -216,13 +218,16 @@ namespace CaldaVel.Common.Imaging
 					{
 						Width = minRegionSize;
 					}
-					else if ((newPoint.Y - Location.Y) < minRegionSize)
+					else
+					{
+						Width = newPoint.X - Location.X;
+					}
+					if ((newPoint.Y - Location.Y) < minRegionSize)
 					{
 						Height = minRegionSize;
 					}
 					else
 					{
-						Width = newPoint.X - Location.X;
 						Height = newPoint.Y - Location.Y;
 					}
 					break;
@@ -231,13 +236,16 @@ namespace CaldaVel.Common.Imaging
 					{
 						Width = minRegionSize;
 					}
-					else if ((Bottom - newPoint.Y) < minRegionSize)
+					else
+					{
+						Width = newPoint.X - Location.X;
+					}
+					if ((Bottom - newPoint.Y) < minRegionSize)
 					{
 						Height = minRegionSize;
 					}
 					else
 					{
-						Width = newPoint.X - Location.X;
 						Height = Bottom - newPoint.Y;
 						Location = new Point(Location.X, newPoint.Y);
 					}
@@ -247,13 +255,16 @@ namespace CaldaVel.Common.Imaging
 					{
 						Height = minRegionSize;
 					}
-					else if ((Right - newPoint.X) < minRegionSize)
+					else
+					{
+						Height = newPoint.Y - Location.Y;
+					}
+					if ((Right - newPoint.X) < minRegionSize)
 					{
 						Width = minRegionSize;
 					}
 					else
 					{
-						Height = newPoint.Y - Location.Y;
 						Width = Right - newPoint.X;
 						Location = new Point(newPoint.X, Location.Y);
 					}
@@ -263,15 +274,19 @@ namespace CaldaVel.Common.Imaging
 					{
 						Height = minRegionSize;
 					}
-					else if ((Right - newPoint.X) < minRegionSize)
+					else
+					{
+						Height = Bottom - newPoint.Y;
+						Location = new Point(Location.X, newPoint.Y);
+					}
+					if ((Right - newPoint.X) < minRegionSize)
 					{
 						Width = minRegionSize;
 					}
 					else
 					{
-						Height = Bottom - newPoint.Y;
 						Width = Right - newPoint.X;
-						Location = new Point(newPoint.X, newPoint.Y);
+						Location = new Point(newPoint.X, Location.Y);
 					}
 					break;
 			}
