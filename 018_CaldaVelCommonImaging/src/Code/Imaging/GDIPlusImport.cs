@@ -92,6 +92,8 @@ namespace CaldaVel.Common.Imaging
         public static extern Status GdiplusStartup(ref UInt64 token, ref GdiplusStartupInput input, ref GdiplusStartupOutput output);
         [DllImport("gdiplus.dll", CharSet = CharSet.Unicode, ExactSpelling = true, SetLastError = true)]
         public static extern void GdiplusShutdown(ref UInt64 token);
+        [DllImport("gdiplus.dll", EntryPoint = "GdiplusShutdown", ExactSpelling = true, SetLastError = true)]
+        private static extern void GdiplusShutdownByValue(UIntPtr token);
 
         /// <summary>
         /// Allocate a block of unmanaged memory. Warning: This memory MUST be
@@ -208,7 +210,7 @@ namespace CaldaVel.Common.Imaging
         /// </summary>
         public static void GDIPlusShutdown()
         {
-            GdiplusShutdown(ref GdiPlusToken);
+            GdiplusShutdownByValue(new UIntPtr(GdiPlusToken));
         }
 
         /// <summary>
