@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
 
 using CaldaVel.Common.Imaging;
 using Xunit;
@@ -32,6 +33,38 @@ namespace CaldaVel.Tests.Imaging
 								darkPixels++;
 					Assert.Equal(0, darkPixels);
 				}
+			}
+		}
+
+		[Fact]
+		public void Execute_AfterColourBackgroundImage_CropsColourDocument()
+		{
+			// The empty dark reader, then the same document as above on it, both taken in colour
+			using (Bitmap empty = Colour(Gray(400, 400, (x, y) => (byte)(12 + (x * 7919 + y * 104729) % 23))))
+			using (Bitmap captured = Colour(Document(new Size(400, 400), new Size(120, 200), 6, 12, 205)))
+			using (FastBitmap fbEmpty = new FastBitmap(empty))
+			using (FastBitmap fb = new FastBitmap(captured))
+			using (CropRotateDeskew crd = new CropRotateDeskew())
+			{
+				crd.ProcessBackgroundImage(fbEmpty);
+				using (FastBitmap result = crd.Execute(fb))
+				{
+					Assert.Equal(PixelFormat.Format24bppRgb, result.PixelFormat);
+					Assert.InRange(result.Width, 196, 210);
+					Assert.InRange(result.Height, 116, 130);
+				}
+			}
+		}
+
+		private static Bitmap Colour(Bitmap gray)
+		{
+			using (gray)
+			{
+				Bitmap colour = new Bitmap(gray.Width, gray.Height, PixelFormat.Format24bppRgb);
+				colour.SetResolution(gray.HorizontalResolution, gray.VerticalResolution);
+				using (Graphics g = Graphics.FromImage(colour))
+					g.DrawImage(gray, new Rectangle(Point.Empty, gray.Size));
+				return colour;
 			}
 		}
 	}

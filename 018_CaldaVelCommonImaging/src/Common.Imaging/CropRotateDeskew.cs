@@ -276,7 +276,17 @@ namespace CaldaVel.Common.Imaging
                         Int32 width = (int)Math.Round(fbCaptured.Width * scale);
                         Int32 height = (int)Math.Round(fbCaptured.Height * scale);
 
+                        // Convert a color image to a gray image.
+                        FastBitmap fbGray = null;
+                        if (fbCaptured.PixelFormat == PixelFormat.Format24bppRgb)
+                        {
+                            ColorToGray colorToGray = new ColorToGray();
+                            colorToGray.Execute(fbCaptured, ref fbGray);
+                            fbCaptured = fbGray;
+                        }
+
                         // Allocate the resized image.
+                        using (fbGray)
                         using (FastBitmap fbResized = new FastBitmap(width,
                                 height, fbCaptured.PixelFormat))
                         {
