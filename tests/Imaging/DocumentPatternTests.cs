@@ -48,5 +48,24 @@ namespace CaldaVel.Tests.Imaging
 				Assert.True(ud.InvertedResult > 0.9 && ud.InvertedResult > 2 * ud.Result, ud.ToString());
 			}
 		}
+
+		[Fact]
+		public void CompareUD_PatternWithItsOwnGrid_UpsideDownDetected()
+		{
+			using (Bitmap card = Card(true))
+			using (Bitmap upsideDown = (Bitmap)card.Clone())
+			{
+				upsideDown.RotateFlip(RotateFlipType.Rotate180FlipNone);
+
+				DocumentPattern reference = new DocumentPattern(4, 4, DocumentPattern.DefaultMatchThreshold, new GradientFeature[0]);
+				reference.Load(card);
+				DocumentPattern turned = new DocumentPattern(4, 4, DocumentPattern.DefaultMatchThreshold, new GradientFeature[0]);
+				turned.Load(upsideDown);
+
+				DocumentPatternResult ud = reference.CompareUD(turned);
+
+				Assert.True(ud.InvertedResult > 0.9 && ud.InvertedResult > ud.Result, ud.ToString());
+			}
+		}
 	}
 }

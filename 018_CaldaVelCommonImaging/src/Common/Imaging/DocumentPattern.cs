@@ -71,7 +71,7 @@ namespace CaldaVel.Common.Imaging
                         {
                             var lRotation = new ImageOperations.Rotate90(180);
                             lRotation.Execute(bitmap, ref lInvertedTarget);
-                            m_InvertedDocumentPattern = new DocumentPattern();
+                            m_InvertedDocumentPattern = new DocumentPattern(m_Rows, m_Cols, m_MatchThreshold, m_Features.Select(f => f.Clone()));
                             m_InvertedDocumentPattern.InternalLoad(lInvertedTarget, false, buffer);
                         }
                         finally
