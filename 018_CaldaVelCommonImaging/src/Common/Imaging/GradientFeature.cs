@@ -47,7 +47,7 @@ namespace CaldaVel.Common.Imaging
         {
             var eResult = values.ToArray().GetEnumerator();
             eResult.MoveNext();
-            for (var j = 0; j < 3; j++)
+            for (var j = 0; j < m_Descriptor.GetLength(0); j++)
             {
                 for (var i = 0; i < m_Rows * m_Cols; i++)
                 {
@@ -151,7 +151,7 @@ namespace CaldaVel.Common.Imaging
             var sourceRect = new Rectangle(0, 0, originalWidth, originalHeight); // region of interest
             var destRect = new FastBitmap(newWidth, newHeight, PixelFormat.Format24bppRgb);
             var newBitmapSize = new Rectangle(Point.Empty, destRect.Size);
-            var sourceData = bitmap.LockBits(new Rectangle(0, 0, originalWidth, originalHeight), ImageLockMode.ReadOnly, bitmap.PixelFormat);
+            var sourceData = bitmap.LockBits(new Rectangle(0, 0, originalWidth, originalHeight), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
             Ipp.ippiResizeSqrPixel_8u_C3R(sourceData.Scan0, bitmap.Size, sourceData.Stride, sourceRect, destRect.Bits.Scan0, destRect.Bits.Stride, newBitmapSize, resizeWidth, resizeHeight, 0, 0, Ipp.InterpolationType.Linear);
             bitmap.UnlockBits(sourceData);
             Bitmap resizedInRGB = null;
