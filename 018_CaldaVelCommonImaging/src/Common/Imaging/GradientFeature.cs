@@ -55,7 +55,7 @@ namespace CaldaVel.Common.Imaging
                     var value = new List<Single>();
                     foreach (var item in e)
                     {
-                        value.Add(Single.Parse(item));
+                        value.Add(Single.Parse(item, System.Globalization.CultureInfo.InvariantCulture));
                     }
                     m_Descriptor[j, i] = new GradientRegion(value.ToArray());
                     eResult.MoveNext();

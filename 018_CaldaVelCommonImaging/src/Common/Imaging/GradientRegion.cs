@@ -45,11 +45,11 @@ namespace CaldaVel.Common.Imaging
                 var dValue = m_regionDescriptor[i];
                 if (i == (m_regionDescriptor.Length - 1))
                 {
-                    sb += dValue.ToString("0.0000");
+                    sb += dValue.ToString("0.0000", System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else
                 {
-                    sb += dValue.ToString("0.0000") + ",";
+                    sb += dValue.ToString("0.0000", System.Globalization.CultureInfo.InvariantCulture) + ",";
                 }
             }
             m_XML = new XElement("region");
