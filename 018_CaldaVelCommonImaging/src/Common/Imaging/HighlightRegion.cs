@@ -469,7 +469,7 @@ namespace CaldaVel.Common.Imaging
 				this.DragRegion(e, m_ClickOffset);
 			else if (m_Resizing)
 				this.ResizeRegion(e);
-			else if (Sizable && (this.Cursor != Cursors.Arrow))
+			else if (Sizable)
 				this.ChangeCursor(e); // otherwise, try to change the cursor
 			if (!Movable)
 			{
