@@ -89,16 +89,16 @@ namespace CaldaVel.Common.Imaging.Processing
 
 
 			m_LeftEdgeRatio = node.GetDouble(leftEdgeRatioTag, DefaultLeftEdgeRatio);
-			m_LeftEdgeThreshold = (byte) (byte.MaxValue * node.GetDouble(leftEdgeThresholdTag, DefaultLeftEdgeThreshold));
+			m_LeftEdgeThreshold = (byte) (byte.MaxValue * node.GetDouble(leftEdgeThresholdTag, (DefaultLeftEdgeThreshold + 0.5) / byte.MaxValue));
 
 			m_RightEdgeRatio = node.GetDouble(rightEdgeRatioTag, DefaultRightEdgeRatio);
-			m_RightEdgeThreshold = (byte) (byte.MaxValue * node.GetDouble(rightEdgeThresholdTag, DefaultRightEdgeThreshold));
+			m_RightEdgeThreshold = (byte) (byte.MaxValue * node.GetDouble(rightEdgeThresholdTag, (DefaultRightEdgeThreshold + 0.5) / byte.MaxValue));
 
 			m_TopEdgeRatio = node.GetDouble(topEdgeRatioTag, DefaultTopEdgeRatio);
-			m_TopEdgeThreshold = (byte) (byte.MaxValue * node.GetDouble(topEdgeThresholdTag, DefaultTopEdgeThreshold));
+			m_TopEdgeThreshold = (byte) (byte.MaxValue * node.GetDouble(topEdgeThresholdTag, (DefaultTopEdgeThreshold + 0.5) / byte.MaxValue));
 
 			m_BottomEdgeRatio = node.GetDouble(bottomEdgeRatioTag, DefaultBottomEdgeRatio);
-            m_BottomEdgeThreshold = (byte)(byte.MaxValue * node.GetDouble(bottomEdgeThresholdTag, DefaultBottomEdgeThreshold));
+            m_BottomEdgeThreshold = (byte)(byte.MaxValue * node.GetDouble(bottomEdgeThresholdTag, (DefaultBottomEdgeThreshold + 0.5) / byte.MaxValue));
 
 			Log.Info("Base location setting:");
 		} 
@@ -106,16 +106,16 @@ namespace CaldaVel.Common.Imaging.Processing
 		public void SaveConfigData(ConfigurationNode node)
 		{
 			node.AddValue("leftEdgeRatio", m_LeftEdgeRatio);
-			node.AddValue("leftEdgeThreshold", m_LeftEdgeThreshold);
+			node.AddValue("leftEdgeThreshold", (m_LeftEdgeThreshold + 0.5) / byte.MaxValue);
 
 			node.AddValue("rightEdgeRatio", m_RightEdgeRatio);
-			node.AddValue("rightEdgeThreshold", m_RightEdgeThreshold);
+			node.AddValue("rightEdgeThreshold", (m_RightEdgeThreshold + 0.5) / byte.MaxValue);
 
 			node.AddValue("topEdgeRatio", m_TopEdgeRatio);
-			node.AddValue("topEdgeThreshold", m_TopEdgeThreshold);
+			node.AddValue("topEdgeThreshold", (m_TopEdgeThreshold + 0.5) / byte.MaxValue);
 
 			node.AddValue("bottomEdgeRatio", m_BottomEdgeRatio);
-			node.AddValue("bottomEdgeThreshold", m_BottomEdgeThreshold);
+			node.AddValue("bottomEdgeThreshold", (m_BottomEdgeThreshold + 0.5) / byte.MaxValue);
 		}
 
 		#endregion
