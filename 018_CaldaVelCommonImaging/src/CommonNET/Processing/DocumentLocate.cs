@@ -36,7 +36,7 @@ namespace CaldaVel.Common.Imaging.Processing
 
 		public void Execute()
 		{
-			if (m_Bmp.Size.IsEmpty)
+			if (m_Bmp == null || m_Bmp.Size.IsEmpty)
 			{
 				m_RectM = RectangleM.Empty;
 			}
@@ -73,7 +73,7 @@ namespace CaldaVel.Common.Imaging.Processing
 
 					weightRowSum += lenArr[0];
 					weightRowCenterSum += lenArr[0] * rect.Y;
-					weightRowSquaredSum += lenArr[0] * rect.Y * rect.Y;
+					weightRowSquaredSum += (double)lenArr[0] * rect.Y * rect.Y;
 
 					rowLengths[rect.Y] = lenArr[0];
 					rect.Y++;
@@ -145,7 +145,7 @@ namespace CaldaVel.Common.Imaging.Processing
 
 					weightColSum += lenArr[0];
 					weightColCenterSum += lenArr[0] * rect.X;
-					weightColSquaredSum += lenArr[0] * rect.X * rect.X;
+					weightColSquaredSum += (double)lenArr[0] * rect.X * rect.X;
 
 					colLengths[rect.X] = lenArr[0];
 					rect.X++;
@@ -256,6 +256,9 @@ namespace CaldaVel.Common.Imaging.Processing
 				dSum1 += hist[i];
 				dSum2 += hist[i] * i;
 			}
+
+			if (dSum1 == 0)
+				return beg;
 
 			return (int)((dSum2 / dSum1) + .5);
 		}
