@@ -473,11 +473,12 @@ namespace CaldaVel.Common.Imaging.Processing
             bool ErrorFlag = false;
 
             IppWrapper.ConvertToIndexedByteArray(pIn, ref InbuffIndexed8bit, NumPixels, NumLines);
-            FindEdgesEx(DV, ref InbuffIndexed8bit, ref validSize, ref XY, ref XYr, ref HRr, ref OutAngle, ref stdev, ErrorFlag);
+            FindEdgesEx(DV, ref InbuffIndexed8bit, ref validSize, ref XY, ref XYr, ref HRr, ref OutAngle, ref stdev, ref ErrorFlag);
+            bErrorFlag = ErrorFlag;
         }
 
         // Finds the document edges, repeating the search until the scores are good enough or the cycles run out. //
-        private void FindEdgesEx(DefaultData DV0, ref byte[,] HR, ref float[,] validSize, ref float[,] XY, ref float[,] XYr, ref byte[,] HRr, ref double OutAngle, ref float[] StDev, bool ErrorFlag)
+        private void FindEdgesEx(DefaultData DV0, ref byte[,] HR, ref float[,] validSize, ref float[,] XY, ref float[,] XYr, ref byte[,] HRr, ref double OutAngle, ref float[] StDev, ref bool ErrorFlag)
         {
             double Angle = 0;
             int Cycle = 0;
@@ -574,6 +575,7 @@ namespace CaldaVel.Common.Imaging.Processing
                     }
                     else if (BestStDev[4] < StDev[4])
                     {
+                        BestAngle = OutAngle;
                         for (int s = 0; s < 5; s++)
                             BestStDev[s] = StDev[s];
                         for (int s = 0; s < XYr.GetLength(0); s++)
@@ -591,8 +593,8 @@ namespace CaldaVel.Common.Imaging.Processing
             {
                 if (BestStDev[4] > 0)
                 {
-                    if (BestAngle > 0)
-                        OutAngle = BestAngle;
+                    OutAngle = BestAngle;
+                    ErrorFlag = false;
                     NumPixels = StartNumP;
                     NumLines = StartNumL;
                     OutAngle = -OutAngle;
@@ -947,8 +949,8 @@ namespace CaldaVel.Common.Imaging.Processing
                     Angle0 = 0;
                 else
                 {
-                    Xc = Convert.ToSingle(M10 / M00);
-                    Yc = Convert.ToSingle(M01 / M00);
+                    Xc = Convert.ToSingle(M10 / -M00);
+                    Yc = Convert.ToSingle(M01 / -M00);
                     M00 = -M00;   // to pass the condition in routine M00 >= 0
                     ExpX = 1; ExpY = 1;
                     GetMoments(ref LR0, ExpX, ExpY, PosX1, PosX2, PosY1, PosY2, ref M00, ref M11, ref Thresh, ref Xc, ref Yc);
@@ -1430,6 +1432,8 @@ namespace CaldaVel.Common.Imaging.Processing
                 }
                 AveV = Convert.ToSingle(Math.Sqrt(AveV / (Convert.ToSingle(NumPixelsL) * NumLinesL)));
             }
+            else
+                LR0 = (byte[,])HR.Clone();
         }
 
         private void FindBestPosAndNeg(ref byte[,] DA, int GateSzLP, int GateSzR, int GaurdBandV, int Pos1, int Pos2, int GateSzHT, int MinSizeV, bool HorizontalFlag, ref int BestPos, ref int BestNeg, ref float PosVal, ref float NegVal, bool AdaptationFlag)
@@ -2169,7 +2173,7 @@ namespace CaldaVel.Common.Imaging.Processing
                                 {
                                     float Xt = (I0 + I1) / 2f;
                                     float Yt0 = (J0 + J1) / 2f;
-                                    A = Convert.ToSingle(Math.Tan(Convert.ToSingle(Math.Abs(Math.Atan(-Bcoeff[0]) / (double)Acoeff[0] - PiV2) + (double)dA)));
+                                    A = Convert.ToSingle(Math.Tan(Convert.ToSingle(Math.Abs(Math.Atan(-Bcoeff[0] / (double)Acoeff[0]) - PiV2) + (double)dA)));
                                     B = A * Xt - Yt0;
                                     if (B != 0)
                                     {
@@ -2186,7 +2190,7 @@ namespace CaldaVel.Common.Imaging.Processing
             GetLineParameters(ref TopEdge, 1, ref Acoeff[2], ref Bcoeff[2], ref StDev[2], ErrorFlag, true);
             if (PassportFlag)
             {
-                if (StDev[2] > StDev[0] && StDev[2] > StDev[1] && Acoeff[0] != 0 || Bcoeff[0] != 0 && Acoeff[1] != 0 || Bcoeff[1] != 0)
+                if (StDev[2] > StDev[0] && StDev[2] > StDev[1] && (Acoeff[0] != 0 || Bcoeff[0] != 0) && (Acoeff[1] != 0 || Bcoeff[1] != 0))
                 {
                     double dA1 = GetAngle(ref Acoeff[0], ref Acoeff[2], ref Bcoeff[0], ref Bcoeff[2], ErrorFlag);
                     if (!ErrorFlag)
@@ -2207,7 +2211,7 @@ namespace CaldaVel.Common.Imaging.Processing
                                 {
                                     float Xt = (I0 + I1) / 2;
                                     float Yt0 = (J0 + J1) / 2;
-                                    A = Convert.ToSingle(Math.Tan(Convert.ToSingle(Math.Abs(Math.Atan(-Bcoeff[0]) / (double)Acoeff[0] - PiV2) + dA)));
+                                    A = Convert.ToSingle(Math.Tan(Convert.ToSingle(Math.Abs(Math.Atan(-Bcoeff[0] / (double)Acoeff[0]) - PiV2) + dA)));
                                     B = A * Xt - Yt0;
                                     if (B != 0)
                                     {
@@ -2771,7 +2775,11 @@ namespace CaldaVel.Common.Imaging.Processing
                     for (int j = i; j < NP + 1; j++)
                     {
                         if (Tmp[i] > Tmp[j])
+                        {
+                            float t = Tmp[i];
                             Tmp[i] = Tmp[j];
+                            Tmp[j] = t;
+                        }
                     }
                 }
                 Arr0[CurP] = Tmp[Rank];
@@ -3786,8 +3794,8 @@ namespace CaldaVel.Common.Imaging.Processing
             Y20 = (int)(XYr[1, 3] + dS); 
             if (Y20 < 0)
                 Y20 = 0;
-            if (Y20 > NumLines0)
-                Y20 = NumLines0;
+            if (Y20 > NL1)
+                Y20 = NL1;
             NumPixU = Y20 - Y10 + 1;
             XV = new float[NumPixU + 1];
             XV[0] = NumPixU;
@@ -4058,7 +4066,7 @@ namespace CaldaVel.Common.Imaging.Processing
             DA11 = new byte[NP0 + 1, NL0 + 1];
             for (int curIP = 0; curIP < NP0 + 1; curIP++)
             {
-                for (int curIL = Gate; curIL < NL0 + 1 - Gate + 1; curIL++)
+                for (int curIL = Gate; curIL < NL0 + 1 - Gate; curIL++)
                 {
                     for (int gIx = 0; gIx < NP; gIx++)
                     {
