@@ -118,8 +118,8 @@ namespace CaldaVel.Common.Imaging.ImageOp
             Rectangle        dstRoi,
             Rectangle        dstExecRoi)
         {
-            Execute(src1BmpData, src1Roi, src1Roi,
-                dstBmpData, dstRoi, dstRoi, 0);
+            Execute(src1BmpData, src1Roi, src1ExecRoi,
+                dstBmpData, dstRoi, dstExecRoi, 0);
         }
 
         public static void Execute(
@@ -162,9 +162,9 @@ namespace CaldaVel.Common.Imaging.ImageOp
             Rectangle        dstRoi,
             Rectangle        dstExecRoi)
         {
-            Execute(src1BmpData, src1Roi, src1Roi,
-                src2BmpData, src2Roi, src2Roi,
-                dstBmpData, dstRoi, dstRoi, 0);
+            Execute(src1BmpData, src1Roi, src1ExecRoi,
+                src2BmpData, src2Roi, src2ExecRoi,
+                dstBmpData, dstRoi, dstExecRoi, 0);
         }
 
         // ROI 방식 (System.Drawing.Rectangle 객체 사용)
