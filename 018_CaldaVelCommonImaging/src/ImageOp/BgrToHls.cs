@@ -60,7 +60,7 @@ namespace CaldaVel.Common.Imaging.ImageOp
             // Brg => Rgb 순서 변환
             int[] dstOrder = new int[3]{2, 1, 0};
             Ipp.ippiSwapChannels_8u_C3IR(srcPtr, srcBmpData.Stride, 
-                srcRoi.Size, dstOrder);
+                srcExecRoi.Size, dstOrder);
 
             switch (srcBmpData.PixelFormat) 
             {
@@ -72,7 +72,7 @@ namespace CaldaVel.Common.Imaging.ImageOp
             }
 
             Ipp.ippiSwapChannels_8u_C3IR(srcPtr, srcBmpData.Stride, 
-                srcRoi.Size, dstOrder);
+                srcExecRoi.Size, dstOrder);
         }
     }
 }
