@@ -86,8 +86,8 @@ namespace CaldaVel.Common.Imaging.ImageOp
     public static void Execute(BitmapData src1BmpData, Rectangle src1Roi, Rectangle src1ExecRoi,
                                       BitmapData dst1BmpData, Rectangle dst1Roi, Rectangle dst1ExecRoi)
     {
-      Execute(src1BmpData , src1Roi, src1Roi,
-              dst1BmpData , dst1Roi, dst1Roi, 0);
+      Execute(src1BmpData , src1Roi, src1ExecRoi,
+              dst1BmpData , dst1Roi, dst1ExecRoi, 0);
     }
 
     public static void Execute(BitmapData src1BmpData, Rectangle src1Roi, Rectangle src1ExecRoi,
@@ -122,9 +122,9 @@ namespace CaldaVel.Common.Imaging.ImageOp
                                       BitmapData src2BmpData, Rectangle src2Roi, Rectangle src2ExecRoi,
                                       BitmapData dst1BmpData, Rectangle dst1Roi, Rectangle dst1ExecRoi)
     {
-      Execute(src1BmpData , src1Roi, src1Roi,
-              src2BmpData , src2Roi, src2Roi,
-              dst1BmpData , dst1Roi, dst1Roi, 0);
+      Execute(src1BmpData , src1Roi, src1ExecRoi,
+              src2BmpData , src2Roi, src2ExecRoi,
+              dst1BmpData , dst1Roi, dst1ExecRoi, 0);
     }
 
     public static void Execute(BitmapData src1BmpData, Rectangle src1Roi, Rectangle src1ExecRoi,
