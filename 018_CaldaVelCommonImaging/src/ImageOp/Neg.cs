@@ -40,9 +40,9 @@ namespace CaldaVel.Common.Imaging.ImageOp
                   workingBmp.Bits, workingBmpRoi, workingBmpRoi, (byte)255);
 
       // 2. Calculate Neg using subtraction.
-      Sub.Execute(srcBmpData , srcRoi  , srcRoi,
+      Sub.Execute(srcBmpData , srcRoi  , srcExecRoi,
                   workingBmp.Bits, workingBmpRoi, workingBmpRoi  ,
-                  dstBmpData , dstRoi  , dstRoi);
+                  dstBmpData , dstRoi  , dstExecRoi);
 
       workingBmp.Dispose();
     }
