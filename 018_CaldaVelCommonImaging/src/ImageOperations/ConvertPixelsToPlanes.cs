@@ -69,24 +69,24 @@ namespace CaldaVel.Common.Imaging.ImageOperations {
 				}
 
 				// Create Destination image buffers if of proper sizes
-				if (m_Plane1Bmp == null) {
-					m_Plane1Bmp = new Bitmap(sourceSize.Width, sourceSize.Height, PixelFormat.Format8bppIndexed);
+				if (m_Plane1Bmp == null || m_Plane1Bmp.Width < m_Plane1Loc.X + sourceSize.Width || m_Plane1Bmp.Height < m_Plane1Loc.Y + sourceSize.Height) {
+					m_Plane1Bmp = new Bitmap(m_Plane1Loc.X + sourceSize.Width, m_Plane1Loc.Y + sourceSize.Height, PixelFormat.Format8bppIndexed);
 					ColorPalette				palette			= m_Plane1Bmp.Palette;
 					for (int i=0; i<256; i++) {
 						palette.Entries[i]					= Color.FromArgb(i, i, i);
 					}
 					m_Plane1Bmp.Palette						= palette;
 				}
-				if (m_Plane2Bmp == null) {
-					m_Plane2Bmp = new Bitmap(sourceSize.Width, sourceSize.Height, PixelFormat.Format8bppIndexed);
+				if (m_Plane2Bmp == null || m_Plane2Bmp.Width < m_Plane2Loc.X + sourceSize.Width || m_Plane2Bmp.Height < m_Plane2Loc.Y + sourceSize.Height) {
+					m_Plane2Bmp = new Bitmap(m_Plane2Loc.X + sourceSize.Width, m_Plane2Loc.Y + sourceSize.Height, PixelFormat.Format8bppIndexed);
 					ColorPalette				palette			= m_Plane2Bmp.Palette;
 					for (int i=0; i<256; i++) {
 						palette.Entries[i]					= Color.FromArgb(i, i, i);
 					}
 					m_Plane2Bmp.Palette						= palette;
 				}
-				if (m_Plane3Bmp == null) {
-					m_Plane3Bmp = new Bitmap(sourceSize.Width, sourceSize.Height, PixelFormat.Format8bppIndexed);
+				if (m_Plane3Bmp == null || m_Plane3Bmp.Width < m_Plane3Loc.X + sourceSize.Width || m_Plane3Bmp.Height < m_Plane3Loc.Y + sourceSize.Height) {
+					m_Plane3Bmp = new Bitmap(m_Plane3Loc.X + sourceSize.Width, m_Plane3Loc.Y + sourceSize.Height, PixelFormat.Format8bppIndexed);
 					ColorPalette				palette			= m_Plane3Bmp.Palette;
 					for (int i=0; i<256; i++) {
 						palette.Entries[i]					= Color.FromArgb(i, i, i);
