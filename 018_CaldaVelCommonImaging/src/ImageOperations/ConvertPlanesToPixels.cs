@@ -86,8 +86,8 @@ namespace CaldaVel.Common.Imaging.ImageOperations {
 				}
 
 				plane1Data									= m_Plane1Bmp.LockBits(new Rectangle(Point.Empty, m_Plane1Bmp.Size), ImageLockMode.ReadWrite, m_Plane1Bmp.PixelFormat);
-				plane2Data									= m_Plane2Bmp.LockBits(new Rectangle(Point.Empty, m_Plane2Bmp.Size), ImageLockMode.WriteOnly, m_Plane2Bmp.PixelFormat);
-				plane3Data									= m_Plane3Bmp.LockBits(new Rectangle(Point.Empty, m_Plane3Bmp.Size), ImageLockMode.WriteOnly, m_Plane3Bmp.PixelFormat);
+				plane2Data									= m_Plane2Bmp.LockBits(new Rectangle(Point.Empty, m_Plane2Bmp.Size), ImageLockMode.ReadOnly, m_Plane2Bmp.PixelFormat);
+				plane3Data									= m_Plane3Bmp.LockBits(new Rectangle(Point.Empty, m_Plane3Bmp.Size), ImageLockMode.ReadOnly, m_Plane3Bmp.PixelFormat);
 
 				ExecuteImpl(plane1Data, m_Plane1Loc, plane2Data, m_Plane2Loc, plane3Data, m_Plane3Loc, result, resultOffset, sourceSize);
 			} finally {
