@@ -86,7 +86,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations {
 
 			// 0 == horizontal axis which means the height is looped on
 			if (axis == Intel.Ipp.Axis.Both || axis == Intel.Ipp.Axis.Horizontal) {
-				if (countH == null) {
+				if (countH == null || countH.Length != countLength) {
 					countH					= new int[countLength];
 				}
 
@@ -115,7 +115,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations {
 			}
 
 			if (axis == Intel.Ipp.Axis.Both || axis == Intel.Ipp.Axis.Vertical) {
-				if (countV == null) {
+				if (countV == null || countV.Length != length) {
 					countV									= new int[source1.Width];
 				}
 				size									= new Size(1, countLength);
