@@ -148,7 +148,10 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 			{
 				FastBitmap contrastBitmap = new FastBitmap(
 					sourceSize.Width, sourceSize.Height, source1.PixelFormat);				
-				FastBitmap cannyBitmap = new FastBitmap(
+				FastBitmap cannyBitmap = null;
+				try
+				{
+				cannyBitmap = new FastBitmap(
 					sourceSize.Width, sourceSize.Height, source1.PixelFormat);				
 				Histogram histogram = new Histogram();
  
@@ -183,8 +186,8 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 					out Rectangle peakRect);				
  
 				histogram.Execute(
-					source1, null, sourceSize, 
-					source1Offset, System.Drawing.Point.Empty,
+					contrastBitmap.Bits, null, sourceSize, 
+					System.Drawing.Point.Empty, System.Drawing.Point.Empty,
 					null, System.Drawing.Point.Empty);				
 				ImageOp.Util.HistPeaksMeanStdDev(
 					histogram.Data[0], out peakMean, out peakMeanStdDev, out peakMax, out peakMaxStdDev);
@@ -213,6 +216,15 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 				double angleV2 = Math.Atan((double)(bottom.Y2 - bottom.Y1) / (bottom.X2 - bottom.X1)) * 180 / Math.PI;
 				angle = (angleH + angleV2) / 2;
 				return;
+				}
+				finally
+				{
+					contrastBitmap.Dispose();
+					if ((object)cannyBitmap != null)
+					{
+						cannyBitmap.Dispose();
+					}
+				}
 			}
 			else
 			{
