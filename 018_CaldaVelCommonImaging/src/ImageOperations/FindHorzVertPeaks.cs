@@ -129,12 +129,12 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 						endRect.Height = span;
 					}
 				}
-				if (vPeaks.Length < 2 || endRect.Width < resolution)
+				if (vPeaks.Length < 2 || vPeaks[1].Area == 0 || endRect.Width < resolution)
 				{
 					endRect.X = 0;
 					endRect.Width = source1.Width;
 				}
-				if (hPeaks.Length < 2 || endRect.Height < resolution)
+				if (hPeaks.Length < 2 || hPeaks[1].Area == 0 || endRect.Height < resolution)
 				{
 					endRect.Y = 0;
 					endRect.Height = source1.Height;
