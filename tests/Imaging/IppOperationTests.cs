@@ -125,6 +125,21 @@ namespace CaldaVel.Tests.Imaging
 		}
 
 		[Fact]
+		public void HitOrMiss_OnASourceRegionKeepsTheIsolatedPixelOfThatRegion()
+		{
+			// the region is the right end; its only bright pixel stands alone
+			using (FastBitmap source = FastGray(64, 6, (x, y) => (byte)(x == 61 && y == 3 ? 255 : 0)))
+			using (FastBitmap result = new FastBitmap(6, 6, PixelFormat.Format8bppIndexed))
+			{
+				byte[,] dot = { { 0, 0, 0 }, { 0, 1, 0 }, { 0, 0, 0 } };
+				HitOrMiss.ExecuteImplStatic(source.Bits, null, new Size(6, 6), new Point(58, 0), Point.Empty, result.Bits, Point.Empty, dot);
+
+				Assert.Equal(255, At(result, 3, 3));
+				Assert.Equal(0, At(result, 0, 3));
+			}
+		}
+
+		[Fact]
 		public void Rotate90_TurnsPixelsCounterclockwise()
 		{
 			using (FastBitmap source = FastGray(3, 2, (x, y) => (byte)(1 + x + 3 * y)))

@@ -73,6 +73,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 			Size erosionMaskSize = new Size(mask.GetLength(0), mask.GetLength(1));
 			Point erosionMaskAnchor = new Point((int) Math.Floor(erosionMaskSize.Width/2f), (int) Math.Floor(erosionMaskSize.Height/2f));
 			Rectangle sourceImageROI = new Rectangle(source1Offset, sourceSize);
+			Rectangle scratchROI = new Rectangle(Point.Empty, sourceSize);
 
 			// Generate inverted Hit-or-Miss kernel
 
@@ -103,21 +104,21 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 
 			// HoM
 			FastBitmap bmpHOM = new FastBitmap(sourceSize.Width, sourceSize.Height, source1.PixelFormat);
-			ImageOp.Erode.Execute(source1, sourceImageROI, sourceImageROI,
-				bmpHOM.Bits, sourceImageROI, sourceImageROI,
+			ImageOp.Erode.Execute(source1, new Rectangle(0, 0, source1.Width, source1.Height), sourceImageROI,
+				bmpHOM.Bits, scratchROI, scratchROI,
 				ref mask, erosionMaskSize, erosionMaskAnchor);
 
 			// invert image
 			FastBitmap bmpSourceInverted = new FastBitmap(sourceSize.Width, sourceSize.Height, source1.PixelFormat);
 			Arith1 arith1 = new Arith1(Intel.Ipp.Arith1Oper.Neg);
-			arith1.Execute(source1, null, sourceSize, source1Offset, Point.Empty, bmpSourceInverted.Bits, resultOffset);
+			arith1.Execute(source1, null, sourceSize, source1Offset, Point.Empty, bmpSourceInverted.Bits, Point.Empty);
 
 			// IHoM
 			FastBitmap bmpIHOM = new FastBitmap(sourceSize.Width, sourceSize.Height, source1.PixelFormat);
-			ImageOp.Erode.Execute(bmpSourceInverted.Bits, sourceImageROI, sourceImageROI,
+			ImageOp.Erode.Execute(bmpSourceInverted.Bits, scratchROI, scratchROI,
 				bmpIHOM.Bits,            //destination,
-				sourceImageROI,          // destinationOffset
-				sourceImageROI,          // destinationSize
+				scratchROI,              // destinationOffset
+				scratchROI,              // destinationSize
 				ref maskIHoM,            // kernel
 				erosionMaskIHoMSize,     // kernelSize
 				erosionMaskIHoMAnchor);  // kernelAnchor
@@ -125,7 +126,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 			// combine it
 			Logic2 logic2 = new Logic2(Intel.Ipp.Logic2Oper.And);
 			logic2.Execute(bmpHOM.Bits, bmpIHOM.Bits, 
-				sourceSize, source1Offset, Point.Empty, result, resultOffset);
+				sourceSize, Point.Empty, Point.Empty, result, resultOffset);
 
 			// cleanup
 			bmpSourceInverted.Dispose();
