@@ -155,7 +155,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             int newHeight = (int)Math.Pow(2, heightExpPower);
 
             Size peakImageSize = GetPeakResultImageSize(sourceSize, smallestTargetDim);
-            if (result != null && result.Width != peakImageSize.Width && result.Height != peakImageSize.Height)
+            if (result != null && (result.Width != peakImageSize.Width || result.Height != peakImageSize.Height))
             {
                 throw new CaldaVelException("Result image not sized correctly! Needs to be set to scaled down size divided in half.");
             }
@@ -171,7 +171,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             // run FFT        
             FastBitmap amplitudeB = new FastBitmap(numberOfChannels * newWidth, newHeight, PixelFormat.Format32bppRgb);
             FFT fftOp = new FFT(convertColorToGray);
-            fftOp.Execute(source1, null, sourceSize, Point.Empty, source2Offset, amplitudeB.Bits, Point.Empty);
+            fftOp.Execute(source1, null, sourceSize, source1Offset, source2Offset, amplitudeB.Bits, Point.Empty);
 
             if (!convertColorToGray && source1.PixelFormat != PixelFormat.Format8bppIndexed)
             {
