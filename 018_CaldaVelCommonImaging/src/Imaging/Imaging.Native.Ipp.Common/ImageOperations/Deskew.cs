@@ -158,17 +158,17 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 
                     rotatedFracBmpSize = new Size(rotatedFracBmp.Width, rotatedFracBmp.Height);
                     IntPtr pRotatedFrac = FastBitmap.GetPointer(rotatedFracBmpData, 0, 0);
-                    IntPtr pDst = FastBitmap.GetPointer(dstBmpData, 0 ,0);
+                    IntPtr pDst = FastBitmap.GetPointer(dstBmpData, resultOffset.X, resultOffset.Y);
                     switch (rotatedFracBmp.PixelFormat)
                     {
                         case PixelFormat.Format24bppRgb:
                             {
-                                ipp.ippiCopy_8u_C3R(pRotatedFrac, rotatedFracBmp.Bits.Stride, pDst, rotatedFracBmp.Bits.Stride, rotatedFracBmpSize);
+                                ipp.ippiCopy_8u_C3R(pRotatedFrac, rotatedFracBmp.Bits.Stride, pDst, dstBmpData.Stride, rotatedFracBmpSize);
                                 break;
                             }
                         case PixelFormat.Format8bppIndexed:
                             {
-                                ipp.ippiCopy_8u_C1R(pRotatedFrac, rotatedFracBmp.Bits.Stride, pDst, rotatedFracBmp.Bits.Stride, rotatedFracBmpSize);
+                                ipp.ippiCopy_8u_C1R(pRotatedFrac, rotatedFracBmp.Bits.Stride, pDst, dstBmpData.Stride, rotatedFracBmpSize);
                                 break;
                             }
                         default:
@@ -256,17 +256,17 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                 BitmapData rotatedHorizBmpData = rotatedHorizBmp.Bits;
                 Size rotatedHorizBmpSize = new Size(rotatedHorizBmp.Width, rotatedHorizBmp.Height);
                 IntPtr pRotatedHoriz = FastBitmap.GetPointer(rotatedHorizBmpData, 0 , 0);
-                IntPtr pDst = FastBitmap.GetPointer(dstBmpData, 0 , 0);
+                IntPtr pDst = FastBitmap.GetPointer(dstBmpData, resultOffset.X, resultOffset.Y);
                 switch (rotatedHorizBmp.PixelFormat)
                 {
                     case PixelFormat.Format24bppRgb:
                         {
-                            ipp.ippiCopy_8u_C3R(pRotatedHoriz, rotatedHorizBmp.Bits.Stride, pDst, rotatedHorizBmp.Bits.Stride, rotatedHorizBmpSize);
+                            ipp.ippiCopy_8u_C3R(pRotatedHoriz, rotatedHorizBmp.Bits.Stride, pDst, dstBmpData.Stride, rotatedHorizBmpSize);
                             break;
                         }
                     case PixelFormat.Format8bppIndexed:
                         {
-                            ipp.ippiCopy_8u_C1R(pRotatedHoriz, rotatedHorizBmp.Bits.Stride, pDst, rotatedHorizBmp.Bits.Stride, rotatedHorizBmpSize);
+                            ipp.ippiCopy_8u_C1R(pRotatedHoriz, rotatedHorizBmp.Bits.Stride, pDst, dstBmpData.Stride, rotatedHorizBmpSize);
                             break;
                         }
                     default:
