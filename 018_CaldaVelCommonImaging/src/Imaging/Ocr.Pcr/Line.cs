@@ -35,10 +35,13 @@ namespace CaldaVel.Common.Imaging.Ocr.Pcr
       {
         if (text != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(text);
       }
-      m_Confidence = m_Characters.Average(it => it.Confidence);
-      int left = m_Characters.Min(it => it.Rectangle.Left);
-      int top = m_Characters.Min(it => it.Rectangle.Top);
-      m_Rectangle = new Rectangle(left, top, m_Characters.Max(it => it.Rectangle.Right) - left + 1, m_Characters.Max(it => it.Rectangle.Bottom) - top + 1);
+      if (m_Characters.Count > 0)
+      {
+        m_Confidence = m_Characters.Average(it => it.Confidence);
+        int left = m_Characters.Min(it => it.Rectangle.Left);
+        int top = m_Characters.Min(it => it.Rectangle.Top);
+        m_Rectangle = new Rectangle(left, top, m_Characters.Max(it => it.Rectangle.Right) - left + 1, m_Characters.Max(it => it.Rectangle.Bottom) - top + 1);
+      }
       m_Text = string.Concat(m_Characters.Select(it => it.Value));
     }
     internal Line(FREngine.IParagraph paragraph, FREngine.IParagraphLine line)
