@@ -127,12 +127,12 @@ namespace CaldaVel.Common.Imaging.Processing
                             }
                             if (SrcImageSize.Width == 1280)
                             {
-                                Ipp.ippiRotate_8u_C1R(inputImage, SrcImageSize, SrcImageSize.Width, roiRect, outputImage, DstImageSize.Width,
+                                Ipp.ippiRotate_8u_C1R(inputImage, SrcImageSize, SrcImageSize.Width, srcROI, outputImage, DstImageSize.Width,
                                 DstROIRect, dbAngle, shift_x, shift_y, Intel.Ipp.InterpolationType.Linear);
                             }
                             else {
 
-                                Ipp.ippiRotate_8u_C1R(inputImage, SrcImageSize, SrcImageSize.Width, roiRect, outputImage, DstImageSize.Width,
+                                Ipp.ippiRotate_8u_C1R(inputImage, SrcImageSize, SrcImageSize.Width, srcROI, outputImage, DstImageSize.Width,
                                 DstROIRect, dbAngle, shift_x, shift_y, Intel.Ipp.InterpolationType.Linear);
                             }
 
@@ -221,8 +221,8 @@ namespace CaldaVel.Common.Imaging.Processing
                         fixed (byte* pByte1 = &pvtOutputImage[0])
                         {
                             IntPtr outputImage = new IntPtr(pByte1);
-                            IntPtr inImage1 = new IntPtr(inputImage.ToInt32() + iOffset);
-                            IntPtr outImage1 = new IntPtr(outputImage.ToInt32() + iOffset);
+                            IntPtr inImage1 = new IntPtr(inputImage.ToInt64() + iOffset);
+                            IntPtr outImage1 = new IntPtr(outputImage.ToInt64() + iOffset);
                             Size ImageSize = new Size(sWidth, sHeight);
                             Size ROISize = new Size(sWidth, sHeight);
                             Ipp.ippiFilterMedian_8u_C1R(inImage1, ImageSize.Width, outImage1, ROISize.Width, outsize,
@@ -254,8 +254,8 @@ namespace CaldaVel.Common.Imaging.Processing
                         fixed (byte* pByte1 = &pvtOutputImage[0])
                         {
                             IntPtr outputImage = new IntPtr(pByte1);
-                            IntPtr inImage1 = new IntPtr(inputImage.ToInt32() + iOffset);
-                            IntPtr outImage1 = new IntPtr(outputImage.ToInt32() + iOffset);
+                            IntPtr inImage1 = new IntPtr(inputImage.ToInt64() + iOffset);
+                            IntPtr outImage1 = new IntPtr(outputImage.ToInt64() + iOffset);
                             Size ImageSize = new Size(sWidth, sHeight);
                             Size ROISize = new Size(sWidth, sHeight);
                             Ipp.ippiFilterMin_8u_C1R(inImage1, ImageSize.Width, outImage1, ROISize.Width, outsize,
@@ -287,8 +287,8 @@ namespace CaldaVel.Common.Imaging.Processing
                         fixed (byte* pByte1 = &pvtOutputImage[0])
                         {
                             IntPtr outputImage = new IntPtr(pByte1);
-                            IntPtr inImage1 = new IntPtr(inputImage.ToInt32() + iOffset);
-                            IntPtr outImage1 = new IntPtr(outputImage.ToInt32() + iOffset);
+                            IntPtr inImage1 = new IntPtr(inputImage.ToInt64() + iOffset);
+                            IntPtr outImage1 = new IntPtr(outputImage.ToInt64() + iOffset);
                             Size ImageSize = new Size(sWidth, sHeight);
                             Size ROISize = new Size(sWidth, sHeight);
                             Ipp.ippiFilterMax_8u_C1R(inImage1, ImageSize.Width, outImage1, ROISize.Width, outsize,
@@ -308,12 +308,12 @@ namespace CaldaVel.Common.Imaging.Processing
         {
             
             Int64 kernelSizeX = 1, kernelSizeY = 1; //dimension of the kernel
-            kernelSizeX = nKernelWidth - 1;
-            kernelSizeY = nKernelHeight - 1;
+            kernelSizeX = nKernelWidth;
+            kernelSizeY = nKernelHeight;
             Size kernelSize = new Size(Convert.ToInt32(kernelSizeX),Convert.ToInt32(kernelSizeY));
-            Point anchorPoint = new Point(Convert.ToInt32((kernelSizeX / 2) + 1),Convert.ToInt32((kernelSizeY / 2) + 1));
+            Point anchorPoint = new Point(Convert.ToInt32(kernelSizeX / 2),Convert.ToInt32(kernelSizeY / 2));
             Size outputImageSize = new Size(sWidth, sHeight);
-            Size filterSize = new Size(sWidth - anchorPoint.X, sHeight - anchorPoint.Y);
+            Size filterSize = new Size(sWidth - kernelSize.Width + 1, sHeight - kernelSize.Height + 1);
             int offset = sWidth * anchorPoint.Y + anchorPoint.X;
             
                 unsafe
@@ -326,8 +326,8 @@ namespace CaldaVel.Common.Imaging.Processing
                             fixed (byte* pByte1 = &pvtOutputImage[0])
                             {
                             IntPtr outputImage = new IntPtr(pByte1);
-                                IntPtr inImage1 = new IntPtr(inputImage.ToInt32() + offset);
-                                IntPtr outImage1 = new IntPtr(outputImage.ToInt32() + offset);
+                                IntPtr inImage1 = new IntPtr(inputImage.ToInt64() + offset);
+                                IntPtr outImage1 = new IntPtr(outputImage.ToInt64() + offset);
                                 Size ImageSize = new Size(sWidth, sHeight);
                                 Size ROISize = new Size(sWidth, sHeight);
                                 Ipp.ippiFilter32f_8u_C1R(inImage1, ImageSize.Width, outImage1, ROISize.Width,
