@@ -43,7 +43,7 @@ public class ColorCheck
 			return;
 		}
 		
-		Bitmap hlsBitmap = null, plane1Bmp, plane2Bmp, plane3Bmp;
+		Bitmap hlsBitmap = null, plane1Bmp = null, plane2Bmp = null, plane3Bmp = null;
 		int[][] histogram = null;
 				
 		int numHues = rgbBitmap.Width*rgbBitmap.Height;
@@ -54,6 +54,8 @@ public class ColorCheck
 			throw new CaldaVelException("Could not convert RGB to HLS.");
 		}
 
+		try
+		{
 		ImageOperations.ConvertPixelsToPlanes converter = new ImageOperations.ConvertPixelsToPlanes();
 		converter.Execute(hlsBitmap);
 		plane1Bmp = converter.Plane1Bmp;
@@ -98,9 +100,14 @@ public class ColorCheck
 			hueStrengthPercent[4] = GetPixelCount(histogram, Hue.Magenta, 6, undefinedHueCount)* 100 / numHues;
 			hueStrengthPercent[5] = GetPixelCount(histogram, Hue.Yellow, 6, undefinedHueCount)* 100 / numHues;
 		}
-		plane1Bmp.Dispose();
-		plane2Bmp.Dispose();
-		plane3Bmp.Dispose();
+		}
+		finally
+		{
+			hlsBitmap.Dispose();
+			if (plane1Bmp != null) plane1Bmp.Dispose();
+			if (plane2Bmp != null) plane2Bmp.Dispose();
+			if (plane3Bmp != null) plane3Bmp.Dispose();
+		}
 	}
 
 	/// <summary>
@@ -116,7 +123,7 @@ public class ColorCheck
 			return;
 		}
 		
-		Bitmap hlsBitmap = null, plane1Bmp, plane2Bmp, plane3Bmp;
+		Bitmap hlsBitmap = null, plane1Bmp = null, plane2Bmp = null, plane3Bmp = null;
 		int[][] tmpHistogram = null;
 
 		BgrToHls.Execute(rgbBitmap, System.Drawing.Rectangle.Empty, ref hlsBitmap, Rectangle.Empty);
@@ -125,6 +132,8 @@ public class ColorCheck
 			throw new CaldaVelException("Could not convert RGB to HLS.");
 		}
 
+		try
+		{
 		ImageOperations.ConvertPixelsToPlanes converter = new ImageOperations.ConvertPixelsToPlanes();
 		converter.Execute(hlsBitmap);
 		plane1Bmp = converter.Plane1Bmp;
@@ -158,9 +167,14 @@ public class ColorCheck
 		}
 		peaks = PeakFinder.FindPeaks( tmpHistogram[0], 0, tmpHistogram[0].Length-1, 10, 1, 50, 50);
         
-		plane1Bmp.Dispose();
-		plane2Bmp.Dispose();
-		plane3Bmp.Dispose();
+		}
+		finally
+		{
+			hlsBitmap.Dispose();
+			if (plane1Bmp != null) plane1Bmp.Dispose();
+			if (plane2Bmp != null) plane2Bmp.Dispose();
+			if (plane3Bmp != null) plane3Bmp.Dispose();
+		}
 
 		histogram = tmpHistogram[0];
 	}
