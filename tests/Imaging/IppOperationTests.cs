@@ -106,6 +106,22 @@ namespace CaldaVel.Tests.Imaging
 		}
 
 		[Fact]
+		public void FilterFixed_GaussOnARegionAtTheRightEdgeFiltersThatRegion()
+		{
+			using (FastBitmap source = FastGray(64, 5, (x, y) => (byte)(x == 62 && y == 2 ? 160 : 0)))
+			using (FastBitmap result = new FastBitmap(64, 5, PixelFormat.Format8bppIndexed))
+			{
+				Rectangle whole = new Rectangle(0, 0, 64, 5), roi = new Rectangle(60, 0, 4, 5);
+				CaldaVel.Common.Imaging.ImageOp.FilterFixed.Execute(source.Bits, whole, roi, result.Bits, whole, roi, Ipp.FilterFixedType.Gauss);
+
+				Assert.Equal(40, At(result, 62, 2));
+				Assert.Equal(20, At(result, 61, 2));
+				Assert.Equal(10, At(result, 63, 3));
+				Assert.Equal(0, At(result, 60, 0));
+			}
+		}
+
+		[Fact]
 		public void DilateAndErode_GrowAndShrinkByTheMask()
 		{
 			using (FastBitmap source = FastGray(6, 6, (x, y) => (byte)(x >= 2 && x <= 3 && y >= 2 && y <= 3 ? 200 : 10)))

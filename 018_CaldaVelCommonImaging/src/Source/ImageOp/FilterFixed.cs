@@ -45,7 +45,7 @@ namespace CaldaVel.Common.Imaging.ImageOp
                     || srcExecRoi.Y + srcExecRoi.Height > (srcBmpData.Height - 1))
                 {
                     tmpFBmp = new FastBitmap(srcExecRoi.Size.Width + 2, srcExecRoi.Size.Height + 2, srcBmpData.PixelFormat);
-                    IntPtr pTop = FastBitmap.GetPointer(tmpFBmp.Bits, srcExecRoi.X, srcExecRoi.Y);
+                    IntPtr pTop = FastBitmap.GetPointer(tmpFBmp.Bits, 0, 0);
 
                     if (srcBmpData.PixelFormat == PixelFormat.Format24bppRgb)
                         ippiCopyReplicateBorder_8u_C3R(srcPtr, srcBmpData.Stride, srcExecRoi.Size, pTop, tmpFBmp.Bits.Stride, tmpFBmp.Size, 1, 1);
@@ -53,7 +53,7 @@ namespace CaldaVel.Common.Imaging.ImageOp
                         ippiCopyReplicateBorder_8u_C1R(srcPtr, srcBmpData.Stride, srcExecRoi.Size, pTop, tmpFBmp.Bits.Stride, tmpFBmp.Size, 1, 1);
 
                     srcBmpData = tmpFBmp.Bits;
-                    srcPtr = FastBitmap.GetPointer(tmpFBmp.Bits, srcExecRoi.X + 1, srcExecRoi.Y + 1);
+                    srcPtr = FastBitmap.GetPointer(tmpFBmp.Bits, 1, 1);
                 }
 
                 switch (ftype)
