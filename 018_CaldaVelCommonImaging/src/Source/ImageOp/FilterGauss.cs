@@ -45,7 +45,7 @@ namespace CaldaVel.Common.Imaging.ImageOp
                     || srcExecRoi.Y + srcExecRoi.Height > (srcBmpData.Height - 2))
                 {
                     tmpFBmp = new FastBitmap(srcExecRoi.Size.Width + 4, srcExecRoi.Size.Height + 4, srcBmpData.PixelFormat);
-                    IntPtr pTop = FastBitmap.GetPointer(tmpFBmp.Bits, srcExecRoi.X, srcExecRoi.Y);
+                    IntPtr pTop = FastBitmap.GetPointer(tmpFBmp.Bits, 0, 0);
 
                     switch (srcBmpData.PixelFormat)
                     {
@@ -58,7 +58,7 @@ namespace CaldaVel.Common.Imaging.ImageOp
                     }
 
                     srcBmpData = tmpFBmp.Bits;
-                    srcPtr = FastBitmap.GetPointer(tmpFBmp.Bits, srcExecRoi.X + 2, srcExecRoi.Y + 2);
+                    srcPtr = FastBitmap.GetPointer(tmpFBmp.Bits, 2, 2);
                 }
 
                 switch (srcBmpData.PixelFormat)
