@@ -53,7 +53,7 @@ namespace CaldaVel.Common.Imaging.ImageOp
                     || srcExecRoi.Y + srcExecRoi.Height > (srcBmpData.Height - borderY))
                 {
                     tmpFBmp = new FastBitmap(srcExecRoi.Size.Width + 2*borderX, srcExecRoi.Size.Height + 2*borderY, srcBmpData.PixelFormat);
-                    IntPtr pTop = FastBitmap.GetPointer(tmpFBmp.Bits, srcExecRoi.X, srcExecRoi.Y);
+                    IntPtr pTop = FastBitmap.GetPointer(tmpFBmp.Bits, 0, 0);
                     
                     switch (srcBmpData.PixelFormat)
                     {
@@ -66,7 +66,7 @@ namespace CaldaVel.Common.Imaging.ImageOp
                     }
 
                     srcBmpData = tmpFBmp.Bits;
-                    srcPtr = FastBitmap.GetPointer(tmpFBmp.Bits, srcExecRoi.X + borderX, srcExecRoi.Y + borderY);
+                    srcPtr = FastBitmap.GetPointer(tmpFBmp.Bits, borderX, borderY);
                 }
 
                 switch (srcBmpData.PixelFormat)
