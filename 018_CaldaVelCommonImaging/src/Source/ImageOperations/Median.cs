@@ -130,7 +130,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                     }
                 case PixelFormat.Format24bppRgb:
                     {
-                        if (median == null)
+                        if (median == null || median.Length < 3)
                             median = new double[3];
                         
                         getHistogram.Execute(source1, source2, sourceSize, source1Offset, source2Offset, result, resultOffset);
