@@ -77,7 +77,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                 {
                     data = new int[source1.Width];
                 }
-                else if (data.Length < source1.Width)
+                else if (data.Length != source1.Width)
                 {
                     data = null;
                     data = new int[source1.Width];
@@ -105,7 +105,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                             for (int c = 0; c < temp.Width; c++)
                             {
                                 IntPtr p = FastBitmap.GetPointer(temp.Bits, c, temporigin.Y);
-                                System.Drawing.Size roisize = new System.Drawing.Size(1, temp.Height);
+                                System.Drawing.Size roisize = new System.Drawing.Size(1, sourceSize.Height);
                                 Ipp.ippiMean_8u_C1R(p, tempdata.Stride, roisize, out mean);
                                 data[c] = (int)mean;
                             }
@@ -121,7 +121,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                             for (int c = 0; c < source1.Width; c++)
                             {
                                 IntPtr p = FastBitmap.GetPointer(source1, c, source1Offset.Y);
-                                System.Drawing.Size roisize = new System.Drawing.Size(1, source1.Height);
+                                System.Drawing.Size roisize = new System.Drawing.Size(1, sourceSize.Height);
                                 Ipp.ippiMean_8u_C1R(p, source1.Stride, roisize, out mean);
                                 data[c] = (int)mean;
                             }
@@ -142,7 +142,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                 {
                     data = new int[source1.Height];
                 }
-                else if (data.Length < source1.Height)
+                else if (data.Length != source1.Height)
                 {
                     data = null;
                     data = new int[source1.Height];
@@ -166,7 +166,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                             Point temporigin = source1Offset;
                             IntPtr tempPointer = FastBitmap.GetPointer(tempdata, source1Offset.X, source1Offset.Y);
                             ColorToGray colortogray = new ColorToGray();
-                            colortogray.ExecuteImpl(source1, null, sourceSize, source1Offset, Point.Empty, tempdata, temporigin);
+                            colortogray.ExecuteImpl(source1, null, new Size(source1.Width, source1.Height), Point.Empty, Point.Empty, tempdata, Point.Empty);
                             for (int r = 0; r < temp.Height; r++)
                             {
                                 IntPtr p = FastBitmap.GetPointer(temp.Bits, 0, r);
