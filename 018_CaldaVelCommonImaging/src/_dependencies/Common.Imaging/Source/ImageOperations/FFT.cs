@@ -149,7 +149,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 				//receives the source image converted in the power of 2 determined by:
 				//RoiFFTWidth and RoiFFTHeight
 				FastBitmap fastgray8UPaddedPowerOf2Image = new FastBitmap(RoiFFTWidth, RoiFFTHeight, PixelFormat.Format8bppIndexed);
-                Ipp.ippiCopy_8u_C1R(sourcedata.Scan0, sourcedata.Stride, fastgray8UPaddedPowerOf2Image.Bits.Scan0, fastgray8UPaddedPowerOf2Image.Bits.Stride, sourceSize); //copy the source image to a bigger grey image padded with 0. 
+                Ipp.ippiCopy_8u_C1R((fastgray8UImage != null) ? sourcedata.Scan0 : FastBitmap.GetPointer(sourcedata, source1Offset.X, source1Offset.Y), sourcedata.Stride, fastgray8UPaddedPowerOf2Image.Bits.Scan0, fastgray8UPaddedPowerOf2Image.Bits.Stride, sourceSize); //copy the source image to a bigger grey image padded with 0. 
 
 				if ((fastgray8UImage != null))
 				{
@@ -180,7 +180,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 				//receives the source image converted in the power of 2 determined by:
 				//RoiFFTWidth and RoiFFTHeight
                 FastBitmap fastColor8UPaddedPowerOf2Image = new FastBitmap(RoiFFTWidth, RoiFFTHeight, PixelFormat.Format24bppRgb); 
-                Ipp.ippiCopy_8u_C3R(sourcedata.Scan0, sourcedata.Stride, fastColor8UPaddedPowerOf2Image.Bits.Scan0, fastColor8UPaddedPowerOf2Image.Bits.Stride, sourceSize); //copy the source image to a bigger color image padded with 0.
+                Ipp.ippiCopy_8u_C3R(FastBitmap.GetPointer(sourcedata, source1Offset.X, source1Offset.Y), sourcedata.Stride, fastColor8UPaddedPowerOf2Image.Bits.Scan0, fastColor8UPaddedPowerOf2Image.Bits.Stride, sourceSize); //copy the source image to a bigger color image padded with 0.
 
 
                 toSinglec1FFT = new FastBitmap(resultsize.Width * 3, resultsize.Height, PixelFormat.Format32bppRgb);
@@ -231,6 +231,8 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 				float[] thresholds = new float[] { thresholdLT, thresholdLT, thresholdLT };
 				Ipp.ippiThreshold_Val_32f_C3IR(result.Scan0, result.Stride, resultsize, thresholds, thresholds, IppCmpOp.ippCmpLess);
 			}
+
+			toSinglec1FFT.Dispose();
 
 
 		}
