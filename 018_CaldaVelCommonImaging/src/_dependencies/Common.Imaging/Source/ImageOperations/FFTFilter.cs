@@ -96,10 +96,11 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 			}
 
             FastBitmap PowerOfSourceImage = new FastBitmap(powerWidth, powerHeight, PixelFormat.Format8bppIndexed);
-            Ipp.ippiCopy_8u_C1R(sourceCh.Scan0, sourceCh.Stride, PowerOfSourceImage.Bits.Scan0, PowerOfSourceImage.Bits.Stride, sourceSize); //copy the source image to a bigger image padded to the next power of 2. Because the IPP FFT functions only can calculate FFTs with maximum resolution/size = power of 2  
+            Ipp.ippiCopy_8u_C1R(IntPtr.Add(sourceCh.Scan0, sourceOffset.Y * sourceCh.Stride + sourceOffset.X), sourceCh.Stride, PowerOfSourceImage.Bits.Scan0, PowerOfSourceImage.Bits.Stride, sourceSize); //copy the source image to a bigger image padded to the next power of 2. Because the IPP FFT functions only can calculate FFTs with maximum resolution/size = power of 2  
 
             FastBitmap toSinglec1FFT = new FastBitmap(powerWidth, powerHeight, PixelFormat.Format32bppRgb);
-            Convert32f.ExecuteImplStatic(PowerOfSourceImage.Bits, null, sourceSize, sourceOffset, Point.Empty, toSinglec1FFT.Bits, Point.Empty);
+            Convert32f.ExecuteImplStatic(PowerOfSourceImage.Bits, null, sourceSize, Point.Empty, Point.Empty, toSinglec1FFT.Bits, Point.Empty);
+            PowerOfSourceImage.Dispose();
 
             if ((grayImage != null))
             {
@@ -114,6 +115,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             FastBitmap fftSCR = new FastBitmap(powerWidth, powerHeight, PixelFormat.Format32bppRgb); //with these parameters the memory location - output of FFT = Pointer(x) and Pointer(x+1) are the Real and Imaginary parts of the FFT
             Ipp.ippiFFTFwd_RToPack_32f_C1R(toSinglec1FFT.Bits.Scan0, toSinglec1FFT.Bits.Stride, fftSCR.Bits.Scan0, fftSCR.Bits.Stride, sourceFFTSpec, IntPtr.Zero);
             Ipp.ippiFFTFree_R_32f(sourceFFTSpec);
+            toSinglec1FFT.Dispose();
 
 
 			//PRODUCT, MASK x F=DFT(source image)
