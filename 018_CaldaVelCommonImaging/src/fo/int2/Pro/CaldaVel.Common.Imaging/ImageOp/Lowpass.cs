@@ -50,7 +50,7 @@ namespace CaldaVel.Common.Imaging.ImageOp
                     srcExecRoi.Y < 2 || srcExecRoi.Y + srcExecRoi.Height > srcBmpData.Height - 2)
                 {
                     bmp = new FastBitmap(srcExecRoi.Size.Width + 4, srcExecRoi.Size.Height + 4, srcBmpData.PixelFormat);
-                    IntPtr ptrInner = FastBitmap.GetPointer(bmp.Bits, srcExecRoi.X, srcExecRoi.Y);
+                    IntPtr ptrInner = FastBitmap.GetPointer(bmp.Bits, 0, 0);
 
                     switch (srcBmpData.PixelFormat)
                     {
@@ -63,7 +63,7 @@ namespace CaldaVel.Common.Imaging.ImageOp
                     }
 
                     srcBmpData = bmp.Bits;
-                    srcPtr = FastBitmap.GetPointer(bmp.Bits, srcExecRoi.X + 2, srcExecRoi.Y + 2);
+                    srcPtr = FastBitmap.GetPointer(bmp.Bits, 2, 2);
                 }
 
                 switch (srcBmpData.PixelFormat)
