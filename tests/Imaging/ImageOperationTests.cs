@@ -88,5 +88,19 @@ namespace CaldaVel.Tests.Imaging
 				thresholded.Dispose(); difference.Dispose(); resized.Dispose();
 			}
 		}
+
+		[Fact]
+		public void HistogramStatistics_OfAMultiMegapixelImage()
+		{
+			// a 4000 x 3000 page all at 200: 12 million times 200 is past the range of an int
+			int[] hist = new int[256];
+			hist[200] = 4000 * 3000;
+			double mean, stdDev;
+			CaldaVel.Common.Imaging.ImageOp.Util.HistMeanStdDev(hist, out mean, out stdDev);
+
+			Assert.Equal(200.0, mean, 6);
+			Assert.Equal(0.0, stdDev, 6);
+			Assert.Equal(200, CaldaVel.Common.Imaging.ImageOp.Util.HistMean(hist, 0, 256));
+		}
 	}
 }

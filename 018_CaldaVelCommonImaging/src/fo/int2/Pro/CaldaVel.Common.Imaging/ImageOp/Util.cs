@@ -167,7 +167,7 @@ namespace CaldaVel.Common.Imaging.ImageOp
             for (int i = 0; i < hist.Length; i++)
             {
                 thist += hist[i];
-                tval += hist[i] * i;
+                tval += (Int64)hist[i] * i;
                 tsqr += (Int64)hist[i] * (i * i);
             }
 
@@ -192,7 +192,7 @@ namespace CaldaVel.Common.Imaging.ImageOp
             for (int i = beg; i < end; i++)
             {
                 thist += hist[i];
-                tval += hist[i] * i;
+                tval += (Int64)hist[i] * i;
                 tsqr += (Int64)hist[i] * (i * i);
             }
 
@@ -217,7 +217,7 @@ namespace CaldaVel.Common.Imaging.ImageOp
             for (int i = beg; i < end; i++)
             {
                 t1 += hist[i];
-                t2 += hist[i] * i;
+                t2 += (double)hist[i] * i;
             }
 
             if (t1 == 0) t1 = 1;
