@@ -288,8 +288,11 @@ namespace CaldaVel.MiteTia.Common
 							string[] names = mrz.Substring(60).Split(new string[] { "<<" }, StringSplitOptions.RemoveEmptyEntries);
 							string surname = names[0].Replace('<', ' ');
 							fields.Add(new ChipFieldInfo(ChipField.Surname, surname));
-							string givenName = names[1].Replace('<', ' ');
-							fields.Add(new ChipFieldInfo(ChipField.GivenName, givenName));
+							if (names.Length > 1)
+							{
+								string givenName = names[1].Replace('<', ' ');
+								fields.Add(new ChipFieldInfo(ChipField.GivenName, givenName));
+							}
 							break;
 						default:
 							throw new InvalidDataException(String.Format("Invalid machine readable zone length (length={0})", mrz.Length));
@@ -334,7 +337,7 @@ namespace CaldaVel.MiteTia.Common
 					{
 						// Displayed Image Template
 						tag = reader.ReadTag();
-						if (tag == 0x5F43)
+						if (tag == 0x5F40 || tag == 0x5F43)
 						{
 							// (Biometric) Data Block
 							Int16 dataBlockLength = reader.ReadTagLength();
