@@ -217,7 +217,7 @@ namespace CaldaVel.MiteTia.Common
 									reader.ReadBytes(4);
 									short imageCount = reader.ReadInt16();											
 									for (int i = 0; i < imageCount; i++) {
-										int length2 = reader.ReadInt32();
+										int length2 = reader.ReadInt32() - 4;
 										byte[] data2 = ReadDataBytes(reader, length2);
 										images.Add(new ChipFieldInfo(ChipField.Image, DecodeFacialImage(data2)));
 									}
