@@ -219,7 +219,7 @@ namespace CaldaVel.MiteTia.Common
                 result.ImageBytes.Add(id, bytes);
             }
 
-			if (string.IsNullOrEmpty(result.DocumentReader)) result.DeviceName = "(unknown)";
+			if (string.IsNullOrEmpty(result.DeviceName)) result.DeviceName = "(unknown)";
 			if (string.IsNullOrEmpty(result.DocumentType)) result.DocumentType = "(unknown)";
 
 			return result;
