@@ -49,7 +49,7 @@ namespace CaldaVel.MiteTia.Common
         /// <returns>The string representation for the enumerable supported languages.</returns>
         public static String ToLangStr(SupportedLanguagesEnum langEnum)
         {
-            return SupportedLanguagesStruct.strLangList[ (int)langEnum ];
+            return Instance.LangList[ (int)langEnum ];
         }
 
         /// <summary>
