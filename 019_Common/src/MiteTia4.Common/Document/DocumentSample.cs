@@ -70,7 +70,7 @@ namespace CaldaVel.MiteTia.Common
             }
             instance.DeviceSerialNumber = instance.SerialNumber = reader.Attribute("SerialNumber").Value;
 
-            instance.DeviceClass = xDocument.XPathSelectElement("/Sample/Reader").Attribute("DeviceClass").Value;
+            instance.DeviceClass = xDocument.XPathSelectElement("/Sample/Reader").Attribute("DeviceClass")?.Value ?? instance.DeviceClass;
 
             var calibratedString = xDocument.XPathSelectElement("/Sample/Reader").Attribute("Calibrated").Value;
             instance.Calibrated = bool.Parse(calibratedString);
@@ -143,6 +143,7 @@ namespace CaldaVel.MiteTia.Common
             catch (Exception ex)
             {
                 Log.Warning(ex);
+                throw;
             }
         }
 
@@ -263,6 +264,12 @@ namespace CaldaVel.MiteTia.Common
 
                        new XElement("Session",
                         new XAttribute("DocumentType", (DocumentType ?? string.Empty)),
+                        new XAttribute("DocumentTypeId", DocumentTypeId),
+                        new XAttribute("FrontDocumentType", (FrontDocumentType ?? string.Empty)),
+                        new XAttribute("FrontDocumentTypeId", FrontDocumentTypeId),
+                        new XAttribute("BackDocumentType", (BackDocumentType ?? string.Empty)),
+                        new XAttribute("BackDocumentTypeId", BackDocumentTypeId),
+                        new XAttribute("PValue", PValue.HasValue ? PValue.Value.ToString("R", CultureInfo.InvariantCulture) : string.Empty),
                         new XAttribute("Result", (Result ?? string.Empty)),
                         new XAttribute("RiskFactor", RiskFactor),
                         new XAttribute("Timestamp", Timestamp)
@@ -279,9 +286,12 @@ namespace CaldaVel.MiteTia.Common
                 {
 
                     string contentType = null;
-                    var bytes = GetImageBytes(imgDesc.Side, imgDesc.Lighting, out contentType);
+                    var image = ImageBytes.FirstOrDefault(it => it.Key.Side.Equals(imgDesc.Side, StringComparison.InvariantCultureIgnoreCase) && it.Key.Lighting.Equals(imgDesc.Lighting, StringComparison.InvariantCultureIgnoreCase));
+                    contentType = image.Key?.ContentType;
+                    var bytes = image.Value;
                     xDocument.XPathSelectElement("/Sample/Document/Images").Add(
                         new XElement("Image",
+                            new XAttribute("Id", imgDesc.Id),
                             new XAttribute("Lighting", imgDesc.Lighting),
                             new XAttribute("Side", imgDesc.Side),
                             new XAttribute("ContentType", contentType),
@@ -295,6 +305,7 @@ namespace CaldaVel.MiteTia.Common
                     var bytes = GetBinary(binDesc.DataSource);
                     xDocument.XPathSelectElement("/Sample/Document/Binaries").Add(
                         new XElement("Binary",
+                            new XAttribute("Id", binDesc.Id),
                             new XAttribute("DataSource", binDesc.DataSource),
                             Convert.ToBase64String(bytes)
                         )
@@ -350,6 +361,7 @@ namespace CaldaVel.MiteTia.Common
                     catch (Exception ex)
                     {
                         Log.Error(ex, "An error occured while attempting to save sample to specified stream.");
+                        throw;
                     }
                 }
             }
