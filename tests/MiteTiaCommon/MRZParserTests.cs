@@ -26,5 +26,13 @@ namespace MiteTia.Tests.MiteTiaCommon
 			Assert.False(tampered.BirthDateValid);
 			Assert.True(tampered.DocumentNumberValid);
 		}
+
+		[Fact]
+		public void TakesTheSizeFromACodeline()
+		{
+			var parser = new MRZParser("I<UTOD231458907<<<<<<<<<<<<<<<7408122F1204159UTO<<<<<<<<<<<6ERIKSSON<<ANNA<MARIA<<<<<<<<<<");
+			Assert.True(parser.Parse());
+			Assert.Equal("ERIKSSON", parser.PrimaryIdentifier);
+		}
 	}
 }
