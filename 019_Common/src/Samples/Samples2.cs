@@ -24,6 +24,10 @@ namespace CaldaVel.MiteTia.Common
 			{
 				tmp.Dispose();
 			}
+			foreach (FastBitmap tmp in LocationImages.Values)
+			{
+				tmp.Dispose();
+			}
 			base.Dispose();
 		}
 
