@@ -401,7 +401,7 @@ namespace CaldaVel.Common.Devices2.Twain {
 							{
 								// Marshal the single item
 								TwOneValue value = (TwOneValue)Marshal.PtrToStructure(pCapData, typeof(TwOneValue));
-								switch (type) {
+								switch (getType == TwMSG.QuerySupport ? TwType.Int32 : type) {
 									case TwType.Int8:
 									case TwType.Int16:
 									case TwType.Int32:
