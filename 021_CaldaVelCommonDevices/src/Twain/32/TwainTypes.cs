@@ -155,8 +155,8 @@ namespace CaldaVel.Common.Devices2.Twain {
 
     /// <summary>Direction of a pass-through command.</summary>
     public enum TwPassThruDirection : int {
-        Set = 1,
-        Get = 2
+        Get = 1,
+        Set = 2
     }
 
     /// <summary>Capabilities (CAP_*, ICAP_*, ACAP_*); the vendor capabilities follow CAP_CUSTOMBASE.</summary>
