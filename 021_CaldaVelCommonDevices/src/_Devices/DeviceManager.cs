@@ -427,6 +427,7 @@ namespace CaldaVel.Common.Devices2
                     {
                         Log.Warning(exception, "Exception thrown while attempting to close device {0}",
                                     managedDevice == null ? "(Unknown)" : managedDevice.DeviceName);
+                        m_Devices.Remove(managedDevice);
                     }
                 }
             }
