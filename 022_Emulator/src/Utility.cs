@@ -70,6 +70,8 @@ namespace CaldaVel.iDentify.iDentifyEmulator
 				{
 					try
 					{
+						samples.Clear();
+
 						using(FileStream fs = new FileStream(selectedSamplesFilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
 						{
 							using(var reader = XmlReader.Create(new EnDeCoder().DecodeStream(fs)))
@@ -90,7 +92,7 @@ namespace CaldaVel.iDentify.iDentifyEmulator
 					}
 					catch
 					{
-						if(attempts == maxAttempts)
+						if(attempts == maxAttempts - 1)
 						{
 							throw;
 						}
