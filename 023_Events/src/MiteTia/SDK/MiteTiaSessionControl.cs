@@ -887,6 +887,14 @@ namespace CaldaVel.MiteTia.SDK
                   catch(Exception e)
                   {
                      ApplicationTrace.WriteLine(System.Diagnostics.TraceLevel.Error, e);
+                     lock (m_Base.EventQueue.SyncRoot)
+                     {
+                        count = m_Base.EventQueue.Count;
+                        if (count == 0)
+                        {
+                           m_Base.EventEmptySignal.Set();
+                        }
+                     }
                   }
                }
                break;
