@@ -65,6 +65,31 @@ namespace MiteTia.Tests.Sdk
 		}
 
 		[Fact]
+		public void DocumentImageTurnsBackWhenTheAppliedRotationIsLarger()
+		{
+			string name = @"Global\" + Guid.NewGuid();
+			try
+			{
+				int bytes;
+				using (Bitmap source = new Bitmap(4, 3, PixelFormat.Format24bppRgb))
+				{
+					source.SetPixel(0, 0, Color.Red);
+					bytes = WriteSharedBitmap(name, source, 180);
+				}
+
+				DocumentImage image = new DocumentImage("I1", DocumentSide.Front, "White", string.Empty, null, name, bytes, 90);
+				Bitmap bitmap = image.Bitmap;
+
+				Assert.Equal(new Size(3, 4), bitmap.Size);
+				Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(0, 3).ToArgb());
+			}
+			finally
+			{
+				File.Delete(Path.Combine("/dev/shm", name));
+			}
+		}
+
+		[Fact]
 		public void MissingSharedMemoryGivesNoBitmap()
 		{
 			DocumentImage image = new DocumentImage("I1", DocumentSide.Front, "White", string.Empty, null, @"Global\" + Guid.NewGuid(), 1000, 0);

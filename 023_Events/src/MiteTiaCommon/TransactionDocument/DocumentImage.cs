@@ -127,7 +127,7 @@ namespace CaldaVel.MiteTia.SDK.TransactionDocument
 
                 if (m_Bitmap != null && m_RotationCorrection != m_RotationCorrectionApplied)
                 {
-                    switch(m_RotationCorrection - m_RotationCorrectionApplied)
+                    switch(((m_RotationCorrection - m_RotationCorrectionApplied) % 360 + 360) % 360)
                     {
                         case 90: m_Bitmap.RotateFlip(RotateFlipType.Rotate90FlipNone); break;
                         case 180: m_Bitmap.RotateFlip(RotateFlipType.Rotate180FlipNone); break;
