@@ -127,8 +127,14 @@ namespace CaldaVel.MiteTia.SDK.TransactionDocument
 
         internal void FindReferences(DocumentObjectCollection references, System.Type type)
         {
+            FindReferences(references, type, new List<DocumentObject>());
+        }
+
+        private void FindReferences(DocumentObjectCollection references, System.Type type, List<DocumentObject> path)
+        {
             if (m_References != null)
             {
+                path.Add(this);
                 for (int i = 0; i < m_References.Count; i++)
                 {
                     DocumentObject o = ResolveReference(i);
@@ -141,11 +147,12 @@ namespace CaldaVel.MiteTia.SDK.TransactionDocument
                 for (int i = 0; i < m_References.Count; i++)
                 {
                     DocumentObject o = ResolveReference(i);
-                    if (o != null)
+                    if (o != null && !path.Contains(o))
                     {
-                        o.FindReferences(references, type); 
+                        o.FindReferences(references, type, path); 
                     }
                 }
+                path.RemoveAt(path.Count - 1);
             }
         }
 
