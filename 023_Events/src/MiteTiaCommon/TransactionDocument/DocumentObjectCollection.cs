@@ -9,6 +9,7 @@ namespace CaldaVel.MiteTia.SDK.TransactionDocument
     [DataContract(Name = "p", Namespace = "http://schemas.vendor.example/2011/03/MiteTia/SDK")]
     public class DocumentObjectCollection : ICollection
     {
+        [DataMember(Name = "a")]
         private readonly List<DocumentObject> m_Objects = new List<DocumentObject>();
 
         public DocumentObjectCollection()
