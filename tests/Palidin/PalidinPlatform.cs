@@ -26,6 +26,8 @@ namespace MiteTia.Tests.Palidin
 		public readonly ManualResetEvent SessionOpened = new ManualResetEvent(false);
 		public int ContinueCalls;
 		public int CancelFlipCalls;
+		public DuplexModeType? DuplexMode;
+		public bool? ContactlessChipReadEnabled;
 
 		public PalidinPlatform()
 		{
@@ -132,6 +134,8 @@ namespace MiteTia.Tests.Palidin
 		public void ContinueDocument() { Interlocked.Increment(ref ContinueCalls); }
 		public void CancelDocumentFlip() { Interlocked.Increment(ref CancelFlipCalls); }
 		public DocumentTriggerType GetDocumentTriggerMode() { return DocumentTriggerType.Automatic; }
+		public void SetDuplexMode(string reader, DuplexModeType mode) { DuplexMode = mode; }
+		public void SetContactlessChipReadEnabled(bool enabled) { ContactlessChipReadEnabled = enabled; }
 
 		#region Not used by the tests
 		public LicenseInfo GetLicenseInfo() { throw new NotSupportedException(); }
@@ -150,7 +154,6 @@ namespace MiteTia.Tests.Palidin
 		public bool GetDocumentDetectEnabled() { throw new NotSupportedException(); }
 		public void SetDocumentDetectEnabled(string reader, bool enabled) { throw new NotSupportedException(); }
 		public DuplexModeType GetDuplexMode() { throw new NotSupportedException(); }
-		public void SetDuplexMode(string reader, DuplexModeType mode) { throw new NotSupportedException(); }
 		public AuthenticationSensitivityType GetAuthenticationSensitivity() { throw new NotSupportedException(); }
 		public void SetAuthenticationSensitivity(AuthenticationSensitivityType sensitivity) { throw new NotSupportedException(); }
 		public ClassificationMode GetClassificationMode() { throw new NotSupportedException(); }
@@ -158,7 +161,6 @@ namespace MiteTia.Tests.Palidin
 		public DocumentType GetManualDocumentType() { throw new NotSupportedException(); }
 		public void SetManualDocumentType(DocumentType documentType) { throw new NotSupportedException(); }
 		public bool GetContactlessChipReadEnabled() { throw new NotSupportedException(); }
-		public void SetContactlessChipReadEnabled(bool enabled) { throw new NotSupportedException(); }
 		public bool GetPresentationCorrection() { throw new NotSupportedException(); }
 		public void SetPresentationCorrection(bool enabled) { throw new NotSupportedException(); }
 		#endregion

@@ -30,6 +30,7 @@ namespace MiteTia.Tests.Palidin
 				Assert.True(platform.SessionOpened.WaitOne(10000));
 				Assert.True(app.WaitUntil(() => app.Field<RadLabel>("lblScannerStatus").Text == "Scanner Status : " + CaldaVel.MiteTia.SDK.ReaderStatus.Online), app.Ui(() => app.Field<RadLabel>("lblScannerStatus").Text));
 				Assert.Equal("Insert a document to begin scanning.", app.Ui(() => app.Field<RadLabel>("lblEventMessages").Text));
+				Assert.Equal(CaldaVel.MiteTia.SDK.DuplexModeType.AutoDetect, platform.DuplexMode);
 
 				Assert.Equal(new[] { "Home", "Results", "Settings", "Exports" }, app.Ui(() => app.Field<RadPageView>("rpvTop").TabPages.Cast<TabPage>().Select(p => p.Text).ToArray()));
 				Assert.Equal("FFMetroPurple", app.Ui(() => app.Form.ThemeName));

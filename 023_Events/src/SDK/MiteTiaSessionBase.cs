@@ -74,6 +74,7 @@ namespace CaldaVel.MiteTia.SDK
 		private DocumentType m_ManualDocumentType;
 		private bool m_ContactlessChipReadEnabled = true;
 		private bool m_PresentationCorrection = true;
+		private Action<IDocumentAuthenticationPlatform> m_KeptSettings;
 
 		#region Event queue
 		/// <summary>
@@ -177,6 +178,12 @@ namespace CaldaVel.MiteTia.SDK
 						{
 							m_Platform.OpenSession(entry != null ? entry.GetName().Name : AppDomain.CurrentDomain.FriendlyName,
 								Process.GetCurrentProcess().Id, EventTypes);
+							// The values set while no platform was connected become the platform's.
+							if (m_KeptSettings != null)
+							{
+								m_KeptSettings(m_Platform);
+								m_KeptSettings = null;
+							}
 						}
 						catch
 						{
@@ -760,49 +767,49 @@ namespace CaldaVel.MiteTia.SDK
 		public bool PresentationCorrection
 		{
 			get { return Setting(p => p.GetPresentationCorrection(), m_PresentationCorrection); }
-			set { m_PresentationCorrection = value; if (IsConnected) Call(p => p.SetPresentationCorrection(value)); }
+			set { m_PresentationCorrection = value; if (IsConnected) Call(p => p.SetPresentationCorrection(value)); else m_KeptSettings += p => p.SetPresentationCorrection(value); }
 		}
 
 		public DocumentTriggerType DocumentTriggerMode
 		{
 			get { return Setting(p => p.GetDocumentTriggerMode(), m_DocumentTriggerMode); }
-			set { m_DocumentTriggerMode = value; if (IsConnected) Call(p => p.SetDocumentTriggerMode(null, value)); }
+			set { m_DocumentTriggerMode = value; if (IsConnected) Call(p => p.SetDocumentTriggerMode(null, value)); else m_KeptSettings += p => p.SetDocumentTriggerMode(null, value); }
 		}
 
 		public bool DocumentDetectEnabled
 		{
 			get { return Setting(p => p.GetDocumentDetectEnabled(), m_DocumentDetectEnabled); }
-			set { m_DocumentDetectEnabled = value; if (IsConnected) Call(p => p.SetDocumentDetectEnabled(null, value)); }
+			set { m_DocumentDetectEnabled = value; if (IsConnected) Call(p => p.SetDocumentDetectEnabled(null, value)); else m_KeptSettings += p => p.SetDocumentDetectEnabled(null, value); }
 		}
 
 		public AuthenticationSensitivityType AuthenticationSensitivity
 		{
 			get { return Setting(p => p.GetAuthenticationSensitivity(), m_AuthenticationSensitivity); }
-			set { m_AuthenticationSensitivity = value; if (IsConnected) Call(p => p.SetAuthenticationSensitivity(value)); }
+			set { m_AuthenticationSensitivity = value; if (IsConnected) Call(p => p.SetAuthenticationSensitivity(value)); else m_KeptSettings += p => p.SetAuthenticationSensitivity(value); }
 		}
 
 		public DuplexModeType DuplexMode
 		{
 			get { return Setting(p => p.GetDuplexMode(), m_DuplexMode); }
-			set { m_DuplexMode = value; if (IsConnected) Call(p => p.SetDuplexMode(null, value)); }
+			set { m_DuplexMode = value; if (IsConnected) Call(p => p.SetDuplexMode(null, value)); else m_KeptSettings += p => p.SetDuplexMode(null, value); }
 		}
 
 		public ClassificationMode ClassificationMode
 		{
 			get { return Setting(p => p.GetClassificationMode(), m_ClassificationMode); }
-			set { m_ClassificationMode = value; if (IsConnected) Call(p => p.SetClassificationMode(value)); }
+			set { m_ClassificationMode = value; if (IsConnected) Call(p => p.SetClassificationMode(value)); else m_KeptSettings += p => p.SetClassificationMode(value); }
 		}
 
 		public DocumentType ManualDocumentType
 		{
 			get { return Setting(p => p.GetManualDocumentType(), m_ManualDocumentType); }
-			set { m_ManualDocumentType = value; if (IsConnected) Call(p => p.SetManualDocumentType(value)); }
+			set { m_ManualDocumentType = value; if (IsConnected) Call(p => p.SetManualDocumentType(value)); else m_KeptSettings += p => p.SetManualDocumentType(value); }
 		}
 
 		public bool ContactlessChipReadEnabled
 		{
 			get { return Setting(p => p.GetContactlessChipReadEnabled(), m_ContactlessChipReadEnabled); }
-			set { m_ContactlessChipReadEnabled = value; if (IsConnected) Call(p => p.SetContactlessChipReadEnabled(value)); }
+			set { m_ContactlessChipReadEnabled = value; if (IsConnected) Call(p => p.SetContactlessChipReadEnabled(value)); else m_KeptSettings += p => p.SetContactlessChipReadEnabled(value); }
 		}
 		#endregion
 
