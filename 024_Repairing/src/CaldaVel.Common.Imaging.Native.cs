@@ -136,7 +136,9 @@ namespace CaldaVel.Common.Imaging
                 throw new CaldaVelException(string.Format("Error accessing bitmap data at ({0},{1}) for bitmap of size ({2},{3})", new object[] { x, y, bitmapData.Width, bitmapData.Height }));
             }
 
-            long byteOffset = PixelsToBytes(x, bitmapData.PixelFormat);
+            long byteOffset = (bitmapData.PixelFormat == PixelFormat.Format1bppIndexed) ? (x / 8)
+                : (bitmapData.PixelFormat == PixelFormat.Format4bppIndexed) ? (x / 2)
+                : PixelsToBytes(x, bitmapData.PixelFormat);
             long offset = ((long)(bitmapData.Stride * y)) + byteOffset;
 
             return (IntPtr)(bitmapData.Scan0.ToInt64() + offset);

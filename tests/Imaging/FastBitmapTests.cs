@@ -26,5 +26,23 @@ namespace CaldaVel.Tests.Imaging
 				Assert.Equal(0, At(corner, 0, 0, 0));
 			}
 		}
+
+		[Fact]
+		public void GetPointer_OneBitImage_PointsAtTheByteHoldingThePixel()
+		{
+			using (Bitmap bits = new Bitmap(16, 1, PixelFormat.Format1bppIndexed))
+			{
+				BitmapData data = bits.LockBits(new Rectangle(0, 0, 16, 1), ImageLockMode.ReadOnly, bits.PixelFormat);
+				try
+				{
+					Assert.Equal(data.Scan0, FastBitmap.GetPointer(data, 3, 0));
+					Assert.Equal(System.IntPtr.Add(data.Scan0, 1), FastBitmap.GetPointer(data, 12, 0));
+				}
+				finally
+				{
+					bits.UnlockBits(data);
+				}
+			}
+		}
 	}
 }
