@@ -70,7 +70,7 @@ namespace CaldaVel.Common.Imaging
 				for (int i = 0; i < contours.Count; i++)
 				{
 					Rectangle box = BoundingRect(contours[i]);
-					bool[] outside = OutsideOf(labels, sourceSize, box, i + 1);
+					bool[] outside = OutsideOf(labels, sourceSize, box, labels[contours[i][0].Y * sourceSize.Width + contours[i][0].X]);
 					for (int y = box.Top; y < box.Bottom; y++)
 					{
 						for (int x = box.Left; x < box.Right; x++)

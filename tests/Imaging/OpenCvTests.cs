@@ -40,5 +40,25 @@ namespace CaldaVel.Tests.Imaging
 				Assert.Equal(60, bar.Center.Y, 0);
 			}
 		}
+
+		[Fact]
+		public void DrawContours_FillsEachOutermostObjectWithItsHoles()
+		{
+			// Two rings; a dot inside the first comes, in raster order, before the second
+			using (FastBitmap image = FastGray(200, 120, (x, y) =>
+			{
+				bool first = x >= 10 && x < 90 && y >= 10 && y < 90 && !(x >= 15 && x < 85 && y >= 15 && y < 85);
+				bool dot = x >= 40 && x < 44 && y >= 20 && y < 24;
+				bool second = x >= 110 && x < 190 && y >= 30 && y < 110 && !(x >= 115 && x < 185 && y >= 35 && y < 105);
+				return (byte)(first || dot || second ? 255 : 0);
+			}))
+			{
+				OpenCv.DrawContours(image.Bits.Scan0, image.Bits.Stride, image.Size, ContourRetrievalMode.External, ContourApproximationMethod.None, Color.FromArgb(128, 128, 128), -1);
+
+				Assert.Equal(128, At(image, 50, 50));
+				Assert.Equal(128, At(image, 150, 70));
+				Assert.Equal(0, At(image, 100, 50));
+			}
+		}
 	}
 }
