@@ -121,7 +121,7 @@ namespace CaldaVel.EnterpriseServices {
             lock(_syncObject) {
                 if(this._disposed)
                     throw new ObjectDisposedException("ServiceClient");
-                ((ICommunicationObject)this._channel).Close();
+                ((ICommunicationObject)this._channel).Close(timeout);
             } // lock
         }
         
@@ -233,7 +233,7 @@ namespace CaldaVel.EnterpriseServices {
                     throw new ObjectDisposedException("ServiceClient");
                 if(this._channel == null)
                     this.CreateChannel();
-                ((ICommunicationObject)this._channel).Open();
+                ((ICommunicationObject)this._channel).Open(timeout);
             } // lock
         }
 
