@@ -720,7 +720,7 @@ namespace FenlaRen
         [global::System.Runtime.InteropServices.DispIdAttribute(10)]
         FenlaRen.RFID_CHECK_RESULT DGStatus
         {
-            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtimeatically.CompilerServices.MethodImplOptions.InternalCall)]
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
             get;
         }
     }
