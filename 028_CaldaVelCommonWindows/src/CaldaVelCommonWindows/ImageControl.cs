@@ -797,9 +797,11 @@ namespace CaldaVel.Common.Windows
 							this.m_HrMove = this.HighlightHitTest(cursorPos);							
 							if (this.HighlightRegions.Count > 0 && this.m_HrMove != null)
 							{
-								// store cursor location to help move the current 
-								// highlight region
-								this.m_ImageClickOffset = new Size(cursorPos);
+								// store cursor offset from the region corner to help
+								// move the current highlight region
+								this.m_ImageClickOffset = new Size(
+									cursorPos.X - this.m_HrMove.Rectangle.X,
+									cursorPos.Y - this.m_HrMove.Rectangle.Y);
 							}
 							// user is creating a new highlight region (or there
 							// are no highlight regions to be moved).
@@ -860,8 +862,8 @@ namespace CaldaVel.Common.Windows
 							Point newLocation = this.m_HrMove.Rectangle.Location;
 							// new rect upper-left corner
 							newLocation.Offset(
-								System.Convert.ToInt32(((hitPt.X - this.m_ImageClickOffset.Width) - newLocation.X) * this.m_Zoom),
-								System.Convert.ToInt32(((hitPt.Y - this.m_ImageClickOffset.Height) - newLocation.Y) * this.m_Zoom));
+								(hitPt.X - this.m_ImageClickOffset.Width) - newLocation.X,
+								(hitPt.Y - this.m_ImageClickOffset.Height) - newLocation.Y);
 				
 							Rectangle newRect = new( 
 								newLocation,
