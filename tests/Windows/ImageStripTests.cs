@@ -37,5 +37,22 @@ namespace MiteTia.Tests.Windows
 			Assert.Equal(3, strip.BitmapItems.Count);
 			Assert.Equal("ultraviolet", strip.BitmapItems[2].Text);
 		}
+
+		[Fact]
+		public void DataBinding_RemovesTheItemOfTheDeletedRow()
+		{
+			BindingList<Page> pages = new BindingList<Page>
+			{
+				new Page { Image = new Bitmap(4, 4), Name = "front" },
+				new Page { Image = null, Name = "no image" },
+				new Page { Image = new Bitmap(4, 4), Name = "back" },
+			};
+			using ImageStrip strip = new ImageStrip();
+			strip.SetDataBinding(pages, null, "Image", "Name");
+
+			pages.RemoveAt(1);
+			Assert.Equal(2, strip.BitmapItems.Count);
+			Assert.Equal("back", strip.BitmapItems[1].Text);
+		}
 	}
 }

@@ -390,7 +390,7 @@ namespace CaldaVel.Common.Windows
 					AddDataObject(list[e.NewIndex]);
 					break;
 				case ListChangedType.ItemDeleted:
-					BitmapItems.RemoveAt(e.NewIndex); 
+					DataBind(); 
 					break;
 				default: // Reset the whole binding
 					BitmapItems.Clear();
@@ -404,6 +404,7 @@ namespace CaldaVel.Common.Windows
 			if (m_DataSource == null)
 				return;
 
+			BitmapItems.Clear();
 			IList innerSource = InnerDataSource();
 			for (int i = 0; i < innerSource.Count; i++)
 				AddDataObject(innerSource[i]);
@@ -438,7 +439,8 @@ namespace CaldaVel.Common.Windows
 			object retVal = null;
 			if (obj is DataRowView) // Bind to DataSet
 			{
-				retVal = ((DataRowView) obj)[fieldName];
+				if (((DataRowView) obj).Row.Table.Columns.Contains(fieldName))
+					retVal = ((DataRowView) obj)[fieldName];
 			}
 			else if ((obj.GetType().IsValueType && obj.GetType().IsPrimitive) || obj is string) // The row is primitive value
 			{
@@ -487,6 +489,8 @@ namespace CaldaVel.Common.Windows
 
 		private void SetSource()
 		{
+			if (m_BindingList != null)
+				m_BindingList.ListChanged -= new ListChangedEventHandler(BindingList_ListChanged);
 			IList list = InnerDataSource();
 			if (list is IBindingList)
 			{
@@ -744,6 +748,17 @@ namespace CaldaVel.Common.Windows
 				{
 					index = i;
 					break;
+				}
+			}
+			if (index >= 0)
+			{
+				for (int j = 0, v = -1; j < BitmapItems.Count; j++)
+				{
+					if (BitmapItems[j].Visible && ++v == index)
+					{
+						index = j;
+						break;
+					}
 				}
 			}
 			SelectedIndex = index;
