@@ -728,7 +728,7 @@ namespace CaldaVel.MiteTia.DocumentLibrary
 			{
 				lock (this)
 				{
-					_data[_columns.IndexOf("side")] = (value == DocumentSide.Front ? 0 : 1);
+					_data[_columns.IndexOf("side")] = (value == DocumentSide.Front ? false : true);
 				}
 			}
 		}
