@@ -65,7 +65,7 @@ namespace CaldaVel.MiteTia.DocumentLibrary
 		internal void Export(XElement element) {
 			XElement item = new XElement("Reference");
 			element.Add(item);
-			item.SetAttributeValue("documentId", Document.DocumentId.ToString("B"));
+			item.SetAttributeValue("documentId", Reference.DocumentId.ToString("B"));
 		}
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]internal int Id { get { return((int)_data[_columns.IndexOf("id")]); } }
