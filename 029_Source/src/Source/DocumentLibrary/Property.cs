@@ -172,7 +172,7 @@ namespace CaldaVel.MiteTia.DocumentLibrary
             {
                 ((Field)Value).Export(elementProperty, true);
             }
-            else
+            else if (Value != null)
             {
                 elementProperty.SetValue(Value);
             }
