@@ -216,7 +216,7 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
 
             bw.Write(TotalCam);
 
-            for (int i = 0; i < TotalCam; ++i)
+            for (int i = 0; m_CamDescriptionArray != null && i < TotalCam; ++i)
             {
                 bw.Write(m_CamDescriptionArray[i].ToBytes());
             }
@@ -412,7 +412,7 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
         internal override byte[] ToBytes()
         {
             var mem = new byte[Size];
-            System.IO.BinaryWriter bw = new System.IO.BinaryWriter(new System.IO.MemoryStream(mem));
+            System.IO.BinaryWriter bw = new System.IO.BinaryWriter(new System.IO.MemoryStream(mem), System.Text.Encoding.Unicode);
 
             bw.Write(opcode);
             bw.Write(grabIndex);
