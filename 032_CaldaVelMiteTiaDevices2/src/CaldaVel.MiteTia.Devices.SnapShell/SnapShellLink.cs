@@ -95,7 +95,10 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
             if (IsSnapServerRun(MutexLockTimeoutOnKill))
             {
                 Log.Warning("SnapShell: StopSnapServer failed, try to kill");
-                m_SnapSrvr.KillAndWait();
+                if (m_SnapSrvr != null)
+                {
+                    m_SnapSrvr.KillAndWait();
+                }
                 rv = (int)Results.SnapServerStopErr;
             }
             return rv;
