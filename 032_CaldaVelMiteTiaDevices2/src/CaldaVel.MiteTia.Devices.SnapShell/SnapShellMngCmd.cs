@@ -27,8 +27,7 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
 
         public int PingSnapServer()
         {
-            m_CmdRunner.Execute(OpcodesForCamMngr.OPCODE_PING);
-            return (int)Results.Ok;
+            return m_CmdRunner.Execute(OpcodesForCamMngr.OPCODE_PING);
         }
 
         public int AssignCam(int camIdx, bool bAssign)
