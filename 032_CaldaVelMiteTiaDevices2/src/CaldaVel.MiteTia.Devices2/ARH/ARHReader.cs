@@ -412,6 +412,8 @@ namespace CaldaVel.MiteTia.Devices2
 			m_ChipAuthenticationResult = ChipResult.NotDone;
 			m_SupplementalAccessControlResult = ChipResult.NotDone;
 			m_TerminalAuthenticationResult = ChipResult.NotDone;
+			m_ActiveAuthenticationResult = ChipResult.NotDone;
+			m_PassiveAuthenticationResult = ChipResult.NotDone;
 			
 			timeInProc.Stop();
 			Log.Debug("ARHReader:  Exiting OnEndDocument, elapsed = {0} ms", timeInProc.ElapsedMilliseconds);
