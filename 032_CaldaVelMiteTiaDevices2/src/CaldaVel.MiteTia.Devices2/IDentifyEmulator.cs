@@ -174,10 +174,6 @@ namespace CaldaVel.MiteTia.Devices2
             }
             this.m_DetectPollingWorker.Resume();
 
-            lock (this)
-            {
-                base.Suspend();
-            }
             Log.Debug("IdentifyEmulator:  Exiting OnResume");
         }
 
@@ -377,9 +373,9 @@ namespace CaldaVel.MiteTia.Devices2
             return m_Worker.QueueTaskAndWait(new Func<DocumentSide, DocumentLighting, DocumentCaptureProfile, FastBitmap>((_side, _lighting, _settings) =>
             {
                 var lightingDescription = $"{(_lighting.Axis == DocumentLighting.LightAxis.None ? string.Empty : _lighting.Axis.ToString())}{_lighting.Spectrum.ToString()}";
-                DocumentSide actualSide = m_Reverse && this.m_CurrentSample.ImageDescriptions.Select(i => i.Side).Distinct().Count() > 1 ? (_side == DocumentSide.Front ? DocumentSide.Back : DocumentSide.Front) : _side;
+                DocumentSide actualSide = m_Reverse && this.m_CurrentSample != null && this.m_CurrentSample.ImageDescriptions.Select(i => i.Side).Distinct().Count() > 1 ? (_side == DocumentSide.Front ? DocumentSide.Back : DocumentSide.Front) : _side;
 
-                FastBitmap image = m_CurrentSample == null && ((actualSide == DocumentSide.Front && m_ExcludeFront || actualSide == DocumentSide.Back && m_ExcludeBack) && (m_WhiteOnly && lighting.Equals(new DocumentLighting(DocumentLighting.LightSpectrum.White)))) ? null : m_CurrentSample.GetImage(actualSide.ToString(), lightingDescription);
+                FastBitmap image = m_CurrentSample == null || (actualSide == DocumentSide.Front && m_ExcludeFront || actualSide == DocumentSide.Back && m_ExcludeBack) || (m_WhiteOnly && !_lighting.Equals(new DocumentLighting(DocumentLighting.LightSpectrum.White))) ? null : m_CurrentSample.GetImage(actualSide.ToString(), lightingDescription);
 
                 if (image != null)
                 {
