@@ -306,7 +306,8 @@ namespace CaldaVel.MiteTia.Devices2
                 {
                     Log.Error(ex);
                 } // end catch
-                this.FireDataCapturedEvent(new DataCapturedEventArgs(this, _dataType, _dataIdentifier, data, this.m_Sample.Source));
+                IDocumentSample sample = this.m_Sample;
+                this.FireDataCapturedEvent(new DataCapturedEventArgs(this, _dataType, _dataIdentifier, data, sample != null ? sample.Source : null));
 
                 _watch.Stop();
                 Log.Debug("SampleReader (Impl): OnCaptureDataAsync({0}, {1}) [{2} ms]", _dataType, _dataIdentifier, _watch.ElapsedMilliseconds);
@@ -381,7 +382,8 @@ namespace CaldaVel.MiteTia.Devices2
                     }
                 }
        
-                this.FireImageCapturedEvent(new ImageCapturedEventArgs(this, _side, _lighting, _settings, image, this.m_Sample.Source, isNoCropping));
+                IDocumentSample sample = this.m_Sample;
+                this.FireImageCapturedEvent(new ImageCapturedEventArgs(this, _side, _lighting, _settings, image, sample != null ? sample.Source : null, isNoCropping));
 
                 _watch.Stop();
                 Log.Debug("SampleReader (Impl): OnCaptureImageAsync({0}, {1}, {2}) [{3} ms]", _side, _lighting, _settings, _watch.ElapsedMilliseconds);
