@@ -39,6 +39,7 @@ namespace CaldaVel.MiteTia.Devices2
             float fltYDPI = bmp.VerticalResolution;
             Rectangle rect = new Rectangle(0, 0, orgImg.Width, orgImg.Height);
             BitmapData bmpData = bmp.LockBits(rect, ImageLockMode.ReadWrite, bmp.PixelFormat);
+            bmp.UnlockBits(bmpData);
             IntPtr ptr = bmp.GetHbitmap();
 
             try
@@ -88,6 +89,7 @@ namespace CaldaVel.MiteTia.Devices2
             catch (Exception e)
             {
                 Log.Error(e, "Failed to crop the image using OcrPreProc crop function)");
+                return false;
             }
 
             return true;
