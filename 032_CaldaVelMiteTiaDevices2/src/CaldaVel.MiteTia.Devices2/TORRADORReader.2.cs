@@ -200,7 +200,7 @@ namespace CaldaVel.MiteTia.Devices2
       {
         string rdrDir = TORRADORReaderImport.GetReaderDir();
         string pluginDir = TORRADORReaderImport.GetPluginDir();
-        string plugin = Path.Combine(rdrDir, name);
+        string plugin = Path.Combine(pluginDir, name);
         string pluginIni = Path.Combine(rdrDir, "#" + Path.ChangeExtension(name, ".ini"));
         BarcodeDecoder decoder = new BarcodeDecoder();
 
