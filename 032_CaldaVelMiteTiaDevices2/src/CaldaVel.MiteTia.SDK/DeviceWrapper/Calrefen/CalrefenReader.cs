@@ -334,6 +334,8 @@ namespace CaldaVel.MiteTia.Devices2
                 SetReaderState(DocumentReaderState.Any, DocumentReaderState.Idle);
             }
             _extAlertControl = null;
+            Calrefen.FullPage.Api.OnDocumentPresent -= new EventHandler<EventArgs>(DocumentDetection_DocumentInserted);
+            Calrefen.FullPage.Api.OnDocumentRemove -= new EventHandler<EventArgs>(DocumentDetection_DocumentRemoved);
 
             CloseImpl();
 
@@ -477,7 +479,11 @@ namespace CaldaVel.MiteTia.Devices2
                 deviceBarcodePCSupported = false;
                 deviceBarcodeSupported = false;
 
-                m_DeviceWorker.QueueTaskAndWait(() => OpenImpl());
+                IDelegateTask openTask = m_DeviceWorker.QueueTaskAndWait(() => OpenImpl());
+                if (openTask.Error != null)
+                {
+                    throw openTask.Error;
+                }
                 string deviceModel = "Calrefen";
                 SetDeviceName(deviceName);
                 SetDeviceModel(deviceModel);
@@ -829,7 +835,7 @@ namespace CaldaVel.MiteTia.Devices2
             {
                 if (m_EventTasks.Count > 0)
                 {
-                    timeout = timeout - TimeSpan.FromMilliseconds(Environment.TickCount - start);
+                    timeout = TimeSpan.FromSeconds(30) - TimeSpan.FromMilliseconds(Environment.TickCount - start);
                     if (!WaitHandle.WaitAll(m_EventTasks.Select(it => it.Signal).ToArray(), (timeout > TimeSpan.Zero) ? timeout : TimeSpan.Zero))
                     {
                         Log.Warning("CalrefenReader: Timeout exceeded waiting for queued event tasks to complete");
@@ -1377,6 +1383,7 @@ namespace CaldaVel.MiteTia.Devices2
             catch (Exception ex)
             {
                 Log.Error("CalrefenReaderChip: OpenImpl, Failed to connect to the device, exception={0}", ex.Message);
+                throw;
             }
             sw.Stop();
             Log.Debug("CalrefenReader: Exiting Open, elapsed = {0} ms", sw.ElapsedMilliseconds);
