@@ -28,7 +28,7 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
             BinaryWriter bw = new BinaryWriter(new MemoryStream(res));
 
             bw.Write(opcode);
-            bw.Write(data);
+            if(data != null) { bw.Write(data); }
             return res;
         }
 
@@ -331,8 +331,11 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
             BinaryWriter bw = new BinaryWriter(new MemoryStream(res));
 
             bw.Write(opcode);
-            foreach(CamInfoStruct arrElem in m_Cam)
-            {   bw.Write(arrElem.ToBytes());
+            if(m_Cam != null)
+            {
+                foreach(CamInfoStruct arrElem in m_Cam)
+                {   bw.Write(arrElem.ToBytes());
+                }
             }
             return res;
         }
@@ -449,7 +452,7 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
         internal override int ReadFields(BinaryReader br)
         {
             this.opcode = br.ReadInt32();
-            this.serial = br.ReadBytes(this.opcode);
+            this.serial = br.ReadBytes(260);
 
             return 0;
         }
