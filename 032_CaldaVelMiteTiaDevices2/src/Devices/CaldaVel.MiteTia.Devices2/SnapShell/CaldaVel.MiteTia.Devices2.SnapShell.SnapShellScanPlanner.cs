@@ -148,6 +148,7 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
             lock(m_SyncObject)
             {
                 foreach(_Job j in m_DelayedJobsList) AddJob(j);
+                m_DelayedJobsList.Clear();
             }
         }
     }
