@@ -49,7 +49,7 @@ namespace CaldaVel.Common.Imaging.ImageOp
             }
 
             int[] swapMap = { 2, 1, 0 };
-            CaldaVel.Common.Imaging.Intel.Ipp.ippiSwapChannels_8u_C3IR(dstPtr, dstBmpData.Stride, dstRoi.Size, swapMap);
+            CaldaVel.Common.Imaging.Intel.Ipp.ippiSwapChannels_8u_C3IR(dstPtr, dstBmpData.Stride, dstExecRoi.Size, swapMap);
         }
 
         #endregion
