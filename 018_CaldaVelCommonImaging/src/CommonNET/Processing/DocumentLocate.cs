@@ -254,7 +254,7 @@ namespace CaldaVel.Common.Imaging.Processing
 			for (int i = beg; i < end; i++)
 			{
 				dSum1 += hist[i];
-				dSum2 += hist[i] * i;
+				dSum2 += (double)hist[i] * i;
 			}
 
 			if (dSum1 == 0)
