@@ -547,7 +547,7 @@ namespace CaldaVel.MiteTia.Devices2
                     }
                 }
 
-                FireDataCapturedEvent(new DataCapturedEventArgs(this, _dataType, _dataIdentifier, data, m_CurrentSample.Source));
+                FireDataCapturedEvent(new DataCapturedEventArgs(this, _dataType, _dataIdentifier, data, m_CurrentSample?.Source));
             }), dataType, dataIdentifier);
         }
 
