@@ -998,7 +998,7 @@ namespace CaldaVel.MiteTia.Devices2
 						{
 							Log.Warning("ARHReader:  Timeout exceeded waiting for queued device tasks");
 						}
-						timeout = timeout - TimeSpan.FromMilliseconds(Environment.TickCount - tickCount);
+						timeout = TimeSpan.FromSeconds(200) - TimeSpan.FromMilliseconds(Environment.TickCount - tickCount);
 						m_DeviceTasks.Clear();
 					}
 				}
@@ -1012,7 +1012,7 @@ namespace CaldaVel.MiteTia.Devices2
 						{
 							Log.Warning("ARHReader:  Timeout exceeded waiting for queued image processing tasks");
 						}						
-						timeout = timeout - TimeSpan.FromMilliseconds(Environment.TickCount - tickCount);
+						timeout = TimeSpan.FromSeconds(200) - TimeSpan.FromMilliseconds(Environment.TickCount - tickCount);
 						m_ImageProcessingTasks.Clear();
 					}
 				}
@@ -1026,12 +1026,12 @@ namespace CaldaVel.MiteTia.Devices2
 				{
 					if (m_ContactlessChipTasks.Count > 0)
 					{
-						timeout = timeout - TimeSpan.FromMilliseconds(Environment.TickCount - tickCount);
+						timeout = TimeSpan.FromSeconds(200) - TimeSpan.FromMilliseconds(Environment.TickCount - tickCount);
 						if (!WaitHandle.WaitAll(m_ContactlessChipTasks.Select(it=>it.Signal).ToArray(), timeout > TimeSpan.Zero ? timeout : TimeSpan.Zero))
 						{
 							Log.Warning("ARHReader:  Timeout exceeded waiting for queued contactless chip tasks");
 						}
-						timeout = timeout - TimeSpan.FromMilliseconds(Environment.TickCount - tickCount);
+						timeout = TimeSpan.FromSeconds(200) - TimeSpan.FromMilliseconds(Environment.TickCount - tickCount);
 						m_ContactlessChipTasks.Clear();
 					}
 				}
