@@ -52,6 +52,7 @@ namespace CaldaVel.MiteTia.Devices2
                 }
 
                 int start = Environment.TickCount;
+                TimeSpan totalWaitTime = waitTime;
 
                 // 4.5.5 DelegateWorker is no longer used for capture and read barcode which previously were single thread only
                 //       and this could cause a deadlock between the delegate worker and the worker controlling this device
@@ -62,7 +63,7 @@ namespace CaldaVel.MiteTia.Devices2
                         if (!WaitHandle.WaitAll(m_DeviceTasks.Select(it => it.Signal).ToArray(), waitTime))
                             Log.Warning("TORRADORReader:  Timeout exceeded waiting for queued device tasks");
 
-                        waitTime -= TimeSpan.FromMilliseconds(Environment.TickCount - start);
+                        waitTime = totalWaitTime - TimeSpan.FromMilliseconds(Environment.TickCount - start);
                         m_DeviceTasks.Clear();
                     }
                 }
@@ -77,7 +78,7 @@ namespace CaldaVel.MiteTia.Devices2
                         if (!WaitHandle.WaitAll(m_ImageProcessingTasks.Select(it => it.Signal).ToArray(), waitTime > TimeSpan.Zero ? waitTime : TimeSpan.Zero))
                             Log.Warning("TORRADORReader:  Timeout exceeded waiting for queued image processing tasks");
 
-                        waitTime -= TimeSpan.FromMilliseconds(Environment.TickCount - start);
+                        waitTime = totalWaitTime - TimeSpan.FromMilliseconds(Environment.TickCount - start);
                         m_ImageProcessingTasks.Clear();
                     }
                 }
@@ -101,7 +102,7 @@ namespace CaldaVel.MiteTia.Devices2
                         if (!WaitHandle.WaitAll(m_BarcodeDecoderTasks.Select(it => it.Signal).ToArray(), waitTime > TimeSpan.Zero ? waitTime : TimeSpan.Zero))
                             Log.Warning("TORRADORReader:  Timeout exceeded waiting for queued barcode decoder tasks");
 
-                        waitTime -= TimeSpan.FromMilliseconds(Environment.TickCount - start);
+                        waitTime = totalWaitTime - TimeSpan.FromMilliseconds(Environment.TickCount - start);
                         m_BarcodeDecoderTasks.Clear();
                     }
                 }
@@ -117,7 +118,7 @@ namespace CaldaVel.MiteTia.Devices2
                         if (!WaitHandle.WaitAll(m_ContactlessChipTasks.Select(it => it.Signal).ToArray(), waitTime > TimeSpan.Zero ? waitTime : TimeSpan.Zero))
                             Log.Warning("TORRADORReader:  Timeout exceeded waiting for queued contactless chip tasks");
 
-                        waitTime -= TimeSpan.FromMilliseconds(Environment.TickCount - start);
+                        waitTime = totalWaitTime - TimeSpan.FromMilliseconds(Environment.TickCount - start);
                         m_ContactlessChipTasks.Clear();
                     }
                 }
