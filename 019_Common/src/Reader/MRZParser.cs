@@ -523,7 +523,7 @@ namespace CaldaVel.MiteTia.Common
 				m_IsValid &= m_OptionalDataValid;
 			}
 			m_CompositeCheckDigit = GetField("CompositeCheck");
-			if (m_CompositeCheckDigit.Length > 0)
+			if (m_CompositeCheckDigit.Length > 0 && (m_DocClassCode.Length == 0 || m_DocClassCode[0] != VisaIndicator))
 			{
 				string checkString = GetCheckString();
 				int lookupCheckDigit = CheckDigit(checkString);
