@@ -257,7 +257,8 @@ namespace CaldaVel.MiteTia.DemoApplication
 		{
 			// Ensure the configuration file is present
 			ValidateConfigurationFile();
-			Properties.Settings.Default.Upgrade();
+			if (!ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoamingAndLocal).HasFile)
+				Properties.Settings.Default.Upgrade();
 
 			// Load the application configuration information
 			LoadConfig();
