@@ -48,7 +48,8 @@ namespace CaldaVel.iDentify.iDentifyEmulator
         {
             try
             {
-                Properties.Settings.Default.Upgrade();
+                if (!System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.PerUserRoamingAndLocal).HasFile)
+                    Properties.Settings.Default.Upgrade();
                 this.LogSettings();
 
                 // get the saved window position
