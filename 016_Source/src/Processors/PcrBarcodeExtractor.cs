@@ -36,6 +36,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             }
             catch (Exception ex)
             {
+                GC.SuppressFinalize(this);
                 throw new CaldaVelException(ex, "PcrBarcodeExtractor:  Failed to load OCR engine", ex);
             }
         }
