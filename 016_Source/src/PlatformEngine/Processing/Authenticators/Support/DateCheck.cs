@@ -211,6 +211,11 @@ namespace CaldaVel.MiteTia.Platform.Engine
         {
           expirationDate = (DateTime)expiringDateField.Value;
         }
+        else
+        {
+          docAuth.Skipped = true;
+          return;
+        }
 
         if (birthDate != DateTime.MinValue)
         {
