@@ -173,11 +173,13 @@ namespace RevealID.Utility
                     m_Rows[0] = codeline.Substring(0, 30);
                     m_Rows[1] = codeline.Substring(30, 30);
                     m_Rows[2] = codeline.Substring(60);
+                    m_Size = StandardSize.ID1;
                     break;
 
                 case 72: // Visa
                     m_Rows[0] = codeline.Substring(0, 36);
                     m_Rows[1] = codeline.Substring(36);
+                    m_Size = StandardSize.ID2;
                     break;
             }
         }
