@@ -383,18 +383,16 @@ namespace CaldaVel.Common.Imaging.Intel
                 gryLockedBITS = gryBmp.LockBits(roi, ImageLockMode.ReadWrite, gryBmp.PixelFormat);
                 int[] destChannels = new int[] { 2, 1, 0 };
                 // ipp에서는 C#과 반대로 b,g,r순이므로 변환 함수의 사용을 위회 swap
-                Ipp.ippiSwapChannels_8u_C3IR(bgrLockedBITS.Scan0, bgrLockedBITS.Stride, roi.Size, destChannels);
-
                 if (bgrBmp.PixelFormat == PixelFormat.Format24bppRgb)
                 {
+                    Ipp.ippiSwapChannels_8u_C3IR(bgrLockedBITS.Scan0, bgrLockedBITS.Stride, roi.Size, destChannels);
                     if (gryBmp.PixelFormat == PixelFormat.Format8bppIndexed)
                     {
                         Ipp.ippiRGBToGray_8u_C3C1R(bgrLockedBITS.Scan0, bgrLockedBITS.Stride, gryLockedBITS.Scan0, gryLockedBITS.Stride, roi.Size);
                     }
+                    // Swap 해줘 Input Bmp의 순서 변경
+                    Ipp.ippiSwapChannels_8u_C3IR(bgrLockedBITS.Scan0, bgrLockedBITS.Stride, roi.Size, destChannels);
                 }
-
-                // Swap 해줘 Input Bmp의 순서 변경
-                Ipp.ippiSwapChannels_8u_C3IR(bgrLockedBITS.Scan0, bgrLockedBITS.Stride, roi.Size, destChannels);
 
                 // 0x808080의 그레이로 만들면 Native 단에서는 Format24bppRgb로 풀려있지만 C#에서 gryLockedBITS.PixelFormat은 Format8bppIndexed로 
                 // 8비트 레벨 팔레트로 설정되어있어 Native 결과에서 픽쳐박스문제가 발생한다 따라서 BGRToGray 팔레트 레벨 작업 필요
