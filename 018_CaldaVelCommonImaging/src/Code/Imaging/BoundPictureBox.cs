@@ -242,6 +242,7 @@ namespace CaldaVel.Common.Imaging
 					}
 					if ((Bottom - newPoint.Y) < minRegionSize)
 					{
+						Location = new Point(Location.X, Bottom - minRegionSize);
 						Height = minRegionSize;
 					}
 					else
@@ -261,6 +262,7 @@ namespace CaldaVel.Common.Imaging
 					}
 					if ((Right - newPoint.X) < minRegionSize)
 					{
+						Location = new Point(Right - minRegionSize, Location.Y);
 						Width = minRegionSize;
 					}
 					else
@@ -272,6 +274,7 @@ namespace CaldaVel.Common.Imaging
 				case Edge.TopLeft:
 					if ((Bottom - newPoint.Y) < minRegionSize)
 					{
+						Location = new Point(Location.X, Bottom - minRegionSize);
 						Height = minRegionSize;
 					}
 					else
@@ -281,6 +284,7 @@ namespace CaldaVel.Common.Imaging
 					}
 					if ((Right - newPoint.X) < minRegionSize)
 					{
+						Location = new Point(Right - minRegionSize, Location.Y);
 						Width = minRegionSize;
 					}
 					else
