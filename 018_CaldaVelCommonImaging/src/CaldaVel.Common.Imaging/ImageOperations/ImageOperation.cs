@@ -113,10 +113,10 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             scoreDiff = 0.0;
 
             IntPtr source1Ptr = (IntPtr)FastBitmap.GetPointer(source1Data, source1Offset.X, source1Offset.Y);
-            System.Drawing.Size source1Size = new System.Drawing.Size(source1Data.Width, source1Data.Height);
+            System.Drawing.Size source1Size = new System.Drawing.Size(source1Data.Width - source1Offset.X, source1Data.Height - source1Offset.Y);
 
             IntPtr source2Ptr = (IntPtr)FastBitmap.GetPointer(source2Data, source2Offset.X, source2Offset.Y);
-            System.Drawing.Size source2Size = new System.Drawing.Size(source2Data.Width, source2Data.Height);
+            System.Drawing.Size source2Size = new System.Drawing.Size(source2Data.Width - source2Offset.X, source2Data.Height - source2Offset.Y);
 
             FastBitmap gsource1Bmp = CreateTemporaryBitmap(source1Data.Width, source1Data.Height, PixelFormat.Format8bppIndexed);
             BitmapData gsource1Data = gsource1Bmp.Bits;
