@@ -56,6 +56,7 @@ namespace CaldaVel.Common.Imaging.ImageOp
         {
             IntPtr srcPtr = Util.ExecutePtr(srcBmpData, srcRoi, srcExecRoi);
             IntPtr dstPtr = Util.ExecutePtr(dstBmpData, dstRoi, dstExecRoi);
+            if (srcBmpData.PixelFormat != PixelFormat.Format24bppRgb) return;
 
             // Brg => Rgb 순서 변환
             int[] dstOrder = new int[3]{2, 1, 0};
