@@ -40,6 +40,7 @@ namespace CaldaVel.Common.Imaging.ImageOp
         {
             IntPtr srcPtr = Util.ExecutePtr(srcBmpData, srcRoi, srcExecRoi);
             IntPtr dstPtr = Util.ExecutePtr(dstBmpData, dstRoi, dstExecRoi);
+            if (srcBmpData.PixelFormat != PixelFormat.Format24bppRgb) return;
 
             switch (srcBmpData.PixelFormat)
             {
