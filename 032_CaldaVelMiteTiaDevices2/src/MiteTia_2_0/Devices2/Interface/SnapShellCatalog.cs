@@ -6,7 +6,7 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
     {
         public ISnapShellFxCam AddCam(string location, int snapSrvIdx)
         {
-            ISnapShellFxCam camByIdx = this.GetCamByIdx(snapSrvIdx);
+            ISnapShellFxCam camByIdx = this.GetCamByLocation(location);
             if (camByIdx != null)
             {
                 if (snapSrvIdx != camByIdx.CamIdx)
@@ -23,7 +23,7 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
                 }
             }
             camByIdx = SnapShellFactory.Instance.MakeSnapShellFxCam(location, snapSrvIdx);
-            this.m_CamDic.Add(camByIdx.CamIdx, camByIdx);
+            this.m_CamDic[camByIdx.CamIdx] = camByIdx;
             return camByIdx;
         }
 
