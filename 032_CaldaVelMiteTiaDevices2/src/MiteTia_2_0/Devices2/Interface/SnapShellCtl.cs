@@ -109,6 +109,7 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
                 }
                 cam = this.m_Catalog.AddCam(deviceName, idxFound);
                 CaldaVel.Common.Log.Debug("SnapShell: re-register the camera {0}", new object[] { idxFound });
+                break;
             }
             return cam;
         }
