@@ -58,5 +58,39 @@ namespace MiteTia.Tests.Readers
 				Environment.SetEnvironmentVariable("CALREFEN_SCAN_DIR", null);
 			}
 		}
+
+		[Fact]
+		public void AReaderThatFailedToOpenLeavesTheNextOpenReaderDetecting()
+		{
+			string folder = Path.Combine(ReaderTestSupport.NewFolder("icon"), "unplugged");
+			var settings = new XmlDocument();
+			settings.LoadXml("<settings />");
+			Environment.SetEnvironmentVariable("CALREFEN_SCAN_DIR", folder);
+			ReaderTestSupport.ActivateLicence("Device_Calrefen_IconScanner");
+			try
+			{
+				// The scanner is not plugged yet: opening fails.
+				using (var reader = new CalrefenIconReader())
+					reader.Open("CALREFEN ICON Scanner 2.1", settings.DocumentElement);
+
+				Directory.CreateDirectory(folder);
+				using (var reader = new CalrefenIconReader())
+				{
+					var recorder = new CaptureRecorder(reader);
+					reader.Open("CALREFEN ICON Scanner 2.1", settings.DocumentElement);
+					reader.AutoDocumentDetect = true;
+					// The platform looks for new devices while this one is open.
+					Assert.Null(reader.EnumerateDevices(null));
+
+					ReaderTestSupport.WriteImage(Path.Combine(folder, "front-white.png"), 40, 24, Color.FromArgb(200, 200, 200));
+					Assert.True(recorder.Detected.WaitOne(10000), "document not detected");
+				}
+			}
+			finally
+			{
+				ReaderTestSupport.DeactivateLicence();
+				Environment.SetEnvironmentVariable("CALREFEN_SCAN_DIR", null);
+			}
+		}
 	}
 }

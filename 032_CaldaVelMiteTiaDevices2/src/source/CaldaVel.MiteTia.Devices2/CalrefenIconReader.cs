@@ -463,7 +463,11 @@ namespace CaldaVel.MiteTia.Devices2
             m_DeviceWorker.Clear();
             m_DeviceThread.Stop(10000, true);
             DeviceStatus = DeviceStatus.NotOpened;
-            m_openDevices--;
+            if (m_DeviceCounted)
+            {
+                m_openDevices--;
+                m_DeviceCounted = false;
+            }
             m_DeviceClosing = false;
             sw.Stop();
             Log.Debug("CalrefenIconReader: Exiting OnClose, elapsed = {0} ms", sw.ElapsedMilliseconds);
@@ -556,6 +560,7 @@ namespace CaldaVel.MiteTia.Devices2
                 {
                     tempDevice.Dispose();
                     tempDevice = null;
+                    gDevice = null;
                 }
             }
             return retAr;
@@ -639,6 +644,7 @@ namespace CaldaVel.MiteTia.Devices2
 
                 DeviceStatus = DeviceStatus.Ready;
                 m_openDevices++;
+                m_DeviceCounted = true;
                 if (AutoDocumentDetect)
                 {
                     SetReaderState(DocumentReaderState.Idle, DocumentReaderState.InsertDetect);
@@ -746,6 +752,8 @@ namespace CaldaVel.MiteTia.Devices2
                         led = Color.Yellow;
                         break;
                     case SDK.TransactionDocument.AuthenticationResult.Pass:
+                        led = Color.Green;
+                        break;
                     case SDK.TransactionDocument.AuthenticationResult.Failed:
                         led = Color.Red;
                         buzzInterval = 300;
@@ -1344,6 +1352,7 @@ namespace CaldaVel.MiteTia.Devices2
 
         #endregion
         private bool m_DeviceClosing;
+        private bool m_DeviceCounted;
         private static object deviceSync = new object();
         private Device gDevice;
     }
