@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using System.Threading.Tasks;
 using CaldaVel.Common.Threading;
 using Xunit;
 
@@ -14,6 +15,12 @@ namespace MiteTia.Tests.Common
 			protected override void CreateWindow() { Created++; }
 			protected override void DestroyWindow() { Destroyed++; }
 			protected override void OnServiceMessageQueue() { Interlocked.Increment(ref Serviced); }
+		}
+
+		// A worker whose start fails, as a reader that is not there does
+		private class FailingStartWorker : DelegateWorker
+		{
+			protected override void OnStart() { throw new InvalidOperationException("reader not found"); }
 		}
 
 		[Fact]
@@ -91,6 +98,34 @@ namespace MiteTia.Tests.Common
 				Assert.Equal(1, worker.Created);
 				Assert.Equal(1, worker.Destroyed);
 				Assert.True(worker.Serviced > 0);
+			}
+		}
+
+		[Fact]
+		public void ThreadRunsAgainAfterItWasStopped()
+		{
+			using (AssignableWorkerThread thread = new AssignableWorkerThread { Name = "restart test" })
+			{
+				DelegateWorker worker = new DelegateWorker();
+				thread.Add(worker);
+				thread.Start();
+				thread.Stop(5000, false);
+				thread.Start();
+
+				Func<string> task = () => "again";
+				Assert.Equal("again", worker.QueueTaskAndWait(task).Result);
+				thread.Stop(5000, false);
+			}
+		}
+
+		[Fact]
+		public void StartReturnsWhenAWorkerFailsToStart()
+		{
+			using (AssignableWorkerThread thread = new AssignableWorkerThread { Name = "failing start test" })
+			{
+				thread.Add(new FailingStartWorker());
+
+				Assert.True(Task.Run(() => thread.Start()).Wait(5000));
 			}
 		}
 	}

@@ -15,6 +15,7 @@ namespace CaldaVel.Common.Threading
 		private const int defaultThreadTerminateTimeout = 30000;
 
 		private System.Threading.Thread m_Thread;
+		private System.Threading.ApartmentState m_ApartmentState = System.Threading.ApartmentState.Unknown;
 		private System.Collections.ArrayList m_Workers = new System.Collections.ArrayList();
 		private System.Threading.AutoResetEvent m_StateChangeSignal = new System.Threading.AutoResetEvent(false);
 		private System.Threading.ManualResetEvent m_ThreadStartedSignal = new System.Threading.ManualResetEvent(false);
@@ -63,6 +64,7 @@ namespace CaldaVel.Common.Threading
 		public AssignableWorkerThread(System.Threading.ApartmentState state) : this()
 		{
 			m_Thread.SetApartmentState(state);
+			m_ApartmentState = state;
 		}
 
 		/// <summary>
@@ -85,6 +87,15 @@ namespace CaldaVel.Common.Threading
 			if (IsAlive)
 			{
 				throw new CaldaVelException("Worker thread {0} has already been started", m_Thread.Name);
+			}
+
+			if ((m_Thread.ThreadState & ThreadState.Unstarted) == 0)
+			{
+				System.Threading.Thread thread = new System.Threading.Thread(new ThreadStart(Run));
+				if (m_Thread.Name != null)
+					thread.Name = m_Thread.Name;
+				thread.SetApartmentState(m_ApartmentState);
+				m_Thread = thread;
 			}
 
 			Log.Debug("Worker thread [{0}] starting", m_Thread.Name);
@@ -424,6 +435,8 @@ namespace CaldaVel.Common.Threading
 			}
 			finally
 			{
+				m_ThreadStartedSignal.Set();
+
 				if (Log.IsSupressed)
 				{
 					Log.ResumeAllCategories();
