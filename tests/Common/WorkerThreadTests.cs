@@ -23,6 +23,16 @@ namespace MiteTia.Tests.Common
 			protected override void OnStart() { throw new InvalidOperationException("reader not found"); }
 		}
 
+		// Invocation target that holds the worker thread until it is let go
+		public class Gate
+		{
+			public readonly ManualResetEvent Entered = new ManualResetEvent(false);
+			public readonly ManualResetEvent Open = new ManualResetEvent(false);
+			public int Calls;
+			public void Hold() { Entered.Set(); Open.WaitOne(5000); }
+			public void Count() { Interlocked.Increment(ref Calls); }
+		}
+
 		[Fact]
 		public void DelegateRunsOnTheWorkerThread()
 		{
@@ -126,6 +136,29 @@ namespace MiteTia.Tests.Common
 				thread.Add(new FailingStartWorker());
 
 				Assert.True(Task.Run(() => thread.Start()).Wait(5000));
+			}
+		}
+
+		[Fact]
+		public void InvocationQueuedAfterCancelStillRuns()
+		{
+			using (AssignableWorkerThread thread = new AssignableWorkerThread { Name = "cancel test" })
+			{
+				InvocationWorker worker = new InvocationWorker();
+				Gate gate = new Gate();
+				thread.Add(worker);
+				thread.Start();
+
+				worker.InvokeMethodAsync(gate, "Hold");
+				Assert.True(gate.Entered.WaitOne(5000));
+				worker.InvokeMethodAsync(gate, "Count");
+				worker.Cancel();
+				worker.InvokeMethodAsync(gate, "Count");
+				gate.Open.Set();
+
+				Assert.True(worker.Wait(5000));
+				Assert.Equal(1, gate.Calls);
+				thread.Stop(5000, false);
 			}
 		}
 	}

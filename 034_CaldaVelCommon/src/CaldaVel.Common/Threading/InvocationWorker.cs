@@ -69,6 +69,7 @@ namespace CaldaVel.Common.Threading
 		private ManualResetEvent m_QueueEmptySignal		= new ManualResetEvent(true);
 		private ManualResetEvent m_WorkerSuspendedSignal = new ManualResetEvent(false);
 		private bool m_Cancel = false;
+		private int m_CancelCount = 0;
 
 		#endregion variables
 
@@ -212,7 +213,8 @@ namespace CaldaVel.Common.Threading
 		{
 			lock (m_InvocationQueue)
 			{
-				m_Cancel = (m_InvocationQueue.Count > 0);
+				m_CancelCount = m_InvocationQueue.Count;
+				m_Cancel = (m_CancelCount > 0);
 			}
 		}
 		#endregion
@@ -299,6 +301,7 @@ namespace CaldaVel.Common.Threading
 		protected override void OnRun()
 		{
 			InvocationQueueEntry entry = null;
+			bool skip = false;
 
 			lock (m_InvocationQueue)
 			{
@@ -308,6 +311,9 @@ namespace CaldaVel.Common.Threading
 				}
 
 				entry = m_InvocationQueue.Dequeue() as InvocationQueueEntry;
+				skip = m_CancelCount > 0;
+				if (skip)
+					m_Cancel = (--m_CancelCount > 0);
 			}
 
 			if (entry == null)
@@ -318,7 +324,7 @@ namespace CaldaVel.Common.Threading
 
 			try
 			{
-				entry.Args.ReturnValue = m_Cancel ? null :
+				entry.Args.ReturnValue = skip ? null :
 					InvokeMember(entry.Args.Object, entry.Args.Method, entry.Args.Parameters);
 			}
 			catch(Exception ex)
