@@ -18,6 +18,8 @@ namespace CaldaVel.Common.Threading
 	{
 		#region Fields
 
+		private readonly object statsLock = new object();	// Guards the elapsed time statistics
+
 		private long totalCount = 0;	// Total number of calls since last log message
 		private long totalElapsed = 0;	// Total elapsed time since last log message
 		private long totalVariance = 0;	// Total variance since last log message
@@ -110,15 +112,18 @@ namespace CaldaVel.Common.Threading
 			{
 				long elapsed = Convert.ToInt64(DateTime.Now.Subtract(startTime).TotalMilliseconds);
 
-				Interlocked.Exchange(ref minElapsed, (totalCount == 0) ? elapsed : Math.Min(minElapsed, elapsed));
-				Interlocked.Exchange(ref maxElapsed, Math.Max(maxElapsed, elapsed));
-				Interlocked.Add(ref totalElapsed, elapsed);
-				Interlocked.Increment(ref totalCount);
+				lock (statsLock)
+				{
+					Interlocked.Exchange(ref minElapsed, (totalCount == 0) ? elapsed : Math.Min(minElapsed, elapsed));
+					Interlocked.Exchange(ref maxElapsed, Math.Max(maxElapsed, elapsed));
+					Interlocked.Add(ref totalElapsed, elapsed);
+					Interlocked.Increment(ref totalCount);
 
-				long currMean = totalElapsed / totalCount;
-				long variance = Convert.ToInt64(Math.Pow(elapsed - currMean, 2));
+					long currMean = totalElapsed / totalCount;
+					long variance = Convert.ToInt64(Math.Pow(elapsed - currMean, 2));
 
-				Interlocked.Add(ref totalVariance, variance);
+					Interlocked.Add(ref totalVariance, variance);
+				}
 
 				SetNextPollTime(GetNextPollTime());
 			}
@@ -152,11 +157,15 @@ namespace CaldaVel.Common.Threading
 		// Report elapsed time statistics
 		private void LogTimer_Elapsed(object sender, ElapsedEventArgs e)
 		{
-			long count = Interlocked.Exchange(ref totalCount, 0);
-			long elapsed = Interlocked.Exchange(ref totalElapsed, 0);
-			long min = Interlocked.Exchange(ref minElapsed, 0);
-			long max = Interlocked.Exchange(ref maxElapsed, 0);
-			long variance = Interlocked.Exchange(ref totalVariance, 0);
+			long count, elapsed, min, max, variance;
+			lock (statsLock)
+			{
+				count = Interlocked.Exchange(ref totalCount, 0);
+				elapsed = Interlocked.Exchange(ref totalElapsed, 0);
+				min = Interlocked.Exchange(ref minElapsed, 0);
+				max = Interlocked.Exchange(ref maxElapsed, 0);
+				variance = Interlocked.Exchange(ref totalVariance, 0);
+			}
 			long mean = (count > 0) ? elapsed / count : 0;
 			long stddev = (count > 0) ? Convert.ToInt64(Math.Round(Math.Sqrt(variance / count))) : 0;
 
