@@ -34,6 +34,7 @@ namespace CaldaVel.Common
 		static private readonly string m_InternalLogging = "InternalLoggingEnabled";
 		static private Hashtable m_SuppressedThreads = new Hashtable();
 		static private long m_SuppressedThreadHash = 1;
+		static private object m_RolloverLock = new object();
 		static private bool? m_IsInternalEnabled = null;
 
 		#endregion Data Members
@@ -289,11 +290,21 @@ namespace CaldaVel.Common
 
 			lock (m_SuppressedThreads)
 			{
+				// Add the thread ID to the fast-access hash once; zero means every thread is looked up
+				if (!m_SuppressedThreads.Contains(threadID))
+				{
+					try
+					{
+						m_SuppressedThreadHash = checked(m_SuppressedThreadHash * threadID);
+					}
+					catch (OverflowException)
+					{
+						m_SuppressedThreadHash = 0;
+					}
+				}
+
 				// Add the thread to the suppression hashtable (whether or not it is actually there)
 				m_SuppressedThreads[threadID] = enabledFilter;
-
-				// Add the thread ID to the fast-access hash
-				m_SuppressedThreadHash *= threadID;
 			}
 		}
 
@@ -879,34 +890,50 @@ namespace CaldaVel.Common
 					if ((m_LogFilenameDate.Date != now.Date)
 						|| hasFileSizeRollover)
 					{
-						m_LogFile.Close();
-
-						string filename = GenerateFilename(m_LogFilenameBase);
-
-						// If the log file already exists we need to shuffle things
-						// a bit.  The existing log needs to be moved and we need
-						// to create a new one.
-						string[] filenameGen = System.IO.Directory.GetFiles(
-							Path.GetDirectoryName(filename),
-							String.Format(CultureInfo.InvariantCulture,
-								"{0}*",
-								Path.GetFileNameWithoutExtension(filename)
-							)
-						);
-
-						if (filenameGen.Length > 0)
+						lock (m_RolloverLock)
 						{
-							// There is an existing log file that we will move before we open another log file
-							string n = Path.Combine(Path.GetDirectoryName(filename), string.Format(CultureInfo.InvariantCulture, "{0}.{1}{2}",
-								Path.GetFileNameWithoutExtension(filename),
-								filenameGen.Length,
-								Path.GetExtension(filename) ) );
+							// Another thread may already have rolled the log over
+							if ((m_LogFilenameDate.Date != now.Date)
+								|| (m_MaxLength > 0 && m_LogFile.Length > m_MaxLength * 1048576))
+							{
+								m_LogFile.Close();
 
-							System.IO.File.Move(filename, n);
+								string filename = GenerateFilename(m_LogFilenameBase);
+
+								// If the log file already exists we need to shuffle things
+								// a bit.  The existing log needs to be moved and we need
+								// to create a new one.
+								string[] filenameGen = System.IO.Directory.GetFiles(
+									Path.GetDirectoryName(filename),
+									String.Format(CultureInfo.InvariantCulture,
+										"{0}*",
+										Path.GetFileNameWithoutExtension(filename)
+									)
+								);
+
+								if (filenameGen.Length > 0)
+								{
+									// There is an existing log file that we will move before we open another log file
+									string n = Path.Combine(Path.GetDirectoryName(filename), string.Format(CultureInfo.InvariantCulture, "{0}.{1}{2}",
+										Path.GetFileNameWithoutExtension(filename),
+										filenameGen.Length,
+										Path.GetExtension(filename) ) );
+
+									try
+									{
+										System.IO.File.Move(filename, n);
+									}
+									catch (Exception)
+									{
+										// The file could not be moved; keep appending to the log that was open
+										filename = m_LogFile.Filename;
+									}
+								}
+
+								m_LogFile.Open(filename, false);
+								m_LogFilenameDate = now;
+							}
 						}
-
-						m_LogFile.Open(filename, false);
-						m_LogFilenameDate = now;
 					}
 				}
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml;
 using CaldaVel.Common;
 using Xunit;
@@ -27,6 +28,7 @@ namespace MiteTia.Tests.Common
 		{
 			Log.Close();
 			Log.Encrypted = false;
+			Log.MaxLength = 0;
 			Directory.Delete(m_Folder, true);
 		}
 
@@ -112,6 +114,54 @@ namespace MiteTia.Tests.Common
 			XmlDocument doc = new XmlDocument();
 			doc.LoadXml(xml);
 			Assert.Equal(new[] { "t:secret reader serial 123", "t:second session" }, Entries(doc).Select(n => n.InnerText).ToArray());
+		}
+
+		[Fact]
+		public void SizeRolloverGoesOnWhenTheLogCannotBeMoved()
+		{
+			// Another program writes roll.xml, so this log is roll_1.xml; the next numbered name is taken
+			string file = Path.Combine(m_Folder, "roll.xml");
+			File.WriteAllText(Path.Combine(m_Folder, "roll.3.xml"), "<log/>");
+			using (File.Open(file, FileMode.Create, FileAccess.ReadWrite, FileShare.Read))
+			{
+				Log.MaxLength = 1;
+				Log.Open(file);
+				Log.Info("t:" + new string('x', 1100000));
+				Log.Info("t:after rollover");
+				Log.Close();
+			}
+
+			Assert.Equal("t:after rollover", Entries(Path.Combine(m_Folder, "roll_1.xml")).Last().InnerText);
+		}
+
+		[Fact]
+		public void ManySuppressedThreadsStaySuppressed()
+		{
+			string file = Path.Combine(m_Folder, "quiet.xml");
+			Log.Open(file);
+			using (Barrier barrier = new Barrier(20))
+			{
+				Thread[] threads = Enumerable.Range(0, 20).Select(i => new Thread(() =>
+				{
+					Log.SuppressAllCategoriesExcept(Log.Category.Warning);
+					barrier.SignalAndWait();
+					Log.Info("t:suppressed");
+					Log.Warning("t:warning");
+					barrier.SignalAndWait();
+					Log.ResumeAllCategories();
+				})).ToArray();
+				foreach (Thread thread in threads)
+				{
+					thread.Start();
+				}
+				foreach (Thread thread in threads)
+				{
+					thread.Join();
+				}
+			}
+			Log.Close();
+
+			Assert.Equal(Enumerable.Repeat("t:warning", 20).ToArray(), Entries(file).Select(n => n.InnerText).ToArray());
 		}
 	}
 }
