@@ -330,7 +330,7 @@ namespace CaldaVel.Common
 		/// <returns>The hash code.</returns>
 		public override int GetHashCode()
 		{
-			return ToString().GetHashCode();
+			return m_Millimeters.GetHashCode() ^ m_Resolution.GetHashCode();
 		}
 
 		/// <summary>
