@@ -32,7 +32,7 @@ namespace CaldaVel.Common
 		/// </summary>
 		/// <param name="location">The upper-left corner.</param>
 		/// <param name="size">The size.</param>
-		public RectangleM(PointM location, SizeM size)
+		public RectangleM(PointM location, SizeM size) : this()
 		{
 			m_Location = location;
 			m_Size = size;
@@ -45,7 +45,7 @@ namespace CaldaVel.Common
 		/// <param name="measureUnit">The Measure Unit the rectangle values are in.</param>
 		/// <param name="resolution">The resolution value to use.</param>
 		/// <param name="resolutionUnit">The unit type of the resolution value.</param>
-		public RectangleM(RectangleF rect, Measure.MeasureUnit measureUnit, float resolution, Measure.ResolutionUnit resolutionUnit)
+		public RectangleM(RectangleF rect, Measure.MeasureUnit measureUnit, float resolution, Measure.ResolutionUnit resolutionUnit) : this()
 		{
 			m_Location = new PointM(rect.Location, measureUnit, resolution, resolutionUnit);
 			m_Size = new SizeM(rect.Size, measureUnit, resolution, resolutionUnit);
@@ -57,7 +57,7 @@ namespace CaldaVel.Common
 		/// <param name="rect">The Rectangle value to use when creating the RectangleM.</param>
 		/// <param name="resolution">The resolution value to use.</param>
 		/// <param name="resolutionUnit">The unit type of the resolution value.</param>
-		public RectangleM(Rectangle rect, float resolution, Measure.ResolutionUnit resolutionUnit)
+		public RectangleM(Rectangle rect, float resolution, Measure.ResolutionUnit resolutionUnit) : this()
 		{
 			m_Location = new PointM(rect.Location, resolution, resolutionUnit);
 			m_Size = new SizeM(rect.Size, resolution, resolutionUnit);
