@@ -140,6 +140,22 @@ namespace MiteTia.Tests.Common
 		}
 
 		[Fact]
+		public void SuspendedWorkerResumesAfterItsThreadStopped()
+		{
+			using (AssignableWorkerThread thread = new AssignableWorkerThread { Name = "resume test" })
+			{
+				DelegateWorker worker = new DelegateWorker();
+				thread.Add(worker);
+				thread.Start();
+				worker.Suspend();
+				thread.Stop(5000, false);
+
+				worker.Resume();
+				Assert.False(worker.IsSuspended);
+			}
+		}
+
+		[Fact]
 		public void InvocationQueuedAfterCancelStillRuns()
 		{
 			using (AssignableWorkerThread thread = new AssignableWorkerThread { Name = "cancel test" })

@@ -144,7 +144,8 @@ namespace CaldaVel.Common.Threading
 					OnResume();
 
 					// Update worker thread state
-					Thread.UpdateState();
+					if (Thread != null)
+						Thread.UpdateState();
 				}
 			}
 		}
