@@ -95,7 +95,7 @@ namespace UVTMain
                 {
                     try
                     {
-                        using (FileStream fs = new FileStream(f.FullName, FileMode.Open))
+                        using (FileStream fs = new FileStream(f.FullName, FileMode.Open, FileAccess.Read))
                         using (StreamReader sr = new StreamReader(fs))
                         {
                             string json = sr.ReadToEnd();
