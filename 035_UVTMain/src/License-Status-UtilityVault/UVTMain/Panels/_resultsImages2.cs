@@ -25,6 +25,7 @@ namespace UVTMain.Panels
         public override void SetResults(Document D, RuleOverrideResult OV_RESULTS)
         {
             thumbnails.Controls.Clear();
+            picImage.Image = null;
             foreach (BasicImage image in D.AllImages(true).Where(i => i.Bmp != null).OrderBy(i => i.SortOrder))
             {
                 var thumb = new PictureBox { Image = image.Bmp, Size = new Size(150, 100), SizeMode = PictureBoxSizeMode.Zoom, BorderStyle = BorderStyle.FixedSingle, Tag = image };
