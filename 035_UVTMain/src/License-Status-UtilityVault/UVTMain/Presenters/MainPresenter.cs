@@ -55,7 +55,14 @@ namespace UVTMain.Presenters
                 Program.SETTINGS.TransactionCount = Program.SETTINGS.TransactionCount + 1;
                 UVTMain.UVSettingMgr.Save(Program.SETTINGS);
 
-                BWxact.RunWorkerAsync(Program.SETTINGS.transactionHistorySaveLevel);
+                var _worker = BWxact;
+                if (_worker.IsBusy)
+                {
+                    _worker = new System.ComponentModel.BackgroundWorker();
+                    _worker.DoWork += BWxact_DoWork;
+                    _worker.RunWorkerCompleted += BWxact_RunWorkerCompleted;
+                }
+                _worker.RunWorkerAsync(new Tuple<Document, TransactionInfo, Enums.HistoryLevel>(D, T, Program.SETTINGS.transactionHistorySaveLevel));
             }
             catch (Exception e)
             {
@@ -80,10 +87,14 @@ namespace UVTMain.Presenters
         #region BWxact
         private void BWxact_DoWork(object sender, DoWorkEventArgs e)
         {
-            Enums.HistoryLevel _hLevel = (Enums.HistoryLevel)e.Argument;
+            var _args = (Tuple<Document, TransactionInfo, Enums.HistoryLevel>)e.Argument;
+            Enums.HistoryLevel _hLevel = _args.Item3;
             if (_hLevel == Enums.HistoryLevel.Detailed  || _hLevel == Enums.HistoryLevel.Basic)
             {
-                e.Result = UVDBMgr.InsertTransaction(DOCUMENT, TRANSACTION, _hLevel);
+                lock (BWxact) // one writer at a time: the history file is opened exclusively
+                {
+                    e.Result = UVDBMgr.InsertTransaction(_args.Item1, _args.Item2, _hLevel);
+                }
             }
             else
             {
