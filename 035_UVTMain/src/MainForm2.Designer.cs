@@ -225,7 +225,7 @@ namespace UVTMain
             // 
             // radStatusStrip1
             // 
-            this.radStatusStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { this.lblExceptionMessage });
+            this.radStatusStrip1.Items.AddRange(new Telerik.WinControls.RadItem[] { this.lblExceptionMessage });
             this.radStatusStrip1.Name = "radStatusStrip1";
             this.lblExceptionMessage.Name = "lblExceptionMessage";
             this.lblExceptionMessage.Text = "";

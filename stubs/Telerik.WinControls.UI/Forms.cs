@@ -111,7 +111,7 @@ namespace Telerik.WinControls.UI
 	}
 
 	/// <summary>A text item of the status bar.</summary>
-	public class RadLabelElement : ToolStripStatusLabel
+	public class RadLabelElement : RadItem
 	{
 		public RadLabelElement() { Spring = true; TextAlign = ContentAlignment.MiddleLeft; }
 	}

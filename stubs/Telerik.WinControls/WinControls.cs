@@ -202,6 +202,9 @@ namespace Telerik.WinControls
 			}
 		}
 	}
+
+	/// <summary>An item of the status bar.</summary>
+	public class RadItem : ToolStripStatusLabel { }
 }
 
 namespace Telerik.WinControls.Enumerations
