@@ -405,7 +405,10 @@ namespace UVTMain
 
                         if (e.Document.IsSampleAvailable)
                         {
-                            backgroundWorkerSample.RunWorkerAsync(new Tuple<bool, enumSettingsFilters>(Program.SETTINGS.sampleAutoCollect, Program.SETTINGS.sampleFilters));
+                            if (!backgroundWorkerSample.IsBusy)
+                                backgroundWorkerSample.RunWorkerAsync(new Tuple<bool, enumSettingsFilters>(Program.SETTINGS.sampleAutoCollect, Program.SETTINGS.sampleFilters));
+                            else
+                                outputText.Append("Sample not saved: a previous sample is still being saved. ");
                         }
                         else
                         {
@@ -434,9 +437,9 @@ namespace UVTMain
                             if (autoClearTimer == null)
                             {
                                 autoClearTimer = new System.Windows.Forms.Timer();
+                                autoClearTimer.Tick += onAutoCloseTimerTick;
                             }
                             autoClearTimer.Interval = Program.SETTINGS.autoClearTransactionResult.Value * 1000;
-                            autoClearTimer.Tick += onAutoCloseTimerTick;
                             autoClearTimer.Start();
                         }
 
@@ -448,9 +451,9 @@ namespace UVTMain
                                 if (autoHideTimer == null)
                                 {
                                     autoHideTimer = new System.Windows.Forms.Timer();
+                                    autoHideTimer.Tick += onAutoHideTimerTick;
                                 }
                                 autoHideTimer.Interval = Program.SETTINGS.popupAutoHideDuration.Value * 1000;
-                                autoHideTimer.Tick += onAutoHideTimerTick;
                                 autoHideTimer.Start();
                             }
                         }

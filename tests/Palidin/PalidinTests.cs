@@ -99,6 +99,45 @@ namespace MiteTia.Tests.Palidin
 		}
 
 		[Fact]
+		public void DocumentsReadOneRightAfterAnotherAreAllShownAndKeptInTheHistory()
+		{
+			string samples = PalidinApp.NewFolder();
+			PalidinApp.Settings(s =>
+			{
+				s.transactionHistorySaveLevel = UVTMain.Enums.HistoryLevel.Basic;
+				s.sampleAutoCollect = true; s.sampleFilters = UVTMain.Enums.enumSettingsFilters.PassResult; s.sampleSaveToPath = samples;
+			});
+			string[] ids = { Guid.NewGuid().ToString("N"), Guid.NewGuid().ToString("N"), Guid.NewGuid().ToString("N") };
+			using (TestSampleBuilder builder = new TestSampleBuilder(Encoding.ASCII.GetBytes("document sample bytes")))
+			using (PalidinPlatform platform = new PalidinPlatform())
+			using (PalidinApp app = new PalidinApp(platform.Port))
+			{
+				Assert.True(platform.SessionOpened.WaitOne(10000));
+				platform.Raise(ids.Select(id =>
+				{
+					Document document = PalidinPlatform.NewDocument(id, AuthenticationResult.Passed, DateTime.Today.AddYears(5), DateTime.Today.AddYears(-40));
+					typeof(Document).GetField("m_SampleAddress", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(document, builder.Address);
+					return new CaldaVel.MiteTia.SDK.Events.DocumentEventArgs(CaldaVel.MiteTia.SDK.Events.MiteTiaSessionEventType.DocumentComplete, document,
+						new TransactionInfo("T-" + id, DateTime.Now, 0, true));
+				}).ToArray());
+
+				string history = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\PALIDIN\\Data", "UVHistory.db");
+				Func<int> kept = () =>
+				{
+					try
+					{
+						using (LiteDB.LiteDatabase db = new LiteDB.LiteDatabase("Filename=" + history + ";ReadOnly=true"))
+							return db.GetCollection<HistoryDocument>("history_documents").FindAll().Count(d => ids.Contains(d.TransactionInfoId.Substring(2)));
+					}
+					catch (Exception) { return -1; }
+				};
+				Assert.True(app.WaitUntil(() => kept() == ids.Length), "Transactions kept: " + kept());
+				Assert.True(app.WaitUntil(() => app.Ui(() => app.Field<Document>("D").DocumentInfo.Id) == ids[2] && app.Field<RadPageView>("rpvTop").SelectedPage == app.Field<RadPageViewPage>("pvpResultsParent")));
+				Assert.Empty(app.MessagesSeen());
+			}
+		}
+
+		[Fact]
 		public void SampleAndEncryptedReportAreSavedWhenTheFiltersMatch()
 		{
 			string samples = PalidinApp.NewFolder(), reports = PalidinApp.NewFolder();
