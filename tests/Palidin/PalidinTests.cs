@@ -166,5 +166,25 @@ namespace MiteTia.Tests.Palidin
 				Assert.Contains("/Encrypt", pdf);
 			}
 		}
+
+		[Fact]
+		public void ReportReleasesTheImageCopiesItMakes()
+		{
+			Program.SETTINGS = PalidinApp.Settings();
+			Document document = PalidinPlatform.NewDocument("M1", AuthenticationResult.Passed, DateTime.Today.AddYears(3), DateTime.Today.AddYears(-30));
+			document.Fields.Add(new DocumentField("F1", "Photo", "Photo", "Photo", new System.Drawing.Bitmap(1000, 1000), typeof(System.Drawing.Bitmap),
+				System.Drawing.Rectangle.Empty, 1, DocumentDataSource.VisualInspectionZone, new System.Collections.ArrayList(), null));
+			Func<long> memory = () =>
+			{
+				GC.Collect(); GC.WaitForPendingFinalizers(); GC.Collect();
+				using (var process = System.Diagnostics.Process.GetCurrentProcess()) return process.WorkingSet64;
+			};
+			for (int i = 0; i < 10; i++) new TransactionReport(document).GeneratePDF();
+			long before = memory();
+			for (int i = 0; i < 30; i++) new TransactionReport(document).GeneratePDF();
+			// Each report draws the 4 MB portrait once: 120 MB if the copies made for it stay.
+			long grown = memory() - before;
+			Assert.True(grown < 64 << 20, (grown >> 20) + " MB more after 30 reports");
+		}
 	}
 }

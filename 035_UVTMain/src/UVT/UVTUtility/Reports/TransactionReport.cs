@@ -13,6 +13,7 @@ using Telerik.Windows.Documents.Fixed.Model.ColorSpaces;
 
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using System.Security.Principal;
+using System.Runtime.InteropServices;
 using HorizontalAlignment = Telerik.Windows.Documents.Fixed.Model.Editing.Flow.HorizontalAlignment;
 using TransactionDocument = CaldaVel.MiteTia.SDK.TransactionDocument;
 
@@ -568,15 +569,34 @@ namespace UVTMain
             return y_coord + max_height_in_this_row + GAP_LEFT_RIGHT;
         }
 
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
+
+        // Under Mono, GetHbitmap returns a copy of the bitmap made by libgdiplus, not a GDI handle.
+        [DllImport("gdiplus.dll")]
+        private static extern int GdipDisposeImage(IntPtr image);
+
         private void _img(System.Drawing.Bitmap bitmap, out ImageSource S)
         {
             using (MemoryStream stream = new MemoryStream())
             {
-                BitmapSource source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                    bitmap.GetHbitmap(),
-                    IntPtr.Zero,
-                    Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-                S = new ImageSource(source, ImageQuality.Low);
+                IntPtr hBitmap = bitmap.GetHbitmap();
+                try
+                {
+                    BitmapSource source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
+                        hBitmap,
+                        IntPtr.Zero,
+                        Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    S = new ImageSource(source, ImageQuality.Low);
+                }
+                finally
+                {
+                    if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                    { DeleteObject(hBitmap); }
+                    else
+                    { GdipDisposeImage(hBitmap); }
+                }
             }
         }
 
