@@ -81,5 +81,23 @@ namespace MiteTia.Tests.Palidin
 				app.Ui(() => dialog.Close());
 			}
 		}
+
+		[Fact]
+		public void CsvExportQuotesValuesThatHoldACommaOrQuote()
+		{
+			Program.SETTINGS = PalidinApp.Settings(s => s.transactionHistorySaveLevel = UVTMain.Enums.HistoryLevel.Detailed);
+			NewHistory();
+			Document document = PalidinPlatform.NewDocument("H4", AuthenticationResult.Passed, DateTime.Today.AddYears(3), DateTime.Today.AddYears(-30));
+			PalidinPlatform.Field(document, "Address Line 1", "12 Main Street, Apt 4", DocumentDataSource.VisualInspectionZone);
+			PalidinPlatform.Field(document, "Address City", "St. John's \"Old Town\"", DocumentDataSource.VisualInspectionZone);
+			UVDBMgr.InsertTransaction(document, new TransactionInfo("T4", DateTime.Now, 0, true), UVTMain.Enums.HistoryLevel.Detailed);
+			var template = new ExportTemplate { _id = LiteDB.ObjectId.NewObjectId(), Name = "Addresses", ExportFormat = "CSV", SaveToLocation = PalidinApp.NewFolder(),
+				Fields = "Surname|Address Line 1|Address City", Filters = UVTMain.Enums.enumSettingsFilters.PassResult };
+			UVDBMgr.UpsertExportTemplate(template);
+
+			var csv = TransactionExport.ExportTransactionData(template._id.ToString(), DateTime.Today.AddDays(-1), DateTime.Now);
+			Assert.Equal(new[] { "Surname,Address Line 1,Address City", "JEFFERSON,\"12 Main Street, Apt 4\",\"St. John's \"\"Old Town\"\"\"" },
+				File.ReadAllLines(csv.ExportedFile.FullName));
+		}
 	}
 }

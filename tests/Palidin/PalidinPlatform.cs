@@ -97,7 +97,7 @@ namespace MiteTia.Tests.Palidin
 			return document;
 		}
 
-		private static void Field(Document document, string name, string value, DocumentDataSource source)
+		internal static void Field(Document document, string name, string value, DocumentDataSource source)
 		{
 			document.Fields.Add(new DocumentField(Guid.NewGuid().ToString(), name, name, name, value, typeof(string), Rectangle.Empty, 1, source, new ArrayList(), null));
 		}

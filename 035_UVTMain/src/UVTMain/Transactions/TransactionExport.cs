@@ -90,10 +90,16 @@ namespace UVTMain
                 
                 foreach (HistoryDocument d in docs)
                 {
-                    writer.WriteLine(string.Join(",", valuesString(d, fields)));
+                    writer.WriteLine(string.Join(",", valuesString(d, fields).Select(CsvEscape)));
                 }
             }
 
+        }
+
+        private static string CsvEscape(string value)
+        {
+            if (value == null || value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0) return value;
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
 
         private static void exportToJSON(List<HistoryDocument> docs, string fields, FileInfo file)
