@@ -284,7 +284,7 @@ namespace UVTMain
                             Math.Max(Image.Height / this.zmLevel, boxHeight)
                             );
                     }
-                    rectSz = new Size(
+                    else rectSz = new Size(
                     Math.Max(Image.Width / this.zmLevel, boxWidth),
                    Math.Max(Image.Height / this.zmLevel, boxHeight)
                     );
