@@ -179,7 +179,9 @@ namespace UVTMain
 
 
             // Remaining - not Pass
-            var remaining = DOC.Alerts.OfType<CaldaVel.MiteTia.SDK.TransactionDocument.DocumentAlert>().Where((a) => { return a.Result != AuthenticationResult.Pass; })
+            var SUPPRESSED_ALL = ApplyDocumentStatusRules_AttentionSuppression(DOC);
+            var remaining = DOC.Alerts.OfType<CaldaVel.MiteTia.SDK.TransactionDocument.DocumentAlert>().Where((a) => { return a.Result != AuthenticationResult.Pass && !SUPPRESSED_ALL.Any(sa => sa.Id == a.Id)
+                    && !(RET.OverrideResult == AuthenticationResult.Pass && a.Result == AuthenticationResult.Attention); })
                 .Select((a) => { return new ResultOverrideDescriptor { Result = a.Result, Name = a.DisplayName, Disposition = a.Disposition, Description = a.Description, isOverride  = false }; });
             RET.OVERRIDE_ATTENTIONS.AddRange(remaining);
 

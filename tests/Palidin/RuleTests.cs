@@ -38,6 +38,21 @@ namespace MiteTia.Tests.Palidin
 		}
 
 		[Fact]
+		public void SuppressedAndHiddenAttentionsStayOutOfTheAlertList()
+		{
+			Program.SETTINGS = PalidinApp.Settings(s => s.acceptExpiredId = true);
+			RuleOverrideResult accepted = Read(AuthenticationResult.Attention, PalidinPlatform.Alert("Document Expired", AuthenticationResult.Attention),
+				PalidinPlatform.Alert("Photo Check", AuthenticationResult.Attention)).OverriddenResult();
+			Assert.Equal(AuthenticationResult.Attention, accepted.OverrideResult);
+			Assert.Equal("Photo Check", accepted.OVERRIDE_ATTENTIONS.Single().Name);
+
+			Program.SETTINGS = PalidinApp.Settings(s => s.reportAttentionResultsAsPassOrFail = UVTMain.Enums.enumStatusSetting.Pass);
+			RuleOverrideResult passed = Read(AuthenticationResult.Attention, PalidinPlatform.Alert("Photo Check", AuthenticationResult.Attention)).OverriddenResult();
+			Assert.Equal(AuthenticationResult.Passed, passed.OverrideResult);
+			Assert.Empty(passed.OVERRIDE_ATTENTIONS);
+		}
+
+		[Fact]
 		public void ReportsAndSamplesAreTakenOnlyForTheChosenResults()
 		{
 			Program.SETTINGS = PalidinApp.Settings();
