@@ -42,6 +42,7 @@ namespace CaldaVel.MiteTia.Devices2
 		private readonly DelegateWorker m_CompleteWorker;
 		private IDelegateTask m_CompleteTask;
 		private bool m_DeviceClosing;
+		private bool m_DeviceCounted;
 
 		#endregion
 
@@ -304,6 +305,7 @@ namespace CaldaVel.MiteTia.Devices2
 
 				DeviceStatus = DeviceStatus.Open;
 				m_openDevices++;
+				m_DeviceCounted = true;
 			}
 			else
 			{
@@ -351,7 +353,11 @@ namespace CaldaVel.MiteTia.Devices2
 			{
 				m_DeviceClosing = false;
 				DeviceStatus = DeviceStatus.Closed;
-				m_openDevices--;
+				if (m_DeviceCounted)
+				{
+					m_openDevices--;
+					m_DeviceCounted = false;
+				}
 				sw.Stop();
 				Log.Debug("SnapShellReader: OnClose [{0} ms]", sw.ElapsedMilliseconds);
 			}
