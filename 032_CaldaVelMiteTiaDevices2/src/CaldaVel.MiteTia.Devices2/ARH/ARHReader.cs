@@ -73,6 +73,7 @@ namespace CaldaVel.MiteTia.Devices2
 		private PollingWorker m_PollingWorker;
 		private ARHReaderSettings m_Settings;
 		private bool m_DeviceClosing;
+		private bool m_DeviceCounted;
 		private PresenceState m_PresenceState;
 		private TaskControl m_DocDetectionTask;
 		private Page m_Page;
@@ -345,7 +346,11 @@ namespace CaldaVel.MiteTia.Devices2
 			finally
 			{
 				DeviceStatus = DeviceStatus.Closed;
-				m_openDevices--;
+				if (m_DeviceCounted)
+				{
+					m_openDevices--;
+					m_DeviceCounted = false;
+				}
 			}
 			
 			if (m_CropRotateDeskew != null)
@@ -661,6 +666,7 @@ namespace CaldaVel.MiteTia.Devices2
 
 				DeviceStatus = DeviceStatus.Open;
 				m_openDevices++;
+				m_DeviceCounted = true;
 
 				// set a brief timeout, 1s to allow detection state to first initialize.
                 Stopwatch timeout = Stopwatch.StartNew();
