@@ -356,7 +356,11 @@ namespace CaldaVel.MiteTia.Devices2
 
             DeviceStatus = CaldaVel.Common.Devices2.DeviceStatus.Closed;
 
-            m_openDevices--;
+            if (m_DeviceCounted)
+            {
+                m_openDevices--;
+                m_DeviceCounted = false;
+            }
             m_DeviceClosing = false;
             sw.Stop();
             Log.Debug("CalrefenReader: Exiting OnClose, elapsed = {0} ms", sw.ElapsedMilliseconds);
@@ -491,6 +495,7 @@ namespace CaldaVel.MiteTia.Devices2
                 SetDeviceSerialNumber(deviceSerialNumber);
                 DeviceStatus = CaldaVel.Common.Devices2.DeviceStatus.Open;
                 m_openDevices++;
+                m_DeviceCounted = true;
 
                 if (AutoDocumentDetect)
                 {
@@ -617,6 +622,7 @@ namespace CaldaVel.MiteTia.Devices2
 
         private bool isOmniaBlockDeviceType;
         private bool m_DeviceClosing = false;
+        private bool m_DeviceCounted;
         private CalrefenExtAlertCtrl _extAlertControl;
         public override SDK.TransactionDocument.AuthenticationResult AuthResult
         {
