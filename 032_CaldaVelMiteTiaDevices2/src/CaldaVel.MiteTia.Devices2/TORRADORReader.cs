@@ -389,6 +389,7 @@ namespace CaldaVel.MiteTia.Devices2
 				// Set the status
 				DeviceStatus											= DeviceStatus.Available;
 				m_openDevices = m_openDevices + 1;
+				m_DeviceCounted = true;
 			}
 			catch
 			{

@@ -38,6 +38,7 @@ namespace CaldaVel.MiteTia.Devices2
 		bool m_AutoDocumentDetect;
 		bool m_BarcodeDataCaptured;
 		bool m_DeviceClosing;
+		bool m_DeviceCounted;
 		bool m_UseHiResDeviceCropping;
 
 		List<BarcodeDecoder> m_BarcodeDecoders;

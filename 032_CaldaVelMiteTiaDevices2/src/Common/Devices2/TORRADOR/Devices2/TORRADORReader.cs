@@ -371,7 +371,11 @@ namespace CaldaVel.MiteTia.Devices2
 
 				DeviceStatus = DeviceStatus.Closed;
 
-				m_openDevices--;
+				if (m_DeviceCounted)
+				{
+					m_openDevices--;
+					m_DeviceCounted = false;
+				}
 			}
 			catch(Exception ex)
 			{
