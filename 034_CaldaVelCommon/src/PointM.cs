@@ -261,7 +261,7 @@ namespace CaldaVel.Common
 		/// <returns>The hash code.</returns>
 		public override int GetHashCode()
 		{
-			return ToString().GetHashCode();
+			return X.GetHashCode() ^ Y.GetHashCode();
 		}
 
 		/// <summary>
