@@ -180,7 +180,7 @@ namespace CaldaVel.Common
 
 		public override int GetHashCode()
 		{
-			return ToString().GetHashCode();
+			return Width.GetHashCode() ^ Height.GetHashCode();
 		}
 
 		public override string ToString()
