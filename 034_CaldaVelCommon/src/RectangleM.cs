@@ -201,7 +201,7 @@ namespace CaldaVel.Common
 
 		public override int GetHashCode()
 		{
-			return ToString().GetHashCode();
+			return Location.GetHashCode() ^ Size.GetHashCode();
 		}
 
 		public override string ToString()
