@@ -68,7 +68,6 @@ namespace CaldaVel.Common.Threading
 		private ManualResetEvent m_ItemsInQueueSignal	= new ManualResetEvent(false);
 		private ManualResetEvent m_QueueEmptySignal		= new ManualResetEvent(true);
 		private ManualResetEvent m_WorkerSuspendedSignal = new ManualResetEvent(false);
-		private bool m_Cancel = false;
 		private int m_CancelCount = 0;
 
 		#endregion variables
@@ -214,7 +213,6 @@ namespace CaldaVel.Common.Threading
 			lock (m_InvocationQueue)
 			{
 				m_CancelCount = m_InvocationQueue.Count;
-				m_Cancel = (m_CancelCount > 0);
 			}
 		}
 		#endregion
@@ -313,7 +311,7 @@ namespace CaldaVel.Common.Threading
 				entry = m_InvocationQueue.Dequeue() as InvocationQueueEntry;
 				skip = m_CancelCount > 0;
 				if (skip)
-					m_Cancel = (--m_CancelCount > 0);
+					m_CancelCount--;
 			}
 
 			if (entry == null)
@@ -343,7 +341,6 @@ namespace CaldaVel.Common.Threading
 					{
 						m_ItemsInQueueSignal.Reset();
 						m_QueueEmptySignal.Set();
-						m_Cancel = false;
 					}
 				}
 
