@@ -111,15 +111,15 @@ namespace CaldaVel.Common.Imaging.Intel
                     if (srcRoi.X < borderX || (srcRoi.X + srcRoi.Width) > (onelockedBITS.Width - borderX) || srcRoi.Y < borderY || (srcRoi.Y + srcRoi.Height) > (onelockedBITS.Height - borderY))
                     {
                         border = new FastBitmap(srcRoi.Size.Width + (2 * borderX), srcRoi.Size.Height + (2 * borderY), onelockedBITS.PixelFormat);
-                        IntPtr ptr3 = FastBitmap.GetPointer(border.Bits, 0, 0);
+                        IntPtr borderPtr = FastBitmap.GetPointer(border.Bits, 0, 0);
                         switch (srcBmp.PixelFormat)
                         {
                             case PixelFormat.Format8bppIndexed:
-                                Ipp.ippiCopyReplicateBorder_8u_C1R(src, onelockedBITS.Stride, srcRoi.Size, ptr3, border.Bits.Stride, border.Size, borderX, borderY);
+                                Ipp.ippiCopyReplicateBorder_8u_C1R(src, onelockedBITS.Stride, srcRoi.Size, borderPtr, border.Bits.Stride, border.Size, borderX, borderY);
                                 break;
 
                             case PixelFormat.Format24bppRgb:
-                                Ipp.ippiCopyReplicateBorder_8u_C3R(src, onelockedBITS.Stride, srcRoi.Size, ptr3, border.Bits.Stride, border.Size, borderX, borderY);
+                                Ipp.ippiCopyReplicateBorder_8u_C3R(src, onelockedBITS.Stride, srcRoi.Size, borderPtr, border.Bits.Stride, border.Size, borderX, borderY);
                                 break;
                         }
                         srcStride = border.Bits.Stride;
@@ -186,15 +186,15 @@ namespace CaldaVel.Common.Imaging.Intel
                     if (srcRoi.X < borderX || (srcRoi.X + srcRoi.Width) > (onelockedBITS.Width - borderX) || srcRoi.Y < borderY || (srcRoi.Y + srcRoi.Height) > (onelockedBITS.Height - borderY))
                     {
                         border = new FastBitmap(srcRoi.Size.Width + (2 * borderX), srcRoi.Size.Height + (2 * borderY), onelockedBITS.PixelFormat);
-                        IntPtr ptr3 = FastBitmap.GetPointer(border.Bits, 0, 0);
+                        IntPtr borderPtr = FastBitmap.GetPointer(border.Bits, 0, 0);
                         switch (srcBmp.PixelFormat)
                         {
                             case PixelFormat.Format8bppIndexed:
-                                Ipp.ippiCopyReplicateBorder_8u_C1R(src, onelockedBITS.Stride, srcRoi.Size, ptr3, border.Bits.Stride, border.Size, borderX, borderY);
+                                Ipp.ippiCopyReplicateBorder_8u_C1R(src, onelockedBITS.Stride, srcRoi.Size, borderPtr, border.Bits.Stride, border.Size, borderX, borderY);
                                 break;
 
                             case PixelFormat.Format24bppRgb:
-                                Ipp.ippiCopyReplicateBorder_8u_C3R(src, onelockedBITS.Stride, srcRoi.Size, ptr3, border.Bits.Stride, border.Size, borderX, borderY);
+                                Ipp.ippiCopyReplicateBorder_8u_C3R(src, onelockedBITS.Stride, srcRoi.Size, borderPtr, border.Bits.Stride, border.Size, borderX, borderY);
                                 break;
                         }
                         srcStride = border.Bits.Stride;
@@ -270,17 +270,17 @@ namespace CaldaVel.Common.Imaging.Intel
                 switch (bmp.PixelFormat)
                 {
                     case PixelFormat.Format8bppIndexed:
-                        Ipp.ippiMean_StdDev_8u_C1R(lockedBITS.Scan0, lockedBITS.Stride, roi.Size, out double num, out double num2);
-                        mean[0] = num;
-                        stdDev[0] = num2;
+                        Ipp.ippiMean_StdDev_8u_C1R(lockedBITS.Scan0, lockedBITS.Stride, roi.Size, out double grayMean, out double grayStdDev);
+                        mean[0] = grayMean;
+                        stdDev[0] = grayStdDev;
                         break;
 
                     case PixelFormat.Format24bppRgb:
                         for (int i = 1; i <= 3; i++)
                         {
-                            Ipp.ippiMean_StdDev_8u_C3CR(lockedBITS.Scan0, lockedBITS.Stride, roi.Size, i, out double num3, out double num4);
-                            mean[i - 1] = num3;
-                            stdDev[i - 1] = num4;
+                            Ipp.ippiMean_StdDev_8u_C3CR(lockedBITS.Scan0, lockedBITS.Stride, roi.Size, i, out double channelMean, out double channelStdDev);
+                            mean[i - 1] = channelMean;
+                            stdDev[i - 1] = channelStdDev;
                         }
                         break;
                 }
