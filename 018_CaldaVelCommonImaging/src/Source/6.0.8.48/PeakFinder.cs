@@ -187,14 +187,14 @@ public class PeakFinder
 	{
 		int i;
 		ArrayList badPeaks = new ArrayList();
-		int num = peakList.Count - 1;
+		int lastIndex = peakList.Count - 1;
 
-		for (i = 0; i < num; i++)
+		for (i = 0; i < lastIndex; i++)
 		{ // remove peaks & valleys that do not satisfy conditions
 			((Peak)peakList[i]).Status = 1;
 		}
 
-		for (i = 0; i < num; i++)
+		for (i = 0; i < lastIndex; i++)
 		{
 			Peak tmpPeak = (Peak)peakList[i];
 			Peak nextPeak = (Peak)peakList[i + 1];
@@ -213,7 +213,7 @@ public class PeakFinder
 						{
 							badPeaks.Add(tmpPeak);
 						}
-						if (i+2 < num)
+						if (i+2 < lastIndex)
 						{
 							if (((Peak)peakList[i+2]).Value > tmpPeak.Value)
 								badPeaks.Add(tmpPeak);
@@ -231,7 +231,7 @@ public class PeakFinder
 						{
 							badPeaks.Add(tmpPeak);
 						}
-						if (i+2 < num)
+						if (i+2 < lastIndex)
 						{
 							if (((Peak)peakList[i+2]).Value < tmpPeak.Value)
 								badPeaks.Add(tmpPeak);
