@@ -467,9 +467,9 @@ namespace CaldaVel.Common.Imaging
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 this.DestroyBitmapData();
                 GC.SuppressFinalize(this);
@@ -512,9 +512,9 @@ namespace CaldaVel.Common.Imaging
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 this.DestroyBitmap();
                 GC.SuppressFinalize(this);
