@@ -323,8 +323,7 @@ namespace CaldaVel.Common.Imaging
             try
             {
                 Rectangle rect;
-                Size size2 = destBitmap.Size;
-                rect = new Rectangle(Point.Empty, size2);
+                rect = new Rectangle(Point.Empty, destBitmap.Size);
 
                 bits = destBitmap.LockBits(rect, ImageLockMode.WriteOnly, destBitmap.PixelFormat);
                 FastBitmap.CopyBitmapData(this.m_BitmapData, sourceRect, bits, destOffset, true);
