@@ -271,8 +271,8 @@ namespace CaldaVel.Common.Threading
                 {
                     System.Threading.ThreadPool.QueueUserWorkItem(
                         (obj) => {
-                            var m_Task = obj as DelegateTask;
-                            m_Task.Callback((IDelegateTask)m_Task);
+                            var queuedTask = obj as DelegateTask;
+                            queuedTask.Callback((IDelegateTask)queuedTask);
                         }, task);
                 }
 
