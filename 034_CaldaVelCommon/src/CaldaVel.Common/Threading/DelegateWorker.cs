@@ -272,7 +272,7 @@ namespace CaldaVel.Common.Threading
                     System.Threading.ThreadPool.QueueUserWorkItem(
                         (obj) => {
                             var queuedTask = obj as DelegateTask;
-                            queuedTask.Callback((IDelegateTask)queuedTask);
+                            queuedTask.Callback(queuedTask);
                         }, task);
                 }
 
