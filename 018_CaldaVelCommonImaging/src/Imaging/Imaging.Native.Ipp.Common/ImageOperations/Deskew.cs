@@ -300,16 +300,16 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             double wcos = width * cos;
             double wsin = width * sin;
             double cos2_sin2 = cos2 - sin2;
-            double temp1 = (wcos - hsin) / cos2_sin2;
-            double temp2 = (hcos - wsin) / cos2_sin2;
-            int x = (int)(width - temp1) / 2;
-            int y = (int)(height - temp2) / 2;
+            double cropWidth = (wcos - hsin) / cos2_sin2;
+            double cropHeight = (hcos - wsin) / cos2_sin2;
+            int x = (int)(width - cropWidth) / 2;
+            int y = (int)(height - cropHeight) / 2;
             cropRoi = Rectangle.Empty;
             cropRoi.X = Math.Abs(x);
             cropRoi.Y = Math.Abs(y);
             //Round the crop width and heigth to nearest integer
-            cropRoi.Width = (int)(temp1 + 0.5);
-            cropRoi.Height = (int)(temp2 + 0.5);
+            cropRoi.Width = (int)(cropWidth + 0.5);
+            cropRoi.Height = (int)(cropHeight + 0.5);
         }
     }
 }
