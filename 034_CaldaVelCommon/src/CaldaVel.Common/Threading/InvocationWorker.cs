@@ -369,12 +369,12 @@ namespace CaldaVel.Common.Threading
 
 		private object InvokeMember(object obj, string method, object[] parameters)
 		{
-			Type mutationType = obj.GetType();
+			Type targetType = obj.GetType();
 			object callResult = null;
 
 			try
 			{
-				callResult = mutationType.InvokeMember(method, BindingFlags.InvokeMethod, null,
+				callResult = targetType.InvokeMember(method, BindingFlags.InvokeMethod, null,
 					obj, parameters);
 			}
 			catch(Exception)
