@@ -112,40 +112,40 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             scoreMatch = 0.0;
             scoreDiff = 0.0;
 
-            IntPtr source1Ptr = (IntPtr)FastBitmap.GetPointer(source1Data, source1Offset.X, source1Offset.Y);
+            IntPtr source1Ptr = FastBitmap.GetPointer(source1Data, source1Offset.X, source1Offset.Y);
             System.Drawing.Size source1Size = new System.Drawing.Size(source1Data.Width - source1Offset.X, source1Data.Height - source1Offset.Y);
 
-            IntPtr source2Ptr = (IntPtr)FastBitmap.GetPointer(source2Data, source2Offset.X, source2Offset.Y);
+            IntPtr source2Ptr = FastBitmap.GetPointer(source2Data, source2Offset.X, source2Offset.Y);
             System.Drawing.Size source2Size = new System.Drawing.Size(source2Data.Width - source2Offset.X, source2Data.Height - source2Offset.Y);
 
             FastBitmap gsource1Bmp = CreateTemporaryBitmap(source1Data.Width, source1Data.Height, PixelFormat.Format8bppIndexed);
             BitmapData gsource1Data = gsource1Bmp.Bits;
-            IntPtr gsource1Ptr = (IntPtr)FastBitmap.GetPointer(gsource1Data, source1Offset.X, source1Offset.Y);
+            IntPtr gsource1Ptr = FastBitmap.GetPointer(gsource1Data, source1Offset.X, source1Offset.Y);
             System.Drawing.Size gsource1Size = source1Size;
 
             FastBitmap gsource2Bmp = CreateTemporaryBitmap(source2Data.Width, source2Data.Height, PixelFormat.Format8bppIndexed);
             BitmapData gsource2Data = gsource2Bmp.Bits;
-            IntPtr gsource2Ptr = (IntPtr)FastBitmap.GetPointer(gsource2Data, source2Offset.X, source2Offset.Y);
+            IntPtr gsource2Ptr = FastBitmap.GetPointer(gsource2Data, source2Offset.X, source2Offset.Y);
             System.Drawing.Size gsource2Size = source2Size;
 
             if (colormatch == true && source1Data.PixelFormat == PixelFormat.Format24bppRgb && source2Data.PixelFormat == PixelFormat.Format24bppRgb)
             {
                 FastBitmap rsource1Bmp = CreateTemporaryBitmap(source1Data.Width, source1Data.Height, PixelFormat.Format8bppIndexed);
                 BitmapData rsource1Data = rsource1Bmp.Bits;
-                IntPtr rsource1Ptr = (IntPtr)FastBitmap.GetPointer(rsource1Data, source1Offset.X, source1Offset.Y);
+                IntPtr rsource1Ptr = FastBitmap.GetPointer(rsource1Data, source1Offset.X, source1Offset.Y);
 
                 FastBitmap jsource1Bmp = CreateTemporaryBitmap(source1Data.Width, source1Data.Height, PixelFormat.Format8bppIndexed);
-                IntPtr jsource1Ptr = (IntPtr)FastBitmap.GetPointer(jsource1Bmp.Bits, source1Offset.X, source1Offset.Y);
+                IntPtr jsource1Ptr = FastBitmap.GetPointer(jsource1Bmp.Bits, source1Offset.X, source1Offset.Y);
 
                 FastBitmap bsource1Bmp = CreateTemporaryBitmap(source1Data.Width, source1Data.Height, PixelFormat.Format8bppIndexed);
-                IntPtr bsource1Ptr = (IntPtr)FastBitmap.GetPointer(bsource1Bmp.Bits, source1Offset.X, source1Offset.Y);
+                IntPtr bsource1Ptr = FastBitmap.GetPointer(bsource1Bmp.Bits, source1Offset.X, source1Offset.Y);
 
                 IntPtr[] source1RGBPtrs = new IntPtr[] { bsource1Ptr, jsource1Ptr, rsource1Ptr };
 
                 if (hlsmatch || colorSpace == Intel.Ipp.ColorSpaceType.HLS)
                 {
                     FastBitmap hlsBmp = CreateTemporaryBitmap(source1Data.Width, source1Data.Height, PixelFormat.Format24bppRgb);
-                    IntPtr hlsPtr = (IntPtr)FastBitmap.GetPointer(hlsBmp.Bits, source1Offset.X, source1Offset.Y);
+                    IntPtr hlsPtr = FastBitmap.GetPointer(hlsBmp.Bits, source1Offset.X, source1Offset.Y);
 
                     Intel.Ipp.ippiRGBToHLS_8u_C3R(source1Ptr, source1Data.Stride, hlsPtr, hlsBmp.Bits.Stride, source1Size);
                     Intel.Ipp.ippiCopy_8u_C3P3R(hlsPtr, hlsBmp.Bits.Stride, source1RGBPtrs, rsource1Data.Stride, source1Size);
@@ -155,7 +155,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                 else if (colorSpace == Intel.Ipp.ColorSpaceType.YCbCr)
                 {
                     FastBitmap hlsBmp = CreateTemporaryBitmap(source1Data.Width, source1Data.Height, PixelFormat.Format24bppRgb);
-                    IntPtr hlsPtr = (IntPtr)FastBitmap.GetPointer(hlsBmp.Bits, source1Offset.X, source1Offset.Y);
+                    IntPtr hlsPtr = FastBitmap.GetPointer(hlsBmp.Bits, source1Offset.X, source1Offset.Y);
 
                     Intel.Ipp.ippiRGBToYCbCr_8u_C3R(source1Ptr, source1Data.Stride, hlsPtr, hlsBmp.Bits.Stride, source1Size);
                     Intel.Ipp.ippiCopy_8u_C3P3R(hlsPtr, hlsBmp.Bits.Stride, source1RGBPtrs, rsource1Data.Stride, source1Size);
@@ -169,13 +169,13 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 
                 FastBitmap rsource2Bmp = CreateTemporaryBitmap(source2Data.Width, source2Data.Height, PixelFormat.Format8bppIndexed);
                 BitmapData rsource2Data = rsource2Bmp.Bits;
-                IntPtr rsource2Ptr = (IntPtr)FastBitmap.GetPointer(rsource2Data, source2Offset.X, source2Offset.Y);
+                IntPtr rsource2Ptr = FastBitmap.GetPointer(rsource2Data, source2Offset.X, source2Offset.Y);
 
                 FastBitmap jsource2Bmp = CreateTemporaryBitmap(source2Data.Width, source2Data.Height, PixelFormat.Format8bppIndexed);
-                IntPtr jsource2Ptr = (IntPtr)FastBitmap.GetPointer(jsource2Bmp.Bits, source2Offset.X, source2Offset.Y);
+                IntPtr jsource2Ptr = FastBitmap.GetPointer(jsource2Bmp.Bits, source2Offset.X, source2Offset.Y);
 
                 FastBitmap bsource2Bmp = CreateTemporaryBitmap(source2Data.Width, source2Data.Height, PixelFormat.Format8bppIndexed);
-                IntPtr bsource2Ptr = (IntPtr)FastBitmap.GetPointer(bsource2Bmp.Bits, source2Offset.X, source2Offset.Y);
+                IntPtr bsource2Ptr = FastBitmap.GetPointer(bsource2Bmp.Bits, source2Offset.X, source2Offset.Y);
 
                 ColorToGray c2g = new ColorToGray();
                 c2g.ExecuteImpl(source1Data, null, source1Size, source1Offset, Point.Empty, gsource1Data, source1Offset);
@@ -185,7 +185,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                 if (hlsmatch || colorSpace == Intel.Ipp.ColorSpaceType.HLS)
                 {
                     FastBitmap hlsBmp = CreateTemporaryBitmap(source2Data.Width, source2Data.Height, PixelFormat.Format24bppRgb);
-                    IntPtr hlsPtr = (IntPtr)FastBitmap.GetPointer(hlsBmp.Bits, source2Offset.X, source2Offset.Y);
+                    IntPtr hlsPtr = FastBitmap.GetPointer(hlsBmp.Bits, source2Offset.X, source2Offset.Y);
 
                     Intel.Ipp.ippiRGBToHLS_8u_C3R(source2Ptr, source2Data.Stride, hlsPtr, hlsBmp.Bits.Stride, source2Size);
                     Intel.Ipp.ippiCopy_8u_C3P3R(hlsPtr, hlsBmp.Bits.Stride, source2RGBPtrs, rsource2Data.Stride, source2Size);
@@ -195,7 +195,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                 else if (colorSpace == Intel.Ipp.ColorSpaceType.YCbCr)
                 {
                     FastBitmap hlsBmp = CreateTemporaryBitmap(source2Data.Width, source2Data.Height, PixelFormat.Format24bppRgb);
-                    IntPtr hlsPtr = (IntPtr)FastBitmap.GetPointer(hlsBmp.Bits, source2Offset.X, source2Offset.Y);
+                    IntPtr hlsPtr = FastBitmap.GetPointer(hlsBmp.Bits, source2Offset.X, source2Offset.Y);
 
                     Intel.Ipp.ippiRGBToYCbCr_8u_C3R(source2Ptr, source2Data.Stride, hlsPtr, hlsBmp.Bits.Stride, source2Size);
                     Intel.Ipp.ippiCopy_8u_C3P3R(hlsPtr, hlsBmp.Bits.Stride, source2RGBPtrs, rsource2Data.Stride, source2Size);
@@ -270,12 +270,12 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             BitmapData gsource1Data = gsource1Bmp.Bits;
             Size gsource1Size = new Size(gsource1Bmp.Width, gsource1Bmp.Height);
             Point gsource1Offset = new Point(0, 0);
-            IntPtr gsource1Ptr = (IntPtr)FastBitmap.GetPointer(gsource1Data, gsource1Offset.X, gsource1Offset.Y);
+            IntPtr gsource1Ptr = FastBitmap.GetPointer(gsource1Data, gsource1Offset.X, gsource1Offset.Y);
 
             BitmapData gsource2Data = gsource2Bmp.Bits;
             System.Drawing.Size gsource2Size = new Size(gsource2Bmp.Width, gsource2Bmp.Height);
             Point gsource2Offset = new Point(0, 0);
-            IntPtr gsource2Ptr = (IntPtr)FastBitmap.GetPointer(gsource2Data, gsource2Offset.X, gsource2Offset.Y);
+            IntPtr gsource2Ptr = FastBitmap.GetPointer(gsource2Data, gsource2Offset.X, gsource2Offset.Y);
             double gsource1Mean = 0.0;
             Intel.Ipp.ippiMean_8u_C1R(gsource1Ptr, gsource1Data.Stride, gsource1Size, out gsource1Mean);
             double gsource2Mean = 0.0;
@@ -308,7 +308,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             BitmapData gtemp0Data = gtemp0Bmp.Bits;
             Point gtemp0Offset = gsource1Offset;
             Size gtemp0Size = new Size(gtemp0Data.Width, gtemp0Data.Height);
-            IntPtr gtemp0Ptr = (IntPtr)FastBitmap.GetPointer(gtemp0Data, gtemp0Offset.X, gtemp0Offset.Y);
+            IntPtr gtemp0Ptr = FastBitmap.GetPointer(gtemp0Data, gtemp0Offset.X, gtemp0Offset.Y);
 
             cs.ExecuteImpl(gsource1Data, null, gsource1Size, gsource1Offset, Point.Empty, gtemp0Data, Point.Empty);
 
@@ -316,7 +316,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             BitmapData gtemp1Data = gtemp1Bmp.Bits;
             Point gtemp1Offset = gsource2Offset;
             Size gtemp1Size = new Size(gtemp1Data.Width, gtemp1Data.Height);
-            IntPtr gtemp1Ptr = (IntPtr)FastBitmap.GetPointer(gtemp1Data, gtemp1Offset.X, gtemp1Offset.Y);
+            IntPtr gtemp1Ptr = FastBitmap.GetPointer(gtemp1Data, gtemp1Offset.X, gtemp1Offset.Y);
 
             cs.ExecuteImpl(gsource2Data, null, gsource2Size, gsource2Offset, Point.Empty, gtemp1Data, Point.Empty);
 
@@ -326,7 +326,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 
             FastBitmap gtemp2Bmp = CreateTemporaryBitmap(gtemp0Data.Width, gtemp0Data.Height, PixelFormat.Format8bppIndexed);
             BitmapData gtemp2Data = gtemp2Bmp.Bits;
-            IntPtr gtemp2Ptr = (IntPtr)FastBitmap.GetPointer(gtemp2Data, 0, 0);
+            IntPtr gtemp2Ptr = FastBitmap.GetPointer(gtemp2Data, 0, 0);
             Size gtemp2Size = new Size(gtemp2Data.Width, gtemp2Data.Height);
             Intel.Ipp.ippiAbsDiff_8u_C1R(gtemp0Ptr, gtemp0Data.Stride, gtemp1Ptr, gtemp1Data.Stride, gtemp2Ptr, gtemp2Data.Stride, gtemp2Size);
 
@@ -402,11 +402,11 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             double meanv;
             double stdDevv;
 
-            IntPtr source1Ptr = (IntPtr)FastBitmap.GetPointer(source1, source1Offset.X, source1Offset.Y);
+            IntPtr source1Ptr = FastBitmap.GetPointer(source1, source1Offset.X, source1Offset.Y);
             IntPtr source2Ptr = IntPtr.Zero;
             if (source2 != null)
             {
-                source2Ptr = (IntPtr)FastBitmap.GetPointer(source2, source2Offset.X, source2Offset.Y);
+                source2Ptr = FastBitmap.GetPointer(source2, source2Offset.X, source2Offset.Y);
             }
 
             switch (source1.PixelFormat)
@@ -537,7 +537,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             Point source1Offset, Point source2Offset, BitmapData result, Point resultOffset,
             ref byte[] minval, ref byte[] maxval)
         {
-            IntPtr source1Ptr = (IntPtr)FastBitmap.GetPointer(source1, source1Offset.X, source1Offset.Y);
+            IntPtr source1Ptr = FastBitmap.GetPointer(source1, source1Offset.X, source1Offset.Y);
 
             if (minval == null) minval = new byte[3];
             if (maxval == null) maxval = new byte[3];
@@ -563,7 +563,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             Point source1Offset, Point source2Offset, BitmapData result, Point resultOffset,
             ref float minval, ref float maxval)
         {
-            IntPtr source1Ptr = (IntPtr)FastBitmap.GetPointer(source1, source1Offset.X, source1Offset.Y);
+            IntPtr source1Ptr = FastBitmap.GetPointer(source1, source1Offset.X, source1Offset.Y);
 
             switch (source1.PixelFormat)
             {
@@ -759,9 +759,9 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             {
                 source1Data = source1;
                 source1OffsetPnt = source1Offset;
-                source1Ptr = (IntPtr)FastBitmap.GetPointer(source1Data, source1OffsetPnt.X, source1OffsetPnt.Y);
+                source1Ptr = FastBitmap.GetPointer(source1Data, source1OffsetPnt.X, source1OffsetPnt.Y);
 
-                IntPtr resultPtr = (IntPtr)FastBitmap.GetPointer(result, resultOffset.X, resultOffset.Y);
+                IntPtr resultPtr = FastBitmap.GetPointer(result, resultOffset.X, resultOffset.Y);
 
                 pixelFormat = source1Data.PixelFormat;
                 switch (pixelFormat)
@@ -783,9 +783,9 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             {
                 source1Data = source1;
                 source1OffsetPnt = source1Offset;
-                source1Ptr = (IntPtr)FastBitmap.GetPointer(source1Data, source1OffsetPnt.X, source1OffsetPnt.Y);
+                source1Ptr = FastBitmap.GetPointer(source1Data, source1OffsetPnt.X, source1OffsetPnt.Y);
 
-                IntPtr resultPtr = (IntPtr)FastBitmap.GetPointer(result, resultOffset.X, resultOffset.Y);
+                IntPtr resultPtr = FastBitmap.GetPointer(result, resultOffset.X, resultOffset.Y);
 
                 pixelFormat = source1Data.PixelFormat;
                 switch (pixelFormat)
