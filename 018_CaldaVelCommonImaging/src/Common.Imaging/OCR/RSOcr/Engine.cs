@@ -244,7 +244,7 @@ namespace CaldaVel.Common.Imaging.OCR.RSOcr
             int charWidth = (int)(exactCharWidth+0.5);
             int charHeight = (int)(exactCharHeight+0.5);
             //handle compatibilty 
-            int regionLen = (int)m_Profile.ExpectedClipWidth == 0 ? (int)regionWidth - charWidth : (int)(exactCharWidth * m_Profile.FieldFormat.Length + 0.5);
+            int regionLen = (int)m_Profile.ExpectedClipWidth == 0 ? regionWidth - charWidth : (int)(exactCharWidth * m_Profile.FieldFormat.Length + 0.5);
             ddfFile.WriteLine("Area={0} {1} {2} {3}",whitespacePaddingX + (charWidth+1)/2,whitespacePaddingY + (charHeight+2)/4,regionLen,charHeight);
     
         
@@ -334,7 +334,7 @@ namespace CaldaVel.Common.Imaging.OCR.RSOcr
                     int copyWidth = (bitmapData.Width + 7) / 8;
                     for (int y=0; y < bitmapData.Height; ++y)
                     {
-                        CopyMemory((IntPtr)((Int64)(IntPtr)bim.pix + (bim.bpline * y) + bimYOffset + bimXOffset+1),(IntPtr)((Int64)(IntPtr)bitmapData.Scan0 + (bitmapData.Stride * y)+1),copyWidth-1);
+                        CopyMemory((IntPtr)((Int64)bim.pix + (bim.bpline * y) + bimYOffset + bimXOffset+1),(IntPtr)((Int64)bitmapData.Scan0 + (bitmapData.Stride * y)+1),copyWidth-1);
                     }
                 }
             }
