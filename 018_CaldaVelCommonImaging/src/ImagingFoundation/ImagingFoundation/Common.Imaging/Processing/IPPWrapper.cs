@@ -98,8 +98,8 @@ namespace CaldaVel.Common.Imaging.Processing
 
             Ipp.ippiGetRotateShift(roiRect.Width / 2, roiRect.Height / 2, dbAngle, ref shift_x, ref shift_y);
             Ipp.ippiGetRotateBound(roiRect, bound, dbAngle, 0, 0);
-            double w = (double)bound[1, 0] - bound[0, 0];
-            double h = (double)bound[1, 1] - bound[0, 1];
+            double w = bound[1, 0] - bound[0, 0];
+            double h = bound[1, 1] - bound[0, 1];
             int Width = (int)(w + 1.0);
             int Height = (int)(h + 1.0);
             if (Convert.ToBoolean(Width % 4)) {
@@ -366,8 +366,8 @@ namespace CaldaVel.Common.Imaging.Processing
             double[,] bound = new double[2, 2];
             Rectangle roiRect = new Rectangle(0, 0, sWidth, sHeight);
             Ipp.ippiGetRotateBound(roiRect, bound, angle, 0, 0);           
-            double w = (double)bound[1, 0] - bound[0, 0];
-            double h = (double)bound[1, 1] - bound[0, 1];
+            double w = bound[1, 0] - bound[0, 0];
+            double h = bound[1, 1] - bound[0, 1];
             int Width = (int)(w+1.0);
             int Height = (int)(h+1.0);            
             if (Convert.ToBoolean(Width % 4))
