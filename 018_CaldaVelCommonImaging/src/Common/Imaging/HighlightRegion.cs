@@ -59,7 +59,7 @@ namespace CaldaVel.Common.Imaging
 		/// <returns></returns>
 		public System.Collections.IEnumerator GetEnumerator()
 		{
-			return ((System.Collections.IEnumerator)(this.m_HighlightRegions.GetEnumerator()));
+			return this.m_HighlightRegions.GetEnumerator();
 		}
 
 		/// <summary>
