@@ -165,7 +165,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations {
 				else if (i >= maxColor)
 					values[i] = 255;
 				else
-					values[i] = (int)(((i - minColor) * 255) / (maxColor - minColor));
+					values[i] = ((i - minColor) * 255) / (maxColor - minColor);
 			}
 		}
 
