@@ -243,7 +243,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 					ImageOp.CountInRange.Execute(
 						bmpData,
 						Rectangle.Empty,
-						new Rectangle(new System.Drawing.Point(begRect.X, (int)(i - 5 * step)), size),
+						new Rectangle(new System.Drawing.Point(begRect.X, i - 5 * step), size),
 						0,
 						(byte)loThreshold,
 						ref results);					
@@ -251,7 +251,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 					ImageOp.CountInRange.Execute(
 						bmpData,
 						Rectangle.Empty,
-						new Rectangle(new System.Drawing.Point(begRect.X, (int)(i - 4 * step)), size),
+						new Rectangle(new System.Drawing.Point(begRect.X, i - 4 * step), size),
 						0,
 						(byte)loThreshold,
 						ref results);					
@@ -259,7 +259,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 					ImageOp.CountInRange.Execute(
 						bmpData,
 						Rectangle.Empty,
-						new Rectangle(new System.Drawing.Point(begRect.X, (int)(i + 4 * step)), size),
+						new Rectangle(new System.Drawing.Point(begRect.X, i + 4 * step), size),
 						(byte)hiThreshold,
 						255,
 						ref results2);					
@@ -267,7 +267,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 					ImageOp.CountInRange.Execute(
 						bmpData,
 						Rectangle.Empty,
-						new Rectangle(new System.Drawing.Point(begRect.X, (int)(i + 5 * step)), size),
+						new Rectangle(new System.Drawing.Point(begRect.X, i + 5 * step), size),
 						(byte)hiThreshold,
 						255,
 						ref results2);					
@@ -279,7 +279,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 					ImageOp.CountInRange.Execute(
 						bmpData,
 						Rectangle.Empty,
-						new Rectangle(new System.Drawing.Point((int)(i - 5 * step), begRect.Y), size),
+						new Rectangle(new System.Drawing.Point(i - 5 * step, begRect.Y), size),
 						0,
 						(byte)loThreshold,
 						ref results);					
@@ -287,7 +287,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 					ImageOp.CountInRange.Execute(
 						bmpData,
 						Rectangle.Empty,
-						new Rectangle(new System.Drawing.Point((int)(i - 4 * step), begRect.Y), size),
+						new Rectangle(new System.Drawing.Point(i - 4 * step, begRect.Y), size),
 						0,
 						(byte)loThreshold,
 						ref results);					
@@ -295,7 +295,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 					ImageOp.CountInRange.Execute(
 						bmpData,
 						Rectangle.Empty,
-						new Rectangle(new System.Drawing.Point((int)(i + 4 * step), begRect.Y), size),
+						new Rectangle(new System.Drawing.Point(i + 4 * step, begRect.Y), size),
 						(byte)hiThreshold,
 						255,
 						ref results2);					
@@ -303,7 +303,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 					ImageOp.CountInRange.Execute(
 						bmpData,
 						Rectangle.Empty,
-						new Rectangle(new System.Drawing.Point((int)(i + 5 * step), begRect.Y), size),
+						new Rectangle(new System.Drawing.Point(i + 5 * step, begRect.Y), size),
 						(byte)hiThreshold,
 						255,
 						ref results2);					
