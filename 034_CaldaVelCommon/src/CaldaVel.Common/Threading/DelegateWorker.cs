@@ -93,9 +93,9 @@ namespace CaldaVel.Common.Threading
             }
             else
             {
-                var task2 = QueueTaskImpl(task, argv, null, null);
-                task2.Signal.WaitOne();
-                return task2;
+                var queuedTask = QueueTaskImpl(task, argv, null, null);
+                queuedTask.Signal.WaitOne();
+                return queuedTask;
             }
         }
 
