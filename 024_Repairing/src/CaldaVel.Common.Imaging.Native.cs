@@ -429,8 +429,7 @@ namespace CaldaVel.Common.Imaging
         {
             get
             {
-                Size size = new Size(this.Width, this.Height);
-                return size;
+                return new Size(this.Width, this.Height);
             }
         }
 
