@@ -285,8 +285,7 @@ namespace CaldaVel.Common.Imaging
 			IntPtr pixels = bmd.Scan0;
 			long offset = ManagedBitmap.PixelsToBytes(x + 1, bmd.PixelFormat) - ManagedBitmap.PixelsToBytes(1, bmd.PixelFormat);
 			long offsetY = ((long)bmd.Stride) * ((long)y);
-			IntPtr pixel = new IntPtr(pixels.ToInt64() + offsetY + offset);
-			return pixel;
+			return new IntPtr(pixels.ToInt64() + offsetY + offset);
 		}
 
 		//-------------------------------------------------------------------------------------
