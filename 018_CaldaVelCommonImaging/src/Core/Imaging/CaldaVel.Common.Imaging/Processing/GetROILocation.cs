@@ -1048,7 +1048,7 @@ namespace CaldaVel.Common.Imaging.Processing
             NumPixels0 = NumPixelsL;
             NumLines0 = NumLinesL;
             PreprocessImage(DV0, ref LR0, ref LR1, ref LR2, ref LR4, NumPixels0, NumLines0, 0, DV0.PrpD.GateMedianF, DV0.PrpD.GateHighRankF, DV0.PrpD.GateLowPassF, DV0.PrpD.LowPassOffsV0, false, ref ExpVal);
-            for (double Angle = -1.0*(float)DV0.GenD.AngleRange; Angle < DV0.GenD.AngleRange + 1; Angle+=DV0.GenD.StepForAngle)
+            for (double Angle = -1.0*DV0.GenD.AngleRange; Angle < DV0.GenD.AngleRange + 1; Angle+=DV0.GenD.StepForAngle)
             {
                 NumPixelsR = NumPixelsL;
                 NumLinesR = NumLinesL;
