@@ -176,19 +176,19 @@ namespace CaldaVel.EnterpriseServices
             Uri uri;
             if (localMachine)
             {
-                string text = null;
+                string installAddress = null;
                 using (var registryKey = Registry.LocalMachine.OpenSubKey(Resources.EnterpriseServices_RegistryKey))
                 {
                     if (registryKey != null)
                     {
-                        text = (registryKey.GetValue(Resources.EnterpriseServices_InstallAddress) as string);
+                        installAddress = (registryKey.GetValue(Resources.EnterpriseServices_InstallAddress) as string);
                     }
                 }
-                if (string.IsNullOrEmpty(text))
+                if (string.IsNullOrEmpty(installAddress))
                 {
                     throw new ArgumentException("Server install address not found");
                 }
-                uri = new Uri(text);
+                uri = new Uri(installAddress);
             }
             else
             {
@@ -214,7 +214,7 @@ namespace CaldaVel.EnterpriseServices
                 var values = Enum.GetValues(typeof(CustomerExperienceType));
                 foreach (CustomerExperienceType customerExperienceType in values)
                 {
-                    string text = null;
+                    string assemblyPath = null;
                     if (productName != null)
                     {
                         if (productName != "Assure-Alert")
@@ -225,7 +225,7 @@ namespace CaldaVel.EnterpriseServices
                                 {
                                     if (customerExperienceType == CustomerExperienceType.DocumentSample)
                                     {
-                                        text = Path.Combine(productInstallPath, Resources.AutomaticSampleCollection_Assembly);
+                                        assemblyPath = Path.Combine(productInstallPath, Resources.AutomaticSampleCollection_Assembly);
                                     }
                                 }
                             }
@@ -235,12 +235,12 @@ namespace CaldaVel.EnterpriseServices
                                 {
                                     case CustomerExperienceType.DocumentAudit:
                                     {
-                                        text = Path.Combine(productInstallPath, Resources.MiteTia_DocumentAudit_Assembly);
+                                        assemblyPath = Path.Combine(productInstallPath, Resources.MiteTia_DocumentAudit_Assembly);
                                         break;
                                     }
                                     case CustomerExperienceType.DocumentSample:
                                     {
-                                        text = Path.Combine(productInstallPath, Resources.MiteTia_DocumentSample_Assembly);
+                                        assemblyPath = Path.Combine(productInstallPath, Resources.MiteTia_DocumentSample_Assembly);
                                         break;
                                     }
                                 }
@@ -248,12 +248,12 @@ namespace CaldaVel.EnterpriseServices
                         }
                         else if (customerExperienceType == CustomerExperienceType.DocumentSample)
                         {
-                            text = Path.Combine(productInstallPath, Resources.AssureAlert_Assembly);
+                            assemblyPath = Path.Combine(productInstallPath, Resources.AssureAlert_Assembly);
                         }
                     }
-                    if (!string.IsNullOrEmpty(text))
+                    if (!string.IsNullOrEmpty(assemblyPath))
                     {
-                        dictionary.Add(customerExperienceType, text);
+                        dictionary.Add(customerExperienceType, assemblyPath);
                     }
                 }
             }
@@ -262,24 +262,24 @@ namespace CaldaVel.EnterpriseServices
 
         private static string GetJobFilename(BackgroundCopyJob job)
         {
-            string text = null;
+            string filename = null;
             var files = job.GetFiles();
             foreach (var file in files)
             {
                 using (file)
                 {
-                    if (string.IsNullOrEmpty(text))
+                    if (string.IsNullOrEmpty(filename))
                     {
-                        text = file.LocalName;
+                        filename = file.LocalName;
                     }
                 }
             }
-            return text;
+            return filename;
         }
 
         private static string GetProductInstallPath(string productName)
         {
-            var text = default(string);
+            var registryKeyName = default(string);
             if (productName != null)
             {
                 if (productName != "Assure-Alert")
@@ -288,31 +288,31 @@ namespace CaldaVel.EnterpriseServices
                     {
                         if (productName == "AutomaticSampleCollection")
                         {
-                            text = Resources.AutomaticSampleCollection_RegistryKey;
+                            registryKeyName = Resources.AutomaticSampleCollection_RegistryKey;
                         }
                     }
                     else
                     {
-                        text = Resources.MiteTia_RegistryKey;
+                        registryKeyName = Resources.MiteTia_RegistryKey;
                     }
                 }
                 else
                 {
-                    text = Resources.AssureAlert_RegistryKey;
+                    registryKeyName = Resources.AssureAlert_RegistryKey;
                 }
             }
-            string text2 = null;
-            if (text != null)
+            string installPath = null;
+            if (registryKeyName != null)
             {
-                using (var registryKey = Registry.LocalMachine.OpenSubKey(text))
+                using (var registryKey = Registry.LocalMachine.OpenSubKey(registryKeyName))
                 {
                     if (registryKey != null)
                     {
-                        text2 = (registryKey.GetValue(Resources.Product_InstallDir) as string);
+                        installPath = (registryKey.GetValue(Resources.Product_InstallDir) as string);
                     }
                 }
             }
-            return text2;
+            return installPath;
         }
 
         private static void SetDefaultWebProxy()
@@ -350,8 +350,8 @@ namespace CaldaVel.EnterpriseServices
             {
                 foreach (var keyValuePair in FileHeaders)
                 {
-                    var array = new byte[keyValuePair.Value.Length];
-                    if (fileStream.Read(array, 0, array.Length) == array.Length && keyValuePair.Value.SequenceEqual(array))
+                    var header = new byte[keyValuePair.Value.Length];
+                    if (fileStream.Read(header, 0, header.Length) == header.Length && keyValuePair.Value.SequenceEqual(header))
                     {
                         type = keyValuePair.Key;
                         return true;
@@ -367,14 +367,14 @@ namespace CaldaVel.EnterpriseServices
             CustomerExperienceType customerExperienceType;
             if (CustomerExperience.Settings.Default.ArchiveDocumentSamples && TryGetCustomerExperienceFileType(filename, out customerExperienceType) && customerExperienceType == CustomerExperienceType.DocumentSample)
             {
-                var text = Path.Combine(CustomerExperience.Settings.Default.ArchiveDocumentSamplesFolder, Path.GetFileName(filename));
+                var archivePath = Path.Combine(CustomerExperience.Settings.Default.ArchiveDocumentSamplesFolder, Path.GetFileName(filename));
                 try
                 {
-                    File.Move(filename, text);
+                    File.Move(filename, archivePath);
                 }
                 catch (Exception ex)
                 {
-                    Log.Warning("Failed to archive document sample file, filename={0}, destination={1}, reason={2}", Path.GetFileName(filename), Path.GetDirectoryName(text), ex.Message);
+                    Log.Warning("Failed to archive document sample file, filename={0}, destination={1}, reason={2}", Path.GetFileName(filename), Path.GetDirectoryName(archivePath), ex.Message);
                 }
             }
             File.Delete(filename);
@@ -538,15 +538,15 @@ namespace CaldaVel.EnterpriseServices
 
         private void LoadClients()
         {
-            var array = new[]
+            var productNames = new[]
             {
                 "Assure-Alert",
                 "MiteTia",
                 "AutomaticSampleCollection"
             };
-            foreach (var text in array)
+            foreach (var productName in productNames)
             {
-                var customerExperienceAssemblies = GetCustomerExperienceAssemblies(text);
+                var customerExperienceAssemblies = GetCustomerExperienceAssemblies(productName);
                 foreach (var keyValuePair in customerExperienceAssemblies)
                 {
                     try
@@ -573,8 +573,8 @@ namespace CaldaVel.EnterpriseServices
                 {
                     FinalizeJobs();
                     DeleteOldFiles();
-                    var num = 0L;
-                    var num2 = 0L;
+                    var transferLimit = 0L;
+                    var transferredBytes = 0L;
                     if (CustomerExperience.Settings.Default.EnableDocumentSampleTransferLimit)
                     {
                         var today = DateTime.Today;
@@ -582,7 +582,7 @@ namespace CaldaVel.EnterpriseServices
                         var days = DateTime.DaysInMonth(today.Year, today.Month);
                         var monthEnd = new DateTime(today.Year, today.Month, days);
                         var source = CustomerExperience.TransientSettings.Default.FileTransfers.Where(it => it.Date >= monthBegin && it.Date <= monthEnd && it.Type == CustomerExperienceType.DocumentSample);
-                        num = CustomerExperience.Settings.Default.DocumentSampleTransferLimit * 1048576L;
+                        transferLimit = CustomerExperience.Settings.Default.DocumentSampleTransferLimit * 1048576L;
                         switch (CustomerExperience.Settings.Default.DocumentSampleTransferLimitInterval)
                         {
                             case TransferLimitInterval.Day:
@@ -590,31 +590,31 @@ namespace CaldaVel.EnterpriseServices
                                 var fileTransferInfo = source.FirstOrDefault(it => it.Date == today);
                                 if (fileTransferInfo != null)
                                 {
-                                    num2 = fileTransferInfo.TotalBytes;
+                                    transferredBytes = fileTransferInfo.TotalBytes;
                                 }
                                 break;
                             }
                             case TransferLimitInterval.Month:
                             {
-                                num2 = source.Sum(it => it.TotalBytes);
+                                transferredBytes = source.Sum(it => it.TotalBytes);
                                 break;
                             }
                         }
-                        num2 += ActiveJobs.Where(it => it.Type == CustomerExperienceType.DocumentSample).Sum(it => it.Instance.Progress.BytesTotal);
+                        transferredBytes += ActiveJobs.Where(it => it.Type == CustomerExperienceType.DocumentSample).Sum(it => it.Instance.Progress.BytesTotal);
                     }
                     var directories = from it in UploadInfo
                         group it by it.WorkingDirectory into it
                         select it.First().WorkingDirectory;
-                    foreach (var text in directories)
+                    foreach (var directory in directories)
                     {
                         if (ActiveJobs.Count >= MaxActiveJobs)
                         {
                             break;
                         }
-                        var directoryInfo = new DirectoryInfo(text);
+                        var directoryInfo = new DirectoryInfo(directory);
                         if (directoryInfo.Exists)
                         {
-                            Log.Debug("Searching for files to upload, directory={0}", text);
+                            Log.Debug("Searching for files to upload, directory={0}", directory);
                             try
                             {
                                 foreach (var file in directoryInfo.EnumerateFiles())
@@ -626,14 +626,14 @@ namespace CaldaVel.EnterpriseServices
                                             var uploadInfo = UploadInfo.Where(it => it.Type == type && string.Compare(it.WorkingDirectory, file.Directory.FullName, StringComparison.InvariantCultureIgnoreCase) == 0).First();
                                             if (CustomerExperience.Settings.Default.EnableDocumentSampleTransferLimit && type == CustomerExperienceType.DocumentSample)
                                             {
-                                                if (num2 + file.Length <= num)
+                                                if (transferredBytes + file.Length <= transferLimit)
                                                 {
                                                     UploadFile(uploadInfo, file.FullName);
-                                                    num2 += file.Length;
+                                                    transferredBytes += file.Length;
                                                 }
                                                 else
                                                 {
-                                                    Log.Debug("Deleting file because document sample transfer limit will be exceeded, filename={0}, size={1} bytes, transferred={2} bytes, limit={3} bytes", file.Name, file.Length, num2, num);
+                                                    Log.Debug("Deleting file because document sample transfer limit will be exceeded, filename={0}, size={1} bytes, transferred={2} bytes, limit={3} bytes", file.Name, file.Length, transferredBytes, transferLimit);
                                                     file.Delete();
                                                 }
                                             }
