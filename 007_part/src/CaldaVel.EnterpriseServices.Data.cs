@@ -469,15 +469,15 @@ namespace CaldaVel.EnterpriseServices.Data
         /// <summary>
         /// Called to raise the Failed event.
         /// </summary>
-        /// <param name="value0">Parameter of a type inheriting from object.</param>
-        /// <param name="value1">Parameter of type JobFailedEventArgs.</param>
+        /// <param name="sender">Parameter of a type inheriting from object.</param>
+        /// <param name="e">Parameter of type JobFailedEventArgs.</param>
         [SpecialName]
-        protected void raise_Failed(object value0, JobFailedEventArgs value1)
+        protected void raise_Failed(object sender, JobFailedEventArgs e)
         {
             EventHandler<JobFailedEventArgs> h = this.failedHandler;
             if (h != null)
             {
-                h(value0, value1);
+                h(sender, e);
             }
         }
 
@@ -501,15 +501,15 @@ namespace CaldaVel.EnterpriseServices.Data
         /// <summary>
         /// Called to raise the Modified event.
         /// </summary>
-        /// <param name="value0">Parameter of a type inheriting from object.</param>
-        /// <param name="value1">Parameter of type EventArgs.</param>
+        /// <param name="sender">Parameter of a type inheriting from object.</param>
+        /// <param name="e">Parameter of type EventArgs.</param>
         [SpecialName]
-        protected void raise_Modified(object value0, EventArgs value1)
+        protected void raise_Modified(object sender, EventArgs e)
         {
             EventHandler h = this.modifiedHandler;
             if (h != null)
             {
-                h(value0, value1);
+                h(sender, e);
             }
         }
 
@@ -533,15 +533,15 @@ namespace CaldaVel.EnterpriseServices.Data
         /// <summary>
         /// Called to raise the Transferred event.
         /// </summary>
-        /// <param name="value0">Parameter of a type inheriting from object.</param>
-        /// <param name="value1">Parameter of type EventArgs.</param>
+        /// <param name="sender">Parameter of a type inheriting from object.</param>
+        /// <param name="e">Parameter of type EventArgs.</param>
         [SpecialName]
-        protected void raise_Transferred(object value0, EventArgs value1)
+        protected void raise_Transferred(object sender, EventArgs e)
         {
             EventHandler h = this.transferredHandler;
             if (h != null)
             {
-                h(value0, value1);
+                h(sender, e);
             }
         }
 
