@@ -31,9 +31,9 @@ namespace CaldaVel.MiteTia.Platform.SystemTray
 
 		public void Load()
 		{
-			Configuration v_Configuration;
-			v_Configuration = Configuration.Load("CaldaVel.MiteTia.Platform.SystemTray");
-			LoadConfigData(v_Configuration.RootNode);
+			Configuration configuration;
+			configuration = Configuration.Load("CaldaVel.MiteTia.Platform.SystemTray");
+			LoadConfigData(configuration.RootNode);
 			return ;
 		}
 
@@ -159,7 +159,7 @@ namespace CaldaVel.MiteTia.Platform.SystemTray
 
 		public void LoadConfigData(ConfigurationNode node)
 		{
-			ConfigurationNode v_Node;
+			ConfigurationNode actionNode;
 			m_LicenseDirectory = AbsolutePath.GetAbsolutePath(node.GetString("licenseDirectory"));
 			m_LogDirectory = AbsolutePath.GetAbsolutePath(node.GetString("logDirectory"));
 			m_BalloonTipTimeoutInMs = node.GetInt32("balloonTipTimeoutInMs");
@@ -169,10 +169,10 @@ namespace CaldaVel.MiteTia.Platform.SystemTray
 			m_AnnualLicenseWarningInDays = node.GetInt32("annualLicenseWarningInDays");
 			m_EvalLicenseWarningInDays = node.GetInt32("evalLicenseWarningInDays");
 			m_MaintenanceWarningIntervalsInDays = node.GetString("maintenanceWarningIntervalsInDays").Split(new Char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select<String, Int32>((String it) => { return Convert.ToInt32(it); }).OrderByDescending((Int32 it) => { return it; }).ToArray<Int32>();
-			v_Node = node["actions/action[@action='activation']"];
-			m_ActivationActionFileName = v_Node.GetString("fileName");
-			m_ActivationActionVerb = v_Node.GetString("verb");
-			m_ActivationActionArgs = v_Node.GetString("args");
+			actionNode = node["actions/action[@action='activation']"];
+			m_ActivationActionFileName = actionNode.GetString("fileName");
+			m_ActivationActionVerb = actionNode.GetString("verb");
+			m_ActivationActionArgs = actionNode.GetString("args");
 			if (m_ActivationActionFileName.Length == 0)
 			{
 				m_ActivationActionFileName = null;
@@ -185,12 +185,12 @@ namespace CaldaVel.MiteTia.Platform.SystemTray
 			{
 				m_ActivationActionArgs = null;
 			}
-			v_Node = node["actions/action[@action='calibration']", false];
-			if (v_Node != null)
+			actionNode = node["actions/action[@action='calibration']", false];
+			if (actionNode != null)
 			{
-				m_CalibrationActionFileName = v_Node.GetString("fileName");
-				m_CalibrationActionVerb = v_Node.GetString("verb");
-				m_CalibrationActionArgs = v_Node.GetString("args");
+				m_CalibrationActionFileName = actionNode.GetString("fileName");
+				m_CalibrationActionVerb = actionNode.GetString("verb");
+				m_CalibrationActionArgs = actionNode.GetString("args");
 				if (m_CalibrationActionFileName.Length == 0)
 				{
 					m_CalibrationActionFileName = null;
