@@ -159,8 +159,7 @@ namespace SentinelWebService
                     methodName = mb.Name;
                     className = mb.DeclaringType.Name;
                     lineNumber = sf.GetILOffset();
-                    string result = AntiXssEncoder.XmlEncode(String.Format(className + "::" + methodName + " Line: " + lineNumber.ToString() + " " + message, list));
-                    return result;
+                    return AntiXssEncoder.XmlEncode(String.Format(className + "::" + methodName + " Line: " + lineNumber.ToString() + " " + message, list));
                 }
                 catch (FormatException fe)
                 {
