@@ -19,7 +19,7 @@ namespace SentinelWebService
                 {
                     result += "{";
                     result += "\"Id\":";
-                    result += JsonSerializer.Serialize((string)docObject.Id);
+                    result += JsonSerializer.Serialize(docObject.Id);
 
                     if (idx == docObjects.Count - 1)
                     {

@@ -29,7 +29,7 @@ namespace SentinelWebService
                 stringMessageObject += ", \"Id\":";
                 stringMessageObject += JsonSerializer.Serialize(docObj.Id);
 
-                DocumentObjectCollection alerts = (DocumentObjectCollection)docObj.GetReferences(typeof(DocumentAlert));
+                DocumentObjectCollection alerts = docObj.GetReferences(typeof(DocumentAlert));
                 DocumentAlertCollection docAlerts = new DocumentAlertCollection();
 
                 for (idx = 0; idx < alerts.Count; idx++)
@@ -44,7 +44,7 @@ namespace SentinelWebService
                     stringMessageObject += DocumentAlertsWriter.Write(docAlerts);
                 }
 
-                DocumentObjectCollection fields = (DocumentObjectCollection)docObj.GetReferences(typeof(DocumentField));
+                DocumentObjectCollection fields = docObj.GetReferences(typeof(DocumentField));
                 DocumentFieldCollection docFields = new DocumentFieldCollection();
 
                 for (idx = 0; idx < fields.Count; idx++)
@@ -59,7 +59,7 @@ namespace SentinelWebService
                     stringMessageObject += DocumentFieldsWriter.Write(docFields);
                 }
 
-                DocumentObjectCollection images = (DocumentObjectCollection)docObj.GetReferences(typeof(DocumentImage));
+                DocumentObjectCollection images = docObj.GetReferences(typeof(DocumentImage));
                 DocumentImageCollection docImages = new DocumentImageCollection();
 
                 if (images.Count > 0)
@@ -80,7 +80,7 @@ namespace SentinelWebService
                     stringMessageObject += DocumentImagesWriter.Write(docImages);
                 }
 
-                DocumentObjectCollection regions = (DocumentObjectCollection)docObj.GetReferences(typeof(DocumentRegion));
+                DocumentObjectCollection regions = docObj.GetReferences(typeof(DocumentRegion));
                 DocumentRegionCollection docRegions = new DocumentRegionCollection();
 
                 if (regions.Count > 0)
