@@ -101,29 +101,29 @@ namespace CaldaVel.EnterpriseServices
                     }
                     else
                     {
-                        var uploadAddress2 = serviceClient.GetUploadAddress(false);
-                        string uploadAddress3 = null;
+                        var productionUploadAddress = serviceClient.GetUploadAddress(false);
+                        string sandboxUploadAddress = null;
                         if (UseSandbox)
                         {
-                            uploadAddress3 = serviceClient.GetUploadAddress(true);
+                            sandboxUploadAddress = serviceClient.GetUploadAddress(true);
                         }
-                        using (var serviceClient2 = CreateServiceClient(true))
+                        using (var localServiceClient = CreateServiceClient(true))
                         {
-                            Log.Debug("Connected to local customer experience service, version={0}", serviceClient2.GetVersion());
-                            var workingDirectory = serviceClient2.GetWorkingDirectory(false);
-                            string workingDirectory2 = null;
+                            Log.Debug("Connected to local customer experience service, version={0}", localServiceClient.GetVersion());
+                            var workingDirectory = localServiceClient.GetWorkingDirectory(false);
+                            string sandboxWorkingDirectory = null;
                             if (UseSandbox)
                             {
-                                workingDirectory2 = serviceClient2.GetWorkingDirectory(true);
+                                sandboxWorkingDirectory = localServiceClient.GetWorkingDirectory(true);
                             }
                             foreach (CustomerExperienceType customerExperienceType in Enum.GetValues(typeof(CustomerExperienceType)))
                             {
-                                Log.Debug("Adding production upload information, type={0}, uploadAddress={1}, workingDirectory={2}", customerExperienceType, uploadAddress2, workingDirectory);
-                                UploadInfo.Add(new FileUploadInfo(customerExperienceType, uploadAddress2, workingDirectory));
+                                Log.Debug("Adding production upload information, type={0}, uploadAddress={1}, workingDirectory={2}", customerExperienceType, productionUploadAddress, workingDirectory);
+                                UploadInfo.Add(new FileUploadInfo(customerExperienceType, productionUploadAddress, workingDirectory));
                                 if (UseSandbox)
                                 {
-                                    Log.Debug("Adding sandbox upload information, type={0}, uploadAddress={1}, workingDirectory={2}", customerExperienceType, uploadAddress3, workingDirectory2);
-                                    UploadInfo.Add(new FileUploadInfo(customerExperienceType, uploadAddress3, workingDirectory2));
+                                    Log.Debug("Adding sandbox upload information, type={0}, uploadAddress={1}, workingDirectory={2}", customerExperienceType, sandboxUploadAddress, sandboxWorkingDirectory);
+                                    UploadInfo.Add(new FileUploadInfo(customerExperienceType, sandboxUploadAddress, sandboxWorkingDirectory));
                                 }
                             }
                         }
@@ -674,10 +674,10 @@ namespace CaldaVel.EnterpriseServices
         public static void RecordFileTransfer(ActiveBackgroundCopyJob activeJob)
         {
             var date = activeJob.Instance.Times.CreationTime.Date;
-            var date2 = new DateTime(date.Year, date.Month, 1);
+            var monthBegin = new DateTime(date.Year, date.Month, 1);
             var days = DateTime.DaysInMonth(date.Year, date.Month);
-            var date3 = new DateTime(date.Year, date.Month, days);
-            var list = CustomerExperience.TransientSettings.Default.FileTransfers.Where(it => it.Date >= date2 && it.Date <= date3).ToList();
+            var monthEnd = new DateTime(date.Year, date.Month, days);
+            var list = CustomerExperience.TransientSettings.Default.FileTransfers.Where(it => it.Date >= monthBegin && it.Date <= monthEnd).ToList();
             var fileTransferInfo = list.FirstOrDefault(it => it.Date == date && it.Type == activeJob.Type);
             if (fileTransferInfo == null)
             {
