@@ -98,9 +98,9 @@ namespace RevealID.Utility
 
             if (inputGenericDocument is DocumentField)
             {
-                var inputGenericDocument1 = inputGenericDocument as DocumentField;
+                var inputField = inputGenericDocument as DocumentField;
 
-                src = inputGenericDocument1.DataSource;
+                src = inputField.DataSource;
             }
             docRegionsByGroups = ExtractRegionsByGroups(inputGenericDocument.GetReferences(typeof(DocumentRegion)).OfType<DocumentRegion>().ToArray(), src);
 
