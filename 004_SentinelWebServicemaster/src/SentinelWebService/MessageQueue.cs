@@ -143,11 +143,11 @@ namespace SentinelWebService
                     break;
 
                 case MiteTiaSessionEventType.ReaderCalibrationRequest:
-                    strMessage = JsonSerializer.Serialize(e as MiteTiaSessionEventArgs);
+                    strMessage = JsonSerializer.Serialize(e);
                     break;
 
                 case MiteTiaSessionEventType.ReaderInserted:
-                    strMessage = JsonSerializer.Serialize(e as MiteTiaSessionEventArgs);
+                    strMessage = JsonSerializer.Serialize(e);
                     break;
 
                 case MiteTiaSessionEventType.ReaderLightingChanged:
@@ -160,11 +160,11 @@ namespace SentinelWebService
                     break;
 
                 case MiteTiaSessionEventType.ReaderRemoved:
-                    strMessage = JsonSerializer.Serialize(e as MiteTiaSessionEventArgs);
+                    strMessage = JsonSerializer.Serialize(e);
                     break;
 
                 case MiteTiaSessionEventType.ReaderReset:
-                    strMessage = JsonSerializer.Serialize(e as MiteTiaSessionEventArgs);
+                    strMessage = JsonSerializer.Serialize(e);
                     break;
 
                 case MiteTiaSessionEventType.ReaderStatus:
