@@ -35,7 +35,7 @@ namespace ZentaTia
                 8
             });
             this.m_ConnectionPointContainer.FindConnectionPoint(ref iid_IImageManagerEvents, out connectionPoint);
-            this.m_ConnectionPoint = (IConnectionPoint)connectionPoint;
+            this.m_ConnectionPoint = connectionPoint;
             this.m_aEventSinkHelpers = new ArrayList();
         }
         public void add_DocumentOnReader(_IImageManagerEvents_DocumentOnReaderEventHandler handler)
