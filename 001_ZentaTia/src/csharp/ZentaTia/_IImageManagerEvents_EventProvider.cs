@@ -40,49 +40,49 @@ namespace ZentaTia
         }
         public void add_DocumentOnReader(_IImageManagerEvents_DocumentOnReaderEventHandler handler)
         {
-            object obj;
-            Monitor.Enter(obj = this);
+            object syncRoot;
+            Monitor.Enter(syncRoot = this);
             try
             {
                 if (this.m_ConnectionPoint == null)
                 {
                     this.Init();
                 }
-                _IImageManagerEvents_SinkHelper iImageManagerEvents_SinkHelper = new _IImageManagerEvents_SinkHelper();
+                _IImageManagerEvents_SinkHelper sinkHelper = new _IImageManagerEvents_SinkHelper();
                 int dwCookie = 0;
-                this.m_ConnectionPoint.Advise(iImageManagerEvents_SinkHelper, out dwCookie);
-                iImageManagerEvents_SinkHelper.m_dwCookie = dwCookie;
-                iImageManagerEvents_SinkHelper.m_DocumentOnReaderDelegate = handler;
-                this.m_aEventSinkHelpers.Add(iImageManagerEvents_SinkHelper);
+                this.m_ConnectionPoint.Advise(sinkHelper, out dwCookie);
+                sinkHelper.m_dwCookie = dwCookie;
+                sinkHelper.m_DocumentOnReaderDelegate = handler;
+                this.m_aEventSinkHelpers.Add(sinkHelper);
             }
             finally
             {
-                Monitor.Exit(obj);
+                Monitor.Exit(syncRoot);
             }
         }
         public void remove_DocumentOnReader(_IImageManagerEvents_DocumentOnReaderEventHandler handler)
         {
-            object obj;
-            Monitor.Enter(obj = this);
+            object syncRoot;
+            Monitor.Enter(syncRoot = this);
             try
             {
                 if (m_aEventSinkHelpers != null)
                 {
                     int count = m_aEventSinkHelpers.Count;
-                    int num = 0;
+                    int index = 0;
                     if (0 < count)
                     {
                         do
                         {
-                            _IImageManagerEvents_SinkHelper _IImageManagerEvents_SinkHelper =
-                                (_IImageManagerEvents_SinkHelper)m_aEventSinkHelpers[num];
+                            _IImageManagerEvents_SinkHelper sinkHelper =
+                                (_IImageManagerEvents_SinkHelper)m_aEventSinkHelpers[index];
                             if (
-                                _IImageManagerEvents_SinkHelper.m_DocumentOnReaderDelegate != null &&
-                                _IImageManagerEvents_SinkHelper.m_DocumentOnReaderDelegate.Equals(handler) ==
+                                sinkHelper.m_DocumentOnReaderDelegate != null &&
+                                sinkHelper.m_DocumentOnReaderDelegate.Equals(handler) ==
                                 true)
                             {
-                                m_aEventSinkHelpers.RemoveAt(num);
-                                m_ConnectionPoint.Unadvise(_IImageManagerEvents_SinkHelper.m_dwCookie);
+                                m_aEventSinkHelpers.RemoveAt(index);
+                                m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
                                 if (count <= 1)
                                 {
                                     Marshal.ReleaseComObject(m_ConnectionPoint);
@@ -93,14 +93,14 @@ namespace ZentaTia
                                 break;
                             }
 
-                            num++;
-                        } while (num < count);
+                            index++;
+                        } while (index < count);
                     }
                 }
             }
             finally
             {
-                Monitor.Exit(obj);
+                Monitor.Exit(syncRoot);
             }
         }
         public _IImageManagerEvents_EventProvider(object pConnectionPointContainer)
