@@ -52,7 +52,7 @@ namespace ZenroFen
                 0x26, 0xb7, 0x51, 0xe0, 0xa4, 0x15, 0x10, 0x4e, 0x88, 0x44, 0xe0, 0x74, 0x5f, 0xba, 0x67, 0x38
              });
             this.m_ConnectionPointContainer.FindConnectionPoint(ref riid, out ppCP);
-            this.m_ConnectionPoint = (IConnectionPoint)ppCP;
+            this.m_ConnectionPoint = ppCP;
             this.m_aEventSinkHelpers = new ArrayList();
         }
 
@@ -256,7 +256,7 @@ namespace ZenroFen
                 0x9f, 0xe1, 0xa6, 0x2e, 0x89, 0xe0, 0xa1, 0x44, 0x81, 0x62, 230, 0xa2, 0x30, 190, 4, 60
              });
             this.m_ConnectionPointContainer.FindConnectionPoint(ref riid, out ppCP);
-            this.m_ConnectionPoint = (IConnectionPoint)ppCP;
+            this.m_ConnectionPoint = ppCP;
             this.m_aEventSinkHelpers = new ArrayList();
         }
 
