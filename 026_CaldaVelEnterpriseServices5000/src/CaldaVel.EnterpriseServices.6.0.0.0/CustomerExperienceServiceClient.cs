@@ -38,8 +38,7 @@ namespace CaldaVel.EnterpriseServices {
         /// </summary>
         /// <param name="sandbox">The value for the sandbox parameter</param>
         public string GetUploadAddress(bool sandbox) {
-            var result = InvokeOperation<string>("GetUploadAddress", sandbox);
-            return result;
+            return InvokeOperation<string>("GetUploadAddress", sandbox);
         }
 
         /// <summary>
@@ -47,24 +46,21 @@ namespace CaldaVel.EnterpriseServices {
         /// </summary>
         /// <param name="sandbox">The value for the sandbox parameter</param>
         public string GetWorkingDirectory(bool sandbox) {
-            var result = InvokeOperation<string>("GetWorkingDirectory", sandbox);
-            return result;
+            return InvokeOperation<string>("GetWorkingDirectory", sandbox);
         }
 
         /// <summary>
         /// GetVersion operation
         /// </summary>
         public string GetVersion() {
-            var result = InvokeOperation<string>("GetVersion");
-            return result;
+            return InvokeOperation<string>("GetVersion");
         }
 
         /// <summary>
         /// Ping operation
         /// </summary>
         public bool Ping() {
-            var result = InvokeOperation<bool>("Ping");
-            return result;
+            return InvokeOperation<bool>("Ping");
         }
     }
 }
