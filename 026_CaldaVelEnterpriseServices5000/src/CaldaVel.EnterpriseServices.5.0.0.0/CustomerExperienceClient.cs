@@ -93,8 +93,7 @@ namespace CaldaVel.EnterpriseServices {
                 lock(this) {
                     if(this._disposed)
                         throw new ObjectDisposedException("CustomerExperienceClient");
-                    var result = (bool)this._instance.GetType().GetMethod("get_IsEnabled").Invoke(_instance, null);
-                    return result;
+                    return (bool)this._instance.GetType().GetMethod("get_IsEnabled").Invoke(_instance, null);
                 } // lock
             }
         }
@@ -121,8 +120,7 @@ namespace CaldaVel.EnterpriseServices {
                 lock(this) {
                     if(this._disposed)
                         throw new ObjectDisposedException("CustomerExperienceClient");
-                    var result = (string)this._instance.GetType().GetMethod("get_WorkingDirectory").Invoke(this._instance, null);
-                    return result;
+                    return (string)this._instance.GetType().GetMethod("get_WorkingDirectory").Invoke(this._instance, null);
                 } // lock
             }
         }
