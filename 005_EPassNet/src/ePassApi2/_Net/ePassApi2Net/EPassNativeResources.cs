@@ -128,14 +128,14 @@ namespace Calrefen.EPass
               while (!reader.EndOfStream)
               {
                   // parse the line
-                  LoadingItem n = new LoadingItem(reader.ReadLine());
+                  LoadingItem item = new LoadingItem(reader.ReadLine());
                   // check if we use this file on this platform
-                  if (n.Type != LoadingType.None && n.checkPlatform(platform))
+                  if (item.Type != LoadingType.None && item.checkPlatform(platform))
                   {
                       // if so, save the file in the temp folder
-                      string path = unpackEmbeddedFile(platform, dirName, n.Filename, n.SubDir, n.unpackedName);
+                      string path = unpackEmbeddedFile(platform, dirName, item.Filename, item.SubDir, item.unpackedName);
                       // preload the dll
-                      if (n.Type == LoadingType.Load && !String.IsNullOrEmpty(path))
+                      if (item.Type == LoadingType.Load && !String.IsNullOrEmpty(path))
                           preLoadLibrary(path);
                   }
               }
@@ -226,10 +226,10 @@ namespace Calrefen.EPass
                {
                   using (var bs = new BufferedStream(fs, 1200000))
                   {
-                     SHA256Managed sha1 = new SHA256Managed();
+                     SHA256Managed shaOnDisk = new SHA256Managed();
                      // calculate the hash. if it matches the "correct" hash calculated above
                      // then we are okay
-                     string hashOnDisk = BitConverter.ToString(sha1.ComputeHash(bs)).Replace("-", string.Empty);
+                     string hashOnDisk = BitConverter.ToString(shaOnDisk.ComputeHash(bs)).Replace("-", string.Empty);
                      if (!hashOnDisk.Equals(hashCheck))
                         throw new IOException("Failed loading library " + targetPath + ". Consistency check failed.");
                   }
