@@ -155,7 +155,7 @@ namespace CaldaVel.MiteTia.LibraryCustomization
             {
                 TreeNode objectFolder = new TreeNode(folder.Key);
 
-                foreach (Document document in ((IEnumerable<Document>)folder).OrderBy(it => it.FullName))
+                foreach (Document document in folder.OrderBy(it => it.FullName))
                 {
                     TreeNode objectClass = new TreeNode(document.FullName);
                     objectClass.Tag = document;
