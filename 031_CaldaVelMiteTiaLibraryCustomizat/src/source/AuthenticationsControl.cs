@@ -44,9 +44,9 @@ namespace CaldaVel.MiteTia.LibraryCustomization
                             .GroupBy(it => it.Name)
                             .OrderBy(it => it.Key), false);
                     }
-                    catch (Exception e2)
+                    catch (Exception ex)
                     {
-                        _loadResult.SetAsCompleted(e2, false);
+                        _loadResult.SetAsCompleted(ex, false);
                     }
                 });
             }
