@@ -85,15 +85,15 @@ namespace CaldaVel.MiteTia.LibraryCustomization
 				}
 				else
 				{
-					var theNode = true;
+					var allMatch = true;
 					foreach (var subString in subStrings)
 					{
-						if (theNode)
+						if (allMatch)
 						{
-							theNode = treeNode.Text.ToLower().Contains(subString);
+							allMatch = treeNode.Text.ToLower().Contains(subString);
 						}
 					}
-					if (theNode)
+					if (allMatch)
 					{
 						matches.Add(treeNode);
 					}
@@ -120,15 +120,15 @@ namespace CaldaVel.MiteTia.LibraryCustomization
 				}
 				else
 				{
-					var itemText = true;
+					var allMatch = true;
 					foreach (var subString in subStrings)
 					{
-						if (itemText)
+						if (allMatch)
 						{
-							itemText = item.Text.ToLower().Contains(subString);
+							allMatch = item.Text.ToLower().Contains(subString);
 						}
 					}
-					if (itemText)
+					if (allMatch)
 					{
 						matches.Add(item);
 					}
