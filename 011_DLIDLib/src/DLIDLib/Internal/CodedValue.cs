@@ -23,7 +23,7 @@ namespace App.DriverLicensing
 			this.Length = x;
 			Prefix = o[0];
 			Byte previous;
-			Byte current = lu(this.Prefix);
+			Byte current = SoundexDigit(this.Prefix);
 			if (x > 1 && o.Length > 1)
 			{
 				Digits = new Byte[checked(x - 2 + 1)];
@@ -31,14 +31,14 @@ namespace App.DriverLicensing
 				for (Int32 index = 1; index <= last; index = checked(index + 1))
 				{
 					previous = current;
-					current = lu(o[index]);
+					current = SoundexDigit(o[index]);
 					if (current == 0 || current == previous)
 					{
 						continue;
 					}
 					if (index > 1
 						&& StringTable.GetString(19456).Contains(Microsoft.VisualBasic.CompilerServices.Conversions.ToString(Char.ToUpper(o[index - 1], Defaults.Culture)))
-						&& lu(o[index]) == lu(o[index - 2]))
+						&& SoundexDigit(o[index]) == SoundexDigit(o[index - 2]))
 					{
 						continue;
 					}

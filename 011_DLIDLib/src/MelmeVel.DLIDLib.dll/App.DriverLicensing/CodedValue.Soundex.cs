@@ -7,7 +7,7 @@ namespace App.DriverLicensing
 		/// <summary>
 		/// The Soundex digit of a letter: B F P V 1, C G J K Q S X Z 2, D T 3, L 4, M N 5, R 6; vowels, H, W, Y and others 0.
 		/// </summary>
-		private static Byte lu(Char letter)
+		private static Byte SoundexDigit(Char letter)
 		{
 			switch (Char.ToUpper(letter, Defaults.Culture))
 			{
