@@ -187,7 +187,7 @@ namespace App.DriverLicensing
 		}
 
 		/// <summary>DDA compliance type: F fully compliant, M materially compliant, N non-compliant.</summary>
-		internal static ComplianceType aal(string input)
+		internal static ComplianceType ToComplianceType(string input)
 		{
 			switch (Defaults.Normalize(input))
 			{
@@ -200,7 +200,7 @@ namespace App.DriverLicensing
 		}
 
 		/// <summary>DDE/DDF/DDG name truncation: T truncated, N not truncated, U unknown.</summary>
-		internal static NameTruncation aam(string input)
+		internal static NameTruncation ToNameTruncation(string input)
 		{
 			switch (Defaults.Normalize(input))
 			{
@@ -213,7 +213,7 @@ namespace App.DriverLicensing
 		}
 
 		/// <summary>DCM standard vehicle classification (A, B, C, M and their combinations).</summary>
-		internal static VehicleClasses aan(string input)
+		internal static VehicleClasses ToVehicleClasses(string input)
 		{
 			VehicleClasses classes = VehicleClasses.None;
 			foreach (char code in Codes(input))
@@ -231,7 +231,7 @@ namespace App.DriverLicensing
 		}
 
 		/// <summary>DCN standard endorsement codes (H, M, N, P, S, T, X).</summary>
-		internal static Endorsements aao(string input)
+		internal static Endorsements ToEndorsements(string input)
 		{
 			Endorsements endorsements = Endorsements.None;
 			foreach (char code in Codes(input))
@@ -251,7 +251,7 @@ namespace App.DriverLicensing
 		}
 
 		/// <summary>DCO standard restriction codes (B to O, W).</summary>
-		internal static Restrictions aap(string input)
+		internal static Restrictions ToRestrictions(string input)
 		{
 			Restrictions restrictions = Restrictions.None;
 			foreach (char code in Codes(input))
@@ -280,13 +280,13 @@ namespace App.DriverLicensing
 		}
 
 		/// <summary>DCH federal commercial vehicle codes: none known beyond "NONE".</summary>
-		internal static CommercialVehicleCodes aaq(string input)
+		internal static CommercialVehicleCodes ToCommercialVehicleCodes(string input)
 		{
 			return Codes(input).Length == 0 ? CommercialVehicleCodes.None : CommercialVehicleCodes.Invalid;
 		}
 
 		/// <summary>Puerto Rico residency code: C citizen, R permanent resident.</summary>
-		internal static Residency aar(string input)
+		internal static Residency ToResidency(string input)
 		{
 			switch (Defaults.Normalize(input))
 			{

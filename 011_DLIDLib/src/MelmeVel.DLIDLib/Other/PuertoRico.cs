@@ -148,7 +148,7 @@ namespace MelmeVel.DLIDLib.Other
         {
             get
             {
-                return AgeCalculator.aar(residencyCode);
+                return AgeCalculator.ToResidency(residencyCode);
             }
         }
 

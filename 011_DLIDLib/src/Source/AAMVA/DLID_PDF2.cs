@@ -102,7 +102,7 @@ namespace MelmeVel.DLIDLib.AAMVA
         {
             get
             {
-                return AgeCalculator.aaq(Defaults.gp(this.FindElement(new string[] { StringTable.GetString(0x1592) })));
+                return AgeCalculator.ToCommercialVehicleCodes(Defaults.gp(this.FindElement(new string[] { StringTable.GetString(0x1592) })));
             }
         }
 
@@ -141,7 +141,7 @@ namespace MelmeVel.DLIDLib.AAMVA
                         if (this.vehicleClassInitFlag.State == 0)
                         {
                             this.vehicleClassInitFlag.State = 2;
-                            this.standardVehicleClass = AgeCalculator.aan(this.FindElement(new string[] { StringTable.GetString(0x15b5) }));
+                            this.standardVehicleClass = AgeCalculator.ToVehicleClasses(this.FindElement(new string[] { StringTable.GetString(0x15b5) }));
                         }
                         else if (this.vehicleClassInitFlag.State == 2)
                         {
@@ -168,7 +168,7 @@ namespace MelmeVel.DLIDLib.AAMVA
                         if (this.endorsementsInitFlag.State == 0)
                         {
                             this.endorsementsInitFlag.State = 2;
-                            this.standardEndorsements = AgeCalculator.aao(this.FindElement(new string[] { StringTable.GetString(0x15bc) }));
+                            this.standardEndorsements = AgeCalculator.ToEndorsements(this.FindElement(new string[] { StringTable.GetString(0x15bc) }));
                         }
                         else if (this.endorsementsInitFlag.State == 2)
                         {
@@ -195,7 +195,7 @@ namespace MelmeVel.DLIDLib.AAMVA
                         if (this.restrictionsInitFlag.State == 0)
                         {
                             this.restrictionsInitFlag.State = 2;
-                            this.standardRestrictions = AgeCalculator.aap(this.FindElement(new string[] { StringTable.GetString(0x15c3) }));
+                            this.standardRestrictions = AgeCalculator.ToRestrictions(this.FindElement(new string[] { StringTable.GetString(0x15c3) }));
                         }
                         else if (this.restrictionsInitFlag.State == 2)
                         {

@@ -27,7 +27,7 @@ namespace MelmeVel.DLIDLib.AAMVA
         {
             get
             {
-                return AgeCalculator.aal(this.FindElement(new string[] { StringTable.GetString(0x15cd) }));
+                return AgeCalculator.ToComplianceType(this.FindElement(new string[] { StringTable.GetString(0x15cd) }));
             }
         }
 
@@ -82,15 +82,15 @@ namespace MelmeVel.DLIDLib.AAMVA
                 NameTruncation none = NameTruncation.None;
                 if ((NamePart & NameParts.LastName) != 0)
                 {
-                    none |= AgeCalculator.aam(this.FindElement(new string[] { StringTable.GetString(0x15fe) }));
+                    none |= AgeCalculator.ToNameTruncation(this.FindElement(new string[] { StringTable.GetString(0x15fe) }));
                 }
                 if ((NamePart & NameParts.FirstName) != 0)
                 {
-                    none |= AgeCalculator.aam(this.FindElement(new string[] { StringTable.GetString(0x1605) }));
+                    none |= AgeCalculator.ToNameTruncation(this.FindElement(new string[] { StringTable.GetString(0x1605) }));
                 }
                 if ((NamePart & NameParts.MiddleName) != 0)
                 {
-                    none |= AgeCalculator.aam(this.FindElement(new string[] { StringTable.GetString(0x160c) }));
+                    none |= AgeCalculator.ToNameTruncation(this.FindElement(new string[] { StringTable.GetString(0x160c) }));
                 }
                 return none;
             }
