@@ -43,8 +43,7 @@ namespace App.DriverLicensing
             [DebuggerHidden]
             get
             {
-                MyComputer o = MyGlobals.computerHolder.Instance;
-                return o;
+                return MyGlobals.computerHolder.Instance;
             }
         }
 
@@ -54,8 +53,7 @@ namespace App.DriverLicensing
             [DebuggerHidden]
             get
             {
-                MyApplication o = MyGlobals.applicationHolder.Instance;
-                return o;
+                return MyGlobals.applicationHolder.Instance;
             }
         }
 
@@ -65,8 +63,7 @@ namespace App.DriverLicensing
             [DebuggerHidden]
             get
             {
-                Microsoft.VisualBasic.ApplicationServices.User o = MyGlobals.userHolder.Instance;
-                return o;
+                return MyGlobals.userHolder.Instance;
             }
         }
 
@@ -76,8 +73,7 @@ namespace App.DriverLicensing
             [DebuggerHidden]
             get
             {
-                MyGlobals.WebServicesContainer o = MyGlobals.webServicesHolder.Instance;
-                return o;
+                return MyGlobals.webServicesHolder.Instance;
             }
         }
 
@@ -120,22 +116,19 @@ namespace App.DriverLicensing
             [EditorBrowsable(EditorBrowsableState.Never), DebuggerHidden]
             public override bool Equals(object o)
             {
-                bool x = base.Equals(RuntimeHelpers.GetObjectValue(o));
-                return x;
+                return base.Equals(RuntimeHelpers.GetObjectValue(o));
             }
 
             [EditorBrowsable(EditorBrowsableState.Never), DebuggerHidden]
             public override int GetHashCode()
             {
-                int o = base.GetHashCode();
-                return o;
+                return base.GetHashCode();
             }
 
             [DebuggerHidden, EditorBrowsable(EditorBrowsableState.Never)]
             public override string ToString()
             {
-                string o = base.ToString();
-                return o;
+                return base.ToString();
             }
         }
     }
@@ -361,8 +354,7 @@ namespace App.DriverLicensing
         {
             get
             {
-                char o = this.startCode;
-                return o;
+                return this.startCode;
             }
         }
 
@@ -370,8 +362,7 @@ namespace App.DriverLicensing
         {
             get
             {
-                char o = this.endCode;
-                return o;
+                return this.endCode;
             }
         }
 
@@ -379,8 +370,7 @@ namespace App.DriverLicensing
         {
             get
             {
-                string o = this.identifier;
-                return o;
+                return this.identifier;
             }
         }
 
@@ -388,8 +378,7 @@ namespace App.DriverLicensing
         {
             get
             {
-                string o = this.sequence;
-                return o;
+                return this.sequence;
             }
         }
 
@@ -397,8 +386,7 @@ namespace App.DriverLicensing
         {
             get
             {
-                string o = this.region;
-                return o;
+                return this.region;
             }
         }
 
@@ -406,8 +394,7 @@ namespace App.DriverLicensing
         {
             get
             {
-                string o = this.batch;
-                return o;
+                return this.batch;
             }
         }
 
@@ -415,8 +402,7 @@ namespace App.DriverLicensing
         {
             get
             {
-                string o = this.flag;
-                return o;
+                return this.flag;
             }
         }
 
@@ -424,8 +410,7 @@ namespace App.DriverLicensing
         {
             get
             {
-                string o = this.category;
-                return o;
+                return this.category;
             }
         }
 
@@ -433,8 +418,7 @@ namespace App.DriverLicensing
         {
             get
             {
-                string o = this.series;
-                return o;
+                return this.series;
             }
         }
 
@@ -442,8 +426,7 @@ namespace App.DriverLicensing
         {
             get
             {
-                string o = this.suffix;
-                return o;
+                return this.suffix;
             }
         }
 
@@ -451,8 +434,7 @@ namespace App.DriverLicensing
         {
             get
             {
-                string o = this.code;
-                return o;
+                return this.code;
             }
         }
 
@@ -460,8 +442,7 @@ namespace App.DriverLicensing
         {
             get
             {
-                string o = this.description;
-                return o;
+                return this.description;
             }
         }
 
@@ -469,8 +450,7 @@ namespace App.DriverLicensing
         {
             get
             {
-                string o = this.reference;
-                return o;
+                return this.reference;
             }
         }
 
@@ -478,8 +458,7 @@ namespace App.DriverLicensing
         {
             get
             {
-                string o = this.extension;
-                return o;
+                return this.extension;
             }
         }
 
@@ -487,8 +466,7 @@ namespace App.DriverLicensing
         {
             get
             {
-                string o = this.remark;
-                return o;
+                return this.remark;
             }
         }
 
@@ -496,8 +474,7 @@ namespace App.DriverLicensing
         {
             get
             {
-                string o = this.note;
-                return o;
+                return this.note;
             }
         }
 
