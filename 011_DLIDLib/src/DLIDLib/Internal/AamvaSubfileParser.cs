@@ -84,8 +84,7 @@ namespace App.DriverLicensing
 		{
 			get
 			{
-				String o = issuerIdentificationNumber;
-				return o;
+				return issuerIdentificationNumber;
 			}
 		}
 
@@ -93,8 +92,7 @@ namespace App.DriverLicensing
 		{
 			get
 			{
-				String o = subfileType;
-				return o;
+				return subfileType;
 			}
 		}
 
@@ -102,8 +100,7 @@ namespace App.DriverLicensing
 		{
 			get
 			{
-				String o = dataElementCount;
-				return o;
+				return dataElementCount;
 			}
 		}
 
@@ -111,8 +108,7 @@ namespace App.DriverLicensing
 		{
 			get
 			{
-				String o = dataElementLength;
-				return o;
+				return dataElementLength;
 			}
 		}
 
@@ -120,8 +116,7 @@ namespace App.DriverLicensing
 		{
 			get
 			{
-				String o = subfileOffset;
-				return o;
+				return subfileOffset;
 			}
 		}
 
@@ -129,8 +124,7 @@ namespace App.DriverLicensing
 		{
 			get
 			{
-				String o = subfileLength;
-				return o;
+				return subfileLength;
 			}
 		}
 
@@ -138,8 +132,7 @@ namespace App.DriverLicensing
 		{
 			get
 			{
-				String o = fieldLength;
-				return o;
+				return fieldLength;
 			}
 		}
 
@@ -147,8 +140,7 @@ namespace App.DriverLicensing
 		{
 			get
 			{
-				String o = remainder;
-				return o;
+				return remainder;
 			}
 		}
 
