@@ -88,15 +88,12 @@ namespace App.DriverLicensing
 		{
 			get
 			{
-				String o = _Calc;
-				return o;
+				return _Calc;
 			}
 		}
 		public override String ToString()
 		{
-			String o = _Calc;
-
-			return o;
+			return _Calc;
 		}
 
 	}
