@@ -9,8 +9,7 @@ namespace MelmeVel.DLIDLib.AAMVA
 		{
 			get
 			{
-				IdType o = DLIDLib.IdType.DLID;
-				return o;
+				return DLIDLib.IdType.DLID;
 			}
 		}
 		public abstract Byte AAMVAVersion { get; }
@@ -24,8 +23,7 @@ namespace MelmeVel.DLIDLib.AAMVA
 		{
 			get
 			{
-				Int32 o = App.DriverLicensing.AgeCalculator.gj(Birthdate);
-				return o;
+				return App.DriverLicensing.AgeCalculator.gj(Birthdate);
 			}
 		}
 		public abstract MelmeVel.DLIDLib.UnitNormalization.Gender Gender { get; }
