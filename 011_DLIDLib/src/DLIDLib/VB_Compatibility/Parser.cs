@@ -38,7 +38,7 @@ namespace MelmeVel.DLIDLib
         /// <value>The DLIDLib version assembly attribute.</value>
         public static Version Version
         {
-            get { System.Version o = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version; return o; }
+            get { return System.Reflection.Assembly.GetExecutingAssembly().GetName().Version; }
         }
 
         private static bool exceptionOnCounterfeit = false;
@@ -50,7 +50,7 @@ namespace MelmeVel.DLIDLib
         /// <value>True if exception is enabled, false otherwise.</value>
         public static bool ExceptionOnCounterfeit
         {
-            get { bool o = exceptionOnCounterfeit; return o; }
+            get { return exceptionOnCounterfeit; }
             set
             {
                 if (value) Validator.EnsureLicensed();
@@ -92,7 +92,7 @@ namespace MelmeVel.DLIDLib
         /// Gets or sets the decode photo handler, required for parsing IIdentifications with raw image data.
         /// </summary>
         /// <value>The decode photo handler.</value>
-        public static DecodePhotoDelegate DecodePhotoHandler { get { DecodePhotoDelegate o = Photo.PhotoDecoder; return o; } set { Photo.PhotoDecoder = value; } }
+        public static DecodePhotoDelegate DecodePhotoHandler { get { return Photo.PhotoDecoder; } set { Photo.PhotoDecoder = value; } }
 
 
 
@@ -106,7 +106,7 @@ namespace MelmeVel.DLIDLib
         /// <remarks>Use flags to set multiple acceptable types, for example: Identification =  IdType.Driver | IdType.State</remarks>
         public static IdType AcceptableIDTypes
         {
-            get { IdType o = acceptableIdTypes; return o; }
+            get { return acceptableIdTypes; }
             set { acceptableIdTypes = value; }
         }
 
@@ -122,7 +122,7 @@ namespace MelmeVel.DLIDLib
         /// <returns>The Parsed IIdentification.</returns>
         public static IIdentification Parse(string RawData)
         {
-            IIdentification o = Parse(RawData, SourceFormat.Unknown); return o;
+            return Parse(RawData, SourceFormat.Unknown);
         }
 
 
@@ -387,7 +387,7 @@ namespace MelmeVel.DLIDLib
         /// <param name="Parsed">The parsed identification, if successful</param>
         public static bool TryParse(string RawData, ref IIdentification Parsed)
         {
-            bool o = TryParse(RawData, ref Parsed, SourceFormat.Unknown); return o;
+            return TryParse(RawData, ref Parsed, SourceFormat.Unknown);
         }
 
         /// <summary>
