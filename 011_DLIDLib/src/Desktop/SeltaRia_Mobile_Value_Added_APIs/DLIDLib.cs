@@ -271,8 +271,7 @@ namespace App.DriverLicensing
         internal DataRecord(string data, AamvaSubfileParser subfile)
             : base(3, data)
         {
-            bool flag = this.IsEmpty;
-            if (!flag)
+            if (!this.IsEmpty)
             {
                 this.startCode = this.EatChar();
                 this.endCode = this.EatChar();
