@@ -639,14 +639,14 @@ namespace App.DriverLicensing
                 if (!string.IsNullOrEmpty(this.Payload))
                 {
                     byte[] bytes = Encoding.ASCII.GetBytes(this.Payload);
-                    byte b = (byte)Strings.Asc(this.Separator);
-                    int num = bytes.Length - 1;
-                    for (int i = 0; i <= num; i++)
+                    byte lrc = (byte)Strings.Asc(this.Separator);
+                    int last = bytes.Length - 1;
+                    for (int i = 0; i <= last; i++)
                     {
-                        b = (byte)((int)b ^ (int)bytes[i]);
+                        lrc = (byte)((int)lrc ^ (int)bytes[i]);
                     }
-                    b = (byte)((int)b ^ (int)((byte)Strings.Asc(this.CheckCharacter)));
-                    byte b2;
+                    lrc = (byte)((int)lrc ^ (int)((byte)Strings.Asc(this.CheckCharacter)));
+                    byte charBits;
                     switch (this.Separator)
                     {
                         case '#':
@@ -654,26 +654,26 @@ namespace App.DriverLicensing
                         case '&':
                         case '+':
                         case '@':
-                            b2 = 7;
+                            charBits = 7;
                             break;
                         case ';':
-                            b2 = 5;
+                            charBits = 5;
                             break;
                         default:
                             throw new ArgumentException("Invalid AI Specified for calculating LRC");
                     }
-                    if ((int)b < 32)
+                    if ((int)lrc < 32)
                     {
-                        if (b2 == 7)
+                        if (charBits == 7)
                         {
-                            b = (byte)((int)b ^ 96);
+                            lrc = (byte)((int)lrc ^ 96);
                         }
-                        else if (b2 == 5)
+                        else if (charBits == 5)
                         {
-                            b = (byte)((int)b ^ 48);
+                            lrc = (byte)((int)lrc ^ 48);
                         }
                     }
-                    chr = Strings.Chr((int)b);
+                    chr = Strings.Chr((int)lrc);
                     return chr;
                 }
                 chr = '\0';
