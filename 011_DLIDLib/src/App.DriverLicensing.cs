@@ -662,11 +662,11 @@ namespace App.DriverLicensing
 			this.birthdate = birthdate;
 			this.gender = gender;
 			SurnameCode = new CodedValue(name.LastName, 4);
-			GivenNameCode = he(name.FirstName, name.MiddleNames);
+			GivenNameCode = CalculateGivenNameCode(name.FirstName, name.MiddleNames);
 			if (DateTime.Compare(birthdate, DateTime.MinValue) > 0)
 			{
 				BirthYear = byte.Parse(Strings.Right(string.Format(Defaults.Culture, StringTable.GetString(17291), birthdate.Year), 2));
-				BirthDateCode = he(birthdate, gender, issuer);
+				BirthDateCode = CalculateBirthDateCode(birthdate, gender, issuer);
 			}
 			if (issuer == Issuer.Florida || issuer == Issuer.Wisconsin)
 			{
@@ -706,13 +706,13 @@ namespace App.DriverLicensing
 			if (length >= num)
 			{
 				string compare = IdNumber.Replace("|", "").ToUpper(Defaults.Culture);
-				if (aav(compare, _Calc))
+				if (StartsWithCalculation(compare, _Calc))
 				{
 					result = true;
 				}
 				else
 				{
-					result = aav(compare,
+					result = StartsWithCalculation(compare,
 						new DlidIdentity(ParserResources.ii(name), birthdate, gender, IssuingState, DlidKind).ToString());
 				}
 			}

@@ -7,7 +7,7 @@ namespace App.DriverLicensing
 	internal partial class DlidIdentity
 	{
 		/// <summary>The first-name code plus the middle-initial code.</summary>
-		private static int he(string firstName, string middleNames)
+		private static int CalculateGivenNameCode(string firstName, string middleNames)
 		{
 			return ParserResources.FirstNameCode(firstName) + ParserResources.MiddleInitialCode(middleNames);
 		}
@@ -15,7 +15,7 @@ namespace App.DriverLicensing
 		/// <summary>
 		/// The birth-date code: 40 a month before the birth month plus the day, plus 500 for women (Florida, Wisconsin, Illinois).
 		/// </summary>
-		private static int he(DateTime birthdate, Gender gender, Issuer issuer)
+		private static int CalculateBirthDateCode(DateTime birthdate, Gender gender, Issuer issuer)
 		{
 			int code = (birthdate.Month - 1) * 40 + birthdate.Day;
 			if (gender == Gender.Female)
@@ -29,7 +29,7 @@ namespace App.DriverLicensing
 		/// Whether an ID number matches a calculated one: separators aside, the number starts with the calculation
 		/// (the issuer appends an overflow digit).
 		/// </summary>
-		private static bool aav(string idNumber, string calculated)
+		private static bool StartsWithCalculation(string idNumber, string calculated)
 		{
 			if (string.IsNullOrEmpty(idNumber) || string.IsNullOrEmpty(calculated))
 			{
