@@ -30,11 +30,11 @@ namespace App.DriverLicensing
 		{
 			sourceName = name;
 			LastNameInitial = name.LastName[0];
-			LastNameCode = ib(name.LastName.Substring(1), 4);
-			FirstNameCode = ib(name.FirstName, 3);
+			LastNameCode = SoundexDigits(name.LastName.Substring(1), 4);
+			FirstNameCode = SoundexDigits(name.FirstName, 3);
 			if (!string.IsNullOrEmpty(name.MiddleNames))
 			{
-				MiddleInitial = aaw(name.MiddleNames[0]);
+				MiddleInitial = MiddleInitialCode(name.MiddleNames[0]);
 			}
 			MonthWithSexOffset = checked((byte)(birthdate.Month + ((gender == Gender.Female) ? 50 : 0)));
 			BirthYearTwoDigit = byte.Parse(Strings.Right(string.Format(Defaults.Culture, "{0:D4}", new object[1] { birthdate.Year }), 2));
@@ -77,11 +77,11 @@ namespace App.DriverLicensing
 		private FullDescriptorFormat(Name name, string idNumber)
 		{
 			LastNameInitial = name.LastName[0];
-			LastNameCode = ib(name.LastName.Substring(1), 4);
-			FirstNameCode = ib(name.FirstName, 3);
+			LastNameCode = SoundexDigits(name.LastName.Substring(1), 4);
+			FirstNameCode = SoundexDigits(name.FirstName, 3);
 			if (!string.IsNullOrEmpty(name.MiddleNames))
 			{
-				MiddleInitial = aaw(name.MiddleNames[0]);
+				MiddleInitial = MiddleInitialCode(name.MiddleNames[0]);
 			}
 			MonthWithSexOffset = byte.Parse(idNumber.Substring(10, 2));
 			BirthYearTwoDigit = byte.Parse(idNumber.Substring(12, 2));
@@ -111,7 +111,7 @@ namespace App.DriverLicensing
 				{
 					return true;
 				}
-				if (normalized.Length >= 15 && this.ib(new FullDescriptorFormat(normalized)))
+				if (normalized.Length >= 15 && this.AgreesWith(new FullDescriptorFormat(normalized)))
 				{
 					return true;
 				}
