@@ -26,7 +26,7 @@ namespace App.DriverLicensing
 		internal GenderIdNumber(Name name, DateTime birthdate, Gender gender)
 		{
 			this.NameInitial = name.LastName[0];
-			this.LastNameCode = this.jq(name.LastName.Substring(1), Math.Min(checked(name.LastName.Length - 1), 4));
+			this.LastNameCode = this.CalculateLastNameCode(name.LastName.Substring(1), Math.Min(checked(name.LastName.Length - 1), 4));
 			this.Sequence = 0;
 			this.BirthYear = byte.Parse(Strings.Right(string.Format(Defaults.Culture, StringTable.GetString(17291), new object[]
 			{
