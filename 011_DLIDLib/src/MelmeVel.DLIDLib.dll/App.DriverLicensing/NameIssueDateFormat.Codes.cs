@@ -5,7 +5,7 @@ namespace App.DriverLicensing
 	internal partial class NameIssueDateFormat
 	{
 		/// <summary>The birth-date code: 40 a month before the birth month plus the day.</summary>
-		private static int hm(DateTime birthdate)
+		private static int CalculateBirthDateCode(DateTime birthdate)
 		{
 			return (birthdate.Month - 1) * 40 + birthdate.Day;
 		}

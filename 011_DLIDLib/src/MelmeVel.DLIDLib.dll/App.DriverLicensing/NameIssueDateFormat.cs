@@ -33,7 +33,7 @@ namespace App.DriverLicensing
 			ParserResources.ii(name, ref NameCodeFirst, ref NameCodeSecond);
 			if (DateTime.Compare(birthdate, DateTime.MinValue) > 0)
 			{
-				DayOfYear = hm(birthdate);
+				DayOfYear = CalculateBirthDateCode(birthdate);
 			}
 			switch (issuer)
 			{
@@ -95,9 +95,9 @@ namespace App.DriverLicensing
 				{
 					int dayCode = int.Parse(normalized.Substring(checked(normalized.Length - 3)), Defaults.Culture);
 					int lowest = 0;
-					lowest = ((dateOfBirth.Month != 1 || dateOfBirth.Day != 1) ? checked(hm(dateOfBirth.AddDays(-1.0)) + 1) : 0);
+					lowest = ((dateOfBirth.Month != 1 || dateOfBirth.Day != 1) ? checked(CalculateBirthDateCode(dateOfBirth.AddDays(-1.0)) + 1) : 0);
 					int highest = 0;
-					highest = ((dateOfBirth.Month != 12 || dateOfBirth.Day != 31) ? checked(hm(dateOfBirth.AddDays(1.0)) - 1) : 999);
+					highest = ((dateOfBirth.Month != 12 || dateOfBirth.Day != 31) ? checked(CalculateBirthDateCode(dateOfBirth.AddDays(1.0)) - 1) : 999);
 					if (dayCode >= lowest && dayCode <= highest)
 					{
 						return true;
