@@ -7,19 +7,19 @@ namespace App.DriverLicensing
 		private const string dayCodes = "ABCDEFGHZSJKLMNWOPQR0123456789T";
 
 		/// <summary>The month code of the Washington licence number from table <paramref name="table"/> (0 first, 1 for duplicates).</summary>
-		private char km(int month, int table)
+		private char CalculateMonthCode(int month, int table)
 		{
 			return codeTables[table][month - 1];
 		}
 
 		/// <summary>The day code of the Washington licence number.</summary>
-		private char km(int day)
+		private char CalculateDayCode(int day)
 		{
 			return dayCodes[day - 1];
 		}
 
 		/// <summary>A month code read from either table, given as its code in the first table.</summary>
-		private char km(char monthCode)
+		private char ToFirstTableMonthCode(char monthCode)
 		{
 			int index = codeTables[1].IndexOf(monthCode);
 			return index < 0 ? monthCode : codeTables[0][index];
@@ -29,7 +29,7 @@ namespace App.DriverLicensing
 		/// The check digit: letters valued A-I 1-9, J-R 1-9, S-Z 2-9, '*' 4, digits as they are; the values of
 		/// the odd positions less those of the even positions, modulo 10. The check digit's own place is skipped.
 		/// </summary>
-		private byte km(string number)
+		private byte CalculateCheckDigit(string number)
 		{
 			int total = 0;
 			int position = 0;

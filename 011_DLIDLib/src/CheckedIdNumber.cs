@@ -59,8 +59,8 @@ namespace App.DriverLicensing
 			{
 				this.Age = 0;
 			}
-			this.MonthCode = this.km(birthdate.Month, 0);
-			this.DayCode = this.km(birthdate.Day);
+			this.MonthCode = this.CalculateMonthCode(birthdate.Month, 0);
+			this.DayCode = this.CalculateDayCode(birthdate.Day);
 			this._Calc = string.Format(Defaults.Culture, StringTable.GetString(18938), new object[]
 			{
 				this.LastNameCode,
@@ -70,7 +70,7 @@ namespace App.DriverLicensing
 				this.MonthCode,
 				this.DayCode
 			});
-			this.CheckDigit = this.km(this._Calc);
+			this.CheckDigit = this.CalculateCheckDigit(this._Calc);
 			this._Calc = Conversions.ToString(this._Calc.Replace(StringTable.GetString(18819), this.CheckDigit.ToString(Defaults.Culture)));
 		}
 
@@ -107,8 +107,8 @@ namespace App.DriverLicensing
 				}
 				else
 				{
-					string text2 = Strings.Left(text, 9) + StringTable.GetString(18819) + Conversions.ToString(this.km(text[10])) + text.Substring(11);
-					text2 = Conversions.ToString(text2.Replace(StringTable.GetString(18819), this.km(text2).ToString(Defaults.Culture)));
+					string text2 = Strings.Left(text, 9) + StringTable.GetString(18819) + Conversions.ToString(this.ToFirstTableMonthCode(text[10])) + text.Substring(11);
+					text2 = Conversions.ToString(text2.Replace(StringTable.GetString(18819), this.CalculateCheckDigit(text2).ToString(Defaults.Culture)));
 					result = (Operators.CompareString(text2, text, false) == 0);
 				}
 			}
