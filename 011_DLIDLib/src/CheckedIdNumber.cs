@@ -32,8 +32,7 @@ namespace App.DriverLicensing
 		internal CheckedIdNumber(Name name, DateTime birthdate)
 		{
 			this.LastNameCode = Strings.Left(name.LastName, 5).PadRight(5, '*');
-			bool flag = name.FirstName.Length > 0;
-			if (flag)
+			if (name.FirstName.Length > 0)
 			{
 				this.FirstInitial = name.FirstName[0];
 			}
@@ -41,8 +40,7 @@ namespace App.DriverLicensing
 			{
 				this.FirstInitial = '*';
 			}
-			bool flag2 = !string.IsNullOrEmpty(name.MiddleNames) && name.MiddleNames.Length > 0;
-			if (flag2)
+			if (!string.IsNullOrEmpty(name.MiddleNames) && name.MiddleNames.Length > 0)
 			{
 				this.MiddleInitial = name.MiddleNames[0];
 			}
@@ -54,8 +52,7 @@ namespace App.DriverLicensing
 			{
 				birthdate.Year
 			}), 2)));
-			bool flag3 = this.Age == 100;
-			if (flag3)
+			if (this.Age == 100)
 			{
 				this.Age = 0;
 			}
@@ -90,8 +87,7 @@ namespace App.DriverLicensing
 
 		public override bool IsConsistentWith(string IdNumber)
 		{
-			bool flag = string.IsNullOrEmpty(IdNumber);
-			if (flag)
+			if (string.IsNullOrEmpty(IdNumber))
 			{
 				throw new ArgumentException(StringTable.GetString(17686), StringTable.GetString(17767));
 			}
@@ -100,8 +96,7 @@ namespace App.DriverLicensing
 			if (flag2)
 			{
 				string text = IdNumber.Replace(StringTable.GetString(4073), "").ToUpper(Defaults.Culture);
-				bool flag3 = Operators.CompareString(this._Calc, text, false) == 0;
-				if (flag3)
+				if (Operators.CompareString(this._Calc, text, false) == 0)
 				{
 					result = true;
 				}
