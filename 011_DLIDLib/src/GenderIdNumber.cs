@@ -35,8 +35,7 @@ namespace App.DriverLicensing
 			this.BirthMonth = checked((byte)birthdate.Month);
 			this.BirthDay = checked((byte)birthdate.Day);
 			this.Gender = gender;
-			bool flag = gender == Gender.Female;
-			if (flag)
+			if (gender == Gender.Female)
 			{
 				this.BirthMonth = checked((byte)(this.BirthMonth + 50));
 			}
@@ -59,8 +58,7 @@ namespace App.DriverLicensing
 			this.BirthYear = byte.Parse(DLIDxData.Substring(9, 2));
 			this.BirthMonth = byte.Parse(DLIDxData.Substring(11, 2));
 			this.BirthDay = byte.Parse(DLIDxData.Substring(13, 2));
-			bool flag = this.BirthMonth > 50;
-			if (flag)
+			if (this.BirthMonth > 50)
 			{
 				this.Gender = Gender.Female;
 			}
@@ -91,8 +89,7 @@ namespace App.DriverLicensing
 
 		public override bool IsConsistentWith(string IdNumber)
 		{
-			bool flag = string.IsNullOrEmpty(IdNumber);
-			if (flag)
+			if (string.IsNullOrEmpty(IdNumber))
 			{
 				throw new ArgumentException(StringTable.GetString(17686), StringTable.GetString(17767));
 			}
@@ -101,44 +98,38 @@ namespace App.DriverLicensing
 			if (flag2)
 			{
 				string text = IdNumber.Replace(StringTable.GetString(4073), "").ToUpper(Defaults.Culture);
-				bool flag3 = Operators.CompareString(this._Calc, text, false) == 0;
-				if (flag3)
+				if (Operators.CompareString(this._Calc, text, false) == 0)
 				{
 					result = true;
 				}
 				else
 				{
 					GenderIdNumber dLidXTrace = new GenderIdNumber(text);
-					bool flag4 = this.NameInitial != dLidXTrace.NameInitial;
-					if (flag4)
+					if (this.NameInitial != dLidXTrace.NameInitial)
 					{
 						result = false;
 					}
 					else
 					{
-						bool flag5 = this.LastNameCode != dLidXTrace.LastNameCode;
-						if (flag5)
+						if (this.LastNameCode != dLidXTrace.LastNameCode)
 						{
 							result = false;
 						}
 						else
 						{
-							bool flag6 = this.BirthYear != dLidXTrace.BirthYear;
-							if (flag6)
+							if (this.BirthYear != dLidXTrace.BirthYear)
 							{
 								result = false;
 							}
 							else
 							{
-								bool flag7 = this.BirthMonth != dLidXTrace.BirthMonth;
-								if (flag7)
+								if (this.BirthMonth != dLidXTrace.BirthMonth)
 								{
 									result = false;
 								}
 								else
 								{
-									bool flag8 = this.BirthDay != dLidXTrace.BirthDay;
-									if (flag8)
+									if (this.BirthDay != dLidXTrace.BirthDay)
 									{
 										result = false;
 									}
