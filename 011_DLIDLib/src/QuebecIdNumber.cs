@@ -71,8 +71,7 @@ namespace App.DriverLicensing
 
 		public override bool IsConsistentWith(string IdNumber)
 		{
-			bool flag = string.IsNullOrEmpty(IdNumber);
-			if (flag)
+			if (string.IsNullOrEmpty(IdNumber))
 			{
 				throw new ArgumentException(StringTable.GetString(17686), StringTable.GetString(17767));
 			}
@@ -81,37 +80,32 @@ namespace App.DriverLicensing
 			if (flag2)
 			{
 				string text = IdNumber.Replace(StringTable.GetString(4073), "").ToUpper(Defaults.Culture);
-				bool flag3 = Operators.CompareString(this._Calc, text, false) == 0;
-				if (flag3)
+				if (Operators.CompareString(this._Calc, text, false) == 0)
 				{
 					result = true;
 				}
 				else
 				{
 					QuebecIdNumber dLidQuebecTrace = new QuebecIdNumber(text);
-					bool flag4 = Operators.CompareString(this.NameCode.ToString(), dLidQuebecTrace.NameCode.ToString(), false) != 0;
-					if (flag4)
+					if (Operators.CompareString(this.NameCode.ToString(), dLidQuebecTrace.NameCode.ToString(), false) != 0)
 					{
 						result = false;
 					}
 					else
 					{
-						bool flag5 = this.BirthDay != dLidQuebecTrace.BirthDay;
-						if (flag5)
+						if (this.BirthDay != dLidQuebecTrace.BirthDay)
 						{
 							result = false;
 						}
 						else
 						{
-							bool flag6 = this.BirthMonth != dLidQuebecTrace.BirthMonth;
-							if (flag6)
+							if (this.BirthMonth != dLidQuebecTrace.BirthMonth)
 							{
 								result = false;
 							}
 							else
 							{
-								bool flag7 = this.BirthYear != dLidQuebecTrace.BirthYear;
-								if (flag7)
+								if (this.BirthYear != dLidQuebecTrace.BirthYear)
 								{
 									result = false;
 								}
