@@ -91,20 +91,20 @@ namespace App.DriverLicensing
 			{
 				throw new ArgumentException(StringTable.GetString(17686), StringTable.GetString(17767));
 			}
-			bool flag2 = IdNumber.Length >= 12;
+			bool longEnough = IdNumber.Length >= 12;
 			bool result;
-			if (flag2)
+			if (longEnough)
 			{
-				string text = IdNumber.Replace(StringTable.GetString(4073), "").ToUpper(Defaults.Culture);
-				if (Operators.CompareString(this._Calc, text, false) == 0)
+				string normalized = IdNumber.Replace(StringTable.GetString(4073), "").ToUpper(Defaults.Culture);
+				if (Operators.CompareString(this._Calc, normalized, false) == 0)
 				{
 					result = true;
 				}
 				else
 				{
-					string text2 = Strings.Left(text, 9) + StringTable.GetString(18819) + Conversions.ToString(this.ToFirstTableMonthCode(text[10])) + text.Substring(11);
-					text2 = Conversions.ToString(text2.Replace(StringTable.GetString(18819), this.CalculateCheckDigit(text2).ToString(Defaults.Culture)));
-					result = (Operators.CompareString(text2, text, false) == 0);
+					string recalculated = Strings.Left(normalized, 9) + StringTable.GetString(18819) + Conversions.ToString(this.ToFirstTableMonthCode(normalized[10])) + normalized.Substring(11);
+					recalculated = Conversions.ToString(recalculated.Replace(StringTable.GetString(18819), this.CalculateCheckDigit(recalculated).ToString(Defaults.Culture)));
+					result = (Operators.CompareString(recalculated, normalized, false) == 0);
 				}
 			}
 			else
