@@ -93,43 +93,43 @@ namespace App.DriverLicensing
 			{
 				throw new ArgumentException(StringTable.GetString(17686), StringTable.GetString(17767));
 			}
-			bool flag2 = IdNumber.Length >= 15;
+			bool longEnough = IdNumber.Length >= 15;
 			bool result;
-			if (flag2)
+			if (longEnough)
 			{
-				string text = IdNumber.Replace(StringTable.GetString(4073), "").ToUpper(Defaults.Culture);
-				if (Operators.CompareString(this._Calc, text, false) == 0)
+				string normalized = IdNumber.Replace(StringTable.GetString(4073), "").ToUpper(Defaults.Culture);
+				if (Operators.CompareString(this._Calc, normalized, false) == 0)
 				{
 					result = true;
 				}
 				else
 				{
-					GenderIdNumber dLidXTrace = new GenderIdNumber(text);
-					if (this.NameInitial != dLidXTrace.NameInitial)
+					GenderIdNumber read = new GenderIdNumber(normalized);
+					if (this.NameInitial != read.NameInitial)
 					{
 						result = false;
 					}
 					else
 					{
-						if (this.LastNameCode != dLidXTrace.LastNameCode)
+						if (this.LastNameCode != read.LastNameCode)
 						{
 							result = false;
 						}
 						else
 						{
-							if (this.BirthYear != dLidXTrace.BirthYear)
+							if (this.BirthYear != read.BirthYear)
 							{
 								result = false;
 							}
 							else
 							{
-								if (this.BirthMonth != dLidXTrace.BirthMonth)
+								if (this.BirthMonth != read.BirthMonth)
 								{
 									result = false;
 								}
 								else
 								{
-									if (this.BirthDay != dLidXTrace.BirthDay)
+									if (this.BirthDay != read.BirthDay)
 									{
 										result = false;
 									}
