@@ -75,37 +75,37 @@ namespace App.DriverLicensing
 			{
 				throw new ArgumentException(StringTable.GetString(17686), StringTable.GetString(17767));
 			}
-			bool flag2 = IdNumber.Length >= 13;
+			bool longEnough = IdNumber.Length >= 13;
 			bool result;
-			if (flag2)
+			if (longEnough)
 			{
-				string text = IdNumber.Replace(StringTable.GetString(4073), "").ToUpper(Defaults.Culture);
-				if (Operators.CompareString(this._Calc, text, false) == 0)
+				string normalized = IdNumber.Replace(StringTable.GetString(4073), "").ToUpper(Defaults.Culture);
+				if (Operators.CompareString(this._Calc, normalized, false) == 0)
 				{
 					result = true;
 				}
 				else
 				{
-					QuebecIdNumber dLidQuebecTrace = new QuebecIdNumber(text);
-					if (Operators.CompareString(this.NameCode.ToString(), dLidQuebecTrace.NameCode.ToString(), false) != 0)
+					QuebecIdNumber read = new QuebecIdNumber(normalized);
+					if (Operators.CompareString(this.NameCode.ToString(), read.NameCode.ToString(), false) != 0)
 					{
 						result = false;
 					}
 					else
 					{
-						if (this.BirthDay != dLidQuebecTrace.BirthDay)
+						if (this.BirthDay != read.BirthDay)
 						{
 							result = false;
 						}
 						else
 						{
-							if (this.BirthMonth != dLidQuebecTrace.BirthMonth)
+							if (this.BirthMonth != read.BirthMonth)
 							{
 								result = false;
 							}
 							else
 							{
-								if (this.BirthYear != dLidQuebecTrace.BirthYear)
+								if (this.BirthYear != read.BirthYear)
 								{
 									result = false;
 								}
