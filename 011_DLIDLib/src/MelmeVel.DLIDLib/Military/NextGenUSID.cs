@@ -362,26 +362,26 @@ namespace MelmeVel.DLIDLib.Military
 
         internal static long DecodeBase32(string text)
         {
-            long num = 0L;
-            int num2 = 65;
-            int num3 = 48;
-            int num5 = checked(text.Length - 1);
-            for (int i = 0; i <= num5; i = checked(i + 1))
+            long value = 0L;
+            int codeA = 65;
+            int code0 = 48;
+            int last = checked(text.Length - 1);
+            for (int i = 0; i <= last; i = checked(i + 1))
             {
-                int num6 = Strings.Asc(text[i]);
-                if (num6 < num2)
+                int digit = Strings.Asc(text[i]);
+                if (digit < codeA)
                 {
-                    num6 = checked(num6 - num3);
+                    digit = checked(digit - code0);
                 }
                 else
                 {
-                    num6 = checked(num6 - num2 + 10);
+                    digit = checked(digit - codeA + 10);
                 }
                 
-                num = checked(num * 32L + num6);
+                value = checked(value * 32L + digit);
             }
             
-            return num;
+            return value;
         }
 
         internal static DateTime DecodeDate(string text)
