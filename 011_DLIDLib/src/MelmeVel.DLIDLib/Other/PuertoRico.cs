@@ -168,17 +168,16 @@ namespace MelmeVel.DLIDLib.Other
             }
         }
 
-        private string TakeField(int num = 0)
+        private string TakeField(int index = 0)
         {
-            int num2 = num;
-            switch (num2)
+            switch (index)
             {
             case -1:
-                num = checked(fields.Count - 1);
+                index = checked(fields.Count - 1);
                 break;
             }
-            string result = fields[num];
-            fields.RemoveAt(num);
+            string result = fields[index];
+            fields.RemoveAt(index);
             return result;
         }
 
