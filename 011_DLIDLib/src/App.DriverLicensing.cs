@@ -64,8 +64,7 @@ namespace App.DriverLicensing
 				}
 				Marker = s[1];
 				Revision = s[2];
-				char c = s[3];
-				Subtype = c;
+				Subtype = s[3];
 				Cursor = 19;
 				Version = s.Substring(4, 5);
 				if (Version == StringTable.GetString(10025))
@@ -77,11 +76,9 @@ namespace App.DriverLicensing
 				else if (Version == StringTable.GetString(10047))
 				{
 					s = s.Insert(2, "6");
-					char c2 = s[2];
-					Revision = c2;
+					Revision = s[2];
 					Subtype = s[3];
-					string text = StringTable.GetString(10036);
-					Version = text;
+					Version = StringTable.GetString(10036);
 					num = -1;
 				}
 				if (Version != StringTable.GetString(10061) && Version != StringTable.GetString(10036))
