@@ -48,13 +48,13 @@ namespace App.DriverLicensing
 		internal DlidHeader(string s)
 		{
 			this = default(DlidHeader);
-			int num = 0;
+			int cursorShift = 0;
 			Issuer issuer = default(Issuer);
 			int length = s.Length;
-			int num2 = 19;
+			int minLength = 19;
 			checked
 			{
-				if (length < num2)
+				if (length < minLength)
 				{
 					throw new InvalidFormatException("Input data is too short.");
 				}
@@ -71,7 +71,7 @@ namespace App.DriverLicensing
 				{
 					Version = StringTable.GetString(10036);
 					s = s.Insert(8, StringTable.GetString(2549));
-					num = -1;
+					cursorShift = -1;
 				}
 				else if (Version == StringTable.GetString(10047))
 				{
@@ -79,7 +79,7 @@ namespace App.DriverLicensing
 					Revision = s[2];
 					Subtype = s[3];
 					Version = StringTable.GetString(10036);
-					num = -1;
+					cursorShift = -1;
 				}
 				if (Version != StringTable.GetString(10061) && Version != StringTable.GetString(10036))
 				{
@@ -87,14 +87,14 @@ namespace App.DriverLicensing
 				}
 				try
 				{
-					string text2 = s.Substring(9, 7);
-					if (text2 == Conversions.ToString(Marker) + 604429.ToString())
+					string iinField = s.Substring(9, 7);
+					if (iinField == Conversions.ToString(Marker) + 604429.ToString())
 					{
 						s = s.Remove(22, 1);
 						s = s.Remove(19, 1);
 						s = s.Remove(16, 1);
 						s = s.Remove(9, 1);
-						num += 4;
+						cursorShift += 4;
 					}
 					try
 					{
@@ -103,21 +103,21 @@ namespace App.DriverLicensing
 					catch (FormatException ex)
 					{
 						ProjectData.SetProjectError(ex);
-						string s2 = s.Substring(9, 6);
-						if (s2.StartsWith("89999"))
+						string issuerField = s.Substring(9, 6);
+						if (issuerField.StartsWith("89999"))
 						{
 							issuer = Issuer.Alabama;
-							ExtraCount = byte.Parse(Conversions.ToString(s2[5]));
+							ExtraCount = byte.Parse(Conversions.ToString(issuerField[5]));
 						}
 						else
 						{
-							if (!(s2 == StringTable.GetString(10160)))
+							if (!(issuerField == StringTable.GetString(10160)))
 							{
-								throw new ParseException("Error parsing issuing authority from data: " + s2);
+								throw new ParseException("Error parsing issuing authority from data: " + issuerField);
 							}
 							issuer = Issuer.WestVirginia;
 							s = s.Insert(9, "9");
-							num -= 5;
+							cursorShift -= 5;
 						}
 						ProjectData.ClearProjectError();
 					}
@@ -176,7 +176,7 @@ namespace App.DriverLicensing
 						if (s.IndexOf(StringTable.GetString(4573)) == 18 || s.IndexOf(StringTable.GetString(4319)) == 18)
 						{
 							s = s.Insert(15, "7");
-							num--;
+							cursorShift--;
 						}
 					}
 					if (IssuerCode == Issuer.Iowa)
@@ -184,7 +184,7 @@ namespace App.DriverLicensing
 						if (s.IndexOf(StringTable.GetString(4573)) == 18 || s.IndexOf(StringTable.GetString(4319)) == 18)
 						{
 							s = s.Insert(16, "0");
-							num--;
+							cursorShift--;
 						}
 					}
 					VersionNumber = byte.Parse(s.Substring(15, 2));
@@ -232,7 +232,7 @@ namespace App.DriverLicensing
 							CheckDigit = byte.Parse(s.Substring(Cursor - 2, 2));
 						}
 					}
-					Cursor += num;
+					Cursor += cursorShift;
 				}
 				catch (FormatException ex3)
 				{
