@@ -608,9 +608,9 @@ namespace App.DriverLicensing
 			}
 			if (!string.IsNullOrEmpty(lastName) && lastName.IndexOf(" ") >= 0)
 			{
-				int num2 = lastName.IndexOf(" ");
-				middleName = lastName.Substring(checked(num2 + 1));
-				lastName = lastName.Substring(0, num2);
+				int space = lastName.IndexOf(" ");
+				middleName = lastName.Substring(checked(space + 1));
+				lastName = lastName.Substring(0, space);
 			}
 		}
 
