@@ -218,19 +218,19 @@ namespace MelmeVel.DLIDLib.AAMVA
 
         private Address MergeAddresses(Address fallback, Address preferred)
         {
-            string str = string.IsNullOrEmpty(preferred.Address1) ? fallback.Address1 : preferred.Address1;
-            string str2 = string.IsNullOrEmpty(preferred.Address2) ? fallback.Address2 : preferred.Address2;
-            string str3 = string.IsNullOrEmpty(preferred.City) ? fallback.City : preferred.City;
-            string str4 = string.IsNullOrEmpty(preferred.State) ? fallback.State : preferred.State;
-            string str5 = string.IsNullOrEmpty(preferred.ZipCode) ? fallback.ZipCode : preferred.ZipCode;
-            string str6 = string.IsNullOrEmpty(preferred.Country) ? fallback.Country : preferred.Country;
+            string address1 = string.IsNullOrEmpty(preferred.Address1) ? fallback.Address1 : preferred.Address1;
+            string address2 = string.IsNullOrEmpty(preferred.Address2) ? fallback.Address2 : preferred.Address2;
+            string city = string.IsNullOrEmpty(preferred.City) ? fallback.City : preferred.City;
+            string state = string.IsNullOrEmpty(preferred.State) ? fallback.State : preferred.State;
+            string zipCode = string.IsNullOrEmpty(preferred.ZipCode) ? fallback.ZipCode : preferred.ZipCode;
+            string country = string.IsNullOrEmpty(preferred.Country) ? fallback.Country : preferred.Country;
             Address merged = new Address();
-            merged.Address1 = str;
-            merged.Address2 = str2;
-            merged.City = str3;
-            merged.State = str4;
-            merged.ZipCode = str5;
-            merged.Country = str6;
+            merged.Address1 = address1;
+            merged.Address2 = address2;
+            merged.City = city;
+            merged.State = state;
+            merged.ZipCode = zipCode;
+            merged.Country = country;
             return merged;
         }
     }
