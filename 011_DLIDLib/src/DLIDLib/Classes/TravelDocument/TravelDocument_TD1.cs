@@ -72,17 +72,17 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 				{
 					return TravelDocumentType.Invalid;
 				}
-				string text = this.DocumentCode;
-				if (string.Compare(text, StringTable.GetString(7873), false) != 0)
+				string documentCode = this.DocumentCode;
+				if (string.Compare(documentCode, StringTable.GetString(7873), false) != 0)
 				{
-					if (string.Compare(text, StringTable.GetString(2577), false) != 0 && string.Compare(text, StringTable.GetString(2543), false) == 0)
+					if (string.Compare(documentCode, StringTable.GetString(2577), false) != 0 && string.Compare(documentCode, StringTable.GetString(2543), false) == 0)
 					{
-						string text2 = this.RawClass;
-						if (string.Compare(text2, StringTable.GetString(5764), false) == 0)
+						string rawClass = this.RawClass;
+						if (string.Compare(rawClass, StringTable.GetString(5764), false) == 0)
 						{
 							return TravelDocumentType.PassportCard;
 						}
-						if (string.Compare(text2, StringTable.GetString(5767), false) == 0 || string.Compare(text2, StringTable.GetString(2577), false) == 0)
+						if (string.Compare(rawClass, StringTable.GetString(5767), false) == 0 || string.Compare(rawClass, StringTable.GetString(2577), false) == 0)
 						{
 							return TravelDocumentType.Invalid;
 						}
