@@ -69,28 +69,28 @@ namespace MelmeVel.DLIDLib.TravelDocuments
         {
             get
             {
-                TravelDocumentType invalid;
+                TravelDocumentType type;
                 if ((Operators.CompareString(this.RawClass, StringTable.GetString(5764), false) == 0) || (Operators.CompareString(this.RawClass, StringTable.GetString(5767), false) == 0))
                 {
-                    invalid = TravelDocumentType.Invalid;
+                    type = TravelDocumentType.Invalid;
                 }
                 else
                 {
-                    string str = this.DocumentCode;
-                    if (Operators.CompareString(str, StringTable.GetString(7873), false) == 0)
+                    string documentCode = this.DocumentCode;
+                    if (Operators.CompareString(documentCode, StringTable.GetString(7873), false) == 0)
                     {
-                        invalid = (Operators.CompareString(this.RawClass, StringTable.GetString(2577), false) == 0) ? TravelDocumentType.Invalid : TravelDocumentType.Unknown;
+                        type = (Operators.CompareString(this.RawClass, StringTable.GetString(2577), false) == 0) ? TravelDocumentType.Invalid : TravelDocumentType.Unknown;
                     }
-                    else if ((Operators.CompareString(str, StringTable.GetString(2577), false) != 0) && (Operators.CompareString(str, StringTable.GetString(2543), false) == 0) && ((Operators.CompareString(this.RawClass, StringTable.GetString(5764), false) == 0) || (Operators.CompareString(this.RawClass, StringTable.GetString(5767), false) == 0) || (Operators.CompareString(this.RawClass, StringTable.GetString(2577), false) == 0)))
+                    else if ((Operators.CompareString(documentCode, StringTable.GetString(2577), false) != 0) && (Operators.CompareString(documentCode, StringTable.GetString(2543), false) == 0) && ((Operators.CompareString(this.RawClass, StringTable.GetString(5764), false) == 0) || (Operators.CompareString(this.RawClass, StringTable.GetString(5767), false) == 0) || (Operators.CompareString(this.RawClass, StringTable.GetString(2577), false) == 0)))
                     {
-                        invalid = TravelDocumentType.Invalid;
+                        type = TravelDocumentType.Invalid;
                     }
                     else
                     {
-                        invalid = TravelDocumentType.Unknown;
+                        type = TravelDocumentType.Unknown;
                     }
                 }
-                return invalid;
+                return type;
             }
         }
 
@@ -98,18 +98,18 @@ namespace MelmeVel.DLIDLib.TravelDocuments
         {
             get
             {
-                bool flag = base.ChecksumInvalid;
-                bool flag2 = true;
-                if (!flag)
+                bool invalid = base.ChecksumInvalid;
+                bool result = true;
+                if (!invalid)
                 {
-                    flag = !TravelDocument.ValidateCheckDigit(this.m_Optional, this.m_OptionalChecksum);
-                    if (!flag)
+                    invalid = !TravelDocument.ValidateCheckDigit(this.m_Optional, this.m_OptionalChecksum);
+                    if (!invalid)
                     {
-                        flag = !TravelDocument.ValidateCheckDigit(this.RawIdNumber + Conversions.ToString(this.IdNumberCheckDigit) + this.RawBirthdate + Conversions.ToString(this.BirthdateCheckDigit) + this.RawExpirationDate + Conversions.ToString(this.ExpirationCheckDigit) + this.m_Optional + Conversions.ToString(this.m_OptionalChecksum), this.m_OverallChecksum);
+                        invalid = !TravelDocument.ValidateCheckDigit(this.RawIdNumber + Conversions.ToString(this.IdNumberCheckDigit) + this.RawBirthdate + Conversions.ToString(this.BirthdateCheckDigit) + this.RawExpirationDate + Conversions.ToString(this.ExpirationCheckDigit) + this.m_Optional + Conversions.ToString(this.m_OptionalChecksum), this.m_OverallChecksum);
                     }
-                    flag2 = flag;
+                    result = invalid;
                 }
-                return flag2;
+                return result;
             }
         }
 
