@@ -489,12 +489,12 @@ namespace App.DriverLicensing
 			{
 				firstName = parts[0];
 				parts.RemoveAt(0);
-				if (FieldChecks.fk(parts[0], false))
+				if (FieldChecks.IsNameAffix(parts[0], false))
 				{
 					suffix = parts[0];
 					parts.RemoveAt(0);
 				}
-				else if (FieldChecks.fk(parts[0]))
+				else if (FieldChecks.IsNameAffix(parts[0]))
 				{
 					prefix = parts[0];
 					parts.RemoveAt(0);
@@ -503,12 +503,12 @@ namespace App.DriverLicensing
 				parts.RemoveAt(0);
 				if (parts.Count > 0)
 				{
-					if (FieldChecks.fk(parts[parts.Count - 1], false))
+					if (FieldChecks.IsNameAffix(parts[parts.Count - 1], false))
 					{
 						suffix = parts[parts.Count - 1];
 						parts.RemoveAt(parts.Count - 1);
 					}
-					else if (FieldChecks.fk(parts[parts.Count - 1]))
+					else if (FieldChecks.IsNameAffix(parts[parts.Count - 1]))
 					{
 						prefix = parts[parts.Count - 1];
 						parts.RemoveAt(parts.Count - 1);
@@ -528,12 +528,12 @@ namespace App.DriverLicensing
 				parts.RemoveAt(0);
 				if (parts.Count > 0)
 				{
-					if (FieldChecks.fk(parts[parts.Count - 1], false))
+					if (FieldChecks.IsNameAffix(parts[parts.Count - 1], false))
 					{
 						suffix = parts[parts.Count - 1];
 						parts.RemoveAt(parts.Count - 1);
 					}
-					else if (FieldChecks.fk(parts[parts.Count - 1]))
+					else if (FieldChecks.IsNameAffix(parts[parts.Count - 1]))
 					{
 						prefix = parts[parts.Count - 1];
 						parts.RemoveAt(parts.Count - 1);
@@ -549,12 +549,12 @@ namespace App.DriverLicensing
 			{
 				lastName = parts[0];
 				parts.RemoveAt(0);
-				if (FieldChecks.fk(parts[parts.Count - 1], parts.Count > 2))
+				if (FieldChecks.IsNameAffix(parts[parts.Count - 1], parts.Count > 2))
 				{
 					suffix = parts[parts.Count - 1];
 					parts.RemoveAt(parts.Count - 1);
 				}
-				else if (FieldChecks.fk(parts[parts.Count - 1]))
+				else if (FieldChecks.IsNameAffix(parts[parts.Count - 1]))
 				{
 					prefix = parts[parts.Count - 1];
 					parts.RemoveAt(parts.Count - 1);
@@ -575,7 +575,7 @@ namespace App.DriverLicensing
 				parts.RemoveAt(0);
 				if (parts.Count > 0)
 				{
-					if (FieldChecks.fk(parts[parts.Count - 1], false))
+					if (FieldChecks.IsNameAffix(parts[parts.Count - 1], false))
 					{
 						suffix = parts[parts.Count - 1];
 						parts.RemoveAt(parts.Count - 1);
@@ -593,7 +593,7 @@ namespace App.DriverLicensing
 				parts.RemoveAt(0);
 				if (parts.Count > 0)
 				{
-					if (FieldChecks.fk(parts[parts.Count - 1], false))
+					if (FieldChecks.IsNameAffix(parts[parts.Count - 1], false))
 					{
 						suffix = parts[parts.Count - 1];
 						parts.RemoveAt(parts.Count - 1);

@@ -14,7 +14,7 @@ namespace App.DriverLicensing
 		/// <summary>
 		/// Whether <paramref name="part"/> is a name affix: a title when <paramref name="prefix"/> is true, else a suffix.
 		/// </summary>
-		internal static bool fk(string part, bool prefix = true)
+		internal static bool IsNameAffix(string part, bool prefix = true)
 		{
 			if (string.IsNullOrEmpty(part))
 			{

@@ -55,7 +55,7 @@ namespace App.DriverLicensing
 				return familyFirst;
 			}
 			string suffix = null;
-			if (words.Count > 2 && FieldChecks.fk(words[words.Count - 1], false))
+			if (words.Count > 2 && FieldChecks.IsNameAffix(words[words.Count - 1], false))
 			{
 				suffix = words[words.Count - 1];
 				words.RemoveAt(words.Count - 1);
@@ -89,12 +89,12 @@ namespace App.DriverLicensing
 		{
 			string prefix = null;
 			string suffix = null;
-			if (given.Count > 0 && FieldChecks.fk(given[0]))
+			if (given.Count > 0 && FieldChecks.IsNameAffix(given[0]))
 			{
 				prefix = given[0];
 				given.RemoveAt(0);
 			}
-			if (given.Count > 1 && FieldChecks.fk(given[given.Count - 1], false))
+			if (given.Count > 1 && FieldChecks.IsNameAffix(given[given.Count - 1], false))
 			{
 				suffix = given[given.Count - 1];
 				given.RemoveAt(given.Count - 1);
