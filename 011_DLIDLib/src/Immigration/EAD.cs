@@ -37,7 +37,7 @@ namespace MelmeVel.DLIDLib.Immigration
 		{
 			get
 			{
-				return new UnitNormalization.Name(PersonName.gd(_Name, _Issuer), (string)null);
+				return new UnitNormalization.Name(PersonName.ParseMrzName(_Name, _Issuer), (string)null);
 			}
 		}
 

@@ -74,7 +74,7 @@ namespace App.DriverLicensing
 		/// <summary>
 		/// Parses the name field of an ICAO 9303 machine readable zone ("FAMILY&lt;&lt;GIVEN&lt;NAMES").
 		/// </summary>
-		internal static PersonName gd(string rawName, string rawIssuer)
+		internal static PersonName ParseMrzName(string rawName, string rawIssuer)
 		{
 			string text = (rawName ?? string.Empty).TrimEnd('<');
 			int separator = text.IndexOf("<<", StringComparison.Ordinal);

@@ -61,7 +61,7 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 		{
 			get
 			{
-				return new Name(PersonName.gd(this.RawName, this.RawIssuer), (string)null);
+				return new Name(PersonName.ParseMrzName(this.RawName, this.RawIssuer), (string)null);
 			}
 		}
 
