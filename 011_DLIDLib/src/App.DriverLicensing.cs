@@ -27,7 +27,7 @@ namespace App.DriverLicensing
 		{
 			if (ID != null & ID is DLID_PDF)
 			{
-				return gu(ID as DLID_PDF);
+				return GetCounterfeitReasons(ID as DLID_PDF);
 			}
 			return CounterfeitReasons.None;
 		}

@@ -11,7 +11,7 @@ namespace App.DriverLicensing
 		/// zero-width, byte-order or replacement characters such encoders leave), and the specific anomaly of a
 		/// barcode of AAMVA version 2 or later without its mandatory document discriminator (DCF).
 		/// </summary>
-		private static CounterfeitReasons gu(DLID_PDF dlid)
+		private static CounterfeitReasons GetCounterfeitReasons(DLID_PDF dlid)
 		{
 			CounterfeitReasons reasons = CounterfeitReasons.None;
 			if (dlid.RawData != null && dlid.RawData.IndexOfAny(new char[] { '\u200B', '\u200C', '\u200D', '\uFEFF', '\uFFFD' }) >= 0)
