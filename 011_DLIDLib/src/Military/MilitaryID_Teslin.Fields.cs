@@ -14,7 +14,7 @@ namespace MelmeVel.DLIDLib.Military
         /// status (6), branch (5), rank (6); then the fields of the card type (<see cref="ReadFields"/>).
         /// Bit 0 of the header flags marks the sponsor's own card.
         /// </summary>
-        internal void ri()
+        internal void ReadCommonFields()
         {
             TrackDataParser reader = this.fieldReader;
             this.isSponsor = (this.cardHeader.Flags & 1) != 0;

@@ -127,7 +127,7 @@ namespace MelmeVel.DLIDLib.Military
         {
             this.cardHeader = header;
             this.fieldReader = new TrackDataParser( data.Substring(9, this.cardHeader.Reserved) );
-            this.ri();
+            this.ReadCommonFields();
             this.rawPhotoData = data.Substring(9 + this.cardHeader.Reserved);
         }
 
