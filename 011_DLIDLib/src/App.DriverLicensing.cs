@@ -710,7 +710,7 @@ namespace App.DriverLicensing
 				else
 				{
 					result = StartsWithCalculation(compare,
-						new DlidIdentity(ParserResources.ii(name), birthdate, gender, IssuingState, DlidKind).ToString());
+						new DlidIdentity(ParserResources.WithFirstInitialOnly(name), birthdate, gender, IssuingState, DlidKind).ToString());
 				}
 			}
 			else

@@ -30,7 +30,7 @@ namespace App.DriverLicensing
 			IssueDate = issueDate;
 			dateOfBirth = birthdate;
 			NameCode = new CodedValue(name.LastName, 4);
-			ParserResources.ii(name, ref NameCodeFirst, ref NameCodeSecond);
+			ParserResources.GetNameCodes(name, ref NameCodeFirst, ref NameCodeSecond);
 			if (DateTime.Compare(birthdate, DateTime.MinValue) > 0)
 			{
 				DayOfYear = CalculateBirthDateCode(birthdate);

@@ -15,7 +15,7 @@ namespace App.DriverLicensing
 		private static readonly int[] middleInitialCodes = new int[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 14, 15, 15, 16, 17, 18, 18, 18, 19, 19, 19, 19 };
 
 		/// <summary>The coded first names, "NAME=code" one an entry.</summary>
-		internal static List<string> ii()
+		internal static List<string> LoadFirstNameEntries()
 		{
 			return new List<string>(new string[] {
 				"ALBERT=20", "ALICE=20", "ANN=40", "ANNA=40", "ANNE=40", "ANNIE=40", "ARTHUR=40", "BERNARD=80", "BETTE=80",
@@ -57,7 +57,7 @@ namespace App.DriverLicensing
 		}
 
 		/// <summary>The first-name and middle-initial codes of <paramref name="name"/>.</summary>
-		internal static void ii(Name name, ref int firstNameCode, ref int middleInitialCode)
+		internal static void GetNameCodes(Name name, ref int firstNameCode, ref int middleInitialCode)
 		{
 			firstNameCode = FirstNameCode(name.FirstName);
 			middleInitialCode = MiddleInitialCode(name.MiddleNames);
@@ -66,7 +66,7 @@ namespace App.DriverLicensing
 		/// <summary>
 		/// The name coded by its first initial only, as issuers do for first names missing from their table.
 		/// </summary>
-		internal static Name ii(Name name)
+		internal static Name WithFirstInitialOnly(Name name)
 		{
 			string firstName = string.IsNullOrEmpty(name.FirstName) ? string.Empty : name.FirstName.Substring(0, 1);
 			return new Name(string.Empty, firstName, name.MiddleNames, name.LastName, name.Suffix);

@@ -16,6 +16,6 @@ namespace App.DriverLicensing
 
 		internal static ResourceManager Resources = new ResourceManager(StringTable.GetString(19753), Assembly.GetExecutingAssembly());
 
-		private static List<string> entries = ii();
+		private static List<string> entries = LoadFirstNameEntries();
 	}
 }
