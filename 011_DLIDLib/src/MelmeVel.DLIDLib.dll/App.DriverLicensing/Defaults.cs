@@ -49,7 +49,7 @@ namespace App.DriverLicensing
 		/// <summary>
 		/// Turns <c>null</c> into an empty string and trims the value.
 		/// </summary>
-		internal static string gp(string value)
+		internal static string TrimOrEmpty(string value)
 		{
 			if (value == null)
 			{

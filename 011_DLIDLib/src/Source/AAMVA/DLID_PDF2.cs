@@ -67,7 +67,7 @@ namespace MelmeVel.DLIDLib.AAMVA
             {
                 if (this.DataSubfile.ContainsElement(StringTable.GetString(0x1522)))
                 {
-                    string str = Defaults.gp(this.DataSubfile.GetElement(StringTable.GetString(0x1522))).ToUpper(Defaults.Culture);
+                    string str = Defaults.TrimOrEmpty(this.DataSubfile.GetElement(StringTable.GetString(0x1522))).ToUpper(Defaults.Culture);
                     if (Operators.CompareString(str, "", false) == 0)
                     {
                         return AgeCalculator.gj(this.Issuer);
@@ -102,7 +102,7 @@ namespace MelmeVel.DLIDLib.AAMVA
         {
             get
             {
-                return AgeCalculator.ToCommercialVehicleCodes(Defaults.gp(this.FindElement(new string[] { StringTable.GetString(0x1592) })));
+                return AgeCalculator.ToCommercialVehicleCodes(Defaults.TrimOrEmpty(this.FindElement(new string[] { StringTable.GetString(0x1592) })));
             }
         }
 
