@@ -157,7 +157,7 @@ namespace MelmeVel.DLIDLib.AAMVA
                 {
                     string[] lines = (Track1.Remainder ?? string.Empty).Split('$');
                     string zipCode = (tracksRead & Tracks.Track3) != 0 ? Track3.Identifier : null;
-                    string country = AgeCalculator.gj(issuer) == MelmeVel.DLIDLib.Country.Canada ? "CAN" : "USA";
+                    string country = AgeCalculator.GetCountry(issuer) == MelmeVel.DLIDLib.Country.Canada ? "CAN" : "USA";
                     address = new Address(lines[0].Trim(), lines.Length > 1 ? lines[1].Trim() : null, Track1.LastName, Track1.Header, zipCode, country);
                 }
                 return address;

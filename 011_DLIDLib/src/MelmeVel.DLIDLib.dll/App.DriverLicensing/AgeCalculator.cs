@@ -312,7 +312,7 @@ namespace App.DriverLicensing
 		#region Issuers
 
 		/// <summary>The country of an issuing jurisdiction.</summary>
-		internal static Country gj(Issuer issuer)
+		internal static Country GetCountry(Issuer issuer)
 		{
 			switch (issuer)
 			{

@@ -70,7 +70,7 @@ namespace MelmeVel.DLIDLib.AAMVA
                     string str = Defaults.TrimOrEmpty(this.DataSubfile.GetElement(StringTable.GetString(0x1522))).ToUpper(Defaults.Culture);
                     if (Operators.CompareString(str, "", false) == 0)
                     {
-                        return AgeCalculator.gj(this.Issuer);
+                        return AgeCalculator.GetCountry(this.Issuer);
                     }
                     if (Operators.CompareString(str, StringTable.GetString(0x1576), false) == 0)
                     {
@@ -86,7 +86,7 @@ namespace MelmeVel.DLIDLib.AAMVA
                     }
                     return Country.Invalid;
                 }
-                return AgeCalculator.gj(this.Issuer);
+                return AgeCalculator.GetCountry(this.Issuer);
             }
         }
 

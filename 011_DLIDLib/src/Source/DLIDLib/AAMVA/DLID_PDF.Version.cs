@@ -23,7 +23,7 @@ namespace MelmeVel.DLIDLib.AAMVA {
                 if (!string.IsNullOrEmpty(country)) {
                     return country;
                 }
-                switch (AgeCalculator.gj(this.Issuer)) {
+                switch (AgeCalculator.GetCountry(this.Issuer)) {
                     case MelmeVel.DLIDLib.Country.USA:
                         return "USA";
                     case MelmeVel.DLIDLib.Country.Canada:
