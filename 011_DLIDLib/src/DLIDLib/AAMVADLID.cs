@@ -23,7 +23,7 @@ namespace MelmeVel.DLIDLib.AAMVA
 		{
 			get
 			{
-				return App.DriverLicensing.AgeCalculator.gj(Birthdate);
+				return App.DriverLicensing.AgeCalculator.GetAge(Birthdate);
 			}
 		}
 		public abstract MelmeVel.DLIDLib.UnitNormalization.Gender Gender { get; }

@@ -145,7 +145,7 @@ namespace MelmeVel.DLIDLib.Military
         }
         public int Age
         {
-            get { return AgeCalculator.gj(birthdate); }
+            get { return AgeCalculator.GetAge(birthdate); }
         }
         public UnitNormalization.Height Height
         {

@@ -99,7 +99,7 @@ namespace MelmeVel.DLIDLib.Military
         }
         public int Age
         {
-            get { return (AgeCalculator.gj( m_dtBirthdate)); }
+            get { return (AgeCalculator.GetAge( m_dtBirthdate)); }
         }
         global::MelmeVel.DLIDLib.UnitNormalization.Address IIdentification.Address
         {

@@ -35,12 +35,6 @@ namespace App.DriverLicensing
 			return CalculateAge(birthdate, DateTime.Now.Date);
 		}
 
-		/// <summary>The age today.</summary>
-		internal static int gj(DateTime birthdate)
-		{
-			return GetAge(birthdate);
-		}
-
 		#endregion
 
 		#region Sex, eyes, hair
@@ -76,12 +70,6 @@ namespace App.DriverLicensing
 
 		/// <summary>Sex from track 3 of a magnetic stripe.</summary>
 		internal static Gender GetGender(string input)
-		{
-			return ToGender(input);
-		}
-
-		/// <summary>Sex from an MRZ (M, F or &lt;).</summary>
-		internal static Gender gj(string input)
 		{
 			return ToGender(input);
 		}
@@ -178,12 +166,6 @@ namespace App.DriverLicensing
 				default:
 					return OptionalYesNo.Invalid;
 			}
-		}
-
-		/// <summary>A yes/no element.</summary>
-		internal static OptionalYesNo gj(string input, string[] yesValues)
-		{
-			return ToOptionalYesNo(input, yesValues);
 		}
 
 		/// <summary>DDA compliance type: F fully compliant, M materially compliant, N non-compliant.</summary>

@@ -212,7 +212,7 @@ namespace MelmeVel.DLIDLib.Military
         {
             get
             {
-                return AgeCalculator.gj(BirthdateValue);
+                return AgeCalculator.GetAge(BirthdateValue);
             }
         }
 

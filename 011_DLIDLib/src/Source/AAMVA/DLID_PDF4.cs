@@ -70,7 +70,7 @@ namespace MelmeVel.DLIDLib.AAMVA
         {
             get
             {
-                return AgeCalculator.gj(this.FindElement(new string[] { StringTable.GetString(0x15f7) }), new string[0]);
+                return AgeCalculator.ToOptionalYesNo(this.FindElement(new string[] { StringTable.GetString(0x15f7) }), new string[0]);
             }
         }
 

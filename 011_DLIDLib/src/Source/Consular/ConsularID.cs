@@ -40,7 +40,7 @@ namespace MelmeVel.DLIDLib.Consular
         {
             get
             {
-                return AgeCalculator.gj(this.birthdate);
+                return AgeCalculator.GetAge(this.birthdate);
             }
         }
     }

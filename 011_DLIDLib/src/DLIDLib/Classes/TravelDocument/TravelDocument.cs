@@ -93,7 +93,7 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 		{
 			get
 			{
-				return AgeCalculator.gj(this.RawGender.ToString());
+				return AgeCalculator.ToGender(this.RawGender.ToString());
 			}
 		}
 
@@ -137,7 +137,7 @@ namespace MelmeVel.DLIDLib.TravelDocuments
 		{
 			get
 			{
-				return AgeCalculator.gj(this.Birthdate);
+				return AgeCalculator.GetAge(this.Birthdate);
 			}
 		}
 
