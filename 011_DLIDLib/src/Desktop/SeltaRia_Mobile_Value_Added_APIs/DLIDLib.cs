@@ -527,23 +527,23 @@ namespace App.DriverLicensing
             if (!string.IsNullOrEmpty(data))
             {
                 this.Separator = data[0];
-                object[] array;
+                object[] formatArgs;
                 if (version < 1 || version > 3)
                 {
                     CultureInfo culture = Defaults.Culture;
                     string format = "Internal Error: Invalid Version : {0}";
-                    array = new object[1];
-                    array[0] = version;
-                    throw new ArgumentException(string.Format(culture, format, array), "version");
+                    formatArgs = new object[1];
+                    formatArgs[0] = version;
+                    throw new ArgumentException(string.Format(culture, format, formatArgs), "version");
                 }
                 if (Array.IndexOf<char>(ChecksumRecord.ValidSeparators[checked(version - 1)], this.Separator) < 0)
                 {
                     CultureInfo culture = Defaults.Culture;
                     string format = "Internal Error: AI {0} not supported for Version {1} Barcodes";
-                    array = new object[2];
-                    array[0] = version;
-                    array[1] = Strings.Asc(this.Separator);
-                    throw new ArgumentException(string.Format(culture, format, array), "data");
+                    formatArgs = new object[2];
+                    formatArgs[0] = version;
+                    formatArgs[1] = Strings.Asc(this.Separator);
+                    throw new ArgumentException(string.Format(culture, format, formatArgs), "data");
                 }
                 if (data[checked(data.Length - 2)] == '?')
                 {
@@ -561,9 +561,9 @@ namespace App.DriverLicensing
                 {
                     CultureInfo culture = Defaults.Culture;
                     string format = "Internal Error: {0} is an Invalid char.";
-                    array = new object[1];
-                    array[0] = version;
-                    throw new ArgumentException(string.Format(culture, format, array), "data");
+                    formatArgs = new object[1];
+                    formatArgs[0] = version;
+                    throw new ArgumentException(string.Format(culture, format, formatArgs), "data");
                 }
                 base.ParseData = this.Payload;
             }
@@ -615,19 +615,19 @@ namespace App.DriverLicensing
             minLengths[2] = 30;
             ChecksumRecord.MinLengths = minLengths;
             char[][] separators = new char[3][];
-            char[] array = new char[1];
-            array[0] = '%';
-            separators[0] = array;
-            char[] array2 = new char[2];
-            array2[0] = ';';
-            array2[1] = '@';
-            separators[1] = array2;
-            char[] array3 = new char[4];
-            array3[0] = '%';
-            array3[1] = '+';
-            array3[2] = '#';
-            array3[3] = '&';
-            separators[2] = array3;
+            char[] version1Separators = new char[1];
+            version1Separators[0] = '%';
+            separators[0] = version1Separators;
+            char[] version2Separators = new char[2];
+            version2Separators[0] = ';';
+            version2Separators[1] = '@';
+            separators[1] = version2Separators;
+            char[] version3Separators = new char[4];
+            version3Separators[0] = '%';
+            version3Separators[1] = '+';
+            version3Separators[2] = '#';
+            version3Separators[3] = '&';
+            separators[2] = version3Separators;
             ChecksumRecord.ValidSeparators = separators;
         }
 
