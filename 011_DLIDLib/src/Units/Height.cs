@@ -19,7 +19,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
             {
                 double num3 = double.Parse(Conversions.ToString(str[0]), Defaults.Culture) * 12.0;
                 double num2 = double.Parse(str.Substring(2), Defaults.Culture);
-                this.m_Height = (num3 + num2) * 2.54;
+                this.m_Height = (num3 + num2) * Inch2Cm;
             }
             else if (Versioned.IsNumeric(str))
             {
@@ -34,7 +34,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
                     {
                         if ((num4 >= 0.0) && (num4 <= 84.0))
                         {
-                            this.m_Height = num4 * 2.54;
+                            this.m_Height = num4 * Inch2Cm;
                         }
                         else if ((num4 >= 85.0) && (num4 <= 214.0))
                         {
@@ -49,7 +49,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
                             }
                             double num3 = double.Parse(Conversions.ToString(str[0]), Defaults.Culture) * 12.0;
                             double num2 = double.Parse(str.Substring(1, 2), Defaults.Culture);
-                            this.m_Height = (num3 + num2) * 2.54;
+                            this.m_Height = (num3 + num2) * Inch2Cm;
                         }
                         break;
                     }
@@ -67,7 +67,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
                         {
                             int num8 = checked(int.Parse(Conversions.ToString(str[0]), Defaults.Culture) * 12);
                             int num9 = int.Parse(str.Substring(1, 2), Defaults.Culture);
-                            this.m_Height = checked(num8 + num9) * 2.54;
+                            this.m_Height = checked(num8 + num9) * Inch2Cm;
                         }
                         else
                         {
@@ -76,7 +76,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
                                 throw new ArgumentException(string.Format(Defaults.Culture, StringTable.GetString(13979), new object[] { str, StringTable.GetString(14172) + agency.ToString() + StringTable.GetString(2916) }));
                             }
                             int num7 = int.Parse(str.Substring(1), Defaults.Culture);
-                            this.m_Height = num7 * 2.54;
+                            this.m_Height = num7 * Inch2Cm;
                         }
                         break;
 
@@ -84,7 +84,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
                     {
                         if ((num4 >= 0.0) && (num4 <= 84.0))
                         {
-                            this.m_Height = num4 * 2.54;
+                            this.m_Height = num4 * Inch2Cm;
                         }
                         else if ((num4 >= 85.0) && (num4 <= 214.0))
                         {
@@ -99,7 +99,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
                             }
                             double num3 = double.Parse(Conversions.ToString(str[0]), Defaults.Culture) * 12.0;
                             double num2 = double.Parse(str.Substring(1, 2), Defaults.Culture);
-                            this.m_Height = (num3 + num2) * 2.54;
+                            this.m_Height = (num3 + num2) * Inch2Cm;
                         }
                         break;
                     }
@@ -118,7 +118,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
                         case Mode.Michigan:
                         {
                             double num13 = double.Parse(Strings.Left(str, checked(str.Length - 2)).TrimEnd(new char[0]), Defaults.Culture);
-                            this.m_Height = num13 * 2.54;
+                            this.m_Height = num13 * Inch2Cm;
                             break;
                         }
                         default:
@@ -160,7 +160,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
         {
             get
             {
-                return checked((int) Math.Round((double) (this.m_Height / 2.54)));
+                return checked((int) Math.Round((double) (this.m_Height / Inch2Cm)));
             }
         }
         public int Cm
@@ -174,8 +174,8 @@ namespace MelmeVel.DLIDLib.UnitNormalization
         {
             get
             {
-                double num = Math.Floor((double) (this.m_Height / 2.54));
-                double num2 = (this.m_Height / 2.54) - num;
+                double num = Math.Floor((double) (this.m_Height / Inch2Cm));
+                double num2 = (this.m_Height / Inch2Cm) - num;
                 if (num2 >= 0.876)
                 {
                     if (num2 <= 1.0)
