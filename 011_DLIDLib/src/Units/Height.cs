@@ -160,7 +160,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
         {
             get
             {
-                return checked((int) Math.Round((double) (this.m_Height / Inch2Cm)));
+                return checked((int) Math.Round(this.m_Height / Inch2Cm));
             }
         }
         public int Cm
@@ -174,7 +174,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
         {
             get
             {
-                double num = Math.Floor((double) (this.m_Height / Inch2Cm));
+                double num = Math.Floor(this.m_Height / Inch2Cm);
                 double num2 = (this.m_Height / Inch2Cm) - num;
                 if (num2 >= 0.876)
                 {
