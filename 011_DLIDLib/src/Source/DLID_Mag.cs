@@ -395,11 +395,11 @@ namespace MelmeVel.DLIDLib.AAMVA
 
         private void AdjustExpirationDate()
         {
-            int a = expirationDate.Year, b = expirationDate.Month, c = expirationDate.Day;
+            int year = expirationDate.Year, month = expirationDate.Month, day = expirationDate.Day;
 
             if (DateTime.Compare(expirationDate, DateTime.MinValue) == 0) return;
 
-            DateTime d = default;
+            DateTime adjusted = default;
 
             switch (issuer)
             {
@@ -409,13 +409,13 @@ namespace MelmeVel.DLIDLib.AAMVA
                     {
                         case DLIDType.License:
                         {
-                            c = DateTime.DaysInMonth(a, b);
+                            day = DateTime.DaysInMonth(year, month);
                             break;
                         }
 
                         case DLIDType.Permit:
                         {
-                            c = birthdate.Day + 1;
+                            day = birthdate.Day + 1;
                             break;
                         }
                     }
@@ -425,7 +425,7 @@ namespace MelmeVel.DLIDLib.AAMVA
 
                 case Issuer.Hawaii:
                 {
-                    d = BirthdayInExpirationMonth().AddDays(-1d);
+                    adjusted = BirthdayInExpirationMonth().AddDays(-1d);
                     break;
                 }
 
@@ -433,11 +433,11 @@ namespace MelmeVel.DLIDLib.AAMVA
                 {
                     if (DLIDType == DLIDType.Permit)
                     {
-                        d = LastDayOfExpirationMonth();
+                        adjusted = LastDayOfExpirationMonth();
                     }
                     else
                     {
-                        d = BirthdayInExpirationMonth().AddDays(-1d);
+                        adjusted = BirthdayInExpirationMonth().AddDays(-1d);
                     }
 
                     break;
@@ -448,7 +448,7 @@ namespace MelmeVel.DLIDLib.AAMVA
                 {
                     if (JurisdictionVehicleClass.Codes.Contains("CMV"))
                     {
-                        d = BirthdayInExpirationMonth().AddDays(1d);
+                        adjusted = BirthdayInExpirationMonth().AddDays(1d);
                     }
 
                     break;
@@ -458,7 +458,7 @@ namespace MelmeVel.DLIDLib.AAMVA
                 {
                     if (DLIDType == DLIDType.Permit)
                     {
-                        d = DateTime.MaxValue;
+                        adjusted = DateTime.MaxValue;
                     }
 
                     break;
@@ -466,20 +466,20 @@ namespace MelmeVel.DLIDLib.AAMVA
 
                 case Issuer.Oklahoma:
                 {
-                    d = LastDayOfExpirationMonth();
+                    adjusted = LastDayOfExpirationMonth();
                     break;
                 }
 
                 case Issuer.NewMexico:
                 case Issuer.NewJersey:
                 {
-                    d = LastDayOfExpirationMonth();
+                    adjusted = LastDayOfExpirationMonth();
                     break;
                 }
 
                 case Issuer.Manitoba:
                 {
-                    d = BirthdayInExpirationMonth().AddDays(-1d);
+                    adjusted = BirthdayInExpirationMonth().AddDays(-1d);
                     break;
                 }
 
@@ -532,20 +532,20 @@ namespace MelmeVel.DLIDLib.AAMVA
                 case Issuer.Hidalgo:
                 default:
                 {
-                    c = birthdate.Day;
+                    day = birthdate.Day;
                     break;
                 }
             }
 
-            if (DateTime.Compare(d, DateTime.MinValue) == 0)
+            if (DateTime.Compare(adjusted, DateTime.MinValue) == 0)
             {
-                c = Math.Min(c, DateTime.DaysInMonth(a, b));
-                d = new DateTime(a, b, c);
+                day = Math.Min(day, DateTime.DaysInMonth(year, month));
+                adjusted = new DateTime(year, month, day);
             }
-            d = d.Add(expirationDate.TimeOfDay);
-            if (DateTime.Compare(d, expirationDate) != 0)
+            adjusted = adjusted.Add(expirationDate.TimeOfDay);
+            if (DateTime.Compare(adjusted, expirationDate) != 0)
             {
-                expirationDate = d;
+                expirationDate = adjusted;
             }
         }
 
