@@ -174,36 +174,36 @@ namespace MelmeVel.DLIDLib.UnitNormalization
         {
             get
             {
-                double num = Math.Floor(this.m_Height / Inch2Cm);
-                double num2 = (this.m_Height / Inch2Cm) - num;
-                if (num2 >= 0.876)
+                double inches = Math.Floor(this.m_Height / Inch2Cm);
+                double fraction = (this.m_Height / Inch2Cm) - inches;
+                if (fraction >= 0.876)
                 {
-                    if (num2 <= 1.0)
+                    if (fraction <= 1.0)
                     {
-                        num += 1.0;
+                        inches += 1.0;
                     }
                 }
-                else if (num2 >= 0.626)
+                else if (fraction >= 0.626)
                 {
-                    if (num2 <= 0.875)
+                    if (fraction <= 0.875)
                     {
-                        num += 0.75;
+                        inches += 0.75;
                     }
                 }
-                else if (num2 >= 0.376)
+                else if (fraction >= 0.376)
                 {
-                    if (num2 <= 0.625)
+                    if (fraction <= 0.625)
                     {
-                        num += 0.5;
+                        inches += 0.5;
                     }
                 }
-                else if ((num2 >= 0.125) && (num2 <= 0.375))
+                else if ((fraction >= 0.125) && (fraction <= 0.375))
                 {
-                    num += 0.25;
+                    inches += 0.25;
                 }
-                int num3 = checked((int) Math.Round(Math.Floor((double) (num / 12.0))));
-                double num4 = num % 12.0;
-                return string.Format(Defaults.Culture, StringTable.GetString(13888), new object[] { num3, num4 });
+                int feet = checked((int) Math.Round(Math.Floor((double) (inches / 12.0))));
+                double remainingInches = inches % 12.0;
+                return string.Format(Defaults.Culture, StringTable.GetString(13888), new object[] { feet, remainingInches });
             }
         }
 
