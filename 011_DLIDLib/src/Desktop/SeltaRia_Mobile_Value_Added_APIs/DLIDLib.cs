@@ -92,7 +92,7 @@ namespace App.DriverLicensing
                 get
                 {
                     T0 t0 = this.value.Value;
-                    object obj = (object)t0;
+                    object obj = t0;
                     if (obj == null)
                     {
                         t0 = Activator.CreateInstance<T0>();
