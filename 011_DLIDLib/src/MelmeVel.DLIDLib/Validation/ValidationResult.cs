@@ -47,8 +47,7 @@ namespace MelmeVel.DLIDLib.Validation
 
         public override string ToString()
         {
-            var q = string.Format(Defaults.Culture, StringTable.GetString(0x4D84), Validity.ToString(), Suspicions.Count);
-            return q;
+            return string.Format(Defaults.Culture, StringTable.GetString(0x4D84), Validity.ToString(), Suspicions.Count);
         }
     }
 }
