@@ -33,29 +33,25 @@ namespace MelmeVel.DLIDLib.AAMVA {
         
         public override Issuer Issuer {
             get {
-                Issuer issuer = this.Header.IssuerCode;
-                return issuer;
+                return this.Header.IssuerCode;
             }
         }
         
         public override byte AAMVAVersion {
             get {
-                byte version = this.Header.VersionNumber;
-                return version;
+                return this.Header.VersionNumber;
             }
         }
         
         public override byte JurisdictionVersion {
             get {
-                byte version = this.Header.ExtraCount;
-                return version;
+                return this.Header.ExtraCount;
             }
         }
         
         public Subfiles Subfiles {
             get {
-                Subfiles subfiles = this.SubfileSet;
-                return subfiles;
+                return this.SubfileSet;
             }
         }
         
@@ -67,15 +63,13 @@ namespace MelmeVel.DLIDLib.AAMVA {
                         idNumber = Strings.Left(idNumber, 9);
                     }
                 }
-                string result = idNumber;
-                return result;
+                return idNumber;
             }
         }
         
         public virtual Nullable<System.DateTime> IssueDate {
             get {
-                Nullable<System.DateTime> issueDate = this.FindDate("DBD");
-                return issueDate;
+                return this.FindDate("DBD");
             }
         }
         
@@ -129,8 +123,7 @@ namespace MelmeVel.DLIDLib.AAMVA {
                         }
                     }
                 }
-                Gender result = gender;
-                return result;
+                return gender;
             }
         }
         
@@ -172,8 +165,7 @@ namespace MelmeVel.DLIDLib.AAMVA {
                         }
                     }
                 }
-                EyeColor result = eyeColor;
-                return result;
+                return eyeColor;
             }
         }
         
@@ -195,8 +187,7 @@ namespace MelmeVel.DLIDLib.AAMVA {
                 if ((((this.Header.IssuerCode == MelmeVel.DLIDLib.Issuer.Maine) && !string.IsNullOrEmpty(ssn)) && (9 <= ssn.Length))) {
                     ssn = DecryptorRegistry.Decrypt("DBR", ssn, this);
                 }
-                string result = ssn;
-                return result;
+                return ssn;
             }
         }
         
@@ -227,15 +218,13 @@ namespace MelmeVel.DLIDLib.AAMVA {
                         organDonor = MelmeVel.DLIDLib.UnitNormalization.OptionalYesNo.Yes;
                     }
                 }
-                OptionalYesNo result = organDonor;
-                return result;
+                return organDonor;
             }
         }
         
         public virtual OptionalYesNo NonResident {
             get {
-                OptionalYesNo nonResident = AgeCalculator.ToOptionalYesNo(this.FindElement("DBH"), new string[0]);
-                return nonResident;
+                return AgeCalculator.ToOptionalYesNo(this.FindElement("DBH"), new string[0]);
             }
         }
         
@@ -257,15 +246,13 @@ namespace MelmeVel.DLIDLib.AAMVA {
         
         public virtual string UniqueCustomerID {
             get {
-                string customerId = this.FindElement("DDJ");
-                return customerId;
+                return this.FindElement("DDJ");
             }
         }
         
         public virtual string IssueTimestamp {
             get {
-                string timestamp = this.FindElement("DDL");
-                return timestamp;
+                return this.FindElement("DDL");
             }
         }
         
@@ -284,8 +271,7 @@ namespace MelmeVel.DLIDLib.AAMVA {
                     }
                     this.photoLoaded = true;
                 }
-                Photo photo = this.cachedPhoto;
-                return photo;
+                return this.cachedPhoto;
             }
         }
         
@@ -345,14 +331,12 @@ namespace MelmeVel.DLIDLib.AAMVA {
         
         internal string TrailingData {
             get {
-                string trailing = this.TrailingText;
-                return trailing;
+                return this.TrailingText;
             }
         }
         
         public string GetElement(string ElementId) {
-            string element = this.DataSubfile.GetElement(ElementId);
-            return element;
+            return this.DataSubfile.GetElement(ElementId);
         }
         
         internal string FindElement(params string[] elementIds) {
@@ -361,18 +345,15 @@ namespace MelmeVel.DLIDLib.AAMVA {
             while ((index < strArray.Length)) {
                 string input = strArray[index];
                 if (this.DataSubfile.ContainsElement(input)) {
-                    string str2 = this.DataSubfile.GetElement(input);
-                    return str2;
+                    return this.DataSubfile.GetElement(input);
                 }
                 index++;
             }
             int num2 = Array.IndexOf(elementIds, string.Empty);
             if ((-1 >= num2)) {
-                string missing = null;
-                return missing;
+                return null;
             }
-            string str3 = string.Empty;
-            return str3;
+            return string.Empty;
         }
         
         internal string FindSubfileElement(string subfileType, params string[] elementIds) {
@@ -383,19 +364,16 @@ namespace MelmeVel.DLIDLib.AAMVA {
                 while ((index < textArray2.Length)) {
                     string input = textArray2[index];
                     if (subfile.ContainsElement(input)) {
-                        string str2 = subfile[input];
-                        return str2;
+                        return subfile[input];
                     }
                     index++;
                 }
             }
             int num2 = Array.IndexOf(elementIds, string.Empty);
             if ((-1 >= num2)) {
-                string str4 = null;
-                return str4;
+                return null;
             }
-            string str3 = string.Empty;
-            return str3;
+            return string.Empty;
         }
         
         internal Nullable<System.DateTime> FindSubfileDate(string subfileType, string elementId) {
@@ -439,8 +417,7 @@ namespace MelmeVel.DLIDLib.AAMVA {
         }
         
         internal bool HasAnyElement(params string[] elementIds) {
-            bool found = this.HasAnyElementWithValue(false, elementIds);
-            return found;
+            return this.HasAnyElementWithValue(false, elementIds);
         }
         
         internal bool HasAnyElementWithValue(bool allowEmpty, params string[] elementIds) {
@@ -450,14 +427,12 @@ namespace MelmeVel.DLIDLib.AAMVA {
                 string input = strArray[index];
                 if (this.DataSubfile.ContainsElement(input)) {
                     if ((allowEmpty || !string.IsNullOrEmpty(this.DataSubfile.GetElement(input)))) {
-                        bool flag = true;
-                        return flag;
+                        return true;
                     }
                 }
                 index = (index + 1);
             }
-            bool flag2 = false;
-            return flag2;
+            return false;
         }
         
         private void ParseSubfiles() {
@@ -678,8 +653,7 @@ namespace MelmeVel.DLIDLib.AAMVA {
             }
             string text1 = string.Format(Defaults.Culture, Versioned.TypeName(this) + ": Type={0}, Issuper=({1}) {2}, Version={3}, Issued={4}, Expires={5}, Birthdate={6}", new object[] {
                     this.IdType.ToString(), this.Issuer, this.Issuer.ToString(), this.JurisdictionVersion, str2, this.ExpirationDate.ToShortDateString(), this.Birthdate.ToShortDateString()});
-            string result = text1;
-            return result;
+            return text1;
         }
     }
 }
