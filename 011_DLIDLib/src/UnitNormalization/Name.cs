@@ -110,9 +110,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     {
       get
       {
-        string _retVal_On0 = this.title;
-
-        return _retVal_On0;
+        return this.title;
       }
     }
 
@@ -121,9 +119,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     {
       get
       {
-        string _retVal_On0 = this.firstname;
-
-        return _retVal_On0;
+        return this.firstname;
       }
     }
 
@@ -132,9 +128,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     {
       get
       {
-        string _retVal_On0 = this.middlename;
-
-        return _retVal_On0;
+        return this.middlename;
       }
     }
 
@@ -143,9 +137,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     {
       get
       {
-        string _retVal_On0 = this.lastname;
-
-        return _retVal_On0;
+        return this.lastname;
       }
     }
 
@@ -154,9 +146,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     {
       get
       {
-        string _retVal_On0 = this.suffix;
-
-        return _retVal_On0;
+        return this.suffix;
       }
     }
     #endregion
@@ -166,9 +156,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     {
       get
       {
-        bool _retVal_On0 = this.isValid;
-
-        return _retVal_On0;
+        return this.isValid;
       }
     }
     /// <summary>Returns the raw name string</summary>
@@ -176,8 +164,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     {
       get
       {
-        string _retVal_On0 = this.rawName;
-        return _retVal_On0;
+        return this.rawName;
       }
     }
     #endregion
