@@ -55,8 +55,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     {
       get
       {
-        DecodePhotoDelegate _retVal_On0 = decodePhotoDel;
-        return _retVal_On0;
+        return decodePhotoDel;
       }
       set
       {
@@ -74,9 +73,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
         if (!this.imgDecodeComplete)
           decodeImageData();
 
-        Image _retVal_On0 = this.decodedImage;
-
-        return _retVal_On0;
+        return this.decodedImage;
       }
     }
 
@@ -100,9 +97,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
           }
         }
 
-        EmbeddedImageFormat _retVal_On0 = this.format;
-
-        return _retVal_On0;
+        return this.format;
       }
     }
     /// <summary>Returns the expected format of the image contained in the licence.</summary>
@@ -110,8 +105,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     {
       get
       {
-        EmbeddedImageFormat _retVal_On0 = this.expectedFormat;
-        return _retVal_On0;
+        return this.expectedFormat;
       }
     }
     /// <summary> Returns the raw image data.</summary>
@@ -119,8 +113,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     {
       get
       {
-        byte[] _retVal_On0 = this.imageData;
-        return _retVal_On0;
+        return this.imageData;
       }
     }
     #endregion
