@@ -84,8 +84,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     {
       get
       {
-        Race _retVal_On0 = this.race;
-        return _retVal_On0;
+        return this.race;
       }
     }
 
@@ -94,8 +93,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     {
       get
       {
-        Ethnicity _retVal_On0 = this.ethnicity;
-        return _retVal_On0;
+        return this.ethnicity;
       }
     }
 
