@@ -216,9 +216,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     {
       get
       {
-        int _retVal_On0 = checked((int)Math.Round(this.weight / UnitNormalization.Weight.kgConversion));
-
-        return _retVal_On0;
+        return checked((int)Math.Round(this.weight / UnitNormalization.Weight.kgConversion));
       }
     }
 
@@ -227,9 +225,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     {
       get
       {
-        int _retVal_On0 = checked((int)Math.Round(this.weight));
-
-        return _retVal_On0;
+        return checked((int)Math.Round(this.weight));
       }
     }
 
@@ -238,9 +234,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     {
       get
       {
-        ValueType _retVal_On0 = this.valueType;
-
-        return _retVal_On0;
+        return this.valueType;
       }
     }
     #endregion
