@@ -46,32 +46,28 @@ namespace MelmeVel.DLIDLib.Validation
     {
       get
       {
-        SuspicionCode _retVal_On0 = this.scode;
-        return _retVal_On0;
+        return this.scode;
       }
     }
     public SuspicionType SuspicionType
     {
       get
       {
-        SuspicionType _retVal_On0 = this.stype;
-        return _retVal_On0;
+        return this.stype;
       }
     }
     public SuspicionLevel SuspicionLevel
     {
       get
       {
-        SuspicionLevel _retVal_On0 = this.slevel;
-        return _retVal_On0;
+        return this.slevel;
       }
     }
     public RecommendedActions RecommendedActions
     {
       get
       {
-        RecommendedActions _retVal_On0 = this.ractions;
-        return _retVal_On0;
+        return this.ractions;
       }
     }
 
@@ -79,8 +75,7 @@ namespace MelmeVel.DLIDLib.Validation
     {
       get
       {
-        object[] _retVal_On0 = (object[])this.args.Clone();
-        return _retVal_On0;
+        return (object[])this.args.Clone();
       }
     }
 
