@@ -327,8 +327,8 @@ namespace App.DriverLicensing
 			: base(s)
 		{
 			int length = s.Length;
-			int num = 9;
-			if (length < num)
+			int minLength = 9;
+			if (length < minLength)
 			{
 				throw new InvalidFormatException("AAMVA Subfile record must be at least 9 characters; unable to continue.");
 			}
@@ -463,22 +463,22 @@ namespace App.DriverLicensing
 		private PersonName(List<string> parts, Stage format, string raw)
 		{
 			this = default(PersonName);
-			int num;
+			int minParts;
 			switch (format)
 			{
 			default:
-				num = 1;
+				minParts = 1;
 				break;
 			case Stage.FirstLastWithAffixes:
 			case Stage.FirstLast:
 			case Stage.LastFirstWithAffixes:
 			case Stage.LastFirst:
-				num = 2;
+				minParts = 2;
 				break;
 			}
-			if (parts.Count < num)
+			if (parts.Count < minParts)
 			{
-				throw new ArgumentException(string.Format("Array has less then {0} entries. I think you messed something up!", num), "arrNameParts");
+				throw new ArgumentException(string.Format("Array has less then {0} entries. I think you messed something up!", minParts), "arrNameParts");
 			}
 			rawName = raw;
 			switch (format)
@@ -698,9 +698,9 @@ namespace App.DriverLicensing
 		public override bool IsConsistentWith(string IdNumber)
 		{
 			int length = IdNumber.Length;
-			int num = 12;
+			int minLength = 12;
 			bool result;
-			if (length >= num)
+			if (length >= minLength)
 			{
 				string compare = IdNumber.Replace("|", "").ToUpper(Defaults.Culture);
 				if (StartsWithCalculation(compare, _Calc))
