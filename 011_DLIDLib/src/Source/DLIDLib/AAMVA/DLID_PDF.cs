@@ -138,8 +138,8 @@ namespace MelmeVel.DLIDLib.AAMVA {
                             string[] strArray = input.Split('/');
                             int index = 0;
                             while ((index < strArray.Length)) {
-                                string str3 = strArray[index];
-                                eyeColor = AgeCalculator.ToEyeColor(str3);
+                                string code = strArray[index];
+                                eyeColor = AgeCalculator.ToEyeColor(code);
                                 if ((eyeColor != EyeColor.Invalid)) {
                                     break;
                                 }
@@ -149,17 +149,17 @@ namespace MelmeVel.DLIDLib.AAMVA {
                     }
                     else {
                         if ((issuer == Issuer.NewBrunswick)) {
-                            string str4 = Defaults.Normalize(this.FindSubfileElement("CAN", "DCU"));
-                            if (!string.IsNullOrEmpty(str4)) {
-                                string[] strArray2 = str4.Split('/');
-                                int num2 = 0;
-                                while ((num2 < strArray2.Length)) {
-                                    string str5 = strArray2[num2];
-                                    eyeColor = AgeCalculator.ToEyeColor(str5);
+                            string input = Defaults.Normalize(this.FindSubfileElement("CAN", "DCU"));
+                            if (!string.IsNullOrEmpty(input)) {
+                                string[] strArray = input.Split('/');
+                                int index = 0;
+                                while ((index < strArray.Length)) {
+                                    string code = strArray[index];
+                                    eyeColor = AgeCalculator.ToEyeColor(code);
                                     if ((eyeColor != EyeColor.Invalid)) {
                                         break;
                                     }
-                                    num2 = (num2 + 1);
+                                    index = (index + 1);
                                 }
                             }
                         }
@@ -232,12 +232,12 @@ namespace MelmeVel.DLIDLib.AAMVA {
             get {
                 Nullable<int> duplicateCount = new Nullable<int>();
                 if (this.DataSubfile.ContainsElement("DDE")) {
-                    int num;
+                    int count;
                     Subfile subfile = this.DataSubfile;
                     string element = "DDE";
-                    string str2 = subfile.GetElement(element);
-                    if (int.TryParse(str2, out num)) {
-                        duplicateCount = num;
+                    string raw = subfile.GetElement(element);
+                    if (int.TryParse(raw, out count)) {
+                        duplicateCount = count;
                     }
                 }
                 return duplicateCount;
