@@ -380,9 +380,8 @@ namespace MelmeVel.DLIDLib.AAMVA {
             Nullable<System.DateTime> result;
             if ((this.SubfileSet.ContainsSubfile(subfileType) && this.SubfileSet[subfileType].ContainsElement(elementId))) {
                 string input = this.SubfileSet[subfileType].GetElement(elementId);
-                string str2 = input;
                 System.DateTime date;
-                if ((!System.DateTime.TryParseExact(str2, "yyyyMMdd", null, DateTimeStyles.None, out date) && !System.DateTime.TryParseExact(str2, "MMddyyyy", null, DateTimeStyles.None, out date))) {
+                if ((!System.DateTime.TryParseExact(input, "yyyyMMdd", null, DateTimeStyles.None, out date) && !System.DateTime.TryParseExact(input, "MMddyyyy", null, DateTimeStyles.None, out date))) {
                     if (!System.DateTime.TryParse(input, out date)) {
                         result = new Nullable<System.DateTime>();
                         return result;
@@ -401,8 +400,7 @@ namespace MelmeVel.DLIDLib.AAMVA {
             if (this.DataSubfile.ContainsElement(elementId)) {
                 string input = this.DataSubfile.GetElement(elementId);
                 System.DateTime date;
-                string str2 = input;
-                if ((!System.DateTime.TryParseExact(str2, "yyyyMMdd", null, DateTimeStyles.None, out date) && !System.DateTime.TryParseExact(str2, "MMddyyyy", null, DateTimeStyles.None, out date))) {
+                if ((!System.DateTime.TryParseExact(input, "yyyyMMdd", null, DateTimeStyles.None, out date) && !System.DateTime.TryParseExact(input, "MMddyyyy", null, DateTimeStyles.None, out date))) {
                     if (!System.DateTime.TryParse(input, out date)) {
                         result = new Nullable<System.DateTime>();
                         return result;
