@@ -349,8 +349,8 @@ namespace MelmeVel.DLIDLib.AAMVA {
                 }
                 index++;
             }
-            int num2 = Array.IndexOf(elementIds, string.Empty);
-            if ((-1 >= num2)) {
+            int emptyIndex = Array.IndexOf(elementIds, string.Empty);
+            if ((-1 >= emptyIndex)) {
                 return null;
             }
             return string.Empty;
@@ -359,18 +359,18 @@ namespace MelmeVel.DLIDLib.AAMVA {
         internal string FindSubfileElement(string subfileType, params string[] elementIds) {
             if (this.SubfileSet.ContainsSubfile(subfileType)) {
                 Subfile subfile = this.SubfileSet[subfileType];
-                string[] textArray2 = elementIds;
+                string[] strArray = elementIds;
                 int index = 0;
-                while ((index < textArray2.Length)) {
-                    string input = textArray2[index];
+                while ((index < strArray.Length)) {
+                    string input = strArray[index];
                     if (subfile.ContainsElement(input)) {
                         return subfile[input];
                     }
                     index++;
                 }
             }
-            int num2 = Array.IndexOf(elementIds, string.Empty);
-            if ((-1 >= num2)) {
+            int emptyIndex = Array.IndexOf(elementIds, string.Empty);
+            if ((-1 >= emptyIndex)) {
                 return null;
             }
             return string.Empty;
@@ -642,16 +642,16 @@ namespace MelmeVel.DLIDLib.AAMVA {
         }
         
         public override string ToString() {
-            string str2;
+            string issued;
             if (this.IssueDate.HasValue) {
-                str2 = this.IssueDate.Value.ToShortDateString();
+                issued = this.IssueDate.Value.ToShortDateString();
             }
             else {
-                str2 = "N/A";
+                issued = "N/A";
             }
-            string text1 = string.Format(Defaults.Culture, Versioned.TypeName(this) + ": Type={0}, Issuper=({1}) {2}, Version={3}, Issued={4}, Expires={5}, Birthdate={6}", new object[] {
-                    this.IdType.ToString(), this.Issuer, this.Issuer.ToString(), this.JurisdictionVersion, str2, this.ExpirationDate.ToShortDateString(), this.Birthdate.ToShortDateString()});
-            return text1;
+            string text = string.Format(Defaults.Culture, Versioned.TypeName(this) + ": Type={0}, Issuper=({1}) {2}, Version={3}, Issued={4}, Expires={5}, Birthdate={6}", new object[] {
+                    this.IdType.ToString(), this.Issuer, this.Issuer.ToString(), this.JurisdictionVersion, issued, this.ExpirationDate.ToShortDateString(), this.Birthdate.ToShortDateString()});
+            return text;
         }
     }
 }
