@@ -95,7 +95,7 @@ namespace MelmeVel.DLIDLib.AAMVA
         private DateTime ReadBirthdate()
         {
             DateTime date;
-            string text = Track2.SubfileOffset2 + Track2.SubfileLength2 + Track2.FieldLength2;
+            string text = Track2.SubfileOffset + Track2.SubfileLength + Track2.FieldLength;
             if (DateTime.TryParseExact(text, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
             {
                 return date;
@@ -110,7 +110,7 @@ namespace MelmeVel.DLIDLib.AAMVA
         private DateTime ReadExpirationDate()
         {
             int year, month;
-            if (!int.TryParse(Track2.DataElementCount2, NumberStyles.None, CultureInfo.InvariantCulture, out year) || !int.TryParse(Track2.DataElementLength2, NumberStyles.None, CultureInfo.InvariantCulture, out month))
+            if (!int.TryParse(Track2.DataElementCount, NumberStyles.None, CultureInfo.InvariantCulture, out year) || !int.TryParse(Track2.DataElementLength, NumberStyles.None, CultureInfo.InvariantCulture, out month))
             {
                 return DateTime.MinValue;
             }

@@ -53,16 +53,16 @@ namespace MelmeVel.DLIDLib.AAMVA
                     {
                         case Issuer.Iowa:
                         {
-                            idNumber = Track2.SubfileType2;
+                            idNumber = Track2.SubfileType;
                             break;
                         }
 
                         case Issuer.Alabama:
                         {
-                            idNumber = Track2.SubfileType2;
-                            if (!string.IsNullOrEmpty(Track2.Remainder2))
+                            idNumber = Track2.SubfileType;
+                            if (!string.IsNullOrEmpty(Track2.Remainder))
                             {
-                                if (byte.TryParse(Track2.Remainder2, out var x))
+                                if (byte.TryParse(Track2.Remainder, out var x))
                                 {
                                     if (x > 0)
                                     {
@@ -79,7 +79,7 @@ namespace MelmeVel.DLIDLib.AAMVA
 
                         default:
                         {
-                            idNumber = Track2.SubfileType2 + Track2.Remainder2;
+                            idNumber = Track2.SubfileType + Track2.Remainder;
                             break;
                         }
                     }

@@ -80,7 +80,7 @@ namespace App.DriverLicensing
 			}
 		}
 
-		public String IssuerIdentificationNumber2
+		public String IssuerIdentificationNumber
 		{
 			get
 			{
@@ -88,7 +88,7 @@ namespace App.DriverLicensing
 			}
 		}
 
-		public String SubfileType2
+		public String SubfileType
 		{
 			get
 			{
@@ -96,7 +96,7 @@ namespace App.DriverLicensing
 			}
 		}
 
-		public String DataElementCount2
+		public String DataElementCount
 		{
 			get
 			{
@@ -104,7 +104,7 @@ namespace App.DriverLicensing
 			}
 		}
 
-		public String DataElementLength2
+		public String DataElementLength
 		{
 			get
 			{
@@ -112,7 +112,7 @@ namespace App.DriverLicensing
 			}
 		}
 
-		public String SubfileOffset2
+		public String SubfileOffset
 		{
 			get
 			{
@@ -120,7 +120,7 @@ namespace App.DriverLicensing
 			}
 		}
 
-		public String SubfileLength2
+		public String SubfileLength
 		{
 			get
 			{
@@ -128,7 +128,7 @@ namespace App.DriverLicensing
 			}
 		}
 
-		public String FieldLength2
+		public String FieldLength
 		{
 			get
 			{
@@ -136,7 +136,7 @@ namespace App.DriverLicensing
 			}
 		}
 
-		public String Remainder2
+		public String Remainder
 		{
 			get
 			{

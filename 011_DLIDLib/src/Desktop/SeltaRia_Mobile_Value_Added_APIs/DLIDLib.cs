@@ -310,7 +310,7 @@ namespace App.DriverLicensing
                     this.category = this.EatNextValue(3, TrackDataParser.TrimStyles.TrimBoth);
                     if (subfile.Version != 636012)
                     {
-                        if (Conversions.ToDouble(subfile.IssuerIdentificationNumber2) == 636023d
+                        if (Conversions.ToDouble(subfile.IssuerIdentificationNumber) == 636023d
                             && !Versioned.IsNumeric(Microsoft.VisualBasic.Strings.Left(base.ParseData, 3))
                             && Versioned.IsNumeric(Microsoft.VisualBasic.Strings.Left(base.ParseData, 2)))
                         {
@@ -320,7 +320,7 @@ namespace App.DriverLicensing
                         {
                             this.series = this.EatNextValue(3, TrackDataParser.TrimStyles.TrimBoth);
                         }
-                        if (subfile.Version == 636009 && base.ParseData.Substring(3).StartsWith(Microsoft.VisualBasic.Strings.Left(subfile.SubfileType2, 3)))
+                        if (subfile.Version == 636009 && base.ParseData.Substring(3).StartsWith(Microsoft.VisualBasic.Strings.Left(subfile.SubfileType, 3)))
                         {
                             this.suffix = "";
                         }
