@@ -62,13 +62,13 @@ namespace MelmeVel.DLIDLib.AAMVA
                             idNumber = Track2.SubfileType;
                             if (!string.IsNullOrEmpty(Track2.Remainder))
                             {
-                                if (byte.TryParse(Track2.Remainder, out var x))
+                                if (byte.TryParse(Track2.Remainder, out var letterNumber))
                                 {
-                                    if (x > 0)
+                                    if (letterNumber > 0)
                                     {
-                                        if (x <= 26)
+                                        if (letterNumber <= 26)
                                         {
-                                            idNumber = Conversions.ToString(Strings.Chr(x + 64)) + idNumber;
+                                            idNumber = Conversions.ToString(Strings.Chr(letterNumber + 64)) + idNumber;
                                         }
                                     }
                                 }
