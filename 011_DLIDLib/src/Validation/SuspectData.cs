@@ -83,7 +83,7 @@ namespace MelmeVel.DLIDLib.Validation
     {
       get
       {
-        string _retVal_On0 = null;
+        string result = null;
         string aDesc = null;
 
         //test for resource first
@@ -102,39 +102,39 @@ namespace MelmeVel.DLIDLib.Validation
           if (args.Length > 0)
           {
             if (aDesc.Contains("{0}"))
-              _retVal_On0 = string.Format(Defaults.Culture, aDesc, args);
+              result = string.Format(Defaults.Culture, aDesc, args);
             else
-              _retVal_On0 = aDesc + ": " + Strings.Join(args, ", ") + ".";
+              result = aDesc + ": " + Strings.Join(args, ", ") + ".";
           }
           else
-            _retVal_On0 = aDesc;
+            result = aDesc;
         }
         else
         {
           if (this.args.Length > 0)
-            _retVal_On0 = "Suspicion Code: " + Strings.Join(args, ", ");
+            result = "Suspicion Code: " + Strings.Join(args, ", ");
           else
-            _retVal_On0 = null;
+            result = null;
         }
-        return _retVal_On0;
+        return result;
       }
     }
 
     public override string ToString()
     {
-      string _retVal_On0 = default(string);
+      string result = default(string);
 
       string desc = this.Description;
       if (desc != null)
       {
-        _retVal_On0 = string.Format(Defaults.Culture, "[{0}|{1}|{2}] {3} ({4})", new[]{
+        result = string.Format(Defaults.Culture, "[{0}|{1}|{2}] {3} ({4})", new[]{
           scode.ToString(), stype.ToString(), slevel.ToString(), desc, ractions.ToString()});
       }
       else
-        _retVal_On0 = string.Format(Defaults.Culture, "[{0}|{1}|{2}] ({3})", new[]{
+        result = string.Format(Defaults.Culture, "[{0}|{1}|{2}] ({3})", new[]{
           scode.ToString(), stype.ToString(), slevel.ToString(), ractions.ToString()});
 
-      return _retVal_On0;
+      return result;
     }
   }
 }
