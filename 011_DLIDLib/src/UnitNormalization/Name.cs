@@ -207,22 +207,22 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     /// <returns></returns>
     public override int GetHashCode()
     {
-      int _retVal_On0 = default(int);
-      int unchecked_Base_32bitRollover = 0;
+      int result = default(int);
+      int hashCode = 0;
 
       if (this.title != null)
-        unchecked_Base_32bitRollover ^= this.title.GetHashCode();
+        hashCode ^= this.title.GetHashCode();
       if (this.firstname != null)
-        unchecked_Base_32bitRollover ^= this.firstname.GetHashCode();
+        hashCode ^= this.firstname.GetHashCode();
       if (this.middlename != null)
-        unchecked_Base_32bitRollover ^= this.middlename.GetHashCode();
+        hashCode ^= this.middlename.GetHashCode();
       if (this.lastname != null)
-        unchecked_Base_32bitRollover ^= this.lastname.GetHashCode();
+        hashCode ^= this.lastname.GetHashCode();
       if (this.suffix != null)
-        unchecked_Base_32bitRollover ^= this.suffix.GetHashCode();
+        hashCode ^= this.suffix.GetHashCode();
 
-      _retVal_On0 = unchecked_Base_32bitRollover;
-      return _retVal_On0;
+      result = hashCode;
+      return result;
     }
 
     /// <summary>
@@ -232,7 +232,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     /// <returns></returns>
     public Boolean Equals(Name other)
     {
-      Boolean _retVal_On0 = default(Boolean);
+      Boolean result = default(Boolean);
 
       if (Object.Equals(this.title, other.title) &&
          Object.Equals(this.firstname, other.firstname) &&
@@ -240,10 +240,10 @@ namespace MelmeVel.DLIDLib.UnitNormalization
          Object.Equals(this.lastname, other.lastname) &&
          Object.Equals(this.suffix, other.suffix)
        )
-        _retVal_On0 = true;
+        result = true;
       else
-        _retVal_On0 = false;
-      return _retVal_On0;
+        result = false;
+      return result;
     }
 
     /// <summary>Tests if two name structures are equal.</summary>
@@ -251,10 +251,10 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     /// <param name="y"></param>
     public static Boolean operator ==(Name x, Name y)
     {
-      Boolean _retVal_On0 = default(Boolean);
+      Boolean result = default(Boolean);
 
-      _retVal_On0 = x.Equals(y);
-      return _retVal_On0;
+      result = x.Equals(y);
+      return result;
     }
 
     /// <summary>Tests if two name structures are unequal.</summary>
@@ -262,10 +262,10 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     /// <param name="y"></param>
     public static Boolean operator !=(Name x, Name y)
     {
-      Boolean _retVal_On0 = default(Boolean);
+      Boolean result = default(Boolean);
 
-      _retVal_On0 = !x.Equals(y);
-      return _retVal_On0;
+      result = !x.Equals(y);
+      return result;
     }
 
     /// <summary>
@@ -274,39 +274,39 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     /// <returns></returns>
     public override string ToString()
     {
-      string _retVal_On0 = default(string);
+      string result = default(string);
 
       if (this.isValid)
       {
-        var _With1 = new StringBuilder();
+        var builder = new StringBuilder();
 
         if (Operators.CompareString(this.title, "", false) > 0)
         {
-          _With1.Append(this.title + " ");
+          builder.Append(this.title + " ");
         }
         if (Operators.CompareString(this.firstname, "", false) > 0)
         {
-          _With1.Append(this.firstname);
+          builder.Append(this.firstname);
         }
         if (Operators.CompareString(this.middlename, "", false) > 0)
         {
-          _With1.Append(" " + this.middlename);
+          builder.Append(" " + this.middlename);
         }
         if (Operators.CompareString(this.lastname, "", false) > 0)
         {
-          _With1.Append(" " + this.lastname);
+          builder.Append(" " + this.lastname);
         }
         if (Operators.CompareString(this.suffix, "", false) > 0)
         {
-          _With1.Append(" " + this.suffix);
+          builder.Append(" " + this.suffix);
         }
 
-        _retVal_On0 = _With1.ToString();
+        result = builder.ToString();
       }
       else
-        _retVal_On0 = this.rawName;
+        result = this.rawName;
 
-      return _retVal_On0;
+      return result;
     }
     #endregion
     #region helper methods
