@@ -171,17 +171,17 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     /// <returns>A textual description of the photo object.</returns>
     public override string ToString()
     {
-      string _retVal_On0 = null;
+      string result = null;
 
       if (decodedImage != null)
       {
-        _retVal_On0 = string.Format((System.IFormatProvider)Defaults.Culture, Resources.Photo_Description1, new object[] { this.Format.ToString(), Image.Size.ToString() });
+        result = string.Format((System.IFormatProvider)Defaults.Culture, Resources.Photo_Description1, new object[] { this.Format.ToString(), Image.Size.ToString() });
       }
       else
       {
-        _retVal_On0 = string.Format((System.IFormatProvider)Defaults.Culture, Resources.Photo_Description2, new object[] { expectedFormat, RawImage.Length });
+        result = string.Format((System.IFormatProvider)Defaults.Culture, Resources.Photo_Description2, new object[] { expectedFormat, RawImage.Length });
       }
-      return _retVal_On0;
+      return result;
     }
     #endregion
     #endregion
