@@ -104,19 +104,19 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     /// <summary>Returns a unique hashcode for the structure.</summary>
     public override int GetHashCode()
     {
-      int _retVal_On0 = default(int);
-      int unchecked_Base_32bitRollover = 0;
+      int result = default(int);
+      int hashCode = 0;
 
-      unchecked_Base_32bitRollover ^= ((int)this.race).GetHashCode();
-      unchecked_Base_32bitRollover ^= ((int)this.ethnicity).GetHashCode();
-      _retVal_On0 = unchecked_Base_32bitRollover;
-      return _retVal_On0;
+      hashCode ^= ((int)this.race).GetHashCode();
+      hashCode ^= ((int)this.ethnicity).GetHashCode();
+      result = hashCode;
+      return result;
     }
 
     ///<summary>Tests two race/ethnicity structures for equality.</summary>
     public Boolean Equals(RaceEthnicity other)
     {
-      Boolean _retVal_On0 = default(Boolean);
+      Boolean result = default(Boolean);
 
       //NOTE: early '05 CA guidelines indicate that a combined field such as this
       //will be recorded in DPPS as separate fields to ease reporting. This
@@ -124,38 +124,38 @@ namespace MelmeVel.DLIDLib.UnitNormalization
       if (this.race == other.race &&
           this.ethnicity == other.ethnicity
        )
-        _retVal_On0 = true;
+        result = true;
       else
-        _retVal_On0 = false;
-      return _retVal_On0;
+        result = false;
+      return result;
     }
 
     /// <summary>Tests if two race/ethnicity structures are equal.</summary>
     public static Boolean operator ==(RaceEthnicity x, RaceEthnicity y)
     {
-      Boolean _retVal_On0 = default(Boolean);
+      Boolean result = default(Boolean);
 
-      _retVal_On0 = x.Equals(y);
-      return _retVal_On0;
+      result = x.Equals(y);
+      return result;
     }
 
     /// <summary>Tests if two race/ethnicity structures are unequal.</summary>
     public static Boolean operator !=(RaceEthnicity x, RaceEthnicity y)
     {
-      Boolean _retVal_On0 = default(Boolean);
+      Boolean result = default(Boolean);
 
-      _retVal_On0 = !x.Equals(y);
+      result = !x.Equals(y);
 
-      return _retVal_On0;
+      return result;
     }
     /// <summary>Returns a textual description of the Race/Ethnicity</summary>
     public override string ToString()
     {
-      string _retVal_On0 = default(string);
+      string result = default(string);
 
-      _retVal_On0 = race.ToString() + "/" + ethnicity.ToString();
+      result = race.ToString() + "/" + ethnicity.ToString();
 
-      return _retVal_On0;
+      return result;
     }
     #endregion
   }
