@@ -157,7 +157,7 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     {
       get
       {
-        WeightRange _retVal_On0 = default(WeightRange);
+        WeightRange result = default(WeightRange);
         int Weight;
 
         if (double.IsNaN(this.weight))
@@ -165,49 +165,49 @@ namespace MelmeVel.DLIDLib.UnitNormalization
         Weight = this.KilogramsRounded;
         if (Weight >= 0 && Weight <= 31)
         {
-          _retVal_On0 = WeightRange.From0to31kg_0to70lbs;
+          result = WeightRange.From0to31kg_0to70lbs;
         }
         else if (Weight >= 32 && Weight <= 45)
         {
-          _retVal_On0 = WeightRange.From32to45kg_71to100lbs;
+          result = WeightRange.From32to45kg_71to100lbs;
         }
         else if (Weight >= 46 && Weight <= 59)
         {
-          _retVal_On0 = WeightRange.From46to59kg_101to130lbs;
+          result = WeightRange.From46to59kg_101to130lbs;
         }
         else if (Weight >= 60 && Weight <= 70)
         {
-          _retVal_On0 = WeightRange.From60to70kg_131to160lbs;
+          result = WeightRange.From60to70kg_131to160lbs;
         }
         else if (Weight >= 71 && Weight <= 86)
         {
-          _retVal_On0 = WeightRange.From71to86kg_161to190lbs;
+          result = WeightRange.From71to86kg_161to190lbs;
         }
         else if (Weight >= 87 && Weight <= 100)
         {
-          _retVal_On0 = WeightRange.From87to100kg_191to220lbs;
+          result = WeightRange.From87to100kg_191to220lbs;
         }
         else if (Weight >= 101 && Weight <= 113)
         {
-          _retVal_On0 = WeightRange.From101to113kg_221to250lbs;
+          result = WeightRange.From101to113kg_221to250lbs;
         }
         else if (Weight >= 114 && Weight <= 127)
         {
-          _retVal_On0 = WeightRange.From114to127kg_251to280lbs;
+          result = WeightRange.From114to127kg_251to280lbs;
         }
         else if (Weight >= 128 && Weight <= 145)
         {
-          _retVal_On0 = WeightRange.From128to145kg_281to320lbs;
+          result = WeightRange.From128to145kg_281to320lbs;
         }
         else if (Weight >= 146 && Weight <= 999)
         {
-          _retVal_On0 = WeightRange.From146kgandup_321lbsandup;
+          result = WeightRange.From146kgandup_321lbsandup;
         }
         else
         {
-          _retVal_On0 = WeightRange.Invalid;
+          result = WeightRange.Invalid;
         }
-        return _retVal_On0;
+        return result;
       }
     }
 
@@ -243,12 +243,12 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     /// <summary>Returns a unique hashcode for the structure.</summary>
     public override int GetHashCode()
     {
-      int _retVal_On0 = default(int);
-      int unchecked_Base_32bitRollover = 0;
+      int result = default(int);
+      int hashCode = 0;
 
-      unchecked_Base_32bitRollover ^= this.weight.GetHashCode();
-      _retVal_On0 = unchecked_Base_32bitRollover;
-      return _retVal_On0;
+      hashCode ^= this.weight.GetHashCode();
+      result = hashCode;
+      return result;
     }
 
     /// <summary>Tests if this object is 'equal' to that supplied.</summary>
@@ -256,13 +256,13 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     /// <returns><c>True</c> is there's a strong equality relationship (not best match, but full equality); <c>False</c> is not.</returns>
     public override Boolean Equals(object obj)
     {
-      Boolean _retVal_On0 = default(Boolean);
+      Boolean result = default(Boolean);
 
       if (obj is Weight && this.Equals((Weight)obj))
-        _retVal_On0 = true;
+        result = true;
       else
-        _retVal_On0 = false;
-      return _retVal_On0;
+        result = false;
+      return result;
 
     }
 
@@ -271,17 +271,17 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     /// <returns><c>True</c> is there's a strong equality relationship (not best match, but full equality); <c>False</c> is not.</returns>
     public Boolean Equals(Weight other)
     {
-      Boolean _retVal_On0 = default(Boolean);
+      Boolean result = default(Boolean);
 
       if (double.IsNaN(this.weight) & double.IsNaN(other.weight))
       {
-        _retVal_On0 = true;
+        result = true;
       }
       else
       {
-        _retVal_On0 = this.weight == other.weight;
+        result = this.weight == other.weight;
       }
-      return _retVal_On0;
+      return result;
     }
 
     /// <summary>Tests if two weight structures are equal.</summary>
@@ -290,10 +290,10 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     /// <returns><c>True</c> is there's a strong equality relationship (not best match, but full equality); <c>False</c> is not.</returns>
     public static Boolean operator ==(Weight x, Weight y)
     {
-      Boolean _retVal_On0 = default(Boolean);
+      Boolean result = default(Boolean);
 
-      _retVal_On0 = x.Equals(y);
-      return _retVal_On0;
+      result = x.Equals(y);
+      return result;
     }
 
     /// <summary>Tests if two weight structures are unequal.</summary>
@@ -302,31 +302,31 @@ namespace MelmeVel.DLIDLib.UnitNormalization
     /// <returns><c>True</c> is there's not a strong equality relationship (not best match, but full equality); <c>False</c> is not.</returns>
     public static Boolean operator !=(Weight x, Weight y)
     {
-      Boolean _retVal_On0 = default(Boolean);
+      Boolean result = default(Boolean);
 
-      _retVal_On0 = !x.Equals(y);
-      return _retVal_On0;
+      result = !x.Equals(y);
+      return result;
     }
 
     /// <summary>Formats the weight for output.</summary>
     public override string ToString()
     {
-      string _retVal_On0 = default(string);
+      string result = default(string);
 
       if (double.IsNaN(this.weight))
       {
-        _retVal_On0 = Resources.InvalidWeight;
+        result = Resources.InvalidWeight;
       }
       else if (this.weight == 0)
       {
-        _retVal_On0 = Resources.full_stop;
+        result = Resources.full_stop;
       }
       else
       {
-        _retVal_On0 = string.Format(Defaults.Culture, Resources.Weight_Format1, KilogramsRounded, Lbs);
+        result = string.Format(Defaults.Culture, Resources.Weight_Format1, KilogramsRounded, Lbs);
       }
 
-      return _retVal_On0;
+      return result;
     }
     #endregion
   }
