@@ -12,20 +12,20 @@ namespace CaldaVel.MiteTia.SDK
 		public unsafe static _jobjectArray* NewArray(JNIEnv_* env, ReaderInfoCollection collection)
 		{
 			_jclass* @class = Utility.GetClass(env, "CaldaVel/MiteTia/SDK/ReaderInfo");
-			_jobjectArray* ptr = JNIEnvFunctions.NewObjectArray(env, collection.Count, @class, null);
-			int num = 0;
+			_jobjectArray* array = JNIEnvFunctions.NewObjectArray(env, collection.Count, @class, null);
+			int index = 0;
 			if (0 < collection.Count)
 			{
 				do
 				{
-					_jobject* ptr2 = ReaderInfoProxy.NewObject(env, collection[num]);
-					JNIEnvFunctions.SetObjectArrayElement(env, ptr, num, ptr2);
-					JNIEnvFunctions.DeleteLocalRef(env, ptr2);
-					num++;
+					_jobject* element = ReaderInfoProxy.NewObject(env, collection[index]);
+					JNIEnvFunctions.SetObjectArrayElement(env, array, index, element);
+					JNIEnvFunctions.DeleteLocalRef(env, element);
+					index++;
 				}
-				while (num < collection.Count);
+				while (index < collection.Count);
 			}
-			return ptr;
+			return array;
 		}
 	}
 }

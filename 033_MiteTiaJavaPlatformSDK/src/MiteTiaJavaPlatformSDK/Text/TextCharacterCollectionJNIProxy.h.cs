@@ -13,20 +13,20 @@ namespace CaldaVel.MiteTia.SDK.Text
 		public unsafe static _jobjectArray* NewArray(JNIEnv_* env, TextCharacterCollection collection)
 		{
 			_jclass* @class = CaldaVel.MiteTia.SDK.Utility.GetClass(env, "CaldaVel/MiteTia/SDK/Text/TextCharacter");
-			_jobjectArray* ptr = JNIEnvFunctions.NewObjectArray(env, collection.Count, @class, (_jobject*)null);
-			int num = 0;
+			_jobjectArray* array = JNIEnvFunctions.NewObjectArray(env, collection.Count, @class, (_jobject*)null);
+			int index = 0;
 			if (0 < collection.Count)
 			{
 				do
 				{
-					_jobject* ptr2 = TextCharacterProxy.NewObject(env, collection[num]);
-					JNIEnvFunctions.SetObjectArrayElement(env, ptr, num, ptr2);
-					JNIEnvFunctions.DeleteLocalRef(env, ptr2);
-					num++;
+					_jobject* element = TextCharacterProxy.NewObject(env, collection[index]);
+					JNIEnvFunctions.SetObjectArrayElement(env, array, index, element);
+					JNIEnvFunctions.DeleteLocalRef(env, element);
+					index++;
 				}
-				while (num < collection.Count);
+				while (index < collection.Count);
 			}
-			return ptr;
+			return array;
 		}
 	}
 }

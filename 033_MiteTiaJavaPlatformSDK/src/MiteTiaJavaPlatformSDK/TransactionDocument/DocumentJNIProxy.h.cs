@@ -12,20 +12,20 @@ namespace CaldaVel.MiteTia.SDK.TransactionDocument
 		public unsafe static _jobjectArray* NewArray(JNIEnv_* env, DocumentCollection collection)
 		{
 			_jclass* @class = CaldaVel.MiteTia.SDK.Utility.GetClass(env, "CaldaVel/MiteTia/SDK/TransactionDocument/Document");
-			_jobjectArray* ptr = JNIEnvFunctions.NewObjectArray(env, collection.Count, @class, (_jobject*)null);
-			int num = 0;
+			_jobjectArray* array = JNIEnvFunctions.NewObjectArray(env, collection.Count, @class, (_jobject*)null);
+			int index = 0;
 			if (0 < collection.Count)
 			{
 				do
 				{
-					_jobject* ptr2 = DocumentProxy.NewObject(env, collection[num]);
-					JNIEnvFunctions.SetObjectArrayElement(env, ptr, num, ptr2);
-					JNIEnvFunctions.DeleteLocalRef(env, ptr2);
-					num++;
+					_jobject* element = DocumentProxy.NewObject(env, collection[index]);
+					JNIEnvFunctions.SetObjectArrayElement(env, array, index, element);
+					JNIEnvFunctions.DeleteLocalRef(env, element);
+					index++;
 				}
-				while (num < collection.Count);
+				while (index < collection.Count);
 			}
-			return ptr;
+			return array;
 		}
 	}
 }
