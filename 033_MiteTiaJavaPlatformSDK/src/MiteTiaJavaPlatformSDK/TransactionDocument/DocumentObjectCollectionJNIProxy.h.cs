@@ -32,22 +32,22 @@ namespace CaldaVel.MiteTia.SDK.TransactionDocument
 		public unsafe static _jobject* NewObject(JNIEnv_* env, DocumentObject documentObject)
 		{
 			_jobject* result = null;
-			Type type = ((object)documentObject).GetType();
+			Type type = documentObject.GetType();
 			if (type == typeof(DocumentAlert))
 			{
-				result = DocumentAlertProxy.NewObject(env, (DocumentAlert)(object)documentObject);
+				result = DocumentAlertProxy.NewObject(env, (DocumentAlert)documentObject);
 			}
 			else if (type == typeof(DocumentImage))
 			{
-				result = DocumentImageProxy.NewObject(env, (DocumentImage)(object)documentObject);
+				result = DocumentImageProxy.NewObject(env, (DocumentImage)documentObject);
 			}
 			else if (type == typeof(DocumentField))
 			{
-				result = DocumentFieldProxy.NewObject(env, (DocumentField)(object)documentObject);
+				result = DocumentFieldProxy.NewObject(env, (DocumentField)documentObject);
 			}
 			else if (type == typeof(DocumentRegion))
 			{
-				result = DocumentRegionProxy.NewObject(env, (DocumentRegion)(object)documentObject);
+				result = DocumentRegionProxy.NewObject(env, (DocumentRegion)documentObject);
 			}
 			return result;
 		}
