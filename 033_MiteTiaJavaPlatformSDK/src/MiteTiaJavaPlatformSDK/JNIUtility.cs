@@ -54,19 +54,19 @@ namespace CaldaVel.MiteTia.SDK
 			{
 				return null;
 			}
-			char* ptr = null;
+			char* chars = null;
 			string result;
 			try
 			{
-				ptr = (char*)(void*)JNIEnvFunctions.GetStringChars(env, value, (byte*)null);
-				result = Marshal.PtrToStringUni((IntPtr)(void*)ptr);
+				chars = (char*)(void*)JNIEnvFunctions.GetStringChars(env, value, (byte*)null);
+				result = Marshal.PtrToStringUni((IntPtr)(void*)chars);
 				return result;
 			}
 			finally
 			{
-				if ((IntPtr)(void*)ptr != IntPtr.Zero)
+				if ((IntPtr)(void*)chars != IntPtr.Zero)
 				{
-					JNIEnvFunctions.ReleaseStringChars(env, value, (ushort*)(void*)ptr);
+					JNIEnvFunctions.ReleaseStringChars(env, value, (ushort*)(void*)chars);
 				}
 			}
 		}
@@ -110,7 +110,7 @@ namespace CaldaVel.MiteTia.SDK
 		{
 			if (_classes == null)
 			{
-				string[] array = new string[44]
+				string[] classNames = new string[44]
 				{
 					"CaldaVel/MiteTia/SDK/MiteTiaException",
 					"CaldaVel/MiteTia/SDK/AuthenticationSensitivityType",
@@ -158,23 +158,23 @@ namespace CaldaVel.MiteTia.SDK
 					"CaldaVel/MiteTia/SDK/TransactionModeType"
 				};
 				_classes = new Dictionary<string, IntPtr>();
-				string[] array2 = array;
-				foreach (string text in array2)
+				string[] array2 = classNames;
+				foreach (string className in array2)
 				{
-					_jclass* ptr;
-					IntPtr intPtr = Marshal.StringToHGlobalAnsi(text);
+					_jclass* foundClass;
+					IntPtr ansiName = Marshal.StringToHGlobalAnsi(className);
 					try
 					{
-						ptr = (_jclass*)(void*)JNIEnvFunctions.FindClass(env, (sbyte*)(void*)intPtr);
-						if ((IntPtr)(void*)ptr != IntPtr.Zero)
+						foundClass = (_jclass*)(void*)JNIEnvFunctions.FindClass(env, (sbyte*)(void*)ansiName);
+						if ((IntPtr)(void*)foundClass != IntPtr.Zero)
 						{
-							IntPtr value = (IntPtr)(void*)JNIEnvFunctions.NewGlobalRef(env, (_jobject*)(void*)ptr);
-							_classes.Add(text, value);
+							IntPtr value = (IntPtr)(void*)JNIEnvFunctions.NewGlobalRef(env, (_jobject*)(void*)foundClass);
+							_classes.Add(className, value);
 						}
 					}
 					finally
 					{
-						Marshal.FreeHGlobal(intPtr);
+						Marshal.FreeHGlobal(ansiName);
 					}
 				}
 			}
