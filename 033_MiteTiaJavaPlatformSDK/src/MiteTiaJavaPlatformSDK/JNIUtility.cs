@@ -158,8 +158,7 @@ namespace CaldaVel.MiteTia.SDK
 					"CaldaVel/MiteTia/SDK/TransactionModeType"
 				};
 				_classes = new Dictionary<string, IntPtr>();
-				string[] array2 = classNames;
-				foreach (string className in array2)
+				foreach (string className in classNames)
 				{
 					_jclass* foundClass;
 					IntPtr ansiName = Marshal.StringToHGlobalAnsi(className);
