@@ -143,12 +143,12 @@ internal partial class Module1 {
 	internal static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
 	internal static unsafe int Java_CaldaVel_MiteTia_SDK_MiteTiaSession_alloc(JNIEnv_* env, _jclass* __unnamed001, _jobject* obj)
 	{
-		IntPtr val = default(IntPtr);
+		IntPtr gcHandle = default(IntPtr);
 		int result;
 		try
 		{
-			val = (IntPtr)GCHandle.Alloc((object)new MiteTiaSessionProxy(env, obj));
-			result = (int)((IntPtr)val).ToPointer();
+			gcHandle = (IntPtr)GCHandle.Alloc((object)new MiteTiaSessionProxy(env, obj));
+			result = (int)((IntPtr)gcHandle).ToPointer();
 		}
 		catch (global::System.Exception ex)
 		{
@@ -193,13 +193,13 @@ internal partial class Module1 {
 	{
 		try
 		{
-			GCHandle val = (GCHandle)(IntPtr)handle;
-			MiteTiaSessionProxy miteTiaSessionProxy = (MiteTiaSessionProxy)val.Target;
+			GCHandle gcHandle = (GCHandle)(IntPtr)handle;
+			MiteTiaSessionProxy miteTiaSessionProxy = (MiteTiaSessionProxy)gcHandle.Target;
 			if (miteTiaSessionProxy != null)
 			{
 				((IDisposable)miteTiaSessionProxy).Dispose();
 			}
-			val.Free();
+			gcHandle.Free();
 		}
 		catch (global::System.Exception)
 		{
@@ -632,8 +632,8 @@ internal partial class Module1 {
 	{
 		try
 		{
-			GCHandle val = (GCHandle)(IntPtr)handle;
-			val.Free();
+			GCHandle gcHandle = (GCHandle)(IntPtr)handle;
+			gcHandle.Free();
 		}
 		catch (global::System.Exception)
 		{
@@ -643,8 +643,8 @@ internal partial class Module1 {
 	{
 		try
 		{
-			GCHandle val = (GCHandle)(IntPtr)handle;
-			val.Free();
+			GCHandle gcHandle = (GCHandle)(IntPtr)handle;
+			gcHandle.Free();
 		}
 		catch (global::System.Exception)
 		{
@@ -654,15 +654,15 @@ internal partial class Module1 {
 	{
 		try
 		{
-			AssemblyName val = new AssemblyName(args.Name);
-			if (global::System.String.Compare(((AssemblyName)val).Name, "CaldaVel.MiteTia.Platform.SDK") == 0)
+			AssemblyName requestedName = new AssemblyName(args.Name);
+			if (global::System.String.Compare(((AssemblyName)requestedName).Name, "CaldaVel.MiteTia.Platform.SDK") == 0)
 			{
 				global::System.String directoryName = global::System.IO.Path.GetDirectoryName(args.RequestingAssembly.Location);
-				global::System.String text = global::System.String.Format("{0}.dll", new object[1] { ((AssemblyName)val).Name });
-				global::System.Reflection.Assembly val2 = global::System.Reflection.Assembly.LoadFrom(global::System.IO.Path.Combine(directoryName, text));
-				if (((AssemblyName)val2.GetName()).Version >= ((AssemblyName)val).Version)
+				global::System.String fileName = global::System.String.Format("{0}.dll", new object[1] { ((AssemblyName)requestedName).Name });
+				global::System.Reflection.Assembly assembly = global::System.Reflection.Assembly.LoadFrom(global::System.IO.Path.Combine(directoryName, fileName));
+				if (((AssemblyName)assembly.GetName()).Version >= ((AssemblyName)requestedName).Version)
 				{
-					return val2;
+					return assembly;
 				}
 			}
 		}
