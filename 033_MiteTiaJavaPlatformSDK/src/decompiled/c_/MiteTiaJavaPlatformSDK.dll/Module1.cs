@@ -655,12 +655,12 @@ internal partial class Module1 {
 		try
 		{
 			AssemblyName requestedName = new AssemblyName(args.Name);
-			if (global::System.String.Compare(((AssemblyName)requestedName).Name, "CaldaVel.MiteTia.Platform.SDK") == 0)
+			if (global::System.String.Compare(requestedName.Name, "CaldaVel.MiteTia.Platform.SDK") == 0)
 			{
 				global::System.String directoryName = global::System.IO.Path.GetDirectoryName(args.RequestingAssembly.Location);
-				global::System.String fileName = global::System.String.Format("{0}.dll", new object[1] { ((AssemblyName)requestedName).Name });
+				global::System.String fileName = global::System.String.Format("{0}.dll", new object[1] { requestedName.Name });
 				global::System.Reflection.Assembly assembly = global::System.Reflection.Assembly.LoadFrom(global::System.IO.Path.Combine(directoryName, fileName));
-				if (((AssemblyName)assembly.GetName()).Version >= ((AssemblyName)requestedName).Version)
+				if (assembly.GetName().Version >= requestedName.Version)
 				{
 					return assembly;
 				}
