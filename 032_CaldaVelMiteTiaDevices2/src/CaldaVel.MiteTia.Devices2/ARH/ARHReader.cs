@@ -1888,8 +1888,7 @@ namespace CaldaVel.MiteTia.Devices2
 		private StatusLed GetGlobalStatusLed(Peripherals per)
 		{
 			MethodInfo method = per.GetType().GetMethod("GetGlobalStatusLed", BindingFlags.NonPublic | BindingFlags.Instance);
-            StatusLed ledCtrl = (StatusLed)method.Invoke(per, null);
-			return ledCtrl;
+			return (StatusLed)method.Invoke(per, null);
 		}
 
 		// Free-run modes
