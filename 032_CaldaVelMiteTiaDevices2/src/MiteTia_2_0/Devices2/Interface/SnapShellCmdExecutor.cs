@@ -91,7 +91,7 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
 
         public T Run<T>(T cmd, int timeout) where T : CamCmd
         {
-            BinaryReader reader = this.ExecuteAndGetResponse(cmd, (int)cmd.Length, timeout);
+            BinaryReader reader = this.ExecuteAndGetResponse(cmd, cmd.Length, timeout);
             if (reader != null)
             {
                 cmd.ReadFields(reader);
