@@ -65,7 +65,7 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
 
         public ISnapShellMailBox MakeSnapShellMailBox(string name)
         {
-            return new SnapShellMailBox(name, SnapShellMailBox.eMailBoxType.eClient, 1024);
+            return new SnapShellMailBox(name, SnapShellMailBox.eMailBoxType.eClient, SnapShellMailboxConst.maxSize);
         }
 
         public ISnapShellLink MakeSnapShellLink()

@@ -6,7 +6,7 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
     internal class SnapShellMngCmd : ISnapShellMngCmd
     {
         internal SnapShellMngCmd()
-            : this(new SnapShellCmdExecutor(new SnapShellMailBox("SnapMng", SnapShellMailBox.eMailBoxType.eClient, 1024)))
+            : this(new SnapShellCmdExecutor(new SnapShellMailBox("SnapMng", SnapShellMailBox.eMailBoxType.eClient, SnapShellMailboxConst.maxSize)))
         {
         }
 

@@ -277,8 +277,8 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
         byte[] Read(int size);
         int Write(byte[] buf);
 
-        bool RxMsgForClient(int timeout = 300000);
-        bool RxMsgForServer(int timeout = 300000);
+        bool RxMsgForClient(int timeout = SnapShellMailboxConst.timeout);
+        bool RxMsgForServer(int timeout = SnapShellMailboxConst.timeout);
 
         bool TxMsgToClient();
         bool TxMsgToServer();

@@ -57,7 +57,7 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
 
         public int Execute(CamCmd cmd)
         {
-            return this.Execute(cmd, 0x493e0);
+            return this.Execute(cmd, SnapShellMailboxConst.timeout);
         }
 
         public int Execute(CamCmd cmd, int timeout)
@@ -72,7 +72,7 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
 
         public int Execute(OpcodesForCamera opcode)
         {
-            return this.Execute((int)opcode, 0x493e0);
+            return this.Execute((int)opcode, SnapShellMailboxConst.timeout);
         }
 
         public int Execute(OpcodesForCamera opcode, int timeout)
@@ -82,11 +82,11 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
 
         public int Execute(OpcodesForCamMngr opcode)
         {
-            return this.Execute((int)opcode, 0x493e0);
+            return this.Execute((int)opcode, SnapShellMailboxConst.timeout);
         }
 
         public T Run<T>(T cmd) where T : CamCmd {
-            return this.Run<T>(cmd, 0x493e0);
+            return this.Run<T>(cmd, SnapShellMailboxConst.timeout);
         }
 
         public T Run<T>(T cmd, int timeout) where T : CamCmd
