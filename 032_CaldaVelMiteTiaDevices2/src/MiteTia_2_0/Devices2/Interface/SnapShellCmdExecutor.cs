@@ -17,7 +17,7 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
             this.m_MailBox.ClearClientEvent();
             if (!this.m_MailBox.TxMsgToServer())
             {
-                return -1000;
+                return SnapShellErrDef.CAM_ERR_COMMUNICATION_TIMEOUT;
             }
             return 0;
         }
@@ -65,7 +65,7 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
             BinaryReader reader = this.ExecuteAndGetResponse(cmd, 4, timeout);
             if (reader == null)
             {
-                return -1000;
+                return SnapShellErrDef.CAM_ERR_COMMUNICATION_TIMEOUT;
             }
             return reader.ReadInt32();
         }
