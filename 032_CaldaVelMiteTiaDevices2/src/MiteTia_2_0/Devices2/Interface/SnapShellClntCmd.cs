@@ -253,9 +253,9 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
             CmdGetPaperOnQueue fromClientMsg = new CmdGetPaperOnQueue();
             fromClientMsg.nElementsToGet = nElementsToGet;
             fromClientMsg = this.m_CmdRunner.Run<CmdGetPaperOnQueue>(fromClientMsg);
-            int num = Math.Min((int)fromClientMsg.nDequeuedElements, fromClientMsg.Elements.Length);
-            byte[] dst = new byte[num];
-            Array.Copy(fromClientMsg.Elements, dst, num);
+            int count = Math.Min((int)fromClientMsg.nDequeuedElements, fromClientMsg.Elements.Length);
+            byte[] dst = new byte[count];
+            Array.Copy(fromClientMsg.Elements, dst, count);
             Elements = dst;
             return 0;
         }
