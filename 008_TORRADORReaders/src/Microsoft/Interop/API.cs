@@ -92,7 +92,7 @@ namespace Microsoft.Interop.GdiPlus
 				SDImagingWin.BitmapData ManagedBitmapData = ManagedBitmap.LockBits(Rect, 
 																					System.Drawing.Imaging.ImageLockMode.WriteOnly, 
 																					PixFormat);
-				System.Runtime.InteropServices.Marshal.Copy(Buffer, 0, (System.IntPtr)ManagedBitmapData.Scan0, Buffer.Length);
+				System.Runtime.InteropServices.Marshal.Copy(Buffer, 0, ManagedBitmapData.Scan0, Buffer.Length);
 				ManagedBitmap.UnlockBits(ManagedBitmapData);
 
 				//copy the resolution info
