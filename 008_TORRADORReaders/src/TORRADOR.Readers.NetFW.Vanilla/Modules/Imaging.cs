@@ -118,8 +118,7 @@ namespace TORRADOR.Readers.Modules
 			{
 				b.nativeImage = aPtr;
 			}
-			System.Drawing.Bitmap clipped = Microsoft.Interop.GdiPlus.API.ToManagedBitmap(b);
-			return clipped;
+			return Microsoft.Interop.GdiPlus.API.ToManagedBitmap(b);
 		}
 		
 #if S94

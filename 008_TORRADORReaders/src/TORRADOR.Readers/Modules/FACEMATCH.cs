@@ -13,8 +13,7 @@ namespace TORRADOR.Readers.Modules
 		/// <returns>NO_ERROR_OCCURRED or error code in case of problem.</returns>
 		public static ErrorCode Initialise()
 		{
-			ErrorCode rEc = LowLevelAPI.FaceMatchInitialise();						
-			return rEc;
+			return LowLevelAPI.FaceMatchInitialise();
 		}
 
 		/// <summary>
@@ -23,8 +22,7 @@ namespace TORRADOR.Readers.Modules
 		/// <returns>NO_ERROR_OCCURRED or error code in case of problem.</returns>
 		public static ErrorCode Shutdown()
 		{
-			ErrorCode rEc = LowLevelAPI.FaceMatchShutdown();
-            return rEc;
+            return LowLevelAPI.FaceMatchShutdown();
 		}
 
 		/// <summary>
@@ -33,8 +31,7 @@ namespace TORRADOR.Readers.Modules
 		/// <returns>True if face match initialised</returns>
 		public static bool IsInitialised()
 		{
-			bool rEc = LowLevelAPI.IsFaceMatchInitialised();			
-			return rEc;
+			return LowLevelAPI.IsFaceMatchInitialised();
 		}
 	}
 }

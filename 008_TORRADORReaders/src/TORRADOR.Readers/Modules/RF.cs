@@ -371,8 +371,7 @@ namespace TORRADOR.Readers.Modules
 				bacCallback = aBacStringCallback;
 			if(null != aRFProgressCallback)
 				rfCallback = aRFProgressCallback;
-			ErrorCode rEc = LowLevelAPI.RFInitialise(ref aSettings, bacCallback, rfCallback, aMRZDataRequiredFieldsOnly, aStartSuspended, aParam);
-			return rEc;
+			return LowLevelAPI.RFInitialise(ref aSettings, bacCallback, rfCallback, aMRZDataRequiredFieldsOnly, aStartSuspended, aParam);
 		}
 
 		/// <summary>
@@ -383,8 +382,7 @@ namespace TORRADOR.Readers.Modules
 		public static ErrorCode SetRFPasswordCallback(
 			RFPasswordDelegate passwordCallback)
 		{
-			ErrorCode rEc = LowLevelAPI.RFSetRFPasswordCallback(passwordCallback);
-			return rEc;
+			return LowLevelAPI.RFSetRFPasswordCallback(passwordCallback);
 		}
 		
 		/// <summary>
@@ -395,8 +393,7 @@ namespace TORRADOR.Readers.Modules
 		public static ErrorCode SetCertificateCallback(
 			CertificateDelegate certCallback)
 		{
-			ErrorCode rEc = LowLevelAPI.RFSetCertificateCallback(certCallback);
-			return rEc;
+			return LowLevelAPI.RFSetCertificateCallback(certCallback);
 		}
 
 		/// <summary>
@@ -405,8 +402,7 @@ namespace TORRADOR.Readers.Modules
 		/// <returns>NO_ERROR_OCCURRED or error code in case of problem.</returns>
 		public static ErrorCode Shutdown()
 		{
-			ErrorCode rEc = LowLevelAPI.RFShutdown();
-			return rEc;
+			return LowLevelAPI.RFShutdown();
 		}
 
 		/// <summary>
@@ -415,8 +411,7 @@ namespace TORRADOR.Readers.Modules
 		/// <returns>NO_ERROR_OCCURRED or error code in case of problem.</returns>
 		public static ErrorCode CancelQueue()
 		{
-			ErrorCode rEc = LowLevelAPI.RFCancelQueue();
-			return rEc;
+			return LowLevelAPI.RFCancelQueue();
 		}
 
 		/// <summary>
@@ -425,8 +420,7 @@ namespace TORRADOR.Readers.Modules
 		/// <returns>NO_ERROR_OCCURRED or error code in case of problem.</returns>
 		public static ErrorCode Abort()
 		{
-			ErrorCode rEc = LowLevelAPI.RFAbort();
-			return rEc;
+			return LowLevelAPI.RFAbort();
 		}
 
 		/// <summary>
@@ -435,8 +429,7 @@ namespace TORRADOR.Readers.Modules
 		/// <returns>True if RFID initialised</returns>
 		public static bool IsInitialised()
 		{
-			bool rEc = LowLevelAPI.IsRFInitialised();
-			return rEc;
+			return LowLevelAPI.IsRFInitialised();
 		}
 
 		/// <summary>
@@ -445,8 +438,7 @@ namespace TORRADOR.Readers.Modules
 		/// <returns>True if RFID module and Smart Card functionality is suspended</returns>
 		public static bool IsSuspended()
 		{
-			bool rEc = LowLevelAPI.IsRFSuspended();
-			return rEc;
+			return LowLevelAPI.IsRFSuspended();
 		}
 
 		/// <summary>
@@ -455,8 +447,7 @@ namespace TORRADOR.Readers.Modules
 		/// <returns>NO_ERROR_OCCURRED or error code in case of problem.</returns>
 		public static ErrorCode Resume()
 		{
-			ErrorCode rEc = LowLevelAPI.RFResume();
-			return rEc;
+			return LowLevelAPI.RFResume();
 		}
 
 		/// <summary>
@@ -465,8 +456,7 @@ namespace TORRADOR.Readers.Modules
 		/// <returns>NO_ERROR_OCCURRED or error code in case of problem.</returns>
 		public static ErrorCode Suspend()
 		{
-			ErrorCode rEc = LowLevelAPI.RFSuspend();
-			return rEc;
+			return LowLevelAPI.RFSuspend();
 		}
 
 		/// <summary>
@@ -475,8 +465,7 @@ namespace TORRADOR.Readers.Modules
 		/// <returns>True if RFID module and Smart Card functionality is active</returns>
 		public static bool IsActive()
 		{
-			bool rEc = LowLevelAPI.IsRFActive();
-			return rEc;
+			return LowLevelAPI.IsRFActive();
 		}
 
 		/// <summary>
@@ -538,8 +527,7 @@ namespace TORRADOR.Readers.Modules
 		public static ErrorCode UpdateSettings(
 			ref RFProcessSettings aSettings)
 		{
-			ErrorCode rEc = LowLevelAPI.RFUpdateSettings(ref aSettings);
-			return rEc;
+			return LowLevelAPI.RFUpdateSettings(ref aSettings);
 		}
 
 		/// <summary>
@@ -846,8 +834,7 @@ namespace TORRADOR.Readers.Modules
 			if(null != aEvent)
 				handle = aEvent.SafeWaitHandle.DangerousGetHandle();
 
-			ErrorCode rEc = LowLevelAPI.RFValidateDataGroup(aBlocking, aItem, dataCallback, aParam, aSequenceNum, handle);
-			return rEc;
+			return LowLevelAPI.RFValidateDataGroup(aBlocking, aItem, dataCallback, aParam, aSequenceNum, handle);
 		}
 
 		/// <summary>
@@ -875,8 +862,7 @@ namespace TORRADOR.Readers.Modules
 			if(null != aEvent)
 				handle = aEvent.SafeWaitHandle.DangerousGetHandle();
 
-			ErrorCode rEc = LowLevelAPI.RFDecodeDataGroup(aBlocking, aItem, dataCallback, aParam, aSequenceNum, handle);
-			return rEc;
+			return LowLevelAPI.RFDecodeDataGroup(aBlocking, aItem, dataCallback, aParam, aSequenceNum, handle);
 		}
 
 		/// <summary>
@@ -902,8 +888,7 @@ namespace TORRADOR.Readers.Modules
 			if(null != aEvent)
 				handle = aEvent.SafeWaitHandle.DangerousGetHandle();
 
-			ErrorCode rEc = LowLevelAPI.RFValidateSignature(aBlocking, dataCallback, aParam, aSequenceNum, handle);
-			return rEc;
+			return LowLevelAPI.RFValidateSignature(aBlocking, dataCallback, aParam, aSequenceNum, handle);
 		}
 
 		/// <summary>
@@ -929,8 +914,7 @@ namespace TORRADOR.Readers.Modules
 			if(null != aEvent)
 				handle = aEvent.SafeWaitHandle.DangerousGetHandle();
 
-			ErrorCode rEc = LowLevelAPI.RFValidateSignedAttributes(aBlocking, dataCallback, aParam, aSequenceNum, handle);
-			return rEc;
+			return LowLevelAPI.RFValidateSignedAttributes(aBlocking, dataCallback, aParam, aSequenceNum, handle);
 		}
 
 
@@ -957,8 +941,7 @@ namespace TORRADOR.Readers.Modules
 			if(null != aEvent)
 				handle = aEvent.SafeWaitHandle.DangerousGetHandle();
 
-			ErrorCode rEc = LowLevelAPI.RFGetAirBaudRate(aBlocking, dataCallback, aParam, aSequenceNum, handle);
-			return rEc;
+			return LowLevelAPI.RFGetAirBaudRate(aBlocking, dataCallback, aParam, aSequenceNum, handle);
 		}
 
 		/// <summary>
@@ -984,8 +967,7 @@ namespace TORRADOR.Readers.Modules
 			if(null != aEvent)
 				handle = aEvent.SafeWaitHandle.DangerousGetHandle();
 
-			ErrorCode rEc = LowLevelAPI.RFGetBACStatus(aBlocking, dataCallback, aParam, aSequenceNum, handle);
-			return rEc;
+			return LowLevelAPI.RFGetBACStatus(aBlocking, dataCallback, aParam, aSequenceNum, handle);
 		}
 
 		/// <summary>
@@ -1011,8 +993,7 @@ namespace TORRADOR.Readers.Modules
 			if(null != aEvent)
 				handle = aEvent.SafeWaitHandle.DangerousGetHandle();
 
-			ErrorCode rEc = LowLevelAPI.RFGetSACStatus(aBlocking, dataCallback, aParam, aSequenceNum, handle);
-			return rEc;
+			return LowLevelAPI.RFGetSACStatus(aBlocking, dataCallback, aParam, aSequenceNum, handle);
 		}
 
 		/// <summary>
@@ -1038,8 +1019,7 @@ namespace TORRADOR.Readers.Modules
 			if(null != aEvent)
 				handle = aEvent.SafeWaitHandle.DangerousGetHandle();
 
-			ErrorCode rEc = LowLevelAPI.RFGetChipId(aBlocking, dataCallback, aParam, aSequenceNum, handle);
-			return rEc;
+			return LowLevelAPI.RFGetChipId(aBlocking, dataCallback, aParam, aSequenceNum, handle);
 		}
 
 		/// <summary>
@@ -1114,8 +1094,7 @@ namespace TORRADOR.Readers.Modules
 			if(null != aEvent)
 				handle = aEvent.SafeWaitHandle.DangerousGetHandle();
 
-			ErrorCode rEc = LowLevelAPI.RFCheckActiveAuthentication(aBlocking, dataCallback, aParam, aSequenceNum, handle);
-			return rEc;
+			return LowLevelAPI.RFCheckActiveAuthentication(aBlocking, dataCallback, aParam, aSequenceNum, handle);
 		}
 
 		/// <summary>
@@ -1141,8 +1120,7 @@ namespace TORRADOR.Readers.Modules
 			if(null != aEvent)
 				handle = aEvent.SafeWaitHandle.DangerousGetHandle();
 
-			ErrorCode rEc = LowLevelAPI.RFCheckPassiveAuthentication(aBlocking, dataCallback, aParam, aSequenceNum, handle);
-			return rEc;
+			return LowLevelAPI.RFCheckPassiveAuthentication(aBlocking, dataCallback, aParam, aSequenceNum, handle);
 		}
 
 		/// <summary>
@@ -1168,8 +1146,7 @@ namespace TORRADOR.Readers.Modules
 			if(null != aEvent)
 				handle = aEvent.SafeWaitHandle.DangerousGetHandle();
 
-			ErrorCode rEc = LowLevelAPI.RFValidateDocSignerCert(aBlocking, dataCallback, aParam, aSequenceNum, handle);
-			return rEc;
+			return LowLevelAPI.RFValidateDocSignerCert(aBlocking, dataCallback, aParam, aSequenceNum, handle);
 		}
 
 		/// <summary>
@@ -1195,8 +1172,7 @@ namespace TORRADOR.Readers.Modules
 			if(null != aEvent)
 				handle = aEvent.SafeWaitHandle.DangerousGetHandle();
 
-			ErrorCode rEc = LowLevelAPI.RFGetChipApduTime(aBlocking, dataCallback, aParam, aSequenceNum, handle);
-			return rEc;
+			return LowLevelAPI.RFGetChipApduTime(aBlocking, dataCallback, aParam, aSequenceNum, handle);
 		}
 
 		/// <summary>
@@ -1222,8 +1198,7 @@ namespace TORRADOR.Readers.Modules
 			if(null != aEvent)
 				handle = aEvent.SafeWaitHandle.DangerousGetHandle();
 
-			ErrorCode rEc = LowLevelAPI.RFGetChipBytesRead(aBlocking, dataCallback, aParam, aSequenceNum, handle);
-			return rEc;
+			return LowLevelAPI.RFGetChipBytesRead(aBlocking, dataCallback, aParam, aSequenceNum, handle);
 		}
 
 		/// <summary>
@@ -1249,8 +1224,7 @@ namespace TORRADOR.Readers.Modules
 			if(null != aEvent)
 				handle = aEvent.SafeWaitHandle.DangerousGetHandle();
 
-			ErrorCode rEc = LowLevelAPI.RFGetChipAuthenticationStatus(aBlocking, dataCallback, aParam, aSequenceNum, handle);
-			return rEc;
+			return LowLevelAPI.RFGetChipAuthenticationStatus(aBlocking, dataCallback, aParam, aSequenceNum, handle);
 		}
 
 		/// <summary>
@@ -1276,8 +1250,7 @@ namespace TORRADOR.Readers.Modules
 			if(null != aEvent)
 				handle = aEvent.SafeWaitHandle.DangerousGetHandle();
 
-			ErrorCode rEc = LowLevelAPI.RFGetTerminalAuthenticationStatus(aBlocking, dataCallback, aParam, aSequenceNum, handle);
-			return rEc;
+			return LowLevelAPI.RFGetTerminalAuthenticationStatus(aBlocking, dataCallback, aParam, aSequenceNum, handle);
 		}
 
 		/// <summary>
@@ -1292,8 +1265,7 @@ namespace TORRADOR.Readers.Modules
 			if(null != aSignRequestCallback)
 				dataCallback = aSignRequestCallback;
 
-			ErrorCode rEc = LowLevelAPI.RFSetSignRequestCallback(dataCallback);
-			return rEc;
+			return LowLevelAPI.RFSetSignRequestCallback(dataCallback);
 		}
 
 		/// <summary>

@@ -44,8 +44,7 @@ namespace TORRADOR.Readers.Modules
 		/// <returns>NO_ERROR_OCCURRED or error code in case of problem.</returns>
 		public static ErrorCode Shutdown()
 		{
-			ErrorCode rEc = LowLevelAPI.SignalShutdown();
-			return rEc;
+			return LowLevelAPI.SignalShutdown();
 		}
 
 		/// <summary>
@@ -54,8 +53,7 @@ namespace TORRADOR.Readers.Modules
 		/// <returns>True if signals initialised</returns>
 		public static bool IsInitialised()
 		{
-			bool rEc = LowLevelAPI.IsSignalInitialised();
-			return rEc;
+			return LowLevelAPI.IsSignalInitialised();
 		}
 
 		/// <summary>
@@ -116,8 +114,7 @@ namespace TORRADOR.Readers.Modules
 		/// <returns>NO_ERROR_OCCURRED or error code in case of problem.</returns>
 		public static ErrorCode BGRSoundBuzzer(bool aTurnOn)
 		{
-			ErrorCode rEc = LowLevelAPI.BGRSoundBuzzer(aTurnOn);
-			return rEc;
+			return LowLevelAPI.BGRSoundBuzzer(aTurnOn);
 		}
 	};
 }
