@@ -675,8 +675,8 @@ internal partial class Module1 {
 	{
 		try
 		{
-			global::System.String stringz = global::System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString(3);
-			_jstring* result = Utility.GetString(env, stringz);
+			global::System.String version = global::System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString(3);
+			_jstring* result = Utility.GetString(env, version);
 			return result;
 		}
 		catch (global::System.Exception ex)
