@@ -676,8 +676,7 @@ internal partial class Module1 {
 		try
 		{
 			global::System.String version = global::System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString(3);
-			_jstring* result = Utility.GetString(env, version);
-			return result;
+			return Utility.GetString(env, version);
 		}
 		catch (global::System.Exception ex)
 		{
