@@ -16,11 +16,9 @@ namespace CaldaVel.MiteTia.SDK
 
 		public unsafe static MiteTiaSessionProxy FromHandle(JNIEnv_* env, int handle)
 		{
-			MiteTiaSessionProxy result = null;
 			try
 			{
-				result = (MiteTiaSessionProxy)((GCHandle)(IntPtr)handle).Target;
-				return result;
+				return (MiteTiaSessionProxy)((GCHandle)(IntPtr)handle).Target;
 			}
 			catch (Exception e)
 			{
