@@ -48,8 +48,8 @@ namespace FenlaRen
         
         private void Init()
         {
-            global::System.Runtime.InteropServices.ComTypes.IConnectionPoint tmp;
-            global::System.Guid g;
+            global::System.Runtime.InteropServices.ComTypes.IConnectionPoint connectionPoint;
+            global::System.Guid eventsIid;
             byte[] bytes = new byte[16];
             bytes[0] = ((byte)(52));
             bytes[1] = ((byte)(44));
@@ -67,49 +67,49 @@ namespace FenlaRen
             bytes[13] = ((byte)(232));
             bytes[14] = ((byte)(117));
             bytes[15] = ((byte)(69));
-            g = new global::System.Guid(bytes);
-            this.m_ConnectionPointContainer.FindConnectionPoint(ref g, out tmp);
-            this.m_ConnectionPoint = tmp;
+            eventsIid = new global::System.Guid(bytes);
+            this.m_ConnectionPointContainer.FindConnectionPoint(ref eventsIid, out connectionPoint);
+            this.m_ConnectionPoint = connectionPoint;
             this.m_aEventSinkHelpers = new global::System.Collections.ArrayList();
         }
 
-        public void add_JobDone(_IWorkflowManagerEvents_JobDoneEventHandler a)
+        public void add_JobDone(_IWorkflowManagerEvents_JobDoneEventHandler handler)
         {
-            FenlaRen._IWorkflowManagerEvents_SinkHelper tmp;
+            FenlaRen._IWorkflowManagerEvents_SinkHelper sinkHelper;
             int cookie = default;
-            bool flg = default;
+            bool lockTaken = default;
             try
             {
-                global::System.Threading.Monitor.Enter(this, ref flg);
+                global::System.Threading.Monitor.Enter(this, ref lockTaken);
                 if ((this.m_ConnectionPoint == null))
                 {
                     this.Init();
                 }
-                tmp = new FenlaRen._IWorkflowManagerEvents_SinkHelper();
+                sinkHelper = new FenlaRen._IWorkflowManagerEvents_SinkHelper();
                 cookie = 0;
-                this.m_ConnectionPoint.Advise(tmp, out cookie);
-                tmp.m_dwCookie = cookie;
-                tmp.m_JobDoneDelegate = a;
-                this.m_aEventSinkHelpers.Add(tmp);
+                this.m_ConnectionPoint.Advise(sinkHelper, out cookie);
+                sinkHelper.m_dwCookie = cookie;
+                sinkHelper.m_JobDoneDelegate = handler;
+                this.m_aEventSinkHelpers.Add(sinkHelper);
             }
             finally
             {
-                if (flg)
+                if (lockTaken)
                 {
                     global::System.Threading.Monitor.Exit(this);
                 }
             }
         }
 
-        public void remove_JobDone(_IWorkflowManagerEvents_JobDoneEventHandler a)
+        public void remove_JobDone(_IWorkflowManagerEvents_JobDoneEventHandler handler)
         {
             int count = default;
             int index = default;
-            FenlaRen._IWorkflowManagerEvents_SinkHelper tmp;
-            bool flg = default;
+            FenlaRen._IWorkflowManagerEvents_SinkHelper sinkHelper;
+            bool lockTaken = default;
             try
             {
-                global::System.Threading.Monitor.Enter(this, ref flg);
+                global::System.Threading.Monitor.Enter(this, ref lockTaken);
                 if ((this.m_aEventSinkHelpers != null))
                 {
                     count = this.m_aEventSinkHelpers.Count;
@@ -118,12 +118,12 @@ namespace FenlaRen
                     {
                         do
                         {
-                            tmp = ((FenlaRen._IWorkflowManagerEvents_SinkHelper)(this.m_aEventSinkHelpers[index]));
-                            if ((!((tmp.m_JobDoneDelegate == null))
-                                        && (((global::System.Delegate)(tmp.m_JobDoneDelegate)).Equals(a) == true)))
+                            sinkHelper = ((FenlaRen._IWorkflowManagerEvents_SinkHelper)(this.m_aEventSinkHelpers[index]));
+                            if ((!((sinkHelper.m_JobDoneDelegate == null))
+                                        && (((global::System.Delegate)(sinkHelper.m_JobDoneDelegate)).Equals(handler) == true)))
                             {
                                 this.m_aEventSinkHelpers.RemoveAt(index);
-                                this.m_ConnectionPoint.Unadvise(tmp.m_dwCookie);
+                                this.m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
                                 if ((count == 1))
                                 {
                                     global::System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
@@ -140,50 +140,50 @@ namespace FenlaRen
             }
             finally
             {
-                if (flg)
+                if (lockTaken)
                 {
                     global::System.Threading.Monitor.Exit(this);
                 }
             }
         }
 
-        public void add_Error(_IWorkflowManagerEvents_ErrorEventHandler a)
+        public void add_Error(_IWorkflowManagerEvents_ErrorEventHandler handler)
         {
-            FenlaRen._IWorkflowManagerEvents_SinkHelper tmp;
+            FenlaRen._IWorkflowManagerEvents_SinkHelper sinkHelper;
             int cookie = default;
-            bool flg = default;
+            bool lockTaken = default;
             try
             {
-                global::System.Threading.Monitor.Enter(this, ref flg);
+                global::System.Threading.Monitor.Enter(this, ref lockTaken);
                 if ((this.m_ConnectionPoint == null))
                 {
                     this.Init();
                 }
-                tmp = new FenlaRen._IWorkflowManagerEvents_SinkHelper();
+                sinkHelper = new FenlaRen._IWorkflowManagerEvents_SinkHelper();
                 cookie = 0;
-                this.m_ConnectionPoint.Advise(tmp, out cookie);
-                tmp.m_dwCookie = cookie;
-                tmp.m_ErrorDelegate = a;
-                this.m_aEventSinkHelpers.Add(tmp);
+                this.m_ConnectionPoint.Advise(sinkHelper, out cookie);
+                sinkHelper.m_dwCookie = cookie;
+                sinkHelper.m_ErrorDelegate = handler;
+                this.m_aEventSinkHelpers.Add(sinkHelper);
             }
             finally
             {
-                if (flg)
+                if (lockTaken)
                 {
                     global::System.Threading.Monitor.Exit(this);
                 }
             }
         }
 
-        public void remove_Error(_IWorkflowManagerEvents_ErrorEventHandler a)
+        public void remove_Error(_IWorkflowManagerEvents_ErrorEventHandler handler)
         {
             int count = default;
             int index = default;
-            FenlaRen._IWorkflowManagerEvents_SinkHelper tmp;
-            bool flg = default;
+            FenlaRen._IWorkflowManagerEvents_SinkHelper sinkHelper;
+            bool lockTaken = default;
             try
             {
-                global::System.Threading.Monitor.Enter(this, ref flg);
+                global::System.Threading.Monitor.Enter(this, ref lockTaken);
                 if ((this.m_aEventSinkHelpers != null))
                 {
                     count = this.m_aEventSinkHelpers.Count;
@@ -192,12 +192,12 @@ namespace FenlaRen
                     {
                         do
                         {
-                            tmp = ((FenlaRen._IWorkflowManagerEvents_SinkHelper)(this.m_aEventSinkHelpers[index]));
-                            if ((!((tmp.m_ErrorDelegate == null))
-                                        && (((global::System.Delegate)(tmp.m_ErrorDelegate)).Equals(a) == true)))
+                            sinkHelper = ((FenlaRen._IWorkflowManagerEvents_SinkHelper)(this.m_aEventSinkHelpers[index]));
+                            if ((!((sinkHelper.m_ErrorDelegate == null))
+                                        && (((global::System.Delegate)(sinkHelper.m_ErrorDelegate)).Equals(handler) == true)))
                             {
                                 this.m_aEventSinkHelpers.RemoveAt(index);
-                                this.m_ConnectionPoint.Unadvise(tmp.m_dwCookie);
+                                this.m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
                                 if ((count == 1))
                                 {
                                     global::System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
@@ -214,7 +214,7 @@ namespace FenlaRen
             }
             finally
             {
-                if (flg)
+                if (lockTaken)
                 {
                     global::System.Threading.Monitor.Exit(this);
                 }
