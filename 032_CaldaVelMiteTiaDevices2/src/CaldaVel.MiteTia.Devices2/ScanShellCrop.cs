@@ -64,7 +64,7 @@ namespace CaldaVel.MiteTia.Devices2
                 }
 
                 FrameDetectAndCrop fnFrameDetectAndCrop = (FrameDetectAndCrop)Marshal.GetDelegateForFunctionPointer(ptrProc, typeof(FrameDetectAndCrop));
-                IntPtr ptrOut = fnFrameDetectAndCrop((IntPtr)ptr,
+                IntPtr ptrOut = fnFrameDetectAndCrop(ptr,
                                                                           bDrawRes,
                                                                           bDoProcess,
                                                                           bPassportReader,

@@ -459,7 +459,7 @@ namespace CaldaVel.MiteTia.Devices2
 					TORRADORReaderLowLevel.TORRADORReaderImport.EjectDocument();
 				}	// if
 			}	// lock
-			((Worker)m_PollingWorker).Resume();
+			m_PollingWorker.Resume();
 			Log.Debug("TORRADORReader:  Exiting OnResume");
 		}	// OnResume
 
@@ -476,7 +476,7 @@ namespace CaldaVel.MiteTia.Devices2
 		protected override void OnSuspend()
 		{
 			Log.Debug("TORRADORReader:  Entering OnSuspend");
-			((Worker)m_PollingWorker).Suspend();
+			m_PollingWorker.Suspend();
 			lock (this)
 			{
 				if (IsReaderState(DocumentReaderState.InsertDetect | DocumentReaderState.RemoveDetect))

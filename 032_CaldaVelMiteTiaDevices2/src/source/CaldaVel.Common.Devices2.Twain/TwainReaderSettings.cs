@@ -101,7 +101,7 @@ namespace CaldaVel.MiteTia.Devices2
                             case TwType.Fix32:
                                 twSetting.Value = node.GetSingle("@value"); break;
                             case TwType.Bool:
-                                twSetting.Value = node.GetBoolean("@value") ? (Int32)1 : (Int32)0; break;
+                                twSetting.Value = node.GetBoolean("@value") ? 1 : 0; break;
                             default:
                                 throw new CaldaVelException("TwainReaderSettings: TWAIN capability type {0} not supported by software (capability {1})", twSetting.Capability, twType);
                         }

@@ -271,7 +271,7 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
 
         public void Suspend()
         {
-            ((Worker)m_KeepAlivePollWorker).Suspend();
+            m_KeepAlivePollWorker.Suspend();
         }
 
         public void SuspendDocDetectPolling()
@@ -280,7 +280,7 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
 
         public void Resume()
         {
-            ((Worker)m_KeepAlivePollWorker).Resume();
+            m_KeepAlivePollWorker.Resume();
         }
 
         public void ResumeDocDetectPolling()
@@ -292,7 +292,7 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
             m_DocDetect.Dispose();
             if (m_DevThread != null)
             {
-                ((IDisposable)m_DevThread).Dispose();
+                m_DevThread.Dispose();
                 m_DevThread = null;
             }
         }
