@@ -25,9 +25,9 @@ namespace CaldaVel.MiteTia.Devices2
         if (aDataType == TORRADORReaderDataFormat.DF_BINARYDATA && aDataLen > 0)
         {
           var status = (RFStatus)GCHandle.FromIntPtr(aParam).Target;
-          var b = new byte[aDataLen];
-          Marshal.Copy(aDataPtr, b, 0, aDataLen);
-          status.Value = (TRISTATE)BitConverter.ToInt32(b, 0);
+          var data = new byte[aDataLen];
+          Marshal.Copy(aDataPtr, data, 0, aDataLen);
+          status.Value = (TRISTATE)BitConverter.ToInt32(data, 0);
         }
       }
       catch (Exception ex)
@@ -47,9 +47,9 @@ namespace CaldaVel.MiteTia.Devices2
         if (aDataType == TORRADORReaderDataFormat.DF_BINARYDATA && aDataLen > 0)
         {
           var status = (RFValidationCode)GCHandle.FromIntPtr(aParam).Target;
-          var b = new byte[aDataLen];
-          Marshal.Copy(aDataPtr, b, 0, aDataLen);
-          status.Value = (TORRADORReaderValidationCode)BitConverter.ToInt32(b, 0);
+          var data = new byte[aDataLen];
+          Marshal.Copy(aDataPtr, data, 0, aDataLen);
+          status.Value = (TORRADORReaderValidationCode)BitConverter.ToInt32(data, 0);
         }
       }
       catch (Exception ex)
