@@ -145,13 +145,13 @@ namespace CaldaVel.MiteTia.Devices2
         private const short ConditionCodeCaptureCancelled = -32767;
 
         // TWAIN capabilities used by this reader
-        private const TwCap CapFeederLoaded = (TwCap)0x1003;
-        private const TwCap CapClearPage = (TwCap)0x1008;
-        private const TwCap CapDeviceOnline = (TwCap)0x100F;
-        private const TwCap CapAutoScan = (TwCap)0x1010;
-        private const TwCap CapDuplex = (TwCap)0x1012;
-        private const TwCap CapDuplexEnabled = (TwCap)0x1013;
-        private const TwCap CapSerialNumber = (TwCap)0x1024;
+        private const TwCap CapFeederLoaded = TwCap.CAP_FEEDERLOADED;
+        private const TwCap CapClearPage = TwCap.CAP_CLEARPAGE;
+        private const TwCap CapDeviceOnline = TwCap.CAP_DEVICEONLINE;
+        private const TwCap CapAutoScan = TwCap.CAP_AUTOSCAN;
+        private const TwCap CapDuplex = TwCap.CAP_DUPLEX;
+        private const TwCap CapDuplexEnabled = TwCap.CAP_DUPLEXENABLED;
+        private const TwCap CapSerialNumber = TwCap.CAP_SERIALNUMBER;
         private const TwCap CapAcuFillImagesResolution = (TwCap)0xA026;
         private const TwCap CapAcuFillCalibrate = (TwCap)0xBE00;
         private const TwCap CapAcupSensor = (TwCap)0xEC47;
