@@ -11,8 +11,8 @@ namespace CaldaVel.MiteTia.SDK
 
 		public unsafe static _jobjectArray* NewArray(JNIEnv_* env, ReaderInfoCollection collection)
 		{
-			_jclass* @class = Utility.GetClass(env, "CaldaVel/MiteTia/SDK/ReaderInfo");
-			_jobjectArray* array = JNIEnvFunctions.NewObjectArray(env, collection.Count, @class, null);
+			_jclass* elementClass = Utility.GetClass(env, "CaldaVel/MiteTia/SDK/ReaderInfo");
+			_jobjectArray* array = JNIEnvFunctions.NewObjectArray(env, collection.Count, elementClass, null);
 			int index = 0;
 			if (0 < collection.Count)
 			{

@@ -12,8 +12,8 @@ namespace CaldaVel.MiteTia.SDK.TransactionDocument
 
 		public unsafe static _jobjectArray* NewArray(JNIEnv_* env, DocumentRegionCollection collection)
 		{
-			_jclass* @class = CaldaVel.MiteTia.SDK.Utility.GetClass(env, "CaldaVel/MiteTia/SDK/TransactionDocument/DocumentRegion");
-			_jobjectArray* array = JNIEnvFunctions.NewObjectArray(env, collection.Count, @class, (_jobject*)null);
+			_jclass* elementClass = CaldaVel.MiteTia.SDK.Utility.GetClass(env, "CaldaVel/MiteTia/SDK/TransactionDocument/DocumentRegion");
+			_jobjectArray* array = JNIEnvFunctions.NewObjectArray(env, collection.Count, elementClass, (_jobject*)null);
 			int index = 0;
 			if (0 < collection.Count)
 			{
