@@ -975,7 +975,7 @@ namespace CaldaVel.MiteTia.Devices2
             }
 
             sw.Stop();
-            Log.Debug("CalrefenReader: Exiting CaptureBackgroundImage, elapsed = {0} ms", (object)sw.ElapsedMilliseconds);
+            Log.Debug("CalrefenReader: Exiting CaptureBackgroundImage, elapsed = {0} ms", sw.ElapsedMilliseconds);
         }
 
         private void CaptureDataAsyncImpl(ReaderDataType dataType, string dataIdentifier)
