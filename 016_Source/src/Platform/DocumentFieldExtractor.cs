@@ -130,7 +130,6 @@ namespace CaldaVel.MiteTia.Platform.Engine
             string fieldsDuringClassificationKey = null;
             if (result == null && !document.IsClassified)
             {
-                // Issue 54560
                 // Either "MRZ" or "VI MRZ" document fields are overriden at ExtractFields(...)
                 // (from Document "BMUU15/2 IDPA CLC (P)" to Document "BMUU15/2 IDPA CLC (P)(None)")
                 // In such case different MRZ may be in fields captured during classification.
