@@ -156,22 +156,22 @@ namespace CaldaVel.MiteTia.Platform.Engine
         private string RemoveWhiteSpace(string s)
         {
             string result = "";
-            bool flag = false;
+            bool previousWasWhiteSpace = false;
 
             for (int i = 0; i < s.Length; i++)
             {
                 if (Char.IsWhiteSpace(s, i))
                 {
                     // Add only one space
-                    if (!flag)
+                    if (!previousWasWhiteSpace)
                     {
-                        flag = true;
+                        previousWasWhiteSpace = true;
                         result += " ";
                     }
                 }
                 else
                 {
-                    flag = false;
+                    previousWasWhiteSpace = false;
                     result += s[i].ToString();
                 }
             }
