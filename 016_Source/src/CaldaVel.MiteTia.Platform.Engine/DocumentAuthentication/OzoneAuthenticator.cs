@@ -5,7 +5,7 @@ using CaldaVel.MiteTia.SDK;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using CaldaVel.Common;
 using CaldaVel.MiteTia.Common;
-using s = CaldaVel.MiteTia.SDK.TransactionDocument;
+using TransactionDocument = CaldaVel.MiteTia.SDK.TransactionDocument;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {
@@ -42,7 +42,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             if (clientResult == null)
             {
                 //Something went terribly wrong. Likely cached data was laoded without fields. Cannot do auth.
-                authentication.Result = s.AuthenticationResult.Unknown;
+                authentication.Result = TransactionDocument.AuthenticationResult.Unknown;
                 Log.Debug("OzoneAuthenticator.Authenticate: Field is missing or cannot be read. Authentication skipped.");
                 return;
             }
@@ -50,7 +50,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             if (clientResult.Valid)
             {
                 authentication.ZScore = 0;
-                authentication.Result = s.AuthenticationResult.Valid;
+                authentication.Result = TransactionDocument.AuthenticationResult.Valid;
 
                 DocumentField sodField = document.GetFields().FirstOrDefault(f => f.LibraryField.Name == "Data_SmartCard_EF.SOD");
                 if (null != sodField)
@@ -64,11 +64,11 @@ namespace CaldaVel.MiteTia.Platform.Engine
                 {
                     authentication.ZScore = 20;
                     authentication.NormalizedZScore = 20;
-                    authentication.Result = s.AuthenticationResult.Invalid;
+                    authentication.Result = TransactionDocument.AuthenticationResult.Invalid;
                 }
                 else
                 {
-                    authentication.Result = s.AuthenticationResult.Unknown;
+                    authentication.Result = TransactionDocument.AuthenticationResult.Unknown;
                 }
             }
         }

@@ -4,7 +4,7 @@ using CaldaVel.MiteTia.SDK;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using CaldaVel.Common;
 using Ozone.MRTD.ChipData;
-using s = CaldaVel.MiteTia.SDK.TransactionDocument;
+using TransactionDocument = CaldaVel.MiteTia.SDK.TransactionDocument;
 namespace CaldaVel.MiteTia.Platform.Engine
 {
     [System.Reflection.Obfuscation(Exclude = true)]
@@ -32,7 +32,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             }
             else
             {
-                docAuth.Result = s.AuthenticationResult.Unknown;
+                docAuth.Result = TransactionDocument.AuthenticationResult.Unknown;
             }
         }
     }

@@ -5,7 +5,7 @@ using CaldaVel.MiteTia.SDK;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using CaldaVel.Common;
 using Ozone.MRTD.ChipData;
-using s = CaldaVel.MiteTia.SDK.TransactionDocument;
+using TransactionDocument = CaldaVel.MiteTia.SDK.TransactionDocument;
 namespace CaldaVel.MiteTia.Platform.Engine
 {
     [System.Reflection.Obfuscation(Exclude = true)]
@@ -23,7 +23,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             {
                 var integrityChecks = new ChipIntegrityChecks(sodField.Value as byte[]) as IChipIntegrityChecks;
                 var validDscValidityPeriod = integrityChecks.IsDSCWithinValidityPeriod(DateTime.Now);
-                docAuth.Result = (validDscValidityPeriod == true) ? s.AuthenticationResult.Valid : s.AuthenticationResult.Expired;
+                docAuth.Result = (validDscValidityPeriod == true) ? TransactionDocument.AuthenticationResult.Valid : TransactionDocument.AuthenticationResult.Expired;
                 docAuth.RawResult = 1;
                 docAuth.ZScore = 0;
                 docAuth.NormalizedZScore = null;
@@ -31,7 +31,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             }
             else
             {
-                docAuth.Result = s.AuthenticationResult.Unknown;
+                docAuth.Result = TransactionDocument.AuthenticationResult.Unknown;
             }
         }
     }

@@ -4,7 +4,7 @@ using CaldaVel.MiteTia.SDK;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using CaldaVel.Common;
 using Ozone.MRTD.ChipData;
-using s = CaldaVel.MiteTia.SDK.TransactionDocument;
+using TransactionDocument = CaldaVel.MiteTia.SDK.TransactionDocument;
 namespace CaldaVel.MiteTia.Platform.Engine
 {
     [System.Reflection.Obfuscation(Exclude = true)]
@@ -23,7 +23,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             {
                 var integrityChecks = new ChipIntegrityChecks(sodField.Value as byte[]) as IChipIntegrityChecks;
                 var validSodSignature = integrityChecks.IsSodSignatureValid();
-                docAuth.Result = (validSodSignature == true) ? s.AuthenticationResult.Valid : s.AuthenticationResult.Invalid;
+                docAuth.Result = (validSodSignature == true) ? TransactionDocument.AuthenticationResult.Valid : TransactionDocument.AuthenticationResult.Invalid;
                 if (validSodSignature == false)
                 {
                     docAuth.ZScore = 20;

@@ -5,7 +5,7 @@ using CaldaVel.MiteTia.SDK;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using CaldaVel.Common;
 using Ozone.MRTD.ChipData;
-using s = CaldaVel.MiteTia.SDK.TransactionDocument;
+using TransactionDocument = CaldaVel.MiteTia.SDK.TransactionDocument;
 
 namespace CaldaVel.MiteTia.Platform.Engine
 {
@@ -40,7 +40,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                     chipEncoding = ChipEncodingStandard.EUDL;
                 }
                 var validateDataGroup = integrityChecks.ValidateDataGroup(dataGroup, chipEncoding);
-                docAuth.Result = (validateDataGroup == true) ? s.AuthenticationResult.Valid : s.AuthenticationResult.Invalid;
+                docAuth.Result = (validateDataGroup == true) ? TransactionDocument.AuthenticationResult.Valid : TransactionDocument.AuthenticationResult.Invalid;
                 if (validateDataGroup == false)
                 {
                     docAuth.ZScore = 20;
