@@ -171,9 +171,9 @@ namespace CaldaVel.MiteTia.Platform.Engine
             int percent = 0;
             percent = blackPixels * 100 / pixels;
 
-            Log.Debug("black pixels = {0}", (object)blackPixels);
-            Log.Debug("total pixels = {0}", (object)pixels);
-            Log.Debug("percent = {0}", (object)percent);
+            Log.Debug("black pixels = {0}", blackPixels);
+            Log.Debug("total pixels = {0}", pixels);
+            Log.Debug("percent = {0}", percent);
 
             rawPercentage = (double)blackPixels / (double)pixels * 100;
             return percent;
@@ -223,16 +223,16 @@ namespace CaldaVel.MiteTia.Platform.Engine
             }
             difference += Math.Abs((histogram2[verification][0]) - (histogram1[0][0]));
             difference += Math.Abs((histogram2[verification][255]) - (histogram1[0][255]));
-            Log.Debug("difference = {0}", (object)difference);
+            Log.Debug("difference = {0}", difference);
 
             // Count the total number of pixels
             int pixels = 0;
             pixels = bitmap1.Height * bitmap2.Width;
-            Log.Debug("total pixels = {0}", (object)pixels);
+            Log.Debug("total pixels = {0}", pixels);
             // Calculate the percentage of missing ink
             int percent = 0;
             percent = (difference * 100) / pixels;
-            Log.Debug("percent = {0}", (object)percent);
+            Log.Debug("percent = {0}", percent);
 
             rawPercentage = (double)difference / (double)pixels * 100;
             return percent;
