@@ -305,7 +305,7 @@ namespace CaldaVel.MiteTia.Common
 			ConfigurationNode lightingNode = node["lighting"];
 			m_Lighting.LoadConfigData(lightingNode);
 			ConfigurationNode settingsNode = node["settings", false];
-			if ((object)settingsNode != null)
+			if (settingsNode != null)
 			{
 				m_Settings.LoadConfigData(settingsNode);
 			}
@@ -325,7 +325,7 @@ namespace CaldaVel.MiteTia.Common
 			ConfigurationNode lightingNode = node.AddNode("lighting");
 			m_Lighting.SaveConfigData(lightingNode);
 			DocumentCaptureSettings dcs = new DocumentCaptureSettings();
-			if ((object)m_Settings != (object)dcs)
+			if (m_Settings != dcs)
 			{
 				ConfigurationNode settingsNode = node.AddNode("settings");
 				m_Settings.SaveConfigData(settingsNode);
