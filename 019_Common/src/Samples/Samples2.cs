@@ -41,7 +41,7 @@ namespace CaldaVel.MiteTia.Common
 		{
 			FastBitmap loadedImg = null;
 			var locationImg = LocationImages.FirstOrDefault(it => it.Key == _side);
-			if ((object)locationImg.Value == null)
+			if (locationImg.Value == null)
 			{
 				var locationImgProps = LocationImageBytes.FirstOrDefault(it => it.Key.Side.Equals(_side.ToString(), StringComparison.InvariantCultureIgnoreCase));
 
