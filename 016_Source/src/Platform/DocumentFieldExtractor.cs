@@ -138,7 +138,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                 fieldsDuringClassificationKey 
                     = string.Format(
                     "{0}-{1}-{2}-{3}-{4}", 
-                    ((object)libraryField).GetHashCode(), 
+                    libraryField.GetHashCode(), 
                     irImage?.Bitmap?.Width,
                     irImage?.Bitmap?.Height,
                     irImage?.Bitmap?.HorizontalResolution,
