@@ -379,8 +379,8 @@ namespace CaldaVel.MiteTia.DocumentAudit
                             BinaryWriter writer = new BinaryWriter(auditStream);
 
                             // write the magic bits
-                            byte[] guid = new byte[] { 0x84, 0xBC, 0x00, 0x00, 0x22, 0x4A, 0xD2, 0x71 };
-                            writer.Write(guid);
+                            byte[] magicBytes = new byte[] { 0x84, 0xBC, 0x00, 0x00, 0x22, 0x4A, 0xD2, 0x71 };
+                            writer.Write(magicBytes);
 
                             // write the version
                             int version = 1;
