@@ -351,7 +351,7 @@ namespace CaldaVel.MiteTia.DocumentAudit
                     System.IO.Path.Combine(this._DocumentAuditClient.WorkingDirectory, name),
                     FileMode.Create, FileAccess.Write, FileShare.None))
                 {
-                    byte[] temp = null;
+                    byte[] encodedContent = null;
                     using (MemoryStream contentStream = new MemoryStream())
                     {
                         // set the writer fields for the xml
@@ -368,11 +368,11 @@ namespace CaldaVel.MiteTia.DocumentAudit
 
                         // save the obfuscated message
                         using (MemoryStream encodedStream = new EnDeCoder().EncodeStream(contentStream, false))
-                            temp = encodedStream.ToArray();
+                            encodedContent = encodedStream.ToArray();
                     }
 
                     // write the content only if it has bytes
-                    if (temp != null && temp.Length > 0)
+                    if (encodedContent != null && encodedContent.Length > 0)
                     {
                         try
                         {
@@ -387,10 +387,10 @@ namespace CaldaVel.MiteTia.DocumentAudit
                             writer.Write(version);
 
                             // write the number of bytes
-                            writer.Write(temp.Length);
+                            writer.Write(encodedContent.Length);
 
                             // write the actual content
-                            writer.Write(temp);
+                            writer.Write(encodedContent);
                             writer.Flush();
                         }
                         catch (Exception ex)
