@@ -308,16 +308,16 @@ namespace CaldaVel.MiteTia.DocumentAudit
                     if (entry.Properties.Count > 0)
                     {
                         // add any properties
-                        foreach (var name_ in entry.Properties.Keys)
+                        foreach (var propertyName in entry.Properties.Keys)
                         {
-                            object value = entry.Properties[name_];
+                            object value = entry.Properties[propertyName];
                             if (value != null)
                             {
                                 
                                 if (value.GetType().IsArray)
                                 {
                                     XElement propertyElement = new XElement("Property",
-                                                    new XAttribute("Name", name_),
+                                                    new XAttribute("Name", propertyName),
                                                     new XAttribute("Type", value.GetType().FullName));
 
                                     int index = 0;
@@ -337,7 +337,7 @@ namespace CaldaVel.MiteTia.DocumentAudit
                                     string value_string = (value is IFormattable) ? (value as IFormattable).ToString(null, CultureInfo.InvariantCulture) : value.ToString();
                                     
                                     element.Add(new XElement("Property",
-                                                    new XAttribute("Name", name_),
+                                                    new XAttribute("Name", propertyName),
                                                     new XAttribute("Type", value.GetType().FullName),
                                                     new XAttribute("Value", value_string)));
                                 }
