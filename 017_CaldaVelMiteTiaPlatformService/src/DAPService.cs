@@ -115,14 +115,14 @@ namespace CaldaVel.MiteTia.Platform.Service
 				int listenerPort = appConfig.RootNode[serviceNodeName, false].GetInt32(listenerPortTag, defaultListenerPort);
 				m_ServiceHost = new ServiceHost(m_Platform, new Uri[] { new Uri(String.Format("net.tcp://localhost:{0}/CaldaVel", listenerPort)) });
 
-				NetTcpBinding namedPipes = new NetTcpBinding(SecurityMode.None);
-				namedPipes.MaxReceivedMessageSize = 4 * 1024 * 1024 * 16; // 64MB
-				namedPipes.MaxBufferSize = 4 * 1024 * 1024 * 16;
-				namedPipes.ReaderQuotas = System.Xml.XmlDictionaryReaderQuotas.Max;
-				namedPipes.ReceiveTimeout = TimeSpan.MaxValue; // 10675199.02:48:05.4775807 ~= about 29243 years
+				NetTcpBinding tcpBinding = new NetTcpBinding(SecurityMode.None);
+				tcpBinding.MaxReceivedMessageSize = 4 * 1024 * 1024 * 16; // 64MB
+				tcpBinding.MaxBufferSize = 4 * 1024 * 1024 * 16;
+				tcpBinding.ReaderQuotas = System.Xml.XmlDictionaryReaderQuotas.Max;
+				tcpBinding.ReceiveTimeout = TimeSpan.MaxValue; // 10675199.02:48:05.4775807 ~= about 29243 years
 
 				//Allow us to connect to the pipe
-				m_ServiceHost.AddServiceEndpoint(typeof (SDK.IDocumentAuthenticationPlatform), namedPipes, "MiteTiaService");
+				m_ServiceHost.AddServiceEndpoint(typeof (SDK.IDocumentAuthenticationPlatform), tcpBinding, "MiteTiaService");
 
 				//Take the sessions and calls that .NET 4 takes: Mono's host keeps .NET 3.0's 10 sessions and accepts no channel past them
 				m_ServiceHost.Description.Behaviors.Add(new System.ServiceModel.Description.ServiceThrottlingBehavior { MaxConcurrentSessions = 100 * Environment.ProcessorCount, MaxConcurrentCalls = 16 * Environment.ProcessorCount });
