@@ -32,7 +32,7 @@ namespace CaldaVel.MiteTia.Platform.Service
             }
 
             this.m_Application = application;
-            this.m_Types = 0;
+            this.m_Types = MiteTiaSessionEventType.None;
             this.m_Process = process;
             this.m_CallbackChannel = callbackChannel;
         }
