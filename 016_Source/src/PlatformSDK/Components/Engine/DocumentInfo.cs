@@ -144,9 +144,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             readerInfo.Calibrated = m_ReaderInfo.Calibrated;
             readerInfo.CalibrationDate = m_ReaderInfo.CalibrationDate;
 
-            CaldaVel.MiteTia.SDK.TransactionDocument.DocumentInfo documentInfo = new CaldaVel.MiteTia.SDK.TransactionDocument.DocumentInfo(Id, Timestamp, (int)ElapsedTime.TotalMilliseconds, CompletionStatus, documentError, RiskFactor, Passed, documentType, ReaderInfo.DocumentSource, DocumentSize.Size.Millimeters, DocumentSize.SizeType.ToString(), Result, readerInfo, EngineRotationCorrection, EngineRotationCorrectionBack, LibraryReferenceOrientationCorrection, LibraryReferenceOrientationCorrectionBack, OrientationChanged,PresentationChanged);
-
-            return documentInfo;
+            return new CaldaVel.MiteTia.SDK.TransactionDocument.DocumentInfo(Id, Timestamp, (int)ElapsedTime.TotalMilliseconds, CompletionStatus, documentError, RiskFactor, Passed, documentType, ReaderInfo.DocumentSource, DocumentSize.Size.Millimeters, DocumentSize.SizeType.ToString(), Result, readerInfo, EngineRotationCorrection, EngineRotationCorrectionBack, LibraryReferenceOrientationCorrection, LibraryReferenceOrientationCorrectionBack, OrientationChanged,PresentationChanged);
         }
 
         public void DocumentComplete()
