@@ -240,8 +240,8 @@ namespace CaldaVel.MiteTia.Platform.Engine
                 // Use Pythagoreos to place inside the model circle.
                 // Additionally, the top area has already been removed by the rectangle above.
                 var bx = FFTSize.Width / 2 - cx;
-                var by = (float)cy;
-                var hx = (float)(bx * bx + by * by);
+                var by = cy;
+                var hx = bx * bx + by * by;
 
                 if (hx > Radius * TopCut)
                 {
