@@ -222,9 +222,9 @@ namespace CaldaVel.MiteTia.Platform.Engine
         public int Compare(object r1, object r2)
         {
             if ((r1 is RectangleM) && (r2 is RectangleM)) {
-                int t = ((RectangleM)r1).Y.Pixels;
-                int u = ((RectangleM)r2).Y.Pixels;
-                return t.CompareTo(u);
+                int y1 = ((RectangleM)r1).Y.Pixels;
+                int y2 = ((RectangleM)r2).Y.Pixels;
+                return y1.CompareTo(y2);
             }
             throw new CaldaVelException("Invalid object types passed");
         }
