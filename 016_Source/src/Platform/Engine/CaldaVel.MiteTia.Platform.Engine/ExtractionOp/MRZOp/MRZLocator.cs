@@ -209,8 +209,8 @@ namespace CaldaVel.MiteTia.Platform.Engine
 			{
 				diff = bottomRightHeight - bottomHeight;
 			}
-			double o = (double)diff/(double)bottomRightWidth;
-			mrzLocation.Skew = Math.Atan(o)*180/Math.PI;
+			double slope = (double)diff/(double)bottomRightWidth;
+			mrzLocation.Skew = Math.Atan(slope)*180/Math.PI;
 
 			// Pad all of the MRZ rectangles.  We do this last to make sure we don't pad 
 			// the width/height values used in the skew calculation.
