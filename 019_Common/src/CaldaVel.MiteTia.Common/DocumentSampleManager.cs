@@ -213,10 +213,10 @@ namespace CaldaVel.MiteTia.Common
                     contentType = "image/vnd.ms-photo";
                 }
                 string path = fi.FullName;
-                var id = new ImageDescription(side, lighting, contentType, path);
-                result.ImageDescriptions.Add(id);
+                var imageDescription = new ImageDescription(side, lighting, contentType, path);
+                result.ImageDescriptions.Add(imageDescription);
                 byte[] bytes = File.ReadAllBytes(path);
-                result.ImageBytes.Add(id, bytes);
+                result.ImageBytes.Add(imageDescription, bytes);
             }
 
 			if (string.IsNullOrEmpty(result.DeviceName)) result.DeviceName = "(unknown)";
@@ -336,10 +336,10 @@ namespace CaldaVel.MiteTia.Common
                     string side = node.Element(xmlns + "Side").Value;
                     string contentType = node.Element(xmlns + "ContentType").Value;
                     string uri = node.Element(xmlns + "Uri").Value;
-                    var id = new ImageDescription(side, lighting, contentType, uri);
-                    result.ImageDescriptions.Add(id);
+                    var imageDescription = new ImageDescription(side, lighting, contentType, uri);
+                    result.ImageDescriptions.Add(imageDescription);
                     byte[] bytes = GetBytesForUri(uri, credentials);
-                    result.ImageBytes.Add(id, bytes);
+                    result.ImageBytes.Add(imageDescription, bytes);
                 }
             }
 
