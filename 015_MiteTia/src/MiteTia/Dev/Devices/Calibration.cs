@@ -85,7 +85,7 @@ namespace CaldaVel.MiteTia.Devices
 		public string GetCalibrationFileName(DocumentLighting lighting, bool checkIfExists)
 		{
 			DocumentLighting calibLighting = (DocumentLighting)lighting.Clone();
-			if(calibLighting.Axis == 0)
+			if(calibLighting.Axis == DocumentLighting.LightAxis.Default)
 			{
 				calibLighting.Axis = DocumentLighting.LightAxis.Both;
 			}
