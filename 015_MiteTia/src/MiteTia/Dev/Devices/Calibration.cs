@@ -35,10 +35,10 @@ namespace CaldaVel.MiteTia.Devices
 		/// <returns>Calibration Bitmap or null if calibration image can't be found</returns>
 		public Bitmap GetCalibrationImage(DocumentLighting lighting)
 		{
-			object tempObject = m_CalibrationImages[lighting];
+			object cacheEntry = m_CalibrationImages[lighting];
 			Bitmap calibrationBmp = null;
 
-			if (tempObject == null)
+			if (cacheEntry == null)
 			{
 				// Read the calibration image from file
 				// Not found in cache, load it up
@@ -60,17 +60,17 @@ namespace CaldaVel.MiteTia.Devices
 				{
 					Log.Warning("IdentifyDevice: No calibration image found for lighting {0}", lighting);
 						
-					tempObject = "Placeholder";
-					m_CalibrationImages[lighting] = tempObject;
+					cacheEntry = "Placeholder";
+					m_CalibrationImages[lighting] = cacheEntry;
 				}
 				else
 				{
 					m_CalibrationImages[lighting] = calibrationBmp;
 				}
 			}
-			else if (tempObject != null && tempObject is Bitmap) 
+			else if (cacheEntry != null && cacheEntry is Bitmap) 
 			{
-				calibrationBmp = (Bitmap)tempObject;
+				calibrationBmp = (Bitmap)cacheEntry;
 			}
 
 			return calibrationBmp;
