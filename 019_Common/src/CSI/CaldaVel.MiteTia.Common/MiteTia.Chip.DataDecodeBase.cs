@@ -13,25 +13,25 @@ namespace CaldaVel.MiteTia.Common
 
 		public int ReadByteMask(int length)
 		{
-			byte[] tmp = ReadBytes(length);
+			byte[] bytes = ReadBytes(length);
 			int result = 0;
-			for (int i = 0; i < tmp.Length; i++)
+			for (int i = 0; i < bytes.Length; i++)
 			{
-				result |= (tmp[i] << (((tmp.Length - i) - 1) * 8));
+				result |= (bytes[i] << (((bytes.Length - i) - 1) * 8));
 			}
 			return result;
 		}
 
 		public override Int16 ReadInt16()
 		{
-			byte[] tmp = ReadBytes(2);
-			return (Int16)((tmp[0] << 8) | tmp[1]);
+			byte[] bytes = ReadBytes(2);
+			return (Int16)((bytes[0] << 8) | bytes[1]);
 		}
 
 		public override Int32 ReadInt32()
 		{
-			byte[] tmp = ReadBytes(4);
-			return (tmp[0] << 24) | (tmp[1] << 16) | (tmp[2] << 8) | tmp[3];
+			byte[] bytes = ReadBytes(4);
+			return (bytes[0] << 24) | (bytes[1] << 16) | (bytes[2] << 8) | bytes[3];
 		}
 
 		public String ReadString(int length)
