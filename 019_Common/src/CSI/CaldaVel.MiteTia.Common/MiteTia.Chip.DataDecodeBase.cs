@@ -62,23 +62,23 @@ namespace CaldaVel.MiteTia.Common
 
 		public Int16 ReadTagLength()
 		{
-			int tag = ReadByte();
+			int length = ReadByte();
 
-			switch (tag)
+			switch (length)
 			{
 				case 0x81:
-					tag = ReadByte();
+					length = ReadByte();
 					break;
 
 				case 0x82:
-					tag = (ReadByte() << 8) | ReadByte();
+					length = (ReadByte() << 8) | ReadByte();
 					break;
 			}
 
-			if (tag > Int16.MaxValue || tag > RemainingLength)
-				throw new InvalidDataException(String.Format("Invalid tag length (length={0}, remaining={1})", tag, RemainingLength));
+			if (length > Int16.MaxValue || length > RemainingLength)
+				throw new InvalidDataException(String.Format("Invalid tag length (length={0}, remaining={1})", length, RemainingLength));
 
-			return (Int16)tag;
+			return (Int16)length;
 		}
 
 		public int RemainingLength
