@@ -2281,17 +2281,17 @@ namespace CaldaVel.MiteTia.Platform.Engine
 
             AuditTuple tuple = new AuditTuple { Audit = m_CurrentDocument.Audit, Name = auditFileNameWithExtension };
 
-            ThreadPool.QueueUserWorkItem((_target) =>
+            ThreadPool.QueueUserWorkItem((state) =>
                 {
-                    var t = _target as AuditTuple;
+                    var queuedAudit = state as AuditTuple;
 
                     try
                     {
-                        t.Audit.TrySave(t.Name);
+                        queuedAudit.Audit.TrySave(queuedAudit.Name);
                     }
                     catch (Exception ex)
                     {
-                        Log.Warning(ex, String.Format("Exception thrown while trying to save audit - {0}", t.Name));
+                        Log.Warning(ex, String.Format("Exception thrown while trying to save audit - {0}", queuedAudit.Name));
                     }
                 }, tuple);
         }
