@@ -112,11 +112,11 @@ namespace CaldaVel.MiteTia.Platform.Engine
                                 break;
                         }
 
-                        byte[] tmp = Encoding.ASCII.GetBytes(documentField.Text.Text);
+                        byte[] barcodeBytes = Encoding.ASCII.GetBytes(documentField.Text.Text);
                         if (Log.IsInternalEnabled)
-                            Log.Internal("PcrBarcodeExtractor: Extracted barcode (type={0}, length={1} bytes, value={2})", pcrBarcodeTypeExtracted, tmp.Length, documentField.Text.Text);
+                            Log.Internal("PcrBarcodeExtractor: Extracted barcode (type={0}, length={1} bytes, value={2})", pcrBarcodeTypeExtracted, barcodeBytes.Length, documentField.Text.Text);
                         else
-                            Log.Debug("PcrBarcodeExtractor: Extracted barcode (type={0}, length={1} bytes, value=<private>)", pcrBarcodeTypeExtracted, tmp.Length);
+                            Log.Debug("PcrBarcodeExtractor: Extracted barcode (type={0}, length={1} bytes, value=<private>)", pcrBarcodeTypeExtracted, barcodeBytes.Length);
                     }
                     else
                     {
