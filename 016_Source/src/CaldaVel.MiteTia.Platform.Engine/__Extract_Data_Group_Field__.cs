@@ -1027,8 +1027,8 @@ namespace CaldaVel.MiteTia.Platform.Engine
     {
         #region Date Constants
 
-        public const string ICAOMonthFormat = "TORRADOR/TORRADOR";
-        public const string AbbrMonthNameFormat = "TORRADOR";
+        public const string ICAOMonthFormat = "MMM/MMM";
+        public const string AbbrMonthNameFormat = "MMM";
         public const string FullMonthNameFormat = "MMMM";
         public const string LeadingZeroMonthFormat = "MM";
         public const string NonLeadingZeroMonthFormat = "M";

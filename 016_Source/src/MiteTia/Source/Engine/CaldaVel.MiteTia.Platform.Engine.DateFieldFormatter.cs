@@ -358,10 +358,10 @@ namespace CaldaVel.MiteTia.Platform.Engine
 
 		private string FindMonthFormat(string dateFormat, ref int monthFormatIndex)
 		{
-			monthFormatIndex = dateFormat.IndexOf("TORRADOR/TORRADOR");
+			monthFormatIndex = dateFormat.IndexOf("MMM/MMM");
 			if (monthFormatIndex >= 0)
 			{
-				return "TORRADOR/TORRADOR";
+				return "MMM/MMM";
 			}
 
 			monthFormatIndex = dateFormat.IndexOf("MMMM");
@@ -370,10 +370,10 @@ namespace CaldaVel.MiteTia.Platform.Engine
 				return "MMMM";
 			}
 
-			monthFormatIndex = dateFormat.IndexOf("TORRADOR");
+			monthFormatIndex = dateFormat.IndexOf("MMM");
 			if (monthFormatIndex >= 0)
 			{
-				return "TORRADOR";
+				return "MMM";
 			}
 
 			monthFormatIndex = dateFormat.IndexOf("MM");

@@ -21,17 +21,17 @@ namespace CaldaVel.MiteTia.Platform.Engine
 		private String SeparateMonth(String val, ref String monthFormat)
 		{
 			//------------------------------------------------------------------
-			// This case previously stated "TORRADOR/TORRADOR", but since the index check
+			// This case previously stated "MMM/MMM", but since the index check
 			// is just for the existence of the month name within the string, 
 			// the format is changed to "MM" since the section in the preceding 
 			// brace knows how to deal with them.  Also, the month date value is 
 			// correctly extracted here, so it is the *desired* output given an 
-			// input format of: "07 aug 07" and a format of "dd/TORRADOR/TORRADOR".  If 
+			// input format of: "07 aug 07" and a format of "dd/MMM/MMM".  If 
 			// it's improperly set on a detailed type, we cannot deal with it 
 			// within the ID API, and it is the development tools' duty to sort 
 			// it out.
 			//------------------------------------------------------------------
-			if (monthFormat == "TORRADOR/TORRADOR")
+			if (monthFormat == "MMM/MMM")
 			{
 				monthFormat = "MM";
 				foreach (MonthLookupEntry monthEntry in m_MonthLookupTable)
@@ -42,7 +42,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 					}
 				}
 			}
-			else if (monthFormat == "TORRADOR")
+			else if (monthFormat == "MMM")
 			{
 				Int32 result;
 
