@@ -33,7 +33,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 
 			double coveragePercent = 0;
 
-			int resultPercent = (int)B900InkCheck.InfraredOnlyInkCheck(docRegion.Bitmap, info, out coveragePercent); 
+			int resultPercent = B900InkCheck.InfraredOnlyInkCheck(docRegion.Bitmap, info, out coveragePercent); 
 			audit.SetPropertyValue(CaldaVel.MiteTia.DocumentAudit.Audit.Percent, resultPercent);
 			if (resultPercent >= info.ThresholdPercent && resultPercent <= info.HighThresholdPercent)
 			{
