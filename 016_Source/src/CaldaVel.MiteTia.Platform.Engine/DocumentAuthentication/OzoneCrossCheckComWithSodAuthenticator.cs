@@ -18,8 +18,8 @@ namespace CaldaVel.MiteTia.Platform.Engine
         public override void Authenticate(IDocument document, DocumentAuthentication docAuth, CaldaVel.MiteTia.DocumentAudit.IAuditEntry audit)
         {
             var fields = document.GetFields();
-            var comField = fields.FirstOrDefault(f => f.LibraryField.Name == "Data_SmartCard_EF.COM") as DocumentField;
-            var sodField = fields.FirstOrDefault(f => f.LibraryField.Name == "Data_SmartCard_EF.SOD") as DocumentField;
+            var comField = fields.FirstOrDefault(f => f.LibraryField.Name == "Data_SmartCard_EF.COM");
+            var sodField = fields.FirstOrDefault(f => f.LibraryField.Name == "Data_SmartCard_EF.SOD");
 
             if (comField?.Value is byte[] && sodField?.Value is byte[])
             {

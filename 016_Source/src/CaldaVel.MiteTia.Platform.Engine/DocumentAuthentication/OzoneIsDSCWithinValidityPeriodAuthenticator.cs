@@ -17,7 +17,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 
         public override void Authenticate(IDocument document, DocumentAuthentication docAuth, CaldaVel.MiteTia.DocumentAudit.IAuditEntry audit)
         {
-            var sodField = document.GetFields().FirstOrDefault(f => f.LibraryField.Name == "Data_SmartCard_EF.SOD") as DocumentField;
+            var sodField = document.GetFields().FirstOrDefault(f => f.LibraryField.Name == "Data_SmartCard_EF.SOD");
 
             if (sodField?.Value is byte[])
             {

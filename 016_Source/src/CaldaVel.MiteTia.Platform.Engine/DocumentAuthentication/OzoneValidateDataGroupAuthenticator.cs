@@ -26,9 +26,9 @@ namespace CaldaVel.MiteTia.Platform.Engine
 
             var fields = document.GetFields();
             string fieldName = string.Format("Data_SmartCard_EF.{0}", info.DataGroup);
-            var dataField = fields.FirstOrDefault(f => f.LibraryField.Name == fieldName) as DocumentField;
+            var dataField = fields.FirstOrDefault(f => f.LibraryField.Name == fieldName);
 
-            var sodField = fields.FirstOrDefault(f => f.LibraryField.Name == "Data_SmartCard_EF.SOD") as DocumentField;
+            var sodField = fields.FirstOrDefault(f => f.LibraryField.Name == "Data_SmartCard_EF.SOD");
 
             if (dataField?.Value is byte[] && sodField?.Value is byte[])
             {
