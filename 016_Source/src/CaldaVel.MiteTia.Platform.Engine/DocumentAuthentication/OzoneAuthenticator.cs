@@ -37,7 +37,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
         /// Data exchange with the client application is accomplished only through the <see cref="IDocument"/> object.</remarks>
         public override void Authenticate(IDocument document, DocumentAuthentication authentication, CaldaVel.MiteTia.DocumentAudit.IAuditEntry audit)
         {
-            var clientResult = (document as DocumentContext).OzoneClient.Result as IOzoneClientResponse;
+            var clientResult = (document as DocumentContext).OzoneClient.Result;
             
             if (clientResult == null)
             {
