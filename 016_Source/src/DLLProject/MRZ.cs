@@ -194,7 +194,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             {
                 if (cachedValue is MRZLocation)
                     result = (MRZLocation)cachedValue;
-                return (MRZLocation)result;
+                return result;
             }
 
             // Cache not used
