@@ -422,7 +422,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                 }
             }
 
-            Log.Internal("LightnessThreshold=[{0}] SaturationThreshold=[{1}]", (int)lightnessThreshold, (int)saturationThreshold);
+            Log.Internal("LightnessThreshold=[{0}] SaturationThreshold=[{1}]", lightnessThreshold, saturationThreshold);
 
             IppNET.ThresholdLTValGTVal(hueBitmap, Rectangle.Empty, (byte)lightnessThreshold, (byte)0, (byte)(lightnessThreshold), (byte)255);
             IppNET.ThresholdLTValGTVal(satBitmap, Rectangle.Empty, (byte)saturationThreshold, (byte)0, (byte)(saturationThreshold), (byte)255);
