@@ -535,7 +535,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 				return null;
 			}
 
-			String fontFileName = (String)resTable[(Single)clipResolution];
+			String fontFileName = (String)resTable[clipResolution];
 			if (fontFileName != null)
 			{
 				// Found exact match
