@@ -22,11 +22,11 @@ namespace CaldaVel.MiteTia.Platform.Engine
             if (settings != null)
             {
                 this.m_Region = settings.Get<Region>("region");
-                this.m_minimumResolution = (float)settings.Get("minimumResolution", this.m_minimumResolution);
-                this.m_maximumResolution = (float)settings.Get("maximumResolution", this.m_maximumResolution);
-                this.m_definedResolution = (float)settings.Get("definedResolution", this.m_definedResolution);
+                this.m_minimumResolution = settings.Get("minimumResolution", this.m_minimumResolution);
+                this.m_maximumResolution = settings.Get("maximumResolution", this.m_maximumResolution);
+                this.m_definedResolution = settings.Get("definedResolution", this.m_definedResolution);
                 this.m_convertColorToGray = settings.Get("convertColorToGray", this.m_convertColorToGray);
-                this.m_thresholdingK = (float)settings.Get("thresholdingK", this.m_thresholdingK);
+                this.m_thresholdingK = settings.Get("thresholdingK", this.m_thresholdingK);
                 this.m_localMaximaMaskSize = settings.Get("localMaximaMaskSize", this.m_localMaximaMaskSize);
                 this.m_localMaximaMaskSet = settings.Get("localMaximaMaskSet", this.m_localMaximaMaskSet);
                 this.m_smallestTargetDim = settings.Get("smallestTargetDim", this.m_smallestTargetDim);
