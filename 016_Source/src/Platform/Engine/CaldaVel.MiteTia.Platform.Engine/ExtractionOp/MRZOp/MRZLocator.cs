@@ -122,7 +122,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 		{
 			int rowCount = documentSize == CaldaVel.MiteTia.Common.StandardSize.Size101 ? id1MRZRowCount : otherMRZRowCount;
 
-			MRZLocation mrzLocation = new MRZLocation((int)rowCount, horizontalResolution);
+			MRZLocation mrzLocation = new MRZLocation(rowCount, horizontalResolution);
 
 			// First we do a very rough search for the edge of the rows.  The x,y,height,width values of
 			// of the MRZLocations will be iffy at this point so they aren't used other than for a rough
@@ -537,7 +537,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 					total += (int)(stdDeviation+0.5);
 					xTemp += cellWidth;
 				}
-				stdDev[offset] = (int)(total/checkCount);
+				stdDev[offset] = total/checkCount;
 				offset++;
 				yTemp++;
 			}
