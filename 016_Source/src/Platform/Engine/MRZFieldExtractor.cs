@@ -99,7 +99,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             }
             else
             {
-                DocumentAnchor documentAnchor = (DocumentAnchor)document.GetAnchor(anchor);
+                DocumentAnchor documentAnchor = document.GetAnchor(anchor);
                 if (documentAnchor != null)
                 {
                     DocumentField results = (DocumentField)documentAnchor.Results;
