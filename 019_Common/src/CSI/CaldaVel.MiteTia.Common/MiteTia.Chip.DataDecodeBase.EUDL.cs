@@ -246,7 +246,7 @@ namespace CaldaVel.MiteTia.Common
 									throw GetUnexpectedDataTagException(tag);
 							}
 
-							dgLength -= (Int16)(length);
+							dgLength -= length;
 						}
 
 						break;
