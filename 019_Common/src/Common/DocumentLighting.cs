@@ -379,7 +379,7 @@ namespace CaldaVel.MiteTia.Common
         /// <inheritdoc />
         public override string ToString()
         {
-            if ((int)this.Axis == 0)
+            if (this.Axis == LightAxis.Default)
             {
                 return this.Spectrum.ToString();
             }
