@@ -240,7 +240,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             if (document.IsClassified)
             {
                 document.Document.Fields.Add(result);
-                // patch defect 653 - index out of range exceptions all over the place here due to nulls empty
+                // guards against index out of range exceptions all over the place here due to nulls empty
                 if (result.Value != null && (!result.LibraryField.Hidden || m_ShowHiddenFields) && result.LibraryField.Type != typeof(object))
                 {
                     m_Engine.FireFieldChanged(result);
@@ -356,10 +356,10 @@ namespace CaldaVel.MiteTia.Platform.Engine
 
         private void ExtractFields1(DocumentContext document, IEnumerable<Field> fields)
         {
-            // patch defect 2082 - we are logging every completion percent and the fields and bypassing the explicit fields wait later on.
+            // we are logging every completion percent and the fields and bypassing the explicit fields wait later on.
             foreach (Field field in fields)
             {
-                // defect 55797-document cancel does not cancel document request, result:  document transaction did not cancel if we are ExtractingFields
+                // a document cancel must also cancel this request, or the document transaction does not cancel while we are ExtractingFields
                 if (document.DocumentInfo.CompletionStatus == DocumentCompletionStatus.CANCELLED)
                 {
                     Log.Info($"DocumentFieldExtractor:  ExtractFields cancelled");
