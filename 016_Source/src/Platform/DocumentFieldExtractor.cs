@@ -312,14 +312,14 @@ namespace CaldaVel.MiteTia.Platform.Engine
             {
                 var fields = sideToFields[side].Where(f => FieldExists(f)).Where(f => !(f.Processor.Instance is ConcatenationFieldExtractor) && !(f.Processor.Instance is BiasedFieldExtractor) && !(f.Processor.Instance is SubFieldExtractor) && !(f.Processor.Instance is FieldExtractor));
                 document.CurrentSide = side;
-                ExtractFields1(document, fields);
+                ExtractFields(document, fields);
             }
 
             foreach (var side in sideToFields.Keys)
             {
                 var fields = sideToFields[side].Where(f => FieldExists(f)).Where(f => f.Processor.Instance is ConcatenationFieldExtractor || f.Processor.Instance is BiasedFieldExtractor || f.Processor.Instance is SubFieldExtractor);
                 document.CurrentSide = side;
-                ExtractFields1(document, fields);
+                ExtractFields(document, fields);
             }
 
             var completionBasedFields = new List<Field>();
@@ -328,7 +328,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                 completionBasedFields.AddRange(sideToFields[side].Where(f => FieldExists(f)).Where(f => f.Processor.Instance is FieldExtractor));
             }
 
-            ExtractFields1(document, completionBasedFields);
+            ExtractFields(document, completionBasedFields);
 
             if (document.HasChipData)
             {
@@ -354,7 +354,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             Log.Debug("DocumentFieldExtractor ExtractFields complete.");
         }
 
-        private void ExtractFields1(DocumentContext document, IEnumerable<Field> fields)
+        private void ExtractFields(DocumentContext document, IEnumerable<Field> fields)
         {
             // we are logging every completion percent and the fields and bypassing the explicit fields wait later on.
             foreach (Field field in fields)
