@@ -93,7 +93,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                 }
                 try
                 {
-                    Authenticate1(document, authentication);
+                    Authenticate(document, authentication);
                 }
                 catch (Exception ex)
                 {
@@ -112,7 +112,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                 }
                 try
                 {
-                    Authenticate1(document, authentication);
+                    Authenticate(document, authentication);
                 }
                 catch (Exception ex)
                 {
@@ -122,7 +122,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             Log.Debug("DocumentAuthenticator:  Authenticate complete");
         }
 
-        private void Authenticate1(DocumentContext document, Authentication libraryAuthentication)
+        private void Authenticate(DocumentContext document, Authentication libraryAuthentication)
         {
             Log.Debug("Calling authenticator {0}", libraryAuthentication.Name);
 
