@@ -106,7 +106,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
             stopwatch.Stop();
             Log.Debug("DocumentClassifier:  Generated candidate list, time={0} ms", stopwatch.ElapsedMilliseconds);
 
-            Document    doc = Classify1(document, initialCandidates);
+            Document    doc = Classify(document, initialCandidates);
 
             if ((doc == null) || (document.DocumentInfo.CompletionStatus == DocumentCompletionStatus.Completed))
             {
@@ -121,7 +121,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
         }
 
 
-        private Document Classify1(DocumentContext document, IEnumerable<Candidate> initialCandidates)
+        private Document Classify(DocumentContext document, IEnumerable<Candidate> initialCandidates)
         {
             IEnumerable<Candidate> candidates = initialCandidates;
             Log.Debug("DocumentClassifier: candidate count={0}", candidates.Count());
