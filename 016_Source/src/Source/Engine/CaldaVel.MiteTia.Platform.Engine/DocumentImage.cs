@@ -98,7 +98,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 			{
 				if ((bool)m_needsSetResolution)
 				{
-					SetResolution(m_needsSetResolutionValue1, m_needsSetResolutionValue2, true);
+					SetResolution(m_needsSetResolutionHorizontal, m_needsSetResolutionVertical, true);
 					m_needsSetResolution = false;
 				}
 			}
@@ -195,7 +195,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 				{
 					if ((bool)m_needsSetResolution)
 					{
-						SetResolution(m_needsSetResolutionValue1, m_needsSetResolutionValue2, true);
+						SetResolution(m_needsSetResolutionHorizontal, m_needsSetResolutionVertical, true);
 						m_needsSetResolution = false;
 					}
 				}
@@ -224,8 +224,8 @@ namespace CaldaVel.MiteTia.Platform.Engine
 					lock (m_needsSetResolutionLock)
 					{
 						m_needsSetResolution = true;
-						m_needsSetResolutionValue1 = ((float)value.Width) / m_HorizontalSize;
-						m_needsSetResolutionValue2 = ((float)value.Height) / m_VerticalSize;
+						m_needsSetResolutionHorizontal = ((float)value.Width) / m_HorizontalSize;
+						m_needsSetResolutionVertical = ((float)value.Height) / m_VerticalSize;
 					}
                 }
 			}
@@ -346,8 +346,8 @@ namespace CaldaVel.MiteTia.Platform.Engine
 				lock (m_needsSetResolutionLock)
 				{
                 m_needsSetResolution = true;
-					m_needsSetResolutionValue1 = horizontalSize;
-					m_needsSetResolutionValue2 = verticalSize;
+					m_needsSetResolutionHorizontal = horizontalSize;
+					m_needsSetResolutionVertical = verticalSize;
 				}
 
 				return;
@@ -454,8 +454,8 @@ namespace CaldaVel.MiteTia.Platform.Engine
 
 		private object m_needsSetResolution = false;
 		private readonly object m_needsSetResolutionLock = new object();
-		private float m_needsSetResolutionValue1;
-		private float m_needsSetResolutionValue2;
+		private float m_needsSetResolutionHorizontal;
+		private float m_needsSetResolutionVertical;
 
 		/// <summary>
 		/// Sets the finalized.
@@ -466,7 +466,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 			lock (m_needsSetResolutionLock)
 			{
 				if ((bool)m_needsSetResolution)
-					SetResolution(m_needsSetResolutionValue1, m_needsSetResolutionValue2, true);
+					SetResolution(m_needsSetResolutionHorizontal, m_needsSetResolutionVertical, true);
 			}
 
 			lock (this)
