@@ -399,7 +399,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 		private static void RefineLeftEdgeRows(BitmapData bitmapData, float horizontalResolution, float verticalResolution, ref MRZLocation mrzLocation)
 		{
 			int rowCount = mrzLocation.MRZLine.Length;
-			int cellWidth = (int)(0.5f*horizontalResolution+0.5);
+			int cellWidth = (int)(refinedCellWidthInches*horizontalResolution+0.5);
 			int cellHeight = (int)(refinedCellHeightInches*verticalResolution+0.5);
 			for (int index = 0; index < rowCount; index++)
 			{
@@ -427,7 +427,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 		private static void RefineRightEdgeRows(BitmapData bitmapData, float horizontalResolution, float verticalResolution, ref MRZLocation mrzLocation, int rightTopEdgeAdjustment)
 		{
 			int rowCount = mrzLocation.MRZLine.Length;
-			int cellWidth = (int)(0.5f*horizontalResolution+0.5);
+			int cellWidth = (int)(refinedCellWidthInches*horizontalResolution+0.5);
 			int cellHeight = (int)(refinedCellHeightInches*verticalResolution+0.5);
 			for (int index = 0; index < rowCount; index++)
 			{
@@ -458,7 +458,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 		private static int WalkRow(BitmapData bitmapData, float horizontalResolution, float verticalResolution, 
 			int x, bool topEdge, int startingRowEdge, ref MRZLocation mrzLocation)
 		{
-			int cellWidth = (int)(0.5f*horizontalResolution+0.5);
+			int cellWidth = (int)(refinedCellWidthInches*horizontalResolution+0.5);
 			int cellHeight = (int)(refinedCellHeightInches*verticalResolution+0.5);
 
 			int fieldWidthCells = (bitmapData.Width-x)/cellWidth - 1;
