@@ -17,6 +17,7 @@ namespace MiteTia.Tests.Demo
 	/// <summary>
 	/// The MiteTia Authenticator's jobs, through its main window connected to a platform over TCP.
 	/// </summary>
+	[Collection("Platform")]
 	public class DemoApplicationTests
 	{
 		[Fact]

@@ -16,6 +16,7 @@ namespace MiteTia.Tests.Sdk
 	/// <summary>
 	/// A real MiteTiaSession against a platform hosted over TCP on this machine.
 	/// </summary>
+	[Collection("Platform")]
 	public class SessionTests
 	{
 		private static MiteTiaSession NewSession(int port, ThreadModel model)

@@ -18,6 +18,7 @@ namespace MiteTia.Tests.Sentinel
 	/// <summary>
 	/// The routes of the Sentinel REST API over HTTP, each through a session on the test-side platform.
 	/// </summary>
+	[Collection("Platform")]
 	public class SentinelServiceTests : IClassFixture<SentinelFixture>
 	{
 		private readonly SentinelFixture m_Sentinel;

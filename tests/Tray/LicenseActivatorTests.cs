@@ -16,7 +16,7 @@ namespace MiteTia.Tests.Tray
 	/// The licence activator on a machine without a licence, with the licence service and server played by the
 	/// stand-in that refuses every grant.
 	/// </summary>
-	[Collection("Tray")]
+	[Collection("Platform")]
 	public class LicenseActivatorTests : IDisposable
 	{
 		private readonly string m_Folder;

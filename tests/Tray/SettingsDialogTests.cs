@@ -13,7 +13,7 @@ namespace MiteTia.Tests.Tray
 	/// <summary>
 	/// The tray's settings dialog: its tabs show and store the platform settings, and its sound profiles.
 	/// </summary>
-	[Collection("Tray")]
+	[Collection("Platform")]
 	public class SettingsDialogTests : IDisposable
 	{
 		private readonly Form m_Form;

@@ -13,8 +13,9 @@ using Xunit;
 
 namespace MiteTia.Tests.Tray
 {
-	/// <summary>Frees the platform's port for the tests that run after the tray's.</summary>
-	[CollectionDefinition("Tray")]
+	/// <summary>The tests that start a platform: one at a time, since they share MITETIA_PLATFORM_SERVICE and the service's lock file.
+	/// Frees the platform's port for the tests that run after the tray's.</summary>
+	[CollectionDefinition("Platform")]
 	public class TrayCollection : ICollectionFixture<TrayCollection>, IDisposable
 	{
 		public void Dispose()
@@ -26,7 +27,7 @@ namespace MiteTia.Tests.Tray
 	/// <summary>
 	/// The tray program's jobs, with the platform service played by <see cref="TrayPlatform"/>.
 	/// </summary>
-	[Collection("Tray")]
+	[Collection("Platform")]
 	public class SystemTrayTests : IDisposable
 	{
 		internal static TrayPlatform s_Platform;
