@@ -16,7 +16,7 @@ namespace MiteTia.Tests.Tray
 	/// <summary>The tests that start a platform: one at a time, since they share MITETIA_PLATFORM_SERVICE and the service's lock file.
 	/// Frees the platform's port for the tests that run after the tray's.</summary>
 	[CollectionDefinition("Platform")]
-	public class TrayCollection : ICollectionFixture<TrayCollection>, IDisposable
+	public class PlatformCollection : ICollectionFixture<PlatformCollection>, IDisposable
 	{
 		public void Dispose()
 		{
