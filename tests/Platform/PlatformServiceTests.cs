@@ -2,6 +2,8 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.NetworkInformation;
 using System.Reflection;
 using System.ServiceModel;
 using System.Threading;
@@ -98,6 +100,19 @@ namespace MiteTia.Tests.Platform
 				session.Close();
 				Assert.False(session.IsConnected);
 				Assert.Equal(PlatformState.Disconnected, session.PlatformStatus);
+			}
+		}
+
+		/// <summary>The platform takes connections on this machine only.</summary>
+		[Fact]
+		public void PlatformListensOnThisMachineOnly()
+		{
+			int port = PlatformTestSupport.FreePort();
+			using (StartService(false, port))
+			{
+				IPEndPoint[] listeners = IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Where(e => e.Port == port).ToArray();
+				Assert.NotEmpty(listeners);
+				Assert.All(listeners, e => Assert.True(IPAddress.IsLoopback(e.Address), e.ToString()));
 			}
 		}
 

@@ -252,7 +252,7 @@ namespace CaldaVel.MiteTia.Platform.Engine.Data
                 {
                     m_ServiceHost = new ServiceHost(
                         new DocumentSampleBuilder(this),
-                        new Uri(string.Format("net.tcp://localhost:{0}/CaldaVel/MiteTiaService/DocumentSampleBuilder", FreeTcpPort())));
+                        new Uri(string.Format("net.tcp://127.0.0.1:{0}/CaldaVel/MiteTiaService/DocumentSampleBuilder", FreeTcpPort())));
 
                     NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
                     binding.HostNameComparisonMode = HostNameComparisonMode.Exact;

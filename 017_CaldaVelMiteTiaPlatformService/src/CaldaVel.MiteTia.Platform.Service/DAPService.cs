@@ -113,7 +113,7 @@ namespace CaldaVel.MiteTia.Platform.Service
 
 				//Create our service host (TCP on this machine: named pipes do not work under Mono)
 				int listenerPort = appConfig.RootNode[serviceNodeName, false].GetInt32(listenerPortTag, defaultListenerPort);
-				m_ServiceHost = new ServiceHost(m_Platform, new Uri[] { new Uri(String.Format("net.tcp://localhost:{0}/CaldaVel", listenerPort)) });
+				m_ServiceHost = new ServiceHost(m_Platform, new Uri[] { new Uri(String.Format("net.tcp://127.0.0.1:{0}/CaldaVel", listenerPort)) });
 
 				NetTcpBinding tcpBinding = new NetTcpBinding(SecurityMode.None);
 				tcpBinding.MaxReceivedMessageSize = 4 * 1024 * 1024 * 16; // 64MB
