@@ -117,6 +117,11 @@ namespace MiteTia.Tests.Wpf
 			DocumentViewModel minor = Show(NewDocument(AuthenticationResult.Passed, DateTime.Today.AddYears(-18), DateTime.Today.AddYears(3)));
 			Assert.Equal(AuthenticationResult.Attention, minor.AuthenticationResult);
 			Assert.Equal(18, minor.Age);
+
+			// an underage holder whose document is also expiring is flagged too
+			Settings.Default.AcceptExpiringEnabled = true;
+			DocumentViewModel expiringMinor = Show(NewDocument(AuthenticationResult.Passed, DateTime.Today.AddYears(-18), DateTime.Today.AddDays(20)));
+			Assert.Contains(expiringMinor.Alerts, a => a.Disposition == RevealID.Properties.Resources.AuthenticationDisposition_Underage);
 		}
 
 		[Fact]

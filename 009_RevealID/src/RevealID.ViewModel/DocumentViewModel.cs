@@ -1078,7 +1078,8 @@ namespace RevealID.ViewModel
 
         private void CheckUnderage()
         {
-            if (Settings.Default.UnderageEnabled && this.AuthenticationResult == AuthenticationResult.Passed)
+            // A passed document stays subject to this check when the expiring check (which inserts its alert first) changed its result
+            if (Settings.Default.UnderageEnabled && (this.AuthenticationResult == AuthenticationResult.Passed || this.Alerts.FirstOrDefault()?.Name == "Document Expiring"))
             {
                 if (this.Age.HasValue && this.Age.Value < Settings.Default.UnderageYears)
                 {
