@@ -25,9 +25,9 @@ namespace DocumentSampleCollector
 			if (UseRating.IsChecked == true)
 			{
 				if (Passed.IsChecked == true)
-					List.List.SuspectResults.Add(AuthenticationResult.Passed);
-				else if (List.List.AttentionResults.Contains(AuthenticationResult.Passed))
-					List.List.SuspectResults.Remove(AuthenticationResult.Passed);
+					List.List.PassedResults.Add(AuthenticationResult.Passed);
+				else if (List.List.PassedResults.Contains(AuthenticationResult.Passed))
+					List.List.PassedResults.Remove(AuthenticationResult.Passed);
 			}
 		}
 
@@ -38,7 +38,7 @@ namespace DocumentSampleCollector
 				if (Attention.IsChecked == true)
 					List.List.AttentionResults.Add(AuthenticationResult.Attention);
 				else if (List.List.AttentionResults.Contains(AuthenticationResult.Attention))
-					List.List.SuspectResults.Remove(AuthenticationResult.Attention);
+					List.List.AttentionResults.Remove(AuthenticationResult.Attention);
 			}
 		}
 
