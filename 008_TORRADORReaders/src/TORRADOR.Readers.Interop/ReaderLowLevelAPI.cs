@@ -481,7 +481,8 @@ namespace TORRADOR.Readers.Interop
         [DllImport("TORRADORReaderLowLevelAPI", EntryPoint = "TORRADORReader_RFOpenEx", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
         internal static extern ErrorCode RFOpenEx([In, MarshalAs(UnmanagedType.I1)]  bool aBlocking, [In]  IntPtr aBACString, [In]  TORRADOR.Readers.Modules.RF.AntennaMode aAntennaMode, [In]  int aMaxAPDUAttempts, [In]  int aDefaultChipBaudRate, [In, MarshalAs(UnmanagedType.I1)]  bool aSelectLDSApplication,
                                     MulticastDelegate aChipOpenedCallback, [In]  IntPtr aParam, [In]  IntPtr aEvent, [In]  int aReaderIndex,
-                                    [In]  TORRADOR.Readers.Modules.RF.RF_APPLICATION_MODE aApplication
+                                    [In]  TORRADOR.Readers.Modules.RF.RF_APPLICATION_MODE aApplication, [In] IntPtr aAuxiliaryData,
+                                    [In]  IntPtr aRestrictedIdentificationData
                                    );
 
         [DllImport("TORRADORReaderLowLevelAPI", EntryPoint = "TORRADORReader_RFWaitForOpen", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
