@@ -170,6 +170,19 @@ namespace CaldaVel.Tests.Imaging
 		}
 
 		[Fact]
+		public void Rotate_KeepsATallImageInPlace()
+		{
+			using (FastBitmap source = FastGray(2, 4, (x, y) => (byte)(10 + x + 10 * y)))
+			{
+				FastBitmap turned = null;
+				new Rotate(0).Execute(source, ref turned);
+
+				Assert.Equal(new byte[] { 10, 11, 40, 41 }, new[] { At(turned, 0, 0), At(turned, 1, 0), At(turned, 0, 3), At(turned, 1, 3) });
+				turned.Dispose();
+			}
+		}
+
+		[Fact]
 		public void FFT_GivesCentredMagnitudeSpectrum()
 		{
 			// 100 + 50 cos(2 pi x / 4): the mean in the centre, half the amplitude one step to each side

@@ -142,7 +142,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                       }
                         else
                         {
-                            Ipp.ippiRotate_8u_C3R(ptr, sourceSize, source.Stride, srcROI, ptrOut, result.Stride, resultRect, angle, xshift, newwidth, interpolation);
+                            Ipp.ippiRotateCenter_8u_C3R(ptr, sourceSize, source.Stride, srcROI, ptrOut, result.Stride, resultRect, angle, centerX, centerY, interpolation);
                     }
                     break;
                 }
@@ -154,7 +154,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                         }
                         else
                         {
-                            Ipp.ippiRotate_8u_C1R(ptr, sourceSize, source.Stride, srcROI, ptrOut, result.Stride, resultRect, angle, xshift, newwidth, interpolation);
+                            Ipp.ippiRotateCenter_8u_C1R(ptr, sourceSize, source.Stride, srcROI, ptrOut, result.Stride, resultRect, angle, centerX, centerY, interpolation);
                         }
                     break;
                 }
