@@ -183,6 +183,20 @@ namespace CaldaVel.Tests.Imaging
 		}
 
 		[Fact]
+		public void Deskew_ByMinusNinetyDegreesTurnsClockwise()
+		{
+			using (FastBitmap source = FastGray(4, 2, (x, y) => (byte)(10 + x + 10 * y)))
+			{
+				FastBitmap deskewed = null;
+				new Deskew(-90, Ipp.InterpolationType.NearestNeighbor).Execute(source, ref deskewed);
+
+				Assert.Equal(new Size(2, 4), deskewed.Size);
+				Assert.Equal(new byte[] { 20, 10, 23, 13 }, new[] { At(deskewed, 0, 0), At(deskewed, 1, 0), At(deskewed, 0, 3), At(deskewed, 1, 3) });
+				deskewed.Dispose();
+			}
+		}
+
+		[Fact]
 		public void FFT_GivesCentredMagnitudeSpectrum()
 		{
 			// 100 + 50 cos(2 pi x / 4): the mean in the centre, half the amplitude one step to each side

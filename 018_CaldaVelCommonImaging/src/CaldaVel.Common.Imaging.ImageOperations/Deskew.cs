@@ -89,9 +89,10 @@ namespace CaldaVel.Common.Imaging.ImageOperations
         public static void ExecuteImpl(BitmapData srcBmpData, Size srcBmpDataSize, Point  srcBmpDataLoc,
                                  BitmapData dstBmpData, Point resultOffset, double  angle, ipp.InterpolationType interpolation, out Rectangle cropRoi)
         {
-            if (angle >= 45.0 && angle < 135.0)
+            if ((angle >= 45.0 && angle < 135.0) ||
+                (angle < -45.0 && angle >= -135.0))
             {
-                double forAngle = angle - 90.0;
+                double forAngle = angle - Math.Sign(angle) * 90.0;
                 Size rotatedFracBmpSize;
                 try
                 {
@@ -138,7 +139,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                     test.Save(@"C:\bitmaps\rotate\preRotatedVertBmp.bmp", System.Drawing.Imaging.ImageFormat.Bmp);
                     test.Dispose();
                     FastBitmap rotated90Bmp = null;
-                    Rotate90 rotate90 = new Rotate90(90.0);
+                    Rotate90 rotate90 = new Rotate90(Math.Sign(angle) * 90.0);
                     rotate90.Execute(preRotatedVertBmp, ref rotated90Bmp);
                     test = rotated90Bmp.ToBitmap();
                     test.Save(@"C:\bitmaps\rotate\rotated90Bmp.bmp", System.Drawing.Imaging.ImageFormat.Bmp);
