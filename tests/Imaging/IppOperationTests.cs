@@ -197,6 +197,18 @@ namespace CaldaVel.Tests.Imaging
 		}
 
 		[Fact]
+		public void HistHV_ByRowsAveragesTheColumnsOfTheSourceRegion()
+		{
+			using (FastBitmap source = FastGray(6, 4, (x, y) => (byte)(x < 3 ? 0 : 200)))
+			{
+				int[] data = null, slope = null;
+				HistHV.ExecuteImplStatic(source.Bits, null, new Size(3, 4), new Point(3, 0), Point.Empty, null, Point.Empty, Ipp.HistMode.ByRows, 0, false, ref data, ref slope);
+
+				Assert.Equal(new[] { 200, 200, 200, 200 }, data);
+			}
+		}
+
+		[Fact]
 		public void FFT_GivesCentredMagnitudeSpectrum()
 		{
 			// 100 + 50 cos(2 pi x / 4): the mean in the centre, half the amplitude one step to each side

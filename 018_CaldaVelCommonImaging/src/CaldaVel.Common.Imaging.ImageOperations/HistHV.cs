@@ -169,8 +169,8 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                             colortogray.ExecuteImpl(source1, null, new Size(source1.Width, source1.Height), Point.Empty, Point.Empty, tempdata, Point.Empty);
                             for (int r = 0; r < temp.Height; r++)
                             {
-                                IntPtr p = FastBitmap.GetPointer(temp.Bits, 0, r);
-                                System.Drawing.Size roisize = new System.Drawing.Size(temp.Width, 1);
+                                IntPtr p = FastBitmap.GetPointer(temp.Bits, source1Offset.X, r);
+                                System.Drawing.Size roisize = new System.Drawing.Size(sourceSize.Width, 1);
                                 Ipp.ippiMean_8u_C1R(p, tempdata.Stride, roisize, out mean);
                                 data[r] = (int)mean;
                             }
@@ -185,8 +185,8 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                         {
                             for (int r = 0; r < source1.Height; r++)
                             {
-                                IntPtr p = FastBitmap.GetPointer(source1, 0, r);
-                                System.Drawing.Size roisize = new System.Drawing.Size(source1.Width, 1);
+                                IntPtr p = FastBitmap.GetPointer(source1, source1Offset.X, r);
+                                System.Drawing.Size roisize = new System.Drawing.Size(sourceSize.Width, 1);
                                 Ipp.ippiMean_8u_C1R(p, source1.Stride, roisize, out mean);
                                 data[r] = (int)mean;
                             }
