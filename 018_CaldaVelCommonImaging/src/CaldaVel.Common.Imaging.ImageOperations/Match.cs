@@ -258,10 +258,15 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             fmin = ResultMin;
             fmax = ResultMax;
 
+            // square differences are least where the template fits best, over the positions it was matched at
+            float best = ResultMax;
+            if (method == MatchMethod.SqDiff || method == MatchMethod.SqDiffNorm)
+                Native.ippiMin_32f_C1R(ipDestT, destbm.Stride, new Size(RoiSize.Width - RoiSizeT.Width + 1, RoiSize.Height - RoiSizeT.Height + 1), out best);
+
             Max = MaxOut;
             bestmatch = 0;
             if ((Max != 0) && (Max >= 0.01))
-                bestmatch = ((double)fmax) / Max;
+                bestmatch = ((double)best) / Max;
             else
                 bestmatch = 0;
 
