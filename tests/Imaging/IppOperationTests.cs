@@ -90,6 +90,20 @@ namespace CaldaVel.Tests.Imaging
 		}
 
 		[Fact]
+		public void BackNorm_OfTwoSourceDataScalesTheImageByTheGainInSixtyFourths()
+		{
+			using (FastBitmap image = FastGray(4, 1, (x, y) => 50))
+			using (FastBitmap gain = FastGray(4, 1, (x, y) => 128))
+			using (FastBitmap result = new FastBitmap(4, 1, PixelFormat.Format8bppIndexed))
+			{
+				Rectangle roi = new Rectangle(0, 0, 4, 1);
+				CaldaVel.Common.Imaging.ImageOp.BackNorm.Execute(image.Bits, roi, roi, gain.Bits, roi, roi, result.Bits, roi, roi);
+
+				Assert.Equal(100, At(result, 3, 0));
+			}
+		}
+
+		[Fact]
 		public void FilterFixed_GaussSpreadsAnImpulseOverTheKernel()
 		{
 			using (FastBitmap source = FastGray(5, 5, (x, y) => (byte)(x == 2 && y == 2 ? 160 : 0)))

@@ -50,6 +50,8 @@ namespace CaldaVel.Common.Imaging.ImageOp
             Rectangle        dstRoi,
             Rectangle        dstExecRoi)
         {
+            int bitShift = 6; // dstImg value = (img1/img2) * 255 / (2^x) 이 되어야 하기 때문
+            Mul.Execute(src1BmpData, src1Roi, src1ExecRoi, src2BmpData, src2Roi, src2ExecRoi, dstBmpData, dstRoi, dstExecRoi, bitShift);
         }
 
         // checkDstBmp
