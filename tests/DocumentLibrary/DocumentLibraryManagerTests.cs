@@ -145,6 +145,20 @@ namespace CaldaVel.Tests.DocumentLibrary
 		}
 
 		[Fact]
+		public void TuningThatFailsToImportLeavesTheSavedTuning()
+		{
+			LoadBehindAccessCheck(m_Library, InstallFolder);
+			DocumentLibraryManager.GetDocumentById(DriverLicenseId).Active = false;
+			DocumentLibraryManager.SaveTuning();
+			string tuningFile = Path.Combine(InstallFolder, "DocumentLibrary.sdf.tuning");
+			byte[] saved = File.ReadAllBytes(tuningFile);
+
+			Assert.Throws<CaldaVelException>(() => DocumentLibraryManager.ImportTuning(new MemoryStream(new byte[] { 1, 2, 3 })));
+
+			Assert.Equal(saved, File.ReadAllBytes(tuningFile));
+		}
+
+		[Fact]
 		public void StoredPatternMatchesAnImageOfItsDocumentOnly()
 		{
 			LoadBehindAccessCheck(m_Library, InstallFolder);

@@ -322,10 +322,10 @@ namespace CaldaVel.MiteTia.DocumentLibrary
                     string folderPath = Path.GetDirectoryName(_installPath);
                     CaldaVel.Common.Security.PathValidity.Validate(folderPath);
 
+                    InternalImportTuning(stream);
+
                     using (FileStream tuningStream = new FileStream(Path.Combine(folderPath, string.Format("{0}.tuning", _databaseFile)), FileMode.Create, FileAccess.ReadWrite))
                     {
-                        InternalImportTuning(stream);
-
                         stream.Position = 0;
                         byte[] buffer = new byte[64 * 1024];
                         int bytesRead;
