@@ -150,6 +150,21 @@ namespace MiteTia.Tests.CustomerExperience
 		}
 
 		[Fact]
+		public void FileOfATypeWithoutUploadThere_IsLeft_AndTheOtherDirectoriesAreStillUploaded()
+		{
+			// the sample plug-in's directory (searched first) has no audit upload
+			string stray = WriteFile(SampleDirectory, "cx-test-stray-audit.dat", AuditMagic, 300);
+			string audit = WriteFile(m_Bed.AuditDirectory, "cx-test-queued-audit.dat", AuditMagic, 300);
+
+			using (IDisposable manager = CreateManager())
+			{
+				RunPass(manager);
+				Assert.Contains(new BackgroundCopyManager().GetJobs(true), job => job.GetFiles().Single().LocalName == audit);
+			}
+			Assert.True(File.Exists(stray));
+		}
+
+		[Fact]
 		public void WithoutPlugins_TheLocalServersWorkingDirectoriesAreUploaded()
 		{
 			// an intermediary server on this machine keeps what it receives in its working directories

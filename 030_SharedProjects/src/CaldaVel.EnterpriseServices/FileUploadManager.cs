@@ -623,7 +623,11 @@ namespace CaldaVel.EnterpriseServices
                                     {
                                         if (TryGetCustomerExperienceFileType(file.FullName, out var type))
                                         {
-                                            var uploadInfo = UploadInfo.Where(it => it.Type == type && string.Compare(it.WorkingDirectory, file.Directory.FullName, StringComparison.InvariantCultureIgnoreCase) == 0).First();
+                                            var uploadInfo = UploadInfo.Where(it => it.Type == type && string.Compare(it.WorkingDirectory, file.Directory.FullName, StringComparison.InvariantCultureIgnoreCase) == 0).FirstOrDefault();
+                                            if (uploadInfo == null)
+                                            {
+                                                continue;
+                                            }
                                             if (CustomerExperience.Settings.Default.EnableDocumentSampleTransferLimit && type == CustomerExperienceType.DocumentSample)
                                             {
                                                 if (transferredBytes + file.Length <= transferLimit)
