@@ -1,11 +1,13 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using CaldaVel.MiteTia.DocumentAudit;
 using CaldaVel.MiteTia.Platform.Engine;
 using CaldaVel.MiteTia.SDK.TransactionDocument;
 using CaldaVel.Tests.DocumentLibrary;
 using Xunit;
 using DocumentLighting = CaldaVel.MiteTia.Common.DocumentLighting;
+using Pcr = CaldaVel.Common.Imaging.Ocr.Pcr;
 
 namespace CaldaVel.Tests.Engine
 {
@@ -218,6 +220,48 @@ namespace CaldaVel.Tests.Engine
 			{
 				EngineTestSupport.RestoreLicense(previous);
 			}
+		}
+
+		/// <summary>Settings of a processor, by name.</summary>
+		private sealed class ProcessorSettings : System.Collections.Generic.Dictionary<string, object>, CaldaVel.Common.ISettingCollection
+		{
+			public string Name { get { return "test"; } }
+			public T Get<T>(string name) { return (T)this[name]; }
+			public T Get<T>(string name, T defaultValue) { return ContainsKey(name) ? (T)this[name] : defaultValue; }
+		}
+
+		/// <summary>An object of the engine's OCR classes as the OCR engine would fill it, its fields given by name.</summary>
+		private static object OcrPart(Type type, params object[] fieldsAndValues)
+		{
+			object part = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type);
+			for (int i = 0; i < fieldsAndValues.Length; i += 2)
+			{
+				type.GetField((string)fieldsAndValues[i], BindingFlags.Instance | BindingFlags.NonPublic).SetValue(part, fieldsAndValues[i + 1]);
+			}
+			return part;
+		}
+
+		/// <summary>
+		/// A space the OCR engine missed (a gap wider than a character) goes after the character before the gap in the text of
+		/// its line, of its paragraph and of the block, on every line of a block of several paragraphs.
+		/// </summary>
+		[Fact]
+		public void MissingSpaceIsInsertedAtTheGapOnEveryLine()
+		{
+			Func<string, int[], Pcr.Line> line = (text, x) => (Pcr.Line)OcrPart(typeof(Pcr.Line), "m_Text", text, "m_Characters", text.Select((c, i) =>
+				(Pcr.Character)OcrPart(typeof(Pcr.Character), "m_Value", c, "m_Rectangle", new System.Drawing.Rectangle(x[i], 0, 10, 20), "m_Confidence", 1f)).ToList());
+			Func<Pcr.Line[], Pcr.Paragraph> paragraph = lines => (Pcr.Paragraph)OcrPart(typeof(Pcr.Paragraph), "m_Lines", lines.ToList(),
+				"m_Text", string.Join("\u2028", lines.Select(it => it.Text)), "m_Confidence", 1f);
+			object block = OcrPart(typeof(Pcr.Block), "m_Paragraphs", new[] { paragraph(new[] { line("AB", new[] { 0, 12 }), line("CD", new[] { 0, 40 }) }), paragraph(new[] { line("EF", new[] { 0, 40 }) }) }.ToList());
+			Type extractor = typeof(MiteTiaEngine).Assembly.GetType("CaldaVel.MiteTia.Platform.Engine.PcrExtractor");
+			object info = Activator.CreateInstance(typeof(MiteTiaEngine).Assembly.GetType("CaldaVel.MiteTia.Platform.Engine.PCRExtractorInfo"), new object[] { new ProcessorSettings { { "detectMissingSpaces", true } } });
+
+			var text = (CaldaVel.MiteTia.Platform.Engine.DocumentRegionText)extractor.GetMethod("ParseBlock", BindingFlags.Instance | BindingFlags.NonPublic)
+				.Invoke(System.Runtime.Serialization.FormatterServices.GetUninitializedObject(extractor), new object[] { block, info, 300f, 300f });
+
+			Assert.Equal("AB\u2028C D\u2028E F", text.Text);
+			Assert.Equal("AB\u2028C D", text.Paragraphs[0].Text);
+			Assert.Equal("C D", text.Paragraphs[0].Lines[1].Text);
 		}
 	}
 }

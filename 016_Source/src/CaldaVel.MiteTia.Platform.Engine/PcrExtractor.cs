@@ -359,6 +359,9 @@ namespace CaldaVel.MiteTia.Platform.Engine
                             lineIndex++;
                             charIndex++;
                         }
+                        // Step over the separator that follows the line in the paragraph text and in the block text
+                        paragraphIndex++;
+                        textIndex++;
                         paragraph.Lines.Add(line);
                     }
                     regionText.Paragraphs.Add(paragraph);
