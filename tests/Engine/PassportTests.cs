@@ -241,6 +241,30 @@ namespace CaldaVel.Tests.Engine
 			return part;
 		}
 
+		/// <summary>The OCR preprocessor makes cyan text on white a dark text on a light ground, as it does red text.</summary>
+		[Fact]
+		public void OcrPreprocessorTurnsCyanTextDark()
+		{
+			Type preprocessor = typeof(MiteTiaEngine).Assembly.GetType("CaldaVel.MiteTia.Platform.Engine.OcrPreprocessor");
+			Type textColor = typeof(MiteTiaEngine).Assembly.GetType("CaldaVel.MiteTia.Platform.Engine.OcrPreprocessorInfo+TextColorEnum");
+			ProcessorSettings settings = new ProcessorSettings { { "textColor", Enum.Parse(textColor, "Cyan") } };
+			using (System.Drawing.Bitmap image = new System.Drawing.Bitmap(40, 20, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+			{
+				image.SetResolution(300, 300);
+				using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(image))
+				{
+					g.Clear(System.Drawing.Color.White);
+					g.FillRectangle(System.Drawing.Brushes.Cyan, 10, 5, 20, 10);
+				}
+				object processor = Activator.CreateInstance(preprocessor, new object[] { settings });
+
+				var mono = (System.Drawing.Bitmap)preprocessor.GetMethod("Execute").Invoke(processor, new object[] { settings, image });
+
+				Assert.True(mono.GetPixel(20, 10).GetBrightness() < 0.25f);
+				Assert.True(mono.GetPixel(2, 2).GetBrightness() > 0.75f);
+			}
+		}
+
 		/// <summary>
 		/// A space the OCR engine missed (a gap wider than a character) goes after the character before the gap in the text of
 		/// its line, of its paragraph and of the block, on every line of a block of several paragraphs.

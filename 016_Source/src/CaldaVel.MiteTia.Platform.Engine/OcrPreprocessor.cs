@@ -80,6 +80,15 @@ namespace CaldaVel.MiteTia.Platform.Engine
                     red2.Dispose();
                     green2.Dispose();
                     break;
+                case OcrPreprocessorInfo.TextColorEnum.Cyan:
+                    new Imaging.ImageOperations.ColorConvert(Intel.Ipp.ConvertOper.CToRed).Execute(fast, out monoBitmap);
+                    break;
+                case OcrPreprocessorInfo.TextColorEnum.Magenta:
+                    new Imaging.ImageOperations.ColorConvert(Intel.Ipp.ConvertOper.CToGreen).Execute(fast, out monoBitmap);
+                    break;
+                case OcrPreprocessorInfo.TextColorEnum.Yellow:
+                    new Imaging.ImageOperations.ColorConvert(Intel.Ipp.ConvertOper.CToBlue).Execute(fast, out monoBitmap);
+                    break;
                 }
 
                 // Invert image if needed
