@@ -4,6 +4,9 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Text;
 using System.Xml;
 using CaldaVel.Common.Devices2;
 using CaldaVel.MiteTia.Common;
@@ -116,6 +119,73 @@ namespace MiteTia.Tests.Readers
 				Environment.SetEnvironmentVariable("SNAPSHELL_CAMERA_DIR", null);
 				Environment.SetEnvironmentVariable("SNAPSHELL_USB_DEVICES", null);
 			}
+		}
+
+		/// <summary>
+		/// The camera's command link (internal to the driver), answering as a camera of the given type, validity and IR/UV support.
+		/// </summary>
+		private sealed class CameraCommands : RealProxy
+		{
+			private static readonly Assembly Driver = typeof(SnapShellReader).Assembly;
+			private readonly int m_Valid, m_CamType;
+			private readonly bool m_Ir, m_Uv;
+			public string ExtractIrUv;
+
+			public CameraCommands(int valid, int camType, bool ir, bool uv) : base(Driver.GetType("CaldaVel.MiteTia.Devices2.SnapShell.ISnapShellClntCmd"))
+			{
+				m_Valid = valid;
+				m_CamType = camType;
+				m_Ir = ir;
+				m_Uv = uv;
+			}
+
+			public override IMessage Invoke(IMessage msg)
+			{
+				var call = (IMethodCallMessage)msg;
+				var method = (MethodInfo)call.MethodBase;
+				object[] args = (object[])call.Args.Clone();
+				object result = method.ReturnType == typeof(int) ? (object)0 : null;
+				if (method.Name == "IsScannerValid")
+					result = m_Valid;
+				else if (method.Name == "GetCamType")
+					result = m_CamType;
+				else if (method.Name == "GetSnapSerial")
+					result = Encoding.ASCII.GetBytes("SNP1");
+				else if (method.Name == "SetExtractIrUv")
+					ExtractIrUv = args[0] + "/" + args[1];
+				else if (method.Name == "GetCamInfo")
+				{
+					Type camInfo = Driver.GetType("CaldaVel.MiteTia.Devices2.SnapShell.CamInfo");
+					args[0] = Activator.CreateInstance(camInfo, true);
+					camInfo.GetField("m_bIrSupported", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(args[0], m_Ir);
+					camInfo.GetField("m_bUvGenerated", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(args[0], m_Uv);
+				}
+				return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
+			}
+
+			/// <summary>The camera (internal to the driver) driven over these commands.</summary>
+			public object Camera
+			{
+				get
+				{
+					if (m_Camera == null)
+						m_Camera = Activator.CreateInstance(Driver.GetType("CaldaVel.MiteTia.Devices2.SnapShell.SnapShellFxCam"), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { "1-1.4", 0, GetTransparentProxy(), new CaldaVel.Common.Threading.AssignableWorkerThread() }, null);
+					return m_Camera;
+				}
+			}
+			private object m_Camera;
+
+			public int Init() { return (int)Camera.GetType().GetMethod("Init").Invoke(Camera, null); }
+
+			public int Close() { return (int)Camera.GetType().GetMethod("Close").Invoke(Camera, null); }
+		}
+
+		[Fact]
+		public void ClosesACameraWhoseDocumentDetectionWasNeverStarted()
+		{
+			var camera = new CameraCommands(1, 5, true, true);
+			Assert.Equal(0, camera.Init());
+			Assert.Equal(0, camera.Close());
 		}
 	}
 }

@@ -81,8 +81,9 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
         {
             lock (this)
             {
+                if (!this.m_bStopped)
+                    this.m_PollThread.Remove(this.m_PollingWorker);
                 this.m_bStopped = true;
-                this.m_PollThread.Remove(this.m_PollingWorker);
                 if (this.m_DocStateChanged != null)
                 {
                     this.m_DocStateChanged(DocumentReaderState.Idle);
