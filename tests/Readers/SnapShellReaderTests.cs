@@ -187,5 +187,13 @@ namespace MiteTia.Tests.Readers
 			Assert.Equal(0, camera.Init());
 			Assert.Equal(0, camera.Close());
 		}
+
+		[Fact]
+		public void InitFailsWhenTheScannerIsNotValid()
+		{
+			var camera = new CameraCommands(0, 5, true, true);
+			Assert.NotEqual(0, camera.Init());
+			camera.Close();
+		}
 	}
 }

@@ -192,7 +192,7 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
         {
             var err = this.m_Cmd.IsScannerValid(5 * 60 * 1000);
             if(err < 1)
-	            return err;
+	            return err == SnapShellErrDef.CAM_FALSE ? SnapShellErrDef.CAM_ERR_NOT_INIT : err;
 
             err = 0;
             this.m_Cmd.LoadSettings();
