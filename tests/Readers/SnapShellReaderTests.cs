@@ -195,5 +195,19 @@ namespace MiteTia.Tests.Readers
 			Assert.NotEqual(0, camera.Init());
 			camera.Close();
 		}
+
+		[Fact]
+		public void InitSetsIrAndUvExtractionFromTheCameraInfo()
+		{
+			var idr = new CameraCommands(1, 2, true, true);
+			idr.Init();
+			idr.Close();
+			Assert.Equal("True/False", idr.ExtractIrUv);
+			Assert.False((bool)idr.Camera.GetType().GetProperty("UvSupported").GetValue(idr.Camera));
+			var plain = new CameraCommands(1, 5, false, false);
+			plain.Init();
+			plain.Close();
+			Assert.Equal("False/False", plain.ExtractIrUv);
+		}
 	}
 }

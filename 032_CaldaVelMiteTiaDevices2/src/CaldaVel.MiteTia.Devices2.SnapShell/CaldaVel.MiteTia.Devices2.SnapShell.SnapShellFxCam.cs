@@ -198,12 +198,12 @@ namespace CaldaVel.MiteTia.Devices2.SnapShell
             this.m_Cmd.LoadSettings();
 
             this.BuildFriendlyName();
-            this.InitIrUv();
             this.m_SnapSerial = this.m_Cmd.GetSnapSerial();
             CamInfo foo = null;
             this.m_Cmd.GetCamInfo(out this.m_CamInfoFront, ref foo);
             this.IrSupported = this.m_CamInfoFront.m_bIrSupported;
             this.UvSupported = this.m_CamInfoFront.m_bUvGenerated;
+            this.InitIrUv();
 
             this.m_DevThread.Start();
 
