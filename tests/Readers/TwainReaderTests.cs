@@ -34,6 +34,10 @@ namespace MiteTia.Tests.Readers
 					var recorder = new CaptureRecorder(reader);
 					reader.Open(devices[0], settings.DocumentElement);
 					Assert.Equal(DeviceStatus.Online, reader.DeviceStatus);
+					// Once closed, the reader opens again.
+					reader.Close();
+					reader.Open(devices[0], settings.DocumentElement);
+					Assert.Equal(DeviceStatus.Online, reader.DeviceStatus);
 					reader.AutoDocumentDetect = true;
 
 					// A card is put in the feeder (the simplex reader transfers its front image).

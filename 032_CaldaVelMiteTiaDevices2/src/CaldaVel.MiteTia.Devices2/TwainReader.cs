@@ -474,11 +474,7 @@ namespace CaldaVel.MiteTia.Devices2
             try
             {
                 m_PollingThread.Stop(10000, true);
-                m_PollingThread.Dispose();
-                m_PollingThread = null;
                 m_EventThread.Stop(10000, true);
-                m_EventThread.Dispose();
-                m_EventThread = null;
                 if (m_CropRotateDeskew != null)
                 {
                     m_CropRotateDeskew.Dispose();
@@ -2577,6 +2573,11 @@ namespace CaldaVel.MiteTia.Devices2
             {
                 m_PollingThread.Dispose();
                 m_PollingThread = null;
+            }
+            if (m_EventThread != null)
+            {
+                m_EventThread.Dispose();
+                m_EventThread = null;
             }
         }
 
