@@ -235,10 +235,10 @@ namespace CaldaVel.MiteTia.Devices2.DWReader
             switch (value)
             {
                 case SDK.Extensions.LightSource.Infrared:
-                    return new Common.DocumentLighting(Common.DocumentLighting.LightSpectrum.Visible, Common.DocumentLighting.LightAxis.Coaxial);
+                    return new Common.DocumentLighting(Common.DocumentLighting.LightSpectrum.Infrared, Common.DocumentLighting.LightAxis.Coaxial);
 
                 case SDK.Extensions.LightSource.Ultraviolet:
-                    return new Common.DocumentLighting(Common.DocumentLighting.LightSpectrum.Infrared, Common.DocumentLighting.LightAxis.Coaxial);
+                    return new Common.DocumentLighting(Common.DocumentLighting.LightSpectrum.Ultraviolet, Common.DocumentLighting.LightAxis.Coaxial);
 
                 case SDK.Extensions.LightSource.VisibleWhite:
                     return new Common.DocumentLighting(Common.DocumentLighting.LightSpectrum.Visible);
