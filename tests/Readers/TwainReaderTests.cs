@@ -54,6 +54,13 @@ namespace MiteTia.Tests.Readers
 
 					Assert.Equal(new[] { 40 }, recorder.Widths);
 					reader.EndDocument();
+
+					// Closed with the card still in the feeder, it opens again and detects the card's removal.
+					reader.Close();
+					reader.Open(devices[0], settings.DocumentElement);
+					reader.AutoDocumentDetect = true;
+					File.Delete(Path.Combine(folder, "front-white.png"));
+					Assert.True(recorder.Removed.WaitOne(15000), "removal not detected after reopening");
 				}
 			}
 			finally

@@ -473,6 +473,14 @@ namespace CaldaVel.MiteTia.Devices2
 
             try
             {
+                lock (this)
+                {
+                    m_AutoDocumentDetect = false;
+                    if (DeviceStatus == DeviceStatus.Online)
+                    {
+                        SetReaderState(DocumentReaderState.Any, DocumentReaderState.Idle);
+                    }
+                }
                 m_PollingThread.Stop(10000, true);
                 m_EventThread.Stop(10000, true);
                 if (m_CropRotateDeskew != null)
