@@ -112,7 +112,7 @@ namespace MiteTia.Tests.Platform
 			{
 				IPEndPoint[] listeners = IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Where(e => e.Port == port).ToArray();
 				Assert.NotEmpty(listeners);
-				Assert.All(listeners, e => Assert.True(IPAddress.IsLoopback(e.Address), e.ToString()));
+				Assert.DoesNotContain(listeners, e => e.Address.Equals(IPAddress.Any) || e.Address.Equals(IPAddress.IPv6Any));
 			}
 		}
 

@@ -250,9 +250,10 @@ namespace CaldaVel.MiteTia.Platform.Engine.Data
                     String.Compare(deviceClass, "IdentifyEmulator", true) != 0 &&
                     String.Compare(deviceClass, "SampleReader", true) != 0)
                 {
+                    int port = FreeTcpPort();
                     m_ServiceHost = new ServiceHost(
                         new DocumentSampleBuilder(this),
-                        new Uri(string.Format("net.tcp://127.0.0.1:{0}/CaldaVel/MiteTiaService/DocumentSampleBuilder", FreeTcpPort())));
+                        new Uri(string.Format("net.tcp://localhost:{0}/CaldaVel/MiteTiaService/DocumentSampleBuilder", port)));
 
                     NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
                     binding.HostNameComparisonMode = HostNameComparisonMode.Exact;
@@ -260,7 +261,9 @@ namespace CaldaVel.MiteTia.Platform.Engine.Data
                     binding.TransferMode = TransferMode.StreamedResponse;
 
                     ServiceEndpoint webSampleBuilderEndpoint =
-                        m_ServiceHost.AddServiceEndpoint(typeof(IDocumentSampleBuilder), binding, this.DocumentInfo.Id);
+                        m_ServiceHost.AddServiceEndpoint(typeof(IDocumentSampleBuilder), binding, this.DocumentInfo.Id,
+                            // listen on this machine only: Mono listens on every address for a localhost address
+                            new Uri(string.Format("net.tcp://127.0.0.1:{0}/CaldaVel/MiteTiaService/DocumentSampleBuilder/{1}", port, this.DocumentInfo.Id)));
 
                     document.SampleAddress = webSampleBuilderEndpoint.Address.ToString();
 
