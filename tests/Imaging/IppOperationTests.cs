@@ -253,21 +253,11 @@ namespace CaldaVel.Tests.Imaging
 				Assert.Equal(1.0, match.BestMatch, 5);
 				Assert.Equal(255, At(map, 3, 2));
 				Assert.True(At(map, 0, 0) < 255);
-			}
-		}
 
-		[Fact]
-		public void Match_BySquareDifferenceScoresTheTemplateWhereItWasCutAsZero()
-		{
-			using (FastBitmap image = FastGray(8, 6, (x, y) => (byte)((x * 37 + y * 91 + x * y * 13) % 251)))
-			using (FastBitmap template = new FastBitmap(image, new Rectangle(3, 2, 3, 3)))
-			using (FastBitmap map = new FastBitmap(8, 6, PixelFormat.Format8bppIndexed))
-			{
-				FastBitmap result = map;
-				Match match = new Match(Ipp.MatchMethod.SqDiffNorm);
-				match.Execute(image, template, ref result);
-
-				Assert.Equal(0.0, match.BestMatch, 5);
+				// square differences are least, zero, where the template was cut
+				Match bySquareDifference = new Match(Ipp.MatchMethod.SqDiffNorm);
+				bySquareDifference.Execute(image, template, ref result);
+				Assert.Equal(0.0, bySquareDifference.BestMatch, 5);
 			}
 		}
 	}
