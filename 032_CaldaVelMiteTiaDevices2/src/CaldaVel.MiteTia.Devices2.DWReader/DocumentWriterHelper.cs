@@ -247,7 +247,7 @@ namespace CaldaVel.MiteTia.Devices2.DWReader
                     return new Common.DocumentLighting(Common.DocumentLighting.LightSpectrum.Red);
 
                 case SDK.Extensions.LightSource.VisibleGreen:
-                    return new Common.DocumentLighting(Common.DocumentLighting.LightSpectrum.Infrared);
+                    return new Common.DocumentLighting(Common.DocumentLighting.LightSpectrum.Green);
             }
             return new Common.DocumentLighting();
         }
