@@ -1,6 +1,7 @@
 using System.Drawing;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using CaldaVel.MiteTia.Platform.Engine;
 using Xunit;
@@ -77,6 +78,46 @@ namespace CaldaVel.Tests.Engine
 					Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
 					var loaded = engine.LoadDocumentFromSample(sample);
 					Assert.Equal(sdkDocument.DocumentInfo.Size, loaded.DocumentInfo.Size);
+					engine.ReleaseDocumentSharedMemory(loaded.DocumentInfo.Id);
+				}
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+				EngineTestSupport.RestoreLicense(previous);
+			}
+		}
+
+		[Fact]
+		public void FieldReliabilitiesAreLoadedUnderACommaDecimalCulture()
+		{
+			object previous = EngineTestSupport.SetLicense("Library_Full", "Feature_Authentication");
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			try
+			{
+				EngineTestSupport.LoadLibraryBehindAccessCheck();
+				using (MiteTiaEngine engine = new MiteTiaEngine())
+				{
+					Assert.True(engine.Start(EngineTestSupport.Settings()));
+					SimulatedReader reader = new SimulatedReader(engine);
+					string[] mrz = PassportTests.Td3Mrz("L898902C3", "740812", "341231");
+					reader.Images[DocumentLighting.LightSpectrum.White] = PassportTests.PassportImage(mrz);
+					reader.Images[DocumentLighting.LightSpectrum.NearInfrared] = PassportTests.PassportImage(mrz);
+					reader.Images[DocumentLighting.LightSpectrum.UltravioletA] = PassportTests.PassportImage(mrz);
+					reader.Data["MRZ"] = SimulatedReader.MrzData(mrz);
+					var document = reader.Read();
+
+					var sdkDocument = document.CloneForSDK();
+					document.InitializeDocumentSample(sdkDocument);
+					MemoryStream sample = new MemoryStream();
+					sdkDocument.SaveSample(sample, false);
+					sample.Position = 0;
+
+					Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+					var loaded = engine.LoadDocumentFromSample(sample);
+					Assert.NotEmpty(sdkDocument.Fields);
+					Assert.Equal(sdkDocument.Fields.Count, loaded.Fields.Count);
+					Assert.All(loaded.Fields.Cast<CaldaVel.MiteTia.SDK.TransactionDocument.DocumentField>(), f => Assert.Equal(sdkDocument.Fields[f.Id].Reliability, f.Reliability));
 					engine.ReleaseDocumentSharedMemory(loaded.DocumentInfo.Id);
 				}
 			}

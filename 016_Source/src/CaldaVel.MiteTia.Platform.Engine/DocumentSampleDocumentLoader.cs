@@ -110,7 +110,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
                 Type valueType = Type.GetType(xField.Attribute("ValueType").Value);
                 object value = LoadValue(HttpUtility.HtmlDecode(xField.Attribute("Value").Value), valueType);
                 Rectangle regionOfInterest = LoadRectangle(xField.Attribute("RegionOfInterest").Value);
-                double reliability = Convert.ToDouble(xField.Attribute("Reliability").Value);
+                double reliability = Convert.ToDouble(xField.Attribute("Reliability").Value, CultureInfo.InvariantCulture);
                 string displayName = xField.Attribute("DisplayName").Value;
                 string description = xField.Attribute("Description").Value;
                 SDK.Text.DocumentRegionText text = LoadDocumentRegionText(xField.Element("Text"));
@@ -265,13 +265,13 @@ namespace CaldaVel.MiteTia.Platform.Engine
             if (xText != null)
             {
                 text = xText.Attribute("Text").Value;
-                tregtex.Confidence = Convert.ToDouble(xText.Attribute("Confidence").Value);
+                tregtex.Confidence = Convert.ToDouble(xText.Attribute("Confidence").Value, CultureInfo.InvariantCulture);
                 tregtex.Rectangle = LoadRectangle(xText.Attribute("Rectangle").Value);
                 tregtex.Text = string.IsNullOrEmpty(text) ? null : text;
 
                 foreach (XElement xParagraph in xText.Elements("Paragraph"))
                 {
-                    confidence = Convert.ToDouble(xParagraph.Attribute("Confidence").Value);
+                    confidence = Convert.ToDouble(xParagraph.Attribute("Confidence").Value, CultureInfo.InvariantCulture);
                     rectangle = LoadRectangle(xParagraph.Attribute("Rectangle").Value);
                     text = xParagraph.Attribute("Text").Value;
 
@@ -284,7 +284,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 
                     foreach (XElement xLine in xParagraph.Elements("Line"))
                     {
-                        confidence = Convert.ToDouble(xLine.Attribute("Confidence").Value);
+                        confidence = Convert.ToDouble(xLine.Attribute("Confidence").Value, CultureInfo.InvariantCulture);
                         rectangle = LoadRectangle(xLine.Attribute("Rectangle").Value);
                         text = xLine.Attribute("Text").Value;
 
@@ -297,7 +297,7 @@ namespace CaldaVel.MiteTia.Platform.Engine
 
                         foreach (XElement xCharacter in xLine.Elements("Character"))
                         {
-                            confidence = Convert.ToDouble(xCharacter.Attribute("Confidence").Value);
+                            confidence = Convert.ToDouble(xCharacter.Attribute("Confidence").Value, CultureInfo.InvariantCulture);
                             text = Encoding.UTF8.GetString(Convert.FromBase64String(xCharacter.Attribute("Text").Value));
                             rectangle = LoadRectangle(xCharacter.Attribute("Rectangle").Value);
                             char ch = char.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(xCharacter.Attribute("Char").Value)));
