@@ -260,5 +260,25 @@ namespace CaldaVel.Tests.Imaging
 				Assert.Equal(0.0, bySquareDifference.BestMatch, 5);
 			}
 		}
+
+		[Fact]
+		public void PatternMatch_InColourReportsEachCopyOfThePatternOnce()
+		{
+			Func<int, int, Color> texture = (x, y) => Color.FromArgb((x * 37 + y * 91) % 251, (x * 53 + y * 29 + x * y * 7) % 241, (x * 17 + y * 67 + x * y * 11) % 239);
+			using (FastBitmap source = FastColor(40, 30, (x, y) =>
+				x >= 4 && x < 12 && y >= 3 && y < 11 ? texture(x - 4, y - 3) :
+				x >= 24 && x < 32 && y >= 14 && y < 22 ? texture(x - 24, y - 14) : Color.FromArgb(128, 128, 128)))
+			using (FastBitmap pattern = FastColor(8, 8, texture))
+			{
+				FastBitmap result = null;
+				PatternMatch match = new PatternMatch { MaxCount = 2 };
+				match.Execute(source, pattern, ref result);
+				result.Dispose();
+
+				Assert.Equal(2, match.MatchList.Count);
+				Assert.Equal(new Rectangle(4, 3, 8, 8), ((PatternMatchResult)match.MatchList[0]).Rect);
+				Assert.Equal(new Rectangle(24, 14, 8, 8), ((PatternMatchResult)match.MatchList[1]).Rect);
+			}
+		}
 	}
 }

@@ -572,7 +572,10 @@ namespace CaldaVel.Common.Imaging.ImageOperations
             matchData2 = fb5.Bits; 
             IntPtr matchPtr3 = FastBitmap.GetPointer(matchData2, 0, 0);
             Size matchSize3 = new Size(matchData2.Width, matchData2.Height);
-            Ipp.ippiCopy_8u_C1R(outputPtr, outputData.Stride, matchPtr3, matchData2.Stride, matchSize3);
+            if (colororg)
+                Ipp.ippiCopy_8u_C3R(outputPtr, outputData.Stride, matchPtr3, matchData2.Stride, matchSize3);
+            else
+                Ipp.ippiCopy_8u_C1R(outputPtr, outputData.Stride, matchPtr3, matchData2.Stride, matchSize3);
 
 			// No longer needed
 			fbtmp.Dispose();
@@ -616,6 +619,7 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 
                 if (colororg)
                 {
+                    Ipp.ippiSet_8u_C3R(new byte[3], FastBitmap.GetPointer(matchData2, xloc, yloc), matchData2.Stride, new Size(width, height));
                     validdiff = matcher.BestMatch;
                     validraw = matcher.BestMatch;
                 }
@@ -692,6 +696,15 @@ namespace CaldaVel.Common.Imaging.ImageOperations
                     case PixelFormat.Format8bppIndexed:
                         byte max;
                         Ipp.ippiMaxIndx_8u_C1R(matchPtr3, matchData2.Stride, matchSize3, out max, out xmax, out ymax);
+                        break;
+                    case PixelFormat.Format24bppRgb:
+                        byte[] maxs = new byte[3];
+                        int[] xmaxs = new int[3];
+                        int[] ymaxs = new int[3];
+                        Ipp.ippiMaxIndx_8u_C3R(matchPtr3, matchData2.Stride, matchSize3, maxs, xmaxs, ymaxs);
+                        int channel = maxs[0] >= maxs[1] ? (maxs[0] >= maxs[2] ? 0 : 2) : (maxs[1] >= maxs[2] ? 1 : 2);
+                        xmax = xmaxs[channel];
+                        ymax = ymaxs[channel];
                         break;
                 }
             }
