@@ -279,6 +279,18 @@ namespace CaldaVel.Tests.Imaging
 				Assert.Equal(new Rectangle(4, 3, 8, 8), ((PatternMatchResult)match.MatchList[0]).Rect);
 				Assert.Equal(new Rectangle(24, 14, 8, 8), ((PatternMatchResult)match.MatchList[1]).Rect);
 			}
+
+			// one copy is reported once
+			using (FastBitmap source = FastColor(40, 30, (x, y) => x >= 4 && x < 12 && y >= 3 && y < 11 ? texture(x - 4, y - 3) : Color.FromArgb(128, 128, 128)))
+			using (FastBitmap pattern = FastColor(8, 8, texture))
+			{
+				FastBitmap result = null;
+				PatternMatch match = new PatternMatch { MaxCount = 2 };
+				match.Execute(source, pattern, ref result);
+				result.Dispose();
+
+				Assert.Equal(new Rectangle(4, 3, 8, 8), ((PatternMatchResult)Assert.Single(match.MatchList)).Rect);
+			}
 		}
 	}
 }

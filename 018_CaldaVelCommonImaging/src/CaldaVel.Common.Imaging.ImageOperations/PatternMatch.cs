@@ -2,6 +2,7 @@ using System;
 using System.Drawing.Imaging;
 using System.Drawing;
 using System.Collections;
+using System.Runtime.InteropServices;
 
 using CaldaVel.Common.Imaging.Intel;
 using static CaldaVel.Common.Imaging.Intel.Ipp;
@@ -619,9 +620,12 @@ namespace CaldaVel.Common.Imaging.ImageOperations
 
                 if (colororg)
                 {
+                    // Scored as MatchColor scores its best match: the root mean square of the three channels
+                    IntPtr peak = FastBitmap.GetPointer(matchData2, xmax, ymax);
+                    double b = Marshal.ReadByte(peak), g = Marshal.ReadByte(peak, 1), r = Marshal.ReadByte(peak, 2);
                     Ipp.ippiSet_8u_C3R(new byte[3], FastBitmap.GetPointer(matchData2, xloc, yloc), matchData2.Stride, new Size(width, height));
-                    validdiff = matcher.BestMatch;
-                    validraw = matcher.BestMatch;
+                    validdiff = Math.Sqrt((r * r + g * g + b * b) / 3) / 255;
+                    validraw = validdiff;
                 }
                 else
                 {
