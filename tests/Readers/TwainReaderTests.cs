@@ -22,6 +22,9 @@ namespace MiteTia.Tests.Readers
 			File.WriteAllText(Path.Combine(folder, "product.txt"), Source);
 			var settings = new XmlDocument();
 			settings.LoadXml("<settings><source>" + Source + "</source><hasFeeder>true</hasFeeder></settings>");
+			// The source refuses a transfer count of 0.
+			var refusedSettings = new XmlDocument();
+			refusedSettings.LoadXml("<settings><source>" + Source + "</source><setting capability=\"CAP_XFERCOUNT\" value=\"0\" /></settings>");
 			Environment.SetEnvironmentVariable("TWAIN_SOURCE_DIR", folder);
 			ReaderTestSupport.ActivateLicence("Device_TWAIN");
 			try
@@ -32,6 +35,9 @@ namespace MiteTia.Tests.Readers
 					Assert.Equal(1, devices.Length);
 					Assert.Contains(Source, devices[0]);
 					var recorder = new CaptureRecorder(reader);
+					// A failed open closes the source again, so it opens with good settings.
+					var error = Assert.ThrowsAny<Exception>(() => reader.Open(devices[0], refusedSettings.DocumentElement));
+					Assert.Contains("SetCapability(CAP_XFERCOUNT", error.InnerException.Message);
 					reader.Open(devices[0], settings.DocumentElement);
 					Assert.Equal(DeviceStatus.Online, reader.DeviceStatus);
 					// Once closed, the reader opens again.

@@ -1173,6 +1173,7 @@ namespace CaldaVel.MiteTia.Devices2
                 {
                     throw new CaldaVelException("TwainReader:  Cannot open source '{0}', device may be offline", deviceName);
                 }
+                m_Source = source;
 
                 Log.Info("TwainReader:  Settings loaded for device '{0}'", deviceName);
                 Log.Info("    AutoTest = {0}", m_Settings.AutoTest);
@@ -1236,7 +1237,6 @@ namespace CaldaVel.MiteTia.Devices2
                     }
                 }
 
-                m_Source = source;
                 m_Source.AcquireCompleted += Source_AcquireCompleted;
                 m_Source.ImageAcquired += Source_ImageAcquired;
                 m_OpenSources.Add(m_Source.ProductName);
@@ -1467,6 +1467,12 @@ namespace CaldaVel.MiteTia.Devices2
                 Log.Info("    Status: {0}", DeviceStatus);
 
                 m_PollingThread.Start();
+            }
+            catch
+            {
+                m_EventThread.Stop(10000, true);
+                TwainThread_Close();
+                throw;
             }
             finally
             {

@@ -21,7 +21,7 @@
 #include <sys/stat.h>
 
 enum { TWRC_SUCCESS = 0, TWRC_FAILURE = 1, TWRC_CANCEL = 3, TWRC_DSEVENT = 4, TWRC_NOTDSEVENT = 5, TWRC_XFERDONE = 6, TWRC_ENDOFLIST = 7 };
-enum { TWCC_SUCCESS = 0, TWCC_BUMMER = 1, TWCC_NODS = 3, TWCC_BADPROTOCOL = 9, TWCC_SEQERROR = 11, TWCC_CAPUNSUPPORTED = 13 };
+enum { TWCC_SUCCESS = 0, TWCC_BUMMER = 1, TWCC_NODS = 3, TWCC_BADPROTOCOL = 9, TWCC_BADVALUE = 10, TWCC_SEQERROR = 11, TWCC_CAPUNSUPPORTED = 13 };
 enum { DAT_CAPABILITY = 1, DAT_EVENT = 2, DAT_IDENTITY = 3, DAT_PARENT = 4, DAT_PENDINGXFERS = 5, DAT_STATUS = 8, DAT_USERINTERFACE = 9,
 	DAT_CUSTOMDSDATA = 12, DAT_PASSTHRU = 15, DAT_IMAGEINFO = 0x101, DAT_IMAGELAYOUT = 0x102, DAT_IMAGENATIVEXFER = 0x104 };
 enum { MSG_GET = 1, MSG_GETCURRENT = 2, MSG_GETDEFAULT = 3, MSG_GETFIRST = 4, MSG_GETNEXT = 5, MSG_SET = 6, MSG_RESET = 7, MSG_QUERYSUPPORT = 8,
@@ -200,6 +200,9 @@ static uint16_t Capability(uint16_t msg, TW_CAPABILITY *cap)
 	case MSG_QUERYSUPPORT:
 		return OneValue(cap, TWTY_UINT16, cap->Cap == CAP_XFERCOUNT ? (TWQC_GET | TWQC_SET | TWQC_GETCURRENT) : (TWQC_GET | TWQC_GETCURRENT));
 	case MSG_SET:
+		/* CAP_XFERCOUNT takes -1 (all) or 1 to 32767 transfers */
+		if (cap->Cap == CAP_XFERCOUNT && (int16_t)((TW_ONEVALUE *)cap->Handle)->Item == 0) return Fail(TWCC_BADVALUE);
+		/* fall through */
 	case MSG_RESET:
 		return cap->Cap == CAP_XFERCOUNT ? TWRC_SUCCESS : Fail(TWCC_CAPUNSUPPORTED);
 	case MSG_GET:
@@ -389,6 +392,7 @@ uint16_t DSM_Entry(TW_IDENTITY *origin, TW_IDENTITY *dest, uint32_t dg, uint16_t
 		if (msg == MSG_OPENDS)
 		{
 			if (!Folder()) return Fail(TWCC_NODS);
+			if (s_SourceOpen) return Fail(TWCC_SEQERROR);
 			FillIdentity(source);
 			s_SourceOpen = 1;
 			return TWRC_SUCCESS;
