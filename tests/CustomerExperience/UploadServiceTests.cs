@@ -165,6 +165,24 @@ namespace MiteTia.Tests.CustomerExperience
 		}
 
 		[Fact]
+		public void UploadThatCannotBeSetUp_LeavesNoJob_AndTheFile()
+		{
+			// proxy credentials that do not decode
+			m_Bed.Settings["UseProxyServer"] = true;
+			m_Bed.Settings["ProxyAddress"] = "http://localhost:3128/";
+			m_Bed.Settings["ProxyCredentials"] = "not credentials";
+			string audit = WriteFile(m_Bed.AuditDirectory, "cx-test-unsent-audit.dat", AuditMagic, 300);
+
+			using (IDisposable manager = CreateManager())
+			{
+				RunPass(manager);
+				RunPass(manager);
+				Assert.Empty(new BackgroundCopyManager().GetJobs(true));
+			}
+			Assert.True(File.Exists(audit));
+		}
+
+		[Fact]
 		public void WithoutPlugins_TheLocalServersWorkingDirectoriesAreUploaded()
 		{
 			// an intermediary server on this machine keeps what it receives in its working directories

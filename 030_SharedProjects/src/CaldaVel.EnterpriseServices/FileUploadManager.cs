@@ -697,40 +697,51 @@ namespace CaldaVel.EnterpriseServices
         {
             var name = $"CaldaVel.CustomerExperience.{uploadInfo.Type}";
             var backgroundCopyJob = BackgroundCopyManager.CreateJob(name, JobType.Upload);
-            ActiveJobs.Add(new ActiveBackgroundCopyJob(uploadInfo.Type, backgroundCopyJob));
-            backgroundCopyJob.Priority = JobPriority.Normal;
-            backgroundCopyJob.MinimumRetryDelay = TimeSpan.FromMinutes(5.0);
-            backgroundCopyJob.NoProgressTimeout = TimeSpan.FromHours(1.0);
-            if (CustomerExperience.Settings.Default.UseProxyServer)
+            var activeJob = new ActiveBackgroundCopyJob(uploadInfo.Type, backgroundCopyJob);
+            ActiveJobs.Add(activeJob);
+            try
             {
-                backgroundCopyJob.ProxySettings = new JobProxySettings(JobProxyUsage.Override, new[]
+                backgroundCopyJob.Priority = JobPriority.Normal;
+                backgroundCopyJob.MinimumRetryDelay = TimeSpan.FromMinutes(5.0);
+                backgroundCopyJob.NoProgressTimeout = TimeSpan.FromHours(1.0);
+                if (CustomerExperience.Settings.Default.UseProxyServer)
                 {
-                    CustomerExperience.Settings.Default.ProxyAddress
-                }, null);
-                var proxyCredentials = CustomerExperience.Settings.Default.ProxyCredentials;
-                if (!string.IsNullOrEmpty(proxyCredentials))
-                {
-                    using (var memoryStream = new MemoryStream(Convert.FromBase64String(proxyCredentials)))
+                    backgroundCopyJob.ProxySettings = new JobProxySettings(JobProxyUsage.Override, new[]
                     {
-                        using (var stream = new EnDeCoder().DecodeStream(memoryStream))
+                        CustomerExperience.Settings.Default.ProxyAddress
+                    }, null);
+                    var proxyCredentials = CustomerExperience.Settings.Default.ProxyCredentials;
+                    if (!string.IsNullOrEmpty(proxyCredentials))
+                    {
+                        using (var memoryStream = new MemoryStream(Convert.FromBase64String(proxyCredentials)))
                         {
-                            using (var xmlReader = XmlReader.Create(stream))
+                            using (var stream = new EnDeCoder().DecodeStream(memoryStream))
                             {
-                                var xdocument = XDocument.Load(xmlReader);
-                                backgroundCopyJob.SetCredentials(AuthenticationTarget.Proxy, AuthenticationScheme.Basic, xdocument.Root.Attribute("username").Value, xdocument.Root.Attribute("password").Value);
+                                using (var xmlReader = XmlReader.Create(stream))
+                                {
+                                    var xdocument = XDocument.Load(xmlReader);
+                                    backgroundCopyJob.SetCredentials(AuthenticationTarget.Proxy, AuthenticationScheme.Basic, xdocument.Root.Attribute("username").Value, xdocument.Root.Attribute("password").Value);
+                                }
                             }
                         }
                     }
                 }
+                else
+                {
+                    backgroundCopyJob.ProxySettings = new JobProxySettings(JobProxyUsage.NoProxy, null, null);
+                }
+                Log.Info("Uploading file, type={0}, filename={1}, id={2}", uploadInfo.Type, Path.GetFileName(filename), backgroundCopyJob.Id.ToString("B"));
+                var remoteName = $"{uploadInfo.UploadAddress}/{Path.GetFileName(filename)}";
+                backgroundCopyJob.AddFile(remoteName, filename);
+                backgroundCopyJob.Resume();
             }
-            else
+            catch
             {
-                backgroundCopyJob.ProxySettings = new JobProxySettings(JobProxyUsage.NoProxy, null, null);
+                backgroundCopyJob.Cancel();
+                ActiveJobs.Remove(activeJob);
+                activeJob.Dispose();
+                throw;
             }
-            Log.Info("Uploading file, type={0}, filename={1}, id={2}", uploadInfo.Type, Path.GetFileName(filename), backgroundCopyJob.Id.ToString("B"));
-            var remoteName = $"{uploadInfo.UploadAddress}/{Path.GetFileName(filename)}";
-            backgroundCopyJob.AddFile(remoteName, filename);
-            backgroundCopyJob.Resume();
         }
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
