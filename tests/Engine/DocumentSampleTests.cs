@@ -1,7 +1,9 @@
+using System.Configuration;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using CaldaVel.MiteTia.Platform.Engine;
 using Xunit;
@@ -91,6 +93,12 @@ namespace CaldaVel.Tests.Engine
 		[Fact]
 		public void FieldReliabilitiesAreLoadedUnderACommaDecimalCulture()
 		{
+			// The loader decodes field values with System.Web, which under Mono takes over the configuration of any domain but the
+			// first, as the tests' domain is: start System.Web here and keep the tests' configuration for the tests that read it.
+			FieldInfo system = typeof(ConfigurationManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static).First(it => it.FieldType.Name == "IInternalConfigSystem");
+			object configSystem = system.GetValue(null);
+			System.Web.HttpUtility.HtmlDecode(string.Empty);
+			system.SetValue(null, configSystem);
 			object previous = EngineTestSupport.SetLicense("Library_Full", "Feature_Authentication");
 			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
 			try
