@@ -14,6 +14,29 @@ namespace CaldaVel.Tests.Engine
 	[Collection("CaldaVel.Common.SoftwareLicense")]
 	public class DocumentSampleTests
 	{
+		/// <summary>The simulated reader with a passport on it, in white, infrared and ultraviolet light, and its MRZ.</summary>
+		private static SimulatedReader PassportReader(MiteTiaEngine engine)
+		{
+			SimulatedReader reader = new SimulatedReader(engine);
+			string[] mrz = PassportTests.Td3Mrz("L898902C3", "740812", "341231");
+			reader.Images[DocumentLighting.LightSpectrum.White] = PassportTests.PassportImage(mrz);
+			reader.Images[DocumentLighting.LightSpectrum.NearInfrared] = PassportTests.PassportImage(mrz);
+			reader.Images[DocumentLighting.LightSpectrum.UltravioletA] = PassportTests.PassportImage(mrz);
+			reader.Data["MRZ"] = SimulatedReader.MrzData(mrz);
+			return reader;
+		}
+
+		/// <summary>Saves the sample of a read document as the platform hands it to a session (its SDK copy).</summary>
+		private static MemoryStream SaveSample(CaldaVel.MiteTia.Platform.Engine.Data.Document document, out CaldaVel.MiteTia.SDK.TransactionDocument.Document sdkDocument)
+		{
+			sdkDocument = document.CloneForSDK();
+			document.InitializeDocumentSample(sdkDocument);
+			MemoryStream sample = new MemoryStream();
+			sdkDocument.SaveSample(sample, false);
+			sample.Position = 0;
+			return sample;
+		}
+
 		[Fact]
 		public void ProcessedDocumentIsSavedAsSampleAndLoadedBack()
 		{
@@ -25,19 +48,9 @@ namespace CaldaVel.Tests.Engine
 				{
 					Assert.True(engine.Start(EngineTestSupport.Settings()));
 					engine.ClassificationMode = CaldaVel.MiteTia.SDK.ClassificationMode.Manual;
-					SimulatedReader reader = new SimulatedReader(engine);
-					string[] mrz = PassportTests.Td3Mrz("L898902C3", "740812", "341231");
-					reader.Images[DocumentLighting.LightSpectrum.White] = PassportTests.PassportImage(mrz);
-					reader.Images[DocumentLighting.LightSpectrum.NearInfrared] = PassportTests.PassportImage(mrz);
-					reader.Images[DocumentLighting.LightSpectrum.UltravioletA] = PassportTests.PassportImage(mrz);
-					reader.Data["MRZ"] = SimulatedReader.MrzData(mrz);
-					var document = reader.Read();
-
-					var sdkDocument = document.CloneForSDK();
-					document.InitializeDocumentSample(sdkDocument);
-					MemoryStream sample = new MemoryStream();
-					sdkDocument.SaveSample(sample, false);
-					sample.Position = 0;
+					var document = PassportReader(engine).Read();
+					CaldaVel.MiteTia.SDK.TransactionDocument.Document sdkDocument;
+					MemoryStream sample = SaveSample(document, out sdkDocument);
 
 					var loaded = engine.LoadDocumentFromSample(sample);
 					Assert.Equal(document.DocumentInfo.Id, loaded.DocumentInfo.Id);
@@ -70,12 +83,8 @@ namespace CaldaVel.Tests.Engine
 					card.SetResolution(254, 254);
 					reader.Images[DocumentLighting.LightSpectrum.White] = card;
 					var document = reader.Read();
-
-					var sdkDocument = document.CloneForSDK();
-					document.InitializeDocumentSample(sdkDocument);
-					MemoryStream sample = new MemoryStream();
-					sdkDocument.SaveSample(sample, false);
-					sample.Position = 0;
+					CaldaVel.MiteTia.SDK.TransactionDocument.Document sdkDocument;
+					MemoryStream sample = SaveSample(document, out sdkDocument);
 
 					Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
 					var loaded = engine.LoadDocumentFromSample(sample);
@@ -107,19 +116,9 @@ namespace CaldaVel.Tests.Engine
 				using (MiteTiaEngine engine = new MiteTiaEngine())
 				{
 					Assert.True(engine.Start(EngineTestSupport.Settings()));
-					SimulatedReader reader = new SimulatedReader(engine);
-					string[] mrz = PassportTests.Td3Mrz("L898902C3", "740812", "341231");
-					reader.Images[DocumentLighting.LightSpectrum.White] = PassportTests.PassportImage(mrz);
-					reader.Images[DocumentLighting.LightSpectrum.NearInfrared] = PassportTests.PassportImage(mrz);
-					reader.Images[DocumentLighting.LightSpectrum.UltravioletA] = PassportTests.PassportImage(mrz);
-					reader.Data["MRZ"] = SimulatedReader.MrzData(mrz);
-					var document = reader.Read();
-
-					var sdkDocument = document.CloneForSDK();
-					document.InitializeDocumentSample(sdkDocument);
-					MemoryStream sample = new MemoryStream();
-					sdkDocument.SaveSample(sample, false);
-					sample.Position = 0;
+					var document = PassportReader(engine).Read();
+					CaldaVel.MiteTia.SDK.TransactionDocument.Document sdkDocument;
+					MemoryStream sample = SaveSample(document, out sdkDocument);
 
 					Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
 					var loaded = engine.LoadDocumentFromSample(sample);
